@@ -1,0 +1,17 @@
+using DevExpress.Drawing;
+using DevExpress.XtraPrinting.Drawing;
+using miteRen.Common.Structs;
+
+namespace miteRen.Device.Common.Interfaces
+{
+    public interface IPosReportProvider
+    {
+        /// <summary>
+        /// Sizes used to lay out receipt lines and images.
+        /// </summary>
+        float GetTextHeight(DXFont font);
+        SizeF GetImageSize(ImageSource imageSource);
+        (int, int) GetImageSizeInPx(byte[] data);
+        ImageSource GetContactlessImage();
+    }
+}

@@ -1,0 +1,14 @@
+namespace miteRen.Common.DTOs.Document.Invoice
+{
+    /// <summary>
+    /// Explicit values 0 to 4; FromPricelist is the default.
+    /// </summary>
+    public enum ItemPriceSourceEnum
+    {
+        FromPricelist = 0,
+        ManuallyEntered = 1,
+        SmallAdjustment = 2,
+        ComponentItems = 3,
+        LegalPerson = 4
+    }
+}

@@ -1,0 +1,12 @@
+namespace miteRen.Common.Enumerations
+{
+    /// <summary>
+    /// AutomaticVoid is negative, so Draft, value 0, is the default.
+    /// </summary>
+    public enum DocumentStatus
+    {
+        AutomaticVoid = -1,
+        Draft = 0,
+        Completed = 1
+    }
+}

@@ -1,0 +1,19 @@
+namespace miteRen.Common.Enumerations
+{
+    public enum FiscalizationState
+    {
+        /// <summary>
+        /// The only negative member; zero, FullFiscalization, is the default.
+        /// </summary>
+        FullPaymentFiscalization = -1,
+        /// <summary>
+        /// Invoice not fiscalized
+        /// </summary>
+        FullFiscalization = 0,
+
+        /// <summary>
+        /// Invoice fiscalized
+        /// </summary>
+        Fiscalized = 1
+    }
+}

@@ -1,0 +1,12 @@
+namespace miteRen.Common.Enumerations
+{
+    /// <summary>
+    /// Voiding is 2 and Voided is 1; don't compare statuses by magnitude.
+    /// </summary>
+    public enum InvoiceVoidStatus
+    {
+        NotVoided = 0,
+        Voided = 1,
+        Voiding = 2
+    }
+}

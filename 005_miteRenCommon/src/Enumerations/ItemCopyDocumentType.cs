@@ -1,0 +1,14 @@
+namespace miteRen.Common.Enumerations
+{
+    /// <summary>
+    /// Numbered from 1; the default value 0 matches no member.
+    /// </summary>
+    public enum ItemCopyDocumentType
+    {
+        ProformaInvoice = 1,
+        CustomerOrder = 2,
+        DeliveryNote = 3,
+        WorkOrder = 4,
+        ConsignmentNote = 5
+    }
+}

@@ -1,0 +1,10 @@
+namespace miteRen.Common.Enumerations.Report;
+
+public enum PaperType
+{
+    /// <summary>
+    /// Numbering starts at 1, so a default zero value matches no paper type.
+    /// </summary>
+    ROLLPAPER = 1,
+    A4 = 2,
+}

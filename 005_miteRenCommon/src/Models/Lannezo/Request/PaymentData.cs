@@ -1,0 +1,10 @@
+namespace miteRen.Common.Models.Lannezo.Request
+{
+    /// <summary>
+    /// Payment type requested from the terminal.
+    /// </summary>
+    public class PaymentData
+    {
+        public string PaymentType { get; set; } = string.Empty;
+    }
+}

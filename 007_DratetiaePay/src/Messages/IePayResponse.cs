@@ -1,0 +1,12 @@
+namespace Dratetia.ePay.Messages;
+
+/// <summary>
+/// Async messages report status in the middle of a request; the terminating one ends it.
+/// </summary>
+public interface IePayResponse
+{
+    string ActualMessage { get; }
+    void Decode(string msg);
+    bool IsTerminatingMessage { get; }
+    bool IsAsyncMessage { get; }
+}

@@ -1,0 +1,14 @@
+using AutoMapper;
+using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
+
+namespace miteRen.Presentation.Client.Mapping;
+
+public class PosDeviceProfile:Profile
+{
+    public PosDeviceProfile()
+    {
+        // No member rules: only members with the same name on both types are copied.
+        CreateMap<RegisterDeviceDto, PosDeviceConfigurationItem>();
+    }
+}

@@ -1,0 +1,44 @@
+using miteRen.Common.Enumerations.Shortcut;
+using miteRen.Common.Interfaces.Actions;
+using miteRen.Common.Models.Actions;
+using miteRen.Presentation.Client.Model.Register;
+using System;
+using System.Threading.Tasks;
+using miteRen.Presentation.Client.Resources.Resources;
+using miteRen.Presentation.UI.Resources.Resources;
+
+namespace miteRen.Presentation.Client.Model.Actions
+{
+    /// <summary>
+    /// Closes the last finished document panel via shortcut; allowed only while that panel is
+    /// shown.
+    /// </summary>
+    public class FinishPaymentsAction : PosAction
+    {
+        public FinishPaymentsAction(IPosAction action) : base(action)
+        {
+        }
+
+        public override Task<bool> OnBeforeExecute(object? context)
+        {
+            // Direct cast: a context that is not a RegisterInvoiceViewModel throws here instead of
+            // returning false.
+            var model = (RegisterInvoiceViewModel)context;
+
+            if (model != null)
+            {
+                return Task.FromResult(model.ShowLastFinishedDocumentPanel);
+            }
+            return Task.FromResult(false);
+        }
+
+        public override async Task OnExecute(object? context)
+        {
+            var model = (RegisterInvoiceViewModel?)context;
+            // Not awaited, so base.OnExecute can run before the clear has completed.
+            model?.ClearLastPrintedInvoice();
+
+            await base.OnExecute(context);
+        }
+    }
+}

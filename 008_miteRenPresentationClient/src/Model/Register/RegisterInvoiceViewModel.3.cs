@@ -1,0 +1,370 @@
+using System.Text.Json;
+using Microsoft.AspNetCore.Components;
+using miteRen.Common;
+using miteRen.Common.Configuration;
+using miteRen.Common.Configuration.Country;
+using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Cache;
+using miteRen.Common.DTOs.Data.Country;
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.DTOs.Document.TaxCalculation;
+using miteRen.Common.DTOs.Reporting;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Enumerations.Courier;
+using miteRen.Common.Enumerations.Device.Display;
+using miteRen.Common.Enumerations.DeviceCatalog;
+using miteRen.Common.Extensions;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Mappings;
+using miteRen.Common.Models;
+using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Common.Models.Reporting;
+using miteRen.Common.Utils;
+using miteRen.Core.Application.Client.Common;
+using miteRen.Core.Application.Client.Features.AppPool.Queries;
+using miteRen.Core.Application.Client.Features.Background.Commands;
+using miteRen.Core.Application.Client.Features.Background.Queries;
+using miteRen.Core.Application.Client.Features.Cash.Command;
+using miteRen.Core.Application.Client.Features.CashDrawer.Commands;
+using miteRen.Core.Application.Client.Features.CashDrawer.Queries;
+using miteRen.Core.Application.Client.Features.CashDrawerLocal.Queries;
+using miteRen.Core.Application.Client.Features.Customer.Queries;
+using miteRen.Core.Application.Client.Features.Document.Services;
+using miteRen.Core.Application.Client.Features.Invoice.Commands;
+using miteRen.Core.Application.Client.Features.Invoice.Queries;
+using miteRen.Core.Application.Client.Features.PartnerData.Commands;
+using miteRen.Core.Application.Client.Features.PartnerData.Queries;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Core.Application.Client.Services.Device.CashDrawer;
+using miteRen.Core.Application.Client.Services.Device.Courier;
+using miteRen.Core.Application.Client.Services.Device.Courier.IOS;
+using miteRen.Core.Application.Client.Services.Device.Printer.HHS;
+using miteRen.Core.Application.Client.Services.Device.Printer.NvpPayments;
+using miteRen.Core.Application.Client.Services.Device.Printer.Prefabricated;
+using miteRen.Core.Application.Client.Services.Device.Printer.Thermal.Payment;
+using miteRen.Core.Application.Client.Services.Device.ScannerScale.Camera;
+using miteRen.Core.Domain.Client.Events;
+using miteRen.Core.Domain.Client.Exceptions;
+using miteRen.Core.Domain.Client.Shared;
+using miteRen.Device.Common;
+using miteRen.Device.Common.Interfaces;
+using miteRen.Device.Common.Stereo.Cash;
+using miteRen.Device.Common.Stereo.Display.Builder;
+using miteRen.Device.Common.Stereo.Printers.CashDrawer;
+using miteRen.Device.Common.Stereo.Printers.Payment;
+using miteRen.HHS.Common;
+using miteRen.Infrastructure.Client.Enumerations;
+using miteRen.Logger.Interfaces;
+using miteRen.Presentation.Client.Enumerations;
+using miteRen.Presentation.Client.Helpers;
+using miteRen.Presentation.Client.Model.Settings;
+using miteRen.Presentation.Client.Shared.Components.Dialog;
+using miteRen.Presentation.Client.Shared.Components.Print;
+using miteRen.Presentation.Client.Shared.Components.Reporting;
+using miteRen.Presentation.Client.Shared.Components.Shared;
+using miteRen.Presentation.Client.Shared.Components.SignatureComponent;
+using Generr = miteRen.Common.DTOs.Generator.Responses;
+using Genreq = miteRen.Common.DTOs.Generator.Requests;
+using static miteRen.Presentation.Client.Helpers.AppThemeHelper;
+using miteRen.Common.DTOs.Document.Ngsp;
+using miteRen.Common.DTOs.Document.InsurancePolicy;
+
+namespace miteRen.Presentation.Client.Model.Register;
+
+public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
+{
+    public void SetDtoInvoiceReference(InvoiceDto referenceInvoice, InvoiceDto destInvoice, InvoiceVoidStatus destVoidStatus = InvoiceVoidStatus.VoidLocal, RefInvoiceStorage storage = RefInvoiceStorage.None, string? invoiceBookNumber = null)
+    {
+        destInvoice.VoidStatus = destVoidStatus;
+        destInvoice.RefInvoiceStorage = storage;
+        destInvoice.RefInvoiceYear = referenceInvoice.Year;
+        // A missing invoice number is stored as "0".
+        destInvoice.RefInvoiceNumber = referenceInvoice.InvoiceNumber.GetValueOrDefault().ToString();
+        destInvoice.RefInvoiceBookNumber = invoiceBookNumber;
+        destInvoice.RefInvoiceBusinessPremiseId = referenceInvoice.BusinessPremiseId;
+        destInvoice.RefInvoiceElectroniceDeviceId = referenceInvoice.ElectronicDeviceId;
+        destInvoice.RefInvoiceIssueDateTime = referenceInvoice.IssueDateTime;
+        // Advance items (type "V" or the wholesale advance item code) with a negative price are
+        // tied back to the original invoice by its internal number and year.
+        foreach (var item in destInvoice.Items.Where(w => w.Type == "V" || w.ItemCode == (ParameterLoader.CommonParameters?.WholesaleAdvanceItemCode ?? string.Empty)))
+        {
+            if (item.Price < 0)
+            {
+                item.AdvanceNumber = referenceInvoice.InternalInvoiceNumber;
+                item.AdvanceYear = referenceInvoice.Year;
+            }
+        }
+    }
+
+    public async Task<bool> InitializeVoidInvoice(string invoiceToVoidId, List<string> partialInvoiceItems, LegalPersonSearchDto? newLegalPerson)
+    {
+        int cfg = -1;
+        var currentPosDevice = CurrentPosDevice;
+        // Supervisor approval comes before any draft is deleted or data is loaded. A refusal
+        // leaves the current document untouched.
+        if (!await PosDialogService.AuthorizeSupervisorForVoid()) return false;
+        var getInvoiceQuery = new GetInvoiceQuery() { Id = invoiceToVoidId };
+        var result = await Mediator.Send(getInvoiceQuery);
+        if (result is null || !result.Succeeded || result.Data is null)
+        {
+            throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotFindInvoice());
+        }
+        // Ne smem referencirati isti objekat InvoiceDto, prave se novi records
+        var originalInvoice = JsonSerializer.Deserialize<InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(result.Data));
+        // Clears the current draft before the void document replaces it. The flag is true only
+        // when a document exists with no items.
+        await DeleteExistingDraftInvoice(Document is not null && !Document.Items.Any());
+        SetDocumentDtoLegalPerson(result.Data, newLegalPerson);
+        if (partialInvoiceItems is not null && partialInvoiceItems.Any())
+        {
+            // Keeps only the selected lines. An empty or null selection voids the whole invoice.
+            result.Data.Items = result.Data.Items.Where(f => partialInvoiceItems.Contains(f.Id)).ToList();
+        }
+        await InitializeNewInvoiceHeader(result.Data);
+        InitializeFromDto(result.Data);
+        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.VoidLocal, RefInvoiceStorage.None, null);
+        // Set to false for a partial void and left null for a full void.
+        Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
+        var newInvoiceCommand = new NewInvoiceCommand { Invoice = Document };
+        // The void document is saved before payments are added, so a save failure throws with no
+        // reversed payments in the models.
+        var newInvoice = await Mediator.Send(newInvoiceCommand);
+        if (newInvoice is null || !newInvoice.Succeeded || !newInvoice.Data)
+        {
+            throw new UserFriendlyException(newInvoice?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotCreateInvoice());
+        }
+        await RefreshPaymentInfoAndInvoiceHeader();
+        // Payments are reversed only when every item was voided. Equal counts mean a full void. A
+        // partial void leaves payment entry to the user.
+        if (Document is not null && originalInvoice is not null && Document.Items.Count == originalInvoice.Items.Count)
+        {
+            foreach (var pay in originalInvoice.Payments)
+            {
+                if (pay is not null)
+                {
+                    // A fresh id keeps the reversing payment from sharing a key with the payment
+                    // it cancels.
+                    pay.Id = GuidHelper.GetUUID();
+                    // cfg is -1, so each copied payment reverses the original; for example, 25.00
+                    // cash becomes -25.00 cash.
+                    pay.Amount = pay.Amount * cfg;
+                    var insPay = Mapper.Map<RegisterInvoicePayment>(pay);
+                    insPay.PaymentMethodObj = await PaymentMethod.GetItem(insPay.PaymentMethod);
+                    PaymentSummaryModel.AddRow(insPay);
+                    PaymentMethodsModel.Rows.Add(insPay);
+                }
+            }
+        }
+        await ExecuteInvoiceInitialized(RegisterInvoiceState.InvoiceInitialized);
+        return true;
+    }
+
+    public async Task<bool> InitializeRemoteVoidInvoice(InvoiceDto invoiceToVoid, List<string> partialInvoiceItems, LegalPersonSearchDto? newLegalPerson)
+    {
+        int cfg = -1;
+        var currentPosDevice = CurrentPosDevice;
+        if (!await PosDialogService.AuthorizeSupervisorForVoid()) return false;
+        // Ne smem referencirati isti objekat InvoiceDto, prave se novi records
+        var originalInvoice = JsonSerializer.Deserialize<InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(invoiceToVoid));
+        await DeleteExistingDraftInvoice(Document is not null && !Document.Items.Any());
+        SetDocumentDtoLegalPerson(invoiceToVoid, newLegalPerson);
+        if (partialInvoiceItems is not null && partialInvoiceItems.Any())
+        {
+            invoiceToVoid.Items = invoiceToVoid.Items.Where(f => partialInvoiceItems.Contains(f.Id)).ToList();
+        }
+        await InitializeNewInvoiceHeader(invoiceToVoid);
+        InitializeFromDto(invoiceToVoid);
+        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.VoidLocal, RefInvoiceStorage.None);
+        Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
+        var newInvoiceCommand = new NewInvoiceCommand { Invoice = Document };
+        var newInvoice = await Mediator.Send(newInvoiceCommand);
+        if (newInvoice is null || !newInvoice.Succeeded || !newInvoice.Data)
+        {
+            throw new UserFriendlyException(newInvoice?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotCreateInvoice());
+        }
+        await RefreshPaymentInfoAndInvoiceHeader();
+        if (Document is not null && originalInvoice is not null && Document.Items.Count == originalInvoice.Items.Count)
+        {
+            foreach (var pay in originalInvoice.Payments)
+            {
+                if (pay is not null)
+                {
+                    pay.Id = GuidHelper.GetUUID();
+                    pay.Amount = pay.Amount * cfg;
+                    var insPay = Mapper.Map<RegisterInvoicePayment>(pay);
+                    // Remote voids take the payment method from the cache. If it is not there,
+                    // PaymentMethodObj stays unset.
+                    if (CodeTableCacheService.PaymentMethodsDictionary.TryGetValue(insPay.PaymentMethod, out var pmDto))
+                    {
+                        insPay.PaymentMethodObj = pmDto;
+                    }
+                    PaymentSummaryModel.AddRow(insPay);
+                    PaymentMethodsModel.Rows.Add(insPay);
+                }
+            }
+        }
+        await ExecuteInvoiceInitialized(RegisterInvoiceState.InvoiceInitialized);
+        return true;
+    }
+
+    public async Task FullVoidInvoice()
+    {
+        // Returns quietly when the register state carries no invoice parameter.
+        if (InvoiceStateParameters?.TryGetValue(nameof(MenuRegisterParams.Invoice), out var allParam) != true) return;
+        if (allParam is not InvoiceDto invoice) return;
+        await FullVoidInvoice(invoice, null);
+    }
+
+    public bool CanFullVoidInvoice(InvoiceDto invoice)
+    {
+        if (invoice is null) return false;
+        // OnlyToday compares the issue date with the local date. A missing issue date becomes
+        // DateTime.MinValue and fails. Any unknown permission value denies the void.
+        return CommonParameters.InvoiceVoidPermission switch
+        {
+            InvoiceVoidPermission.OnlyToday => DateOnly.FromDateTime(invoice.IssueDateTime.GetValueOrDefault()) == DateOnly.FromDateTime(DateTime.Today),
+            InvoiceVoidPermission.Unlimited => true,
+            _ => false
+        };
+    }
+
+    public async Task<bool> FullVoidInvoice(InvoiceDto selectedInvoice, LegalPersonSearchDto? selectedPartner, Action onVoidStarted = null, Action onVoidOnPOS = null, Action? onVoidCancelled = null)
+    {
+        // Reentrancy guard so a second click cannot start a parallel void. The finally block
+        // always clears it.
+        if (FullVoidInvoiceInProgress) return false;
+        FullVoidInvoiceInProgress = true;
+        try
+        {
+            if (!CanFullVoidInvoice(selectedInvoice))
+            {
+                await DialogProxyService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesVoidForbidden());
+                return false;
+            }
+            var invoiceToVoid = selectedInvoice;
+            // Local invoices are reloaded so the void works on stored data. Remote ones are used
+            // as passed in.
+            if (selectedInvoice.InvoiceSource == InvoiceSource.Local)
+            {
+                var query = await Mediator.Send(new GetInvoiceQuery() { Id = selectedInvoice.Id });
+                invoiceToVoid = query?.Data;
+            }
+            if (invoiceToVoid is null)
+            {
+                await DialogProxyService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetExceptionCannotFindInvoice());
+                return false;
+            }
+            // Any void status other than None blocks a second void.
+            if (invoiceToVoid.VoidStatus != InvoiceVoidStatus.None)
+            {
+                await DialogProxyService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesAlreadyVoided());
+                return false;
+            }
+            var response = await DialogProxyService.ShowYesNoMessageBox(
+                                    Loc.GetInvoicesFullVoidTitle(),
+                                    new MarkupString(Loc.GetInvoicesFullVoidPrompt(invoiceToVoid.GetFURSNumber(Country))),
+                                    options: (options) =>
+                                    {
+                                        options.Width = "375px";
+                                        options.MaxWidth = "375px";
+                                        options.MinWidth = "375px";
+                                    }
+            );
+            if (response != true) return false;
+            // Supervisor approval is asked only after the user confirms.
+            if (!await PosDialogService.AuthorizeSupervisorForVoid()) return false;
+            // RunContinuationsAsynchronously stops the code awaiting this task from running inline
+            // inside the void callback.
+            var voidFinished = new TaskCompletionSource<InvoiceDto?>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var voidFinishedCallbackStarted = false;
+            Task voidCancellationTask = Task.CompletedTask;
+            try
+            {
+                if (invoiceToVoid.InvoiceSource == InvoiceSource.Local)
+                {
+                    await ExecuteVoidInvoice(invoiceToVoid.Id!, null, selectedPartner, (voided) =>
+                    {
+                        voidFinishedCallbackStarted = true;
+                        voidFinished.TrySetResult(voided);
+                        // Runs through the DB resilience policy. It is only started here and
+                        // awaited after the try block.
+                        voidCancellationTask = DbOperationHelper.DbResilience.ExecuteAsync(async (cancel) => await CashDrawerDocuments.CancelOperationSequence(Invoice.Document.PosDocuments.RegisterInvoice.OperationsSequenceType, invoiceToVoid.Id!)).AsTask();
+                    }, onVoidStarted ?? (() => { }), onVoidOnPOS ?? (() => { }), () =>
+                    {
+                        voidFinishedCallbackStarted = true;
+                        voidFinished.TrySetResult(null);
+                        onVoidCancelled?.Invoke();
+                    });
+                }
+                else
+                {
+                    await ExecuteVoidRemoteInvoice(invoiceToVoid, selectedPartner, (voided) =>
+                    {
+                        voidFinishedCallbackStarted = true;
+                        voidFinished.TrySetResult(voided);
+                        voidCancellationTask = DbOperationHelper.DbResilience.ExecuteAsync(async (cancel) => await CashDrawerDocuments.CancelOperationSequence(Invoice.Document.PosDocuments.RegisterInvoice.OperationsSequenceType, invoiceToVoid.Id!)).AsTask();
+                    }, onVoidStarted ?? (() => { }));
+                }
+            }
+            catch (InvoiceException)
+            {
+            }
+            finally
+            {
+                // If no callback ran, for example because an InvoiceException was swallowed,
+                // complete the task with null. Otherwise the await below would never finish.
+                if (voidFinishedCallbackStarted is false)
+                {
+                    voidFinished.TrySetResult(null);
+                }
+            }
+            // The operation sequence cancellation started in the success callback must finish
+            // before the voided invoice is delivered.
+            await voidCancellationTask;
+            var deliverVoidInvoice = await voidFinished.Task;
+            // Null means the void was cancelled or failed, so nothing is delivered.
+            if (deliverVoidInvoice is null) return false;
+            await DeliverVoidInvoice(deliverVoidInvoice);
+            if (ScreenLayoutService.Mode is ScreenMode.Portrait)
+            {
+                await GoToState(RegisterPortraitState.InvoiceVoid);
+            }
+            return true;
+        }
+        finally
+        {
+            FullVoidInvoiceInProgress = false;
+        }
+    }
+
+    private async Task DeliverVoidInvoice(InvoiceDto invoice)
+    {
+        // Delivery errors are swallowed, so the void still counts as done and FullVoidInvoice
+        // returns true.
+        try
+        {
+            var outputType = await SelectInvoiceOutput();
+            if (outputType is InvoiceOutputType.NoOutput)
+            {
+                // Even with no output chosen, the void invoice still goes through
+                // ExecutePrintingVoidInvoice with false before syncing.
+                await ExecutePrintingVoidInvoice(invoice, false);
+                SyncInvoices();
+                return;
+            }
+            // E-mail is tried only for Pdf output. If sending fails, it falls back to printing
+            // when a print container exists.
+            var success = outputType is InvoiceOutputType.Pdf && await TrySendIssuedInvoiceByEmail(invoice);
+            if (success)
+            {
+                SyncInvoices();
+                return;
+            }
+            else if (PrintContainer is not null)
+            {
+                await PrintContainer.Print(invoice, () => SetPrintAdditionalData(invoice), () => AdditionalVoid(invoice));
+            }
+        }
+        catch { }
+    }
+}

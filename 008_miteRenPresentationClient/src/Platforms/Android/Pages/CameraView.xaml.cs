@@ -1,0 +1,8 @@
+using Android.Views;
+using ZXing.Net.Maui;
+
+namespace miteRen.Presentation.Client.Platforms.Android.Pages;
+
+public partial class CameraView : ContentPage
+{
+}

@@ -1,0 +1,23 @@
+using miteRen.Common.Localization.Services;
+using Telerik.Blazor.Services;
+
+namespace miteRen.Presentation.Client.Services
+{
+    public class TelerikLocalizer : ITelerikStringLocalizer
+    {
+        private TelerikCommonLocalizer Localizer { get; set; }
+
+        public TelerikLocalizer(TelerikCommonLocalizer localizer)
+        {
+            Localizer = localizer;
+        }
+
+        public string this[string name]
+        {
+            get
+            {
+                return Localizer.Get(name);
+            }
+        }
+    }
+}

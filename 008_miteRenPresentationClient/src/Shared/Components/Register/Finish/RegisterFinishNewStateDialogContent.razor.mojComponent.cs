@@ -1,0 +1,10 @@
+namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;
+
+public partial class RegisterFinishNewStateDialogContent
+{
+    /// <summary>
+    /// Supplies the localized balance labels.
+    /// </summary>
+    [Inject]
+    private ClientLocalizer Loc { get; set; } = default!;
+}

@@ -1,0 +1,31 @@
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.DTOs;
+using miteRen.Common.Models;
+using miteRen.Core.Application.Client.Features.CodeTable.Services;
+
+namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
+{
+    public class GetCompoundItemsQuery : IRequest<Result<IAsyncEnumerable<ItemDto>>>
+    {
+    }
+
+    /// <summary>
+    /// Returns the compound items as an async stream, wrapped in a success Result.
+    /// </summary>
+    public class GetCompoundItemsQueryHandler(IServiceScopeFactory serviceScopeFactory) : IRequestHandler<GetCompoundItemsQuery, Result<IAsyncEnumerable<ItemDto>>>
+    {
+        public IServiceScopeFactory ServiceScopeFactory { get; } = serviceScopeFactory;
+        public async Task<Result<IAsyncEnumerable<ItemDto>>> Handle(GetCompoundItemsQuery request, CancellationToken cancellationToken)
+        {
+            using var scope = ServiceScopeFactory.CreateScope();
+            var service = scope.ServiceProvider.GetRequiredService<IItemService>();
+            // The stream is not enumerated inside this method. Enumeration happens after the scope
+            // below is disposed.
+            var result = service.GetCompoundItems(request, cancellationToken);
+            await Task.CompletedTask;
+            // The Result is always a success here. Any error appears later, during enumeration.
+            return await Result<IAsyncEnumerable<ItemDto>>.SuccessAsync(result);
+        }
+    }
+}

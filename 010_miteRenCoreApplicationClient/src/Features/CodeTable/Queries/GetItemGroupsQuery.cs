@@ -1,0 +1,12 @@
+namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
+{
+    using miteRen.Common.DTOs;
+    using miteRen.Common.Models;
+
+    /// <summary>
+    /// Request type with no parameters; no handler is declared here.
+    /// </summary>
+    public class GetItemGroupsQuery : IRequest<Result<IEnumerable<ItemGroupDto>>>
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using MediatR;
+using miteRen.Common.Models;
+using miteRen.Common.Models.Grpc;
+using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
+
+namespace miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
+
+/// <summary>
+/// Initial device registration needs only the server and client IDs.
+/// </summary>
+public class RegisterDeviceCommand : RpcBase, IRequest<Result<RegisterDeviceDto>>
+{
+    public string ServerID { get; set; } = string.Empty;
+    public string ClientID { get; set; } = string.Empty;
+}

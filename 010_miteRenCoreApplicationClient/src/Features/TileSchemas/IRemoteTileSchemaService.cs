@@ -1,0 +1,10 @@
+namespace miteRen.Core.Application.Client.Features.TileSchemas;
+
+public interface IRemoteTileSchemaService
+{
+    /// <summary>
+    /// Returns a success flag with a message rather than throwing.
+    /// </summary>
+    Task<(bool, string)> Save(SaveRemoteTileSchemaCommand command, CancellationToken cancellationToken = default);
+    Task<(bool, string)> Delete(DeleteRemoteTileSchemaCommand command, CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,23 @@
+using miteRen.Common.DTOs;
+using miteRen.Core.Application.Client.Features.CodeTable.Queries;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace miteRen.Core.Application.Client.Services
+{
+    /// <summary>
+    /// Payment method lookups; all members are synchronous.
+    /// </summary>
+    public interface IPaymentMethodService
+    {
+        public IEnumerable<PaymentMethodDto> GetItems(GetPaymentMethodQuery query, CancellationToken cancellationToken= default);
+        /// <summary>
+        /// Looks up a single payment method by its id.
+        /// </summary>
+        public PaymentMethodDto GetItem(string PaymentMethodId, CancellationToken cancellationToken = default);
+        /// <summary>
+        /// Payment method types are queried separately from the methods themselves.
+        /// </summary>
+        public IEnumerable<PaymentMethodTypeDto> GetPaymentMethodTypes(GetPaymentMethodTypesQuery query, CancellationToken cancellationToken= default);
+    }
+}

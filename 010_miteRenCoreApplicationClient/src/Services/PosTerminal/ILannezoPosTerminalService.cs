@@ -1,0 +1,27 @@
+using miteRen.Common.DTOs;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Device.Common.Model;
+
+namespace miteRen.Core.Application.Client.Services.PosTerminal;
+
+public interface ILannezoPosTerminalService : IBasePosTerminalService
+{
+    /// <summary>
+    /// Each call takes the terminal explicitly, so one service instance can drive different
+    /// terminals.
+    /// </summary>
+    Task BeginTransaction(PosHardwareDto posTerminal,
+        decimal paymentAmount, Action<POSTerminalResponseDto> transactionFinishedAction,
+        bool test = false, CancellationToken cancellationToken = default);
+
+    Task VoidTransaction(PosHardwareDto posTerminal, string invoiceId, string transSeq,
+        Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
+
+    Task ResetConnection(PosHardwareDto posTerminal);
+    Task<bool> PosTerminalConnected(PosHardwareDto posTerminal);
+    /// <summary>
+    /// resetBalance selects whether the balance is reset; the report text is handed to
+    /// balanceFinishedAction.
+    /// </summary>
+    Task ExecuteBalance(PosHardwareDto posTerminal, bool resetBalance, Func<string, Task> balanceFinishedAction);
+}

@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace miteRen.Infrastructure.Client.Migrations
+{
+    /// <inheritdoc />
+    public partial class V61 : Migration
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Sqlite.Metadata;
+using miteRen.Common.Extensions;
+using miteRen.Core.Domain.Client.Aggregates.Management.Entities.Household;
+using miteRen.Core.Domain.Client.Entities.CentralTables.Audit;
+using miteRen.Infrastructure.Client.Persistence.App;
+
+#nullable disable
+
+namespace miteRen.Infrastructure.Client.Migrations
+{
+    [DbContext(typeof(PosDbContext))]
+    [Migration("20260330161328_V66")]
+    public partial class V66 : Migration
+    {
+    }
+}

@@ -1,0 +1,28 @@
+using miteRen.Common.Enumerations;
+using miteRen.Core.Application.Client;
+using miteRen.Core.Domain.Client.Entities.General;
+using miteRen.Core.Domain.Client.Entities.Invoice;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
+
+namespace miteRen.Infrastructure.Client.Persistence.App.Configurations
+{
+    public class InvoiceMonriPosTerminalLogConfiguration : IEntityTypeConfiguration<InvoiceMonriPosTerminalLog>
+    {
+        public void Configure(EntityTypeBuilder<InvoiceMonriPosTerminalLog> builder)
+        {
+            // Links each terminal log to its invoice through InvoiceId; with no delete rule set,
+            // EF Core's default follows the nullability of InvoiceId.
+            builder.HasOne(s => s.Invoice)
+                .WithMany(c => c.InvoiceMonriPosTerminalLogs)
+                .HasForeignKey(s => s.InvoiceId);
+        }
+        /// <summary>
+        /// Static entry point that builds a new configuration and applies it to the given builder.
+        /// </summary>
+        public static void ApplyConfiguration(EntityTypeBuilder<InvoiceMonriPosTerminalLog> builder)
+        {
+            new InvoiceMonriPosTerminalLogConfiguration().Configure(builder);
+        }
+    }
+}

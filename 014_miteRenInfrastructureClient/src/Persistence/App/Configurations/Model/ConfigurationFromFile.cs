@@ -1,0 +1,11 @@
+namespace miteRen.Infrastructure.Client.Persistence.App.Configurations.Model
+{
+    public class ConfigurationFromFile
+    {
+        /// <summary>
+        /// Both paths default to an empty string rather than null.
+        /// </summary>
+        public string DBPath { get; set; } = "";
+        public string ConfigFile { get; set; } = "";
+    }
+}

@@ -1,0 +1,27 @@
+using AutoMapper;
+using AutoMapper.QueryableExtensions;
+using miteRen.Common.DTOs;
+using miteRen.Core.Application.Client.Features.CodeTable.Queries;
+using miteRen.Core.Application.Client.Features.CodeTable.Services;
+using miteRen.Core.Domain.Client.Entities;
+using miteRen.Infrastructure.Client.Persistence.App;
+using Microsoft.EntityFrameworkCore;
+
+namespace miteRen.Infrastructure.Client.Services;
+
+public class VatItemService(IPosDbContextFactory dbFactory, IMapper mapper) : IVatItemService
+{
+    public IPosDbContextFactory DbFactory { get; } = dbFactory;
+    public IMapper Mapper { get; } = mapper;
+
+    public async Task<IEnumerable<VatItemDto>> GetItems(GetVatItemsQuery query, CancellationToken cancellationToken = default)
+    {
+        await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        var items = dbContext.VatItems
+            .AsNoTracking()
+            .Include(v => v.VatRates)
+            .ProjectTo<VatItemDto>(Mapper.ConfigurationProvider);
+        var result = await items.ToListAsync(cancellationToken);
+        return result;
+    }
+}
