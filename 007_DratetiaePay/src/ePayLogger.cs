@@ -49,7 +49,7 @@ namespace Dratetia.ePay
         /// </summary>
         public static void Log(LogLevel lvl, string className, string message)
         {
-            Log(lvl, className, message, null);
+            Log(lvl, className, message, (Exception)null);
         }
 
         public static void Log(LogLevel lvl, string className, string message, Exception e)

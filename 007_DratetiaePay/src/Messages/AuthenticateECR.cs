@@ -30,13 +30,13 @@ namespace Dratetia.ePay.Messages
         }
 
         /// <summary>
-        /// force chooses the Cancelled reason; otherwise PayDeviceFailed is used. The same pattern
+        /// force chooses the CommunicationDisconnected reason; otherwise CommunicationError is used. The same pattern
         /// appears in every CommunicationFailure.
         /// </summary>
         internal static ePayAuthenticateECRResponse CommunicationFailure(Boolean force)
         {
             return new ePayAuthenticateECRResponse(new ePayErrorMsg(
-                force ? (int)ePayErrorMsg.ErrorReason.Cancelled : (int)ePayErrorMsg.ErrorReason.PayDeviceFailed,
+                force ? (int)ePayErrorMsg.ErrorReason.CommunicationDisconnected : (int)ePayErrorMsg.ErrorReason.CommunicationError,
                 null));
         }
     }

@@ -30,7 +30,7 @@ namespace Dratetia.ePay.Messages
         internal static ePayDirectPaymentInquiryResponse CommunicationFailure(Boolean force)
         {
             return new ePayDirectPaymentInquiryResponse(new ePayErrorMsg(
-                force ? (int)ePayErrorMsg.ErrorReason.Cancelled : (int)ePayErrorMsg.ErrorReason.PayDeviceFailed,
+                force ? (int)ePayErrorMsg.ErrorReason.CommunicationDisconnected : (int)ePayErrorMsg.ErrorReason.CommunicationError,
                 null));
         }
     }

@@ -42,6 +42,7 @@ public enum ScreenDisplayResult
     SelectedItem = 5,
     PasswordNotOk = 6,
     PasswordOk = 7,
+    AdditionalInfo = 8,
     KeyPressed = 10,
     Aborted = 11,
 }

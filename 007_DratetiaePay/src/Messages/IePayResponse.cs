@@ -10,3 +10,10 @@ public interface IePayResponse
     bool IsTerminatingMessage { get; }
     bool IsAsyncMessage { get; }
 }
+
+/// <summary>
+/// An unsolicited status message from the terminal (info, card reader, pin pad, amount confirmation).
+/// </summary>
+public interface IePayAsnycMessage : IePayResponse
+{
+}

@@ -42,7 +42,7 @@ namespace Dratetia.ePay.Messages
             }
             else
             {
-                this.ErrorMessage = new ePayErrorMsg((int)ePayErrorMsg.ErrorReason.Failed, null);
+                this.ErrorMessage = new ePayErrorMsg((int)ePayErrorMsg.ErrorReason.UnexpectedResponseFromePay, null);
                 Logger.Warning(_name, "Unknown response received from ePay. Type: {0}.", rsp.GetType());
             }
         }
@@ -50,7 +50,7 @@ namespace Dratetia.ePay.Messages
         internal static ePayCheckStateResponse CommunicationFailure(Boolean force)
         {
             return new ePayCheckStateResponse(new ePayErrorMsg(
-                force ? (int)ePayErrorMsg.ErrorReason.Cancelled : (int)ePayErrorMsg.ErrorReason.PayDeviceFailed,
+                force ? (int)ePayErrorMsg.ErrorReason.CommunicationDisconnected : (int)ePayErrorMsg.ErrorReason.CommunicationError,
                 null));
         }
     }

@@ -35,7 +35,7 @@ namespace Dratetia.ePay.Messages
             }
             else if (!(rsp is ePayDailyClosingRsp))
             {
-                ErrorMessage = new ePayErrorMsg((int)ePayErrorMsg.ErrorReason.Failed, null);
+                ErrorMessage = new ePayErrorMsg((int)ePayErrorMsg.ErrorReason.UnexpectedResponseFromePay, null);
                 Logger.Warning(_name, "Unknown response received from ePay. Type: {0}.", rsp.GetType());
             }
         }
@@ -43,7 +43,7 @@ namespace Dratetia.ePay.Messages
         internal static ePayDailyClosingResponse CommunicationFailure(Boolean forced)
         {
             return new ePayDailyClosingResponse(new ePayErrorMsg(
-                forced ? (int)ePayErrorMsg.ErrorReason.Cancelled : (int)ePayErrorMsg.ErrorReason.PayDeviceFailed,
+                forced ? (int)ePayErrorMsg.ErrorReason.CommunicationDisconnected : (int)ePayErrorMsg.ErrorReason.CommunicationError,
                 null));
         }
 

@@ -13,7 +13,7 @@ namespace Dratetia.ePay.Messages
     /// This response asks for a transmission confirmation but carries no data beyond its header.
     /// </summary>
     public ePayGenericResponse()
-    : base(responseRequiresTransmssionConfirm: true, processedDoneMessage: false)
+    : base(true, false)
     {
     }
 

@@ -8,3 +8,10 @@ internal interface IePayRequest
     string TerminalName { get; set; }
     string Encode();
 }
+
+/// <summary>
+/// Marks a state check request, which may be resolved while a transaction is pending.
+/// </summary>
+internal interface ICheckStateReq
+{
+}
