@@ -1,0 +1,16 @@
+// Part of the host stand-in: gives blazor.webview.js the window.external channel that a native web view
+// offers, carried over a WebSocket to the host.
+(function () {
+    var socket = new WebSocket((location.protocol === 'https:' ? 'wss://' : 'ws://') + location.host + '/_host/ws');
+    var pending = [];
+    var receive = null;
+    socket.onopen = function () { pending.splice(0).forEach(function (m) { socket.send(m); }); };
+    socket.onmessage = function (e) {
+        if (e.data.indexOf('__host:navigate:') === 0) { location.href = e.data.substring(16); return; }
+        if (receive) receive(e.data);
+    };
+    window.external = {
+        sendMessage: function (m) { if (socket.readyState === 1) socket.send(m); else pending.push(m); },
+        receiveMessage: function (callback) { receive = callback; }
+    };
+})();
