@@ -96,12 +96,11 @@ public class MetadataInterceptor : Interceptor
     }
 
     /// <summary>
-    /// Starts from empty options, so any headers already set on the call are replaced, not merged,
-    /// and deadline and cancellation token are not copied.
+    /// Starts from new options, so any headers already set on the call are replaced, not merged.
     /// </summary>
     private CallOptions AppendHeaders(CallOptions options)
     {
-        var headers = new CallOptions()
+        var headers = new CallOptions(deadline: options.Deadline, cancellationToken: options.CancellationToken)
             .WithHeaders(GetMetadata())
             .WithWaitForReady(options.IsWaitForReady);
 
