@@ -4,11 +4,10 @@ using System.Linq;
 
 using System.Runtime.CompilerServices;
 using miteRen.Device.Common.Model;
-using miteRen.Device.Common.Tools;
 using miteRen.Device.Common.Extensions;
 using System.Text.Json;
 using System.Collections.Generic;
-using static miteRen.Device.Common.Emitters.BaseCommandValues;
+using miteRen.Device.Common.Emitters.BaseCommandValues;
 
 namespace miteRen.Device.Common.Emitters
 {
@@ -398,7 +397,7 @@ namespace miteRen.Device.Common.Emitters
                     break;
                 case TwoDimensionCodeType.QRCODE_MODEL1:
                 case TwoDimensionCodeType.QRCODE_MODEL2:
-                case TwoDimensionCodeType.MICRO_QRCODE:
+                case TwoDimensionCodeType.QRCODE_MICRO:
                     // 1. Select QR Model
                     byteList.AddRange(gs_commands, GetSelectQRCodeModel(), (byte)type, GetAutoEnding());
 

@@ -8,6 +8,7 @@ namespace miteRen.Device.Common.Emitters.BaseCommandValues
         public static readonly byte RightCharacterSpacing = 0x20;  // ' '
         public static readonly byte UpsideDownMode = 0x7B;   // '{'
         public static readonly byte CodePage = 0x74;         // 't'
+        public static readonly byte CapitalR = 0x52;         // 'R'
         /// <summary>
         /// Unlike the single bytes in this class, this holds both bytes of the command, including
         /// the leading 0x1C.
