@@ -8,11 +8,8 @@ namespace miteRen.Core.Application.Client.Services
     /// </summary>
     public interface IInventoryService
     {
-        /// <summary>
-        /// Synchronous call for a single item.
-        /// </summary>
-        InventoryDto GetItemInventory(string itemCode);
-        List<InventoryDto> GetInventory(GetLocalItemInventoryQuery query, CancellationToken cancellationToken = default);
+        Task<InventoryDto?> GetItemInventory(string itemCode);
+        Task<List<InventoryDto>> GetInventory(GetLocalItemInventoryQuery query, CancellationToken cancellationToken = default);
 
     }
 }

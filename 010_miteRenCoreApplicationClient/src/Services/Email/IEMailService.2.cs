@@ -3,7 +3,7 @@ using miteRen.Common.Models.Email;
 
 namespace miteRen.Core.Application.Client.Services.Email;
 
-public interface IEmailService
+public partial interface IEmailService
 {
     MailResult SendMailDirect(EmailModel Message, bool test = false);
 

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace miteRen.Core.Application.Client.Services.Email;
 
-public interface IEmailService
+public partial interface IEmailService
 {
     Task<Result<bool>> EmailReceiptAsync(EmailReceiptDto receipt, string pdfFilePath);
 

@@ -57,8 +57,7 @@ public class GetLocalItemInventoryQueryHandler : IRequestHandler<GetLocalItemInv
         using var scope = ServiceScopeFactory.CreateScope();
         var service = scope.ServiceProvider.GetRequiredService<IInventoryService>();
 
-        // GetInventory is called synchronously, and its result is wrapped directly in the Result.
-        var items = service.GetInventory(request, cancellationToken);
+        var items = await service.GetInventory(request, cancellationToken);
         // The items are returned as a success even when the list is empty.
         return await Result<List<InventoryDto>>.SuccessAsync(items);
     }
