@@ -27,8 +27,8 @@ public interface ICodeTableCacheService
     List<PaymentMethodDto> PaymentMethods { get; }
     List<CountryDto> Countries { get; }
     List<PriceSegmentDto> PriceSegments { get; }
-    List<Common.DTOs.Cashier.CashierDto> Cashiers { get; }
-    Dictionary<string, Common.DTOs.Cashier.CashierDto> CashiersMap { get; }
+    List<miteRen.Common.DTOs.Cashier.CashierDto> Cashiers { get; }
+    Dictionary<string, miteRen.Common.DTOs.Cashier.CashierDto> CashiersMap { get; }
     List<TextDto> Texts { get; }
     List<WarehouseDto> Warehouses { get; }
     ILookup<string, WarehouseDto> WarehousesLookup { get; }

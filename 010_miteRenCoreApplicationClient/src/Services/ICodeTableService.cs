@@ -13,5 +13,5 @@ public interface ICodeTableService
     /// Streams the file in pieces, so the caller has to consume them in order.
     /// </summary>
     IAsyncEnumerable<CodeTableDto> GetFile(GetCodeTableQuery query, CancellationToken cancellationToken = default);
-    Task<Common.Models.Result> CancelSynchronization(CancelCodeTableSyncCommand command, CancellationToken cancellationToken = default);
+    Task<miteRen.Common.Models.Result> CancelSynchronization(CancelCodeTableSyncCommand command, CancellationToken cancellationToken = default);
 }

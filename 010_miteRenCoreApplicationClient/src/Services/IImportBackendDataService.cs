@@ -1,6 +1,5 @@
 using miteRen.Common.DTOs;
 using miteRen.Common.Models;
-using miteRen.Common.Models.Entities;
 
 namespace miteRen.Core.Application.Client.Services;
 

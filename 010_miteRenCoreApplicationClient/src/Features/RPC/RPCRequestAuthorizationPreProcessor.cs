@@ -1,7 +1,6 @@
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models.Grpc;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Queries;
-using miteRen.Core.Application.Client.Helpers;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Exceptions;
 using miteRen.Logger.Interfaces;

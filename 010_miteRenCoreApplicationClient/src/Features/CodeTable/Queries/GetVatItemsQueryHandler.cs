@@ -3,7 +3,6 @@ using miteRen.Common.Models;
 using miteRen.Core.Domain.Client.Entities;
 using System.Collections.Generic;
 using MediatR;
-using miteRen.Common.Enums;
 using miteRen.Common.DTOs;
 using System.Linq;
 using System.Threading;

@@ -1,5 +1,4 @@
 using miteRen.Common.DTOs;
-using miteRen.Common.Enum;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using System.Collections.Generic;
 using System.Threading;

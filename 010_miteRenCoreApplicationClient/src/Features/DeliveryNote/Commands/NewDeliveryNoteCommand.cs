@@ -1,8 +1,6 @@
 using miteRen.Common.DTOs.Document.DeliveryNote;
-using miteRen.Common.Enums;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
-using miteRen.Core.Domain.Client.Entities.DeliveryNotes;
 using System;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;

@@ -1,6 +1,5 @@
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 using miteRen.Common.DTOs.Document.DeliveryNote;
-using miteRen.Common.Enums;
 using miteRen.Common.Models;
 using System;
 using MediatR;

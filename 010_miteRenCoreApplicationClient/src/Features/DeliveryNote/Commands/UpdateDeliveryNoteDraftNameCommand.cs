@@ -1,6 +1,5 @@
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 using miteRen.Common.Models;
-using miteRen.Common.Enums;
 using System;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;

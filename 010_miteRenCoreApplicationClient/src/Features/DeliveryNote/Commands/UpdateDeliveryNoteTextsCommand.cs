@@ -1,5 +1,4 @@
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
-using miteRen.Common.Enums;
 using miteRen.Common.Models;
 using System;
 using MediatR;

@@ -1,5 +1,4 @@
 using miteRen.Common.DTOs.Document.DeliveryNote;
-using miteRen.Common.DTOs.Printer;
 using MediatR;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 

@@ -11,7 +11,6 @@ using miteRen.Common.Models;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using miteRen.Core.Application.Client.Features.Document.Queries;
 
 namespace miteRen.Core.Application.Client.Features.DeliveryNote.Services
 {

@@ -2,7 +2,6 @@ using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
-using miteRen.Core.Application.Client.Features.SalesOrder.Services;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,13 +1,10 @@
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
-using miteRen.Common.Application;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Logging;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
-using miteRen.Core.Domain.Client.Interfaces.Services;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Logger.Interfaces;
 

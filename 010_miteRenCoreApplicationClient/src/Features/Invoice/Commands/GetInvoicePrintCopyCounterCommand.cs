@@ -2,7 +2,6 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
-using miteRen.Common.Logging;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
 

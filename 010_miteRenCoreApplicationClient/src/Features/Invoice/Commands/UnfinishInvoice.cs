@@ -4,7 +4,6 @@ using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
-using miteRen.Core.Domain.Client.Interfaces.Services;
 
 namespace miteRen.Core.Application.Client.Features.Invoice.Commands
 {

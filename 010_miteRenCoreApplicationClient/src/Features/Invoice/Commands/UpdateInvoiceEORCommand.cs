@@ -1,6 +1,5 @@
 using MediatR;
 using miteRen.Common.DTOs;
-using miteRen.Common.DTOs.Customer;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Models;
 

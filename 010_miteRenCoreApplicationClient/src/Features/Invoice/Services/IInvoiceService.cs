@@ -1,7 +1,6 @@
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Client.Features.Document.Queries;
 using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.Invoice.DTOs;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;

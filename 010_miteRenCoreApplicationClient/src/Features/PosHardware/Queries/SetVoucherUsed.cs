@@ -1,7 +1,6 @@
 using miteRen.Common.Models;
 using miteRen.Common.Models.Grpc;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Models;
 
 namespace miteRen.Core.Application.Client.Features.PosHardware.Queries;
 

@@ -2,8 +2,6 @@ using GeneratedLocalization.miteRen.Common.Localization;
 using MediatR;
 using miteRen.Common.Extensions;
 using miteRen.Common.Models;
-using miteRen.Common.PosStorage;
-using miteRen.Common.Reporting;
 using miteRen.Core.Application.Client.Features.RPC.CodeTable.DTOs;
 using miteRen.Core.Application.Client.Features.RPC.CodeTable.Queries;
 using miteRen.Core.Application.Client.Services;

@@ -1,5 +1,4 @@
 using miteRen.Common.DTOs;
-using miteRen.Common.PosStorage;
 using System.Text.Json;
 
 namespace miteRen.Core.Application.Client.Features.RPC.CodeTable.DTOs;

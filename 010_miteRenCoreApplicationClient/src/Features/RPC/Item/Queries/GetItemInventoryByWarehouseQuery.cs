@@ -4,7 +4,6 @@ using miteRen.Common.Models;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Extensions;
 using miteRen.Common.DTOs.Inventory;
 
 namespace miteRen.Core.Application.Client.Features.RPC.Item.Queries;

@@ -5,7 +5,6 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Services;
 using System.Threading;
-using miteRen.Core.Domain.Client.Extensions;
 
 namespace miteRen.Core.Application.Client.Features.RPC.LegalPerson.Queries;
 

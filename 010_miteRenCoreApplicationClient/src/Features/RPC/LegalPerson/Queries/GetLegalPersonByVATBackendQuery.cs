@@ -4,7 +4,6 @@ using miteRen.Common.Models;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Extensions;
 using System.Collections.Generic;
 using System.Threading;
 

@@ -5,8 +5,6 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Services;
 using System.Collections.Generic;
-using miteRen.Core.Application.Client.Features.RPC.Base;
-using miteRen.Core.Domain.Client.Extensions;
 
 namespace miteRen.Core.Application.Client.Features.RPC.Register.Queries;
 
