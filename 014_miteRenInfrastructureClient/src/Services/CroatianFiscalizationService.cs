@@ -6,6 +6,7 @@ namespace miteRen.Infrastructure.Client.Services
     using miteRen.Common.Enumerations;
     using miteRen.Common.Exceptions;
     using miteRen.Common.Helpers;
+    using miteRen.Infrastructure.Client.Helpers;
     using miteRen.Core.Application.Client;
     using miteRen.Core.Application.Client.Features.FURS.Commands;
     using miteRen.Core.Application.Client.Features.FURS.Model;
@@ -38,7 +39,7 @@ namespace miteRen.Infrastructure.Client.Services
         private readonly GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer Loc;
         private const string TestUrl = "https://cistest.apis-it.hr:8449/FiskalizacijaServiceTest";
         private const string ProdUrl = "https://cis.porezna-uprava.hr:8449/FiskalizacijaService";
-        protected string CurrentBaseUrl => Test ? TestUrl : ProdUrl;
+        protected string CurrentBaseUrl => FiscalAddressSettings.CIS(Test ? TestUrl : ProdUrl);
 
         public bool Test { get; set; }
         private CompanyInfoDto? _companyInfo;

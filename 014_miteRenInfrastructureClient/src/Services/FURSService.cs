@@ -3,6 +3,7 @@ using miteRen.Common;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.FURS.Model;
 using miteRen.Core.Application.Client.Services;
+using miteRen.Infrastructure.Client.Helpers;
 using RestSharp;
 using System;
 using System.IO.Pipes;
@@ -136,7 +137,7 @@ public class FURSService : IFURSService
                 _test = value;
                 if (_client != null)
                 {
-                    Client.BaseUrl = new Uri(_test ? FURSTESTURL : FURSURL);
+                    Client.BaseUrl = new Uri(FiscalAddressSettings.FURS(_test ? FURSTESTURL : FURSURL));
                     if (Test)
                     {
                         Client.RemoteCertificateValidationCallback = IgnoreServerCertErrorCallback;

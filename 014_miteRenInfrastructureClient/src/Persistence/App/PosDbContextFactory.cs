@@ -12,6 +12,10 @@ public partial class PosDbContextFactory : IDbContextFactory<PosDbContext>, IPos
         Options = options;
         PathProvider = pathProvider;
     }
+
+    public DbContextOptions<PosDbContext> Options { get; }
+    public IPosAppDataStoragePathProvider PathProvider { get; }
+
     public PosDbContext CreateDbContext()
     {
         // Every call returns a new context, and the caller owns it and must dispose it.

@@ -7,5 +7,11 @@ namespace miteRen.Infrastructure.Client.Persistence.App.Configurations.Model
         /// </summary>
         public string DBPath { get; set; } = "";
         public string ConfigFile { get; set; } = "";
+
+        /// <summary>
+        /// Fiscal service addresses; empty keeps the built-in FURS and CIS addresses.
+        /// </summary>
+        public string FURSUrl { get; set; } = "";
+        public string CISUrl { get; set; } = "";
     }
 }
