@@ -472,6 +472,7 @@ public partial class RegisterService : IRegisterService
     // REPORT PRINTS
     // =====================================================================================
 
+#if REPEAT_BUILT_FROM_RegisterService_5 // repeat: the build takes this member from RegisterService.5.cs
     public async Task<XtraReport> GetCashierReportPDF(GetCashierReportPDFQuery query, CancellationToken cancellationToken = default)
     {
         // Get Printouts Established
@@ -527,4 +528,5 @@ public partial class RegisterService : IRegisterService
 
         return report;
     }
+#endif
 }

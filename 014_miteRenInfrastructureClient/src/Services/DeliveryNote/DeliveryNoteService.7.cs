@@ -13,6 +13,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote;
 
 public partial class DeliveryNoteService : IDeliveryNoteService
 {
+#if REPEAT_BUILT_FROM_DeliveryNoteService_8 // repeat: the build takes this member from DeliveryNoteService.8.cs
     /// <summary>
     /// Returns the highest local delivery note PosNumber; the query argument is not read.
     /// </summary>
@@ -24,6 +25,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         int? maxPosNumber = await context.DeliveryNoteHeaders!.MaxAsync(q => (int?)q.PosNumber, cancellationToken)!;
         return new DeliveryNoteMapper().DeliveryNoteHeaderToNumberDto(maxPosNumber);
     }
+#endif
 
     /// <summary>
     /// Streams one line per component of the compound item; yields nothing when query.Item is null
