@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
-using miteRen.Core.Domain.Client.ValueObjects;
 using miteRen.Infrastructure.Client.Persistence.App;
 
 #nullable disable

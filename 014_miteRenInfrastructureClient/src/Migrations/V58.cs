@@ -9,6 +9,8 @@ using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace miteRen.Infrastructure.Client.Migrations
 {
+    [DbContext(typeof(PosDbContext))]
+    [Migration("20251001000000_V58")]
     public partial class V58 : Migration
     {
         /// <summary>

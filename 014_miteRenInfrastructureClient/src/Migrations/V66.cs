@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Sqlite.Metadata;
 using miteRen.Common.Extensions;
-using miteRen.Core.Domain.Client.Aggregates.Management.Entities.Household;
-using miteRen.Core.Domain.Client.Entities.CentralTables.Audit;
 using miteRen.Infrastructure.Client.Persistence.App;
 
 #nullable disable

@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Infrastructure.Client.Persistence.App;
-using miteRen.Infrastructure.Client.Persistence.Database;
-using miteRen.Infrastructure.Client.Seeders;
 
 #nullable disable
 

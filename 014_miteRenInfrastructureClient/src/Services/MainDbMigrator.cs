@@ -3,10 +3,8 @@ using Microsoft.EntityFrameworkCore;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Terminal.Commands;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Application.Common.Services;
 using miteRen.Device.Common.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
-using miteRen.Infrastructure.Client.Persistence.App.Entities;
 
 namespace miteRen.Infrastructure.Client.Services;
 public class MainDbMigrator : IMainDbMigrator

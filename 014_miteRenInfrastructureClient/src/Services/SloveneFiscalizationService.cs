@@ -166,7 +166,7 @@ namespace miteRen.Infrastructure.Client.Services
 					result.IsOk = invResult.Success;
 					result.ZOI = invResult.ProtectedId;
 					result.EOR = invResult.UniqueInvoiceId;
-					result.Message = FURSService.GetMessage();
+					result.Message = FURSService.Message;
 
 					var FursLog = new FURSLogDto { When = DateTime.Now };
 
