@@ -132,7 +132,7 @@ namespace miteRen.Common.Localization.Shared.Services
             if (_loader == null)
             {
                 var assembly = Assembly.GetExecutingAssembly();
-                string resourceName = $"miteRen.Common.Localization.Localization.{_loader?.CultureId}.loc";
+                string resourceName = $"miteRen.Common.Localization.Localization.{Thread.CurrentThread.CurrentUICulture.Name}.loc";
 
                 using Stream? resource = assembly.GetManifestResourceStream(resourceName);
                 if (resource != null)
@@ -208,7 +208,7 @@ namespace miteRen.Common.Localization.Shared.Services
                 if (_loader == null)
                 {
                     var assembly = Assembly.GetExecutingAssembly();
-                    string resourceName = $"miteRen.Common.Localization.Localization.{_loader?.CultureId}.loc";
+                    string resourceName = $"miteRen.Common.Localization.Localization.{Thread.CurrentThread.CurrentUICulture.Name}.loc";
 
                     using Stream? resource = assembly.GetManifestResourceStream(resourceName);
                     if (resource != null)
