@@ -23,7 +23,7 @@ namespace miteRen.Common.Localization.Shared.Interfaces
         /// <summary>
         /// Sets the constructor arguments for the next Create(Type) calls.
         /// </summary>
-        void SetParams(object[] args);
+        void SetParams(params object[] args);
 
         object[] GetParams();
     }

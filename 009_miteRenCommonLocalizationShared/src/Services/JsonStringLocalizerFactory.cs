@@ -83,7 +83,7 @@ namespace miteRen.Common.Localization.Shared.Services
         }
 
         /// <param name="args"> parameters which are needed for local resource file instantiation</param>
-        public void SetParams(object[] args)
+        public void SetParams(params object[] args)
         {
             // Shared by every later Create(Type) call on this factory.
             createParams = args;
