@@ -1,4 +1,3 @@
-using miteRen.Common.DTOs.Basic;
 
 
 namespace miteRen.Common.DTOs;

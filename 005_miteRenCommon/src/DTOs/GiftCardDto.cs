@@ -1,4 +1,3 @@
-using miteRen.Common.DTOs.Basic;
 using miteRen.Common.DTOs.Document;
 
 namespace miteRen.Common.DTOs;

@@ -1,5 +1,4 @@
 using miteRen.Common.Attributes.CodeTableSearch;
-using miteRen.Common.DTOs.Basic;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
@@ -125,9 +124,9 @@ public class ItemDto
     public decimal? CompoundAmount { get; set; }
     
     /// <summary>
-    /// None means no source has been picked for the item discount.
+    /// FromPricelist until another source is picked for the item discount.
     /// </summary>
-    public ItemPriceSourceEnum ItemDiscountSource { get; set; } = ItemPriceSourceEnum.None;
+    public ItemPriceSourceEnum ItemDiscountSource { get; set; } = ItemPriceSourceEnum.FromPricelist;
 
     public decimal? ReturnFee { get; set; }
 
@@ -144,12 +143,12 @@ public class ItemDto
     /// <summary>
     /// Serial Number Mode
     /// </summary>
-    public SerialNumberMode SerialNumberMode { get; set; } = SerialNumberMode.NonSerialized;
+    public SerialNumberMode SerialNumberMode { get; set; } = SerialNumberMode.None;
         
     /// <summary>
     /// Batch Number Mode
     /// </summary>
-    public BatchNumberMode BatchNumberMode { get; set; } = BatchNumberMode.NonBatchNumber;
+    public BatchNumberMode BatchNumberMode { get; set; } = BatchNumberMode.None;
         
     public bool SmallAdjustment { get; set; }
 

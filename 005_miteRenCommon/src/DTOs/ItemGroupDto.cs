@@ -1,4 +1,3 @@
-using miteRen.Common.DTOs.Basic;
 using miteRen.Common.Extensions;
 
 namespace miteRen.Common.DTOs;

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using miteRen.Common.Attributes.CodeTableSearch;
-using miteRen.Common.DTOs.Basic;
 using miteRen.Common.Enumerations;
 
 namespace miteRen.Common.DTOs;

@@ -5,6 +5,7 @@ namespace miteRen.Common.Enumerations
     /// </summary>
     public enum ItemCopyDocumentType
     {
+        None = 0,
         ProformaInvoice = 1,
         CustomerOrder = 2,
         DeliveryNote = 3,

@@ -177,7 +177,7 @@ public static class EncryptionHelper
             return null;
 
         using var aes = Aes.Create();
-        using var key = new Common.Utilities.Rfc2898DeriveBytes(TorvirioCertKey(), 0, 2048);
+        using var key = new Rfc2898DeriveBytes(TorvirioCertKey(), 0, 2048);
         var keyBytes = key.GetBytes(32);
         using var encryptor = aes.CreateEncryptor(keyBytes, TorvirioCertIV());
         using var ms = new MemoryStream();

@@ -26,7 +26,8 @@ namespace miteRen.Common.DTOs.CustomerDisplay
     public enum CustomerDisplayReceiptSide
     {
         Right = 0,
-        Left = 1
+        Left = 1,
+        None = 2
     }
 
     /// <summary>

@@ -80,10 +80,10 @@ public class DocumentHeadDto
             VatNumber = CustomerVAT,
             RegistrationNumber = CustomerRegistrationNumber,
             VATLiability = CustomerVATLiability,
-            ResponseType = (LegalPersonResponse)((CustomerTempId == 0) ? LegalPersonResponse.Ok : LegalPersonResponse.Created),
-            SelectionType = (LegalPersonSelectionType)((CustomerTempId == 0) ? LegalPersonSelectionType.None :
-                                                       (CustomerTempId == 1) ? LegalPersonSelectionType.SelectedFromList :
-                                                                               LegalPersonSelectionType.ManuallySelected),
+            ResponseType = (LegalPersonResponse)((CustomerTempId == 0) ? LegalPersonResponse.LocalDB : LegalPersonResponse.NotFound),
+            SelectionType = (LegalPersonSelectionType)((CustomerTempId == 0) ? LegalPersonSelectionType.Normal :
+                                                       (CustomerTempId == 1) ? LegalPersonSelectionType.New :
+                                                                               LegalPersonSelectionType.NewManual),
             EMail = CustomerEMail,
             IdentificationNumber = CustomerIdentificationNumber,
             IBANNumber = CustomerIBANNumber,

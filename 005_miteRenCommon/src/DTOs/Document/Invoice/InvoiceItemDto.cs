@@ -58,7 +58,7 @@ public class InvoiceItemDto : DocumentItemDto
     {
         get
         {
-            if (ItemPriceSource == (int)DocumentItemPriceSourceType.Manual)
+            if (ItemPriceSource == (int)ItemPriceSourceEnum.ManuallyEntered)
             {
                 // For a manual price, the pricelist price is shown for comparison only when it is
                 // above zero, rounded to two places.

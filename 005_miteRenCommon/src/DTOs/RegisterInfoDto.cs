@@ -1,0 +1,10 @@
+namespace miteRen.Common.DTOs;
+
+/// <summary>
+/// The register (cash desk) this device is bound to.
+/// </summary>
+public class RegisterInfoDto
+{
+    public string RegisterId { get; set; } = string.Empty;
+    public string RegisterCode { get; set; } = string.Empty;
+}

@@ -1,0 +1,11 @@
+using miteRen.Common.Attributes.CodeTableSearch;
+
+namespace miteRen.Common.DTOs;
+
+public class WarehouseDto
+{
+    [GridColumn(Name = "Warehouse.Code")]
+    public string Code { get; set; } = string.Empty;
+    [GridColumn(Name = "Warehouse.Name")]
+    public string Name { get; set; } = string.Empty;
+}
