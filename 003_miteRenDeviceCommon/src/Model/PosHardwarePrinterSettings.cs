@@ -33,7 +33,7 @@ public class PosHardwarePrinterSettings
     /// </summary>
     public decimal PrintAreaWidthInMM { get; set; } = 72;
 
-    public PaperType PrintType { get; set; } = PaperType.Roll;
+    public PaperType PrintType { get; set; } = PaperType.ROLLPAPER;
     /// <summary>
     /// This upper bound is not applied to LinesBeforeCut inside this class.
     /// </summary>

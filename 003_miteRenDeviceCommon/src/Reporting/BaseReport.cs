@@ -112,7 +112,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
     public virtual bool InitializeReport(BaseReportModel model)
     {
         Name = model.ReportName;
-        if (model.PaperType == PaperType.ReportRoll)
+        if (model.PaperType == PaperType.ROLLPAPER)
         {
             PaperKind = DXPaperKind.Custom;
             RollPaper = true;
@@ -135,7 +135,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         // Roll paper takes its width from the model, and the page height only when it is non-zero.
         // Otherwise the height is left to the roll-paper layout. A4 keeps the fixed size of its
         // paper kind.
-        if (model.PaperType == PaperType.ReportRoll)
+        if (model.PaperType == PaperType.ROLLPAPER)
         {
             PageWidth = (int)(model.ReportWidthInMM * 10);
             LayoutWidth = PageWidth;

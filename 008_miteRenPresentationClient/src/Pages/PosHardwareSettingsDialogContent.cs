@@ -158,7 +158,7 @@ namespace miteRen.Presentation.Client.Pages
                     // The width editor exists only while roll paper is selected. Changing the
                     // dropdown re-renders through the callback, which adds or removes this item. A
                     // width entered earlier stays in the model when A4 is chosen.
-                    if (Model.PrinterSettings.PrintType == miteRen.Common.Enumerations.Report.PaperType.PageWidthInMM) {
+                    if (Model.PrinterSettings.PrintType == miteRen.Common.Enumerations.Report.PaperType.ROLLPAPER) {
                         __builder2.OpenComponent<global::Telerik.Blazor.Components.GridLayoutItem>(97);
                         __builder2.AddComponentParameter(98, "Row", (global::System.Nullable<System.Int32>)(8));
                         __builder2.AddComponentParameter(99, "Column", (global::System.Nullable<System.Int32>)(1));
@@ -236,7 +236,7 @@ namespace miteRen.Presentation.Client.Pages
             });
             PrintTypes.Add(new PrintType()
             {
-                Id = (int)PaperType.PageWidthInMM,
+                Id = (int)PaperType.ROLLPAPER,
                 Name = Loc.GetPaperTypeRollPaper()
             });
         }

@@ -23,7 +23,7 @@ public partial class PosPrintService : IPosPrintService
         // Settings that deserialize to null count as neither thermal nor A4.
         if (hwSettings == null) return false;
 
-        return hwSettings.PrintType == PaperType.Thermal;
+        return hwSettings.PrintType == PaperType.ROLLPAPER;
     }
 
     private static bool IsA4Printer(PosHardwareDto printer)

@@ -57,7 +57,7 @@ namespace miteRen.Presentation.Client.Services
                 if (string.IsNullOrEmpty(reportId))
                 {
                     if (selectedSettings != null &&
-                        selectedSettings.PrintType == PaperType.FiscalRoll80mm)
+                        selectedSettings.PrintType == PaperType.ROLLPAPER)
                     {
                         reportId = ParametersLoader.DefaultReports.DefaultInvoiceReport;
                     }
@@ -166,7 +166,7 @@ namespace miteRen.Presentation.Client.Services
                 {
                     // Both branches choose the delivery note report, so paper type does not change
                     // the layout here.
-                    if (selectedSettings != null && selectedSettings.PrintType == PaperType.FiscalRoll80mm)
+                    if (selectedSettings != null && selectedSettings.PrintType == PaperType.ROLLPAPER)
                     {
                         reportId = ParametersLoader.DefaultReports.DefaultDeliveryNoteReport ?? string.Empty;
                     }

@@ -57,7 +57,7 @@ public partial class PosPrintService : IPosPrintService
             {
                 // Only thermal paper gets the receipt default; any other or unknown paper type
                 // gets the A4 default.
-                if (printerSettings?.PrintType == PaperType.ThermalPaper)
+                if (printerSettings?.PrintType == PaperType.ROLLPAPER)
                 {
                     reportId = ParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty;
                 }
@@ -69,13 +69,13 @@ public partial class PosPrintService : IPosPrintService
 
             if (string.IsNullOrEmpty(reportId))
             {
-                var reports = await GetReportList(printerSettings?.PrintType ?? PaperType.ThermalPaper);
+                var reports = await GetReportList(printerSettings?.PrintType ?? PaperType.ROLLPAPER);
 
                 // With no layouts for the printer's paper type, the thermal list is tried as a
                 // second source.
                 if (reports.Count is 0)
                 {
-                    reports = await GetReportList(PaperType.ThermalPaper);
+                    reports = await GetReportList(PaperType.ROLLPAPER);
                 }
 
                 // Stays empty when neither list holds an invoice layout, which leads to the
@@ -183,7 +183,7 @@ public partial class PosPrintService : IPosPrintService
 
             if (string.IsNullOrEmpty(reportId))
             {
-                if (printerSettings?.PrintType == PaperType.ThermalPaper)
+                if (printerSettings?.PrintType == PaperType.ROLLPAPER)
                 {
                     reportId = ParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty;
                 }

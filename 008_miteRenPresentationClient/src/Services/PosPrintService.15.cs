@@ -44,7 +44,7 @@ namespace miteRen.Presentation.Client.Services
                     PaperType paperType = settings?.PrintType ?? PaperType.A4;
                     // Every paper type except EscPos uses the A4 default report. A missing default
                     // id becomes an empty string, so the last lookup can match no report.
-                    string fallbackReportId = paperType != PaperType.EscPos
+                    string fallbackReportId = paperType != PaperType.ROLLPAPER
                         ? ParametersLoader.DefaultReports.DefaultA4InvoiceReport ?? string.Empty
                         : ParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty;
 
@@ -138,7 +138,7 @@ namespace miteRen.Presentation.Client.Services
                 {
                     // Without an explicit report id, EscPos printers get the receipt default and
                     // every other paper type, including missing settings, gets the A4 default.
-                    if (settings?.PrintType == PaperType.EscPos)
+                    if (settings?.PrintType == PaperType.ROLLPAPER)
                     {
                         reportId = ParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty;
                     }

@@ -110,14 +110,14 @@ public partial class PosPrintService : IPosPrintService
             var printerSettings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(printer.Settings);
             PosReport? reportModel = default;
             var models = await GetReportModels();
-            var data = models.Where(f=> f.ReportType== ReportType.SalesDaily);
+            var data = models.Where(f=> f.ReportType== ReportType.RegisterFinish);
             if(printerSettings?.PrintType == PaperType.A4)
             {
                 data = data.Where(f => f.PaperType == PaperType.A4);
             }
             else
             {
-                data = data.Where(f => f.PaperType == PaperType.ThermalPaper);
+                data = data.Where(f => f.PaperType == PaperType.ROLLPAPER);
             }
             reportModel = data.FirstOrDefault();
             if(reportModel is null)

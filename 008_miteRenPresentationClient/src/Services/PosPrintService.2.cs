@@ -152,7 +152,7 @@ namespace miteRen.Presentation.Client.Services
                 XtraReport rep = null;
                 // The receipt paper type gets the narrow till layout; every other paper type gets
                 // the A4 layout.
-                if (model.PaperType == Common.Enumerations.Report.PaperType.Receipt)
+                if (model.PaperType == Common.Enumerations.Report.PaperType.ROLLPAPER)
                 {
                     rep = new InvoiceReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0); ;
                 }

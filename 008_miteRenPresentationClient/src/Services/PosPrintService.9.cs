@@ -91,7 +91,7 @@ public partial class PosPrintService : IPosPrintService
             var _Printer = Printers.Where(p =>
             {
                 var settings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(p.Settings);
-                return settings is not null && settings.PrintType == PaperType.ESC;
+                return settings is not null && settings.PrintType == PaperType.ROLLPAPER;
             }).ToList().FirstOrDefault() ?? Printers.FirstOrDefault();
 
             return await PrintDeliveryNoteToPdf(data, _Printer?.Id ?? string.Empty, reportDefinition ?? string.Empty, false, "");

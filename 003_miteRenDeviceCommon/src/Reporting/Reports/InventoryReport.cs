@@ -32,7 +32,7 @@ public class InventoryReport : BaseReport<ReportInventoryData, ReportInventoryIt
     ReportInventoryData inventories) : base(posReportProvider,
         localizerFactory,
         model, country,
-        Report.Language.SL)
+        Report.Language.Slovenian)
     {
         Data = inventories;
 

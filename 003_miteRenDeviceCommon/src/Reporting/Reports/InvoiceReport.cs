@@ -279,7 +279,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             }
 
             // The fiscal panel has separate layouts for roll paper and for every other paper type.
-            if (DisplayFiscalizationData && model.PaperType == PaperType.Roll)
+            if (DisplayFiscalizationData && model.PaperType == PaperType.ROLLPAPER)
             {
                 topF = AddFursPanel(band, data, Localizer, charHeight, pageWidth, topF);
             }
@@ -290,7 +290,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             if (!string.IsNullOrEmpty(data.FooterDescription))
             {
-                if (model.PaperType == PaperType.Roll)
+                if (model.PaperType == PaperType.ROLLPAPER)
                 {
                     // AddFooterDescription returns the height it used, so the result is added to
                     // topF here instead of being assigned to it. The A4 call passes 1600 as an
@@ -313,7 +313,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             if (DisplayFiscalizationData && model.FURSNumberBarCode)
             {
-                if (model.PaperType == PaperType.Roll)
+                if (model.PaperType == PaperType.ROLLPAPER)
                 {
                     ReportHelper.AddInvoiceBarCode<ReportInvoiceData, ReportInvoiceItem>(band, pageWidth, charHeight, ref topF, PosCountry);
                 }

@@ -43,7 +43,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             : base(posReportProvider, localizerFactory,
                  new BaseReportModel()
                  {
-                     PaperType = PaperType.DOT_MATRIX,
+                     PaperType = PaperType.DotMatrix,
                      ReportWidthInMM = 267,
                      MarginTopInMM = 20,
                      ReportLineCharCount = 48,

@@ -7,4 +7,6 @@ public enum PaperType
     /// </summary>
     ROLLPAPER = 1,
     A4 = 2,
+    DotMatrix = 3,
+    A4Landscape = 4,
 }

@@ -9,5 +9,6 @@ public enum ReportType
     DeliveryNote = 1,
     GiftCard = 2,
     RegisterFinish = 3,
-    IssueNote = 4
+    IssueNote = 4,
+    Inventory = 5
 }

@@ -44,7 +44,7 @@ public partial class ReportPdfViewer : ComponentBase, IComponentDataProvider
     public decimal Zoom { get; set; } = 1.25M;
 
     [Parameter]
-    public PaperType PaperType { get; set; } = PaperType.Normal;
+    public PaperType PaperType { get; set; } = PaperType.A4;
     [Parameter]
     public bool PrintEnabled { get; set; }
 
@@ -58,7 +58,7 @@ public partial class ReportPdfViewer : ComponentBase, IComponentDataProvider
 
         // Thermal paper uses a narrow roll, so the viewer is shown at half the viewport width and
         // 100% zoom instead of the defaults.
-        if (PaperType == PaperType.Thermal)
+        if (PaperType == PaperType.ROLLPAPER)
         {
             Width = "50vw";
             Zoom = 1.0M;

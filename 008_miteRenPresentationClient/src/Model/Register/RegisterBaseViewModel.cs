@@ -315,15 +315,15 @@ namespace miteRen.Presentation.Client.Model.Register
             // For POS invoices a missing default layout is filled in: the narrow report for the
             // receipt default, the A4 report for the A4 default, else the first POS invoice
             // report. Having no POS invoice report at all throws.
-            if (ReportType == ReportType.POSInvoice)
+            if (ReportType == ReportType.Invoice)
             {
-                var posReports = reportModelTask.Result.Where(f => f.ReportType == ReportType.POSInvoice).ToList();
+                var posReports = reportModelTask.Result.Where(f => f.ReportType == ReportType.Invoice).ToList();
 
                 if (string.IsNullOrEmpty(ParameterLoader.DefaultReports.DefaultInvoiceReport))
                 {
                     if (posReports.Count > 0)
                     {
-                        var posReport = posReports.FirstOrDefault(f => f.PaperType == PaperType.Narrow);
+                        var posReport = posReports.FirstOrDefault(f => f.PaperType == PaperType.ROLLPAPER);
                         if (posReport != null)
                             ParameterLoader.DefaultReports.DefaultInvoiceReport = posReport.Id;
                         else

@@ -50,7 +50,7 @@ public static class InnerPrinterConfiguration
         // Other settings read from the stored JSON are kept; only these three are overwritten.
         settings.LineCharCount = 32;
         settings.LinesBeforeCut = LinesBeforeCut;
-        settings.PrintType = PaperType.Normal;
+        settings.PrintType = PaperType.A4;
 
         var serialized = JsonSerializer.Serialize(settings);
         // Comparing the serialized JSON also reports a change when the stored text merely differs

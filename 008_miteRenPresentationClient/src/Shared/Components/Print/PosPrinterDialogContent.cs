@@ -73,9 +73,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     __builder2.AddComponentParameter(24, "Width", "300px");
                     __builder2.CloseComponent();
                     // Every item placed in column 3 further down is also guarded by
-                    // PaperType.Receipt. Without that guard it would point at a column this grid
+                    // PaperType.ROLLPAPER. Without that guard it would point at a column this grid
                     // does not declare.
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutColumn>(25);
                         __builder2.AddComponentParameter(26, "Width", "40px");
@@ -142,7 +142,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     // Receipt-only fields go in column 3. Their content depends on the driver:
                     // Epson shows the LF, QR and diacritics switches, and any other driver shows
                     // the print width and margin fields in the same cells.
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(66);
                         __builder2.AddComponentParameter(67, "Row", RuntimeHelpers.TypeCheck<int?>(1));
@@ -169,7 +169,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }));
                     __builder2.CloseComponent();
 
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(89);
                         __builder2.AddComponentParameter(90, "Row", RuntimeHelpers.TypeCheck<int?>(2));
@@ -211,7 +211,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }));
                     __builder2.CloseComponent();
 
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(120);
                         __builder2.AddComponentParameter(121, "Row", RuntimeHelpers.TypeCheck<int?>(3));
@@ -250,7 +250,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }));
                     __builder2.CloseComponent();
 
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(149);
                         __builder2.AddComponentParameter(150, "Row", RuntimeHelpers.TypeCheck<int?>(4));
@@ -295,7 +295,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                             // the drawer picker has its own cell at row 6 column 3. Both are bound
                             // to Settings.PrinterTypeIdDrawer, so only one is shown at a time. It
                             // also requires CashDrawerSupport to be on and a non-phone device.
-                            if (Settings.CashDrawerSupport && Settings.PrintType != PaperType.Receipt
+                            if (Settings.CashDrawerSupport && Settings.PrintType != PaperType.ROLLPAPER
                                 && !MobileHelper.IsMobile)
                             {
                                 TypeInference.CreateSLabelDropdownList_12<PosHardwarePrinterTypeDto, string>(__builder3, 180, 181, Loc.GetPosHardwareESCStandardDrawer(), 182, PrinterTypes, 183, "Id", 184, "Name", 185, Settings.PrinterTypeIdDrawer, 186,
@@ -305,7 +305,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         }));
                         __builder2.CloseComponent();
                     }
-                    else if (Settings.PrintType == PaperType.Receipt)
+                    else if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(187);
                         __builder2.AddComponentParameter(188, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -327,7 +327,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
 
                     // This is the Epson-and-receipt case, which fills the row 5 column 3 cell left
                     // free by the branch above.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson && Settings.PrintType == PaperType.Receipt)
+                    if (this.Model.PrinterDriverId == PrinterDriver.Epson && Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(207);
                         __builder2.AddComponentParameter(208, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -354,7 +354,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }));
                     __builder2.CloseComponent();
 
-                    if (Settings.PrintType == PaperType.Receipt)
+                    if (Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(228);
                         __builder2.AddComponentParameter(229, "Row", RuntimeHelpers.TypeCheck<int?>(6));
@@ -376,7 +376,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(240, "Row", RuntimeHelpers.TypeCheck<int?>(7));
                         // With receipt paper, the switch moves to the right column. Otherwise it
                         // stays in column 1, which is the only column declared.
-                        __builder2.AddComponentParameter(241, "Column", RuntimeHelpers.TypeCheck<int?>(Settings.PrintType == PaperType.Receipt ? 3 : 1));
+                        __builder2.AddComponentParameter(241, "Column", RuntimeHelpers.TypeCheck<int?>(Settings.PrintType == PaperType.ROLLPAPER ? 3 : 1));
                         __builder2.AddAttribute(242, "ChildContent", (RenderFragment)(__builder3 => {
                             __builder3.OpenElement(243, "div");
                             __builder3.AddAttribute(244, "class", "switch-layout");
@@ -397,7 +397,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(252, "Row", RuntimeHelpers.TypeCheck<int?>(8));
                         // Column 3 is valid here only because it is chosen for receipt paper,
                         // which is when the third column exists.
-                        __builder2.AddComponentParameter(253, "Column", RuntimeHelpers.TypeCheck<int?>(Settings.PrintType == PaperType.Receipt ? 3 : 1));
+                        __builder2.AddComponentParameter(253, "Column", RuntimeHelpers.TypeCheck<int?>(Settings.PrintType == PaperType.ROLLPAPER ? 3 : 1));
                         __builder2.AddAttribute(254, "ChildContent", (RenderFragment)(__builder3 => {
                             // The timeout is limited to 1000 to 30000 ms, that is 1 to 30 seconds.
                             // These limits are given to the box and are not checked again in this

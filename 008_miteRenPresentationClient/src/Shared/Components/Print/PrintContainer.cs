@@ -117,7 +117,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
 
                             // Thermal printers use the default invoice report. Every other paper
                             // type uses the A4 invoice report.
-                            if (PrinterSettings.PrintType == miteRen.Common.Enumerations.Report.PaperType.ThermalPrinter)
+                            if (PrinterSettings.PrintType == miteRen.Common.Enumerations.Report.PaperType.ROLLPAPER)
                             {
                                 printReport = CommonParametersLoader.DefaultReports.DefaultInvoiceReport;
                             }
@@ -195,7 +195,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                 // object. Only a null result falls back to A4.
                 var printerSettings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(PrinterSettingData?.Settings ?? "{}");
                 var paperType = printerSettings?.PrintType ?? miteRen.Common.Enumerations.Report.PaperType.A4;
-                string? selectedReport = paperType == miteRen.Common.Enumerations.Report.PaperType.ThermalPrinter
+                string? selectedReport = paperType == miteRen.Common.Enumerations.Report.PaperType.ROLLPAPER
                     ? CommonParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty
                     : CommonParametersLoader.DefaultReports.DefaultA4InvoiceReport ?? string.Empty;
 
@@ -221,7 +221,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             var PrinterSettingData = (await printService.GetPrinters()).FirstOrDefault(f => f.Id.Equals(printerId));
             var printerSettings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(PrinterSettingData?.Settings ?? "{}");
             var paperType = printerSettings?.PrintType ?? miteRen.Common.Enumerations.Report.PaperType.A4;
-            string selectedReport = paperType == miteRen.Common.Enumerations.Report.PaperType.ThermalPrinter
+            string selectedReport = paperType == miteRen.Common.Enumerations.Report.PaperType.ROLLPAPER
                 ? CommonParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty
                 : CommonParametersLoader.DefaultReports.DefaultA4InvoiceReport ?? string.Empty;
 
@@ -568,7 +568,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                             // throws, and the catch below wraps it.
                             var setting = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(f.Settings);
                             if (setting == null) { return false; }
-                            return setting.PrintType == miteRen.Common.Enumerations.Report.PaperType.ThermalPrinter;
+                            return setting.PrintType == miteRen.Common.Enumerations.Report.PaperType.ROLLPAPER;
                         });
                     }
                     else

@@ -171,7 +171,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             // One list of report models is split by paper type; a model that is neither Receipt
             // nor A4 appears in neither dropdown.
             Reports = basePrintReports
-                .Where(f => f.PaperType == PaperType.Receipt).ToList();
+                .Where(f => f.PaperType == PaperType.ROLLPAPER).ToList();
             ReportsA4 = basePrintReports
                 .Where(f => f.PaperType == PaperType.A4).ToList();
         }

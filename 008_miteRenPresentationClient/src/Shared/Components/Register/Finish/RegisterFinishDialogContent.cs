@@ -501,7 +501,7 @@ public class RegisterFinishDialogContent : ComponentBase
             {
                 PaperType = printerSettings.PrintType,
                 ReportName = "RegisterFinishReport",
-                DocumentType = ReportType.Slip,
+                DocumentType = ReportType.RegisterFinish,
                 Language = (ParametersLoader.CommonParameters?.Country ?? 0).GetLanguage(),
                 ReportWidthInMM = printerSettings.PrintAreaWidthInMM,
                 ReportLineCharCount=printerSettings.LineCharCount
@@ -637,7 +637,7 @@ public class RegisterFinishDialogContent : ComponentBase
                     var printerSettings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(printerRecord.Settings) ?? new PosHardwarePrinterSettings();
                     // The document's paper kind must match the printer's paper type: Custom for
                     // thermal, A4 for A4. A mismatch shows a paper error and prints nothing.
-                    if (printerSettings.PrintType == PaperType.Thermal && Pdf.PaperKind == DevExpress.Drawing.Printing.DXPaperKind.Custom
+                    if (printerSettings.PrintType == PaperType.ROLLPAPER && Pdf.PaperKind == DevExpress.Drawing.Printing.DXPaperKind.Custom
                     || printerSettings.PrintType == PaperType.A4 && Pdf.PaperKind == DevExpress.Drawing.Printing.DXPaperKind.A4)
                     {
                         // Raw-driver printers get ESC commands built from the report data, not the
@@ -656,7 +656,7 @@ public class RegisterFinishDialogContent : ComponentBase
                                 {
                                     PaperType = printerSettings.PrintType,
                                     ReportName = "RegisterFinishReport",
-                                    DocumentType = ReportType.Slip,
+                                    DocumentType = ReportType.RegisterFinish,
                                     Language = (ParametersLoader.CommonParameters?.Country ?? 0).GetLanguage(),
                                     MarginTopInMM = printerSettings.MarginTopInMM,
                                     MarginBottomInMM = printerSettings.MarginBottomInMM,
