@@ -59,7 +59,7 @@ public class NetworkPosTerminalWindows : IPosTerminal
             if (Client == null || !Client.Connected)
             {
                 lastErrorMessage = Loc.GetPOSTerminalConnectionUnsuccessful(TerminalName);
-                return (POSTerminalResponseType.ERROR, lastErrorMessage);
+                return (POSTerminalResponseType.Error, lastErrorMessage);
             }
 
             lastErrorMessage = string.Empty;
@@ -71,7 +71,7 @@ public class NetworkPosTerminalWindows : IPosTerminal
             // With receive false, the reply is left on the stream for a later Read.
             if (!receive)
             {
-                return (POSTerminalResponseType.OK, string.Empty);
+                return (POSTerminalResponseType.Success, string.Empty);
             }
             
             byte[] buffer = new byte[1024];
@@ -103,16 +103,16 @@ public class NetworkPosTerminalWindows : IPosTerminal
             if (response.Count == 0)
             {
                 lastErrorMessage = Loc.GetPOSTerminalTerminalBusy(TerminalName);
-                return (POSTerminalResponseType.TERMINAL_BUSY, lastErrorMessage);
+                return (POSTerminalResponseType.Busy, lastErrorMessage);
             }
 
-            return (POSTerminalResponseType.OK, LatinCE.GetString(response.ToArray()));
+            return (POSTerminalResponseType.Success, LatinCE.GetString(response.ToArray()));
         }
         catch (Exception ex)
         {
             // Unlike the other methods, this keeps the full exception text, stack trace included.
             lastErrorMessage = ex.ToString();
-            return (POSTerminalResponseType.EXCEPTION, lastErrorMessage);
+            return (POSTerminalResponseType.Error, lastErrorMessage);
         }
         finally
         {

@@ -16,7 +16,9 @@ namespace miteRen.Common.Constants
         internal static readonly Dictionary<Country, string> CountryCodes = new()
         {
             { Country.Slovenia, "SI" },
-            { Country.Croatia, "HR" }
+            { Country.Croatia, "HR" },
+            { Country.BosniaHerzegovina, "BA" },
+            { Country.Montenegro, "ME" }
         };
 
         internal static readonly Dictionary<Country, Language> CountryLanguages = new()

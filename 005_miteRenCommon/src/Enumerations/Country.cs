@@ -6,6 +6,8 @@ namespace miteRen.Common.Enumerations
     public enum Country
     {
         Slovenia,
-        Croatia
+        Croatia,
+        BosniaHerzegovina,
+        Montenegro
     }
 }

@@ -224,7 +224,7 @@ public class PosHardwareCacheService(
 		if (d.DeviceType == PosDeviceType.PaymentTerminal && d.DeviceInterface != PosDeviceInterface.API)
 		{
 			if (CommonParameters.BankartEnabled == false && d.TypeId == nameof(POSTerminal.Bankart) ||
-				CommonParameters.SIXPaymentsEnabled == false && d.TypeId == nameof(POSTerminal.Six) ||
+				CommonParameters.SIXPaymentsEnabled == false && d.TypeId == nameof(POSTerminal.SIXPayments) ||
 				CommonParameters.LannezoEnabled == false && d.TypeId == nameof(POSTerminal.Lannezo) ||
 				CommonParameters.MonriEnabled == false && d.TypeId == nameof(POSTerminal.Monri))
 			{

@@ -56,7 +56,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             var reportHeader = AddReportHeader();
             // The same three fields are joined in a different order for Croatia than for the other
             // countries.
-            var documentNumberExpression = country == Country.Hr ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
+            var documentNumberExpression = country == Country.Croatia ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
             reportHeader.DocumentTitle = GetDocumentTitle(documentNumberExpression);
             reportHeader.BuildHeader(model, data);
 
