@@ -1,6 +1,8 @@
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Utils;
+using RegisterEntryBookingType = miteRen.Core.Domain.Client.Enums.RegisterEntryBookingType;
+using RegisterEntryType = miteRen.Core.Domain.Client.Enums.RegisterEntryType;
 
 namespace miteRen.Core.Domain.Client.Entities;
 

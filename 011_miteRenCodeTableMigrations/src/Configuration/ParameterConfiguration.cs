@@ -17,10 +17,10 @@ public class ParameterConfiguration : IEntityTypeConfiguration<Parameter>
     /// A null tableName maps to "Parameter". A null excludeFromMigrations becomes false, so the
     /// table stays in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Parameter> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Parameter> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new ParameterConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Parameter", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Parameter", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

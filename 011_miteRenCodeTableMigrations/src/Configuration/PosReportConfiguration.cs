@@ -17,10 +17,10 @@ public class PosReportConfiguration : IEntityTypeConfiguration<PosReport>
     /// A null tableName falls back to "PosReport". A null excludeFromMigrations means false, so
     /// migrations still create the table.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PosReport> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<PosReport> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new PosReportConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "PosReport", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "PosReport", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -22,10 +22,10 @@ public sealed class TileSchemaConfiguration : IEntityTypeConfiguration<TileSchem
     /// Configure runs before ToTable so the required flags are set along with the table name. A
     /// null tableName gives "TileSchema". A null exclusion flag gives false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<TileSchema> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<TileSchema> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new TileSchemaConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "TileSchema", table => table.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "TileSchema", table => table.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

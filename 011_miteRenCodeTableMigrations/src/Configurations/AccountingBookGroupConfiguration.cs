@@ -22,11 +22,11 @@ public class AccountingBookGroupConfiguration : IEntityTypeConfiguration<Account
     /// A null tableName gives "AccountingBookGroup". A null excludeFromMigrations becomes false,
     /// which keeps the table in generated migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<AccountingBookGroup> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<AccountingBookGroup> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new AccountingBookGroupConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "AccountingBookGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "AccountingBookGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

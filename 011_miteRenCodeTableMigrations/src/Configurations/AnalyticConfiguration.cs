@@ -21,11 +21,11 @@ public class AnalyticConfiguration : IEntityTypeConfiguration<Analytic>
     /// A null tableName maps to "Analytic". A null excludeFromMigrations is read as false, so the
     /// table is migrated.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Analytic> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Analytic> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new AnalyticConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Analytic", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Analytic", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

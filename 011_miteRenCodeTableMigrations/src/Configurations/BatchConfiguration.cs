@@ -30,11 +30,11 @@ public class BatchConfiguration : IEntityTypeConfiguration<Batch>
     /// <summary>
     /// A null tableName gives "Batch". A null exclusion flag means false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Batch> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Batch> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new BatchConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Batch", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Batch", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

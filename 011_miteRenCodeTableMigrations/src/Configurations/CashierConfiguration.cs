@@ -22,11 +22,11 @@ public class CashierConfiguration : IEntityTypeConfiguration<Cashier>
     /// <summary>
     /// A null tableName maps to "Cashier". A null excludeFromMigrations is false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Cashier> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Cashier> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new CashierConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Cashier", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Cashier", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -21,11 +21,11 @@ public class ClerkConfiguration : IEntityTypeConfiguration<Clerk>
     /// A null tableName gives "Clerk". A null excludeFromMigrations becomes false, so the table
     /// stays in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Clerk> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Clerk> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new ClerkConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Clerk", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Clerk", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -22,11 +22,11 @@ public class ComponentItemConfiguration : IEntityTypeConfiguration<ComponentItem
     /// <summary>
     /// A null tableName gives "ComponentItem". A null exclusion flag means false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<ComponentItem> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<ComponentItem> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new ComponentItemConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "ComponentItem", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "ComponentItem", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -21,11 +21,11 @@ public class CostCenterConfiguration : IEntityTypeConfiguration<CostCenter>
     /// A null tableName falls back to "CostCenter". A null excludeFromMigrations becomes false, so
     /// the table is migrated.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<CostCenter> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<CostCenter> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new CostCenterConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "CostCenter", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "CostCenter", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

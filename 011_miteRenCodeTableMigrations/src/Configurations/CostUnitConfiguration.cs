@@ -21,11 +21,11 @@ public class CostUnitConfiguration : IEntityTypeConfiguration<CostUnit>
     /// A null tableName gives "CostUnit". A null excludeFromMigrations is false, so the table stays
     /// in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<CostUnit> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<CostUnit> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new CostUnitConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "CostUnit", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "CostUnit", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -22,11 +22,11 @@ public class CountryConfiguration : IEntityTypeConfiguration<Country>
     /// <summary>
     /// A null tableName gives "Country". A null exclusion flag means false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Country> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Country> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new CountryConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Country", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Country", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -20,11 +20,11 @@ public class Discount2Configuration : IEntityTypeConfiguration<Discount2>
     /// A null tableName gives "Discount2". A null excludeFromMigrations becomes false, so the table
     /// is migrated.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Discount2> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Discount2> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new Discount2Configuration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Discount2", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Discount2", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -20,11 +20,11 @@ public class DiscountConfiguration : IEntityTypeConfiguration<Discount>
     /// A null tableName gives "Discount". A null excludeFromMigrations becomes false, so the table
     /// is migrated.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Discount> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Discount> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new DiscountConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Discount", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Discount", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

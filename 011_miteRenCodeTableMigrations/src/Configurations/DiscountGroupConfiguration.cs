@@ -20,11 +20,11 @@ public class DiscountGroupConfiguration : IEntityTypeConfiguration<DiscountGroup
     /// A null tableName falls back to "DiscountGroup". A null exclusion flag is false, so
     /// migrations include the table.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<DiscountGroup> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<DiscountGroup> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new DiscountGroupConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "DiscountGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "DiscountGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

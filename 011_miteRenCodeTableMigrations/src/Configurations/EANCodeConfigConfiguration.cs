@@ -25,11 +25,11 @@ public class EANCodeConfigConfiguration : IEntityTypeConfiguration<EANCodeConfig
     /// <summary>
     /// A null tableName gives "EANCodeConfig". A null exclusion flag means false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<EANCodeConfig> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<EANCodeConfig> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new EANCodeConfigConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "EANCodeConfig", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "EANCodeConfig", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -22,11 +22,11 @@ public class EANCodeConfiguration : IEntityTypeConfiguration<EANCode>
     /// A null tableName gives "EANCode". A null excludeFromMigrations is false, so the table is
     /// migrated.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<EANCode> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<EANCode> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new EANCodeConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "EANCode", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "EANCode", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

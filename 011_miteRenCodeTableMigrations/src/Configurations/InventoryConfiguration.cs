@@ -24,11 +24,11 @@ public class InventoryConfiguration : IEntityTypeConfiguration<Inventory>
     /// <summary>
     /// A null tableName gives "Inventory". A null exclusion flag means false.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Inventory> builder, string? tableName = null, bool? excludeFromMigrations = default)
+    public static void ApplyConfiguration(EntityTypeBuilder<Inventory> builder, string? tableName = null, bool? excludeFromMigrations = default, bool enableCodeTableAlias = false)
     {
         new InventoryConfiguration().Configure(builder);
 
-        builder.ToTable(tableName ?? "Inventory", b => b.ExcludeFromMigrations(excludeFromMigrations ?? default));
+        builder.ToTable(tableName ?? "Inventory", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 
 }

@@ -34,11 +34,11 @@ public class ItemConfiguration : IEntityTypeConfiguration<Item>
     /// A null tableName falls back to "Item", and a null excludeFromMigrations means the table is
     /// included in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<Item> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<Item> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new ItemConfiguration().Configure(builder);
         // ToTable runs after Configure, so the name and exclusion given here are what end up on
         // the builder.
-        builder.ToTable(tableName ?? "Item", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "Item", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

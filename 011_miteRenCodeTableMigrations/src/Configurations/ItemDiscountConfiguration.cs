@@ -18,9 +18,9 @@ public class ItemDiscountConfiguration : IEntityTypeConfiguration<ItemDiscount>
     /// A null tableName gives "ItemDiscount", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<ItemDiscount> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<ItemDiscount> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new ItemDiscountConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "ItemDiscount", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "ItemDiscount", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -18,9 +18,9 @@ public class ItemGroupConfiguration : IEntityTypeConfiguration<ItemGroup>
     /// A null tableName gives "ItemGroup", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<ItemGroup> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<ItemGroup> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new ItemGroupConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "ItemGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "ItemGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -25,9 +25,9 @@ public class LegalPersonConfiguration : IEntityTypeConfiguration<LegalPerson>
     /// A null tableName gives "LegalPerson", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<LegalPerson> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<LegalPerson> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new LegalPersonConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "LegalPerson", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "LegalPerson", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -18,9 +18,9 @@ public class LegalPersonDiscountGroupConfiguration : IEntityTypeConfiguration<Le
     /// A null tableName gives "LegalPersonDiscountGroup", and a null excludeFromMigrations keeps
     /// the table in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<LegalPersonDiscountGroup> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<LegalPersonDiscountGroup> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new LegalPersonDiscountGroupConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "LegalPersonDiscountGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "LegalPersonDiscountGroup", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -19,9 +19,9 @@ public class LegalPersonTypeConfiguration : IEntityTypeConfiguration<LegalPerson
     /// A null tableName gives "LegalPersonType", and a null excludeFromMigrations keeps the table
     /// in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<LegalPersonType> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<LegalPersonType> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new LegalPersonTypeConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "LegalPersonType", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "LegalPersonType", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -18,9 +18,9 @@ public class OrderBookConfiguration : IEntityTypeConfiguration<OrderBook>
     /// A null tableName gives "OrderBook", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<OrderBook> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<OrderBook> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new OrderBookConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "OrderBook", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "OrderBook", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -27,9 +27,9 @@ public class PLUCodeConfiguration : IEntityTypeConfiguration<PLUCode>
     /// A null tableName gives "PLUCode", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PLUCode> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PLUCode> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PLUCodeConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PLUCode", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PLUCode", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -19,9 +19,9 @@ public class PaymentCardsConfiguration : IEntityTypeConfiguration<PaymentCards>
     /// A null tableName gives "PaymentCards", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PaymentCards> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PaymentCards> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PaymentCardsConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PaymentCards", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PaymentCards", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

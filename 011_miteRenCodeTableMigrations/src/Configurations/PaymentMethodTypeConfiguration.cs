@@ -19,9 +19,9 @@ public class PaymentMethodTypeConfiguration : IEntityTypeConfiguration<PaymentMe
     /// A null tableName gives "PaymentMethodType", and a null excludeFromMigrations keeps the table
     /// in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PaymentMethodType> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PaymentMethodType> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PaymentMethodTypeConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PaymentMethodType", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PaymentMethodType", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -20,9 +20,9 @@ public class PostalNumberConfiguration : IEntityTypeConfiguration<PostalNumber>
     /// A null tableName gives "PostalNumber", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PostalNumber> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PostalNumber> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PostalNumberConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PostalNumber", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PostalNumber", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

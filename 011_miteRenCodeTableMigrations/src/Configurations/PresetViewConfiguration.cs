@@ -18,9 +18,9 @@ public class PresetViewConfiguration : IEntityTypeConfiguration<PresetView>
     /// A null tableName gives "PresetView", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PresetView> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PresetView> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PresetViewConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PresetView", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PresetView", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

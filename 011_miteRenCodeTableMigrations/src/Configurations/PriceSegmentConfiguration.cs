@@ -18,9 +18,9 @@ public class PriceSegmentConfiguration : IEntityTypeConfiguration<PriceSegment>
     /// A null tableName gives "PriceSegment", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PriceSegment> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PriceSegment> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PriceSegmentConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PriceSegment", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PriceSegment", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -18,9 +18,9 @@ public class PricelistConfiguration : IEntityTypeConfiguration<PriceList>
     /// A null tableName gives "PriceList", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PriceList> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PriceList> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PricelistConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PriceList", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PriceList", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -20,9 +20,9 @@ public class PricelistItemConfiguration : IEntityTypeConfiguration<PriceListItem
     /// A null tableName gives "PriceListItem", and a null excludeFromMigrations keeps the table in
     /// migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PriceListItem> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PriceListItem> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PricelistItemConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PriceListItem", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PriceListItem", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -19,9 +19,9 @@ public class PricelistLegalPersonConfiguration : IEntityTypeConfiguration<PriceL
     /// A null tableName gives "PriceListLegalPerson", and a null excludeFromMigrations keeps the
     /// table in migrations.
     /// </summary>
-    public static void ApplyConfiguration(EntityTypeBuilder<PriceListLegalPerson> builder, string? tableName = null, bool? excludeFromMigrations = null)
+    public static void ApplyConfiguration(EntityTypeBuilder<PriceListLegalPerson> builder, string? tableName = null, bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new PricelistLegalPersonConfiguration().Configure(builder);
-        builder.ToTable(tableName ?? "PriceListLegalPerson", b => b.ExcludeFromMigrations(excludeFromMigrations ?? false));
+        builder.ToTable(tableName ?? "PriceListLegalPerson", b => b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias));
     }
 }

@@ -22,7 +22,7 @@ public class RegisterExpenseTypeConfiguration : IEntityTypeConfiguration<Registe
     public static void ApplyConfiguration(
         EntityTypeBuilder<RegisterExpenseType> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         // Configure runs before ToTable, so the indexes and links are set up first and the chosen
         // table name then applies to the whole entity.
@@ -32,7 +32,7 @@ public class RegisterExpenseTypeConfiguration : IEntityTypeConfiguration<Registe
         {
             // A null flag means false, so the table stays in schema updates unless the caller asks
             // otherwise.
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

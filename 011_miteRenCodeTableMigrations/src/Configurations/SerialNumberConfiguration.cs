@@ -29,7 +29,7 @@ public class SerialNumberConfiguration : IEntityTypeConfiguration<SerialNumber>
     public static void ApplyConfiguration(
         EntityTypeBuilder<SerialNumber> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new SerialNumberConfiguration().Configure(builder);
 
@@ -37,7 +37,7 @@ public class SerialNumberConfiguration : IEntityTypeConfiguration<SerialNumber>
         {
             // Passing true keeps the mapping for queries while schema updates leave the table as
             // it is.
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

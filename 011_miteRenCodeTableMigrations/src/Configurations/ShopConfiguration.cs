@@ -29,13 +29,13 @@ public class ShopConfiguration : IEntityTypeConfiguration<Shop>
     public static void ApplyConfiguration(
         EntityTypeBuilder<Shop> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new ShopConfiguration().Configure(builder);
 
         builder.ToTable(tableName ?? "Shop", b =>
         {
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

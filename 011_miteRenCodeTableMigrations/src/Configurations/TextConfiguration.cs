@@ -19,7 +19,7 @@ public class TextConfiguration : IEntityTypeConfiguration<Text>
     public static void ApplyConfiguration(
         EntityTypeBuilder<Text> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new TextConfiguration().Configure(builder);
 
@@ -27,7 +27,7 @@ public class TextConfiguration : IEntityTypeConfiguration<Text>
         // own name.
         builder.ToTable(tableName ?? "Text", b =>
         {
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

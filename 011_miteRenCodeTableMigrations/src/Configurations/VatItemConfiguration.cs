@@ -20,13 +20,13 @@ public class VatItemConfiguration : IEntityTypeConfiguration<VatItem>
     public static void ApplyConfiguration(
         EntityTypeBuilder<VatItem> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new VatItemConfiguration().Configure(builder);
 
         builder.ToTable(tableName ?? "VatItem", b =>
         {
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

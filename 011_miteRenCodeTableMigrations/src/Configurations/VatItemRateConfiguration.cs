@@ -23,13 +23,13 @@ public class VatItemRateConfiguration : IEntityTypeConfiguration<VatItemRate>
     public static void ApplyConfiguration(
         EntityTypeBuilder<VatItemRate> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new VatItemRateConfiguration().Configure(builder);
 
         builder.ToTable(tableName ?? "VatItemRate", b =>
         {
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

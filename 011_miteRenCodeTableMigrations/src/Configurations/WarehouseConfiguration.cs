@@ -19,7 +19,7 @@ public class WarehouseConfiguration : IEntityTypeConfiguration<Warehouse>
     public static void ApplyConfiguration(
         EntityTypeBuilder<Warehouse> builder,
         string? tableName = null,
-        bool? excludeFromMigrations = null)
+        bool? excludeFromMigrations = null, bool enableCodeTableAlias = false)
     {
         new WarehouseConfiguration().Configure(builder);
 
@@ -27,7 +27,7 @@ public class WarehouseConfiguration : IEntityTypeConfiguration<Warehouse>
         {
             // A null flag means false, so the warehouse table is created and updated by schema
             // updates by default.
-            b.ExcludeFromMigrations(excludeFromMigrations ?? false);
+            b.ExcludeFromMigrations(excludeFromMigrations ?? enableCodeTableAlias);
         });
     }
 }

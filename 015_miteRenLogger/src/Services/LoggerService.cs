@@ -367,10 +367,11 @@ public class LoggerService : ILogger
             await using var context = await Factory.CreateDbContextAsync();
             var logs = context.Logs.ToList();
             if(logs.Count > 0) {
-                // LogQueue is never drained, so every earlier snapshot is sent again along with
-                // the current one.
+                // LogQueue is drained after each attempt; rows not sent stay in the table and are
+                // read again next time.
                 LogQueue.Enqueue(logs);
                 await SendLogs(LogQueue);
+                LogQueue.Clear();
             }
         }
         catch (Exception e)

@@ -1,0 +1,73 @@
+using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
+using miteRen.Common.DTOs;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Interfaces.Logger;
+using miteRen.Logger;
+using miteRen.Logger.Services;
+
+namespace Data.Tests;
+
+public class LogDatabaseTests : IDisposable
+{
+    private readonly string _path = Path.Combine(Path.GetTempPath(), $"log-{Guid.NewGuid():N}.db");
+
+    private LogDbContextFactory CreateFactory() => new(
+        new DbContextOptionsBuilder<LogDbContext>().UseSqlite($"Data Source={_path};Pooling=false").Options);
+
+    private sealed class Settings : ILogSettingsProvider
+    {
+        public LogType? LoggingLevel => LogType.Error;
+        public int ArchiveAfterDays => 30;
+        public void ResetLoggingLevel() { }
+    }
+
+    private sealed class Emitter : ILogEmitter
+    {
+        public Task<bool> EmitLogs(AdminServiceLogDto Log) => Task.FromResult(false);
+    }
+
+    [Fact]
+    public void StartupMigrationCreatesTheLogsTable()
+    {
+        // The same calls as the app's start: Migrate, then EnsureCreated.
+        using var db = CreateFactory().CreateDbContext();
+        db.Database.Migrate();
+        db.Database.EnsureCreated();
+        Assert.Equal(0, db.Logs.Count());
+        Assert.Empty(db.Database.GetPendingMigrations());
+    }
+
+    [Fact]
+    public async Task EntryWrittenThroughLoggerServiceIsStoredOnce()
+    {
+        var factory = CreateFactory();
+        using (var db = factory.CreateDbContext())
+            db.Database.Migrate();
+
+        var logger = new LoggerService(factory, new Settings(), new Emitter());
+        logger.AddToLog("Title", "Value", LogType.Error);
+        logger.AddToLog("Too detailed", "Dropped", LogType.Info);
+
+        List<miteRen.Core.Domain.Common.Entities.Log> logs = [];
+        for (var i = 0; i < 50 && logs.Count == 0; i++)
+        {
+            await Task.Delay(200);
+            using var db = factory.CreateDbContext();
+            logs = db.Logs.AsNoTracking().ToList();
+        }
+        // Two more write windows pass without a second copy.
+        await Task.Delay(4500);
+        using (var db = factory.CreateDbContext())
+            logs = db.Logs.AsNoTracking().ToList();
+
+        var log = Assert.Single(logs);
+        Assert.Equal(("Title", "Value", LogType.Error), (log.LogTitle, log.Value, log.LogType));
+    }
+
+    public void Dispose()
+    {
+        SqliteConnection.ClearAllPools();
+        File.Delete(_path);
+    }
+}
