@@ -40,7 +40,7 @@ namespace miteRen.gRPC.Mapping
         .ForMember(m => m.IBANNumber, opt => opt.MapFrom(p => p.IBANNumber))
         .ForMember(m => m.PhoneNumber, opt => opt.MapFrom(p => p.PhoneNumber))
         .ForMember(m => m.EMail, opt => opt.MapFrom(p => p.EMail))
-        .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => (int)p.VATLiability == (int)Common.Enumerations.VATLiability.YES))
+        .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => (int)p.VATLiability == (int)Common.Enumerations.VATLiability.Yes))
         .ForMember(m => m.Country, opt => opt.MapFrom(p => p.Country))
         .ForMember(m => m.Type, opt => opt.MapFrom(p => p.LegalPersonType))
         .ForMember(m => m.PaymentInDays, opt => opt.MapFrom(p => p.PaymentInDays));
@@ -58,7 +58,7 @@ namespace miteRen.gRPC.Mapping
         .ForMember(m => m.IBANNumber, opt => opt.MapFrom(p => p.IBANNumber))
         .ForMember(m => m.PhoneNumber, opt => opt.MapFrom(p => p.PhoneNumber))
         .ForMember(m => m.EMail, opt => opt.MapFrom(p => p.EMail))
-        .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => p.VATLiability ? Common.Enumerations.VATLiability.YES : Common.Enumerations.VATLiability.NO))
+        .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => p.VATLiability ? Common.Enumerations.VATLiability.Yes : Common.Enumerations.VATLiability.No))
         .ForMember(m => m.Country, opt => opt.MapFrom(p => p.Country))
         .ForMember(m => m.LegalPersonType, opt => opt.MapFrom(p => p.Type))
         .ForMember(m => m.PaymentInDays, opt => opt.MapFrom(p => p.PaymentInDays));

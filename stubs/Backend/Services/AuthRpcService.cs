@@ -1,0 +1,101 @@
+// Stand-in for the back end's device registration and sign-in (AuthRpc). The licence check always
+// refuses: this stand-in is no licence server.
+using Grpc.Core;
+using miteRen.gRPC.Protos;
+using ProtoStatus = miteRen.gRPC.Protos.Status;
+
+namespace Backend.Services;
+
+public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
+{
+    /// <summary>Message the client reads as "premise not found" on a failed login.</summary>
+    public const string PremiseNotFound = "Ne najdem prodajnega mesta!";
+
+    public override Task<RegisterDeviceResponse> RegisterDevice(RegisterDeviceRequest request, ServerCallContext context)
+    {
+        var device = store.Seed.Devices.FirstOrDefault(d => string.Equals(d.ServerID, request.ServerID, StringComparison.OrdinalIgnoreCase));
+        if (device == null || string.IsNullOrEmpty(request.ClientID))
+            return Task.FromResult(Failed($"Unknown server ID '{request.ServerID}'."));
+        Register(request.ClientID, device);
+        return Task.FromResult(Response(device));
+    }
+
+    public override Task<RegisterDeviceResponse> GetRegisteredDevice(GetRegisteredDeviceRequest request, ServerCallContext context)
+    {
+        var device = RegisteredDevice(request.ClientID, request.CompanyId, request.BusinessPremiseId, request.ElectronicDeviceId);
+        return Task.FromResult(device == null ? Failed("The device is not registered.") : Response(device));
+    }
+
+    public override Task<RegisterDeviceResponse> FixRegistration(FixRegistrationRequest request, ServerCallContext context)
+    {
+        var device = store.Seed.Devices.FirstOrDefault(d => d.CompanyID == request.CompanyId
+            && d.BusinessPremiseID == request.BusinessPremiseId && d.ElectronicDeviceID == request.ElectronicDeviceId);
+        if (device == null || string.IsNullOrEmpty(request.ClientID))
+            return Task.FromResult(Failed(PremiseNotFound));
+        Register(request.ClientID, device);
+        return Task.FromResult(Response(device));
+    }
+
+    public override Task<AuthLoginResponse> Login(AuthLoginRequest request, ServerCallContext context)
+    {
+        var device = RegisteredDevice(request.ClientID, request.CompanyID, request.BusinessPremiseID, request.ElectronicDeviceID);
+        if (device == null)
+            return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = false, Message = PremiseNotFound } });
+        var key = store.Read(d => d.Registrations.First(r => r.ClientID == request.ClientID).ApiKey);
+        return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = true }, APIKey = key });
+    }
+
+    public override Task<GetCompatibilityResponse> GetCompatibility(GetCompatibilityRequest request, ServerCallContext context)
+        => Task.FromResult(new GetCompatibilityResponse { Compatible = true });
+
+    public override Task<SetClientVersionResponse> SetClientVersion(SetClientVersionRequest request, ServerCallContext context)
+    {
+        var found = store.Change(d =>
+        {
+            var registration = d.Registrations.FirstOrDefault(r => r.ClientID == request.ClientId);
+            if (registration == null)
+                return false;
+            registration.ClientVersion = request.Version;
+            registration.LastInvoiceYear = request.LastInvoiceYear;
+            registration.LastInvoiceNumber = request.LastInvoceNumber;
+            return true;
+        });
+        return Task.FromResult(new SetClientVersionResponse { Success = found });
+    }
+
+    public override Task<CheckLicenseResponse> CheckLicense(CheckLicenseRequest request, ServerCallContext context)
+        => throw new RpcException(new Grpc.Core.Status(StatusCode.PermissionDenied, "The licence is refused."));
+
+    private void Register(string clientId, SeedDevice device) => store.Change(d =>
+    {
+        d.Registrations.RemoveAll(r => r.ClientID == clientId);
+        d.Registrations.Add(new Registration { ClientID = clientId, ServerID = device.ServerID, ApiKey = Guid.NewGuid().ToString("N") });
+        return true;
+    });
+
+    private SeedDevice? RegisteredDevice(string clientId, string companyId, string businessPremiseId, string electronicDeviceId)
+    {
+        var serverId = store.Read(d => d.Registrations.FirstOrDefault(r => r.ClientID == clientId)?.ServerID);
+        return store.Seed.Devices.FirstOrDefault(d => d.ServerID == serverId && d.CompanyID == companyId
+            && d.BusinessPremiseID == businessPremiseId && d.ElectronicDeviceID == electronicDeviceId);
+    }
+
+    private static RegisterDeviceResponse Failed(string message)
+        => new() { Status = new ProtoStatus { Success = false, Message = message } };
+
+    private static RegisterDeviceResponse Response(SeedDevice d) => new()
+    {
+        Status = new ProtoStatus { Success = true },
+        CompanyID = d.CompanyID,
+        CompanyName = d.CompanyName,
+        CompanyVAT = d.CompanyVAT,
+        BusinessPremiseID = d.BusinessPremiseID,
+        ElectronicDeviceID = d.ElectronicDeviceID,
+        PosDeviceName = d.Name,
+        WarehouseCode = d.WarehouseCode,
+        WarehouseName = d.WarehouseName,
+        RegisterId = d.RegisterId,
+        DefaultPriceSegment = d.DefaultPriceSegment,
+        BranchOffice = d.BranchOffice,
+    };
+}

@@ -1,0 +1,90 @@
+// Stand-in for the back end's database: keeps what the client sends (registered devices, invoices)
+// in one JSON file, and reads the company, devices and warehouses from the seed file.
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace Backend;
+
+public sealed class SeedDevice
+{
+    public string ServerID { get; set; } = "";
+    public string CompanyID { get; set; } = "";
+    public string CompanyName { get; set; } = "";
+    public string CompanyVAT { get; set; } = "";
+    public string BusinessPremiseID { get; set; } = "";
+    public string ElectronicDeviceID { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string WarehouseCode { get; set; } = "";
+    public string WarehouseName { get; set; } = "";
+    public string RegisterId { get; set; } = "";
+    public string DefaultPriceSegment { get; set; } = "";
+    public string BranchOffice { get; set; } = "";
+}
+
+public sealed class SeedWarehouse
+{
+    public string Code { get; set; } = "";
+    public string Name { get; set; } = "";
+}
+
+public sealed class Seed
+{
+    public List<SeedDevice> Devices { get; set; } = [];
+    public List<SeedWarehouse> Warehouses { get; set; } = [];
+}
+
+/// <summary>A device that registered: its client id, the seed device it took and its sign-in key.</summary>
+public sealed class Registration
+{
+    public string ClientID { get; set; } = "";
+    public string ServerID { get; set; } = "";
+    public string ApiKey { get; set; } = "";
+    public string ClientVersion { get; set; } = "";
+    public int LastInvoiceYear { get; set; }
+    public string LastInvoiceNumber { get; set; } = "";
+}
+
+public sealed class StoreData
+{
+    public List<Registration> Registrations { get; set; } = [];
+    /// <summary>Invoices as the client serialized them (InvoiceDto JSON), with the number the back end gave.</summary>
+    public List<string> Invoices { get; set; } = [];
+}
+
+public sealed class Store
+{
+    private readonly object gate = new();
+    private readonly string dataFile;
+    private readonly StoreData data;
+
+    public Seed Seed { get; }
+
+    public Store(string seedFile, string dataDirectory)
+    {
+        Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)) ?? new Seed();
+        Directory.CreateDirectory(dataDirectory);
+        dataFile = Path.Combine(dataDirectory, "backend-data.json");
+        data = File.Exists(dataFile)
+            ? JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile)) ?? new StoreData()
+            : new StoreData();
+    }
+
+    /// <summary>Runs a change under the store's lock and writes the file afterwards.</summary>
+    public T Change<T>(Func<StoreData, T> change)
+    {
+        lock (gate)
+        {
+            var result = change(data);
+            File.WriteAllText(dataFile, JsonSerializer.Serialize(data));
+            return result;
+        }
+    }
+
+    public T Read<T>(Func<StoreData, T> read)
+    {
+        lock (gate)
+            return read(data);
+    }
+
+    public static JsonObject Parse(string json) => JsonNode.Parse(json) as JsonObject ?? new JsonObject();
+}
