@@ -21,11 +21,17 @@ public static class BackendServer
                 listen.UseHttps(certificate);
             }));
         builder.Services.AddGrpc();
+        builder.Services.AddSingleton<Grpc.HealthCheck.HealthServiceImpl>();
         builder.Services.AddSingleton(new Store(seedFile ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), dataDirectory));
 
         var app = builder.Build();
         app.MapGrpcService<Services.AuthRpcService>();
         app.MapGrpcService<Services.InvoicesService>();
+        app.MapGrpcService<Services.WarehouseService>();
+        app.MapGrpcService<Services.TimeService>();
+        // The client watches the overall health ("") to show whether the back end is reachable.
+        app.Services.GetRequiredService<Grpc.HealthCheck.HealthServiceImpl>().SetStatus("", Grpc.Health.V1.HealthCheckResponse.Types.ServingStatus.Serving);
+        app.MapGrpcService<Grpc.HealthCheck.HealthServiceImpl>();
         return app;
     }
 

@@ -42,6 +42,7 @@ public sealed class Registration
     public string ClientVersion { get; set; } = "";
     public int LastInvoiceYear { get; set; }
     public string LastInvoiceNumber { get; set; } = "";
+    public string WarehouseCode { get; set; } = "";
 }
 
 public sealed class StoreData
