@@ -1,5 +1,6 @@
 // Stand-in for the back end's invoice store (Invoices): keeps the invoices the client sends, gives
-// them numbers when asked, and hands them back.
+// them numbers when asked, applies the client's later updates (void, fiscalization, register,
+// payments, print copies, corrections) and lists them back.
 using System.Text.Json.Nodes;
 using Grpc.Core;
 using miteRen.gRPC.Protos;
@@ -16,6 +17,34 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
         return Task.FromResult(response);
     }
 
+    public override Task<SetInvoiceResponse> SetVoidInvoices(SetVoidInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetFiscalizationInvoices(SetFiscalizationInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetRegisterInvoices(SetRegisterInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetPaymentInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetPrintCopyInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetTechicalCorrection(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task GetInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+
+    public override Task SearchInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+
+    public override async Task GetInvoicesInfo(GetInvoicesInfoRequest request, IServerStreamWriter<InvoiceInfo> responseStream, ServerCallContext context)
+    {
+        var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
+        foreach (var invoice in store.Read(d => d.Invoices.Select(Store.Parse).ToList()).Where(i => Issued(i) >= from))
+            await responseStream.WriteAsync(new InvoiceInfo
+            {
+                InvoiceNumber = Int(invoice, "InvoiceNumber"),
+                Year = Int(invoice, "Year"),
+                PaymentCount = (invoice["Payments"] as JsonArray)?.Count ?? 0,
+            });
+    }
+
     public override Task<Invoice> GetInvoice(GetFullInvoiceRequest request, ServerCallContext context)
     {
         var json = store.Read(d => d.Invoices.FirstOrDefault(i =>
@@ -29,6 +58,62 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
         return json == null
             ? throw new RpcException(new Grpc.Core.Status(StatusCode.NotFound, "Invoice not found."))
             : Task.FromResult(new Invoice { SerializedInvoice = json });
+    }
+
+    /// <summary>
+    /// Invoices of the asking premise and device (or of all, with ReturnOtherRegisters), issued in the
+    /// date range and matching the number or search text, newest first.
+    /// </summary>
+    private async Task List(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream)
+    {
+        var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
+        var to = request.DateTo?.ToDateTime() ?? DateTime.MaxValue;
+        var found = store.Read(d => d.Invoices.Select(Store.Parse).ToList())
+            .Where(i => request.ReturnOtherRegisters
+                || ((!request.HasBusinessPremise || Text(i, "BusinessPremiseId") == request.BusinessPremise)
+                    && (!request.HasElectronicDevice || Text(i, "ElectronicDeviceId") == request.ElectronicDevice)))
+            .Where(i => Issued(i) >= from && Issued(i) <= to)
+            .Where(i => string.IsNullOrEmpty(request.FursNumber)
+                || Text(i, "InternalInvoiceNumber") == request.FursNumber || Int(i, "InvoiceNumber").ToString() == request.FursNumber)
+            .Where(i => string.IsNullOrEmpty(request.SearchQuery)
+                || Text(i, "CustomerName").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase)
+                || Text(i, "InternalInvoiceNumber").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase))
+            .OrderByDescending(Issued)
+            .Skip(request.Skip)
+            .Take(request.HasTake ? request.Take : int.MaxValue);
+        foreach (var invoice in found)
+            await responseStream.WriteAsync(new Invoice { SerializedInvoice = invoice.ToJsonString() });
+    }
+
+    /// <summary>
+    /// Writes each update's fields into the stored invoice it names (InvoiceId, else Id) and answers
+    /// with the updates it could apply.
+    /// </summary>
+    private Task<SetInvoiceResponse> Update(IEnumerable<Invoice> updates)
+    {
+        var response = new SetInvoiceResponse { Success = true };
+        store.Change(d =>
+        {
+            foreach (var update in updates)
+            {
+                var changes = Store.Parse(update.SerializedInvoice);
+                var id = Text(changes, "InvoiceId") is { Length: > 0 } invoiceId ? invoiceId : Text(changes, "Id");
+                var index = d.Invoices.FindIndex(i => Text(Store.Parse(i), "Id") == id);
+                if (index < 0)
+                {
+                    response.Success = false;
+                    response.ErrorMessage += $"Invoice {id} not found. ";
+                    continue;
+                }
+                var invoice = Store.Parse(d.Invoices[index]);
+                foreach (var (name, value) in changes.Where(c => c.Key is not ("Id" or "InvoiceId")).ToList())
+                    invoice[name] = value?.DeepClone();
+                d.Invoices[index] = invoice.ToJsonString();
+                response.Invoices.Add(update);
+            }
+            return true;
+        });
+        return Task.FromResult(response);
     }
 
     /// <summary>
@@ -55,7 +140,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
         return json;
     }
 
-    private static string Text(JsonObject o, string name) => o[name]?.GetValue<string>() ?? "";
+    private static string Text(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<string>(out var t) ? t : "";
+
+    private static DateTime Issued(JsonObject o) => o["IssueDateTime"] is JsonValue v && v.TryGetValue<DateTime>(out var t) ? t : DateTime.MinValue;
 
     private static int Int(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<int>(out var n) ? n : 0;
 }
