@@ -27,6 +27,8 @@ public static class BackendServer
         var app = builder.Build();
         app.MapGrpcService<Services.AuthRpcService>();
         app.MapGrpcService<Services.InvoicesService>();
+        app.MapGrpcService<Services.DeliveryNotesService>();
+        app.MapGrpcService<Services.RegisterService>();
         app.MapGrpcService<Services.WarehouseService>();
         app.MapGrpcService<Services.TimeService>();
         // The client watches the overall health ("") to show whether the back end is reachable.

@@ -1,7 +1,7 @@
-// Stand-in for the back end's database: keeps what the client sends (registered devices, invoices)
+// Stand-in for the back end's database: keeps what the client sends (registered devices, invoices,
+// delivery notes, register entries)
 // in one JSON file, and reads the company, devices and warehouses from the seed file.
 using System.Text.Json;
-using System.Text.Json.Nodes;
 
 namespace Backend;
 
@@ -50,6 +50,10 @@ public sealed class StoreData
     public List<Registration> Registrations { get; set; } = [];
     /// <summary>Invoices as the client serialized them (InvoiceDto JSON), with the number the back end gave.</summary>
     public List<string> Invoices { get; set; } = [];
+    public List<string> DeliveryNotes { get; set; } = [];
+    /// <summary>Delivery notes open for editing: "backend id/year" and the sign-in key of the device editing it.</summary>
+    public Dictionary<string, string> DeliveryNoteEditors { get; set; } = [];
+    public List<string> RegisterEntries { get; set; } = [];
 }
 
 public sealed class Store
@@ -81,11 +85,22 @@ public sealed class Store
         }
     }
 
+    /// <summary>The registration whose sign-in key the call carries as "Authorization: Bearer KEY".</summary>
+    public Registration? RegistrationOf(Grpc.Core.ServerCallContext context)
+    {
+        var key = context.RequestHeaders.GetValue("authorization")?.Replace("Bearer ", "", StringComparison.OrdinalIgnoreCase).Trim();
+        return Read(d => d.Registrations.FirstOrDefault(r => r.ApiKey == key));
+    }
+
+    public SeedDevice? DeviceOf(Grpc.Core.ServerCallContext context)
+    {
+        var registration = RegistrationOf(context);
+        return Seed.Devices.FirstOrDefault(d => d.ServerID == registration?.ServerID);
+    }
+
     public T Read<T>(Func<StoreData, T> read)
     {
         lock (gate)
             return read(data);
     }
-
-    public static JsonObject Parse(string json) => JsonNode.Parse(json) as JsonObject ?? new JsonObject();
 }

@@ -3,6 +3,7 @@
 // payments, print copies, corrections) and lists them back.
 using System.Text.Json.Nodes;
 using Grpc.Core;
+using static Backend.Json;
 using miteRen.gRPC.Protos;
 
 namespace Backend.Services;
@@ -11,7 +12,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 {
     public override Task<SetInvoiceResponse> SetInvoices(SetInvoicesRequest request, ServerCallContext context)
     {
-        var saved = store.Change(d => request.Invoice.Select(i => Save(d, Store.Parse(i.SerializedInvoice), request.RequestInvoiceNumber)).ToList());
+        var saved = store.Change(d => request.Invoice.Select(i => Save(d, Json.Parse(i.SerializedInvoice), request.RequestInvoiceNumber)).ToList());
         var response = new SetInvoiceResponse { Success = true };
         response.Invoices.AddRange(saved.Select(json => new Invoice { SerializedInvoice = json }));
         return Task.FromResult(response);
@@ -36,7 +37,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     public override async Task GetInvoicesInfo(GetInvoicesInfoRequest request, IServerStreamWriter<InvoiceInfo> responseStream, ServerCallContext context)
     {
         var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
-        foreach (var invoice in store.Read(d => d.Invoices.Select(Store.Parse).ToList()).Where(i => Issued(i) >= from))
+        foreach (var invoice in store.Read(d => d.Invoices.Select(Json.Parse).ToList()).Where(i => Date(i, "IssueDateTime") >= from))
             await responseStream.WriteAsync(new InvoiceInfo
             {
                 InvoiceNumber = Int(invoice, "InvoiceNumber"),
@@ -49,7 +50,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     {
         var json = store.Read(d => d.Invoices.FirstOrDefault(i =>
         {
-            var invoice = Store.Parse(i);
+            var invoice = Json.Parse(i);
             return Int(invoice, "Year") == request.Year
                 && Text(invoice, "BusinessPremiseId") == request.BusinessPremise
                 && Text(invoice, "ElectronicDeviceId") == request.ElectronicDevice
@@ -68,17 +69,17 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     {
         var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
         var to = request.DateTo?.ToDateTime() ?? DateTime.MaxValue;
-        var found = store.Read(d => d.Invoices.Select(Store.Parse).ToList())
+        var found = store.Read(d => d.Invoices.Select(Json.Parse).ToList())
             .Where(i => request.ReturnOtherRegisters
                 || ((!request.HasBusinessPremise || Text(i, "BusinessPremiseId") == request.BusinessPremise)
                     && (!request.HasElectronicDevice || Text(i, "ElectronicDeviceId") == request.ElectronicDevice)))
-            .Where(i => Issued(i) >= from && Issued(i) <= to)
+            .Where(i => Date(i, "IssueDateTime") >= from && Date(i, "IssueDateTime") <= to)
             .Where(i => string.IsNullOrEmpty(request.FursNumber)
                 || Text(i, "InternalInvoiceNumber") == request.FursNumber || Int(i, "InvoiceNumber").ToString() == request.FursNumber)
             .Where(i => string.IsNullOrEmpty(request.SearchQuery)
                 || Text(i, "CustomerName").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase)
                 || Text(i, "InternalInvoiceNumber").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase))
-            .OrderByDescending(Issued)
+            .OrderByDescending(i => Date(i, "IssueDateTime"))
             .Skip(request.Skip)
             .Take(request.HasTake ? request.Take : int.MaxValue);
         foreach (var invoice in found)
@@ -96,19 +97,12 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
         {
             foreach (var update in updates)
             {
-                var changes = Store.Parse(update.SerializedInvoice);
-                var id = Text(changes, "InvoiceId") is { Length: > 0 } invoiceId ? invoiceId : Text(changes, "Id");
-                var index = d.Invoices.FindIndex(i => Text(Store.Parse(i), "Id") == id);
-                if (index < 0)
+                if (!Json.Merge(d.Invoices, Json.Parse(update.SerializedInvoice), "InvoiceId"))
                 {
                     response.Success = false;
-                    response.ErrorMessage += $"Invoice {id} not found. ";
+                    response.ErrorMessage = "An invoice to update was not found.";
                     continue;
                 }
-                var invoice = Store.Parse(d.Invoices[index]);
-                foreach (var (name, value) in changes.Where(c => c.Key is not ("Id" or "InvoiceId")).ToList())
-                    invoice[name] = value?.DeepClone();
-                d.Invoices[index] = invoice.ToJsonString();
                 response.Invoices.Add(update);
             }
             return true;
@@ -122,11 +116,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     /// </summary>
     private static string Save(StoreData data, JsonObject invoice, bool requestNumber)
     {
-        var id = Text(invoice, "Id");
-        data.Invoices.RemoveAll(i => Text(Store.Parse(i), "Id") == id);
         if (requestNumber && string.IsNullOrEmpty(Text(invoice, "InternalInvoiceNumber")))
         {
-            var next = data.Invoices.Select(Store.Parse)
+            var next = data.Invoices.Select(Json.Parse)
                 .Where(i => Int(i, "Year") == Int(invoice, "Year")
                     && Text(i, "BusinessPremiseId") == Text(invoice, "BusinessPremiseId")
                     && Text(i, "ElectronicDeviceId") == Text(invoice, "ElectronicDeviceId"))
@@ -135,14 +127,6 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
             invoice["InvoiceNumber"] = next;
             invoice["InternalInvoiceNumber"] = next.ToString();
         }
-        var json = invoice.ToJsonString();
-        data.Invoices.Add(json);
-        return json;
+        return Json.Put(data.Invoices, invoice);
     }
-
-    private static string Text(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<string>(out var t) ? t : "";
-
-    private static DateTime Issued(JsonObject o) => o["IssueDateTime"] is JsonValue v && v.TryGetValue<DateTime>(out var t) ? t : DateTime.MinValue;
-
-    private static int Int(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<int>(out var n) ? n : 0;
 }

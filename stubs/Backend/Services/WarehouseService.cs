@@ -15,7 +15,7 @@ public sealed class WarehouseService(Store store) : Warehouse.WarehouseBase
 
     public override Task<ChangeWarehouseResponse> ChangeWarehouse(ChangeWarehouseRequest request, ServerCallContext context)
     {
-        var key = BearerKey(context);
+        var key = store.RegistrationOf(context)?.ApiKey;
         var changed = store.Seed.Warehouses.Any(w => w.Code == request.WarehouseCode) && store.Change(d =>
         {
             var registration = d.Registrations.FirstOrDefault(r => r.ApiKey == key);
@@ -29,8 +29,4 @@ public sealed class WarehouseService(Store store) : Warehouse.WarehouseBase
 
     public override Task<WarehouseUseResponse> UsesWarehouses(WarehouseUseRequest request, ServerCallContext context)
         => Task.FromResult(new WarehouseUseResponse { Use = store.Seed.Warehouses.Count > 1 });
-
-    /// <summary>The sign-in key the client sends as "Authorization: Bearer KEY".</summary>
-    public static string BearerKey(ServerCallContext context)
-        => context.RequestHeaders.GetValue("authorization")?.Replace("Bearer ", "", StringComparison.OrdinalIgnoreCase).Trim() ?? "";
 }
