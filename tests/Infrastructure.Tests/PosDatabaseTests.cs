@@ -1,5 +1,7 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
 using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Infrastructure.Client.Services;
@@ -31,7 +33,7 @@ public class PosDatabaseTests
 
         using var connection = new SqliteConnection($"Data Source={db.Paths.GetMainDBFilePath()};Pooling=false");
         connection.Open();
-        var localTables = context.Model.GetEntityTypes().Where(e => e.IsTableExcludedFromMigrations() == false).ToList();
+        var localTables = context.GetService<IDesignTimeModel>().Model.GetEntityTypes().Where(e => e.IsTableExcludedFromMigrations() == false).ToList();
         Assert.NotEmpty(localTables);
         foreach (var entity in localTables)
         {

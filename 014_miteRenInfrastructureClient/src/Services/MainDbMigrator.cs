@@ -1,7 +1,6 @@
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Client.Features.Terminal.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Device.Common.Services;
 using miteRen.Infrastructure.Client.Persistence.App;

@@ -1,7 +1,6 @@
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client;
 using miteRen.Core.Domain.Client.Entities.DeliveryNote;
-using miteRen.Core.Domain.Client.Entities.General;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 

@@ -1,6 +1,5 @@
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client;
-using miteRen.Core.Domain.Client.Entities.General;
 using miteRen.Core.Domain.Client.Entities.Invoice;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
