@@ -1,6 +1,6 @@
 using DevExpress.Drawing;
 using DevExpress.XtraPrinting.Drawing;
-using miteRen.Common.Structs;
+using System.Drawing;
 
 namespace miteRen.Device.Common.Interfaces
 {

@@ -10,7 +10,6 @@ using miteRen.Common.Extensions;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.Localization.Shared.Services;
 using miteRen.Common.Localization.Services;
-using miteRen.Common.Structs;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Utilities;

@@ -1,6 +1,5 @@
 using miteRen.Common.Enumerations.Report;
 using miteRen.Device.Common.Model.Reporting;
-using miteRen.Device.Common.Model.Reporting.POS;
 using miteRen.Device.Common.Utilities;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using miteRen.Device.Common.Emitters;
 using miteRen.Device.Common.Extensions;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Utilities;
-using SkiaSharp;
 using System.Drawing;
 using System.Drawing.Imaging;
 

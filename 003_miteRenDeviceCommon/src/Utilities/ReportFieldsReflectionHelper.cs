@@ -1,5 +1,4 @@
 using miteRen.Device.Common.DataAnnotations;
-using miteRen.Device.Common.Exceptions;
 using miteRen.Device.Common.Model.Reporting;
 using System;
 using System.Collections.Generic;

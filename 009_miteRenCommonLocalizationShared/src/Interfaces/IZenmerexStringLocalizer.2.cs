@@ -8,7 +8,7 @@ namespace miteRen.Common.Localization.Shared.Interfaces
     /// Still used by the generic JsonStringLocalizer.
     /// </summary>
     [Obsolete("Use strongly typed data")]
-    public interface IZenmerexStringLocalizer<TResourceSource> : IZenmerexStringLocalizer where TResourceSource : ILocalizationLoader
+    public interface IZenmerexStringLocalizer<out TResourceSource> : IZenmerexStringLocalizer where TResourceSource : ILocalizationLoader
     {
     }
 

@@ -10,7 +10,6 @@ using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Device.Common.Extensions;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model.Reporting;
-using miteRen.Device.Common.Reporting.Common;
 using miteRen.Device.Common.Utilities;
 
 namespace miteRen.Device.Common.Reporting.Reports;

@@ -1,8 +1,6 @@
 using System.Drawing;
 using DevExpress.Drawing;
-using DevExpress.Drawing.Internal;
 using DevExpress.Drawing.Printing;
-using DevExpress.Printing;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using miteRen.Common.Enumerations;
@@ -12,7 +10,6 @@ using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Device.Common.Extensions;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model.Reporting;
-using miteRen.Device.Common.Reporting.Common;
 using miteRen.Device.Common.Utilities;
 using Report = miteRen.Common.Enumerations.Report;
 

@@ -4,7 +4,6 @@ using DevExpress.XtraReports.UI;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Localization.Shared.Interfaces;
-using miteRen.Common.Structs;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Model.Reporting;

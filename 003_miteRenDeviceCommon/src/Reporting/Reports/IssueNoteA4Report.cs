@@ -4,7 +4,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model.Reporting;
-using Document = miteRen.Common.Document;
 
 namespace miteRen.Device.Common.Reporting.Reports;
 

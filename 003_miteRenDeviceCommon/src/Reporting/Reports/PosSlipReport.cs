@@ -9,7 +9,6 @@ using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Model.Reporting;
-using miteRen.Device.Common.Resources;
 using miteRen.Device.Common.Utilities;
 
 namespace miteRen.Device.Common.Reporting.Reports;

@@ -1,4 +1,3 @@
-using ECRPrinter.Common;
 using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
@@ -12,7 +11,6 @@ using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.DTOs.Register;
 using miteRen.Common.Enumerations;
 using miteRen.Device.Common.Model.Reporting;
-using miteRen.Common.Localization.Shared.Helpers;
 using miteRen.Common.Extensions;
 
 namespace miteRen.Device.Common.Reporting.Reports
