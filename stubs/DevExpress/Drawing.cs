@@ -4,6 +4,8 @@ using System.Drawing;
 
 namespace DevExpress.Drawing
 {
+    public enum DXDashStyle { Solid, Dash, Dot, DashDot, DashDotDot }
+
     [Flags]
     public enum DXFontStyle { Regular = 0, Bold = 1, Italic = 2, Underline = 4, Strikeout = 8 }
 

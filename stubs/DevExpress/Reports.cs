@@ -38,6 +38,16 @@ namespace DevExpress.XtraReports.UI
     public enum ReportUnit { HundredthsOfAnInch, TenthsOfAMillimeter, Pixels }
     public enum LineDirection { Horizontal, Vertical, Slant, BackSlant }
     public enum PageInfo { None, Number, NumberOfTotal, RomNumber, DateTime, UserName, Total }
+    public enum GroupUnion { None, WholePage, WithFirstDetail }
+    [Flags] public enum VerticalAnchorStyles { None = 0, Top = 1, Bottom = 2, Both = 3 }
+
+    public class StylePriority
+    {
+        public bool UsePadding { get; set; } = true;
+        public bool UseFont { get; set; } = true;
+        public bool UseTextAlignment { get; set; } = true;
+        public bool UseBorders { get; set; } = true;
+    }
 
     public class ExpressionBinding
     {
@@ -92,6 +102,10 @@ namespace DevExpress.XtraReports.UI
         public string TextFormatString { get; set; } = "";
         public object? Tag { get; set; }
         public ValueSuppressType ProcessDuplicatesMode { get; set; }
+        public ValueSuppressType ProcessNullValues { get; set; }
+        public VerticalAnchorStyles AnchorVertical { get; set; }
+        public StylePriority StylePriority { get; } = new();
+        public RectangleF Bounds => BoundsF;
 
         public float RightF => LeftF + WidthF;
         public float BottomF => TopF + HeightF;
@@ -115,7 +129,7 @@ namespace DevExpress.XtraReports.UI
     public class XRLine : XRControl
     {
         public LineDirection LineDirection { get; set; }
-        public System.Drawing.Drawing2D.DashStyle LineStyle { get; set; }
+        public DXDashStyle LineStyle { get; set; }
         public float LineWidth { get; set; } = 1;
     }
 
@@ -132,11 +146,13 @@ namespace DevExpress.XtraReports.UI
         public bool ShowText { get; set; } = true;
         public bool AutoModule { get; set; }
         public float Module { get; set; } = 2;
+        public TextAlignment Alignment { get; set; }
     }
 
     public class XRPageInfo : XRLabel
     {
         public PageInfo PageInfo { get; set; }
+        public string Format { get; set; } = "";
     }
 
     public class BandCollection : List<Band>
@@ -172,6 +188,7 @@ namespace DevExpress.XtraReports.UI
     public class SubBand : Band { }
     public class GroupHeaderBand : Band
     {
+        public GroupUnion GroupUnion { get; set; }
         public bool RepeatEveryPage { get; set; }
     }
     public class GroupFooterBand : Band

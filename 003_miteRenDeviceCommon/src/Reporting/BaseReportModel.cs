@@ -16,7 +16,7 @@ public class BaseReportModel
     /// The default width is 72 mm.
     /// </summary>
     public decimal ReportWidthInMM { get; set; } = 72M;
-    public PaperType PaperType { get; set; } = PaperType.DotMatrix;
+    public PaperType PaperType { get; set; } = PaperType.ROLLPAPER;
     public int MarginTopInMM { get; set; }
     public int MarginBottomInMM { get; set; }
 

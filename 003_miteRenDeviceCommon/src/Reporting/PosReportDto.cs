@@ -10,7 +10,7 @@ public class PosReportDto
 {
     public string Id { get; set; } = string.Empty;
     public string Name { get; set; } = string.Empty;
-    public PaperType PaperType { get; set; } = PaperType.DotMatrix;
+    public PaperType PaperType { get; set; } = PaperType.ROLLPAPER;
     /// <summary>
     /// The default is 48 characters per line.
     /// </summary>

@@ -60,7 +60,7 @@ public class NetworkPosTerminal : IPosTerminal
             if (Client == null || !Client.Connected)
             {
                 lastErrorMessage = Loc.GetPOSTerminalConnectionUnsuccessful(TerminalName);
-                return (POSTerminalResponseType.ERROR, lastErrorMessage);
+                return (POSTerminalResponseType.Error, lastErrorMessage);
             }
             lastErrorMessage = string.Empty;
             var stream = Client.GetStream();
@@ -70,7 +70,7 @@ public class NetworkPosTerminal : IPosTerminal
 
             if (!receive)
             {
-                return (POSTerminalResponseType.SUCCESS, string.Empty);
+                return (POSTerminalResponseType.Success, string.Empty);
             }
 
             var buffer = new byte[1024];
@@ -100,16 +100,16 @@ public class NetworkPosTerminal : IPosTerminal
             if (response.Count == 0)
             {
                 lastErrorMessage = Loc.GetPOSTerminalTerminalBusy(TerminalName);
-                return (POSTerminalResponseType.BUSY, lastErrorMessage);
+                return (POSTerminalResponseType.Busy, lastErrorMessage);
             }
-            return (POSTerminalResponseType.SUCCESS, LatinCE.GetString(response.ToArray()));
+            return (POSTerminalResponseType.Success, LatinCE.GetString(response.ToArray()));
         }
         catch (Exception ex)
         {
             // The full exception text, stack trace included, becomes both the error message and
             // the returned payload.
             lastErrorMessage = ex.ToString();
-            return (POSTerminalResponseType.PROCESSING_ERROR, lastErrorMessage);
+            return (POSTerminalResponseType.Error, lastErrorMessage);
         }
     }
 

@@ -753,11 +753,11 @@ namespace miteRen.Device.Common.Utilities
                 Dpi = 254
             };
          
-            if (country == Country.BA)
+            if (country == Country.Slovenia)
             {
                 barCode.ExpressionBindings.Add(new ExpressionBinding("Text", ParseZenmerexFieldExpression<T, TItem>("#001# + '-' +#006# + '-' + #013# + '-' + #017#")));
             }
-            else if (country == Country.ME)
+            else if (country == Country.Croatia)
             {
                 barCode.ExpressionBindings.Add(new ExpressionBinding("Text", ParseZenmerexFieldExpression<T, TItem>("#013# + '-' +#001# + '-' + #006# + '-' + #017#")));
             }
@@ -799,11 +799,11 @@ namespace miteRen.Device.Common.Utilities
                 Dpi = 254
             };
 
-            if (country == Country.BA)
+            if (country == Country.Slovenia)
             {
                 barCode.ExpressionBindings.Add(new ExpressionBinding("Text", ParseZenmerexFieldExpression<T, TItem>("#001# + '-' +#006# + '-' + #013# + '-' + #017#")));
             }
-            else if (country == Country.ME)
+            else if (country == Country.Croatia)
             {
                 barCode.ExpressionBindings.Add(new ExpressionBinding("Text", ParseZenmerexFieldExpression<T, TItem>("#013# + '-' +#001# + '-' + #006# + '-' + #017#")));
             }

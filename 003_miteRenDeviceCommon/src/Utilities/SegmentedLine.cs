@@ -350,7 +350,7 @@ namespace miteRen.Device.Common.Utilities
                 };
                 if (c.IsExpression)
                 {
-                    var expr = ReportHelper.ParseZenmerexFieldExpression<ReportInvoiceData, ReportInvoiceItem>(c.ColumnExpression, isItem: true);
+                    var expr = ReportHelper.ParseZenmerexFieldExpression<ReportInvoiceData, ReportInvoiceItem>(c.ColumnExpression, returnFieldName: true);
                     var evaluatorValue =
                         new DevExpress.Data.Filtering.Helpers.ExpressionEvaluator
                         (
@@ -434,7 +434,7 @@ namespace miteRen.Device.Common.Utilities
                 };
                 if (c.IsExpression)
                 {
-                    var expr = ReportHelper.ParseZenmerexFieldExpression<ReportInvoiceData, ReportInvoiceItem>(c.ColumnExpression, isItem: true);
+                    var expr = ReportHelper.ParseZenmerexFieldExpression<ReportInvoiceData, ReportInvoiceItem>(c.ColumnExpression, returnFieldName: true);
                     var evaluatorValue =
                         new DevExpress.Data.Filtering.Helpers.ExpressionEvaluator
                         (

@@ -11,10 +11,10 @@ namespace miteRen.Device.Common.Model.Reporting;
 public class ReportCustomer
 {
     /// <summary>
-    /// True only when the liability is VATLiability.Company; every other value gives false.
+    /// True only when the liability is VATLiability.Yes; every other value gives false.
     /// </summary>
     [ReportItemFieldMetadata(CategoryId = "200", CodeId = "206", LabelLocalizerField = "ReportItemLabels.Customers.VatLiability", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.VatLiability")]
-    public bool VATLiabilityBool => VATLiability == VATLiability.Company;
+    public bool VATLiabilityBool => VATLiability == VATLiability.Yes;
     
     /// <summary>
     /// This carries no report metadata, so reports see it only through VATLiabilityBool and
@@ -23,12 +23,12 @@ public class ReportCustomer
     public VATLiability VATLiability { get; set; }
     
     /// <summary>
-    /// Empty unless the liability is Company. The prefix is Country.Abbreviation, or "SI" when
+    /// Empty unless the liability is Yes. The prefix is Country.Abbreviation, or "SI" when
     /// Country or its abbreviation is null. For example, abbreviation "DE" and VAT "123" give
     /// "DE123".
     /// </summary>
     [ReportItemFieldMetadata(CategoryId = "200", CodeId = "207", LabelLocalizerField = "ReportItemLabels.Company.IdentificationNumber", DescriptionLocalizerField = "ReportItemDesctriptions.Company.IdentificationNumber")]
-    public string IdentificationNumber => VATLiability == VATLiability.Company
+    public string IdentificationNumber => VATLiability == VATLiability.Yes
         ? $"{Country?.Abbreviation ?? "SI"}{VAT}"
         : string.Empty;
     

@@ -151,7 +151,7 @@ namespace miteRen.Device.Common.Model.Reporting
                 CashierId = GuidHelper.GetUUID(),
                 CustomerId = GuidHelper.GetUUID(),
                 DeliveryNoteNumber = 1,
-                ReportType = miteRen.Common.Enumerations.PrintVariant.Original,
+                ReportType = (int)miteRen.Common.Enumerations.Report.ReportType.DeliveryNote,
                 IssueDateTime = DateTime.Now,
                 DiscountPercent = 5.0M,
                 InternalDeliveryNoteNumber = "1",

@@ -212,7 +212,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
             CashierId = GuidHelper.GetUUID(),
             CustomerId = GuidHelper.GetUUID(),
             InvoiceNumber = 1,
-            ReportType = InvoiceReportType.Standard,
+            ReportType = (int)miteRen.Common.Enumerations.Report.ReportType.Invoice,
             IssueDateTime = DateTime.Now,
             DiscountPercent = (decimal)5.0,
             InternalInvoiceNumber = "1",

@@ -1,6 +1,5 @@
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
-using miteRen.Common.Models.Invoices;
 using miteRen.Device.Common.DataAnnotations;
 
 namespace miteRen.Device.Common.Model.Reporting;
