@@ -12,6 +12,7 @@ namespace miteRen.Core.Application.Client.Services
     public interface IParameterService
     {
         Task<ParameterDto> GetParameterAsync(GetParameterQuery query, CancellationToken cancellationToken = default);
+        Task<List<ParameterDto>?> GetParametersAsync(GetParametersQuery query, CancellationToken cancellationToken = default);
         /// <summary>
         /// Synchronous counterpart of GetParameterAsync for callers that cannot await.
         /// </summary>

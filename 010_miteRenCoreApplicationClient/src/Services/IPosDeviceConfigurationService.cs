@@ -86,5 +86,9 @@ namespace miteRen.Core.Application.Client.Services
         /// Gets the value from posdeviceconfiguration of the value of last time we synced the register entries
         /// </summary>
         Task<DateTime?> GetLastRegisterSyncTime(GetLastRegisterSyncTimeQuery request, CancellationToken cancellationToken = default);
+
+        Task<int> GetLogArchiveAfterDays(GetLogArchiveAfterDaysQuery request, CancellationToken cancellationToken = default);
+
+        Task<bool> SetLogArchiveAfterDays(SetLogArchiveInDaysCommand request, CancellationToken cancellationToken = default);
     }
 }
