@@ -1,6 +1,7 @@
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.Models.Grpc;
+using miteRen.gRPC.Protos;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Services;
 
