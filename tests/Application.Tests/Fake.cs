@@ -1,0 +1,24 @@
+using System.Reflection;
+
+namespace Application.Tests;
+
+/// <summary>
+/// In-memory fake of a 010 interface: only the members a test gives a body for answer, any other
+/// call throws.
+/// </summary>
+public class Fake<T> : DispatchProxy where T : class
+{
+    private Dictionary<string, Func<object?[], object?>> bodies = [];
+
+    public static T With(Dictionary<string, Func<object?[], object?>> bodies)
+    {
+        var proxy = Create<T, Fake<T>>();
+        ((Fake<T>)(object)proxy).bodies = bodies;
+        return proxy;
+    }
+
+    protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        => bodies.TryGetValue(targetMethod!.Name, out var body)
+            ? body(args ?? [])
+            : throw new NotSupportedException($"{typeof(T).Name}.{targetMethod.Name} is not faked");
+}
