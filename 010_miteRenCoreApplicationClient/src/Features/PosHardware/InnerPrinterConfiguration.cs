@@ -21,11 +21,11 @@ public static class InnerPrinterConfiguration
         string.Equals(name, Name, StringComparison.OrdinalIgnoreCase);
 
     public static bool IsInnerPrinter(PosHardwareDto device) =>
-        device.DeviceType == PosDeviceType.printer &&
+        device.DeviceType == PosDeviceType.Printer &&
         (IsInnerPrinter(device.PrinterName) || IsInnerPrinter(device.DeviceName));
 
     public static bool IsInnerPrinter(miteRen.Core.Domain.Client.Entities.PosHardware device) =>
-        device.DeviceType == (int)PosDeviceType.printer &&
+        device.DeviceType == (int)PosDeviceType.Printer &&
         (IsInnerPrinter(device.PrinterName) || IsInnerPrinter(device.DeviceName));
 
     /// <summary>

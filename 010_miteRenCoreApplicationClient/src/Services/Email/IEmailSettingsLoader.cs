@@ -10,13 +10,13 @@ public interface IEmailSettingsLoader
     /// "gmail.com" under OAuth2. For example "SMTP.GMAIL.COM" matches after lowercasing, while a
     /// null server name gives false.
     /// </summary>
-    public bool UseGmailAPI => EmailProvider == EmailProvider.Gmail || (SMTPServer?.ToLower().EndsWith("gmail.com") == true && AuthType == EmailAuthType.OAuth2);
+    public bool UseGmailAPI => EmailProvider == EmailProvider.Gmail || (SMTPServer?.ToLower().EndsWith("gmail.com") == true && AuthType == EmailAuthType.XOAuth2);
     /// <summary>
     /// Same rule for Microsoft: the provider alone is enough, otherwise an "office365.com" server
     /// with OAuth2 is needed. A name such as "smtp.gmail.com.evil" fails because the check is on
     /// the ending.
     /// </summary>
-    public bool UseMSID => EmailProvider == EmailProvider.Microsoft || (SMTPServer?.ToLower().EndsWith("office365.com") == true && AuthType == EmailAuthType.OAuth2);
+    public bool UseMSID => EmailProvider == EmailProvider.Office365 || (SMTPServer?.ToLower().EndsWith("office365.com") == true && AuthType == EmailAuthType.XOAuth2);
 
     string SMTPServer { get; set; }
     int SMTPPort { get; set; }

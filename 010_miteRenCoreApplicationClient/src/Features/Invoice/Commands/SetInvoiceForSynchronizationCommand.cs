@@ -5,7 +5,7 @@ using miteRen.Common.Models;
 namespace miteRen.Core.Application.Client.Features.Invoice.Commands
 {
     /// <summary>
-    /// Invoice is picked by number and year; status defaults to MarkForSync.
+    /// Invoice is picked by number and year; status defaults to FullSync.
     /// </summary>
     public class SetInvoiceForSynchronizationCommand : IRequest<Result>
     {
@@ -13,7 +13,7 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Commands
 
         public int Year { get; set; }
 
-        public SynchronizationStatus SynchronizationStatus { get; set; } = SynchronizationStatus.MarkForSync;
+        public SynchronizationStatus SynchronizationStatus { get; set; } = SynchronizationStatus.FullSync;
 
     }
 

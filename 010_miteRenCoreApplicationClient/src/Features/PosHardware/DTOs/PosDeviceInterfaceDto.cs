@@ -23,13 +23,13 @@ public static class PosDeviceInterfaceRepository
 
         // Only printers and POS terminals get a network option. A display, a reader or a null type
         // returns just id 1.
-        if (type == Device.Common.Enums.PosDeviceType.Printer || type == Device.Common.Enums.PosDeviceType.PosTerminal)
+        if (type == Device.Common.Enums.PosDeviceType.Printer || type == Device.Common.Enums.PosDeviceType.POSTerminal)
         {
             items.Add(new PosDeviceInterfaceDto() { Id = 2, Name = "Network" });
 
             // Example: a printer on Windows gets ids 1, 2 and 3, while a POS terminal on Windows
             // gets only 1 and 2.
-            if (platform == PlatformId.Windows && type != Device.Common.Enums.PosDeviceType.PosTerminal)
+            if (platform == PlatformId.Windows && type != Device.Common.Enums.PosDeviceType.POSTerminal)
                 items.Add(new PosDeviceInterfaceDto() { Id = 3, Name = "Windows printer" });
         }
 

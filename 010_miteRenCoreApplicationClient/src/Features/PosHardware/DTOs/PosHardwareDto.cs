@@ -26,7 +26,7 @@ public class PosHardwareDto
     /// Escpos is the default driver. Only the printer branch of the constructor changes it to
     /// Graphic.
     /// </summary>
-    public Device.Common.PrinterDriver PrinterDriverId { get; set; } = Device.Common.PrinterDriver.Escpos;
+    public Device.Common.PrinterDriver PrinterDriverId { get; set; } = Device.Common.PrinterDriver.ESCPOS;
     public string Settings { get; set; } = string.Empty;
     public string InterfaceValue { get; set; } = string.Empty;
     public bool IsValid { get; set; } = true;
@@ -40,28 +40,28 @@ public class PosHardwareDto
         {
             // Printers start with the graphic driver on Ethernet.
             DeviceType = Device.Common.Enums.PosDeviceType.Printer;
-            PrinterDriverId = Device.Common.PrinterDriver.Graphic;
-            DeviceInterface = Device.Common.Enums.PosDeviceInterface.Ethernet;
+            PrinterDriverId = Device.Common.PrinterDriver.WINDOWS;
+            DeviceInterface = Device.Common.Enums.PosDeviceInterface.Network;
         }
 
-        else if (deviceType == Device.Common.Enums.PosDeviceType.Display)
+        else if (deviceType == Device.Common.Enums.PosDeviceType.POSDisplay)
 
         {
-            DeviceType = Device.Common.Enums.PosDeviceType.Display;
+            DeviceType = Device.Common.Enums.PosDeviceType.POSDisplay;
             // Displays and readers both start on a serial interface.
             DeviceInterface = Device.Common.Enums.PosDeviceInterface.Serial;
         }
 
-        else if (deviceType == Device.Common.Enums.PosDeviceType.Reader)
+        else if (deviceType == Device.Common.Enums.PosDeviceType.BarcodeReader)
 
         {
-            DeviceType = Device.Common.Enums.PosDeviceType.Reader;
+            DeviceType = Device.Common.Enums.PosDeviceType.BarcodeReader;
             DeviceInterface = Device.Common.Enums.PosDeviceInterface.Serial;
         }
-        else if (deviceType == Device.Common.Enums.PosDeviceType.PosTerminal)
+        else if (deviceType == Device.Common.Enums.PosDeviceType.POSTerminal)
 
         {
-            DeviceType = Device.Common.Enums.PosDeviceType.PosTerminal;
+            DeviceType = Device.Common.Enums.PosDeviceType.POSTerminal;
             // POS terminals start on the network interface.
             DeviceInterface = Device.Common.Enums.PosDeviceInterface.Network;
         }

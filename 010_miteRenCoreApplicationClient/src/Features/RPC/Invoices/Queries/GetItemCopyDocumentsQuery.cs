@@ -11,9 +11,9 @@ namespace miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
 public class GetItemCopyDocumentsQuery : AuthorizedRpcBase, IRequest<Result<IAsyncEnumerable<ItemCopyDocumentDto>>>
 {
     /// <summary>
-    /// Invoice is the default document type when the caller sets none.
+    /// ProformaInvoice is the default document type when the caller sets none.
     /// </summary>
-    public ItemCopyDocumentType DocumentType { get; set; } = ItemCopyDocumentType.Invoice;
+    public ItemCopyDocumentType DocumentType { get; set; } = ItemCopyDocumentType.ProformaInvoice;
 
     public string LegalPersonId { get; set; } = string.Empty;
 }
