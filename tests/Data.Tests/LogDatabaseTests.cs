@@ -46,6 +46,8 @@ public class LogDatabaseTests : IDisposable
             db.Database.Migrate();
 
         var logger = new LoggerService(factory, new Settings(), new Emitter());
+        // The write scheduler subscribes on a new thread; an entry logged before that is only queued.
+        await Task.Delay(500);
         logger.AddToLog("Title", "Value", LogType.Error);
         logger.AddToLog("Too detailed", "Dropped", LogType.Info);
 
