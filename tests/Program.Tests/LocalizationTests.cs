@@ -34,6 +34,16 @@ public class LocalizationTests
     }
 
     [Fact]
+    public void EnumLocalizer_GivesATextForEachMember()
+    {
+        var texts = new EnumLocalizer(new JsonStringLocalizer<CommonLocalizationLoader>(Factory))
+            .GetLocalizedEnum<miteRen.Common.Enumerations.VoidConnectionType>();
+
+        Assert.Equal("Sales book", texts![miteRen.Common.Enumerations.VoidConnectionType.SalesBook]);
+        Assert.Equal(Enum.GetValues<miteRen.Common.Enumerations.VoidConnectionType>().Length, texts.Count);
+    }
+
+    [Fact]
     public void MissingKey_GivesTheKeyOrTheDefault()
     {
         var loc = new JsonStringLocalizer<CommonLocalizationLoader>(Factory);
