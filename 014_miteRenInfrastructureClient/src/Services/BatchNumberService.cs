@@ -3,8 +3,6 @@ using miteRen.Common.DTOs;
 using miteRen.Core.Application.Client.Features.Batch.Queries;
 using miteRen.Core.Application.Client.Features.Batch.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
-using miteRen.Infrastructure.Client.RPC.Handlers.Batch;
-using miteRen.Infrastructure.Client.RPC.Handlers.Common;
 using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
 using System.Linq;

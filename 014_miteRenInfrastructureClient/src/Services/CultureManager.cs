@@ -24,7 +24,7 @@ namespace miteRen.Infrastructure.Client.Services
             CultureConfiguration = cultureConfiguration;
             // The languages on offer are those the code maps to a culture id.
             CultureRepository.Languages = Enum.GetValues<Language>().Select(l => CultureInfo.GetCultureInfo(l.GetCultureId())).ToList();
-            CurrentCulture = CultureConfiguration.GetCultureInfo(new GetCultureQuery(), CancellationToken.None);
+            CurrentCulture = CultureConfiguration.GetCultureInfo(new GetCultureQuery(), CancellationToken.None).GetAwaiter().GetResult();
             // The formats are applied to a clone, so the instance returned by the configuration is
             // never changed. A read-only culture would throw on assignment.
             CultureInfo dest = (CultureInfo)CurrentCulture.Clone();
@@ -36,7 +36,7 @@ namespace miteRen.Infrastructure.Client.Services
             CurrentCulture = dest;
         }
 
-        public bool SwitchCultureInfoTo(CultureInfo cultureInfo)
+        public async Task<bool> SwitchCultureInfoTo(CultureInfo cultureInfo)
         {
             CurrentCulture = cultureInfo;
             CultureInfo dest = (CultureInfo)CurrentCulture.Clone();
@@ -45,7 +45,7 @@ namespace miteRen.Infrastructure.Client.Services
             CultureInfo.DefaultThreadCurrentUICulture = dest;
             // The persisted culture already carries the sl-SI formats. On the next start the
             // constructor applies them again to the loaded value, which gives the same result.
-            CultureConfiguration.SetCultureInfo(new SetCultureInfoCommand() { CurrentCulture = dest }, CancellationToken.None);
+            await CultureConfiguration.SetCultureInfo(new SetCultureInfoCommand() { CurrentCulture = dest }, CancellationToken.None);
             CurrentCulture = dest;
             return true;
         }

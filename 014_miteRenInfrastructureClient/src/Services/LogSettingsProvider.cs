@@ -5,7 +5,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Interfaces.Logger;
 using miteRen.Common.Models;
-using miteRen.Common.Services;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Application.Client.Services;
