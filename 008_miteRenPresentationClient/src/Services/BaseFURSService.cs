@@ -41,7 +41,7 @@ public abstract class BaseFURSService : IFURSService
     /// Derived from Test on every read, so a mode switch redirects the next request to the other
     /// host and port.
     /// </summary>
-    protected string CurrentBaseUrl => Test ? FURSTESTURL : FURSURL;
+    protected string CurrentBaseUrl => miteRen.Infrastructure.Client.Helpers.FiscalAddressSettings.FURS(Test ? FURSTESTURL : FURSURL);
 
     public string ErrorCode { get; protected set; }
     public string Message { get; protected set; }
