@@ -29,6 +29,10 @@ public static class BackendServer
         app.MapGrpcService<Services.InvoicesService>();
         app.MapGrpcService<Services.DeliveryNotesService>();
         app.MapGrpcService<Services.RegisterService>();
+        app.MapGrpcService<Services.LegalPersonsService>();
+        app.MapGrpcService<Services.ParametersService>();
+        app.MapGrpcService<Services.TileSchemasService>();
+        app.MapGrpcService<Services.VersionService>();
         app.MapGrpcService<Services.WarehouseService>();
         app.MapGrpcService<Services.TimeService>();
         // The client watches the overall health ("") to show whether the back end is reachable.

@@ -1,5 +1,5 @@
 // Stand-in for the back end's database: keeps what the client sends (registered devices, invoices,
-// delivery notes, register entries)
+// delivery notes, register entries, parameters, tile schemas)
 // in one JSON file, and reads the company, devices and warehouses from the seed file.
 using System.Text.Json;
 
@@ -31,6 +31,13 @@ public sealed class Seed
 {
     public List<SeedDevice> Devices { get; set; } = [];
     public List<SeedWarehouse> Warehouses { get; set; } = [];
+    /// <summary>Customers, each in the shape of the LegalPersonsSearchItem message.</summary>
+    public List<JsonElement> LegalPersons { get; set; } = [];
+
+    /// <summary>Reads seed entries written with the message's field names into that message.</summary>
+    public static List<T> Messages<T>(List<JsonElement> entries) where T : Google.Protobuf.IMessage, new()
+        => entries.Select(e => new Google.Protobuf.JsonParser(Google.Protobuf.JsonParser.Settings.Default.WithIgnoreUnknownFields(true))
+            .Parse<T>(e.GetRawText())).ToList();
 }
 
 /// <summary>A device that registered: its client id, the seed device it took and its sign-in key.</summary>
@@ -54,6 +61,9 @@ public sealed class StoreData
     /// <summary>Delivery notes open for editing: "backend id/year" and the sign-in key of the device editing it.</summary>
     public Dictionary<string, string> DeliveryNoteEditors { get; set; } = [];
     public List<string> RegisterEntries { get; set; } = [];
+    /// <summary>Parameters (ParameterMessage JSON) and tile schemas (TileSchemaRequest JSON) the devices saved.</summary>
+    public List<string> Parameters { get; set; } = [];
+    public List<string> TileSchemas { get; set; } = [];
 }
 
 public sealed class Store
