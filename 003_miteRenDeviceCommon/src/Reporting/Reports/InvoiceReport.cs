@@ -5,12 +5,10 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Extensions;
 using miteRen.Common.Localization.Shared.Interfaces;
-using miteRen.Common.Structs;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Utilities;
-using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -56,7 +54,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             var reportHeader = AddReportHeader();
             // The same three fields are joined in a different order for Croatia than for the other
             // countries.
-            var documentNumberExpression = country == Country.Hr ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
+            var documentNumberExpression = country == Country.Croatia ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
             reportHeader.DocumentTitle = GetDocumentTitle(documentNumberExpression);
             reportHeader.BuildHeader(model, data);
 
