@@ -1,0 +1,22 @@
+using miteRen.Common.Enumerations;
+
+namespace miteRen.Common.DTOs;
+
+/// <summary>
+/// A serial number of an item, as the back end and the local code table give it; Used and the
+/// legal person's and document type's display texts are filled in by the client.
+/// </summary>
+public class SerialNumberDto
+{
+    public string Id { get; set; } = string.Empty;
+    public string ItemCode { get; set; } = string.Empty;
+    public string Value { get; set; } = string.Empty;
+    public DateTime? Date { get; set; }
+    public string DocumentId { get; set; } = string.Empty;
+    public SerialNumberDocumentType DocumentType { get; set; }
+    public string LocalizedDocumentType { get; set; } = string.Empty;
+    public string LegalPersonId { get; set; } = string.Empty;
+    public string LegalPersonName { get; set; } = string.Empty;
+    public string WarehouseId { get; set; } = string.Empty;
+    public bool Used { get; set; }
+}
