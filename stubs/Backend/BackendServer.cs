@@ -33,6 +33,7 @@ public static class BackendServer
         app.MapGrpcService<Services.ParametersService>();
         app.MapGrpcService<Services.TileSchemasService>();
         app.MapGrpcService<Services.VersionService>();
+        app.MapGrpcService<Services.CodeTableService>();
         app.MapGrpcService<Services.WarehouseService>();
         app.MapGrpcService<Services.TimeService>();
         // The client watches the overall health ("") to show whether the back end is reachable.

@@ -31,6 +31,8 @@ public sealed class Seed
 {
     public List<SeedDevice> Devices { get; set; } = [];
     public List<SeedWarehouse> Warehouses { get; set; } = [];
+    /// <summary>Rows of the code table the devices download, by the name of the code-table context's set.</summary>
+    public JsonElement CodeTable { get; set; }
     /// <summary>Customers, each in the shape of the LegalPersonsSearchItem message.</summary>
     public List<JsonElement> LegalPersons { get; set; } = [];
 
