@@ -34,6 +34,16 @@ public static class BackendServer
         app.MapGrpcService<Services.TileSchemasService>();
         app.MapGrpcService<Services.VersionService>();
         app.MapGrpcService<Services.CodeTableService>();
+        app.MapGrpcService<Services.ItemsService>();
+        app.MapGrpcService<Services.ItemInventoryService>();
+        app.MapGrpcService<Services.BatchNumbersService>();
+        app.MapGrpcService<Services.SerialNumbersService>();
+        app.MapGrpcService<Services.VoucherService>();
+        app.MapGrpcService<Services.GiftCardsService>();
+        app.MapGrpcService<Services.LoyalityCardService>();
+        app.MapGrpcService<Services.BusinessDirectoryService>();
+        app.MapGrpcService<Services.VpiService>();
+        app.MapGrpcService<Services.CustomerDisplayService>();
         app.MapGrpcService<Services.WarehouseService>();
         app.MapGrpcService<Services.TimeService>();
         // The client watches the overall health ("") to show whether the back end is reachable.

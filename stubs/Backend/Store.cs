@@ -1,5 +1,5 @@
 // Stand-in for the back end's database: keeps what the client sends (registered devices, invoices,
-// delivery notes, register entries, parameters, tile schemas)
+// delivery notes, register entries, parameters, tile schemas, vouchers, gift cards)
 // in one JSON file, and reads the company, devices and warehouses from the seed file.
 using System.Text.Json;
 
@@ -35,6 +35,14 @@ public sealed class Seed
     public JsonElement CodeTable { get; set; }
     /// <summary>Customers, each in the shape of the LegalPersonsSearchItem message.</summary>
     public List<JsonElement> LegalPersons { get; set; } = [];
+    /// <summary>Stock (InventoryResponse), batch and serial numbers, vouchers, loyalty cards and business
+    /// directory entries, each in the shape of its message.</summary>
+    public List<JsonElement> Inventory { get; set; } = [];
+    public List<JsonElement> Batches { get; set; } = [];
+    public List<JsonElement> SerialNumbers { get; set; } = [];
+    public List<JsonElement> Vouchers { get; set; } = [];
+    public List<JsonElement> LoyalityCards { get; set; } = [];
+    public List<JsonElement> BusinessDirectory { get; set; } = [];
 
     /// <summary>Reads seed entries written with the message's field names into that message.</summary>
     public static List<T> Messages<T>(List<JsonElement> entries) where T : Google.Protobuf.IMessage, new()
@@ -66,6 +74,9 @@ public sealed class StoreData
     /// <summary>Parameters (ParameterMessage JSON) and tile schemas (TileSchemaRequest JSON) the devices saved.</summary>
     public List<string> Parameters { get; set; } = [];
     public List<string> TileSchemas { get; set; } = [];
+    /// <summary>Vouchers (Voucher JSON, first taken from the seed) and the gift cards sold (GiftCardDto JSON).</summary>
+    public List<string>? Vouchers { get; set; }
+    public List<string> GiftCards { get; set; } = [];
 }
 
 public sealed class Store
@@ -84,6 +95,7 @@ public sealed class Store
         data = File.Exists(dataFile)
             ? JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile)) ?? new StoreData()
             : new StoreData();
+        data.Vouchers ??= Seed.Vouchers.Select(v => v.GetRawText()).ToList();
     }
 
     /// <summary>Runs a change under the store's lock and writes the file afterwards.</summary>
