@@ -1,7 +1,8 @@
 namespace miteRen.Common.DTOs;
 
 /// <summary>
-/// A discount price-list group; only groups that are not special offers and are valid on the day take part.
+/// A discount price-list group; only groups that are not special offers and are valid on the day
+/// take part in normal discounts.
 /// </summary>
 public class DiscountGroupDto
 {
@@ -10,4 +11,9 @@ public class DiscountGroupDto
     public bool SpecialOffer { get; set; }
     public DateTime? DateFrom { get; set; }
     public DateTime? DateTo { get; set; }
+    public bool DiableManualItemDiscount { get; set; }
+    public bool IgrnoreIfNormalPriceIsBetter { get; set; }
+    public bool PriceFromLegalPersonPricelistIsValid { get; set; }
+    public bool DiscountFromLegalPersonPricelistIsValid { get; set; }
+    public string PriceSegmentId { get; set; } = string.Empty;
 }
