@@ -20,9 +20,6 @@ namespace Telerik.Blazor
     public enum StackLayoutOrientation { Horizontal, Vertical }
     public enum StackLayoutVerticalAlign { Stretch, Top, Center, Bottom }
     public enum StackLayoutHorizontalAlign { Stretch, Left, Center, Right }
-    public enum SplitterOrientation { Horizontal, Vertical }
-    public enum CardOrientation { Horizontal, Vertical }
-    public enum CardActionsLayout { Stretch, Start, Center, End }
     public enum ToolBarOverflowMode { None, Menu, Scroll, Auto }
     public enum ToolBarItemOverflow { Auto, Always, Never }
     public enum EditorEditMode { Iframe, Div }
@@ -56,15 +53,6 @@ namespace Telerik.Blazor
         internal DialogFactory(TelerikRootComponent root) => _root = root;
 
         public Task AlertAsync(string text, string? title = null) => _root.ShowAlert(text, title);
-    }
-
-    public static class ServiceCollectionExtensions
-    {
-        public static IServiceCollection AddTelerikBlazor(this IServiceCollection services)
-        {
-            services.AddSingleton<ITelerikStringLocalizer, DefaultTelerikStringLocalizer>();
-            return services;
-        }
     }
 
     internal sealed class DefaultTelerikStringLocalizer : ITelerikStringLocalizer
@@ -104,6 +92,18 @@ namespace Telerik.Blazor
     }
 }
 
+namespace Microsoft.Extensions.DependencyInjection
+{
+    public static class TelerikServiceCollectionExtensions
+    {
+        public static IServiceCollection AddTelerikBlazor(this IServiceCollection services)
+        {
+            services.AddSingleton<ITelerikStringLocalizer, Telerik.Blazor.DefaultTelerikStringLocalizer>();
+            return services;
+        }
+    }
+}
+
 namespace Telerik.Blazor.Services
 {
     public interface ITelerikStringLocalizer
@@ -114,6 +114,10 @@ namespace Telerik.Blazor.Services
 
 namespace Telerik.Blazor.Components
 {
+    public enum SplitterOrientation { Horizontal, Vertical }
+    public enum CardOrientation { Horizontal, Vertical }
+    public enum CardActionsLayout { Stretch, Start, Center, End }
+
     /// <summary>Base of every stand-in component: class, id, style and any other HTML attributes.</summary>
     public abstract class TelerikComponentBase : ComponentBase
     {

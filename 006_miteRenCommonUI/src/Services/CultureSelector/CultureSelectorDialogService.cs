@@ -2,7 +2,6 @@ using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.UI.Services.Dialog.Model;
 using Microsoft.AspNetCore.Components;
-using Telerik.Blazor.Extensions;
 using GeneratedLocalization.miteRen.Common.Localization;
 using miteRen.Common.UI.Shared.Components.CultureSelector;
 using miteRen.Common.UI.Services.Dialog;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Dialog;
-using miteRen.Common.UI.Shared.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

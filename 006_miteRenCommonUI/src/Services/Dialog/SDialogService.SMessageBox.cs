@@ -276,7 +276,7 @@ public partial class SDialogService : ISDialogService {
         // hotkeys.
         if (ActionContainerProvider != null) {
             IActionContainer? mboxActionContainer =
-                ActionContainerProvider.GetActionContainer(PosActionGroupId.MessageBox);
+                ActionContainerProvider.GetActionContainer(PosActionGroupId.Message);
             if (mboxActionContainer != null) {
                 // The action container gets this dialog as its context so its hotkeys act on this
                 // message box.

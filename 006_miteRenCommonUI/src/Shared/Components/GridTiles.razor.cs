@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Web;
 using miteRen.Common.Models.Tiles;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
-using miteRen.Common.UI.Services.Dialog.Model.Images;
 using miteRen.Common.UI.Shared.Model;
 using Telerik.Blazor.Components;
 using Telerik.FontIcons;

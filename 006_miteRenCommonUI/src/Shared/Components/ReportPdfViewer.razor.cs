@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using miteRen.Common.Enumerations.Report;
-using miteRen.Common.Extensions.System;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Services.Dialog;

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Helpers;
 using System.ComponentModel.DataAnnotations;
+using Telerik.Blazor;
 using Telerik.Blazor.Components;
 
 namespace miteRen.Common.UI.Shared.Components.TileSchemas;
