@@ -1,3 +1,4 @@
+using GeneratedLocalization.miteRen.Common.Localization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.UI.Services.Dialog;
@@ -7,11 +8,16 @@ namespace miteRen.Common.UI.Shared.Components.Dialog;
 
 /// <summary>
 /// Hosts the dialogs that ISDialogService shows: renders each reference's fragment, cascades itself
-/// to the SDialogInstance inside, and completes a dialog's result when it is dismissed.
+/// and the global dialog options to the SDialogInstance inside, and completes a dialog's result
+/// when it is dismissed.
 /// </summary>
 public class SDialogProvider : ComponentBase, IDisposable
 {
     [Inject] private ISDialogService DialogService { get; set; } = default!;
+    [Inject] private CommonLocalizer Localizer { get; set; } = default!;
+
+    /// <summary>Options every dialog falls back to; built-in defaults when not given.</summary>
+    [Parameter] public SDialogOptions? Options { get; set; }
 
     private readonly List<ISDialogReference> _dialogs = new();
 
@@ -53,12 +59,18 @@ public class SDialogProvider : ComponentBase, IDisposable
         builder.OpenComponent<CascadingValue<SDialogProvider>>(0);
         builder.AddComponentParameter(1, "Value", this);
         builder.AddComponentParameter(2, "IsFixed", true);
-        builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(content =>
+        builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(options =>
         {
-            foreach (var dialog in _dialogs)
+            options.OpenComponent<CascadingValue<SDialogOptions>>(4);
+            options.AddComponentParameter(5, "Value", Options ??= new SDialogOptions(Localizer));
+            options.AddComponentParameter(6, "ChildContent", (RenderFragment)(content =>
             {
-                content.AddContent(4, dialog.RenderFragment);
-            }
+                foreach (var dialog in _dialogs)
+                {
+                    content.AddContent(7, dialog.RenderFragment);
+                }
+            }));
+            options.CloseComponent();
         }));
         builder.CloseComponent();
     }
