@@ -1,7 +1,7 @@
 namespace miteRen.Common;
 
 /// <summary>
-/// An error with a second, localized message meant for the user; Message keeps the technical one.
+/// An error whose UserMessage may be shown to the cashier as it is; Message keeps the details.
 /// </summary>
 public class UserFriendlyException : Exception
 {

@@ -9,7 +9,7 @@ namespace Telerik.FontIcons
     public enum FontIcon
     {
         ArrowRotateCw = 1, ArrowSpeedUp, Ban, Cancel, CaretAltLeft, CaretAltRight, Check, ChevronDown, ChevronUp,
-        CircleClose, Clipboard, Copy, Delete, FilePdf, Home, InfoCircle, Pencil, Plus, Print, Refresh, Trash, X
+        CircleClose, Clipboard, Copy, Delete, Envelope, FilePdf, Home, InfoCircle, Pencil, Plus, Print, Refresh, Trash, X
     }
 }
 

@@ -7,7 +7,8 @@ namespace miteRen.Common.Enumerations
     {
         Undefined,
         Windows,
-        Android
+        Android,
+        Browser
     }
 
     public enum PlatformId

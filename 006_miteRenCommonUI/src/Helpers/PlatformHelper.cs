@@ -13,7 +13,7 @@ namespace miteRen.Common.UI.Helpers
             get
             {
                 if (OperatingSystem.IsWindows())
-                    return Platform.WraigStand;
+                    return Platform.Windows;
 
                 if (OperatingSystem.IsAndroid())
                     return Platform.Android;

@@ -51,7 +51,7 @@ public class SImageButton : ComponentBase, IDisposable
         // The check mark is drawn only for selectable radio buttons, mirroring the toggle rule in
         // ButtonClicked.
         if (Selectable && RadioButton) {
-            __builder.OpenComponent<miteRen.Common.UI.Shared.Components.SCheck>(18);
+            __builder.OpenComponent<miteRen.Common.UI.Shared.Components.Buttons.SCheck>(18);
             __builder.AddComponentParameter(19, "Selected", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(Selected));
             __builder.AddComponentParameter(20, "Absolute", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.CloseComponent();

@@ -118,6 +118,14 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         }
 
         /// <summary>
+        /// A key press in the field is reported as a field click with null mouse arguments.
+        /// </summary>
+        private Task OnKeyDown(KeyboardEventArgs args)
+        {
+            return FieldClick.InvokeAsync((null, this));
+        }
+
+        /// <summary>
         /// Requires the captured TextBox. It throws if called before the first render.
         /// </summary>
         public Task Focus()

@@ -148,7 +148,7 @@ public partial class TileSchemaDefinitionEditor : ComponentBase, IAsyncDisposabl
                 Id = GuidHelper.GetUUID(),
                 Name = itemGroup.Name,
                 Color = selected.TileHeaderHtmlColor,
-                Kind = TileGroupKind.Automatic,
+                Kind = TileGroupKind.ItemGroup,
                 ItemGroupId = itemGroup.Id,
                 Items = new List<TileDefinition>()
             };
@@ -163,7 +163,7 @@ public partial class TileSchemaDefinitionEditor : ComponentBase, IAsyncDisposabl
 
     private async Task EditGroup(TileGroupDefinition group)
     {
-        if (group.Kind == TileGroupKind.Automatic)
+        if (group.Kind == TileGroupKind.ItemGroup)
         {
             var model = new TileGroupPickerModel
             {
