@@ -9,19 +9,27 @@ namespace miteRen.Device.Windows;
 /// </summary>
 public class EscPosPrinterProviderWindows : IEscPosPrinterProvider
 {
-    public IEscPosPrinter GetNetworkPrinter(string ip, PrinterType printerType = PrinterType.THERMAL)
+    public IEscPosPrinter GetNetworkPrinter(string ip, PrinterType printerType = PrinterType.EPSON)
     {
         return new NetworkEscPosPrinterWindows(ip, printerType);
     }
 
-    public IEscPosPrinter GetSerialPrinter(string bluetoothIdOrCOMPort, PrinterType printerType = PrinterType.THERMAL)
+    public IEscPosPrinter GetSerialPrinter(string bluetoothIdOrCOMPort, PrinterType printerType = PrinterType.EPSON)
     {
         return new SerialEscPosPrinterWindows(bluetoothIdOrCOMPort, printerType);
     }
 
-    public IEscPosPrinter GetWindowsPrinter(string printerName, PrinterType printerType = PrinterType.THERMAL)
+    public IEscPosPrinter GetWindowsPrinter(string printerName, PrinterType printerType = PrinterType.EPSON)
     {
         // The printer name is passed as both id and name.
         return new WindowsEscPosPrinter(printerName, printerName, printerType);
+    }
+
+    /// <summary>
+    /// A paired Bluetooth printer shows up on Windows as a serial port, so it is printed to as one.
+    /// </summary>
+    public IEscPosPrinter GetBluetoothPrinter(string address, PrinterType printerType = PrinterType.EPSON)
+    {
+        return new SerialEscPosPrinterWindows(address, printerType);
     }
 }

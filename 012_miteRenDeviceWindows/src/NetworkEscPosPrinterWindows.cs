@@ -11,9 +11,28 @@ namespace miteRen.Device.Windows;
 /// </summary>
 public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
 {
-    public NetworkEscPosPrinterWindows(string ip, PrinterType printerType = PrinterType.THERMAL)
+    public NetworkEscPosPrinterWindows(string ip, PrinterType printerType = PrinterType.EPSON)
     {
         InitPrinter(ip, ip, printerType);
+    }
+
+    /// <summary>
+    /// Checks that the printer accepts a connection on port 9100; the connection is closed again.
+    /// </summary>
+    public override async Task<bool> Connect()
+    {
+        using var client = new TcpClient();
+        try
+        {
+            lastErrorMessage = "";
+            await WaitWithTimeout(client.ConnectAsync(PrinterName, 9100), "Connect");
+            return client.Connected;
+        }
+        catch (Exception ex)
+        {
+            lastErrorMessage = ex.Message;
+            return false;
+        }
     }
 
     public override async Task<bool> Print(string dokName = "")
@@ -34,10 +53,7 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
                 return false;
             }
 
-            // Round-tripping the buffer through UTF-8 text replaces any byte sequence that is not
-            // valid UTF-8, so the bytes sent can differ from those buffered.
-            var byteBuffer = Encoding.UTF8.GetString(commandBuffer.ToArray());
-            byte[] data = Encoding.UTF8.GetBytes(byteBuffer);
+            byte[] data = commandBuffer.ToArray();
             _client.GetStream().Write(data, 0, data.Count());
             _client.GetStream().Close();
             // The pause after closing the stream gives the printer time to take the data before

@@ -6,9 +6,35 @@ namespace miteRen.Device.Windows;
 
 public class SerialEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
 {
-    public SerialEscPosPrinterWindows(string bluetoothIdOrCOMPort, PrinterType printerType = PrinterType.THERMAL)
+    public SerialEscPosPrinterWindows(string bluetoothIdOrCOMPort, PrinterType printerType = PrinterType.EPSON)
     {
         InitPrinter(bluetoothIdOrCOMPort, bluetoothIdOrCOMPort, printerType);
+    }
+
+    /// <summary>
+    /// Checks that the port is present and can be opened; it is closed again.
+    /// </summary>
+    public override async Task<bool> Connect()
+    {
+        await Task.Delay(10);
+        try
+        {
+            lastErrorMessage = "";
+            string? portName = SerialPort.GetPortNames().FirstOrDefault(f => f.Equals(PrinterId) || f.Equals(PrinterName));
+            if (string.IsNullOrEmpty(portName))
+            {
+                lastErrorMessage = "Ne najdem tiskalnika na vratih " + PrinterName;
+                return false;
+            }
+            using var serialPort = new SerialPort(portName, 9600);
+            serialPort.Open();
+            return serialPort.IsOpen;
+        }
+        catch (Exception ex)
+        {
+            lastErrorMessage = ex.Message;
+            return false;
+        }
     }
 
     /// <summary>

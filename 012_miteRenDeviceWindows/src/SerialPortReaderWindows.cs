@@ -17,6 +17,11 @@ public sealed class SerialPortReaderWindows : ISerialPortReader, IDisposable
     private bool serialUnavailable = false;
     private CommonLocalizer Loc { get; }
 
+    public SerialPortReaderWindows(CommonLocalizer loc)
+    {
+        Loc = loc;
+    }
+
     public void Close()
     {
         if (serialPort is not null && serialPort.IsOpen) serialPort.Close();

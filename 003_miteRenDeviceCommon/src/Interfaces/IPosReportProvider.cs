@@ -11,7 +11,7 @@ namespace miteRen.Device.Common.Interfaces
         /// </summary>
         float GetTextHeight(DXFont font);
         SizeF GetImageSize(ImageSource imageSource);
-        (int, int) GetImageSizeInPx(byte[] data);
+        (int width, int height) GetImageSizeInPx(byte[] data);
         ImageSource GetContactlessImage();
     }
 }
