@@ -100,11 +100,14 @@ namespace DevExpress.XtraReports.UI
         public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic) =>
             new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}");
 
+        private static bool IsFont(byte[] b) =>
+            b.Length > 12 && ((b[0] == 0 && b[1] == 1 && b[2] == 0 && b[3] == 0) || (b[0] == 't' && b[1] == 'r' && b[2] == 'u' && b[3] == 'e'));
+
         public byte[]? GetFont(string faceName)
         {
             var family = faceName.Split('|')[0];
             lock (DXFontRepository.Instance.Added)
-                if (DXFontRepository.Instance.Added.TryGetValue(family, out var bytes)) return bytes;
+                if (DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes)) return bytes;
             var bold = faceName.EndsWith("B") || faceName.EndsWith("BI");
             var candidates = Dirs.Where(d => !string.IsNullOrEmpty(d) && Directory.Exists(d))
                 .SelectMany(d => Directory.EnumerateFiles(d, "*.ttf", SearchOption.AllDirectories)).ToList();
