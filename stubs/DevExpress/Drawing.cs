@@ -4,6 +4,10 @@ using System.Drawing;
 
 namespace DevExpress.Drawing
 {
+    public enum DXGraphicsUnit { World, Display, Pixel, Point, Inch, Document, Millimeter }
+
+    public class DXStringFormat { }
+
     public enum DXDashStyle { Solid, Dash, Dot, DashDot, DashDotDot }
 
     [Flags]

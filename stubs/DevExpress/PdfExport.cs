@@ -16,6 +16,15 @@ namespace DevExpress.XtraReports.UI
             if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new ReportFontResolver();
         }
 
+        public static XSize MeasurePoints(string text, DXFont font)
+        {
+            var gfx = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
+            return gfx.MeasureString(text, ToXFont(font));
+        }
+
+        private static XFont ToXFont(DXFont font) =>
+            new(font.Name, Math.Max(font.Size, 1), (font.Bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
+
         public static void Write(XtraReport report, Stream stream)
         {
             var layout = ReportLayout.Build(report);
@@ -64,8 +73,7 @@ namespace DevExpress.XtraReports.UI
                     gfx.DrawImage(img, rect);
                     continue;
                 }
-                var style = (item.Font.Bold ? XFontStyleEx.Bold : 0) | (item.Font.Italic ? XFontStyleEx.Italic : 0);
-                var font = new XFont(item.Font.Name, Math.Max(item.Font.Size, 1), style);
+                var font = ToXFont(item.Font);
                 var lines = item.Text.Replace("\r", "").Split('\n');
                 double lineH = font.GetHeight();
                 for (int i = 0; i < lines.Length; i++)

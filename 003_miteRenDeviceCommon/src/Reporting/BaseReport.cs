@@ -111,7 +111,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
     public virtual bool InitializeReport(BaseReportModel model)
     {
         Name = model.ReportName;
-        if (model.PaperType == PaperType.ReportRoll)
+        if (model.PaperType == PaperType.ROLLPAPER)
         {
             PaperKind = DXPaperKind.Custom;
             RollPaper = true;
@@ -134,7 +134,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         // Roll paper takes its width from the model, and the page height only when it is non-zero.
         // Otherwise the height is left to the roll-paper layout. A4 keeps the fixed size of its
         // paper kind.
-        if (model.PaperType == PaperType.ReportRoll)
+        if (model.PaperType == PaperType.ROLLPAPER)
         {
             PageWidth = (int)(model.ReportWidthInMM * 10);
             LayoutWidth = PageWidth;
@@ -806,7 +806,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
             }, Font);
             height += charHeight * 3;
         }
-        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.Original)
+        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             ReportHelper.AddLabel<TData, TItem>(numericPanel, localizer.GetReportInvoiceInvoiceVoid("#026#"), pageWidth, l =>
             {
@@ -846,7 +846,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         {
             numericPanel.Controls.Add(CreateQrCode(ReportUnitToCm(qrCodeLeftPos), ReportUnitToCm(height), 2, 2, "#022#", textAsExpression: true));
         }
-        else if (PosCountry == Country.BosniaHerzegovina)
+        else if (PosCountry == Country.Croatia)
         {
             numericPanel.Controls.Add(CreateQrCode(ReportUnitToCm(qrCodeLeftPos), ReportUnitToCm(height), 2, 2, "#029#", textAsExpression: true));
         }
@@ -870,7 +870,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
             }, Font);
             height += charHeight * 3;
         }
-        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.Original)
+        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             ReportHelper.AddLabel<TData, TItem>(numericPanel, localizer.GetReportInvoiceInvoiceVoid("#026#"), pageWidth, l =>
             {

@@ -241,7 +241,7 @@ namespace miteRen.Device.Common.Reporting
 
             // Only VAT-liable customers get the net and VAT total rows. Others start directly with
             // the EUR total at the top of the band.
-            if (data.Customer.VATLiability == VATLiability.Liable)
+            if (data.Customer.VATLiability == VATLiability.Yes)
             {
                 headerBandDetail.AddLabel<T, TItem>(@"'SKUPAJ BREZ DDV'", PageWidth, l => l.TopF = secondPartHeight, Font, true, true);
                 headerBandDetail.AddLabel<T, TItem>(@"#024#", PageWidth, l => {
@@ -269,7 +269,7 @@ namespace miteRen.Device.Common.Reporting
             headerBandDetail.AddLabel<T, TItem>(@"'SKUPAJ EUR'", PageWidth, l => {
                 l.TopF = secondPartHeight;
                 l.Font = new DXFont(l.Font, DXFontStyle.Bold);
-            }, bold: true);
+            }, isExpression: true);
             headerBandDetail.AddLabel<T, TItem>(@"#015#", PageWidth, l => {
                 l.TopF = secondPartHeight;
                 l.LeftF = CharWidth * (CharCount - 14);
@@ -277,7 +277,7 @@ namespace miteRen.Device.Common.Reporting
                 l.TextAlignment = DevExpress.XtraPrinting.TextAlignment.MiddleRight;
                 l.HeightF = CharHeight;
                 l.Font = new DXFont(l.Font, DXFontStyle.Bold);
-            }, bold: true);
+            }, isExpression: true);
 
             secondPartHeight += CharHeight;
 
@@ -369,7 +369,7 @@ namespace miteRen.Device.Common.Reporting
         private (DetailReportBand, DetailBand) AddDetailReport(
             string dataSourceMemberName,
             Action<DetailReportBand> setupDetailReportBand,
-            Action<DetailBand> setupDetail,
+            Action<DetailBand> setupDetail = null,
             string name = "DetailReport",
             string detailName = "DetailReportDetail")
         {

@@ -92,7 +92,7 @@ namespace miteRen.Device.Common.Reporting
 
             if (!string.IsNullOrEmpty(data.HeaderDescription))
             {
-                if (model.PaperType == PaperType.DotMatrix)
+                if (model.PaperType == PaperType.ROLLPAPER)
                 {
                     height += AddHeaderDescription(height);
                 }
@@ -189,7 +189,7 @@ namespace miteRen.Device.Common.Reporting
                     {
                         // The dashed line is drawn by the helper at the current height, which
                         // already includes any image height.
-                        AddLine(this, DashedLine, column.Settings.Length ?? 0, CharWidth, CharHeight, LayoutWidth, height);
+                        ReportHelper.AddLine(this, DashedLine, column.Settings.Length ?? 0, CharWidth, CharHeight, LayoutWidth, height);
                     }
                     else
                     {
@@ -209,7 +209,7 @@ namespace miteRen.Device.Common.Reporting
             // A row with no columns still reserves one character height, drawn as an empty row.
             if (!line.Cols.Any())
             {
-                AddEmptyRow(this, CharHeight, height);
+                ReportHelper.AddEmptyRow(this, CharHeight, height);
             }
 
             height += CharHeight;
@@ -222,13 +222,13 @@ namespace miteRen.Device.Common.Reporting
         /// </summary>
         public virtual float AddHeaderDescription(float topF = 0, float widthF = 0)
         {
-            var panel = AddPanel(this, PageWidth, topF);
+            var panel = ReportHelper.AddPanel(this, PageWidth, topF);
 
             float height = 0;
-            AddEmptyRow(panel, CharHeight, height);
+            ReportHelper.AddEmptyRow(panel, CharHeight, height);
             height += CharHeight;
 
-            height += AddLabel<T, TItem>(panel, "#009#", PageWidth, l =>
+            height += ReportHelper.AddLabel<T, TItem>(panel, "#009#", PageWidth, l =>
             {
                 l.TopF = height;
                 l.Font = this.Font;
@@ -263,14 +263,14 @@ namespace miteRen.Device.Common.Reporting
             float calcLeftWidth = hasCustomWidth ? rightPosition : PageWidth;
             float calcRightWidth = hasCustomWidth ? calcWidth - rightPosition : PageWidth;
 
-            var panel = AddPanel(this, PageWidth, topF);
+            var panel = ReportHelper.AddPanel(this, PageWidth, topF);
 
             float height = 0;
             // Two spacer rows come before the title.
-            AddEmptyRow(panel, CharHeight, height);
+            ReportHelper.AddEmptyRow(panel, CharHeight, height);
             height += CharHeight;
 
-            AddEmptyRow(panel, CharHeight, height);
+            ReportHelper.AddEmptyRow(panel, CharHeight, height);
             height += CharHeight;
 
             if (HeaderMode == 1)
@@ -278,7 +278,7 @@ namespace miteRen.Device.Common.Reporting
                 // Row tops are captured before each row is added, so left-column buyer labels can
                 // later be placed on the same lines as the title, place and date rows.
                 float row1Top = height;
-                AddLabel<T, TItem>(panel, DocumentTitle, calcRightWidth, l =>
+                ReportHelper.AddLabel<T, TItem>(panel, DocumentTitle, calcRightWidth, l =>
                 {
                     DXFont boldFont = new DXFont(this.Font, DXFontStyle.Bold);
                     l.TopF = row1Top;
@@ -294,7 +294,7 @@ namespace miteRen.Device.Common.Reporting
                 {
                     if (!string.IsNullOrEmpty(data.Company.BranchOfficeCity))
                     {
-                        AddLabel<T, TItem>(panel, "#404# + ': ' + #041#", calcRightWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#404# + ': ' + #041#", calcRightWidth, l =>
                         {
                             l.TopF = row2Top;
                             l.Font = this.Font;
@@ -303,7 +303,7 @@ namespace miteRen.Device.Common.Reporting
                     }
                     else
                     {
-                        AddLabel<T, TItem>(panel, "#258# + ': ' + #041#", calcRightWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#258# + ': ' + #041#", calcRightWidth, l =>
                         {
                             l.TopF = row2Top;
                             l.Font = this.Font;
@@ -315,7 +315,7 @@ namespace miteRen.Device.Common.Reporting
                 {
                     if (!string.IsNullOrEmpty(data.Company.BranchOfficeCity))
                     {
-                        AddLabel<T, TItem>(panel, "#404# + ': ' + #040#", calcRightWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#404# + ': ' + #040#", calcRightWidth, l =>
                         {
                             l.TopF = row2Top;
                             l.Font = this.Font;
@@ -324,7 +324,7 @@ namespace miteRen.Device.Common.Reporting
                     }
                     else
                     {
-                        AddLabel<T, TItem>(panel, "#258# + ': ' + #040#", calcRightWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#258# + ': ' + #040#", calcRightWidth, l =>
                         {
                             l.TopF = row2Top;
                             l.Font = this.Font;
@@ -343,26 +343,26 @@ namespace miteRen.Device.Common.Reporting
                     // tax number (#202#). Localized captions are spliced into the expression as
                     // quoted literals, so a caption containing an apostrophe ends the string
                     // literal.
-                    AddLabel<T, TItem>(panel, $"Iif((#003# != '') AND ((#202# != '') OR (#207# != '')), Iif(#206# == true, '{Localizer.GetReportInvoiceVATId()} ' + #207#, '{Localizer.GetReportInvoiceTaxNumber()} ' + #202#), null)", calcRightWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, $"Iif((#003# != '') AND ((#202# != '') OR (#207# != '')), Iif(#206# == true, '{Localizer.GetReportInvoiceVATId()} ' + #207#, '{Localizer.GetReportInvoiceTaxNumber()} ' + #202#), null)", calcRightWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
                         l.LocationFloat = new PointFloat(rightPosition, row3Top);
                     }, true);
                     // The buyer name shares row 1 with the title, on the left.
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#203# != '') , '" + $"{Localizer.GetReportInvoiceBuyer()} " + "' + #203#, null)", calcLeftWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#203# != '') , '" + $"{Localizer.GetReportInvoiceBuyer()} " + "' + #203#, null)", calcLeftWidth, l =>
                     {
                         l.TopF = row1Top;
                         l.Font = this.Font;
                         l.TextAlignment = TextAlignment.MiddleLeft;
                     }, true);
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#204# != ''), '     : ' + #204#, null)", calcLeftWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#204# != ''), '     : ' + #204#, null)", calcLeftWidth, l =>
                     {
                         l.TopF = row2Top;
                         l.Font = this.Font;
                         l.TextAlignment = TextAlignment.MiddleLeft;
                     }, true);
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#205# != ''), '     : ' + #205# + ' ' + #208#, null)", calcLeftWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#205# != ''), '     : ' + #205# + ' ' + #208#, null)", calcLeftWidth, l =>
                     {
                         l.TopF = row3Top;
                         l.Font = this.Font;
@@ -378,7 +378,7 @@ namespace miteRen.Device.Common.Reporting
                 // lines were skipped.
                 if (data.Customer != null && data.Customer.Country != null && !Country.GetCode().Equals(data.Customer.Country.Abbreviation))
                 {
-                    AddLabel<T, TItem>(panel, "'     : ' + #209#", calcLeftWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "'     : ' + #209#", calcLeftWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
@@ -390,7 +390,7 @@ namespace miteRen.Device.Common.Reporting
             else
             {
                 
-                AddLabel<T, TItem>(panel, DocumentTitle, PageWidth, l =>
+                ReportHelper.AddLabel<T, TItem>(panel, DocumentTitle, PageWidth, l =>
                 {
                     DXFont boldFont = new DXFont(this.Font, DXFontStyle.Bold);
                     l.TopF = height;
@@ -402,7 +402,7 @@ namespace miteRen.Device.Common.Reporting
                 {
                     if (!string.IsNullOrEmpty(data.Company.BranchOfficeCity))
                     {
-                        AddLabel<T, TItem>(panel, "#404# + ': ' + #041#", PageWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#404# + ': ' + #041#", PageWidth, l =>
                         {
                             l.TopF = height;
                             l.Font = this.Font;
@@ -410,7 +410,7 @@ namespace miteRen.Device.Common.Reporting
                     }
                     else
                     {
-                        AddLabel<T, TItem>(panel, "#258# + ': ' + #041#", PageWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#258# + ': ' + #041#", PageWidth, l =>
                         {
                             l.TopF = height;
                             l.Font = this.Font;
@@ -422,7 +422,7 @@ namespace miteRen.Device.Common.Reporting
                 {
                     if (!string.IsNullOrEmpty(data.Company.BranchOfficeCity))
                     {
-                        AddLabel<T, TItem>(panel, "#404# + ': ' + #040#", PageWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#404# + ': ' + #040#", PageWidth, l =>
                         {
                             l.TopF = height;
                             l.Font = this.Font;
@@ -430,7 +430,7 @@ namespace miteRen.Device.Common.Reporting
                     }
                     else
                     {
-                        AddLabel<T, TItem>(panel, "#258# + ': ' + #040#", PageWidth, l =>
+                        ReportHelper.AddLabel<T, TItem>(panel, "#258# + ': ' + #040#", PageWidth, l =>
                         {
                             l.TopF = height;
                             l.Font = this.Font;
@@ -444,25 +444,25 @@ namespace miteRen.Device.Common.Reporting
                 // added.
                 if (data.Customer != null && !string.IsNullOrEmpty(data.CustomerId) && data.CustomerId != "0")
                 {
-                    AddLabel<T, TItem>(panel, $"Iif((#003# != '') AND ((#202# != '') OR (#207# != '')), Iif(#206# == true, '{Localizer.GetReportInvoiceVATId()} ' + #207#, '{Localizer.GetReportInvoiceTaxNumber()} ' + #202#), null)", PageWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, $"Iif((#003# != '') AND ((#202# != '') OR (#207# != '')), Iif(#206# == true, '{Localizer.GetReportInvoiceVATId()} ' + #207#, '{Localizer.GetReportInvoiceTaxNumber()} ' + #202#), null)", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
                     }, true);
                     height += CharHeight;
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#203# != '') , '" + $"{Localizer.GetReportInvoiceBuyer()} " + "' + #203#, null)", PageWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#203# != '') , '" + $"{Localizer.GetReportInvoiceBuyer()} " + "' + #203#, null)", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
                     }, true);
                     height += CharHeight;
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#204# != ''), '     : ' + #204#, null)", PageWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#204# != ''), '     : ' + #204#, null)", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
                     }, true);
                     height += CharHeight;
-                    AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#205# != ''), '     : ' + #205# + ' ' + #208#, null)", PageWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "Iif((#003# != '') AND (#205# != ''), '     : ' + #205# + ' ' + #208#, null)", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
@@ -472,7 +472,7 @@ namespace miteRen.Device.Common.Reporting
 
                 if((data.Customer != null) && (data.Customer.Country != null) && !Country.GetCode().Equals(data.Customer.Country.Abbreviation))
                 {
-                    AddLabel<T, TItem>(panel, "'     : ' + #209#", PageWidth, l =>
+                    ReportHelper.AddLabel<T, TItem>(panel, "'     : ' + #209#", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.Font = this.Font;
@@ -482,7 +482,7 @@ namespace miteRen.Device.Common.Reporting
             }
 
             // A trailing spacer row ends the block before the panel height is fixed.
-            AddEmptyRow(panel, CharHeight, height);
+            ReportHelper.AddEmptyRow(panel, CharHeight, height);
             height += CharHeight;
 
             topF += height;

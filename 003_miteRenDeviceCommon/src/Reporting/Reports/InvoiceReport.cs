@@ -54,7 +54,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             var reportHeader = AddReportHeader();
             // The same three fields are joined in a different order for Croatia than for the other
             // countries.
-            var documentNumberExpression = country == Country.Hr ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
+            var documentNumberExpression = country == Country.Croatia ? "#013# + '-' + #001# + '-' + #006#" : "#001# + '-' + #006# + '-' + #013#";
             reportHeader.DocumentTitle = GetDocumentTitle(documentNumberExpression);
             reportHeader.BuildHeader(model, data);
 
@@ -164,11 +164,11 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // Narrow roll paper of 32 characters or fewer uses the short wording, so the label
             // still fits beside the 14-character amount column.
-            ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(pmt.detail, RollPaper && CharCount <= 32
+            ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(pmt.detailBand, RollPaper && CharCount <= 32
                 ? Localizer.GetReportInvoicePaymentMethodShort(documentSelector)
                 : Localizer.GetReportInvoicePaymentMethod(documentSelector),
                 PageWidth, null, Font, true, true);
-            ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(pmt.detail, "#332#", PageWidth, (l) =>
+            ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(pmt.detailBand, "#332#", PageWidth, (l) =>
             {
                 l.LeftF = CharWidth * (CharCount - 14);
                 l.WidthF = CharWidth * 14;
@@ -176,7 +176,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.HeightF = CharHeight;
             }, Font, true, true);
 
-            pmt.detail.HeightF = CharHeight;
+            pmt.detailBand.HeightF = CharHeight;
             pmt.Item1.Level = 9;
 
 
