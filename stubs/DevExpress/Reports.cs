@@ -58,21 +58,52 @@ namespace DevExpress.XtraReports.UI
         public string Expression { get; set; }
     }
 
+    /// <summary>Adding a control moves it here from wherever it was, as setting its Parent does.</summary>
     public class XRControlCollection : List<XRControl>
     {
         private readonly XRControl _owner;
         public XRControlCollection(XRControl owner) { _owner = owner; }
-        public new void Add(XRControl control) { control.Parent ??= _owner; base.Add(control); }
+        public new void Add(XRControl control) { control.Reparent(_owner); if (!Contains(control)) base.Add(control); }
         public void AddRange(XRControl[] controls) { foreach (var c in controls) Add(c); }
     }
 
     public class XRControl
     {
         private DXFont? _font;
+        private XRControl? _parent;
         public XRControl() { Controls = new XRControlCollection(this); }
 
         public string Name { get; set; } = "";
-        public XRControl? Parent { get; set; }
+
+        /// <summary>Setting the parent puts the control into the parent's Controls (a band into its Bands).</summary>
+        public XRControl? Parent
+        {
+            get => _parent;
+            set
+            {
+                if (_parent == value) return;
+                if (value == null) { Reparent(null); return; }
+                if (this is Band band && value is XtraReport r) r.Bands.Add(band);
+                else if (this is Band b2 && value is DetailReportBand d) d.Bands.Add(b2);
+                else value.Controls.Add(this);
+            }
+        }
+
+        internal void Reparent(XRControl? owner)
+        {
+            if (_parent == owner) return;
+            if (_parent != null)
+            {
+                _parent.Controls.Remove(this);
+                if (this is Band band)
+                {
+                    (_parent as XtraReport)?.Bands.Remove(band);
+                    (_parent as DetailReportBand)?.Bands.Remove(band);
+                    (_parent as Band)?.SubBands.Remove(band);
+                }
+            }
+            _parent = owner;
+        }
         public XRControlCollection Controls { get; }
         public List<ExpressionBinding> ExpressionBindings { get; } = [];
         public string Text { get; set; } = "";
@@ -159,7 +190,7 @@ namespace DevExpress.XtraReports.UI
     {
         private readonly XRControl _owner;
         public BandCollection(XRControl owner) { _owner = owner; }
-        public new void Add(Band band) { band.Parent ??= _owner; base.Add(band); }
+        public new void Add(Band band) { band.Reparent(_owner); if (!Contains(band)) base.Add(band); }
         public void AddRange(Band[] bands) { foreach (var b in bands) Add(b); }
     }
 

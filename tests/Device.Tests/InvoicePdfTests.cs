@@ -1,0 +1,47 @@
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Options;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Localization.Shared.Services;
+using miteRen.Device.Common.Emitters;
+using miteRen.Device.Common.Model.Reporting;
+using miteRen.Device.Common.Reporting;
+using miteRen.Device.Common.Reporting.Reports;
+using miteRen.Device.Common.Utilities;
+using miteRen.Device.Windows;
+using UglyToad.PdfPig;
+
+namespace Device.Tests;
+
+public class InvoicePdfTests
+{
+    [Fact]
+    public async Task Invoice_report_exports_a_pdf_holding_its_item_lines()
+    {
+        var model = new PosReportModel { ReportName = "Invoice", ReportLineCharCount = 40, ReportWidthInMM = 80 };
+        var line = new SegmentedLine(40, 0);
+        line.AddColumn("#105#", 0, 24, Align.Left, "");
+        line.AddColumn("#111#", 26, 14, Align.Right, "");
+        model.ItemLines.Add(line);
+
+        var data = new ReportInvoiceData { InvoiceNumber = 17, Year = 2026, BusinessPremiseId = "P1", ElectronicDeviceId = "B2", TotalPayment = 5.70m };
+        data.Items.Add(new ReportInvoiceItem { Name = "Espresso", Quantity = 2, Price = 1.60m, Value = 3.20m, BaseValue = 3.20m });
+        data.Items.Add(new ReportInvoiceItem { Name = "Rogljic", Quantity = 1, Price = 2.50m, Value = 2.50m, BaseValue = 2.50m });
+
+        FormatStringFuntion.Register();
+        var factory = new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
+        using var report = new InvoiceReport(new PosReportProvider(), factory, model, data, Country.Slovenia);
+        using var ms = new MemoryStream();
+        await report.CreateDocumentAsync();
+        await report.ExportToPdfAsync(ms);
+
+        using var pdf = PdfDocument.Open(ms.ToArray());
+        var text = string.Join("\n", pdf.GetPages().Select(p => p.Text));
+        Assert.Contains("Espresso", text);
+        Assert.Contains("3,20", text);
+        Assert.Contains("Rogljic", text);
+        Assert.Contains("2,50", text);
+        Assert.Contains("5,70", text);
+        Assert.Contains("P1-B2-17-2026", text);
+    }
+}
