@@ -1,8 +1,5 @@
 namespace miteRen.Common.DTOs;
 
-/// <summary>
-/// A country of the code table: its code, name, abbreviation and whether it is in the EU.
-/// </summary>
 public class CountryDto
 {
     public string Code { get; set; } = string.Empty;

@@ -1,9 +1,8 @@
 using miteRen.Common.Localization.Shared.Services;
 
 namespace miteRen.Common.Localization.Services;
-
 /// <summary>
-/// Loads the common translation resources, all under the "Common" base key.
+/// Loads translation resources shared by all modules, all under the "Common" base key.
 /// </summary>
 public class CommonLocalizationLoader : BaseLocalizationLoader
 {

@@ -1,15 +1,14 @@
 using System.Text.Json.Nodes;
 
 namespace miteRen.Common.Localization.Services;
-
-/// <summary>
-/// The common resources in a culture chosen by the caller rather than the thread's UI culture.
-/// </summary>
 public class CommonTempLocalizationLoader(string cultureId) : CommonLocalizationLoader
 {
     private readonly string _CultureId = cultureId;
 
-    public override string CultureId => _CultureId;
+    /// <summary>
+    /// Returns the culture passed to the constructor instead of one chosen by the base loader.
+    /// </summary>
+    public override string? CultureId => _CultureId;
 
     public override JsonNode? ReadJson()
     {

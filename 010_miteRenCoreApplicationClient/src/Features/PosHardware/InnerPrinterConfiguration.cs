@@ -21,11 +21,11 @@ public static class InnerPrinterConfiguration
         string.Equals(name, Name, StringComparison.OrdinalIgnoreCase);
 
     public static bool IsInnerPrinter(PosHardwareDto device) =>
-        device.DeviceType == PosDeviceType.printer &&
+        device.DeviceType == PosDeviceType.Printer &&
         (IsInnerPrinter(device.PrinterName) || IsInnerPrinter(device.DeviceName));
 
     public static bool IsInnerPrinter(miteRen.Core.Domain.Client.Entities.PosHardware device) =>
-        device.DeviceType == (int)PosDeviceType.printer &&
+        device.DeviceType == (int)PosDeviceType.Printer &&
         (IsInnerPrinter(device.PrinterName) || IsInnerPrinter(device.DeviceName));
 
     /// <summary>
@@ -50,7 +50,7 @@ public static class InnerPrinterConfiguration
         // Other settings read from the stored JSON are kept; only these three are overwritten.
         settings.LineCharCount = 32;
         settings.LinesBeforeCut = LinesBeforeCut;
-        settings.PrintType = PaperType.Normal;
+        settings.PrintType = PaperType.A4;
 
         var serialized = JsonSerializer.Serialize(settings);
         // Comparing the serialized JSON also reports a change when the stored text merely differs

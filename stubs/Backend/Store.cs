@@ -1,0 +1,106 @@
+// Stand-in for the back end's database: keeps what the client sends (registered devices, invoices,
+// delivery notes, register entries)
+// in one JSON file, and reads the company, devices and warehouses from the seed file.
+using System.Text.Json;
+
+namespace Backend;
+
+public sealed class SeedDevice
+{
+    public string ServerID { get; set; } = "";
+    public string CompanyID { get; set; } = "";
+    public string CompanyName { get; set; } = "";
+    public string CompanyVAT { get; set; } = "";
+    public string BusinessPremiseID { get; set; } = "";
+    public string ElectronicDeviceID { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string WarehouseCode { get; set; } = "";
+    public string WarehouseName { get; set; } = "";
+    public string RegisterId { get; set; } = "";
+    public string DefaultPriceSegment { get; set; } = "";
+    public string BranchOffice { get; set; } = "";
+}
+
+public sealed class SeedWarehouse
+{
+    public string Code { get; set; } = "";
+    public string Name { get; set; } = "";
+}
+
+public sealed class Seed
+{
+    public List<SeedDevice> Devices { get; set; } = [];
+    public List<SeedWarehouse> Warehouses { get; set; } = [];
+}
+
+/// <summary>A device that registered: its client id, the seed device it took and its sign-in key.</summary>
+public sealed class Registration
+{
+    public string ClientID { get; set; } = "";
+    public string ServerID { get; set; } = "";
+    public string ApiKey { get; set; } = "";
+    public string ClientVersion { get; set; } = "";
+    public int LastInvoiceYear { get; set; }
+    public string LastInvoiceNumber { get; set; } = "";
+    public string WarehouseCode { get; set; } = "";
+}
+
+public sealed class StoreData
+{
+    public List<Registration> Registrations { get; set; } = [];
+    /// <summary>Invoices as the client serialized them (InvoiceDto JSON), with the number the back end gave.</summary>
+    public List<string> Invoices { get; set; } = [];
+    public List<string> DeliveryNotes { get; set; } = [];
+    /// <summary>Delivery notes open for editing: "backend id/year" and the sign-in key of the device editing it.</summary>
+    public Dictionary<string, string> DeliveryNoteEditors { get; set; } = [];
+    public List<string> RegisterEntries { get; set; } = [];
+}
+
+public sealed class Store
+{
+    private readonly object gate = new();
+    private readonly string dataFile;
+    private readonly StoreData data;
+
+    public Seed Seed { get; }
+
+    public Store(string seedFile, string dataDirectory)
+    {
+        Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)) ?? new Seed();
+        Directory.CreateDirectory(dataDirectory);
+        dataFile = Path.Combine(dataDirectory, "backend-data.json");
+        data = File.Exists(dataFile)
+            ? JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile)) ?? new StoreData()
+            : new StoreData();
+    }
+
+    /// <summary>Runs a change under the store's lock and writes the file afterwards.</summary>
+    public T Change<T>(Func<StoreData, T> change)
+    {
+        lock (gate)
+        {
+            var result = change(data);
+            File.WriteAllText(dataFile, JsonSerializer.Serialize(data));
+            return result;
+        }
+    }
+
+    /// <summary>The registration whose sign-in key the call carries as "Authorization: Bearer KEY".</summary>
+    public Registration? RegistrationOf(Grpc.Core.ServerCallContext context)
+    {
+        var key = context.RequestHeaders.GetValue("authorization")?.Replace("Bearer ", "", StringComparison.OrdinalIgnoreCase).Trim();
+        return Read(d => d.Registrations.FirstOrDefault(r => r.ApiKey == key));
+    }
+
+    public SeedDevice? DeviceOf(Grpc.Core.ServerCallContext context)
+    {
+        var registration = RegistrationOf(context);
+        return Seed.Devices.FirstOrDefault(d => d.ServerID == registration?.ServerID);
+    }
+
+    public T Read<T>(Func<StoreData, T> read)
+    {
+        lock (gate)
+            return read(data);
+    }
+}
