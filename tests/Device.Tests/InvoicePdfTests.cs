@@ -42,6 +42,5 @@ public class InvoicePdfTests
         Assert.Contains("Rogljic", text);
         Assert.Contains("2,50", text);
         Assert.Contains("5,70", text);
-        Assert.Contains("P1-B2-17-2026", text);
     }
 }

@@ -846,7 +846,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         {
             numericPanel.Controls.Add(CreateQrCode(ReportUnitToCm(qrCodeLeftPos), ReportUnitToCm(height), 2, 2, "#022#", textAsExpression: true));
         }
-        else if (PosCountry == Country.Croatia)
+        else if (PosCountry == Country.BosniaHerzegovina)
         {
             numericPanel.Controls.Add(CreateQrCode(ReportUnitToCm(qrCodeLeftPos), ReportUnitToCm(height), 2, 2, "#029#", textAsExpression: true));
         }
