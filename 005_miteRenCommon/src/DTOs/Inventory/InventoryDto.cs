@@ -1,0 +1,13 @@
+namespace miteRen.Common.DTOs.Inventory;
+
+/// <summary>
+/// Stock of one item in one warehouse, from the local store or the server.
+/// </summary>
+public class InventoryDto
+{
+    public string ItemCode { get; set; } = string.Empty;
+    public string WarehouseCode { get; set; } = string.Empty;
+    public decimal? InventoryQuantity { get; set; }
+    public DateTime? DateChanged { get; set; }
+    public WarehouseDto? Warehouse { get; set; }
+}
