@@ -1,4 +1,5 @@
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Invoice.Commands;
