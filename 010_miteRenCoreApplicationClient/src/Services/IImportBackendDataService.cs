@@ -18,7 +18,7 @@ public interface IImportBackendDataService
     List<ServerSyncExceptionDto> ServerSyncErrorMessages { get; }
     Result<bool> SyncResult { get; }
 
-    Task<Result<bool>> StartSync();
+    Task<Result<bool>> StartSync(int chunkSize = 262144);
     Task<bool> CancelSync();
     Task StopSync();
     bool AllowOffline();

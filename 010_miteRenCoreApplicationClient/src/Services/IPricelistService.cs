@@ -15,7 +15,7 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// Keyed by item and unit together, so the same item in two units gives two entries.
         /// </summary>
-        Dictionary<(string itemId, string unitId), PriceInfoForItemDto> GetPrices(GetPriceInfoQuery query, CancellationToken cancellationToken = default);
+        Dictionary<(string ItemCode, string ForcedPriceList), PriceInfoForItemDto> GetPrices(GetPriceInfoQuery query, CancellationToken cancellationToken = default);
         IEnumerable<DiscountInfoForItemDto> GetDiscount(GetDiscountQuery query, CancellationToken cancellationToken = default);
         IEnumerable<SpecialOfferDiscountInfoForItemDto> GetSpecialOfferDiscount(GetSpecialOfferDiscountQuery query, CancellationToken cancellationToken = default);
 

@@ -12,7 +12,7 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// The rate depends on the date, so pass the document date.
         /// </summary>
-        VatItemRateDto GetVATRate(string Id,DateTime Date);
-        List<VatItemRateDto> GetVATRates();
+        Task<VatItemRateDto?> GetVATRate(string Id,DateTime Date);
+        Task<List<VatItemRateDto>> GetVATRates();
     }
 }

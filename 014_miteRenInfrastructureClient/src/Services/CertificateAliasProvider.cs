@@ -186,13 +186,13 @@ public class CertificateAliasProvider : ICertificateAliasProvider
             return false;
     }
 
-    public FURSCertificateDto GetServerCertificate()
+    public Task<FURSCertificateDto> GetServerCertificate()
     {
         if (AppContext.HasContext && AppContext.CurrentPosDevice != null && AppContext.CurrentPosDevice.UsesServerCertificate)
         {
-            return CertificateProvider.GetCertFromParams().Result;
+            return CertificateProvider.GetCertFromParams()!;
         }
         else
-            return null;
+            return Task.FromResult<FURSCertificateDto>(null!);
     }
 }

@@ -19,14 +19,14 @@ public class CertificateProvider : ICertificateProvider
         DbContext = dbContext;
         CertificateCacheService = certificateCacheService;
     }
-    public ValueTask<X509Certificate2> Get(bool IsPasswordEncrypted = true)
+    public Task<X509Certificate2> Get(bool IsPasswordEncrypted = true)
     {
         var cert = CertificateCacheService.GetCertificate();
         if (cert is not null)
         {
-            return new (cert.Value.Certificate);
+            return Task.FromResult(cert.Value.Certificate);
         }
-        return new(GetCertificateFromParameter(IsPasswordEncrypted));
+        return GetCertificateFromParameter(IsPasswordEncrypted)!;
     }
 
     public async Task<string> GetFURSCertificateAlias()

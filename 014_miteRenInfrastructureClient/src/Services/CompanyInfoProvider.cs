@@ -3,6 +3,7 @@ using Microsoft.EntityFrameworkCore;
 using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
 using System.Text.Json;
@@ -32,7 +33,7 @@ public class CompanyInfoProvider : ICompanyInfoProvider
 
     public async Task<CompanyInfoDto?> GetCompanyInfo()
     {
-        PosDeviceConfigurationItem? currentDevice = AppContext.CurrentPosDevice;
+        PosDeviceConfigurationItemDto? currentDevice = AppContext.CurrentPosDevice;
         if (!AppContext.HasContext || currentDevice == null) return null;
 
         var companyId = currentDevice.CompanyID;

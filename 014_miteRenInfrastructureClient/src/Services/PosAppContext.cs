@@ -1,4 +1,5 @@
 using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 
@@ -11,7 +12,7 @@ public class PosAppContext : IPosAppContext
         ContextManager = contextManager;
     }
 
-    public PosDeviceConfigurationItem? CurrentPosDevice
+    public PosDeviceConfigurationItemDto? CurrentPosDevice
         => ContextManager.CurrentPosDevice;
 
     public IPosAppContextManager ContextManager { get; }

@@ -1,6 +1,7 @@
 using MediatR;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 
@@ -10,7 +11,7 @@ namespace miteRen.Infrastructure.Client.Services
     {
         public IMediator Mediator { get; }
 
-        PosDeviceConfigurationItem? _currentDevice;
+        PosDeviceConfigurationItemDto? _currentDevice;
 
         public PosAppContextManager(IMediator mediator)
         {
@@ -27,13 +28,13 @@ namespace miteRen.Infrastructure.Client.Services
             return result.Data ?? "";
         }
 
-        public PosDeviceConfigurationItem? CurrentPosDevice => _currentDevice;
+        public PosDeviceConfigurationItemDto? CurrentPosDevice => _currentDevice;
 
         /// <summary>
         /// Passing null clears the context. The returned task always completes with true, and
         /// nothing about the device is checked.
         /// </summary>
-        public Task<bool> SwitchContextTo(PosDeviceConfigurationItem? posDevice)
+        public Task<bool> SwitchContextTo(PosDeviceConfigurationItemDto? posDevice)
         {
             _currentDevice = posDevice;
 

@@ -14,13 +14,13 @@ public class TextService(IPosDbContextFactory dbFactory, IMapper mapper) : IText
     public IPosDbContextFactory DbFactory { get; } = dbFactory;
     public IMapper Mapper { get; } = mapper;
 
-    public async Task<IEnumerable<TextDto>> GetItems(GetTextsQuery query, CancellationToken cancellationToken = default)
+    public IEnumerable<TextDto> GetItems(GetTextsQuery query, CancellationToken cancellationToken = default)
     {
-        await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        using var dbContext = DbFactory.CreateDbContext();
         var items = dbContext.Texts
             .AsNoTracking()
             .ProjectTo<TextDto>(Mapper.ConfigurationProvider);
-        var result = await items.ToListAsync(cancellationToken);
+        var result = items.ToList();
         return result;
     }
 }

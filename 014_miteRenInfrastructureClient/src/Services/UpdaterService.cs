@@ -110,9 +110,10 @@ public class UpdaterService : BaseRpcClient<VersionRpc.VersionRpcClient>, IUpdat
         }
     }
 
-    public void OpenInstaller(string FileName = "miteRen.exe")
+    public Task OpenInstaller(string FileName = "miteRen.exe")
     {
         Process.Start(Path.GetTempPath() + FileName, "/SILENT");
+        return Task.CompletedTask;
     }
 
     public async Task<VersionCompatibilityDto> IsClientCompatible(IsClientCompatibleQuery request, CancellationToken cancellationToken = default)

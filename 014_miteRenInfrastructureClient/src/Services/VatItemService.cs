@@ -14,14 +14,14 @@ public class VatItemService(IPosDbContextFactory dbFactory, IMapper mapper) : IV
     public IPosDbContextFactory DbFactory { get; } = dbFactory;
     public IMapper Mapper { get; } = mapper;
 
-    public async Task<IEnumerable<VatItemDto>> GetItems(GetVatItemsQuery query, CancellationToken cancellationToken = default)
+    public IEnumerable<VatItemDto> GetItems(GetVatItemsQuery query, CancellationToken cancellationToken = default)
     {
-        await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        using var dbContext = DbFactory.CreateDbContext();
         var items = dbContext.VatItems
             .AsNoTracking()
             .Include(v => v.VatRates)
             .ProjectTo<VatItemDto>(Mapper.ConfigurationProvider);
-        var result = await items.ToListAsync(cancellationToken);
+        var result = items.ToList();
         return result;
     }
 }
