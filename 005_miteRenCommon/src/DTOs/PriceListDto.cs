@@ -7,6 +7,8 @@ namespace miteRen.Common.DTOs
     /// </summary>
     public class PriceListDto : PriceListBaseDto
     {
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
         public List<PriceListItemDto> Items { get; set; } = [];
     }
 }

@@ -24,5 +24,6 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
         public string? LegalPersonId { get; set; }
         public string? GroupDiscount { get; set; }
         public bool EnableLoyaltyCardPriceList { get; set; }
+        public bool PreferDiscountsFromCodeTable { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
         public bool IncludeItems { get; set; } = true;
         public string? ForcedPriceList { get; set; }
         public string? LegalPersonId { get; set; }
+        public List<string> FilterItemCodes { get; set; } = [];
     }
 
     /// <summary>
