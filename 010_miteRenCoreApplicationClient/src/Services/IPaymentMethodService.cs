@@ -10,14 +10,14 @@ namespace miteRen.Core.Application.Client.Services
     /// </summary>
     public interface IPaymentMethodService
     {
-        public IEnumerable<PaymentMethodDto> GetItems(GetPaymentMethodQuery query, CancellationToken cancellationToken= default);
+        public IAsyncEnumerable<PaymentMethodDto> GetItems(GetPaymentMethodQuery query, CancellationToken cancellationToken= default);
         /// <summary>
         /// Looks up a single payment method by its id.
         /// </summary>
-        public PaymentMethodDto GetItem(string PaymentMethodId, CancellationToken cancellationToken = default);
+        public Task<PaymentMethodDto> GetItem(string PaymentMethodId, CancellationToken cancellationToken = default);
         /// <summary>
         /// Payment method types are queried separately from the methods themselves.
         /// </summary>
-        public IEnumerable<PaymentMethodTypeDto> GetPaymentMethodTypes(GetPaymentMethodTypesQuery query, CancellationToken cancellationToken= default);
+        public IAsyncEnumerable<PaymentMethodTypeDto> GetPaymentMethodTypes(GetPaymentMethodTypesQuery query, CancellationToken cancellationToken= default);
     }
 }

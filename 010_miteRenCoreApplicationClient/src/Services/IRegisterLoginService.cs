@@ -13,7 +13,7 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// Returns the state along with two strings whose meaning is left to the implementation.
         /// </summary>
-        Task<(RegisterState, string, string)> RequestState();
+        Task<(RegisterState state, string errorTitle, string errorMessage)> RequestState();
         /// <summary>
         /// Moves past the printer-fix state and returns the resulting state.
         /// </summary>
@@ -21,11 +21,11 @@ namespace miteRen.Core.Application.Client.Services
         Task<int> RequestWizardStep();
 
         CashierDto CurrentCashier{ get; }
-        Task<bool> Login(GetCashierQuery query);
+        ValueTask<bool> Login(GetCashierQuery query);
         /// <summary>
         /// Switches cashier using the same query type as Login.
         /// </summary>
-        Task<bool> ChangeCashier(GetCashierQuery query);
-        Task<bool> Logout();
+        ValueTask<bool> ChangeCashier(GetCashierQuery query);
+        bool Logout();
     }
 }

@@ -4,7 +4,6 @@ using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
-using miteRen.Common.Interfaces.Validation;
 using miteRen.Common.Utils;
 using miteRen.Core.Domain.Client.Entities.Item;
 using System.Text.Json;

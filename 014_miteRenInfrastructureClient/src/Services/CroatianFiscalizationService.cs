@@ -4,7 +4,6 @@ namespace miteRen.Infrastructure.Client.Services
     using miteRen.Common.DTOs;
     using miteRen.Common.DTOs.Document.Invoice;
     using miteRen.Common.Enumerations;
-    using miteRen.Common.Exceptions;
     using miteRen.Common.Helpers;
     using miteRen.Infrastructure.Client.Helpers;
     using miteRen.Core.Application.Client;
@@ -13,7 +12,6 @@ namespace miteRen.Infrastructure.Client.Services
     using miteRen.Core.Application.Client.Features.FURS.Services;
     using miteRen.Core.Application.Client.Features.Parameter.Queries;
     using miteRen.Core.Application.Client.Features.PUHR.Model;
-    using miteRen.Core.Application.Client.Models;
     using miteRen.Core.Application.Client.Services;
     using miteRen.Logger.Interfaces;
     using System.Globalization;

@@ -28,51 +28,51 @@ namespace miteRen.Infrastructure.Client.Services
         public IMapper Mapper { get; }
 
         #region Query methods
-        public async Task<List<EANCodeConfigDto>> GetEANCodeConfigurations(GetEANCodeConfigsQuery query, CancellationToken cancellationToken = default)
+        public IEnumerable<EANCodeConfigDto> GetEANCodeConfigurations(GetEANCodeConfigsQuery query, CancellationToken cancellationToken = default)
         {
             // Each call uses its own context, disposed at the end, so calls running at the same
             // time never share one.
-            await using var localcontext = await DbFactory.CreateDbContextAsync();
+            using var localcontext = DbFactory.CreateDbContext();
 
             // The whole table is loaded by a synchronous ToList inside Task.Run and then mapped in
             // memory. The cancellation token is not used.
-            var eancodeConfigurations = await Task.Run(() => localcontext
-                                                            .EANCodeConfig
+            var eancodeConfigurations = localcontext
+                                                            .EANCodeConfigurations
                                                             .AsNoTracking()
                                                             .ToList()
                                                             .Select(x => Mapper.Map<EANCodeConfigDto>(x))
-                                                            .ToList());
+                                                            .ToList();
 
             return eancodeConfigurations;
         }
 
-        public async Task<List<EANCodeDto>> GetEANCodes(GetEANCodesQuery query, CancellationToken cancellationToken = default)
+        public IEnumerable<EANCodeDto> GetEANCodes(GetEANCodesQuery query, CancellationToken cancellationToken = default)
         {
-            await using var localcontext = await DbFactory.CreateDbContextAsync();
+            using var localcontext = DbFactory.CreateDbContext();
 
-            var eancodes = await Task.Run(() => localcontext
-                                                            .EANCode
+            var eancodes = localcontext
+                                                            .EANCodes
                                                             .AsNoTracking()
                                                             .ToList()
                                                             .Select(x => Mapper.Map<EANCodeDto>(x))
-                                                            .ToList());
+                                                            .ToList();
 
             return eancodes;
         }
 
-        public async Task<List<PLUCodeDto>> GetPLUCodes(GetPLUCodesQuery query, CancellationToken cancellationToken = default)
+        public IEnumerable<PLUCodeDto> GetPLUCodes(GetPLUCodesQuery query, CancellationToken cancellationToken = default)
         {
-            await using var localcontext = await DbFactory.CreateDbContextAsync();
+            using var localcontext = DbFactory.CreateDbContext();
 
             // The sort by PluNumber runs in the database before the in-memory mapping, so the
             // order of the result follows PLU number.
-            var plucodes = await Task.Run(() => localcontext                                                
-                                                            .PLUCode
+            var plucodes = localcontext                                                
+                                                            .PLUCodes
                                                             .OrderBy(x => x.PluNumber)
                                                             .AsNoTracking()
                                                             .ToList()
                                                             .Select(x => Mapper.Map<PLUCodeDto>(x))
-                                                            .ToList());
+                                                            .ToList();
 
             return plucodes;
         }

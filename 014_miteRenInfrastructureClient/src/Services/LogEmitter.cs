@@ -11,7 +11,6 @@ using miteRen.Common;
 using System.Threading;
 using miteRen.Common.Interfaces.Logger;
 using miteRen.Core.Application.Client.Features.RPC;
-using miteRen.Core.Application.Client.Enums;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Features.Logger.Commands;
 

@@ -5,7 +5,6 @@ using miteRen.Common.Utils;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.Parameter.Queries;
-using miteRen.Core.Application.Client.Features.RPC.GetServerData.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Parameters.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;

@@ -1,9 +1,7 @@
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using miteRen.Common.DTOs;
-using miteRen.Common.DTOs.WarehouseManagement;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
-using miteRen.Core.Application.Client.Features.InventoryCost.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
 using System.Runtime.CompilerServices;

@@ -9,7 +9,6 @@ using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.Register.Services;
-using miteRen.Core.Application.Client.Models.Common.Documents;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Interfaces;

@@ -3,8 +3,6 @@ using AutoMapper;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.RPC;
-using miteRen.Core.Application.Client.Features.RPC.Columns.Paginated.Commands;
-using miteRen.Core.Application.Client.Features.RPC.Columns.Paginated.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Parameters.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Parameters.Queries;
 using miteRen.Core.Application.Client.Services;
@@ -41,7 +39,7 @@ namespace miteRen.Infrastructure.Client.Services
         /// On success the list is never null; it is empty when the server returns no parameters, so
         /// callers should check status before using it.
         /// </summary>
-        public async Task<(bool status, List<ParameterDto>? resultData)> RefreshServerParameters(RefreshParametersCommand command, CancellationToken cancellationToken = default)
+        public async Task<(bool success, List<ParameterDto>? parameters)> RefreshServerParameters(RefreshParametersCommand command, CancellationToken cancellationToken = default)
         {
             var request = PrepareClient(command);
             var message = Mapper.Map<RefreshParametersRequest>(command);

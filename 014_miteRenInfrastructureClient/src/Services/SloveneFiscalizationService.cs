@@ -1,9 +1,7 @@
 using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Cashier;
-using miteRen.Common.DTOs.Codetables;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Parameter;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Helpers;
 using miteRen.Common.Interfaces;

@@ -3,7 +3,6 @@ using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Exceptions;
 using miteRen.Common.Utils;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Interfaces;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Google.Protobuf.WellKnownTypes;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Document.Invoice.Count;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;

@@ -27,7 +27,7 @@ public class GetPaymentMethodQueryHandler(IServiceScopeFactory serviceScopeFacto
             var paymentMethodService = scope.ServiceProvider.GetRequiredService<IPaymentMethodService>();
             // ToList runs the query while the scope is still open; a lazy sequence returned past
             // the using would be read after the service is disposed.
-            var paymentMethods = paymentMethodService.GetItems(request, cancellationToken).ToList();
+            var paymentMethods = await paymentMethodService.GetItems(request, cancellationToken).ToListAsync(cancellationToken);
             return await Result<IEnumerable<PaymentMethodDto>>.SuccessAsync(paymentMethods);
         }
         catch (Exception exception)

@@ -32,7 +32,7 @@ public class GetPaymentMethodTypesQueryHandler(IServiceScopeFactory serviceScope
             var paymentMethodService = scope.ServiceProvider.GetRequiredService<IPaymentMethodService>();
             // Materialized here because the service instance belongs to the scope disposed when
             // Handle returns.
-            var paymentMethodTypes = paymentMethodService.GetPaymentMethodTypes(request, cancellationToken).ToList();
+            var paymentMethodTypes = await paymentMethodService.GetPaymentMethodTypes(request, cancellationToken).ToListAsync(cancellationToken);
             return await Result<IEnumerable<PaymentMethodTypeDto>>.SuccessAsync(paymentMethodTypes);
         }
         catch (Exception exception)
