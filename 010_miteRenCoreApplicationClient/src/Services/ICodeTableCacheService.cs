@@ -1,5 +1,6 @@
 using miteRen.Common.DTOs;
 using miteRen.Common.Models.Tiles;
+using miteRen.Common.Models.TileSchemas;
 
 namespace miteRen.Core.Application.Client.Services;
 /// <summary>
@@ -7,7 +8,7 @@ namespace miteRen.Core.Application.Client.Services;
 /// </summary>
 public interface ICodeTableCacheService
 {
-    TileDataSchema ButtonSchema { get; }
+    TileSchemaDefinition TileSchema { get; }
     List<ItemDto> Items { get; }
     Dictionary<string, ItemDto> ItemsMap { get; }
     Dictionary<string, VatItemDto> VatItems { get; }
@@ -46,4 +47,5 @@ public interface ICodeTableCacheService
     /// Fills every cached table; returns false when the load fails.
     /// </summary>
     Task<bool> LoadCodeTables();
+    Task<bool> RefreshTileSchema();
 }

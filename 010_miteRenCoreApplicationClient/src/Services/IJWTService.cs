@@ -21,4 +21,11 @@ public interface IJWTService
     /// </summary>
     JWTToken Token(object header, object payload, X509Certificate2 cert,
         JsonSerializerOptions? serializerSettings = null);
+
+    /// <summary>
+    /// Signs with the certificate the service resolves itself; null when nothing signed.
+    /// </summary>
+    Task<JWTToken?> TokenAsync(object header, object payload, JsonSerializerOptions? serializerSettings = null);
+
+    Task<JWTToken?> ParseTokenAsync(string tokenString, bool checkSignature = true);
 }

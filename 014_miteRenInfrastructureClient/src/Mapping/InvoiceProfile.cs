@@ -5,12 +5,11 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Utils;
-using miteRen.Core.Domain.Client.Entities.Item;
 using System.Text.Json;
 using miteRen.Device.Common.Model;
 using miteRen.Core.Domain.Client.Entities.Invoice;
 using InvoiceItem = miteRen.Core.Domain.Client.Entities.Invoice.InvoiceItem;
-using Item = miteRen.Core.Domain.Client.Entities.Item.Item;
+using Item = miteRen.Core.Domain.Client.Entities.Item;
 
 namespace miteRen.Infrastructure.Client.Mapping;
 

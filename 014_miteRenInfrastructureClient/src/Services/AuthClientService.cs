@@ -182,6 +182,16 @@ namespace miteRen.Infrastructure.Client.Services
                 return null;
         }
 
+        /// <summary>
+        /// The back end's current time, mapped to local time by the auth profile.
+        /// </summary>
+        public async Task<ServerTimeDto> GetServerTime(GetServerTimeQuery query, CancellationToken cancellationToken = default)
+        {
+            var client = PrepareClient(query);
+            var response = await client.GetServerTimeAsync(new GetServerTimeRequest(), cancellationToken: cancellationToken);
+            return Mapper.Map<ServerTimeDto>(response);
+        }
+
         public async Task<bool> GetCompatibilityInfo(GetCompatibilityQuery query, CancellationToken cancellationToken = default)
         {
             var client = PrepareClient(query);

@@ -137,6 +137,33 @@ namespace miteRen.Infrastructure.Client.Services
         }
 
         /// <summary>
+        /// Same compact JWS as TokenAsync, signed with the certificate the caller already holds.
+        /// </summary>
+        public JWTToken Token(object header, object payload, X509Certificate2 cert, JsonSerializerOptions? serializerSettings = null)
+        {
+            var headerJson = JsonSerializer.Serialize(header, serializerSettings);
+            var payloadJson = JsonSerializer.Serialize(payload, serializerSettings);
+            var signingInput = $"{Base64Url.Encode(Encoding.UTF8.GetBytes(headerJson))}.{Base64Url.Encode(Encoding.UTF8.GetBytes(payloadJson))}";
+            var sig = _signService.SignWithCertificate(cert, signingInput).GetAwaiter().GetResult();
+
+            return new JWTToken
+            {
+                HeaderString = headerJson,
+                PayloadString = payloadJson,
+                Token = $"{signingInput}.{Base64Url.Encode(sig)}"
+            };
+        }
+
+        public JWTToken ParseToken(string tokenString, bool checkSignature = true)
+            => ParseTokenAsync(tokenString, checkSignature).GetAwaiter().GetResult()!;
+
+        /// <summary>
+        /// Reads a token without checking its signature.
+        /// </summary>
+        public JWTToken Parse(string tokenString)
+            => ParseToken(tokenString, false);
+
+        /// <summary>
         /// Returns false on the first differing byte, so the time taken varies with where the
         /// mismatch is.
         /// </summary>

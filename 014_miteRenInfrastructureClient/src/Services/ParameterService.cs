@@ -68,6 +68,12 @@ namespace miteRen.Infrastructure.Client.Services
             return result;
         }
 
+        /// <summary>
+        /// Synchronous counterpart of GetParameterAsync for callers that cannot await.
+        /// </summary>
+        public ParameterDto GetParameter(GetParameterQuery query, CancellationToken cancellationToken = default)
+            => GetParameterAsync(query, cancellationToken).GetAwaiter().GetResult()!;
+
         public async Task<List<ParameterDto>?> GetParametersAsync(GetParametersQuery query,
             CancellationToken cancellationToken = default)
         {
