@@ -28,7 +28,7 @@ public class DialogActionContainer : ActionContainerBase
         action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.Confirm));
         Actions.Add(action);
 
-        action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.Apply));
+        action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.ConfirmEnter));
         Actions.Add(action);
 
         action = new CancelAction(CommonActionRepository.GetActionById(PosActionId.Cancel));
