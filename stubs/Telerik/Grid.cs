@@ -40,6 +40,13 @@ namespace Telerik.Blazor.Components
         public string? Class { get; set; }
     }
 
+    public class GridGroupHeaderTemplateContext
+    {
+        public string? Field { get; set; }
+        public object? Value { get; set; }
+        public int Count { get; set; }
+    }
+
     public class GridColumnState
     {
         public string? Id { get; set; }
@@ -127,6 +134,7 @@ namespace Telerik.Blazor.Components
         private List<TItem> _view = new();
         private readonly List<SortDescriptor> _sorts = new();
         private readonly List<IFilterDescriptor> _filters = new();
+        private readonly List<GroupDescriptor> _groups = new();
         private IFilterDescriptor? _search;
         private bool _initialized, _columnsChanged, _read;
 
@@ -155,6 +163,7 @@ namespace Telerik.Blazor.Components
             if (state.PageSize is int s && s > 0) PageSize = s;
             _sorts.Clear(); _sorts.AddRange(state.SortDescriptors ?? new List<SortDescriptor>());
             _filters.Clear(); _filters.AddRange(state.FilterDescriptors ?? new List<IFilterDescriptor>());
+            _groups.Clear(); _groups.AddRange(state.GroupDescriptors ?? new List<GroupDescriptor>());
             _search = state.SearchFilter;
             if (state.SelectedItems?.Any() == true) SelectedItems = state.SelectedItems.ToList();
         }
@@ -163,6 +172,7 @@ namespace Telerik.Blazor.Components
         {
             Page = CurrentPage, PageSize = PageSize, Skip = (CurrentPage - 1) * PageSize,
             SortDescriptors = _sorts.ToList(), FilterDescriptors = _filters.ToList(), SearchFilter = _search,
+            GroupDescriptors = _groups.ToList(),
             SelectedItems = SelectedItems?.ToList() ?? new List<TItem>(),
             ColumnStates = _columns.Select((c, i) => new GridColumnState { Id = c.Id, Field = c.Field, Index = i, Visible = c.Visible }).ToList()
         };
@@ -189,7 +199,8 @@ namespace Telerik.Blazor.Components
             var request = new DataSourceRequest
             {
                 Page = CurrentPage, PageSize = Pageable || ScrollMode == GridScrollMode.Virtual ? PageSize : 0,
-                Skip = Pageable ? (CurrentPage - 1) * PageSize : 0, Sorts = _sorts.ToList(),
+                Skip = Pageable ? (CurrentPage - 1) * PageSize : 0, Groups = _groups.ToList(),
+                Sorts = _groups.Cast<SortDescriptor>().Concat(_sorts).ToList(),
                 Filters = _filters.Concat(_search != null ? new[] { _search } : Array.Empty<IFilterDescriptor>()).ToList()
             };
             if (OnRead.HasDelegate)
@@ -328,33 +339,54 @@ namespace Telerik.Blazor.Components
                 b.CloseElement();
                 b.CloseElement();
             }
-            foreach (var item in _view)
+            if (_groups.Count == 0)
+                foreach (var item in _view) Row(b, item, columns);
+            else
             {
-                var render = new GridRowRenderEventArgs { Item = item };
-                OnRowRender?.Invoke(render);
-                b.OpenElement(23, "tr");
-                b.SetKey(item);
-                b.AddAttribute(24, "class", $"k-master-row k-table-row {(IsSelected(item!) ? "k-selected" : "")} {render.Class}".Trim());
-                if (RowHeight != null) b.AddAttribute(25, "style", $"height:{RowHeight}px");
-                b.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async e =>
+                var group = _groups[0];
+                var column = _columns.OfType<GridColumn>().FirstOrDefault(c => c.Field == group.Member);
+                foreach (var rows in _view.GroupBy(i => Conv.Field(i, group.Member)))
                 {
-                    await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
-                    if (SelectionMode != GridSelectionMode.None && !_columns.OfType<GridCheckboxColumn>().Any(c => c.CheckBoxOnlySelection))
-                        await ToggleSelection(item!);
-                }));
-                b.AddAttribute(27, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => OnRowDoubleClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
-                foreach (var col in columns)
-                {
-                    b.OpenElement(28, "td");
-                    b.AddAttribute(29, "class", "k-table-td");
-                    col.RenderCell(b, item!);
+                    var context = new GridGroupHeaderTemplateContext { Field = group.Member, Value = rows.Key, Count = rows.Count() };
+                    b.OpenElement(41, "tr");
+                    b.AddAttribute(42, "class", "k-grouping-row");
+                    b.OpenElement(43, "td");
+                    b.AddAttribute(44, "colspan", Math.Max(columns.Count, 1));
+                    if (column?.GroupHeaderTemplate != null) b.AddContent(45, column.GroupHeaderTemplate(context));
+                    else b.AddContent(46, $"{column?.Title ?? group.Member}: {Conv.Text(rows.Key)}");
                     b.CloseElement();
+                    b.CloseElement();
+                    foreach (var item in rows) Row(b, item, columns);
                 }
-                b.CloseElement();
             }
             b.CloseElement();
             b.CloseElement();
             if (Pageable) Pager(b);
+        }
+
+        private void Row(RenderTreeBuilder b, TItem item, List<IGridColumn> columns)
+        {
+            var render = new GridRowRenderEventArgs { Item = item };
+            OnRowRender?.Invoke(render);
+            b.OpenElement(23, "tr");
+            b.SetKey(item);
+            b.AddAttribute(24, "class", $"k-master-row k-table-row {(IsSelected(item!) ? "k-selected" : "")} {render.Class}".Trim());
+            if (RowHeight != null) b.AddAttribute(25, "style", $"height:{RowHeight}px");
+            b.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async e =>
+            {
+                await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
+                if (SelectionMode != GridSelectionMode.None && !_columns.OfType<GridCheckboxColumn>().Any(c => c.CheckBoxOnlySelection))
+                    await ToggleSelection(item!);
+            }));
+            b.AddAttribute(27, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => OnRowDoubleClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
+            foreach (var col in columns)
+            {
+                b.OpenElement(28, "td");
+                b.AddAttribute(29, "class", "k-table-td");
+                col.RenderCell(b, item!);
+                b.CloseElement();
+            }
+            b.CloseElement();
         }
 
         private void Pager(RenderTreeBuilder b)
@@ -393,8 +425,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public string? Width { get; set; }
         [Parameter] public bool Visible { get; set; } = true;
         [Parameter] public string? HeaderClass { get; set; }
-        [Parameter] public string? MinResizableWidth { get; set; }
-        [Parameter] public string? MaxResizableWidth { get; set; }
+        [Parameter] public decimal? MinResizableWidth { get; set; }
+        [Parameter] public decimal? MaxResizableWidth { get; set; }
         [Parameter] public bool Lockable { get; set; } = true;
         [Parameter] public bool Locked { get; set; }
         [Parameter] public bool Resizable { get; set; } = true;
@@ -424,6 +456,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public bool Filterable { get; set; } = true;
         [Parameter] public bool Editable { get; set; } = true;
         [Parameter] public Type? FieldType { get; set; }
+        [Parameter] public bool Groupable { get; set; } = true;
+        [Parameter] public RenderFragment<GridGroupHeaderTemplateContext>? GroupHeaderTemplate { get; set; }
 
         public override void RenderCell(RenderTreeBuilder b, object item)
         {

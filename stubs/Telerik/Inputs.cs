@@ -325,6 +325,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public int PageSize { get; set; } = 50;
         [Parameter] public int ItemHeight { get; set; }
         [Parameter] public RenderFragment<TItem>? ItemTemplate { get; set; }
+        [Parameter] public RenderFragment? HeaderTemplate { get; set; }
+        [Parameter] public RenderFragment? FooterTemplate { get; set; }
         [Parameter] public RenderFragment? AutoCompleteSettings { get; set; }
         private List<TItem> _suggestions = new();
         private bool _open;
@@ -372,6 +374,7 @@ namespace Telerik.Blazor.Components
                 b.OpenElement(12, "ul");
                 b.AddAttribute(13, "class", "k-list-ul k-popup");
                 b.AddAttribute(14, "style", "position:absolute;left:0;right:0;z-index:100;");
+                b.AddContent(20, HeaderTemplate);
                 foreach (var item in _suggestions)
                 {
                     b.OpenElement(15, "li");
@@ -385,6 +388,7 @@ namespace Telerik.Blazor.Components
                     if (ItemTemplate != null) b.AddContent(18, ItemTemplate(item)); else b.AddContent(19, TextOf(item));
                     b.CloseElement();
                 }
+                b.AddContent(21, FooterTemplate);
                 b.CloseElement();
             }
             b.CloseElement();

@@ -5,6 +5,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 
+namespace Telerik.Blazor.Components.Drawer
+{
+    public enum DrawerMode { Overlay, Push }
+}
+
 namespace Telerik.Blazor.Components
 {
     /// <summary>A div with a class and child content: the shape of most layout pieces.</summary>
@@ -229,6 +234,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<bool> ExpandedChanged { get; set; }
         [Parameter] public RenderFragment? DrawerContent { get; set; }
         [Parameter] public RenderFragment<IEnumerable<TItem>>? Template { get; set; }
+        [Parameter] public RenderFragment<IEnumerable<TItem>>? DrawerTemplate { get; set; }
 
         public async Task ToggleAsync()
         {
@@ -255,7 +261,8 @@ namespace Telerik.Blazor.Components
                 b.AddAttribute(10, "style", "position:fixed;top:0;bottom:0;left:0;z-index:10001;" + Size("width", Width));
                 b.OpenElement(11, "div");
                 b.AddAttribute(12, "class", "k-drawer-wrapper");
-                if (Template != null) b.AddContent(13, Template(Data ?? Enumerable.Empty<TItem>()));
+                var template = Template ?? DrawerTemplate;
+                if (template != null) b.AddContent(13, template(Data ?? Enumerable.Empty<TItem>()));
                 b.CloseElement();
                 b.CloseElement();
             }
