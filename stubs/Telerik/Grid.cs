@@ -113,6 +113,11 @@ namespace Telerik.Blazor.Components
         [Parameter] public GridSelectionMode SelectionMode { get; set; }
         [Parameter] public IEnumerable<TItem>? SelectedItems { get; set; }
         [Parameter] public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
+        [Parameter] public EventCallback<IEnumerable<TItem>> OnSelectedItemsChanged { get; set; }
+        [Parameter] public EventCallback<IEnumerable<TItem>> OnRowSelected { get; set; }
+        [Parameter] public EventCallback<IEnumerable<TItem>> SelectionChanged { get; set; }
+        [Parameter] public EventCallback<int> OnPageChange { get; set; }
+        [Parameter] public bool ColumnMenu { get; set; }
         [Parameter] public EventCallback<GridRowClickEventArgs> OnRowClick { get; set; }
         [Parameter] public EventCallback<GridRowClickEventArgs> OnRowDoubleClick { get; set; }
         [Parameter] public Action<GridRowRenderEventArgs>? OnRowRender { get; set; }
@@ -222,6 +227,7 @@ namespace Telerik.Blazor.Components
         {
             CurrentPage = page;
             await PageChanged.InvokeAsync(page);
+            await OnPageChange.InvokeAsync(page);
             await ChangedAsync("Page");
         }
 
@@ -248,14 +254,22 @@ namespace Telerik.Blazor.Components
             list.Remove(t);
             if (on) list.Add(t);
             SelectedItems = list;
-            await SelectedItemsChanged.InvokeAsync(list);
-            StateHasChanged();
+            await SelectionRaised();
         }
 
         public async Task ToggleAll(bool selected)
         {
             SelectedItems = selected ? _view.ToList() : new List<TItem>();
-            await SelectedItemsChanged.InvokeAsync(SelectedItems);
+            await SelectionRaised();
+        }
+
+        private async Task SelectionRaised()
+        {
+            var selected = SelectedItems ?? Enumerable.Empty<TItem>();
+            await SelectedItemsChanged.InvokeAsync(selected);
+            await OnSelectedItemsChanged.InvokeAsync(selected);
+            await OnRowSelected.InvokeAsync(selected);
+            await SelectionChanged.InvokeAsync(selected);
             StateHasChanged();
         }
 
@@ -433,6 +447,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public bool Reorderable { get; set; } = true;
         [Parameter] public bool ShowColumnChooser { get; set; } = true;
         [Parameter] public bool ShowColumnMenu { get; set; } = true;
+        [Parameter] public bool VisibleInColumnChooser { get; set; } = true;
         [Parameter] public RenderFragment? HeaderTemplate { get; set; }
 
         protected override void OnInitialized() => Grid?.AddColumn(this);
@@ -577,6 +592,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public PagerInputType InputType { get; set; }
         [Parameter] public int ButtonCount { get; set; }
         [Parameter] public bool Adaptive { get; set; }
+        [Parameter] public bool Responsive { get; set; }
         [Parameter] public List<int?>? PageSizes { get; set; }
     }
 }

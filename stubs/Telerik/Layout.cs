@@ -143,6 +143,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public int ActiveTabIndex { get; set; }
         [Parameter] public EventCallback<int> ActiveTabIndexChanged { get; set; }
         [Parameter] public bool PersistTabContent { get; set; }
+        [Parameter] public bool Scrollable { get; set; }
         internal readonly List<TabStripTab> Tabs = new();
 
         internal void Add(TabStripTab tab) { Tabs.Add(tab); InvokeAsync(StateHasChanged); }
@@ -480,6 +481,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<int> ValueChanged { get; set; }
         [Parameter] public bool ShowPager { get; set; } = true;
         [Parameter] public EventCallback OnFinish { get; set; }
+        [Parameter] public RenderFragment<int>? WizardButtons { get; set; }
         internal readonly List<WizardStep> Steps = new();
 
         internal void Add(WizardStep step) { Steps.Add(step); InvokeAsync(StateHasChanged); }
@@ -499,7 +501,8 @@ namespace Telerik.Blazor.Components
             b.AddComponentParameter(7, "IsFixed", true);
             b.AddComponentParameter(8, "ChildContent", WizardSteps);
             b.CloseComponent();
-            if (ShowPager)
+            if (WizardButtons != null) b.AddContent(19, WizardButtons(Value));
+            else if (ShowPager)
             {
                 b.OpenElement(9, "div");
                 b.AddAttribute(10, "class", "k-wizard-buttons");
