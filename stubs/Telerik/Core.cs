@@ -135,7 +135,7 @@ namespace Telerik.Blazor.Components
             if (st.Length > 0) b.AddAttribute(4, "style", st);
         }
 
-        protected static string Size(string name, string? value) => string.IsNullOrEmpty(value) ? "" : $"{name}:{value};";
+        protected static string StyleOf(string name, string? value) => string.IsNullOrEmpty(value) ? "" : $"{name}:{value};";
 
         public void Refresh() => StateHasChanged();
     }

@@ -296,7 +296,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
-            Attrs(b, "k-grid", Size("height", Height) + Size("width", Width) + "overflow:auto;");
+            Attrs(b, "k-grid", StyleOf("height", Height) + StyleOf("width", Width) + "overflow:auto;");
             b.OpenComponent<CascadingValue<IGridOwner>>(5);
             b.AddComponentParameter(6, "Value", this);
             b.AddComponentParameter(7, "IsFixed", true);
@@ -579,7 +579,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "input");
-            Attrs(b, "k-input k-searchbox", Size("width", Width));
+            Attrs(b, "k-input k-searchbox", StyleOf("width", Width));
             b.AddAttribute(5, "type", "search");
             b.AddAttribute(6, "placeholder", Placeholder);
             b.AddAttribute(7, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Grid?.Search(e.Value?.ToString()) ?? Task.CompletedTask));

@@ -52,7 +52,7 @@ namespace Telerik.Blazor.Components
         protected void Input(RenderTreeBuilder b, string cls, string element = "input")
         {
             b.OpenElement(0, element);
-            Attrs(b, cls, Size("width", Width));
+            Attrs(b, cls, StyleOf("width", Width));
             if (element == "input") b.AddAttribute(5, "type", InputType);
             b.AddAttribute(6, "value", Shown);
             b.AddAttribute(7, "placeholder", Placeholder);
@@ -209,7 +209,7 @@ namespace Telerik.Blazor.Components
         {
             b.OpenElement(0, "div");
             b.AddAttribute(1, "class", "k-editor");
-            b.AddAttribute(2, "style", Size("height", Height));
+            b.AddAttribute(2, "style", StyleOf("height", Height));
             Input(b, "k-editor-content k-textarea", "textarea");
             b.CloseElement();
         }
@@ -241,7 +241,7 @@ namespace Telerik.Blazor.Components
         {
             var items = Data?.ToList() ?? new List<TItem>();
             b.OpenElement(0, "select");
-            Attrs(b, "k-dropdownlist k-picker", Size("width", Width));
+            Attrs(b, "k-dropdownlist k-picker", StyleOf("width", Width));
             b.AddAttribute(5, "disabled", !Enabled || ReadOnly);
             b.AddAttribute(6, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e =>
             {
@@ -333,6 +333,11 @@ namespace Telerik.Blazor.Components
 
         protected override string? Parse(string? text) => text;
 
+        /// <summary>Shows the suggestions for the current text.</summary>
+        public void Open() => InvokeAsync(async () => { await Suggest(Value); _open = true; StateHasChanged(); });
+
+        public void Close() { _open = false; InvokeAsync(StateHasChanged); }
+
         private string? TextOf(TItem item) => item is string s ? s : Conv.Text(Conv.Field(item, ValueField ?? "Value"));
 
         private async Task Suggest(string? text)
@@ -358,7 +363,7 @@ namespace Telerik.Blazor.Components
         {
             b.OpenElement(0, "span");
             b.AddAttribute(1, "class", "k-autocomplete");
-            b.AddAttribute(2, "style", "position:relative;display:inline-block;" + Size("width", Width));
+            b.AddAttribute(2, "style", "position:relative;display:inline-block;" + StyleOf("width", Width));
             b.OpenElement(3, "input");
             Attrs(b, "k-input");
             b.AddAttribute(5, "value", Value);

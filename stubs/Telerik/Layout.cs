@@ -44,7 +44,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             _count = Columns.Count + Rows.Count;
-            var style = "display:grid;" + Size("width", Width) + Size("height", Height) + Size("row-gap", RowSpacing) + Size("column-gap", ColumnSpacing)
+            var style = "display:grid;" + StyleOf("width", Width) + StyleOf("height", Height) + StyleOf("row-gap", RowSpacing) + StyleOf("column-gap", ColumnSpacing)
                         + (Columns.Count > 0 ? $"grid-template-columns:{string.Join(' ', Columns.Select(c => c ?? "1fr"))};" : "")
                         + (Rows.Count > 0 ? $"grid-template-rows:{string.Join(' ', Rows.Select(r => r ?? "auto"))};" : "");
             b.OpenElement(0, "div");
@@ -98,7 +98,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public string? Width { get; set; }
         [Parameter] public string? Height { get; set; }
         protected override string Css => "k-stack-layout k-" + Orientation.ToString().ToLowerInvariant() + "-stack";
-        protected override string? Style => $"display:flex;flex-direction:{(Orientation == StackLayoutOrientation.Vertical ? "column" : "row")};" + Size("gap", Spacing) + Size("width", Width) + Size("height", Height);
+        protected override string? Style => $"display:flex;flex-direction:{(Orientation == StackLayoutOrientation.Vertical ? "column" : "row")};" + StyleOf("gap", Spacing) + StyleOf("width", Width) + StyleOf("height", Height);
     }
 
     public class SplitterResizeEventArgs
@@ -118,7 +118,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
-            Attrs(b, "k-splitter k-splitter-flex", $"display:flex;flex-direction:{(Orientation == SplitterOrientation.Horizontal ? "row" : "column")};" + Size("width", Width) + Size("height", Height));
+            Attrs(b, "k-splitter k-splitter-flex", $"display:flex;flex-direction:{(Orientation == SplitterOrientation.Horizontal ? "row" : "column")};" + StyleOf("width", Width) + StyleOf("height", Height));
             b.AddContent(5, SplitterPanes);
             b.CloseElement();
         }
@@ -134,7 +134,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public bool Collapsed { get; set; }
         [Parameter] public bool Resizable { get; set; } = true;
         protected override string Css => "k-pane";
-        protected override string? Style => (Size != null ? $"flex:0 0 {Size};" : "flex:1 1 auto;") + TelerikComponentBase.Size("min-width", Min) + "overflow:auto;";
+        protected override string? Style => (Size != null ? $"flex:0 0 {Size};" : "flex:1 1 auto;") + StyleOf("min-width", Min) + "overflow:auto;";
     }
 
     public class TelerikTabStrip : TelerikComponentBase
@@ -205,7 +205,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public string? Height { get; set; }
         [Parameter] public CardOrientation Orientation { get; set; }
         protected override string Css => "k-card";
-        protected override string? Style => Size("width", Width) + Size("height", Height);
+        protected override string? Style => StyleOf("width", Width) + StyleOf("height", Height);
     }
     public class CardHeader : TelerikDivBase { protected override string Css => "k-card-header"; }
     public class CardBody : TelerikDivBase { protected override string Css => "k-card-body"; }
@@ -259,7 +259,7 @@ namespace Telerik.Blazor.Components
                 b.CloseElement();
                 b.OpenElement(8, "div");
                 b.AddAttribute(9, "class", "k-drawer telerik-blazor k-drawer-start");
-                b.AddAttribute(10, "style", "position:fixed;top:0;bottom:0;left:0;z-index:10001;" + Size("width", Width));
+                b.AddAttribute(10, "style", "position:fixed;top:0;bottom:0;left:0;z-index:10001;" + StyleOf("width", Width));
                 b.OpenElement(11, "div");
                 b.AddAttribute(12, "class", "k-drawer-wrapper");
                 var template = Template ?? DrawerTemplate;
@@ -371,7 +371,7 @@ namespace Telerik.Blazor.Components
             var all = Data?.ToList() ?? new List<TItem>();
             var pages = Math.Max(1, (all.Count + PageSize - 1) / PageSize);
             b.OpenElement(0, "div");
-            Attrs(b, "k-listview", Size("width", Width) + Size("height", Height) + "overflow:auto;");
+            Attrs(b, "k-listview", StyleOf("width", Width) + StyleOf("height", Height) + "overflow:auto;");
             b.AddContent(5, HeaderTemplate);
             foreach (var item in Pageable ? all.Skip((_page - 1) * PageSize).Take(PageSize) : all)
                 if (Template != null) b.AddContent(6, Template(item));
@@ -615,7 +615,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
-            Attrs(b, "k-pdf-viewer", Size("width", Width) + Size("height", Height) + "display:flex;flex-direction:column;");
+            Attrs(b, "k-pdf-viewer", StyleOf("width", Width) + StyleOf("height", Height) + "display:flex;flex-direction:column;");
             b.AddContent(5, ChildContent);
             if (Data != null)
             {

@@ -51,7 +51,7 @@ namespace Telerik.Blazor.Components
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
-            Attrs(b, "k-treelist k-grid", Size("height", Height) + Size("width", Width) + "overflow:auto;");
+            Attrs(b, "k-treelist k-grid", StyleOf("height", Height) + StyleOf("width", Width) + "overflow:auto;");
             b.OpenComponent<CascadingValue<IGridOwner>>(5);
             b.AddComponentParameter(6, "Value", this);
             b.AddComponentParameter(7, "IsFixed", true);

@@ -85,8 +85,8 @@ namespace Telerik.Blazor.Components
         {
             if (!Visible) return;
             var pos = string.IsNullOrEmpty(Top) && string.IsNullOrEmpty(Left) ? null : $"top:{Top};left:{Left};";
-            var style = pos + Size("width", Width) + Size("min-width", MinWidth) + Size("max-width", MaxWidth)
-                        + Size("height", Height) + Size("min-height", MinHeight) + Size("max-height", MaxHeight);
+            var style = pos + StyleOf("width", Width) + StyleOf("min-width", MinWidth) + StyleOf("max-width", MaxWidth)
+                        + StyleOf("height", Height) + StyleOf("min-height", MinHeight) + StyleOf("max-height", MaxHeight);
             b.OpenComponent<CascadingValue<TelerikWindow>>(0);
             b.AddComponentParameter(1, "Value", this);
             b.AddComponentParameter(2, "IsFixed", true);
@@ -150,7 +150,7 @@ namespace Telerik.Blazor.Components
                 a.CloseElement();
             } : null;
             WindowMarkup.Modal(b, "k-dialog " + Class, (object?)DialogTitle ?? Title, DialogContent ?? (_ => { }), DialogButtons, actions,
-                Size("width", Width) + Size("height", Height) is { Length: > 0 } s ? "top:50%;left:50%;transform:translate(-50%,-50%);" + s : null,
+                StyleOf("width", Width) + StyleOf("height", Height) is { Length: > 0 } s ? "top:50%;left:50%;transform:translate(-50%,-50%);" + s : null,
                 Id, true, CloseOnOverlayClick ? () => _ = Close() : null, this);
         }
     }
