@@ -2,7 +2,10 @@ using System.Reflection;
 using Bunit;
 using GeneratedLocalization.miteRen.Common.Localization;
 using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces.Actions;
+using miteRen.Common.Models.Actions;
+using miteRen.Common.Services.Actions;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Shared.Components.Dialog;
 
@@ -22,20 +25,46 @@ public class SDialogServiceTests
             => method!.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
     }
 
-    [Fact]
-    public async Task Message_box_opens_and_returns_the_pressed_button()
+    private sealed class MessageContainers(IActionContainer message) : IActionContainerProvider
     {
-        using var ctx = new BunitContext();
+        public IActionContainer GetActionContainer(PosActionGroupId Id) => Id == PosActionGroupId.Message ? message : null!;
+        public IActionContainer GetGlobalContainer() => null!;
+    }
+
+    private static (BunitContext, SDialogService, IRenderedComponent<SDialogProvider>) Host(IActionContainerProvider containers)
+    {
+        var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         var loc = new KeyLocalizer();
         var hotKeys = DispatchProxy.Create<IHotKeyContext, Inert>();
-        var containers = DispatchProxy.Create<IActionContainerProvider, Inert>();
         var service = new SDialogService(loc, containers, hotKeys);
         ctx.Services.AddSingleton<CommonLocalizer>(loc);
         ctx.Services.AddSingleton(hotKeys);
         ctx.Services.AddSingleton(containers);
         ctx.Services.AddSingleton<ISDialogService>(service);
-        var provider = ctx.Render<SDialogProvider>();
+        return (ctx, service, ctx.Render<SDialogProvider>());
+    }
+
+    [Fact]
+    public async Task Enter_confirms_the_open_message_box()
+    {
+        var container = new MessageActionContainer(new CommonActionRepository());
+        var (ctx, service, provider) = Host(new MessageContainers(container));
+        using var _ = ctx;
+
+        var answer = service.ShowMessageBox("Title", "Print the receipt?", yesText: "Yes", noText: "No");
+        provider.WaitForAssertion(() => Assert.Contains("Print the receipt?", provider.Markup));
+
+        await provider.InvokeAsync(() => container.ExecuteByShortcut(new Shortcut { Key = miteRen.Common.Enumerations.Shortcut.Key.Enter }));
+
+        Assert.True(await answer.WaitAsync(TimeSpan.FromSeconds(5)));
+    }
+
+    [Fact]
+    public async Task Message_box_opens_and_returns_the_pressed_button()
+    {
+        var (ctx, service, provider) = Host(DispatchProxy.Create<IActionContainerProvider, Inert>());
+        using var _ = ctx;
 
         var answer = service.ShowMessageBox("Title", "Delete the draft?", yesText: "Yes", noText: "No");
 

@@ -1,6 +1,10 @@
 namespace miteRen.Common.UI.Services.Dialog.Model;
 
+/// <summary>
+/// Which button of a dialog was pressed. btnYes is the default value, so a message box's yes
+/// button counts as a submit button (see SDialogButton.IsSubmitButton).
+/// </summary>
 public enum SDialogButtonId
 {
-    btnOk, btnCancel, btnConfirm, btnYes, btnNo, Ok, OK, Cancel, Confirm, ConfirmButton, Yes, No, Continue, COMPLETE, Action, Custom, CustomButton1, CustomButton2, FileUpload, Help, NoSynchronize, Other
+    btnYes, btnNo, btnOk, btnCancel, btnConfirm, Ok, OK, Cancel, Confirm, ConfirmButton, Yes, No, Continue, COMPLETE, Action, Custom, CustomButton1, CustomButton2, FileUpload, Help, NoSynchronize, Other
 }
