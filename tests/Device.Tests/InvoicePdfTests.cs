@@ -42,5 +42,12 @@ public class InvoicePdfTests
         Assert.Contains("Rogljic", text);
         Assert.Contains("2,50", text);
         Assert.Contains("5,70", text);
+
+        // the value sits on its item's line, to the right of the name
+        var words = pdf.GetPage(1).GetWords().ToList();
+        var name = words.First(w => w.Text == "Espresso");
+        var value = words.First(w => w.Text == "3,20");
+        Assert.Equal(name.BoundingBox.Bottom, value.BoundingBox.Bottom, 1);
+        Assert.True(value.BoundingBox.Left > name.BoundingBox.Right);
     }
 }
