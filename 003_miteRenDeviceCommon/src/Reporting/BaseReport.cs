@@ -247,7 +247,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
     /// DataMember that were passed in. An empty detailName falls back to "&lt;report
     /// name&gt;Detail".
     /// </summary>
-    public (DetailReportBand detailReport, DetailBand detailBand) AddDetailReport(string dataSourceMemberName, Action<DetailReportBand>? setupDetailReportBand, Action<DetailBand>? setupDetail, string name = "DetailReport", string detailName = "DetailReportDetail")
+    public (DetailReportBand detailReport, DetailBand detailBand) AddDetailReport(string dataSourceMemberName, Action<DetailReportBand>? setupDetailReportBand = null, Action<DetailBand>? setupDetail = null, string name = "DetailReport", string detailName = "DetailReportDetail")
     {
         BaseReportDetail<TData, TItem> detailReport = new BaseReportDetail<TData, TItem>(this, name, DataSource, dataSourceMemberName, DataMember, Font, Padding, CharCount, CharWidth, CharHeight, LayoutWidth, Data, DashedLine, BoldText, DisplayFreeItemsSeperately, true);
         if (string.IsNullOrEmpty(detailName))

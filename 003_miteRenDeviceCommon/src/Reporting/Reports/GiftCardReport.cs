@@ -62,7 +62,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
         {
             reportDetail.AddDetailReportHeaderFooter(model);
         }
-        reportData.detail.BuildItems<ReportGiftCardData, ReportGiftCardItem>(model);
+        reportData.detailBand.BuildItems<ReportGiftCardData, ReportGiftCardItem>(model);
         // Level orders detail reports within the report; items sit at 1, totals at 8, payments at
         // 9 and the closing blank row at 10.
         reportDetail.Level = 1;
@@ -91,13 +91,13 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
             d.DataMember = "GiftCards";
         }, null, "paymentReportHeader", "paymentDetailHeader");
         var paymentHeaderReport = paymentReportData.detailReport;
-        var paymentHeaderDetail = paymentReportData.detail;
+        var paymentHeaderDetail = paymentReportData.detailBand;
         paymentHeaderReport.Level = 8;
 
         var top = 0f;
         // Net total and VAT are split out only for customers who pay no VAT; otherwise only the
         // gross total line prints, starting at top 0.
-        if (data.Customer.VATLiability == VATLiability.NotCollectVAT)
+        if (data.Customer.VATLiability == VATLiability.No)
         {
             paymentHeaderDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>(Localizer.GetReportInvoiceTotalWithoutVAT(),
                 PageWidth, l => { l.TopF = top; });
@@ -151,7 +151,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
 
         var paymentData = AddDetailReport("Payments", null, null, "paymentReport", "paymentDetail");
         var paymentReport = paymentData.detailReport;
-        var paymentDetail = paymentData.detail;
+        var paymentDetail = paymentData.detailBand;
 
         // Report expression for the payment method, with the second field appended in parentheses
         // only when it is non-empty.
@@ -160,7 +160,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
         // Paper of 32 characters or fewer gets the short caption so it fits beside the
         // 14-character amount column.
         paymentDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>(
-            CharCount <= 32 ? Localizer.GetReportInvoicePaymentMethodShort(paymentMethodText) : Localizer.GetReportInvoicePaymentMethod(paymentMethodText), PageWidth);
+            CharCount <= 32 ? Localizer.GetReportInvoicePaymentMethodShort(paymentMethodText) : Localizer.GetReportInvoicePaymentMethod(paymentMethodText), PageWidth, null);
         paymentDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>("#332#", PageWidth, l =>
         {
             l.LeftF = CharWidth * (CharCount - 14);
@@ -177,7 +177,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
             d.DataMember = "GiftCards";
         }, null, "paymentReportFooter", "paymentReportFooter");
         var footerReport = paymentFooterDetail.detailReport;
-        var footerDetail = paymentFooterDetail.detail;
+        var footerDetail = paymentFooterDetail.detailBand;
         footerReport.Level = 10;
         footerDetail.AddEmptyRow(CharHeight);
 

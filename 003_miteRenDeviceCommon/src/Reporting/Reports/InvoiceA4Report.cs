@@ -4,6 +4,7 @@ using DevExpress.XtraReports.UI;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Localization.Shared.Interfaces;
+using System.Drawing;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Model.Reporting;
@@ -111,7 +112,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 detailReport.DataSource = DataSource;
                 detailReport.DataMember = "Invoices";
-            }, dataMember: "DetailReportFURS", detailName: "FURSDetail");
+            }, name: "DetailReportFURS", detailName: "FURSDetail");
 
             // Payments come after the fiscal detail and before the footer. The Level values set
             // inside BuildPayments (8 to 12) fix their order among the detail reports.
@@ -136,7 +137,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 detailReport.DataSource = DataSource;
                 detailReport.DataMember = "Invoices";
-            }, dataMember: "paymentReportHeader", detailName: "paymentDetailHeader");
+            }, name: "paymentReportHeader", detailName: "paymentDetailHeader");
 
             reportItem3.Level = 8;
 
@@ -145,13 +146,13 @@ namespace miteRen.Device.Common.Reporting.Reports
             // The without-VAT and VAT totals print only for taxpayer customers. For other
             // customers the block holds only the grand total row, so its height is one CharHeight
             // instead of three.
-            if (data.Customer.VATLiability == VATLiability.Taxpayer)
+            if (data.Customer.VATLiability == VATLiability.Yes)
             {
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, Localizer.GetReportInvoiceTotalWithoutVAT(), PageWidth,
                 l =>
                 {
                     l.TopF = height;
-                }, Font, isBold: true);
+                }, Font, isExpression: true);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, "#024#", PageWidth,
                 l =>
                 {
@@ -163,13 +164,13 @@ namespace miteRen.Device.Common.Reporting.Reports
                     l.WidthF = CharWidth * 14;
                     l.TextAlignment = TextAlignment.MiddleRight;
                     l.HeightF = CharHeight;
-                }, Font, isBold: true);
+                }, Font, isExpression: true);
                 height += CharHeight;
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, Localizer.GetReportInvoiceTotalVAT(), PageWidth,
                 l =>
                 {
                     l.TopF = height;
-                }, isBold: true);
+                }, isExpression: true);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, "#023#", PageWidth,
                 l =>
                 {
@@ -178,7 +179,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                     l.WidthF = CharWidth * 14;
                     l.TextAlignment = TextAlignment.MiddleRight;
                     l.HeightF = CharHeight;
-                }, Font, isBold: true);
+                }, Font, isExpression: true);
                 height += CharHeight;
             }
 
@@ -188,7 +189,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 l.TopF = height;
                 l.Font = new DXFont(l.Font, DXFontStyle.Bold);
-            }, isBold: true);
+            }, isExpression: true);
             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, "#015#", PageWidth,
             l =>
             {
@@ -198,18 +199,18 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.TextAlignment = TextAlignment.MiddleRight;
                 l.HeightF = CharHeight;
                 l.Font = new DXFont(l.Font, DXFontStyle.Bold);
-            }, isBold: true);
+            }, isExpression: true);
             height += CharHeight;
 
             // The detail height must equal the sum of the rows added above, or the rows are
             // clipped or followed by a gap.
             reportItem3Detail.HeightF = height;
 
-            var (reportItem2, reportItem2Detail) = AddDetailReport("Payments", dataMember: "paymentReport", detailName: "paymentDetail");
+            var (reportItem2, reportItem2Detail) = AddDetailReport("Payments", name: "paymentReport", detailName: "paymentDetail");
 
             // The payment method text appends the value in parentheses only when it is not empty.
             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem2Detail, Localizer.GetReportInvoicePaymentMethod("#331# + Iif(#333# != '', '(' + #333# + ')','')"), PageWidth,
-                null, Font, isBold: true);
+                null, Font, isExpression: true);
             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem2Detail, "#332#", PageWidth,
                 l =>
             {
@@ -217,7 +218,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.WidthF = CharWidth * 14;
                 l.TextAlignment = TextAlignment.MiddleRight;
                 l.HeightF = CharHeight;
-            }, Font, isBold: true);
+            }, Font, isExpression: true);
 
             reportItem2Detail.HeightF = CharHeight;
 
@@ -229,7 +230,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 detailReport.DataSource = DataSource;
                 detailReport.DataMember = "Invoices";
-            }, dataMember: "paymentReportFooter", detailName: "paymentReportFooter");
+            }, name: "paymentReportFooter", detailName: "paymentReportFooter");
 
             reportItem4.Level = 10;
 
@@ -247,7 +248,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 {
                     detailReport.DataSource = DataSource;
                     detailReport.DataMember = "Invoices";
-                }, dataMember: "paymentReportFooter", detailName: "paymentReportFooter");
+                }, name: "paymentReportFooter", detailName: "paymentReportFooter");
 
                 reportLoyality.Level = 11;
 
@@ -262,21 +263,21 @@ namespace miteRen.Device.Common.Reporting.Reports
                         // which packs the three lines tighter than normal rows. The two empty rows
                         // afterwards add a full 2 * CharHeight of spacing.
                         l.TopF = loyalityHeight - 2;
-                    }, Font, isBold: false);
+                    }, Font, isExpression: false);
                     loyalityHeight += CharHeight - 2;
                     //loyality points new
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportLoyalityDetail, Localizer.GetReportInvoiceLoyalityPointsNew(data.LoyalityNewBalance), PageWidth,
                     (l) =>
                     {
                         l.TopF = loyalityHeight - 2;
-                    }, Font, isBold: false);
+                    }, Font, isExpression: false);
                     loyalityHeight += CharHeight - 2;
                     //loyality balance after
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportLoyalityDetail, Localizer.GetReportInvoiceLoyalityPointsAfter(data.LoyalityEndingBalance), PageWidth,
                     (l) =>
                     {
                         l.TopF = loyalityHeight - 2;
-                    }, Font, isBold: false);
+                    }, Font, isExpression: false);
                     loyalityHeight += CharHeight - 2;
                     ReportHelper.AddEmptyRow(reportLoyalityDetail, CharHeight);
                     loyalityHeight += CharHeight;
@@ -291,7 +292,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                     (l) =>
                     {
                         l.TopF = loyalityHeight - 2;
-                    }, Font, isBold: false);
+                    }, Font, isExpression: false);
                     loyalityHeight += CharHeight - 2;
                     ReportHelper.AddEmptyRow(reportLoyalityDetail, CharHeight);
                     loyalityHeight += CharHeight;
@@ -311,7 +312,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 {
                     detailReport.DataSource = DataSource;
                     detailReport.DataMember = "Invoices";
-                }, dataMember: "paymentReportFooter", detailName: "paymentReportFooter");
+                }, name: "paymentReportFooter", detailName: "paymentReportFooter");
 
                 reportItem5.Level = 12;
 
@@ -319,7 +320,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                     l =>
                 {
                     l.TopF = freeItemsHeight - 2;
-                }, new DXFont(Font, DXFontStyle.Bold), isBold: false);
+                }, new DXFont(Font, DXFontStyle.Bold), isExpression: false);
 
                 freeItemsHeight += CharHeight;
 
@@ -329,7 +330,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                         l =>
                         {
                             l.TopF = freeItemsHeight - 2;
-                        }, Font, isBold: false);
+                        }, Font, isExpression: false);
                     freeItemsHeight += CharHeight;
                 }
                 // Two extra rows of space are added after the list. The height is the header row

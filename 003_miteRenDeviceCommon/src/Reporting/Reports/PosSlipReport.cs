@@ -36,9 +36,9 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
         Padding = new PaddingInfo(0, 0, 0, 0, 96);
         ReportHelper.AddEmptyDetail(this);
         var (detailReport, detail) = AddDetailReport("", null, null, "DetailReport", "Detail");
-        if (posTerminal is POSTerminal.Viva or POSTerminal.VivaV2)
+        if (posTerminal is POSTerminal.Bankart or POSTerminal.Monri)
         {
-            // For Viva slips the text must deserialize as a list of POSTerminalResponse, even when
+            // For Bankart and Monri slips the text must deserialize as a list of POSTerminalResponse, even when
             // AddPOSTransactionPanel later reads its elements as generic objects. Malformed JSON
             // throws here, before any panel is built, and an empty list prints nothing.
             var response = JsonSerializer.Deserialize<List<POSTerminalResponse>>(data.PosTerminalSlip);
@@ -53,9 +53,9 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                     AddPOSTransactionPanel(detail,data);
             }
                
-        }else if (posTerminal is POSTerminal.AIKO or POSTerminal.AIKOV2)
+        }else if (posTerminal is POSTerminal.Lannezo or POSTerminal.SIXPayments)
         {
-            // AIKO slips arrive as plain text separated by CRLF and are printed one label per
+            // Lannezo and SIX slips arrive as plain text separated by CRLF and are printed one label per
             // line, with no parsing.
             float height = 0;
             foreach (var row in data.PosTerminalSlip.Split("\r\n"))
