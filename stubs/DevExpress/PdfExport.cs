@@ -9,6 +9,8 @@ using PdfSharp.Pdf;
 
 namespace DevExpress.XtraReports.UI
 {
+    internal record PlacedItem(LaidItem Item, double X, double Y, double W, double H);
+
     internal static class ReportPdfWriter
     {
         static ReportPdfWriter()
@@ -25,62 +27,94 @@ namespace DevExpress.XtraReports.UI
         private static XFont ToXFont(DXFont font) =>
             new(font.Name, Math.Max(font.Size, 1), (font.Bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
 
-        public static void Write(XtraReport report, Stream stream)
+        /// <summary>
+        /// Splits the laid-out report into pages. Roll paper is one page as long as its content;
+        /// other paper kinds are A4 (or letter/A5) pages, items placed by their top edge.
+        /// </summary>
+        public static List<DevExpress.XtraPrinting.Page> Paginate(XtraReport report)
         {
             var layout = ReportLayout.Build(report);
             float perInch = report.UnitsPerInch;
             double Pt(float v) => v / perInch * 72.0;
             bool roll = report.RollPaper || report.PaperKind == DXPaperKind.Custom;
-            double pageW = roll && report.PageWidth > 0 ? Pt(report.PageWidth) : XUnit.FromMillimeter(210).Point;
-            double pageH = XUnit.FromMillimeter(297).Point;
+            var (wMm, hMm) = report.PaperKind switch { DXPaperKind.Letter => (215.9, 279.4), DXPaperKind.A5 => (148.0, 210.0), _ => (210.0, 297.0) };
+            double pageW = roll && report.PageWidth > 0 ? Pt(report.PageWidth) : XUnit.FromMillimeter(wMm).Point;
+            double pageH = XUnit.FromMillimeter(hMm).Point;
             if (report.Landscape && !roll) (pageW, pageH) = (pageH, pageW);
             double left = Pt(report.Margins.Left), top = Pt(report.Margins.Top), bottom = Pt(report.Margins.Bottom);
             double contentH = layout.Items.Count == 0 ? 0 : layout.Items.Max(i => Pt(i.Y + i.H));
             if (roll) pageH = report.PageHeight > 0 ? Math.Max(Pt(report.PageHeight), top + contentH + bottom) : top + contentH + bottom + 1;
             double usable = Math.Max(1, pageH - top - bottom);
 
-            using var doc = new PdfDocument();
-            doc.Info.Title = report.Name;
-            var pages = new Dictionary<int, XGraphics>();
-            XGraphics Page(int index)
+            var pages = new List<DevExpress.XtraPrinting.Page>();
+            DevExpress.XtraPrinting.Page PageAt(int index)
             {
-                while (!pages.ContainsKey(index))
-                {
-                    var p = doc.AddPage();
-                    p.Width = XUnit.FromPoint(pageW);
-                    p.Height = XUnit.FromPoint(pageH);
-                    pages[pages.Count] = XGraphics.FromPdfPage(p);
-                }
+                while (pages.Count <= index) pages.Add(new DevExpress.XtraPrinting.Page(report, pageW, pageH));
                 return pages[index];
             }
-            Page(0);
-
+            PageAt(0);
             foreach (var item in layout.Items)
             {
-                double y = Pt(item.Y), h = Math.Max(Pt(item.H), 1), x = left + Pt(item.X), w = Math.Max(Pt(item.W), 1);
-                int pageIndex = roll ? 0 : (int)(y / usable);
-                var gfx = Page(pageIndex);
-                var rect = new XRect(x, top + y - pageIndex * usable, w, h);
-                if (item.Control is XRLine)
-                {
-                    gfx.DrawLine(XPens.Black, rect.Left, rect.Top + rect.Height / 2, rect.Right, rect.Top + rect.Height / 2);
-                    continue;
-                }
-                if (item.Image != null)
-                {
-                    using var ms = new MemoryStream(item.Image);
-                    using var img = XImage.FromStream(ms);
-                    gfx.DrawImage(img, rect);
-                    continue;
-                }
-                var font = ToXFont(item.Font);
-                var lines = item.Text.Replace("\r", "").Split('\n');
-                double lineH = font.GetHeight();
-                for (int i = 0; i < lines.Length; i++)
-                    gfx.DrawString(lines[i], font, XBrushes.Black, new XRect(rect.X, rect.Y + i * lineH, rect.Width, Math.Max(rect.Height, lineH)), Format(item.Align));
+                double y = Pt(item.Y);
+                int index = roll ? 0 : (int)(y / usable);
+                PageAt(index).Items.Add(new PlacedItem(item, left + Pt(item.X), top + y - index * usable, Math.Max(Pt(item.W), 1), Math.Max(Pt(item.H), 1)));
             }
-            foreach (var g in pages.Values) g.Dispose();
+            return pages;
+        }
+
+        public static void Write(XtraReport report, Stream stream)
+        {
+            if (report.PrintingSystem.Pages.Count == 0) report.CreateDocument();
+            using var doc = new PdfDocument();
+            doc.Info.Title = report.Name;
+            foreach (var page in report.PrintingSystem.Pages)
+            {
+                var p = doc.AddPage();
+                p.Width = XUnit.FromPoint(page.Width);
+                p.Height = XUnit.FromPoint(page.Height);
+                using var gfx = XGraphics.FromPdfPage(p);
+                foreach (var w in page.Report.Watermarks) DrawWatermark(gfx, w, page);
+                foreach (var placed in page.Items) Draw(gfx, placed);
+            }
             doc.Save(stream, false);
+        }
+
+        private static void DrawWatermark(XGraphics gfx, DevExpress.XtraPrinting.Drawing.Watermark w, DevExpress.XtraPrinting.Page page)
+        {
+            if (string.IsNullOrEmpty(w.Text)) return;
+            var state = gfx.Save();
+            gfx.TranslateTransform(page.Width / 2, page.Height / 2);
+            if (w.TextDirection == DevExpress.XtraPrinting.Drawing.DirectionMode.ForwardDiagonal) gfx.RotateTransform(-Math.Atan2(page.Height, page.Width) * 180 / Math.PI);
+            else if (w.TextDirection == DevExpress.XtraPrinting.Drawing.DirectionMode.BackwardDiagonal) gfx.RotateTransform(Math.Atan2(page.Height, page.Width) * 180 / Math.PI);
+            else if (w.TextDirection == DevExpress.XtraPrinting.Drawing.DirectionMode.Vertical) gfx.RotateTransform(-90);
+            int alpha = (int)(255 * (1 - Math.Clamp(w.TextTransparency, 0, 255) / 255.0));
+            var brush = new XSolidBrush(XColor.FromArgb(Math.Max(alpha, 24), 128, 128, 128));
+            var font = new XFont(w.Font?.Name ?? "Roboto Mono", Math.Max(w.Font?.Size ?? 48, 1), XFontStyleEx.Bold);
+            gfx.DrawString(w.Text, font, brush, new XRect(-page.Width, -page.Height / 2, page.Width * 2, page.Height), XStringFormats.Center);
+            gfx.Restore(state);
+        }
+
+        private static void Draw(XGraphics gfx, PlacedItem placed)
+        {
+            var item = placed.Item;
+            var rect = new XRect(placed.X, placed.Y, placed.W, placed.H);
+            if (item.Control is XRLine)
+            {
+                gfx.DrawLine(XPens.Black, rect.Left, rect.Top + rect.Height / 2, rect.Right, rect.Top + rect.Height / 2);
+                return;
+            }
+            if (item.Image != null)
+            {
+                using var ms = new MemoryStream(item.Image);
+                using var img = XImage.FromStream(ms);
+                gfx.DrawImage(img, rect);
+                return;
+            }
+            var font = ToXFont(item.Font);
+            var lines = item.Text.Replace("\r", "").Split('\n');
+            double lineH = font.GetHeight();
+            for (int i = 0; i < lines.Length; i++)
+                gfx.DrawString(lines[i], font, XBrushes.Black, new XRect(rect.X, rect.Y + i * lineH, rect.Width, Math.Max(rect.Height, lineH)), Format(item.Align));
         }
 
         private static XStringFormat Format(TextAlignment a) => a switch

@@ -253,8 +253,17 @@ namespace DevExpress.XtraReports.UI
         public bool RequestParameters { get; set; }
         public string DisplayName { get; set; } = "";
 
-        public void CreateDocument() { }
-        public Task CreateDocumentAsync() => Task.CompletedTask;
+        public List<DevExpress.XtraPrinting.Drawing.Watermark> Watermarks { get; } = [];
+        public DevExpress.XtraPrinting.PrintingSystem PrintingSystem { get; } = new();
+
+        /// <summary>Lays the report out into PrintingSystem.Pages, replacing any earlier pages.</summary>
+        public void CreateDocument()
+        {
+            PrintingSystem.Pages.Clear();
+            PrintingSystem.Pages.AddRange(ReportPdfWriter.Paginate(this));
+        }
+
+        public Task CreateDocumentAsync() { CreateDocument(); return Task.CompletedTask; }
 
         public Task ExportToPdfAsync(Stream stream) { ReportPdfWriter.Write(this, stream); return Task.CompletedTask; }
         public void ExportToPdf(Stream stream) => ReportPdfWriter.Write(this, stream);
