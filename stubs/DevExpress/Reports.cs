@@ -29,6 +29,7 @@ namespace DevExpress.XtraReports.Parameters
 namespace DevExpress.XtraReports
 {
     public interface IReport { }
+    public enum ScriptLanguage { CSharp, VisualBasic, JScript }
 }
 
 namespace DevExpress.XtraReports.UI
@@ -251,6 +252,9 @@ namespace DevExpress.XtraReports.UI
         public DXMargins Margins { get; set; } = new(100, 100, 100, 100);
         public List<Parameters.Parameter> Parameters { get; } = [];
         public bool RequestParameters { get; set; }
+        public DevExpress.XtraReports.ScriptLanguage ScriptLanguage { get; set; }
+        public VerticalContentSplitting VerticalContentSplitting { get; set; }
+        public HorizontalContentSplitting HorizontalContentSplitting { get; set; }
         public string DisplayName { get; set; } = "";
 
         public List<DevExpress.XtraPrinting.Drawing.Watermark> Watermarks { get; } = [];

@@ -19,7 +19,7 @@ using DevExpress.XtraPrinting.Drawing;
 
 namespace miteRen.Device.Common.Utilities
 {
-    public static class ReportHelper
+    public static partial class ReportHelper
     {
 
 
@@ -134,7 +134,7 @@ namespace miteRen.Device.Common.Utilities
             panel.Controls.Add(emtpyRow);
         }
 
-        public static (DetailReportBand DetailReport, DetailBand Detail) AddDetailReport(this DetailReportBand report, string dataSourceMemberName, Action<DetailReportBand> setupDetailReportBand, Action<DetailBand> setupDetail, string name = "DetailReport", string detailName = "DetailReportDetail")
+        public static (DetailReportBand DetailReport, DetailBand Detail) AddDetailReport(this DetailReportBand report, string dataSourceMemberName, Action<DetailReportBand> setupDetailReportBand, Action<DetailBand> setupDetail = null, string name = "DetailReport", string detailName = "DetailReportDetail")
         {
             var detailReportBand1 = new DetailReportBand
             {

@@ -163,13 +163,13 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // Levels 0 to 3 set the order in which each journal prints: the title, then the
             // entries table, then the balances, then the signatures.
-            var repDat = AddDetailReport("RepData", d => d.Level = 0, null, $"DetailReport", $"DetailReportDetail").detail;
+            var repDat = AddDetailReport("RepData", d => d.Level = 0, null, $"DetailReport", $"DetailReportDetail").detailBand;
             DevExpress.XtraReports.UI.DetailReportBand masterBand;
             DevExpress.XtraReports.UI.DetailBand masterDetail;
             (masterBand, masterDetail) = AddDetailReport("Entries", d => d.Level = 1, null, $"DetailReport", $"DetailReportDetail");
 
-            var detailBand = AddDetailReport("RepData", d => d.Level = 2, null, $"DetailReport", $"DetailReportDetail").detail;
-            var detailBand2 = AddDetailReport("RepData", d => d.Level = 3, null, $"DetailReport", $"DetailReportDetail").detail;
+            var detailBand = AddDetailReport("RepData", d => d.Level = 2, null, $"DetailReport", $"DetailReportDetail").detailBand;
+            var detailBand2 = AddDetailReport("RepData", d => d.Level = 3, null, $"DetailReport", $"DetailReportDetail").detailBand;
             DevExpress.XtraReports.UI.GroupHeaderBand masterBandHeader;
             DevExpress.XtraReports.UI.GroupFooterBand masterBandFooter;
 
@@ -186,7 +186,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.Font = H1font;
                 l.WidthF = maxWidth;
                 l.TextAlignment = TextAlignment.MiddleLeft;
-            }, isbinded: false);
+            }, useDynamicValues: false);
             height += H1charHeight;
 
             // This is a report expression that is evaluated for each record. [Number] and [Date]
@@ -199,7 +199,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.Font = H1font;
                 l.TextAlignment = TextAlignment.MiddleLeft;
 
-            }, isbinded: true);
+            }, useDynamicValues: true);
             height += H1charHeight;
             repDat.HeightF = height;
             height = 0;

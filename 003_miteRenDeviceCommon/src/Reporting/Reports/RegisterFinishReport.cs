@@ -270,7 +270,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 {
                     // On A4 the separator line reports its own height. On receipt paper a
                     // character line is drawn and one row height is added instead.
-                    heightSubHeader += reportInvoicesHeader.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportInvoicesHeader.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -330,7 +330,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 {
                     // The A4 footer line spans up to the final left position, which includes the
                     // hour column.
-                    heightSubHeader += reportInvoicesFooter.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportInvoicesFooter.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -446,7 +446,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportVATSummaryHeader.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportVATSummaryHeader.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -503,7 +503,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             // FOOTER
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportVATSummaryFooter.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportVATSummaryFooter.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -611,7 +611,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 // The return value is ignored here, unlike in the other sections, so the A4 header
                 // height does not include the line.
-                reportPaymentsSummaryHeader.AddLineA4(heightSubHeader, left: left);
+                reportPaymentsSummaryHeader.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -624,7 +624,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             // FOOTER
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportPaymentsSummaryFooter.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportPaymentsSummaryFooter.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -731,7 +731,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportVatSummaryHeader.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportVatSummaryHeader.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -786,7 +786,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             // FOOTER
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportVatSummaryFooter.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportVatSummaryFooter.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -885,7 +885,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             if (PaperKind == DXPaperKind.A4)
             {
-                heightSubHeader += reportTotalPaymentsSummaryHeader.AddLineA4(heightSubHeader, left: left);
+                heightSubHeader += reportTotalPaymentsSummaryHeader.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -900,7 +900,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             {
                 // The line height is not added to the cursor on A4, so the total is drawn at the
                 // top of the footer.
-                reportTotalPaymentsSummaryFooter.AddLineA4(heightSubHeader, left: left);
+                reportTotalPaymentsSummaryFooter.AddLineA4(heightSubHeader, leftF: left);
             }
             else
             {
@@ -1018,7 +1018,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 }
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1090,7 +1090,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 //Advance report footer elements
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1182,7 +1182,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 }
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1250,7 +1250,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 //Advance report footer elements
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1340,7 +1340,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += decimalWidth * 0.9f;
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1403,7 +1403,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 //Advance report footer elements
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1485,7 +1485,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 }
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedHeader.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {
@@ -1541,7 +1541,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 //AdvanceVATSummary report footer elements
                 if (PaperKind == DXPaperKind.A4)
                 {
-                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, left: left);
+                    heightSubHeader += reportAdvanceSummaryReceivedFooter.AddLineA4(heightSubHeader, leftF: left);
                 }
                 else
                 {

@@ -130,7 +130,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             float headerCol = colWidth * 2;
             // Only INFLOW gives "prejemek". Any other Type, or a null entry, is titled "izdatek".
-            ReportHelper.AddLabel(headerBand, "Blagajniški " + (RegisterEntry?.Type == RegisterEntryType.INFLOW ? "prejemek" : "izdatek"), PageWidth, l =>
+            ReportHelper.AddLabel(headerBand, "Blagajniški " + (RegisterEntry?.Type == RegisterEntryType.Inflow ? "prejemek" : "izdatek"), PageWidth, l =>
             {
                 l.LeftF = headerCol;
                 l.WidthF = colWidth;
@@ -214,7 +214,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // Level 0 prints this cash block before the level 1 detail table below, so the amount
             // comes before the listed invoices or entries.
-            var cashDetail = AddDetailReport("", level: d => d.Level = 0).DetailBand;
+            var cashDetail = AddDetailReport("", setupDetailReportBand: d => d.Level = 0).detailBand;
             height = 0;
             height += lineheight;
             height += lineheight;
@@ -230,8 +230,8 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // Only INFLOW reads Inflow. Every other Type, and a null entry, reads Expense. A null
             // amount prints as 0.00 and is spelled out as zero.
-            var toPay = RegisterEntry?.Type == RegisterEntryType.INFLOW ? RegisterEntry?.Inflow : RegisterEntry?.Expense;
-            ReportHelper.AddLabel(cashDetail, $"je {(RegisterEntry?.Type == RegisterEntryType.EXPENSE ? "izdal" : "prejel")} znesek", PageWidth, l =>
+            var toPay = RegisterEntry?.Type == RegisterEntryType.Inflow ? RegisterEntry?.Inflow : RegisterEntry?.Expense;
+            ReportHelper.AddLabel(cashDetail, $"je {(RegisterEntry?.Type == RegisterEntryType.Expense ? "izdal" : "prejel")} znesek", PageWidth, l =>
             {
                 l.LeftF = 0;
                 l.WidthF = colWidth;
@@ -275,22 +275,22 @@ namespace miteRen.Device.Common.Reporting.Reports
             if ((RegisterEntry?.ExpenseType ?? "") == "0")
             {
 
-                var d1 = AddDetailReport("Invoices", level: d => d.Level = 1);
-                var detailReport = d1.DetailReport;
-                var detail1 = d1.DetailBand;
+                var d1 = AddDetailReport("Invoices", setupDetailReportBand: d => d.Level = 1);
+                var detailReport = d1.detailReport;
+                var detail1 = d1.detailBand;
 
                 var detailHeader = ReportHelper.AddDetailReportHeaderFooter(detailReport);
 
                 height = 0;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Razlog", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Razlog", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.WidthF = nameWidth;
                     l.TextAlignment = TextAlignment.MiddleLeft;
                 });
                 left += nameWidth;
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Dokument", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Dokument", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -299,7 +299,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 });
                 left += decimalWidth;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Kupec", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Kupec", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -308,7 +308,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 });
                 left += nameWidth;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Znesek", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Znesek", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -318,8 +318,8 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += decimalWidth;
 
                 height += lineheight;
-                height += ReportHelper.AddLineA4(detailHeader.HeaderBand, height, left);
-                detailHeader.HeaderBand.HeightF = height;
+                height += ReportHelper.AddLineA4(detailHeader.Header, height, left);
+                detailHeader.Header.HeightF = height;
 
 
                 left = 0;
@@ -367,7 +367,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 height = 0;
                 // The footer separator spans the full table width, because left has reached 1480
                 // after the four columns.
-                height += ReportHelper.AddLineA4(detailHeader.FooterBand, height, left, true);
+                height += ReportHelper.AddLineA4(detailHeader.Footer, height, left, true);
 
                 /* Sum columns */
                 left = 0;
@@ -378,7 +378,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += nameWidth;
 
 
-                ReportHelper.AddLabel(detailHeader.FooterBand, "FormatString('{0:0.00}',Sum([Cash]))", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Footer, "FormatString('{0:0.00}',Sum([Cash]))", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -388,28 +388,28 @@ namespace miteRen.Device.Common.Reporting.Reports
 
                 // The footer height is only the separator's height, and the sum label is placed at
                 // the same top of 0.
-                detailHeader.FooterBand.HeightF = height;
+                detailHeader.Footer.HeightF = height;
                 height = 0;
             }
             else
             {
 
-                var d1 = AddDetailReport("Entries", level: d => d.Level = 1);
-                var detailReport = d1.DetailReport;
-                var detail1 = d1.DetailBand;
+                var d1 = AddDetailReport("Entries", setupDetailReportBand: d => d.Level = 1);
+                var detailReport = d1.detailReport;
+                var detail1 = d1.detailBand;
 
                 var detailHeader = ReportHelper.AddDetailReportHeaderFooter(detailReport);
 
                 height = 0;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Razlog", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Razlog", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.WidthF = nameWidth;
                     l.TextAlignment = TextAlignment.MiddleLeft;
                 });
                 left += nameWidth;
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Dokument", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Dokument", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -418,7 +418,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 });
                 left += decimalWidth;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Kupec", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Kupec", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -427,7 +427,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 });
                 left += nameWidth;
 
-                ReportHelper.AddLabel(detailHeader.HeaderBand, "Znesek", PageWidth, l =>
+                ReportHelper.AddLabel(detailHeader.Header, "Znesek", PageWidth, l =>
                 {
                     l.TopF = height;
                     l.LeftF = left;
@@ -437,8 +437,8 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += decimalWidth;
 
                 height += lineheight;
-                height += ReportHelper.AddLineA4(detailHeader.HeaderBand, height, left);
-                detailHeader.HeaderBand.HeightF = height;
+                height += ReportHelper.AddLineA4(detailHeader.Header, height, left);
+                detailHeader.Header.HeightF = height;
 
 
                 left = 0;
@@ -464,7 +464,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += nameWidth;
                 // The amount column matches the one chosen for toPay, so the row values and their
                 // footer sum come from the same field as the headline amount.
-                if (RegisterEntry?.Type == RegisterEntryType.EXPENSE)
+                if (RegisterEntry?.Type == RegisterEntryType.Expense)
                 {
                     ReportHelper.AddLabel(detail1, "FormatString('{0:0.00}',[Expense])", PageWidth, l =>
                     {
@@ -491,7 +491,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                  */
 
                 height = 0;
-                height += ReportHelper.AddLineA4(detailHeader.FooterBand, height, left, true);
+                height += ReportHelper.AddLineA4(detailHeader.Footer, height, left, true);
 
                 /* Sum columns */
                 left = 0;
@@ -501,9 +501,9 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += decimalWidth;
                 left += nameWidth;
 
-                if (RegisterEntry?.Type == RegisterEntryType.EXPENSE)
+                if (RegisterEntry?.Type == RegisterEntryType.Expense)
                 {
-                    ReportHelper.AddLabel(detailHeader.FooterBand, "FormatString('{0:0.00}',Sum([Expense]))", PageWidth, l =>
+                    ReportHelper.AddLabel(detailHeader.Footer, "FormatString('{0:0.00}',Sum([Expense]))", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.LeftF = left;
@@ -513,7 +513,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 }
                 else
                 {
-                    ReportHelper.AddLabel(detailHeader.FooterBand, "FormatString('{0:0.00}',Sum([Inflow]))", PageWidth, l =>
+                    ReportHelper.AddLabel(detailHeader.Footer, "FormatString('{0:0.00}',Sum([Inflow]))", PageWidth, l =>
                     {
                         l.TopF = height;
                         l.LeftF = left;
@@ -522,7 +522,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                     }, true);
                 }
 
-                detailHeader.FooterBand.HeightF = height;
+                detailHeader.Footer.HeightF = height;
                 height = 0;
             }
 
