@@ -51,7 +51,7 @@ public class NetworkPosTerminalWindows : IPosTerminal
         return terminalConnected ?? false;
     }
 
-    public async Task<(POSTerminalResponseType POSTerminalResponseType, string)> Send(string message, CancellationToken cancellationToken = default, bool receive = true)
+    public async Task<(POSTerminalResponseType result, string message)> Send(string message, CancellationToken cancellationToken = default, bool receive = true)
     {
         try
         {
