@@ -1,7 +1,7 @@
 namespace miteRen.Common;
 
 /// <summary>
-/// An error with a message for the log (Message) and one to show the user (UserMessage).
+/// An error with a second, localized message meant for the user; Message keeps the technical one.
 /// </summary>
 public class UserFriendlyException : Exception
 {

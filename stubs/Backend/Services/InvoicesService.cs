@@ -1,0 +1,132 @@
+// Stand-in for the back end's invoice store (Invoices): keeps the invoices the client sends, gives
+// them numbers when asked, applies the client's later updates (void, fiscalization, register,
+// payments, print copies, corrections) and lists them back.
+using System.Text.Json.Nodes;
+using Grpc.Core;
+using static Backend.Json;
+using miteRen.gRPC.Protos;
+
+namespace Backend.Services;
+
+public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
+{
+    public override Task<SetInvoiceResponse> SetInvoices(SetInvoicesRequest request, ServerCallContext context)
+    {
+        var saved = store.Change(d => request.Invoice.Select(i => Save(d, Json.Parse(i.SerializedInvoice), request.RequestInvoiceNumber)).ToList());
+        var response = new SetInvoiceResponse { Success = true };
+        response.Invoices.AddRange(saved.Select(json => new Invoice { SerializedInvoice = json }));
+        return Task.FromResult(response);
+    }
+
+    public override Task<SetInvoiceResponse> SetVoidInvoices(SetVoidInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetFiscalizationInvoices(SetFiscalizationInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetRegisterInvoices(SetRegisterInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetPaymentInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetPrintCopyInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task<SetInvoiceResponse> SetTechicalCorrection(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+
+    public override Task GetInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+
+    public override Task SearchInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+
+    public override async Task GetInvoicesInfo(GetInvoicesInfoRequest request, IServerStreamWriter<InvoiceInfo> responseStream, ServerCallContext context)
+    {
+        var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
+        foreach (var invoice in store.Read(d => d.Invoices.Select(Json.Parse).ToList()).Where(i => Date(i, "IssueDateTime") >= from))
+            await responseStream.WriteAsync(new InvoiceInfo
+            {
+                InvoiceNumber = Int(invoice, "InvoiceNumber"),
+                Year = Int(invoice, "Year"),
+                PaymentCount = (invoice["Payments"] as JsonArray)?.Count ?? 0,
+            });
+    }
+
+    public override Task<Invoice> GetInvoice(GetFullInvoiceRequest request, ServerCallContext context)
+    {
+        var json = store.Read(d => d.Invoices.FirstOrDefault(i =>
+        {
+            var invoice = Json.Parse(i);
+            return Int(invoice, "Year") == request.Year
+                && Text(invoice, "BusinessPremiseId") == request.BusinessPremise
+                && Text(invoice, "ElectronicDeviceId") == request.ElectronicDevice
+                && (Text(invoice, "InternalInvoiceNumber") == request.Number || Int(invoice, "InvoiceNumber") == request.FursNumber);
+        }));
+        return json == null
+            ? throw new RpcException(new Grpc.Core.Status(StatusCode.NotFound, "Invoice not found."))
+            : Task.FromResult(new Invoice { SerializedInvoice = json });
+    }
+
+    /// <summary>
+    /// Invoices of the asking premise and device (or of all, with ReturnOtherRegisters), issued in the
+    /// date range and matching the number or search text, newest first.
+    /// </summary>
+    private async Task List(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream)
+    {
+        var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
+        var to = request.DateTo?.ToDateTime() ?? DateTime.MaxValue;
+        var found = store.Read(d => d.Invoices.Select(Json.Parse).ToList())
+            .Where(i => request.ReturnOtherRegisters
+                || ((!request.HasBusinessPremise || Text(i, "BusinessPremiseId") == request.BusinessPremise)
+                    && (!request.HasElectronicDevice || Text(i, "ElectronicDeviceId") == request.ElectronicDevice)))
+            .Where(i => Date(i, "IssueDateTime") >= from && Date(i, "IssueDateTime") <= to)
+            .Where(i => string.IsNullOrEmpty(request.FursNumber)
+                || Text(i, "InternalInvoiceNumber") == request.FursNumber || Int(i, "InvoiceNumber").ToString() == request.FursNumber)
+            .Where(i => string.IsNullOrEmpty(request.SearchQuery)
+                || Text(i, "CustomerName").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase)
+                || Text(i, "InternalInvoiceNumber").Contains(request.SearchQuery, StringComparison.OrdinalIgnoreCase))
+            .OrderByDescending(i => Date(i, "IssueDateTime"))
+            .Skip(request.Skip)
+            .Take(request.HasTake ? request.Take : int.MaxValue);
+        foreach (var invoice in found)
+            await responseStream.WriteAsync(new Invoice { SerializedInvoice = invoice.ToJsonString() });
+    }
+
+    /// <summary>
+    /// Writes each update's fields into the stored invoice it names (InvoiceId, else Id) and answers
+    /// with the updates it could apply.
+    /// </summary>
+    private Task<SetInvoiceResponse> Update(IEnumerable<Invoice> updates)
+    {
+        var response = new SetInvoiceResponse { Success = true };
+        store.Change(d =>
+        {
+            foreach (var update in updates)
+            {
+                if (!Json.Merge(d.Invoices, Json.Parse(update.SerializedInvoice), "InvoiceId"))
+                {
+                    response.Success = false;
+                    response.ErrorMessage = "An invoice to update was not found.";
+                    continue;
+                }
+                response.Invoices.Add(update);
+            }
+            return true;
+        });
+        return Task.FromResult(response);
+    }
+
+    /// <summary>
+    /// Replaces an invoice with the same Id or adds it; a new number is the next one of its year,
+    /// premise and device.
+    /// </summary>
+    private static string Save(StoreData data, JsonObject invoice, bool requestNumber)
+    {
+        if (requestNumber && string.IsNullOrEmpty(Text(invoice, "InternalInvoiceNumber")))
+        {
+            var next = data.Invoices.Select(Json.Parse)
+                .Where(i => Int(i, "Year") == Int(invoice, "Year")
+                    && Text(i, "BusinessPremiseId") == Text(invoice, "BusinessPremiseId")
+                    && Text(i, "ElectronicDeviceId") == Text(invoice, "ElectronicDeviceId"))
+                .Select(i => Int(i, "InvoiceNumber"))
+                .DefaultIfEmpty(0).Max() + 1;
+            invoice["InvoiceNumber"] = next;
+            invoice["InternalInvoiceNumber"] = next.ToString();
+        }
+        return Json.Put(data.Invoices, invoice);
+    }
+}
