@@ -806,7 +806,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
             }, Font);
             height += charHeight * 3;
         }
-        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.Original)
+        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             ReportHelper.AddLabel<TData, TItem>(numericPanel, localizer.GetReportInvoiceInvoiceVoid("#026#"), pageWidth, l =>
             {
@@ -870,7 +870,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
             }, Font);
             height += charHeight * 3;
         }
-        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.Original)
+        if (!string.IsNullOrEmpty(data.RefFURS) && data.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             ReportHelper.AddLabel<TData, TItem>(numericPanel, localizer.GetReportInvoiceInvoiceVoid("#026#"), pageWidth, l =>
             {

@@ -241,7 +241,7 @@ namespace miteRen.Device.Common.Reporting
 
             // Only VAT-liable customers get the net and VAT total rows. Others start directly with
             // the EUR total at the top of the band.
-            if (data.Customer.VATLiability == VATLiability.Liable)
+            if (data.Customer.VATLiability == VATLiability.Yes)
             {
                 headerBandDetail.AddLabel<T, TItem>(@"'SKUPAJ BREZ DDV'", PageWidth, l => l.TopF = secondPartHeight, Font, true, true);
                 headerBandDetail.AddLabel<T, TItem>(@"#024#", PageWidth, l => {

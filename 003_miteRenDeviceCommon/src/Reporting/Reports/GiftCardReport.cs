@@ -97,7 +97,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
         var top = 0f;
         // Net total and VAT are split out only for customers who pay no VAT; otherwise only the
         // gross total line prints, starting at top 0.
-        if (data.Customer.VATLiability == VATLiability.NotCollectVAT)
+        if (data.Customer.VATLiability == VATLiability.No)
         {
             paymentHeaderDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>(Localizer.GetReportInvoiceTotalWithoutVAT(),
                 PageWidth, l => { l.TopF = top; });

@@ -145,7 +145,7 @@ namespace miteRen.Device.Common.Reporting.Reports
             // The without-VAT and VAT totals print only for taxpayer customers. For other
             // customers the block holds only the grand total row, so its height is one CharHeight
             // instead of three.
-            if (data.Customer.VATLiability == VATLiability.Taxpayer)
+            if (data.Customer.VATLiability == VATLiability.Yes)
             {
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem3Detail, Localizer.GetReportInvoiceTotalWithoutVAT(), PageWidth,
                 l =>

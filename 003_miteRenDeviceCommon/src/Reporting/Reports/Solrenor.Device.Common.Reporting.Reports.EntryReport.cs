@@ -130,7 +130,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             float headerCol = colWidth * 2;
             // Only INFLOW gives "prejemek". Any other Type, or a null entry, is titled "izdatek".
-            ReportHelper.AddLabel(headerBand, "Blagajniški " + (RegisterEntry?.Type == RegisterEntryType.INFLOW ? "prejemek" : "izdatek"), PageWidth, l =>
+            ReportHelper.AddLabel(headerBand, "Blagajniški " + (RegisterEntry?.Type == RegisterEntryType.Inflow ? "prejemek" : "izdatek"), PageWidth, l =>
             {
                 l.LeftF = headerCol;
                 l.WidthF = colWidth;
@@ -230,8 +230,8 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // Only INFLOW reads Inflow. Every other Type, and a null entry, reads Expense. A null
             // amount prints as 0.00 and is spelled out as zero.
-            var toPay = RegisterEntry?.Type == RegisterEntryType.INFLOW ? RegisterEntry?.Inflow : RegisterEntry?.Expense;
-            ReportHelper.AddLabel(cashDetail, $"je {(RegisterEntry?.Type == RegisterEntryType.EXPENSE ? "izdal" : "prejel")} znesek", PageWidth, l =>
+            var toPay = RegisterEntry?.Type == RegisterEntryType.Inflow ? RegisterEntry?.Inflow : RegisterEntry?.Expense;
+            ReportHelper.AddLabel(cashDetail, $"je {(RegisterEntry?.Type == RegisterEntryType.Expense ? "izdal" : "prejel")} znesek", PageWidth, l =>
             {
                 l.LeftF = 0;
                 l.WidthF = colWidth;
@@ -464,7 +464,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += nameWidth;
                 // The amount column matches the one chosen for toPay, so the row values and their
                 // footer sum come from the same field as the headline amount.
-                if (RegisterEntry?.Type == RegisterEntryType.EXPENSE)
+                if (RegisterEntry?.Type == RegisterEntryType.Expense)
                 {
                     ReportHelper.AddLabel(detail1, "FormatString('{0:0.00}',[Expense])", PageWidth, l =>
                     {
@@ -501,7 +501,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 left += decimalWidth;
                 left += nameWidth;
 
-                if (RegisterEntry?.Type == RegisterEntryType.EXPENSE)
+                if (RegisterEntry?.Type == RegisterEntryType.Expense)
                 {
                     ReportHelper.AddLabel(detailHeader.FooterBand, "FormatString('{0:0.00}',Sum([Expense]))", PageWidth, l =>
                     {
