@@ -1,8 +1,8 @@
 namespace miteRen.Common.DTOs.Email;
 
 /// <summary>
-/// A receipt to be sent by e-mail with its PDF (IEmailService.EmailReceiptAsync); no caller sets
-/// any of its data yet.
+/// A receipt to be e-mailed; IEmailService.EmailReceiptAsync takes it with the PDF to attach.
+/// No caller sets any member yet.
 /// </summary>
 public class EmailReceiptDto
 {
