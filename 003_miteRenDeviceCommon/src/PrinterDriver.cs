@@ -8,5 +8,6 @@ namespace miteRen.Device.Common
         NONE = 0,
         ESCPOS = 1,
         WINDOWS = 2,
+        DirectIO = 3,
     }
 }

@@ -9,6 +9,7 @@ namespace miteRen.Device.Common.Enums
         Network = 2,
         RawPrinter = 3,
         Bluetooth = 4,
-        App = 5
+        App = 5,
+        internal_device = 6
     }
 }

@@ -8,6 +8,7 @@ namespace miteRen.Device.Common.Enums
         Printer = 1,
         BarcodeReader = 2,
         POSDisplay = 3,
-        POSTerminal = 4
+        POSTerminal = 4,
+        POSCommon = 5
     }
 }

@@ -45,6 +45,9 @@ namespace miteRen.Core.Application.Client.Services
         /// The Result can succeed while carrying null points.
         /// </summary>
         Task<Result<LoyalityPointsDto?>> SetLoyalityPoints(SetLoyalityPointsCommand command, CancellationToken cancellationToken = default);
+        IAsyncEnumerable<InvoiceInfoDto> GetInvoicesInfo(GetInvoicesInfoQuery query, CancellationToken cancellationToken = default);
+        IAsyncEnumerable<InvoiceFiscalizationLookupDto> GetMissingFiscalizationInvoices(GetMissingFiscalizationInvoicesQuery query, CancellationToken cancellationToken = default);
+        Task<Result> ValidateInvoice(ValidateInvoiceQuery query, CancellationToken cancellationToken = default);
     }
 
 }

@@ -1,5 +1,7 @@
 using miteRen.Common.DTOs.Inventory;
 using miteRen.Core.Application.Client.Features.RPC.Item.Queries;
+using miteRen.Common.DTOs;
+using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 
 namespace miteRen.Core.Application.Client.Services;
 
@@ -14,4 +16,5 @@ public interface IItemClientService
     /// </summary>
     IAsyncEnumerable<InventoryDto?> GetItemInventoryByWarehouse(GetItemInventoryByWarehouseQuery query, CancellationToken cancellationToken = default);
     IAsyncEnumerable<InventoryWeightDto> GetInventoryWeights(GetInventoryWeightsQuery query, CancellationToken cancellationToken = default);
+    Task<ItemDto?> GetItem(GetItemQuery query, CancellationToken cancellationToken = default);
 }

@@ -29,4 +29,5 @@ public interface ILegalPersonService
     /// Yields null when the id is unknown.
     /// </summary>
     Task<LegalPersonTypeDto?> GetLegalPersonTypeById(GetLegalPersonTypeByIdQuery query, CancellationToken cancellationToken = default);
+    Task<List<LegalPersonDiscountGroupDto>> GetLegalPersonDiscountGroups(GetLegalPersonDiscountGroupsQuery query, CancellationToken cancellationToken = default);
 }

@@ -8,6 +8,7 @@ using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
+using miteRen.Core.Application.Client.Features.Certificate.DTOs;
 
 namespace miteRen.Core.Application.Client.Services
 {
@@ -90,5 +91,6 @@ namespace miteRen.Core.Application.Client.Services
         Task<int> GetLogArchiveAfterDays(GetLogArchiveAfterDaysQuery request, CancellationToken cancellationToken = default);
 
         Task<bool> SetLogArchiveAfterDays(SetLogArchiveInDaysCommand request, CancellationToken cancellationToken = default);
+        Task<CertificateInfoDto?> GetCertificate(GetCertificateQuery command, CancellationToken cancellationToken = default);
     }
 }

@@ -25,9 +25,9 @@ namespace miteRen.Core.Application.Client.Services
 
         Task<IEnumerable<PosDeviceInterfaceValueDto>> GetPrinters(GetPrintersQuery query, CancellationToken cancellationToken = default);
         /// <summary>
-        /// Synchronous overload that takes no query.
+        /// Overload that takes no query.
         /// </summary>
-        IEnumerable<PosDeviceInterfaceValueDto> GetPrinters();
+        Task<IEnumerable<PosDeviceInterfaceValueDto>> GetPrinters();
         /// <summary>
         /// The three printer checks are separate, so having a printer does not imply it is valid.
         /// </summary>

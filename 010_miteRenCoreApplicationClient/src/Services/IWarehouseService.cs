@@ -11,4 +11,5 @@ public interface IWarehouseService
     /// exception.
     /// </summary>
     Task<Result<List<WarehouseDto>>> GetWarehouses(GetLocalWarehousesQuery request, CancellationToken cancellationToken = default);
+    ValueTask<WarehouseDto?> GetWarehouse(GetWarehouseQuery request, CancellationToken cancellationToken = default);
 }

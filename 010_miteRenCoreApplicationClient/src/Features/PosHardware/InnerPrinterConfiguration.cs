@@ -2,6 +2,7 @@ using System.Text.Json;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Domain.Client.Entities;
+using miteRen.Device.Common;
 using miteRen.Device.Common.Enums;
 
 namespace miteRen.Core.Application.Client.Features.PosHardware;

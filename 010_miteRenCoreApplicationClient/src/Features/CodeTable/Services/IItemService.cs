@@ -2,6 +2,8 @@ using miteRen.Common.DTOs;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using System.Collections.Generic;
 using System.Threading;
+using miteRen.Common.Models;
+using miteRen.Core.Application.Client.Features.CodeTable.Commands;
 
 namespace miteRen.Core.Application.Client.Features.CodeTable.Services
 {
@@ -33,5 +35,6 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Services
         IAsyncEnumerable<ComponentItemDto> GetComponentItems(GetComponentItemsQuery query, CancellationToken cancellationToken = default);
 
         IEnumerable<ItemDto> GetItemSearch(GetItemSearchQuery query, CancellationToken cancellationToken = default);
+        Task<Result> InsertItem(InsertItemCommand command, CancellationToken cancellationToken = default);
     }
 }

@@ -46,11 +46,11 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Commands
 
                 var service = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
                 
-                // Finishing with no payments is allowed; it is only logged at paranoid level so it
+                // Finishing with no payments is allowed; it is only logged, at the most detailed level, so it
                 // can be traced later.
                 if(command.Payments.Count == 0)
                 {
-                    Logger.AddToLog("Invoice finish", "Finishing invoice without payments", LogType.Paranoid);
+                    Logger.AddToLog("Invoice finish", "Finishing invoice without payments", LogType.Info);
                 }
 
                 InvoiceDto invoice;

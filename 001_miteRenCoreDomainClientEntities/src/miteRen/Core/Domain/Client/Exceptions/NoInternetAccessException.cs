@@ -10,5 +10,9 @@ public class NoInternetAccessException : Exception
         Title = title;
     }
 
+    public NoInternetAccessException(string message) : base(message)
+    {
+    }
+
     public string? Title { get; set; }
 }
