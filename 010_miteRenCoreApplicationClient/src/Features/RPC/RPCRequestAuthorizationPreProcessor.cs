@@ -36,7 +36,7 @@ namespace miteRen.Core.Application.Client.Features.RPC
 
         public async Task Process(T request, CancellationToken cancellationToken)
         {
-            Logger.AddToLog(request.GetType().FullName ?? string.Empty, request.ToString() ?? string.Empty, Common.Enumerations.LogType.Debug);
+            Logger.AddToLog(request.GetType().FullName ?? string.Empty, request.ToString() ?? string.Empty, miteRen.Common.Enumerations.LogType.Info);
 
             // A request that already has a URL and an Authorization header is left untouched, so a
             // request passing through the pipeline again keeps its token and skips a second login.
