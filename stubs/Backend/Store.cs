@@ -1,5 +1,5 @@
 // Stand-in for the back end's database: keeps what the client sends (registered devices, invoices,
-// delivery notes, register entries)
+// delivery notes, register entries, parameters, tile schemas, vouchers, gift cards)
 // in one JSON file, and reads the company, devices and warehouses from the seed file.
 using System.Text.Json;
 
@@ -31,6 +31,23 @@ public sealed class Seed
 {
     public List<SeedDevice> Devices { get; set; } = [];
     public List<SeedWarehouse> Warehouses { get; set; } = [];
+    /// <summary>Rows of the code table the devices download, by the name of the code-table context's set.</summary>
+    public JsonElement CodeTable { get; set; }
+    /// <summary>Customers, each in the shape of the LegalPersonsSearchItem message.</summary>
+    public List<JsonElement> LegalPersons { get; set; } = [];
+    /// <summary>Stock (InventoryResponse), batch and serial numbers, vouchers, loyalty cards and business
+    /// directory entries, each in the shape of its message.</summary>
+    public List<JsonElement> Inventory { get; set; } = [];
+    public List<JsonElement> Batches { get; set; } = [];
+    public List<JsonElement> SerialNumbers { get; set; } = [];
+    public List<JsonElement> Vouchers { get; set; } = [];
+    public List<JsonElement> LoyalityCards { get; set; } = [];
+    public List<JsonElement> BusinessDirectory { get; set; } = [];
+
+    /// <summary>Reads seed entries written with the message's field names into that message.</summary>
+    public static List<T> Messages<T>(List<JsonElement> entries) where T : Google.Protobuf.IMessage, new()
+        => entries.Select(e => new Google.Protobuf.JsonParser(Google.Protobuf.JsonParser.Settings.Default.WithIgnoreUnknownFields(true))
+            .Parse<T>(e.GetRawText())).ToList();
 }
 
 /// <summary>A device that registered: its client id, the seed device it took and its sign-in key.</summary>
@@ -54,6 +71,12 @@ public sealed class StoreData
     /// <summary>Delivery notes open for editing: "backend id/year" and the sign-in key of the device editing it.</summary>
     public Dictionary<string, string> DeliveryNoteEditors { get; set; } = [];
     public List<string> RegisterEntries { get; set; } = [];
+    /// <summary>Parameters (ParameterMessage JSON) and tile schemas (TileSchemaRequest JSON) the devices saved.</summary>
+    public List<string> Parameters { get; set; } = [];
+    public List<string> TileSchemas { get; set; } = [];
+    /// <summary>Vouchers (Voucher JSON, first taken from the seed) and the gift cards sold (GiftCardDto JSON).</summary>
+    public List<string>? Vouchers { get; set; }
+    public List<string> GiftCards { get; set; } = [];
 }
 
 public sealed class Store
@@ -72,6 +95,7 @@ public sealed class Store
         data = File.Exists(dataFile)
             ? JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile)) ?? new StoreData()
             : new StoreData();
+        data.Vouchers ??= Seed.Vouchers.Select(v => v.GetRawText()).ToList();
     }
 
     /// <summary>Runs a change under the store's lock and writes the file afterwards.</summary>

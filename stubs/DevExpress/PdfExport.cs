@@ -16,6 +16,15 @@ namespace DevExpress.XtraReports.UI
             if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new ReportFontResolver();
         }
 
+        public static XSize MeasurePoints(string text, DXFont font)
+        {
+            var gfx = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
+            return gfx.MeasureString(text, ToXFont(font));
+        }
+
+        private static XFont ToXFont(DXFont font) =>
+            new(font.Name, Math.Max(font.Size, 1), (font.Bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
+
         public static void Write(XtraReport report, Stream stream)
         {
             var layout = ReportLayout.Build(report);
@@ -64,8 +73,7 @@ namespace DevExpress.XtraReports.UI
                     gfx.DrawImage(img, rect);
                     continue;
                 }
-                var style = (item.Font.Bold ? XFontStyleEx.Bold : 0) | (item.Font.Italic ? XFontStyleEx.Italic : 0);
-                var font = new XFont(item.Font.Name, Math.Max(item.Font.Size, 1), style);
+                var font = ToXFont(item.Font);
                 var lines = item.Text.Replace("\r", "").Split('\n');
                 double lineH = font.GetHeight();
                 for (int i = 0; i < lines.Length; i++)
@@ -100,11 +108,14 @@ namespace DevExpress.XtraReports.UI
         public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic) =>
             new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}");
 
+        private static bool IsFont(byte[] b) =>
+            b.Length > 12 && ((b[0] == 0 && b[1] == 1 && b[2] == 0 && b[3] == 0) || (b[0] == 't' && b[1] == 'r' && b[2] == 'u' && b[3] == 'e'));
+
         public byte[]? GetFont(string faceName)
         {
             var family = faceName.Split('|')[0];
             lock (DXFontRepository.Instance.Added)
-                if (DXFontRepository.Instance.Added.TryGetValue(family, out var bytes)) return bytes;
+                if (DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes)) return bytes;
             var bold = faceName.EndsWith("B") || faceName.EndsWith("BI");
             var candidates = Dirs.Where(d => !string.IsNullOrEmpty(d) && Directory.Exists(d))
                 .SelectMany(d => Directory.EnumerateFiles(d, "*.ttf", SearchOption.AllDirectories)).ToList();

@@ -1,7 +1,7 @@
 namespace miteRen.Common.DTOs;
 
 /// <summary>
-/// One component of a compound item and how much of it the compound holds.
+/// One component of a compound item and the amount of it the compound holds.
 /// </summary>
 public class ComponentItemDto
 {

@@ -1,13 +1,13 @@
 namespace miteRen.Common.DTOs;
 
 /// <summary>
-/// A special offer on one item: its discount, the price from the offer's price segment and the
-/// offer group's rules for combining it with the customer's price list.
+/// The special-offer discount found for one item, with the rules of its discount group and the
+/// price from the group's price segment.
 /// </summary>
 public class SpecialOfferDiscountInfoForItemDto
 {
     public string ItemCode { get; set; } = string.Empty;
-    public decimal? Discount { get; set; } = 0;
+    public decimal? Discount { get; set; }
     public string Description { get; set; } = string.Empty;
     public bool DiableManualItemDiscount { get; set; }
     public bool IgnoreIfNormalPriceIsBetter { get; set; }

@@ -3,7 +3,7 @@ using miteRen.Common.Attributes.CodeTableSearch;
 namespace miteRen.Common.DTOs;
 
 /// <summary>
-/// A stored text that can be put on a document.
+/// A prepared text snippet (RTF or plain text) from the code table.
 /// </summary>
 public class TextDto
 {

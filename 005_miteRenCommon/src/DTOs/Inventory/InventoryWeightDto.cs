@@ -1,7 +1,7 @@
 namespace miteRen.Common.DTOs.Inventory;
 
 /// <summary>
-/// Stock of one item with its net and gross weight, for the inventory report.
+/// Stock of one item with its net and gross weight, for the inventory weight report.
 /// </summary>
 public class InventoryWeightDto
 {
