@@ -1,5 +1,6 @@
 using miteRen.Common.DTOs;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
+using miteRen.Core.Application.Client.Features.RPC.RegisterEntries.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
 using System.Collections.Generic;
 using System.Threading;
