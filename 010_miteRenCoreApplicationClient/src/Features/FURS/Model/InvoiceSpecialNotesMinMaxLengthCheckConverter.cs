@@ -1,34 +1,6 @@
-using System;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-
 namespace miteRen.Core.Application.Client.Features.FURS.Model;
 
 /// <summary>
-/// Enforces 1 to 1000 characters in both directions.
+/// SpecialNotes must have 1 to 1000 characters.
 /// </summary>
-internal class InvoiceSpecialNotesMinMaxLengthCheckConverter : JsonConverter<string>
-{
-    public override string Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
-    {
-        string str = JsonSerializer.Deserialize<string>(ref reader, options);
-        if (str?.Length >= 1 && str?.Length <= 1000)
-        {
-            return str;
-        }
-        else
-            throw new Exception("SpecialNotes mora imeti od 1 do 1000 znakov");
-    }
-
-    public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options)
-    {
-        if (value.Length >= 1 && value.Length <= 1000)
-        {
-            JsonSerializer.Serialize(writer, value);
-        }
-        else
-            throw new Exception("SpecialNotes mora imeti od 1 do 1000 znakov");
-    }
-
-    public static readonly InvoiceSpecialNotesMinMaxLengthCheckConverter Singleton = new();
-}
+internal class InvoiceSpecialNotesMinMaxLengthCheckConverter() : MinMaxLengthCheckConverter(1, 1000, "SpecialNotes");
