@@ -1,0 +1,9 @@
+// Stand-in for the Slovenian FURS fiscal service: `dotnet run --project stubs/FursStandIn -- PORT [--trust]`.
+// Point the client at it with "FURSUrl": "https://127.0.0.1:PORT/v1/cash_registers" in settings.json.
+var server = new FiscalStandIn.FursServer { TrustCertificate = args.Contains("--trust"), Log = Console.WriteLine };
+await server.StartAsync(args.Length > 0 && int.TryParse(args[0], out var port) ? port : 9003);
+Console.WriteLine($"FURS stand-in on {server.BaseAddress}" + (server.TrustCertificate ? " (its certificate is trusted while it runs)" : ""));
+var stop = new TaskCompletionSource();
+Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.TrySetResult(); };
+await stop.Task;
+await server.Stop();
