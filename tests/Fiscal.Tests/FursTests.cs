@@ -1,0 +1,85 @@
+using System.Net.Http.Json;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Text.Json;
+using FiscalStandIn;
+using miteRen.Common.Helpers;
+using miteRen.Core.Application.Client.Features.FURS.Model;
+using miteRen.Device.Common.Helpers;
+
+namespace Fiscal.Tests;
+
+/// <summary>
+/// A Slovenian invoice through the FURS stand-in, built from the program's FURS model (010),
+/// FURSConverter, Base64Url (005) and SignatureHelper (003). 014's FURSService/JWTService/ZOIGenerator
+/// are not in the build yet, so the JWS is joined here as JWTService joins it.
+/// </summary>
+public class FursTests
+{
+    static InvoiceRequestWrapper Invoice(X509Certificate2 cert, DateTime issued)
+    {
+        var request = new InvoiceRequest(false);
+        var invoice = request.Invoice;
+        invoice.TaxNumber = 12345678;
+        invoice.IssueDateTime = issued;
+        invoice.InvoiceIdentifier = new IdentifierType { BusinessPremiseId = "PP1", ElectronicDeviceId = "B1", InvoiceNumber = "7" };
+        invoice.InvoiceAmount = 12.2m;
+        invoice.PaymentAmount = 12.2m;
+        invoice.AddTax(TaxType.VAT, 10m, 22m, 2.2m);
+        // ZOI: the MD5 of the RS256 signature over the fields, as the program's SignatureHelper makes it.
+        invoice.ProtectedId = SignatureHelper.SignWithCertificateDecoded(cert,
+            $"{invoice.TaxNumber}{issued:dd.MM.yyyy HH:mm:ss}7PP1B112.20", zoi: true).Result;
+        return new InvoiceRequestWrapper(request);
+    }
+
+    static async Task<InvoiceResponse> Send(FursServer furs, X509Certificate2 tlsCert, X509Certificate2 signer, InvoiceRequestWrapper payload)
+    {
+        var header = new TokenHeader
+        {
+            SubjectName = signer.SubjectName.Name.Replace(", ", ","),
+            IssuerName = signer.IssuerName.Name.Replace(", ", ","),
+            Serial = long.Parse(signer.SerialNumber, System.Globalization.NumberStyles.HexNumber),
+        };
+        var input = Base64Url.Encode(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(header, FURSConverter.Settings))) + "."
+            + Base64Url.Encode(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(payload, FURSConverter.Settings)));
+        var token = input + "." + Base64Url.Encode(await SignatureHelper.SignWithCertificate(signer, input));
+
+        using var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true };
+        handler.ClientCertificates.Add(tlsCert);
+        using var http = new HttpClient(handler);
+        var response = await http.PostAsJsonAsync(furs.BaseAddress + "/invoices", new { token });
+        var answer = (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("token").GetString()!;
+        var answerPayload = Encoding.UTF8.GetString(Base64Url.Decode(answer.Split('.')[1]));
+        return JsonSerializer.Deserialize<InvoiceRespWrapper>(answerPayload, FURSConverter.Settings)!.InvoiceResponse;
+    }
+
+    [Fact]
+    public async Task SignedInvoiceGetsEorAndZoi()
+    {
+        await using var furs = new FursServer();
+        await furs.StartAsync();
+        var cert = TestCompany.Certificate("CN=Test d.o.o., O=Test d.o.o., C=SI");
+        var wrapper = Invoice(cert, new DateTime(2026, 12, 13, 10, 0, 0));
+
+        var response = await Send(furs, cert, cert, wrapper);
+
+        Assert.Null(response.Error);
+        Assert.True(Guid.TryParse(response.UniqueInvoiceId, out _));
+        Assert.Matches("^[0-9a-f]{32}$", wrapper.InvoiceRequest.Invoice.ProtectedId);
+        Assert.Equal(wrapper.InvoiceRequest.Header.MessageId, response.Header!.MessageId);
+    }
+
+    [Fact]
+    public async Task InvoiceSignedWithAnotherKeyIsRefused()
+    {
+        await using var furs = new FursServer();
+        await furs.StartAsync();
+        var cert = TestCompany.Certificate("CN=Test d.o.o., C=SI");
+        var other = TestCompany.Certificate("CN=Other d.o.o., C=SI");
+
+        var response = await Send(furs, cert, other, Invoice(other, DateTime.Now));
+
+        Assert.Equal("", response.UniqueInvoiceId);
+        Assert.False(string.IsNullOrEmpty(response.Error?.ErrorCode));
+    }
+}
