@@ -2,7 +2,7 @@ using System.Net.Http.Json;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
-using FiscalStandIn;
+using miteRen.Infrastructure.Client.Helpers;
 using miteRen.Common.Helpers;
 using miteRen.Core.Application.Client.Features.FURS.Model;
 using miteRen.Device.Common.Helpers;
@@ -12,10 +12,14 @@ namespace Fiscal.Tests;
 /// <summary>
 /// A Slovenian invoice through the FURS stand-in, built from the program's FURS model (010),
 /// FURSConverter, Base64Url (005) and SignatureHelper (003). 014's FURSService/JWTService/ZOIGenerator
-/// are not in the build yet, so the JWS is joined here as JWTService joins it.
+/// are not in the build yet, so the JWS is joined here as JWTService joins it. The address comes from
+/// the program's FURS setting (FiscalAddressSettings).
 /// </summary>
+[Collection(nameof(StandIns))]
 public class FursTests
 {
+    const string FURSURL = "https://blagajne.fu.gov.si:9003/v1/cash_registers";
+
     static InvoiceRequestWrapper Invoice(X509Certificate2 cert, DateTime issued)
     {
         var request = new InvoiceRequest(false);
@@ -32,7 +36,7 @@ public class FursTests
         return new InvoiceRequestWrapper(request);
     }
 
-    static async Task<InvoiceResponse> Send(FursServer furs, X509Certificate2 tlsCert, X509Certificate2 signer, InvoiceRequestWrapper payload)
+    static async Task<InvoiceResponse> Send(X509Certificate2 tlsCert, X509Certificate2 signer, InvoiceRequestWrapper payload)
     {
         var header = new TokenHeader
         {
@@ -47,7 +51,7 @@ public class FursTests
         using var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true };
         handler.ClientCertificates.Add(tlsCert);
         using var http = new HttpClient(handler);
-        var response = await http.PostAsJsonAsync(furs.BaseAddress + "/invoices", new { token });
+        var response = await http.PostAsJsonAsync(FiscalAddressSettings.FURS(FURSURL) + "/invoices", new { token });
         var answer = (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("token").GetString()!;
         var answerPayload = Encoding.UTF8.GetString(Base64Url.Decode(answer.Split('.')[1]));
         return JsonSerializer.Deserialize<InvoiceRespWrapper>(answerPayload, FURSConverter.Settings)!.InvoiceResponse;
@@ -56,12 +60,10 @@ public class FursTests
     [Fact]
     public async Task SignedInvoiceGetsEorAndZoi()
     {
-        await using var furs = new FursServer();
-        await furs.StartAsync();
         var cert = TestCompany.Certificate("CN=Test d.o.o., O=Test d.o.o., C=SI");
         var wrapper = Invoice(cert, new DateTime(2026, 12, 13, 10, 0, 0));
 
-        var response = await Send(furs, cert, cert, wrapper);
+        var response = await Send(cert, cert, wrapper);
 
         Assert.Null(response.Error);
         Assert.True(Guid.TryParse(response.UniqueInvoiceId, out _));
@@ -72,12 +74,10 @@ public class FursTests
     [Fact]
     public async Task InvoiceSignedWithAnotherKeyIsRefused()
     {
-        await using var furs = new FursServer();
-        await furs.StartAsync();
         var cert = TestCompany.Certificate("CN=Test d.o.o., C=SI");
         var other = TestCompany.Certificate("CN=Other d.o.o., C=SI");
 
-        var response = await Send(furs, cert, other, Invoice(other, DateTime.Now));
+        var response = await Send(cert, other, Invoice(other, DateTime.Now));
 
         Assert.Equal("", response.UniqueInvoiceId);
         Assert.False(string.IsNullOrEmpty(response.Error?.ErrorCode));

@@ -1,0 +1,32 @@
+using System.Text.Json;
+using FiscalStandIn;
+
+namespace Fiscal.Tests;
+
+/// <summary>
+/// Starts the FURS and CIS stand-ins once for all tests and points the program at them through its
+/// settings.json (FURSUrl, CISUrl), which the program reads once per process. The CIS client checks
+/// the server certificate, so that stand-in's certificate is trusted while it runs.
+/// </summary>
+public sealed class StandIns : IAsyncLifetime
+{
+    public FursServer Furs { get; } = new();
+    public CisServer Cis { get; } = new() { TrustCertificate = true };
+
+    public async Task InitializeAsync()
+    {
+        await Furs.StartAsync();
+        await Cis.StartAsync();
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "settings.json"),
+            JsonSerializer.Serialize(new { FURSUrl = Furs.BaseAddress, CISUrl = Cis.Address }));
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Furs.Stop();
+        await Cis.Stop();
+    }
+}
+
+[CollectionDefinition(nameof(StandIns))]
+public class StandInsCollection : ICollectionFixture<StandIns>;
