@@ -93,7 +93,7 @@ public sealed class FursServer : IAsyncDisposable
         var value = sent is JsonObject o && o.Count > 0 ? o.First().Value?.ToString()
             : sent is JsonValue v ? v.ToString() : text;
         Log?.Invoke($"echo: {value}");
-        return Results.Json(new { EchoResponse = value });
+        return Results.Json(new JsonObject { ["EchoResponse"] = value });
     }
 
     /// <summary>Null when the JWS verifies against the client certificate its header names; else why not.</summary>
