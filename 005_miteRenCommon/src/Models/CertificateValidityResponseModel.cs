@@ -1,7 +1,7 @@
 namespace miteRen.Common.Models;
 
 /// <summary>
-/// Whether a fiscal certificate is chosen and valid; IsSetAndValid is what the wizard steps check.
+/// Whether a signing certificate is chosen (IsSet) and usable (IsValid), with its identity and expiry.
 /// </summary>
 public class CertificateValidityResponseModel
 {
@@ -9,6 +9,8 @@ public class CertificateValidityResponseModel
     public bool IsValid { get; set; }
     public bool IsSetAndValid => IsSet && IsValid;
     public bool ServerCert { get; set; }
+    public string CertificateId { get; set; } = string.Empty;
     public string CertificateAlias { get; set; } = string.Empty;
+    public DateTime? ExpirationDate { get; set; }
     public string ErrorMessage { get; set; } = string.Empty;
 }
