@@ -12,7 +12,7 @@ namespace Toolbelt.Blazor.HotKeys2
     /// <summary>A KeyboardEvent.key value.</summary>
     public readonly record struct Key(string Value)
     {
-        public static explicit operator string(Key key) => key.Value;
+        public static implicit operator string(Key key) => key.Value;
         public override string ToString() => Value;
         public static readonly Key Enter = new("Enter"), Escape = new("Escape"), Tab = new("Tab"), Backspace = new("Backspace"),
             Delete = new("Delete"), Insert = new("Insert"), Home = new("Home"), End = new("End"), PageUp = new("PageUp"),
@@ -30,7 +30,7 @@ namespace Toolbelt.Blazor.HotKeys2
     /// <summary>A KeyboardEvent.code value.</summary>
     public readonly record struct Code(string Value)
     {
-        public static explicit operator string(Code code) => code.Value;
+        public static implicit operator string(Code code) => code.Value;
         public override string ToString() => Value;
         public static readonly Code Enter = new("Enter"), Escape = new("Escape"), Tab = new("Tab"), Backspace = new("Backspace"),
             Delete = new("Delete"), Insert = new("Insert"), Space = new("Space"),
