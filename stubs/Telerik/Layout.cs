@@ -602,7 +602,7 @@ namespace Telerik.Blazor.Components
         public byte[]? Stream { get; set; }
     }
 
-    /// <summary>Shows the PDF in the browser's own viewer (a data: URL in an iframe).</summary>
+    /// <summary>Shows the PDF in the browser's own viewer (a data: URL in an iframe); its zoom and pages are the browser's.</summary>
     public class TelerikPdfViewer : TelerikComponentBase
     {
         [Parameter] public byte[]? Data { get; set; }
@@ -611,17 +611,41 @@ namespace Telerik.Blazor.Components
         [Parameter] public decimal Zoom { get; set; } = 1.25m;
         [Parameter] public EventCallback<PdfViewerDownloadEventArgs> OnDownload { get; set; }
         [Parameter] public RenderFragment? ChildContent { get; set; }
+        private bool _offerFile;
+
+        private string Url => "data:application/pdf;base64," + Convert.ToBase64String(Data ?? Array.Empty<byte>());
+
+        /// <summary>Raises OnDownload; unless the handler cancels, the file is offered as a link.</summary>
+        internal async Task Download()
+        {
+            var args = new PdfViewerDownloadEventArgs { FileName = "Document.pdf", Stream = Data };
+            await OnDownload.InvokeAsync(args);
+            _offerFile = !args.IsCancelled;
+            StateHasChanged();
+        }
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             b.OpenElement(0, "div");
             Attrs(b, "k-pdf-viewer", StyleOf("width", Width) + StyleOf("height", Height) + "display:flex;flex-direction:column;");
-            b.AddContent(5, ChildContent);
+            b.OpenComponent<CascadingValue<TelerikPdfViewer>>(5);
+            b.AddComponentParameter(6, "Value", this);
+            b.AddComponentParameter(7, "IsFixed", true);
+            b.AddComponentParameter(8, "ChildContent", ChildContent);
+            b.CloseComponent();
+            if (_offerFile && Data != null)
+            {
+                b.OpenElement(9, "a");
+                b.AddAttribute(10, "href", Url);
+                b.AddAttribute(11, "download", "Document.pdf");
+                b.AddContent(12, "Document.pdf");
+                b.CloseElement();
+            }
             if (Data != null)
             {
-                b.OpenElement(6, "iframe");
-                b.AddAttribute(7, "src", "data:application/pdf;base64," + Convert.ToBase64String(Data));
-                b.AddAttribute(8, "style", "flex:1;border:0;width:100%;min-height:400px;");
+                b.OpenElement(13, "iframe");
+                b.AddAttribute(14, "src", Url);
+                b.AddAttribute(15, "style", "flex:1;border:0;width:100%;min-height:400px;");
                 b.CloseElement();
             }
             b.CloseElement();
@@ -632,5 +656,18 @@ namespace Telerik.Blazor.Components
     public class PdfViewerToolBarCustomTool : TelerikDivBase { protected override string Css => "k-toolbar-item"; }
     public class PdfViewerToolBarZoomTool : ComponentBase { }
     public class PdfViewerToolBarPagerTool : ComponentBase { }
-    public class PdfViewerToolBarDownloadTool : ComponentBase { }
+    public class PdfViewerToolBarDownloadTool : ComponentBase
+    {
+        [CascadingParameter] public TelerikPdfViewer? Viewer { get; set; }
+        protected override void BuildRenderTree(RenderTreeBuilder b)
+        {
+            b.OpenElement(0, "button");
+            b.AddAttribute(1, "type", "button");
+            b.AddAttribute(2, "class", "k-button k-button-flat");
+            b.AddAttribute(3, "title", "Download");
+            b.AddAttribute(4, "onclick", EventCallback.Factory.Create(this, () => Viewer?.Download() ?? Task.CompletedTask));
+            b.AddContent(5, "⤓");
+            b.CloseElement();
+        }
+    }
 }
