@@ -24,11 +24,11 @@ public class DialogActionContainer : ActionContainerBase
     {
         IPosAction action;
 
-        // Confirm and Apply share ConfirmAction and differ only in their repository definition.
+        // Confirm and ConfirmEnter share ConfirmAction and differ only in their repository definition.
         action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.Confirm));
         Actions.Add(action);
 
-        action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.Apply));
+        action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.ConfirmEnter));
         Actions.Add(action);
 
         action = new CancelAction(CommonActionRepository.GetActionById(PosActionId.Cancel));

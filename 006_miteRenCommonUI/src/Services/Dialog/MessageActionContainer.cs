@@ -23,10 +23,10 @@ public class MessageActionContainer : ActionContainerBase
 
     protected override void OnCreateActions()
     {
-        IPosAction action = new MessageConfirmAction(CommonActionRepository.GetActionById(PosActionId.OK));
+        IPosAction action = new MessageConfirmAction(CommonActionRepository.GetActionById(PosActionId.MessageConfirm));
         Actions.Add(action);
 
-        action = new MessageConfirmAction(CommonActionRepository.GetActionById(PosActionId.NoRepeat));
+        action = new MessageConfirmAction(CommonActionRepository.GetActionById(PosActionId.MessageConfirmEnter));
         Actions.Add(action);
     }
 
