@@ -29,6 +29,7 @@ namespace DevExpress.XtraReports.Parameters
 namespace DevExpress.XtraReports
 {
     public interface IReport { }
+    public enum ScriptLanguage { CSharp, VisualBasic, JScript }
 }
 
 namespace DevExpress.XtraReports.UI
@@ -251,10 +252,22 @@ namespace DevExpress.XtraReports.UI
         public DXMargins Margins { get; set; } = new(100, 100, 100, 100);
         public List<Parameters.Parameter> Parameters { get; } = [];
         public bool RequestParameters { get; set; }
+        public DevExpress.XtraReports.ScriptLanguage ScriptLanguage { get; set; }
+        public VerticalContentSplitting VerticalContentSplitting { get; set; }
+        public HorizontalContentSplitting HorizontalContentSplitting { get; set; }
         public string DisplayName { get; set; } = "";
 
-        public void CreateDocument() { }
-        public Task CreateDocumentAsync() => Task.CompletedTask;
+        public List<DevExpress.XtraPrinting.Drawing.Watermark> Watermarks { get; } = [];
+        public DevExpress.XtraPrinting.PrintingSystem PrintingSystem { get; } = new();
+
+        /// <summary>Lays the report out into PrintingSystem.Pages, replacing any earlier pages.</summary>
+        public void CreateDocument()
+        {
+            PrintingSystem.Pages.Clear();
+            PrintingSystem.Pages.AddRange(ReportPdfWriter.Paginate(this));
+        }
+
+        public Task CreateDocumentAsync() { CreateDocument(); return Task.CompletedTask; }
 
         public Task ExportToPdfAsync(Stream stream) { ReportPdfWriter.Write(this, stream); return Task.CompletedTask; }
         public void ExportToPdf(Stream stream) => ReportPdfWriter.Write(this, stream);

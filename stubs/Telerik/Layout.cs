@@ -5,6 +5,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 
+namespace Telerik.Blazor.Components.Drawer
+{
+    public enum DrawerMode { Overlay, Push }
+}
+
 namespace Telerik.Blazor.Components
 {
     /// <summary>A div with a class and child content: the shape of most layout pieces.</summary>
@@ -138,6 +143,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public int ActiveTabIndex { get; set; }
         [Parameter] public EventCallback<int> ActiveTabIndexChanged { get; set; }
         [Parameter] public bool PersistTabContent { get; set; }
+        [Parameter] public bool Scrollable { get; set; }
         internal readonly List<TabStripTab> Tabs = new();
 
         internal void Add(TabStripTab tab) { Tabs.Add(tab); InvokeAsync(StateHasChanged); }
@@ -229,6 +235,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<bool> ExpandedChanged { get; set; }
         [Parameter] public RenderFragment? DrawerContent { get; set; }
         [Parameter] public RenderFragment<IEnumerable<TItem>>? Template { get; set; }
+        [Parameter] public RenderFragment<IEnumerable<TItem>>? DrawerTemplate { get; set; }
 
         public async Task ToggleAsync()
         {
@@ -255,7 +262,8 @@ namespace Telerik.Blazor.Components
                 b.AddAttribute(10, "style", "position:fixed;top:0;bottom:0;left:0;z-index:10001;" + Size("width", Width));
                 b.OpenElement(11, "div");
                 b.AddAttribute(12, "class", "k-drawer-wrapper");
-                if (Template != null) b.AddContent(13, Template(Data ?? Enumerable.Empty<TItem>()));
+                var template = Template ?? DrawerTemplate;
+                if (template != null) b.AddContent(13, template(Data ?? Enumerable.Empty<TItem>()));
                 b.CloseElement();
                 b.CloseElement();
             }
@@ -473,6 +481,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<int> ValueChanged { get; set; }
         [Parameter] public bool ShowPager { get; set; } = true;
         [Parameter] public EventCallback OnFinish { get; set; }
+        [Parameter] public RenderFragment<int>? WizardButtons { get; set; }
         internal readonly List<WizardStep> Steps = new();
 
         internal void Add(WizardStep step) { Steps.Add(step); InvokeAsync(StateHasChanged); }
@@ -492,7 +501,8 @@ namespace Telerik.Blazor.Components
             b.AddComponentParameter(7, "IsFixed", true);
             b.AddComponentParameter(8, "ChildContent", WizardSteps);
             b.CloseComponent();
-            if (ShowPager)
+            if (WizardButtons != null) b.AddContent(19, WizardButtons(Value));
+            else if (ShowPager)
             {
                 b.OpenElement(9, "div");
                 b.AddAttribute(10, "class", "k-wizard-buttons");

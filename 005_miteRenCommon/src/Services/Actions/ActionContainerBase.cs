@@ -20,7 +20,7 @@ public abstract class ActionContainerBase : IActionContainer
     /// <summary>
     /// Passed to every action this container runs; set by SetContext.
     /// </summary>
-    public object? Context { get; private set; }
+    protected object? Context { get; private set; }
 
     protected abstract void OnCreateActions();
 

@@ -1,28 +1,37 @@
 using miteRen.Common.Enumerations;
-using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models.Actions;
+using Key = miteRen.Common.Enumerations.Shortcut.Key;
 
 namespace miteRen.Common.Services.Actions;
 
 /// <summary>
-/// The actions every dialog and message box offers: confirm with F9 or Enter, cancel with Escape.
+/// The actions every dialog and message box shares, with their keys: confirm on F9 or Enter (the *Enter ids),
+/// cancel on Escape. Returns null for an id it does not hold.
 /// </summary>
 public class CommonActionRepository : IActionRepository
 {
-    private readonly Dictionary<PosActionId, IPosAction> Actions = new()
+    private Dictionary<PosActionId, IPosAction> Actions { get; } = new();
+
+    public CommonActionRepository()
     {
-        [PosActionId.Confirm] = Create(PosActionId.Confirm, Key.F9),
-        [PosActionId.ConfirmEnter] = Create(PosActionId.ConfirmEnter, Key.Enter),
-        [PosActionId.Cancel] = Create(PosActionId.Cancel, Key.Escape),
-        [PosActionId.MessageConfirm] = Create(PosActionId.MessageConfirm, Key.F9),
-        [PosActionId.MessageConfirmEnter] = Create(PosActionId.MessageConfirmEnter, Key.Enter),
-    };
+        Add(PosActionId.Confirm, Key.F9);
+        Add(PosActionId.ConfirmEnter, Key.Enter);
+        Add(PosActionId.Cancel, Key.Escape);
+        Add(PosActionId.MessageConfirm, Key.F9);
+        Add(PosActionId.MessageConfirmEnter, Key.Enter);
+    }
 
-    private static PosAction Create(PosActionId id, Key key)
-        => new() { Id = id, Shortcut = new Shortcut { Key = key } };
+    public IPosAction? GetActionById(PosActionId id)
+    {
+        Actions.TryGetValue(id, out IPosAction? action);
+        return action;
+    }
 
-    public IPosAction? GetActionById(PosActionId id) => Actions.GetValueOrDefault(id);
+    public List<IPosAction> GetActions() => Actions.Values.ToList();
 
-    public List<IPosAction> GetActions() => [.. Actions.Values];
+    private void Add(PosActionId id, Key key)
+    {
+        Actions.Add(id, new PosAction { Id = id, Caption = id.ToString(), Shortcut = new Shortcut { Key = key } });
+    }
 }
