@@ -4,7 +4,6 @@ using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.Localization.Shared.Services;
-using miteRen.Common.Receipts;
 using miteRen.Infrastructure.Client.Services;
 using miteRen.Presentation.Client.Services.CustomerDisplay;
 using Microsoft.AspNetCore.Components;

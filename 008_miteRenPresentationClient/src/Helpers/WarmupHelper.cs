@@ -10,8 +10,6 @@ using Microsoft.Maui;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.Models;
 using miteRen.Common.Helpers;
-using miteRen.Presentation.Client.Maui;
-using miteRen.Core.Utils;
 
 namespace miteRen.Presentation.Client.Helpers;
 

@@ -1,5 +1,4 @@
 using AutoMapper;
-using miteRen.Core.Application.Client.Common.Mappings;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.gRPC.Protos;
 

@@ -20,13 +20,10 @@ using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-using miteRen.Core.Application.Client.Features.PosHardware.Extensions;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
-using miteRen.Core.Domain.Client.Entities.PosHardware;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Model;
-using miteRen.Device.Common.Utils;
 using miteRen.Presentation.Client.Services;
 using Telerik.Blazor.Components;
 

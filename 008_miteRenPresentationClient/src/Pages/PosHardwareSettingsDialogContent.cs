@@ -17,8 +17,6 @@ namespace miteRen.Presentation.Client.Pages
     using miteRen.Common.Enumerations.Report;
     using miteRen.Common.Interfaces;
     using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-    using miteRen.Core.Application.Client.Features.Report.Queries;
-    using miteRen.Core.Application.Client.Features.Report.Responses;
     using miteRen.Core.Application.Client.Services;
     using Telerik.Blazor.Components;
 

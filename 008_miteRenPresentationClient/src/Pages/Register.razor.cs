@@ -5,8 +5,6 @@ using miteRen.Presentation.Client.Enumerations;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Shared.Components;
 using miteRen.Presentation.Client.Shared.Components.Register.Layouts;
-using miteRen.Presentation.Client.Shared.Components.Register.Tabs;
-using miteRen.Presentation.Client.State.Features.Register;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using System.Text;

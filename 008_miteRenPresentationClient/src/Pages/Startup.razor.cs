@@ -7,7 +7,6 @@ using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models;
 using miteRen.Common.Models.PosDeviceConfiguration;
-using miteRen.Common.Services;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;

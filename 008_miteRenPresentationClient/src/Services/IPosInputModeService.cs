@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Documents.Register;
 
 namespace miteRen.Presentation.Client.Services
 {

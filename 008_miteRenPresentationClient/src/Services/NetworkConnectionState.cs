@@ -1,7 +1,6 @@
 using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Common.Interfaces;
-using miteRen.Common.Reactive;
 using miteRen.gRPC.Client;
 using Grpc.Health.V1;
 using Grpc.Core;

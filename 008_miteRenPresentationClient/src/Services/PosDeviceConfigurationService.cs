@@ -3,7 +3,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Helpers;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.Certificate.DTOs;
-using miteRen.Core.Application.Client.Features.LoggingSettings;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;

@@ -4,17 +4,13 @@ using System.Text.Json;
 using DevExpress.XtraReports.UI;
 using miteRen.Common;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Document.Order;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-using miteRen.Core.Application.Client.Features.PosReports.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Model;
-using miteRen.Device.Common.Model.Printer;
-using miteRen.Device.Common.Printer;
 using miteRen.Device.Common.Reporting;
 using static miteRen.Device.Common.Printer.ESCPOSLib;
 

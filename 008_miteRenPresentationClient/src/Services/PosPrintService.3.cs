@@ -1,11 +1,8 @@
 using AutoMapper;
 using GeneratedLocalization.miteRen.Common.Localization;
-using miteRen.Common.Settings;
-using miteRen.Common.Utilities;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Emitters;
-using miteRen.Device.Common.Enumerations;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Utilities;

@@ -3,7 +3,6 @@ using GeneratedLocalization.miteRen.Common.Localization;
 using LinqToDB.Async;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Localization;
-using miteRen.Common.Modules;
 using H = miteRen.Common.Helpers;
 
 using miteRen.Core.Application.Client.Services;

@@ -1,11 +1,8 @@
 using GeneratedLocalization.miteRen.Common.Localization;
-using miteRen.Common.DTOs.Invoicing;
-using miteRen.Common.DTOs.Items;
 using miteRen.Common.DTOs.Register;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Helpers;
-using miteRen.Common.Utilities;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Reporting;

@@ -3,7 +3,6 @@ using DevExpress.XtraReports.UI;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common;
-using miteRen.Common.DTOs.Cashregister;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client.Services;
@@ -15,7 +14,6 @@ using miteRen.Device.Common.Reporting;
 using miteRen.Device.Common.Utilities;
 using System.Text;
 using System.Text.Json;
-using miteRen.Presentation.Client.Resources.Reports;
 using System.Linq;
 
 namespace miteRen.Presentation.Client.Services

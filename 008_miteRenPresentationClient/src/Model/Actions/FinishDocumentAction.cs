@@ -6,8 +6,6 @@ using miteRen.Common.Models.Actions;
 using miteRen.Core.Application.Client.Common;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
-using miteRen.Presentation.Client.Resources.Resources;
-using miteRen.Presentation.UI.Resources.Resources;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

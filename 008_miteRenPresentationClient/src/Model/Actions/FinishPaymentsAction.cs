@@ -4,8 +4,6 @@ using miteRen.Common.Models.Actions;
 using miteRen.Presentation.Client.Model.Register;
 using System;
 using System.Threading.Tasks;
-using miteRen.Presentation.Client.Resources.Resources;
-using miteRen.Presentation.UI.Resources.Resources;
 
 namespace miteRen.Presentation.Client.Model.Actions
 {

@@ -2,8 +2,6 @@ using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models.Actions;
 using miteRen.Presentation.Client.Model.Register;
-using miteRen.Presentation.Client.Resources.Resources;
-using miteRen.Presentation.UI.Resources.Resources;
 using System.Threading.Tasks;
 
 namespace miteRen.Presentation.Client.Model.Actions

@@ -1,5 +1,4 @@
 using AutoMapper;
-using miteRen.Common.Core;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
@@ -8,9 +7,6 @@ using miteRen.Common.Models.Actions;
 using miteRen.Logger.Interfaces;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
-using miteRen.Presentation.Client.Pages.Partials;
-using miteRen.Presentation.Client.Resources.Resources;
-using miteRen.Presentation.UI.Resources.Resources;
 
 
 namespace miteRen.Presentation.Client.Model.Actions

@@ -15,7 +15,6 @@ using miteRen.Common.UI.Shared.Components;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Events.Document;
 using miteRen.Logger.Interfaces;
 using miteRen.Presentation.Client.Model.DataGridTiles;
 using miteRen.Presentation.Client.Services.Dialog;

@@ -10,13 +10,8 @@ using miteRen.Common.DTOs.Document;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
-using miteRen.Common.Rules.Document;
-using miteRen.Common.Rules.Item;
-using miteRen.Common.Rules.Voucher;
 using miteRen.Core.Application.Client.Common;
-using miteRen.Core.Application.Client.Interfaces;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Common.Client.Interfaces;
 
 namespace miteRen.Presentation.Client.Model.Register
 {

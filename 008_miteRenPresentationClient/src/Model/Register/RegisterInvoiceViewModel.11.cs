@@ -3,27 +3,19 @@ using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.ExternalInvoice;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Methods;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Common;
-using miteRen.Core.Application.Client.Features.Document.Common;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.ExternalInvoice.Queries.GetPosExternalInvoices;
-using miteRen.Core.Application.Client.Features.Invoice.Common;
 using miteRen.Core.Application.Client.Features.Invoice.DTOs;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Presentation.Client.AppImplementation;
 using miteRen.Presentation.Client.Enumerations;
-using miteRen.Presentation.Client.Infrastructure.Methods;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Shared.Components;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using miteRen.Presentation.Client.Shared.Methods;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

@@ -6,13 +6,10 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Models;
-using miteRen.Common.Services.ViewModel;
 using miteRen.Common.UI;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
-using miteRen.Core.Domain.Client.Extensions;
 using miteRen.Presentation.Client.Services.Dialog;
-using miteRen.Presentation.Client.Services.Notifications;
 using Telerik.DataSource.Extensions;
 
 namespace miteRen.Presentation.Client.Model.Register;

@@ -1,35 +1,24 @@
 using AutoMapper;
-using miteRen.Common.Common.DocumentState.Invoice;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Search;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Helpers;
 using miteRen.Common.Models;
 using miteRen.Common.Models.Email;
-using miteRen.Common.Models.Report;
-using miteRen.Common.Models.Search;
-using miteRen.Common.UI.Models.UserIdentification;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Helpers;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.Items;
-using miteRen.Core.Application.Client.Features.Payment;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.Email;
-using miteRen.Core.Domain.Common.Enums;
 using miteRen.Infrastructure.Client.Services.Invoice;
 using miteRen.Presentation.Client.Enumerations;
-using miteRen.Presentation.Client.Resources.Strings;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components;
-using miteRen.Presentation.Client.Shared.Components.EcrConnection;
 using miteRen.Presentation.Client.Shared.Components.Email;
 using miteRen.Presentation.Client.Shared.Components.Item;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using miteRen.Presentation.Client.Shared.Components.User;
 using Telerik.DataSource.Extensions;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.WebUtilities;
@@ -40,22 +29,15 @@ using miteRen.Common.Helpers;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Common;
-using miteRen.Core.Application.Client.Features.ecr.viewmodel;
-using miteRen.Device.Common.UI.Handler;
 using miteRen.Presentation.Client.Helpers;
-using miteRen.Presentation.Client.Shared.Components.Receipt;
-using miteRen.Presentation.Client.Helpers.Extensions;
 
 
 using System.Runtime.CompilerServices;
 using System.Text;
 using static miteRen.Presentation.Client.Shared.Components.Register.IssueInvoiceButton;
-using miteRen.Common.Common.DocumentState;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using Microsoft.JSInterop;
-using miteRen.Core.Application.Client.Features.Stock;
 using miteRen.Common.Localization;
-using miteRen.Common.Enumerations.Stock;
 
 using Toolbelt.Blazor.HotKeys2;
 

@@ -1,25 +1,11 @@
-using miteRen.Common.Contracts;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Item;
-using miteRen.Common.DTOs.Legal;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Client.Api.Services;
 using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.DocumentPerformer.Managers;
-using miteRen.Core.Application.Client.Features.Preference.Managers;
-using miteRen.Core.Application.Client.Features.Preference.Services;
-using miteRen.Core.Application.Client.Features.Register.Managers;
-using miteRen.Core.Application.Client.Features.Shop.Managers;
-using miteRen.Core.Application.Client.Features.Tax.Managers;
 using miteRen.Presentation.Client.Helpers;
-using miteRen.Presentation.Client.Model.Print;
-using miteRen.Presentation.Client.Model.SettingsData;
 using miteRen.Presentation.Client.Services;
-using miteRen.Presentation.Client.Stores;
-using miteRen.Resources.Localization;
 using System.Linq;
 using static miteRen.Common.Extensions.FmtHtmlUiExtensions;
 

@@ -7,7 +7,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services.Dialog.Model;
-using miteRen.Core.Application.Client.Features.CodeTable.Cache.Services;
 using miteRen.Core.Application.Client.Features.CodeTable.Commands;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;

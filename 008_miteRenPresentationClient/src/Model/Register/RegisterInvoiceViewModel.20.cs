@@ -1,30 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 using AutoMapper;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.SyncInputs.Model.Requests;
-using miteRen.Core.Application.Client.Interfaces.Document.Repositories;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Features.Document.Factories;
-using miteRen.Core.Domain.Client.Features.Document.Models;
-using miteRen.Presentation.Client.Shared.Components.DocumentColumns;
 using Grpc.Core;
 using miteRen.Common.Extensions;
 using miteRen.Common.Helpers;
-using miteRen.Common.Logic.Models.TenantSettings;
 using miteRen.Common.Localization;
 using miteRen.Common.Models;
-using miteRen.Common.Print.Helpers;
-using miteRen.Core.Application.Client.Features.Document.Models.Responses;
-using miteRen.Core.Application.Client.Features.Invoices.Models.Requests;
-using miteRen.Core.Application.Client.Features.Invoices.Models.Responses;
-using miteRen.Core.Application.Client.Interfaces.Document.Managers;
-using miteRen.Core.Application.Storage.Common.Commands.Invoices;
-using miteRen.Core.Application.Storage.Common.Document.Queries;
-using miteRen.Core.Domain.Client.Features;
-using miteRen.Core.Domain.Client.Features.Document.ValueObjects;
-using miteRen.Infrastructure.Client.Domain.Invoices.Models;
-using miteRen.Presentation.Client.Shared.Components.DocumentColumns.ColumnHandlers;
-using miteRen.Presentation.Client.Shared.Components.PosClosures;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

@@ -12,10 +12,6 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Features.CodeTable.Services;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.DocumentPrint.Services;
-using miteRen.Core.Application.Client.Features.Parameter.Services;
-using miteRen.Core.Application.Client.Features.Printer.Services;
-using miteRen.Client.Model.Device;
 
 namespace miteRen.Presentation.Client.Model.Register
 {

@@ -1,18 +1,13 @@
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.Enums.Core;
 using miteRen.Common.Models.Actions;
 using miteRen.Common.Constants;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Domain.Client.Entities.Document;
 using Microsoft.AspNetCore.Components;
 using static miteRen.Presentation.Client.Model.System.ApplicationSetting;
 using miteRen.Common.Models;
 using miteRen.Common.DTOs.Document;
 using miteRen.Core.Domain.Client.Entities;
-using miteRen.Common.Enums.Globalization;
-using miteRen.Common.Enums.Allocation;
 using miteRen.Common.DTOs;
-using miteRen.Common.Enums.Document;
 
 namespace miteRen.Presentation.Client.Model.Register
 {

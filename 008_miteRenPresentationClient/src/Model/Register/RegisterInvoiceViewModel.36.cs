@@ -1,13 +1,8 @@
 using miteRen.Common.Constants;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.DTOs.Document.Invoice.Items.Base;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
-using miteRen.Common.Mapper;
-using miteRen.Common.Models.Result;
-using miteRen.Common.Models.Result.Enums;
-using miteRen.Common.Models.SIX.Requests;
 using miteRen.Common.Utils;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Features.Document.Services;

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Options.Ssap;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Infrastructure.Client.Services.Invoice;
 using Task = System.Threading.Tasks.Task;

@@ -1,7 +1,6 @@
 using miteRen.Common;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
-using miteRen.Infrastructure.Client.Security;
 using miteRen.Presentation.Client.Shared.Components;
 using Microsoft.AspNetCore.Components;
 using MediatR;
@@ -9,7 +8,6 @@ using Microsoft.AspNetCore.Components.Web;
 using miteRen.Device.Common.Model.Certificate;
 using System;
 using miteRen.Common.Models;
-using miteRen.Logger.Models;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using GeneratedLocalization.miteRen.Infrastructure.Client;

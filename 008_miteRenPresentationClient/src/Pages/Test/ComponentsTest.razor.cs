@@ -9,7 +9,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Email;
 using miteRen.Common.Models;
 using miteRen.Common.Models.Email;
-using miteRen.Common.UI.GeneratedLocalization.Localization;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components;

@@ -1,7 +1,5 @@
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
-using miteRen.Device.Common.Enums.Device;
 using miteRen.Presentation.Client.Shared.Components.Startup.DeviceRegistration;
-using miteRen.Presentation.Client.Shared.Literals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor;

@@ -3,7 +3,6 @@ using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
 using miteRen.Presentation.Client.Model;
 using miteRen.Presentation.Client.Shared.Components.Startup.DeviceList;
-using miteRen.Presentation.Client.Shared.Literals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

@@ -5,7 +5,6 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Infrastructure.Client.Implementation.Services;
 using miteRen.Presentation.Client.Shared.Components;
 using miteRen.Presentation.Client.Shared.Components.Print;
 using miteRen.Presentation.Client.Shared.Components.Startup;

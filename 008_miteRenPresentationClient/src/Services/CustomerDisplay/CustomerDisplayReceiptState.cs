@@ -1,9 +1,5 @@
 using System.Collections.Concurrent;
 using System.ComponentModel.DataAnnotations;
-using miteRen.Client.Services.PosDisplay.Contracts;
-using miteRen.Client.Services.PosDisplay.Screens;
-using miteRen.Common.Models.ESCPos;
-using miteRen.Device.Common.Services.PosDisplay.Screens;
 
 namespace miteRen.Presentation.Client.Services.CustomerDisplay;
 

@@ -3,18 +3,14 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using miteRen.Common.UI.Services.Dialog;
-using miteRen.Common.DataTypes;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using miteRen.Common.Enums;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Dialog;
-using miteRen.Common.UI.Shared.Components.Tables;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client;
-using miteRen.Core.Domain.Client.Models;
 using miteRen.Presentation.Client.Services;
 
 namespace miteRen.Presentation.Client.Shared.Components

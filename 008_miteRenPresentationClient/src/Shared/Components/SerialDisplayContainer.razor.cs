@@ -1,4 +1,3 @@
-using miteRen.Common.UI.Notifications.Models;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Device.Common.Interfaces;
@@ -6,7 +5,6 @@ using miteRen.Device.Common.Enums;
 using miteRen.Presentation.Client.Model.Register;
 using MediatR;
 using Microsoft.AspNetCore.Components;
-using miteRen.Common.DTOs.Invoice;
 
 namespace miteRen.Presentation.Client.Shared.Components;
 /// <summary>

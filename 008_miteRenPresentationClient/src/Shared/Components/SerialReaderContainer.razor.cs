@@ -4,7 +4,6 @@ using MediatR;
 using Microsoft.AspNetCore.Components;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Enums;
-using miteRen.Common.UI.Notifications.Models;
 
 namespace miteRen.Presentation.Client.Shared.Components;
 /// <summary>

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 
 using miteRen.Common.Enumerations;
-using miteRen.Common.UI.Extensions;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;

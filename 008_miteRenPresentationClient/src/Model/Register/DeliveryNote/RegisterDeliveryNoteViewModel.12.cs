@@ -1,18 +1,9 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Interface.Report;
 using miteRen.Common.Models.Actions;
-using miteRen.Common.Models.Document;
-using miteRen.Common.UI.Server.Services.CacheCodeTabeles;
-using miteRen.Common.UI.Service.CodeTableCache;
-using miteRen.Common.UI.Service.Dialog;
 using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Device.Common.DTOs;
-using miteRen.Presentation.Client.Model.Register.InvoiceItem;
-using miteRen.Presentation.Client.Model.UI;
-using miteRen.Presentation.Client.Shared.Services.TheOne;
 
 namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 {

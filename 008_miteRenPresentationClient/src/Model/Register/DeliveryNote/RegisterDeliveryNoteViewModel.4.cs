@@ -13,7 +13,6 @@ using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Application.Client.Features.Warehouse.Queries;
 using miteRen.Logger;
-using miteRen.Presentation.Client.Model.Pos.State;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
 using Telerik.Blazor.Components;

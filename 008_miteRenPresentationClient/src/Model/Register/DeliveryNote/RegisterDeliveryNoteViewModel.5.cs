@@ -6,7 +6,6 @@ using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Shared.Components.Controls;
-using miteRen.Common.UI.Shared.Services;
 using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.DTOs;

@@ -7,8 +7,6 @@ using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.CodeTable;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.Register.Shared.Queries;
-using miteRen.Presentation.Client.Model.Document.Helpers;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using miteRen.Device.Common.Interfaces;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Device.Windows.Interfaces;
 
 namespace miteRen.Presentation.Client.Platforms.Windows.Services;
 

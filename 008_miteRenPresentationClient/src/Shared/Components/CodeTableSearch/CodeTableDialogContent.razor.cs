@@ -5,7 +5,6 @@ using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
-using miteRen.Presentation.Client.Model.Weather;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using RtfPipe;

@@ -1,7 +1,5 @@
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
-using miteRen.Common.DTOs.Document.CustomerOrderForm;
-using miteRen.Common.Dtos.Payments;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Common.UI.Shared.Model;

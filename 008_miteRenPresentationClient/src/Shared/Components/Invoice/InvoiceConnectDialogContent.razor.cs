@@ -1,13 +1,9 @@
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
-using miteRen.Common.DTOs.Document.CustomerOrderForm;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.Dtos.Parties.BusinessUnits;
-using miteRen.Common.Dtos.Payments;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Controls;
-using miteRen.Common.UI.Shared.Components.Invoice;
 using miteRen.Common.UI.Shared.Model;
 using miteRen.Presentation.Client.Model.Invoice;
 using System.Linq.Expressions;

@@ -9,7 +9,6 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Toolbar;
-using miteRen.Core.Application.Client.Extensions;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.Email;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
-using miteRen.Common.UI.Components.Form;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Card;

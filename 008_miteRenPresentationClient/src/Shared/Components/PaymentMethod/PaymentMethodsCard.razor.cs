@@ -4,9 +4,6 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.UI.Services.Localization;
 using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Card;
-using miteRen.Core.Application.Client.Features.Application.Commands;
-using miteRen.Core.Application.Client.Features.Business.Queries;
-using miteRen.Core.Application.Client.Shared.Models;
 using Telerik.FontIcons;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 

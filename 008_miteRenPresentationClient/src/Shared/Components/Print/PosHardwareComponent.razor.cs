@@ -28,7 +28,6 @@ using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Model;
 using miteRen.Presentation.Client.Pages;
-using miteRen.Presentation.Client.Resources.Localization;
 using miteRen.Presentation.Client.Services;
 
 using Telerik.Blazor;

@@ -2,21 +2,17 @@ using Telerik.Blazor.Components;
 using miteRen.Common.DTOs;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-using miteRen.Core.Application.Client.Features.Report.Commands.Read;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using mojloc = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
-using miteRen.Core.Application.Client.Features.POSTabs.DTOs;
-using miteRen.Core.Application.Client.Features.POSTablet.Commands.Read;
 using miteRen.Presentation.Client.Model.Toast;
 using miteRen.Presentation.Client.Services;
 using miteRen.Common.Enumerations.Report;
 using Telerik.Blazor;
 using System.Linq.Expressions;
-using miteRen.Core.Application.Client.Features.Report.Commands.Write;
 
 namespace miteRen.Presentation.Client.Shared.Components.Print
 {

@@ -7,7 +7,6 @@ using Microsoft.JSInterop;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.Interfaces;
-using miteRen.Common.UI.Extensions;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Presentation.Client.Model.DataGridItems;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.UI.Helpers;
-using miteRen.Common.UI.Shared.ComponentsBase.Reports;
 using miteRen.Common.UI.Shared.Layout.Tiles;
 using miteRen.Presentation.Client.Model.DataGridTiles;
 using miteRen.Presentation.Client.Model.Register;

@@ -11,7 +11,6 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Domain;
 using miteRen.Presentation.Client.Services;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using Telerik.Blazor.Components;

@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Components;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.DeliveryNote;
-using miteRen.Common.DTOs.InvoiceItemAdditionalParameterValue;
-using miteRen.Common.DTOs.VATRate;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Localization.Services;
 using miteRen.Common.UI.Services.Dialog;

@@ -9,14 +9,7 @@ using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Inventory;
 using miteRen.Common.DTOs.POS;
 using miteRen.Common.UI.Shared.Components.Controls;
-using miteRen.Common.UI.Shared.Components.Modals;
-using miteRen.Common.UI.Shared.Services;
 using miteRen.Device.Common.Extensions;
-using miteRen.Device.POSPrint;
-using miteRen.Device.Wrappers;
-using miteRen.Device.Wrappers.Printers;
-using miteRen.Presentation.Client.Shared.Services.Imp;
-using miteRen.ViewModels;
 using static miteRen.Presentation.Client.Shared.Components.Dialogs.DialogResults.YesNoResult;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register

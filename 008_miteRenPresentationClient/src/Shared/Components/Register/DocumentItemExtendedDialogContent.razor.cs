@@ -11,7 +11,6 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
-using miteRen.Presentation.Client.Resources;
 using miteRen.Presentation.Client.Services.Dialog;
 using AutoMapper;
 using GeneratedLocalization.miteRen.Common.Localization;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
-using miteRen.Common.DataAggregates.Invoicing;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;

@@ -2,10 +2,7 @@ using System.Collections.ObjectModel;
 using AutoMapper;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
-using miteRen.Common.Dialogs;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Common.Parameters;
-using miteRen.Core.Application.Client.Core.Payment;
 using miteRen.Presentation.Client.Model.Register;
 using Telerik.Blazor.Components;
 

@@ -1,17 +1,13 @@
 using System;
 using System.Threading.Tasks;
-using GeneratedLocalization.miteRen.Attributes;
 using GeneratedLocalization.miteRen.Common.Localization;
-using GeneratedLocalization.miteRen.Common.UI.Shared;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
-using GeneratedLocalization.miteRen.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces.Actions;
-using miteRen.Common.Interfaces.Documents;
 using miteRen.Common.UI;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Services.Dialog;

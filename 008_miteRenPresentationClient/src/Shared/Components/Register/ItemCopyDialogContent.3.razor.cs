@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using miteRen.Common.DTOs;
 using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
-using miteRen.Core.Domain.Client.AppState;
 using Telerik.Blazor.Components;
 using Telerik.DataSource;
 using Telerik.DataSource.Extensions;

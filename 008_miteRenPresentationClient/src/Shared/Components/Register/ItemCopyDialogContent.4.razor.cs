@@ -7,7 +7,6 @@ using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Services;
 using miteRen.Common.Models;
-using miteRen.Common.Models.Parameter;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Core.Application.Client.Features.Invoice.DTOs;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;

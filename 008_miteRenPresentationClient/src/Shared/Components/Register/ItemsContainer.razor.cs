@@ -2,8 +2,6 @@ using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client.Features.Document.Services;
-using miteRen.Core.Application.Client.Features.Register.Queries.GetSelectedItem;
-using miteRen.Core.Application.Client.Features.Register.Queries.GetSelectedVoucher;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Services;
 using MediatR;

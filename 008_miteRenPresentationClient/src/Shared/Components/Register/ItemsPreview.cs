@@ -9,10 +9,8 @@ using Telerik.Blazor.Components;
 using MediatR;
 using System;
 using miteRen.Common.Enumerations;
-using miteRen.Presentation.Client.Features;
 using System.Threading.Tasks;
 using System.Linq;
-using miteRen.Presentation.Client.Features.Register.Commands;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Register.Services;
 using miteRen.Logger.Interfaces;
@@ -20,9 +18,6 @@ using miteRen.Presentation.Client.Services;
 using System.Collections.Generic;
 using miteRen.Infrastructure.Client;
 using TimApi;
-using miteRen.Presentation.Client.Features.Register.Queries;
-using miteRen.Presentation.Client.Services.RemoteLoading.Commands;
-using miteRen.Common.DTOs.Pos;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register
 {

@@ -7,7 +7,6 @@ using miteRen.Core.Application.Client.Features.Parameter.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.TileSchemas;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Core.Domain.Client.Models;
 using miteRen.Logger.Interfaces;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Presentation.Client.Model.Register;

@@ -7,8 +7,6 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
     using Microsoft.AspNetCore.Components.Rendering;
     using Microsoft.AspNetCore.Components.Web;
     using miteRen.Common.DTOs;
-    using miteRen.Common.Services;
-    using miteRen.Common.UI.Services.Dialog.Service;
     using miteRen.Common.UI.Shared.Components.Buttons;
     using miteRen.Common.UI.Shared.Components.Card;
     using miteRen.Core.Application.Client.Common;

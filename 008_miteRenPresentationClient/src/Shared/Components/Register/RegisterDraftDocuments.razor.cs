@@ -1,7 +1,6 @@
 using AutoMapper;
 using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
-using GeneratedLocalization.miteRen.Presentation.Client;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.DTOs.Document;
@@ -11,7 +10,6 @@ using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
 using System.Text;
-using miteRen.Common.Model.UI;
 using System.Diagnostics.CodeAnalysis;
 using miteRen.Common.UI.Shared.Layout;
 using miteRen.Presentation.Client.Shared.Components.Invoice;

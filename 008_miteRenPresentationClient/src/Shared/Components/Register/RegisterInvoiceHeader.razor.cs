@@ -28,7 +28,6 @@ using Microsoft.JSInterop;
 using Telerik.Blazor.Components;
 using Telerik.FontIcons;
 using miteRen.Common;
-using miteRen.Core.Application.Client.Features.GiftCards.Commands;
 using miteRen.Core.Domain.Client.Exceptions;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register;

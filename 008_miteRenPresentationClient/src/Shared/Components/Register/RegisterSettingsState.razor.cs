@@ -12,7 +12,6 @@ using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Common.UI.Shared.Layout.LeftRightLayout;
-using miteRen.Common.UI.Themes;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;

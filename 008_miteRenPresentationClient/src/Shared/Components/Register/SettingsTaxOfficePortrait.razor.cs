@@ -12,7 +12,6 @@ using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Card;
 using miteRen.Device.Common.Model.Certificate;
 using miteRen.Presentation.Client.Shared.Components.Startup;
-using miteRen.Presentation.Client.Shared.Models;
 using Telerik.Blazor.Components;
 
 public class SettingsTaxOfficePortrait : CertificateSelectionBase {

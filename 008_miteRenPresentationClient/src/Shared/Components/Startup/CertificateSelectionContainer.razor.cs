@@ -5,7 +5,6 @@ using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
-using miteRen.Presentation.Client.Shared.Components.Dialogs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;

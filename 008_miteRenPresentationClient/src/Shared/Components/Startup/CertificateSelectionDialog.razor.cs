@@ -2,7 +2,6 @@ using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Services;
 using miteRen.Device.Common.Model.Certificate;
 using Telerik.Blazor.Components;
 using Microsoft.AspNetCore.Components;

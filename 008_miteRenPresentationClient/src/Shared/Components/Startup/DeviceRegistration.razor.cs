@@ -16,7 +16,6 @@ using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
 using miteRen.Common.DTOs.BranchOffice;
-using miteRen.Core.Application.Interfaces;
 using miteRen.Infrastructure.Client.Services;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 

@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor.Components;
 using miteRen.Common.Localization;
-using miteRen.Common.Localization.Extensions;
-using miteRen.Common.Models.Response;
 using miteRen.Common.UI;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Shared.Components.Buttons;

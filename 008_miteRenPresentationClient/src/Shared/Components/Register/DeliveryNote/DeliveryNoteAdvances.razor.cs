@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using miteRen.Common.Application.Commands.Trade.Invoice;
 using miteRen.Common.DTOs;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;

@@ -14,7 +14,6 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Logger.Interfaces;
-using miteRen.Presentation.Client.Model.Document.Invoice;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.Dialog;

@@ -11,7 +11,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Localization.Services;
 using miteRen.Common.Models;
-using miteRen.Common.ObjectsCQ;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Controls;

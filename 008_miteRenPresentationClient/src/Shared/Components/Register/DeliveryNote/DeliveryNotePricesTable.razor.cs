@@ -1,7 +1,6 @@
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Extensions.Common;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;

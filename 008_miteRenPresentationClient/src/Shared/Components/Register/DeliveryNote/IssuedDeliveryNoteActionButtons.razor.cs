@@ -1,25 +1,16 @@
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using miteRen.Common.Constants.ParameterNames;
-using miteRen.Common.ExceptionHandling;
 using miteRen.Common.Extensions;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
-using miteRen.Core.Application.Client.Features.Configuration.Models;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
-using miteRen.Core.Application.Client.Features.DeliveryNote.Commands.RenewDeliveryNoteStatus;
-using miteRen.Core.Application.Client.Features.Notifications;
 using miteRen.Core.Application.Client.Features.Parameter.Commands;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.Parameter.Queries;
 using miteRen.Core.Application.Client.Services.Email;
 using miteRen.Core.Domain.Client.Entities.DeliveryNote;
-using miteRen.Core.Domain.Client.Entities.Issued;
-using miteRen.Core.Domain.Client.Entities.Register;
-using miteRen.Core.Domain.Client.Entities.Register.DeliveryNote;
-using miteRen.Core.Domain.Client.Entities.Register.Issued;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
 

@@ -1,6 +1,5 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
-using miteRen.Common.DTOs.LegalPersons;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization;
@@ -10,14 +9,11 @@ using miteRen.Common.UI.Shared.Layout.LeftRightLayout;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
-using miteRen.Core.Application.Client.Client.InMemoryDatabase;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
-using miteRen.Core.Application.Client.Features.LegalPersons.Commands;
 using miteRen.Core.Application.Client.Features.LegalPersons.Queries;
 using miteRen.Core.Application.Client.Features.Parameter.Commands;
 using miteRen.Core.Application.Client.Features.RPC.DeliveryNotes.Queries;
-using miteRen.Core.Application.Client.Features.RPC.LegalPersons.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Exceptions;
 using miteRen.Core.Domain.Client.Entities;
@@ -33,7 +29,6 @@ using miteRen.Presentation.Client.Shared.Components.LegalPerson;
 using miteRen.Presentation.Client.Shared.Components.Print;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
 using miteRen.Presentation.Client.Model.Register;
-using miteRen.Presentation.Client.Model.Cashier;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
 {

@@ -4,7 +4,6 @@ using miteRen.Common.Models;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Presentation.Client.Model;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
-using miteRen.Common.UI.Shared.Components.Radio;
 using miteRen.Core.Domain.Client.Entities;
 
 namespace miteRen.Presentation.Client.Shared.Components.Startup.DeviceList;

@@ -4,7 +4,6 @@ using miteRen.Presentation.Client.Model;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Common.Localization;
 using miteRen.Common.UI.Shared.Components.Card;
-using miteRen.Common.UI.Shared.Components.Radio;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
