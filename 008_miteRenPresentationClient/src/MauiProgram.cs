@@ -33,7 +33,6 @@ using DevExpress.Drawing;
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using Microsoft.Maui.LifecycleEvents;
 using Microsoft.UI.Xaml;

@@ -1,5 +1,4 @@
 using MediatR;
-using Microsoft.UI.Composition.SystemBackdrops;
 using Microsoft.UI.Xaml;
 using miteRen.Common.Helpers;
 using miteRen.Common.Models.PosDeviceConfiguration;
