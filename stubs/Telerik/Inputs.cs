@@ -52,7 +52,7 @@ namespace Telerik.Blazor.Components
         protected void Input(RenderTreeBuilder b, string cls, string element = "input")
         {
             b.OpenElement(0, element);
-            Attrs(b, cls, Size("width", Width));
+            Attrs(b, cls, StyleOf("width", Width));
             if (element == "input") b.AddAttribute(5, "type", InputType);
             b.AddAttribute(6, "value", Shown);
             b.AddAttribute(7, "placeholder", Placeholder);
@@ -209,7 +209,7 @@ namespace Telerik.Blazor.Components
         {
             b.OpenElement(0, "div");
             b.AddAttribute(1, "class", "k-editor");
-            b.AddAttribute(2, "style", Size("height", Height));
+            b.AddAttribute(2, "style", StyleOf("height", Height));
             Input(b, "k-editor-content k-textarea", "textarea");
             b.CloseElement();
         }
@@ -241,7 +241,7 @@ namespace Telerik.Blazor.Components
         {
             var items = Data?.ToList() ?? new List<TItem>();
             b.OpenElement(0, "select");
-            Attrs(b, "k-dropdownlist k-picker", Size("width", Width));
+            Attrs(b, "k-dropdownlist k-picker", StyleOf("width", Width));
             b.AddAttribute(5, "disabled", !Enabled || ReadOnly);
             b.AddAttribute(6, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e =>
             {
@@ -325,11 +325,18 @@ namespace Telerik.Blazor.Components
         [Parameter] public int PageSize { get; set; } = 50;
         [Parameter] public int ItemHeight { get; set; }
         [Parameter] public RenderFragment<TItem>? ItemTemplate { get; set; }
+        [Parameter] public RenderFragment? HeaderTemplate { get; set; }
+        [Parameter] public RenderFragment? FooterTemplate { get; set; }
         [Parameter] public RenderFragment? AutoCompleteSettings { get; set; }
         private List<TItem> _suggestions = new();
         private bool _open;
 
         protected override string? Parse(string? text) => text;
+
+        /// <summary>Shows the suggestions for the current text.</summary>
+        public void Open() => InvokeAsync(async () => { await Suggest(Value); _open = true; StateHasChanged(); });
+
+        public void Close() { _open = false; InvokeAsync(StateHasChanged); }
 
         private string? TextOf(TItem item) => item is string s ? s : Conv.Text(Conv.Field(item, ValueField ?? "Value"));
 
@@ -356,7 +363,7 @@ namespace Telerik.Blazor.Components
         {
             b.OpenElement(0, "span");
             b.AddAttribute(1, "class", "k-autocomplete");
-            b.AddAttribute(2, "style", "position:relative;display:inline-block;" + Size("width", Width));
+            b.AddAttribute(2, "style", "position:relative;display:inline-block;" + StyleOf("width", Width));
             b.OpenElement(3, "input");
             Attrs(b, "k-input");
             b.AddAttribute(5, "value", Value);
@@ -372,6 +379,7 @@ namespace Telerik.Blazor.Components
                 b.OpenElement(12, "ul");
                 b.AddAttribute(13, "class", "k-list-ul k-popup");
                 b.AddAttribute(14, "style", "position:absolute;left:0;right:0;z-index:100;");
+                b.AddContent(20, HeaderTemplate);
                 foreach (var item in _suggestions)
                 {
                     b.OpenElement(15, "li");
@@ -385,6 +393,7 @@ namespace Telerik.Blazor.Components
                     if (ItemTemplate != null) b.AddContent(18, ItemTemplate(item)); else b.AddContent(19, TextOf(item));
                     b.CloseElement();
                 }
+                b.AddContent(21, FooterTemplate);
                 b.CloseElement();
             }
             b.CloseElement();
