@@ -1,5 +1,7 @@
 using AutoMapper;
+using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Inventory;
+using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.Core.Application.Client.Features.RPC.Item.Queries;
 using miteRen.Core.Application.Client.Services;
@@ -23,6 +25,27 @@ public class ItemClientService : BaseRpcClient<ItemInventory.ItemInventoryClient
         : base(channelProvider, versionService)
     {
         Mapper = mapper;
+        ItemsRpc = new(channelProvider, versionService);
+    }
+
+    /// <summary>
+    /// The article service is a second gRPC client on the same channel (GetItem came from the
+    /// Services/Item twin of this class).
+    /// </summary>
+    private BaseRpcClient<Items.ItemsClient> ItemsRpc { get; }
+
+    /// <summary>
+    /// Asks the central server for one article; the reply carries the article as JSON text,
+    /// deserialized into ItemDto.
+    /// </summary>
+    public async Task<ItemDto?> GetItem(GetItemQuery query, CancellationToken cancellationToken = default)
+    {
+        var client = ItemsRpc.PrepareClient(query);
+        var res = await client.GetItemAsync(new SingleItemRequest
+        {
+            Id = query.ItemCode,
+        }, cancellationToken: cancellationToken);
+        return res != null ? System.Text.Json.JsonSerializer.Deserialize<ItemDto>(res.Item) : null;
     }
 
 
