@@ -9,6 +9,7 @@ using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;
 using miteRen.gRPC.Protos.GiftCards;
+using static miteRen.gRPC.Protos.GiftCards.GiftCards;
 
 namespace miteRen.Infrastructure.Client.Services;
 

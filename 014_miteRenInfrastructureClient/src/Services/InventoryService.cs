@@ -1,6 +1,5 @@
 using AutoMapper;
 using miteRen.Common.DTOs.Inventory;
-using miteRen.Core.Application.Client.Features.Common.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using Microsoft.EntityFrameworkCore;

@@ -7,7 +7,6 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Client.Contracts.Register;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.Register.Commands;

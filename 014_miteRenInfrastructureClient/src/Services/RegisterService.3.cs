@@ -11,7 +11,6 @@ using miteRen.Core.Application.Client.Features.Register.Queries;
 using miteRen.Core.Application.Client.Features.Register.Services;
 using miteRen.Core.Application.Client.Features.Warehouse.Queries;
 using miteRen.Core.Domain.Client.Entities.Invoice;
-using miteRen.Core.Domain.Client.Entities.RegisterCash;
 using miteRen.Infrastructure.Client.Persistence.App;
 using System.Text.Json;
 using System.Threading.Channels;

@@ -1,12 +1,8 @@
 using miteRen.Common.DTOs;
 using miteRen.Common.Models;
-using miteRen.Core.Application.Client.CommonServices;
-using miteRen.Core.Application.Client.Features.Payment.Services;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.Register.Services;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
-using miteRen.Core.Domain.Client.Constants;
-using miteRen.Core.Domain.Client.Entities.CashRegister;
 using miteRen.Infrastructure.Client.Persistence.App;
 using MediatR;
 using Microsoft.EntityFrameworkCore;

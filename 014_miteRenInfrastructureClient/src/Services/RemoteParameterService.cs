@@ -4,7 +4,6 @@ using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.Core.Application.Client.Features.RPC.Parameters.Commands;
-using miteRen.Core.Application.Client.Features.RPC.Parameters.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using miteRen.Common.DTOs.CreateOrders;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;

@@ -1,12 +1,8 @@
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
-using miteRen.Common.Models.Pagination;
-using miteRen.Core.Application.Client.Features.CommonParameters;
-using miteRen.Core.Application.Client.Features.CommonParameters.Queries;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 using miteRen.Core.Domain.Client.Entities.DeliveryNote;
-using miteRen.Infrastructure.Client.Common;
 using miteRen.Infrastructure.Client.Persistence.App;
 using Microsoft.EntityFrameworkCore;
 

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Core.Application.Client.Features.DeliveryNote.DTOs;
-using miteRen.Core.Application.Client.Features.DeliveryNote.Mappings;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 using miteRen.Core.Domain.Client.Entities;

@@ -5,7 +5,6 @@ using Microsoft.EntityFrameworkCore;
 using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.DeliveryNote;
-using miteRen.Common.DTOs.Document.Documents;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;

@@ -16,7 +16,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Utils;
 using System.Reactive;
 using System.Reactive.Concurrency;
-using miteRen.Device.Common.Entities;
 using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;

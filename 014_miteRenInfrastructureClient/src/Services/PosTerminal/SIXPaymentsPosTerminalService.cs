@@ -1,7 +1,6 @@
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
-using miteRen.Core.Application.Client.Http;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Core.Domain.Client.Entities;
