@@ -10,6 +10,7 @@ using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
+using miteRen.Core.Application.Client.Features.RPC.RegisterEntries.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;

@@ -23,7 +23,6 @@ using Microsoft.EntityFrameworkCore;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Register;
 using miteRen.Common.DTOs.Document.Invoice;
-using ColumnAlignment = DevExpress.XtraPrinting.BrickAlignment;
 
 namespace miteRen.Infrastructure.Client.Services;
 

@@ -14,7 +14,7 @@ public interface ILannezoPosTerminalService : IBasePosTerminalService
         decimal paymentAmount, Action<POSTerminalResponseDto> transactionFinishedAction,
         bool test = false, CancellationToken cancellationToken = default);
 
-    Task VoidTransaction(PosHardwareDto posTerminal, string invoiceId, string transSeq,
+    Task VoidTransaction(PosHardwareDto posTerminal, string invoiceId, decimal paymentAmount, string transSeq, bool isLastTransaction,
         Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
 
     Task ResetConnection(PosHardwareDto posTerminal);
@@ -23,5 +23,5 @@ public interface ILannezoPosTerminalService : IBasePosTerminalService
     /// resetBalance selects whether the balance is reset; the report text is handed to
     /// balanceFinishedAction.
     /// </summary>
-    Task ExecuteBalance(PosHardwareDto posTerminal, bool resetBalance, Func<string, Task> balanceFinishedAction);
+    Task ExecuteBalance(PosHardwareDto posTerminal, bool resetBalance, Func<string, Task> balanceFinishedAction, Func<string, Task> balanceFailedAction);
 }

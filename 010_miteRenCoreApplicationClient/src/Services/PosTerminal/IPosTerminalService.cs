@@ -21,27 +21,27 @@ public interface IPosTerminalService
     Task Reconnect();
     Task<bool> PosTerminalConnected();
     string GetLastMessage(PosHardwareDto posTerminal);
-    PosHardwarePosTerminalSettings GetSettings();
+    Task<PosHardwarePosTerminalSettings?> GetSettings();
     Task CancelTransaction();
     Task ExecuteTest();
     Task<POSTerminalResponse> BeginTransactionNoPOS(decimal paymentAmount, bool test = true, CancellationToken cancellationToken = default);
 
     Task BeginTransaction(string invoiceId,
         decimal paymentAmount, Action<POSTerminalResponseDto> transactionFinishedAction,
-        bool test = false, CancellationToken cancellationToken = default);
+        bool test = false, CancellationToken cancellationToken = default, Action? transactionCancelledAction = null);
 
     /// <summary>
     /// Takes the whole payment so the vendor-specific void can pick out the amount and transaction
     /// sequence it needs.
     /// </summary>
     Task VoidTransaction(string invoiceId,
-        InvoicePaymentDto payment, Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
+        InvoicePaymentDto payment, bool isLastTransaction, Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// resetBalance is passed to vendors that accept it; the report is delivered through
     /// balanceFinishedAction.
     /// </summary>
-    Task ExecuteBalance(bool resetBalance, Func<string, Task> balanceFinishedAction);
+    Task ExecuteBalance(bool resetBalance, Func<string, Task> balanceFinishedAction, Func<string, Task> balanceFailedAction);
     Task<bool> HasPosTerminal();
     TerminalStatus Status { get; }
     ISubject<string> Message { get; }
