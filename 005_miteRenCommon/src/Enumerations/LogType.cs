@@ -1,7 +1,7 @@
 namespace miteRen.Common.Enumerations
 {
     /// <summary>
-    /// None is 0, the default; Info has the highest value, 4.
+    /// None is 0, the default; Debug, the most detailed, has the highest value, 5.
     /// </summary>
     public enum LogType
     {
@@ -9,6 +9,7 @@ namespace miteRen.Common.Enumerations
         Exception,
         Error,
         Warning,
-        Info
+        Info,
+        Debug
     }
 }

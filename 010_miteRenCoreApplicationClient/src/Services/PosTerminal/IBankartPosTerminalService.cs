@@ -5,6 +5,7 @@ namespace miteRen.Core.Application.Client.Services.PosTerminal;
 
 public interface IBankartPosTerminalService : IBasePosTerminalService
 {
+    PosTerminalVoidScope VoidScope { get; }
     PosHardwarePosTerminalSettings GetSettings();
     Task<bool> PosTerminalConnected();
     Task ExecuteCancel(CancellationToken cancellationToken = default);
@@ -28,7 +29,7 @@ public interface IBankartPosTerminalService : IBasePosTerminalService
     /// transSeq identifies the original transaction; OnVoidCancelled runs when the void is
     /// cancelled instead of finishing.
     /// </summary>
-    Task VoidTransaction(string invoiceId, decimal paymentAmount, string transSeq,
+    Task VoidTransaction(string invoiceId, decimal paymentAmount, string transSeq, bool isLastTransaction,
         Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
 
     Task ResetConnection();

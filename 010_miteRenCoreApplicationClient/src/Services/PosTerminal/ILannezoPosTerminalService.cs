@@ -6,6 +6,7 @@ namespace miteRen.Core.Application.Client.Services.PosTerminal;
 
 public interface ILannezoPosTerminalService : IBasePosTerminalService
 {
+    PosTerminalVoidScope VoidScope { get; }
     /// <summary>
     /// Each call takes the terminal explicitly, so one service instance can drive different
     /// terminals.

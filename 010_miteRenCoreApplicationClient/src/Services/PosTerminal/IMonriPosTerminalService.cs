@@ -5,6 +5,7 @@ namespace miteRen.Core.Application.Client.Services.PosTerminal;
 
 public interface IMonriPosTerminalService : IBasePosTerminalService
 {
+    PosTerminalVoidScope VoidScope { get; }
     Task InitializeTerminal(PosHardwareDto posTerminal);
     Task<bool> PosTerminalConnected();
     Task ResetConnection();

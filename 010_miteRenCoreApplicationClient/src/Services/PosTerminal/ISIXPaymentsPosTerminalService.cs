@@ -9,6 +9,7 @@ namespace miteRen.Core.Application.Client.Services.PosTerminal;
 /// </summary>
 public interface ISIXPaymentsPosTerminalService : IBasePosTerminalService, IDisposable
 {
+    PosTerminalVoidScope VoidScope { get; }
     /// <summary>
     /// Binds the service to one terminal; the other calls take no terminal and act on this one.
     /// </summary>
@@ -23,10 +24,10 @@ public interface ISIXPaymentsPosTerminalService : IBasePosTerminalService, IDisp
     Task<POSTerminalResponse> BeginTransactionNoPOS(decimal paymentAmount, bool test = true, CancellationToken cancellationToken = default);
 
     Task BeginTransaction(decimal paymentAmount,
-        Action<POSTerminalResponseDto> transactionFinishedAction, bool test = false, CancellationToken cancellationToken = default);
+        Action<POSTerminalResponseDto> transactionFinishedAction, bool test = false, CancellationToken cancellationToken = default, Action? transactionCancelledAction = null);
 
-    Task VoidTransaction(decimal paymentAmount, string transSeq,
+    Task VoidTransaction(decimal paymentAmount, string transSeq, bool isLastTransaction,
         Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default);
 
-    Task ExecuteBalance(Func<string, Task> balanceFinishedAction);
+    Task ExecuteBalance(Func<string, Task> balanceFinishedAction, Func<string, Task> balanceFailedAction);
 }

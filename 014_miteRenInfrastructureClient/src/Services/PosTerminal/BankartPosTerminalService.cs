@@ -90,7 +90,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
     internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.Full;
 
     public PosTerminalVoidScope VoidScope => SupportedVoidScope;
-    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.Unsupported;
+    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
 
     public bool? TerminalConnected { get; private set; }
 

@@ -83,7 +83,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
     /// Only the last transaction can be reversed by reference; any other void is sent as a refund
     /// of the amount instead, as CreateVoidRequest shows.
     /// </summary>
-    internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.LastTransactionOnly;
+    internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.LastInvoiceOnly;
     public PosTerminalVoidScope VoidScope => SupportedVoidScope;
     public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
 
@@ -118,7 +118,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         // settings. For an in-app terminal no client is rebuilt because none is used.
         HttpClient = null;
 
-        if (posTerminal.DeviceInterface != PosDeviceInterface.InternalApp)
+        if (posTerminal.DeviceInterface != PosDeviceInterface.App)
             CreateHTTPClient(posTerminal);
 
         await Task.CompletedTask;
@@ -245,7 +245,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
 
             transactionFinishedAction(new POSTerminalResponseDto()
             {
-                POSTerminal = POSTerminal.BesteroPOSTerminal,
+                POSTerminal = POSTerminal.Lannezo,
                 Response = ex,
                 Success = false
             });
@@ -330,7 +330,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
     internal static bool ShouldPrintWithMiteRen(PosHardwareDto posTerminal,
         PosHardwarePosTerminalSettings settings)
     {
-        return posTerminal.DeviceInterface == PosDeviceInterface.InternalApp || settings?.PrintWithMiteRen == true;
+        return posTerminal.DeviceInterface == PosDeviceInterface.App || settings?.PrintWithMiteRen == true;
     }
 
     private static MessageHeader CreateMessageHeader(string messageCategory)
@@ -359,7 +359,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         {
             View.OnNext(true);
 
-            Status = TerminalStatus.Sending;
+            Status = TerminalStatus.Working;
             LastMessage = Loc.GetPosHardwarePosTerminalSending();
 
             var response = await SendRequest(posTerminal, request, cancellationToken);
@@ -373,7 +373,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
                 var jsonRequestString = JsonSerializer.Serialize(request);
                 transactionFinishedAction(new POSTerminalResponseDto()
                 {
-                    POSTerminal = POSTerminal.BesteroPOSTerminal,
+                    POSTerminal = POSTerminal.Lannezo,
                     Success = true,
                     Request = jsonRequestString,
                     Response = response
@@ -388,7 +388,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
 
                 transactionFinishedAction(new POSTerminalResponseDto()
                 {
-                    POSTerminal = POSTerminal.BesteroPOSTerminal,
+                    POSTerminal = POSTerminal.Lannezo,
                     Success = false,
                     Request = JsonSerializer.Serialize(request),
                     Response = response
@@ -399,10 +399,10 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         {
             LastMessage = Loc.GetPosHardwarePosTerminalCancel();
             LastErrorMessage = Loc.GetPosHardwarePosTerminalCancel();
-            Status = TerminalStatus.Cancelled;
+            Status = TerminalStatus.Cancel;
             transactionFinishedAction(new POSTerminalResponseDto()
             {
-                POSTerminal = POSTerminal.BesteroPOSTerminal,
+                POSTerminal = POSTerminal.Lannezo,
                 Request = request,
                 Response = Loc.GetPosHardwarePosTerminalCancel(),
                 Success = false
@@ -416,7 +416,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
 
             transactionFinishedAction(new POSTerminalResponseDto()
             {
-                POSTerminal = POSTerminal.BesteroPOSTerminal,
+                POSTerminal = POSTerminal.Lannezo,
                 Request = request,
                 Response = Loc.GetPosHardwarePosTerminalError(ex.Message),
                 Success = false
@@ -426,7 +426,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         {
             // The status is reset here after the catch blocks, so callers read Inactive afterwards
             // and never Cancelled or Error.
-            Status = TerminalStatus.Inactive;
+            Status = TerminalStatus.None;
             IsCancelable = false;
             View.OnNext(false);
         }
@@ -443,7 +443,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         // The same JSON body goes to both transports: an intent extra for the in-app terminal, or
         // an HTTP POST otherwise.
         var jsonRequestString = JsonSerializer.Serialize(request);
-        if (posTerminal.DeviceInterface == PosDeviceInterface.InternalApp)
+        if (posTerminal.DeviceInterface == PosDeviceInterface.App)
         {
             var result = await AppService.LaunchAppForResultAsync(
                 LannezoPackageId,
@@ -500,7 +500,7 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         try
         {
             // For the in-app terminal, reachability means only that the payment app is installed.
-            if (posTerminal.DeviceInterface == PosDeviceInterface.InternalApp)
+            if (posTerminal.DeviceInterface == PosDeviceInterface.App)
                 return AppService.IsAppInstalled(LannezoPackageId);
 
             if (InitializeTerminal(posTerminal) && HttpClient != null)
@@ -603,15 +603,15 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
         return new PosHardwareDto
         {
             Id = Common.Utils.GuidHelper.GetUUID(),
-            DeviceInterface = PosDeviceInterface.InternalApp,
+            DeviceInterface = PosDeviceInterface.App,
             DeviceName = "Lannezo POS terminal",
-            DeviceType = PosDeviceType.Terminal,
-            InterfaceValue = PosDeviceInterface.InternalApp.ToString(),
+            DeviceType = PosDeviceType.POSTerminal,
+            InterfaceValue = PosDeviceInterface.App.ToString(),
             IsValid = true,
-            TypeId = POSTerminal.BesteroPOSTerminal.ToString(),
+            TypeId = POSTerminal.Lannezo.ToString(),
             Settings = JsonSerializer.Serialize(new PosHardwarePosTerminalSettings
             {
-                POSTerminalType = POSTerminal.BesteroPOSTerminal.ToString(),
+                POSTerminalType = POSTerminal.Lannezo.ToString(),
                 PrintWithMiteRen = true
             })
         };

@@ -24,19 +24,16 @@ public class MonriLogger : IePayLogger
     }
 
     /// <summary>
-    /// Several levels are mapped on purpose away from their names; for example Warning is logged as
-    /// Info, and Alert and Notice as Error. Any unlisted level falls back to Error.
+    /// Several levels are mapped on purpose away from their names; for example Warn is logged as
+    /// Info and Fatal as Exception. Any unlisted level falls back to Error.
     /// </summary>
     private static LogType ConvertLogLevel(LogLevel logLevel)
     {
         return logLevel switch
         {
-            LogLevel.Alert => LogType.Error,
-            LogLevel.Critical => LogType.Fatal,
-            LogLevel.Emergency => LogType.Error,
+            LogLevel.Fatal => LogType.Exception,
             LogLevel.Debug => LogType.Debug,
-            LogLevel.Notice => LogType.Error,
-            LogLevel.Warning => LogType.Info,
+            LogLevel.Warn => LogType.Info,
             _ => LogType.Error
         };
     }

@@ -47,8 +47,8 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
         /// <summary>
         /// Only the most recent payment can be voided, which keeps SupportsVoid true.
         /// </summary>
-        public PosTerminalVoidScope VoidScope => PosTerminalVoidScope.LastOnly;
-        public bool SupportsVoid => VoidScope != PosTerminalVoidScope.Unsupported;
+        public PosTerminalVoidScope VoidScope => PosTerminalVoidScope.LastInvoiceOnly;
+        public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
         #endregion
 
         #region Observables 
@@ -92,7 +92,7 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
                 _ePay.ResolveWaitingVoiceAuthorisation += EPay_ResolveWaitingVoiceAuthorisation;
                 _ePay.ResolvedWaitingVoiceAuthorisationDetails += EPay_ResolvedWaitingVoiceAuthorisationDetails;
 
-                Status = TerminalStatus.OK;
+                Status = TerminalStatus.Success;
                 LastErrorMessage = string.Empty;
                 LastMessage = string.Empty;
 
@@ -189,7 +189,7 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
                             int convertedAmount = (int)(amount * 100);
 
 
-                            _ = TaskHelper.ExecuteTask(async (a) =>
+                            TaskHelper.ExecuteTask(async (a) =>
                             {
                                 // Runs off the caller's thread, so BeginTransaction returns before
                                 // the sale finishes and the outcome only reaches the caller
@@ -203,7 +203,7 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
                                 // A sale counts as done only after the terminal reports it
                                 // successful and then confirms it by terminal id and invoice
                                 // number; any other path ends in the failure callback below.
-                                if (result != null && result.TransactionDetails != null && result.TransactionDetails.Status == ePayTrRsp.TransactionStatus.Successful)
+                                if (result != null && result.TransactionDetails != null && result.TransactionDetails.Status == ePayTrRsp.TransactionStatus.Approved)
                                 {
                                     LastMessage = Loc.GetPosHardwarePosTerminalProcessing();
                                     var confirmResponse = _ePay.ConfirmTransaction(result.TransactionDetails.TerminalId, result.TransactionDetails.InvoiceNumber);
@@ -359,13 +359,13 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
                         {
                             View.OnNext(true);
 
-                            _ = TaskHelper.ExecuteTask(async (a) =>
+                            TaskHelper.ExecuteTask(async (a) =>
                             {
                                 // The authorized amount is passed as both amount arguments, so the
                                 // whole original payment is voided.
                                 ePayTransactionResponse? voidResult = _ePay.PerformVoid(log.TerminalId, log.InvoiceNumber, log.AuthorizedAmount, log.AuthorizedAmount);
 
-                                if (voidResult != null && voidResult.TransactionDetails != null && voidResult.TransactionDetails.Status == ePayTrRsp.TransactionStatus.Successful)
+                                if (voidResult != null && voidResult.TransactionDetails != null && voidResult.TransactionDetails.Status == ePayTrRsp.TransactionStatus.Approved)
                                 {
                                     LastMessage = Loc.GetPosHardwarePosTerminalProcessing();
                                     // As with a sale, a void succeeds only after the terminal

@@ -85,7 +85,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.Message;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.Message;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -118,7 +118,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.View;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.View;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -150,7 +150,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.Cancelable;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.Cancelable;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -176,13 +176,13 @@ public class PosTerminalService : IPosTerminalService
                 if (IsPosTerminalSet)
                     throw new ArgumentNullException("POS terminal not initialized!");
 
-                return TerminalStatus.Offline;
+                return TerminalStatus.None;
             }
 
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.Status;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.Status;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -197,7 +197,7 @@ public class PosTerminalService : IPosTerminalService
 
     /// <summary>
     /// The only routing member that never throws: a null terminal or an unknown TypeId both map to
-    /// POSTerminal.NONE.
+    /// POSTerminal.Undefined.
     /// </summary>
     public POSTerminal PosTerminalType
     {
@@ -207,17 +207,17 @@ public class PosTerminalService : IPosTerminalService
             {
                 if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                     return POSTerminal.Bankart;
-                else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
-                    return POSTerminal.SIX;
+                else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
+                    return POSTerminal.SIXPayments;
                 else if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
                     return POSTerminal.Lannezo;
                 else if (PosTerminal.TypeId == POSTerminal.Monri.ToString())
                     return POSTerminal.Monri;
                 else
-                    return POSTerminal.NONE;
+                    return POSTerminal.Undefined;
             }
 
-            return POSTerminal.NONE;
+            return POSTerminal.Undefined;
         }
     }
 
@@ -240,7 +240,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.LastMessage;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.LastMessage;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -267,7 +267,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 BankartPosTerminalService.LastMessage = value;
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 SIXPaymentsPosTerminalService.LastMessage = value;
             }
@@ -305,7 +305,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.LastErrorMessage;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.LastErrorMessage;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -336,7 +336,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.SimulatePOS;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.SimulatePOS;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -368,7 +368,7 @@ public class PosTerminalService : IPosTerminalService
             if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return BankartPosTerminalService.VoidScope;
 
-            if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.VoidScope;
 
             if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -411,7 +411,7 @@ public class PosTerminalService : IPosTerminalService
                 PosHardwareDto? posTerminal;
                 // Only the first valid PosTerminal-type device is used; any further configured
                 // terminals are ignored.
-                posTerminal = result.Data.FirstOrDefault(f => f.DeviceType == PosDeviceType.PosTerminal && f.IsValid);
+                posTerminal = result.Data.FirstOrDefault(f => f.DeviceType == PosDeviceType.POSTerminal && f.IsValid);
 
                 if (posTerminal != null)
                 {
@@ -448,7 +448,7 @@ public class PosTerminalService : IPosTerminalService
 
             // Only SIX and Monri need explicit initialisation. Bankart and Lannezo are used
             // without it; Lannezo receives the DTO on every call instead.
-            if (PosTerminal?.TypeId == POSTerminal.SIX.ToString())
+            if (PosTerminal?.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.InitializeTerminal(PosTerminal);
             }
@@ -475,7 +475,7 @@ public class PosTerminalService : IPosTerminalService
 
         if (PosTerminal.TypeId == POSTerminal.Bankart.ToString())
             await BankartPosTerminalService.ResetConnection();
-        else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+        else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             await SIXPaymentsPosTerminalService.Reconnect();
         else if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
             await LannezoPosTerminalService.ResetConnection(PosTerminal);
@@ -497,7 +497,7 @@ public class PosTerminalService : IPosTerminalService
             // TypeId to its fallback or throw branch.
             if (string.IsNullOrEmpty(PosTerminal.TypeId) || PosTerminal.TypeId == POSTerminal.Bankart.ToString())
                 return await BankartPosTerminalService.PosTerminalConnected();
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
                 return SIXPaymentsPosTerminalService.PosTerminalConnected();
             else if (PosTerminal.TypeId == POSTerminal.Lannezo.ToString())
                 return await LannezoPosTerminalService.PosTerminalConnected(PosTerminal);
@@ -522,7 +522,7 @@ public class PosTerminalService : IPosTerminalService
         if (posTerminal.TypeId == POSTerminal.Bankart.ToString())
             return BankartPosTerminalService.LastMessage;
 
-        if (posTerminal.TypeId == POSTerminal.SIX.ToString())
+        if (posTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             return SIXPaymentsPosTerminalService.LastMessage;
 
         if (posTerminal.TypeId == POSTerminal.Lannezo.ToString())
@@ -569,7 +569,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 await BankartPosTerminalService.ExecuteCancel();
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.CancelTransaction();
             }
@@ -609,7 +609,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 await BankartPosTerminalService.ExecuteTest();
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.ExecuteTest();
             }
@@ -644,7 +644,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 return await BankartPosTerminalService.ExecutePaymentRequestNoPOS(paymentAmount, test, cancellationToken);
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 return await SIXPaymentsPosTerminalService.BeginTransactionNoPOS(paymentAmount, test, cancellationToken);
             }
@@ -680,7 +680,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 await BankartPosTerminalService.ExecutePaymentRequest(invoiceId, paymentAmount, transactionFinishedAction, test, cancellationToken);
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.BeginTransaction(paymentAmount, transactionFinishedAction, test, cancellationToken, transactionCancelledAction);
             }
@@ -723,7 +723,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 await BankartPosTerminalService.VoidTransaction(invoiceId, payment.Amount ?? 0, payment.TransactionId, isLastTransaction, transactionFinishedAction, OnVoidCancelled, cancellationToken);
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.VoidTransaction(payment.Amount ?? 0, payment.TransactionId, isLastTransaction, transactionFinishedAction, OnVoidCancelled, cancellationToken);
             }
@@ -782,7 +782,7 @@ public class PosTerminalService : IPosTerminalService
             {
                 throw new InvalidOperationException("Unsupported POS terminal");
             }
-            else if (PosTerminal.TypeId == POSTerminal.SIX.ToString())
+            else if (PosTerminal.TypeId == POSTerminal.SIXPayments.ToString())
             {
                 await SIXPaymentsPosTerminalService.ExecuteBalance(OnBalanceFinished, OnBalanceFailed);
             }
@@ -812,7 +812,7 @@ public class PosTerminalService : IPosTerminalService
     /// </summary>
     public async Task<bool> HasPosTerminal()
     {
-        if (this.PosTerminal?.DeviceType == PosDeviceType.PosTerminal && this.PosTerminal.IsValid)
+        if (this.PosTerminal?.DeviceType == PosDeviceType.POSTerminal && this.PosTerminal.IsValid)
             return true;
 
         var posHardwareListQuery = new GetHardwareListQuery()
@@ -828,7 +828,7 @@ public class PosTerminalService : IPosTerminalService
 
         // Uses the same filter as SetPOSTerminal, so a true result means SetPOSTerminal would find
         // the same hardware.
-        if (result.Succeeded && result.Data != null && result.Data.Any(f => f.DeviceType == PosDeviceType.PosTerminal && f.IsValid))
+        if (result.Succeeded && result.Data != null && result.Data.Any(f => f.DeviceType == PosDeviceType.POSTerminal && f.IsValid))
             return true;
 
         var appProvider = await GetInstalledAppPosTerminalProvider();

@@ -21,7 +21,7 @@ using BalanceFailed = System.Func<string, System.Threading.Tasks.Task>;
 namespace miteRen.Infrastructure.Client.Services.PosTerminal;
 public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
 {
-    private PosTerminalVoidScope _voidScope = PosTerminalVoidScope.Unsupported;
+    private PosTerminalVoidScope _voidScope = PosTerminalVoidScope.None;
     private bool _supportsReversal;
     private bool _supportsCredit;
 
@@ -56,7 +56,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
 
     public PosTerminalVoidScope VoidScope => _voidScope;
 
-    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.Unsupported;
+    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
 
     private Action<POSTerminalResponseDto> TransactionFinishedAction { get; set; }
     private Action TransactionCancelledAction { get; set; }
@@ -199,7 +199,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
         }
 
         // The local state is reset even if the terminal's Cancel call threw.
-        Status = TerminalStatus.Cancelled;
+        Status = TerminalStatus.Cancel;
         Cancelable.OnNext(false);
         View.OnNext(false);
 
@@ -367,10 +367,10 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
     internal static PosTerminalVoidScope ResolveVoidScope(bool financialFunctionsAvailable, bool supportsReversal, bool supportsCredit)
     {
         if (financialFunctionsAvailable && !supportsReversal && !supportsCredit)
-            return PosTerminalVoidScope.Unsupported;
+            return PosTerminalVoidScope.None;
 
         if (!supportsCredit)
-            return PosTerminalVoidScope.LastTransactionOnly;
+            return PosTerminalVoidScope.LastInvoiceOnly;
 
         return PosTerminalVoidScope.AnyTransaction;
     }
@@ -429,7 +429,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
             // last payment can still be voided, and refunds of older payments stay disabled.
             _supportsReversal = true;
             _supportsCredit = false;
-            _voidScope = PosTerminalVoidScope.LastTransactionOnly;
+            _voidScope = PosTerminalVoidScope.LastInvoiceOnly;
 
             Logger.AddToLog("Worldline", $"Unable to read terminal capabilities: {ex}", LogType.Error);
         }

@@ -21,6 +21,7 @@ namespace miteRen.Core.Application.Client.Features.PosHardware.Queries
         public bool BankartEnabled { get; set; } = false;
         public bool SIXPaymentsEnabled { get; set; } = false;
         public bool LannezoEnabled { get; set; } = false;
+        public bool MonriEnabled { get; set; } = false;
         public PosDeviceType? DeviceType { get; set; }
     }
 
