@@ -41,6 +41,6 @@ public class AccountingBookGroupService : IAccountingBookGroupService
         var dtos = await Mapper.ProjectTo<AccountingBookGroupDto>(dbContext.AccountingBookGroups.AsNoTracking())
             .ToListAsync(cancellationToken);
 
-        return new Result<List<AccountingBookGroupDto>>(dtos);
+        return Result<List<AccountingBookGroupDto>>.Success(dtos);
     }
 }

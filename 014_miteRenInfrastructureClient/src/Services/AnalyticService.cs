@@ -39,6 +39,6 @@ public class AnalyticService : IAnalyticService
         var dtos = await Mapper.ProjectTo<AnalyticDto>(dbContext.Analytics.AsNoTracking())
             .ToListAsync(cancellationToken);
 
-        return new Result<List<AnalyticDto>>(dtos);
+        return Result<List<AnalyticDto>>.Success(dtos);
     }
 }

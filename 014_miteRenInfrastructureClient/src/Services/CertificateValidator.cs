@@ -43,7 +43,7 @@ public class CertificateValidator : ICertificateValidator
             var certificateIssuerCommonName = certificateIssuers.Where(w => w.Contains("CN")).FirstOrDefault();
             var certificateIssuerCountry = certificateIssuers.Where(w => w.Contains("C=")).FirstOrDefault();
 
-            if (ParametersLoader.CommonParameters is not null && ParametersLoader.CommonParameters.Country == Country.Slovenija && !string.IsNullOrEmpty(certificateIssuerCountry) && certificateIssuerCountry.Contains("SI"))
+            if (ParametersLoader.CommonParameters is not null && ParametersLoader.CommonParameters.Country == Country.Slovenia && !string.IsNullOrEmpty(certificateIssuerCountry) && certificateIssuerCountry.Contains("SI"))
             {
                 if (string.IsNullOrEmpty(certificateIssuerCommonName) || (!certificateIssuerCommonName.Contains("TAX CA", StringComparison.CurrentCultureIgnoreCase) && !certificateIssuerCommonName.Contains("TAXCA", StringComparison.CurrentCultureIgnoreCase)))
                 {

@@ -28,6 +28,6 @@ public class ClerkService : IClerkService
 		// columns are queried; an empty table yields an empty list.
 		var clerks = await Mapper.ProjectTo<Common.DTOs.ClerkDto>(db.Clerk).ToListAsync(cancellationToken);
 
-		return new Result<List<Common.DTOs.ClerkDto>>(clerks);
+		return Result<List<Common.DTOs.ClerkDto>>.Success(clerks);
 	}
 }

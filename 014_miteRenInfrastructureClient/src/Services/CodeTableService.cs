@@ -12,6 +12,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;
+using FileChunk = miteRen.Core.Application.Client.Features.RPC.CodeTable.DTOs.FileChunk;
 using System.Runtime.CompilerServices;
 
 namespace miteRen.Infrastructure.Client.Services;

@@ -33,9 +33,9 @@ public class CostCenterService : ICostCenterService
         // A new context per call keeps the service independent of any scoped context and disposes
         // it when the method returns.
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-        return await dbContext.CostCenters
+        return Result<List<CostCenterDto>>.Success(await dbContext.CostCenters
             .AsNoTracking()
             .ProjectTo<CostCenterDto>(Mapper.ConfigurationProvider)
-            .ToListAsync(cancellationToken);
+            .ToListAsync(cancellationToken));
     }
 }

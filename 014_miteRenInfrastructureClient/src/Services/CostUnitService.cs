@@ -30,9 +30,9 @@ public class CostUnitService : ICostUnitService
         // Each call opens and disposes its own context, so concurrent calls do not share change
         // tracking.
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-        return await dbContext.CostUnits
+        return Result<List<CostUnitDto>>.Success(await dbContext.CostUnits
             .AsNoTracking()
             .ProjectTo<CostUnitDto>(Mapper.ConfigurationProvider)
-            .ToListAsync(cancellationToken);
+            .ToListAsync(cancellationToken));
     }
 }

@@ -1,3 +1,4 @@
+using Grpc.Core;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using miteRen.Common.DTOs;

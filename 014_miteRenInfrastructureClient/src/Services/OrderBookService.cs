@@ -16,7 +16,7 @@ public class OrderBookService(IPosDbContextFactory dbFactory, IMapper mapper) : 
         await using var posDbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
         // Loads every order book; the query argument does not filter anything, and an empty table
         // gives an empty successful list.
-        var resp = Mapper.Map<List<OrderBookDto>>(posDbContext.CtlOrderBooks.ToList());
+        var resp = Mapper.Map<List<OrderBookDto>>(posDbContext.OrderBooks.ToList());
         return Result<List<OrderBookDto>>.Success(resp);
     }
 }

@@ -25,8 +25,8 @@ namespace miteRen.Infrastructure.Client.Services
             try
             {
                 var postalNumber = new PostalNumberDto();
-                var codeTable = db.PostalNumber.AsQueryable();
-                var postalCode = query.PostalNumber;
+                var codeTable = db.PostalNumbers.AsQueryable();
+                var postalCode = query.PostalNumbers;
                 if (!string.IsNullOrWhiteSpace(postalCode))
                 {
                     // Short codes are zero-padded to five characters, so "123" becomes "00123";

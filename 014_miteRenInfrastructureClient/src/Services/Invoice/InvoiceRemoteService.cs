@@ -13,6 +13,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;
 using miteRen.Logger.Interfaces;
+using Country = miteRen.Common.Enumerations.Country;
 using System.Text.Json;
 
 namespace miteRen.Infrastructure.Client.Services.Invoice

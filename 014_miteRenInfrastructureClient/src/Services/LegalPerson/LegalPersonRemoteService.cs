@@ -1,3 +1,4 @@
+using Grpc.Core;
 using System.Runtime.CompilerServices;
 using AutoMapper;
 using miteRen.Common.DTOs;
