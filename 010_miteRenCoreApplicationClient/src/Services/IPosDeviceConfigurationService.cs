@@ -49,6 +49,7 @@ namespace miteRen.Core.Application.Client.Services
         /// Null when no server time could be obtained.
         /// </summary>
         Task<DateTime?> GetServerTime(GetServerTimeQuery query, CancellationToken cancellationToken = default);
+        Task<bool> SetDefaultPriceSegment(string companyId, string businessPremiseId, string electronicDeviceId, string? priceSegment);
         Task<bool> ClearLicenseDate(ClearLicenseDateCommand command, CancellationToken cancellationToken = default);
         /// <summary>
         /// Also requires an explicit cancellation token.

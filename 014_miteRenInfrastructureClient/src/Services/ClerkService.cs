@@ -26,7 +26,7 @@ public class ClerkService : IClerkService
 
 		// ProjectTo builds the select from the mapping configuration, so only ClerkDto's mapped
 		// columns are queried; an empty table yields an empty list.
-		var clerks = await Mapper.ProjectTo<Common.DTOs.ClerkDto>(db.Clerk).ToListAsync(cancellationToken);
+		var clerks = await Mapper.ProjectTo<Common.DTOs.ClerkDto>(db.Clerks).ToListAsync(cancellationToken);
 
 		return Result<List<Common.DTOs.ClerkDto>>.Success(clerks);
 	}

@@ -757,7 +757,7 @@ public class CodeTableCacheService : ICodeTableCacheService
             // A new dictionary replaces the old one only when the query succeeds. Add throws on a
             // duplicate Id.
             itemGroups = [];
-            await foreach (var itemgroup in result.Data)
+            foreach (var itemgroup in result.Data)
             {
                 itemGroups.Add(itemgroup.Id, itemgroup);
             }

@@ -8,5 +8,9 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
     /// </summary>
     public class GetItemGroupsQuery : IRequest<Result<IEnumerable<ItemGroupDto>>>
     {
+        /// <summary>
+        /// For the scale software only groups that are not deleted are listed.
+        /// </summary>
+        public bool InScaleSoftware { get; set; }
     }
 }

@@ -16,5 +16,6 @@ namespace miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Comman
         public string ElectronicDeviceID { get; set; } = string.Empty;
         public string Version { get; set; } = "";
         public string ClientId { get; set; } = "";
+        public string ServerId { get; set; } = "";
     }
 }
