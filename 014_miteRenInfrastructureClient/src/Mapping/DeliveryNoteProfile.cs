@@ -20,7 +20,7 @@ public class DeliveryNoteProfile : Profile
         _ = CreateMap<DeliveryNoteDto, DeliveryNote>()
             .ForMember(m => m.SynchronizationStatus, opt => opt.MapFrom(p => p.SynchronizationStatus ?? (!string.IsNullOrWhiteSpace(p.DeliveryNoteBackendNumber)
                 ? SynchronizationStatus.Synchronized
-                : SynchronizationStatus.NotSynchronized)))
+                : SynchronizationStatus.FullSync)))
             .ForMember(m => m.ShopId, opt => opt.MapFrom(p => p.Shop != null ? p.Shop.Id : string.Empty))
             .ForMember(m => m.RecipientName, opt => opt.MapFrom(p => p.Shop != null ? p.RecipientName : string.Empty))
             .ForMember(m => m.RecipientName2, opt => opt.MapFrom(p => p.Shop != null ? p.RecipientName2 : string.Empty))

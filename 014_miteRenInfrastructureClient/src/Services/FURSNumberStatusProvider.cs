@@ -78,7 +78,7 @@ public class FURSNumberStatusProvider : IFURSNumberStatusProvider
                 w.Year == currentYear &&
                 w.BusinessPremiseId == device.BusinessPremiseID &&
                 w.ElectronicDeviceId == device.ElectronicDeviceID &&
-                w.DocumentStatus == DocumentStatus.FiscalizationCompleted)
+                w.DocumentStatus == DocumentStatus.Completed)
             .MaxAsync(o => (int?)o.InvoiceNumber);
 
         // The nullable cast makes an empty set give null instead of throwing, so a device with no

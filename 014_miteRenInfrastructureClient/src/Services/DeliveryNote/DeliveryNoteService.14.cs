@@ -69,7 +69,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                     // a synchronization error, and a present one marks it as not synchronized.
                     existingDeliveryNote.SynchronizationStatus ??=
                         command.DeliveryNote.SynchronizationStatus ??
-                        (string.IsNullOrWhiteSpace(command.DeliveryNote.DeliveryNoteBackendNumber) ? SynchronizationStatus.SynchronizationError : SynchronizationStatus.NotSynchronized);
+                        (string.IsNullOrWhiteSpace(command.DeliveryNote.DeliveryNoteBackendNumber) ? SynchronizationStatus.SynchronizationError : SynchronizationStatus.FullSync);
 
                     UpdateDeliveryNoteEntity(existingDeliveryNote, command.DeliveryNote);
 

@@ -158,7 +158,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		command.DeliveryNote.SynchronizationStatus = SynchronizationStatus.Synchronized;
 		if (command.DeliveryNote.HasSerializationError == 1)
 		{
-			command.DeliveryNote.SynchronizationStatus = SynchronizationStatus.NotSynchronized;
+			command.DeliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
 		}
 
 		// The offline deadline is set only when the service answers Offline and the note has no
@@ -633,7 +633,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
             // Sets NotSynchronized only when no status exists yet; an existing status is left
             // unchanged.
-            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.NotSynchronized;
+            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.FullSync;
             await dbContext.SaveChangesAsync(cancellationToken);
 
             return true;
@@ -655,7 +655,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
             itemToUpdate.DraftName = command.DraftName ?? string.Empty;
 
-            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.NotSynchronized;
+            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.FullSync;
             await dbContext.SaveChangesAsync(cancellationToken);
 
             return true;
@@ -685,7 +685,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             }
 
             UpdateDeliveryNoteEntity(itemToUpdate, command.DeliveryNote);
-            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.NotSynchronized;
+            itemToUpdate.SynchronizationStatus ??= SynchronizationStatus.FullSync;
             
             await dbContext.SaveChangesAsync(cancellationToken);
 

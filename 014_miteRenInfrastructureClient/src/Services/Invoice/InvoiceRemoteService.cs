@@ -82,9 +82,9 @@ namespace miteRen.Infrastructure.Client.Services.Invoice
                 foreach (var inv in invoicesWithNoPayment)
                 {
                     // Logging is informational only. These invoices are still sent in the same
-                    // request below. When CommonParameters is not loaded, Country.Unknown is
+                    // request below. When CommonParameters is not loaded, the default country is
                     // passed to GetFURSNumber.
-                    Logger.AddToLog("Invoice sync", $"No payments for invoice {inv.GetFURSNumber(ParametersLoader.CommonParameters?.Country ?? Country.Unknown)}", LogType.Info);
+                    Logger.AddToLog("Invoice sync", $"No payments for invoice {inv.GetFURSNumber(ParametersLoader.CommonParameters?.Country ?? default)}", LogType.Info);
                 }
             }
             var rpcInvoices = await client.SetInvoicesAsync(invoices, cancellationToken: cancellationToken);
