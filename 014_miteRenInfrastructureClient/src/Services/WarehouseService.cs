@@ -54,12 +54,12 @@ public class WarehouseService : IWarehouseService
                 // AsNoTracking with ProjectTo reads only the mapped columns, sorted by name; any
                 // exception becomes an error result carrying its message.
                 var warehouses = await dbContext.Warehouses.AsNoTracking().OrderBy(o => o.Name).ProjectTo<WarehouseDto>(Mapper.ConfigurationProvider).ToListAsync(cancellationToken);
-                return Result.Success(warehouses);
+                return Result<List<WarehouseDto>>.Success(warehouses);
             }
         }
         catch (Exception ex)
         {
-            return Result.Error<List<WarehouseDto>>(ex.Message);
+            return Result<List<WarehouseDto>>.Failure(ex.Message);
         }
     }
 

@@ -13,9 +13,18 @@ namespace miteRen.Core.Application.Client.Features.RPC.CodeTable.Commands;
 /// </summary>
 public class SyncCodeTableCommand : IRequest<Result>
 {
-    public SyncCodeTableCommand(string transactionId) => TransactionId = transactionId;
+    public SyncCodeTableCommand(string transactionId, int ChunkSize = 256 * 1024)
+    {
+        TransactionId = transactionId;
+        this.ChunkSize = ChunkSize;
+    }
 
     public string TransactionId { get; set; }
+
+    /// <summary>
+    /// Size of the file chunks the caller asks for; 256 KiB unless given.
+    /// </summary>
+    public int ChunkSize { get; set; }
 }
 
 /// <summary>
