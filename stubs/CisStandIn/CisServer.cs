@@ -1,8 +1,8 @@
 // Stand-in for the Croatian tax administration's fiscal service (CIS): a SOAP POST whose body holds
 // a RacunZahtjev or PromijeniPodatkeRacunaZahtjev (namespace f73) signed with an enveloped XMLDSig
-// signature. It checks the signature against the certificate in the signature's KeyInfo and answers a
-// RacunZahtjev with a new JIR in RacunOdgovor, a data change with code p005; what doesn't verify gets
-// HTTP 500 with a Greska (SifraGreske, PorukaGreske). Address: https://127.0.0.1:PORT/FiskalizacijaService
+// signature. It checks the signature against the certificate in the signature's KeyInfo (which must be
+// valid now) and answers a RacunZahtjev with a new JIR in RacunOdgovor, a data change with code p005;
+// what doesn't verify gets HTTP 500 with a Greska (SifraGreske, PorukaGreske). Address: https://127.0.0.1:PORT/FiskalizacijaService
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
@@ -117,6 +117,7 @@ public sealed class CisServer : IAsyncDisposable
             return "The signature does not cover the request.";
         var certificate = signed.KeyInfo.OfType<KeyInfoX509Data>().SelectMany(d => d.Certificates?.OfType<X509Certificate2>() ?? []).FirstOrDefault();
         if (certificate == null) return "The signature carries no certificate.";
+        if (DateTime.Now < certificate.NotBefore || DateTime.Now > certificate.NotAfter) return "The certificate is not valid now.";
         return signed.CheckSignature(certificate, true) ? null : "The signature does not verify.";
     }
 

@@ -114,6 +114,7 @@ public sealed class FursServer : IAsyncDisposable
         }
         if (header?["alg"]?.GetValue<string>() != "RS256") return "The token is not signed with RS256.";
         if (cert == null) return "No client certificate was presented.";
+        if (DateTime.Now < cert.NotBefore || DateTime.Now > cert.NotAfter) return "The certificate is not valid now.";
         if (header["subject_name"]?.GetValue<string>() != Dn(cert.SubjectName)
             || header["issuer_name"]?.GetValue<string>() != Dn(cert.IssuerName)
             || header["serial"]?.GetValue<long>() != long.Parse(cert.SerialNumber, System.Globalization.NumberStyles.HexNumber))

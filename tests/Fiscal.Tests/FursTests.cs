@@ -2,7 +2,10 @@ using System.Net.Http.Json;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
 using miteRen.Infrastructure.Client.Helpers;
+using miteRen.Infrastructure.Client.Services;
 using miteRen.Common.Helpers;
 using miteRen.Core.Application.Client.Features.FURS.Model;
 using miteRen.Device.Common.Helpers;
@@ -11,8 +14,8 @@ namespace Fiscal.Tests;
 
 /// <summary>
 /// A Slovenian invoice through the FURS stand-in, built from the program's FURS model (010),
-/// FURSConverter, Base64Url (005) and SignatureHelper (003). 014's FURSService/JWTService/ZOIGenerator
-/// are not in the build yet, so the JWS is joined here as JWTService joins it. The address comes from
+/// FURSConverter, ZOIGenerator, Base64Url (005) and SignatureHelper (003). 014's FURSService and
+/// JWTService are not in the build yet, so the JWS is joined here as JWTService joins it. The address comes from
 /// the program's FURS setting (FiscalAddressSettings).
 /// </summary>
 [Collection(nameof(StandIns))]
@@ -30,9 +33,10 @@ public class FursTests
         invoice.InvoiceAmount = 12.2m;
         invoice.PaymentAmount = 12.2m;
         invoice.AddTax(TaxType.VAT, 10m, 22m, 2.2m);
-        // ZOI: the MD5 of the RS256 signature over the fields, as the program's SignatureHelper makes it.
-        invoice.ProtectedId = SignatureHelper.SignWithCertificateDecoded(cert,
-            $"{invoice.TaxNumber}{issued:dd.MM.yyyy HH:mm:ss}7PP1B112.20", zoi: true).Result;
+        var cache = new CertificateCacheService();
+        cache.SetCertificate(cert, "company", false);
+        var zoi = new ZOIGenerator(Fakes.Signature(), Fake<ICertificateAliasProvider>.With([]), cache);
+        invoice.ProtectedId = zoi.GenerateZOIAsync(new ZOIGeneratorModel(issued, 7, "PP1", "B1", invoice.InvoiceAmount, invoice.TaxNumber.ToString())).Result;
         return new InvoiceRequestWrapper(request);
     }
 
