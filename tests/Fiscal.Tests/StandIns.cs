@@ -5,12 +5,12 @@ namespace Fiscal.Tests;
 
 /// <summary>
 /// Starts the FURS and CIS stand-ins once for all tests and points the program at them through its
-/// settings.json (FURSUrl, CISUrl), which the program reads once per process. The CIS client checks
-/// the server certificate, so that stand-in's certificate is trusted while it runs.
+/// settings.json (FURSUrl, CISUrl), which the program reads once per process. The clients check the
+/// server certificate (FURS outside test mode), so the stand-ins' certificates are trusted while they run.
 /// </summary>
 public sealed class StandIns : IAsyncLifetime
 {
-    public FursServer Furs { get; } = new();
+    public FursServer Furs { get; } = new() { TrustCertificate = true };
     public CisServer Cis { get; } = new() { TrustCertificate = true };
 
     public async Task InitializeAsync()
