@@ -28,18 +28,12 @@ using miteRen.Presentation.Client.Shared.Components.Print;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Presentation.Client.Shared.Components.Register.GiftCard;
 using miteRen.Presentation.Client.Shared.Components.Register.LoyalityCard;
-using Telerik.Blazor.Components.Pager;
-using Telerik.Blazor.Components.RadialGauge;
-using Telerik.Blazor.Components.Window;
 using Telerik.DataSource;
-using Telerik.DataSource.Converters;
 using Telerik.DataSource.Extensions;
 using Telerik.SvgIcons;
 using static miteRen.Common.UI.Services.Dialog.Model.SDialogOptions;
-using static MudBlazor.CategoryTypes;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using FluentAssertions.Common;
 using Microsoft.AspNetCore.Components;
 using DevExpress.XtraReports.UI;
 
