@@ -24,7 +24,7 @@ public class DialogActionContainer : ActionContainerBase
     {
         IPosAction action;
 
-        // Confirm and Apply share ConfirmAction and differ only in their repository definition.
+        // Confirm and ConfirmEnter share ConfirmAction and differ only in their repository definition.
         action = new ConfirmAction(CommonActionRepository.GetActionById(PosActionId.Confirm));
         Actions.Add(action);
 
