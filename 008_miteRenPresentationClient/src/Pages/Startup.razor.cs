@@ -6,7 +6,7 @@ using miteRen.Common;
 using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
@@ -106,7 +106,7 @@ namespace miteRen.Presentation.Client.Pages
             }
             else if (DeviceCount == 1)
             {
-                PosDeviceConfigurationItem? device = await GetFirstDevice();
+                PosDeviceConfigurationItemDto? device = await GetFirstDevice();
 
                 // When the first-device query succeeds but returns no device, the state stays as
                 // it was and no import starts.
@@ -148,7 +148,7 @@ namespace miteRen.Presentation.Client.Pages
         /// The device must be made current before the import screen shows, because the import and
         /// removal actions read AppContext.CurrentPosDevice.
         /// </summary>
-        private async Task SetCurrentDeviceContextAndImportData(PosDeviceConfigurationItem device)
+        private async Task SetCurrentDeviceContextAndImportData(PosDeviceConfigurationItemDto device)
         {
             await SetCurrentContext(device);
             StartupState = AppStartupState.stImportBackendData;
@@ -208,7 +208,7 @@ namespace miteRen.Presentation.Client.Pages
             }
             else if (DeviceCount == 1)
             {
-                PosDeviceConfigurationItem? devicItem = await GetFirstDevice();
+                PosDeviceConfigurationItemDto? devicItem = await GetFirstDevice();
 
                 if (devicItem is not null)
                 {
@@ -231,7 +231,7 @@ namespace miteRen.Presentation.Client.Pages
             StartupState = AppStartupState.stRegisterDevice;
         }
 
-        protected Task DeviceSelected(PosDeviceConfigurationItem device)
+        protected Task DeviceSelected(PosDeviceConfigurationItemDto device)
         {
             return SetCurrentDeviceContextAndImportData(device);
         }
@@ -252,11 +252,11 @@ namespace miteRen.Presentation.Client.Pages
             return countResult.Data;
         }
 
-        private async Task<PosDeviceConfigurationItem?> GetFirstDevice()
+        private async Task<PosDeviceConfigurationItemDto?> GetFirstDevice()
         {
             GetFirstDeviceQuery query = new();
 
-            Result<PosDeviceConfigurationItem?> deviceResult = await Mediator.Send(query) ?? throw new Exception(Loc.GetExceptionSalesPointError());
+            Result<PosDeviceConfigurationItemDto?> deviceResult = await Mediator.Send(query) ?? throw new Exception(Loc.GetExceptionSalesPointError());
 
             if (deviceResult.Succeeded is not true)
             {
@@ -267,7 +267,7 @@ namespace miteRen.Presentation.Client.Pages
             return deviceResult.Data;
         }
 
-        private async Task SetCurrentContext(PosDeviceConfigurationItem device)
+        private async Task SetCurrentContext(PosDeviceConfigurationItemDto device)
         {
             SetCurrentPosDeviceCommand command = new()
             {

@@ -33,6 +33,15 @@ public class LayoutService
     }
     public ScreenMode Mode => ScreenMode.Landscape;
 
+    /// <summary>
+    /// The environments a layout can run in. This program runs in the MAUI web view, never as a
+    /// browser WebAssembly build, so no screen mode equals BrowserWasm.
+    /// </summary>
+    public static class EnvironmentMode
+    {
+        public const ScreenMode BrowserWasm = (ScreenMode)(-1);
+    }
+
     public bool? IsMobile => false;
     public bool? IsTablet => false;
     public bool? IsDesktop => true;

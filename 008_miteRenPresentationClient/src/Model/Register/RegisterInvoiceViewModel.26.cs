@@ -28,6 +28,6 @@ namespace miteRen.Presentation.Client.Model.Register;
 /// class and of IDraftDocumentService must stay the same, or drafts would no longer match the
 /// documents this screen edits.
 /// </summary>
-public class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
+public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
 }

@@ -16,7 +16,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 /// <summary>
 ///     Represents the view model for a cashier view.
 /// </summary>
-public class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
+public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
     /// <summary>
     ///     Represents a lock object used for synchronizing access to the RegisterInvoice's DocumentItems.
