@@ -1,4 +1,4 @@
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 
 namespace miteRen.Presentation.Client.Model;
 
@@ -8,7 +8,7 @@ public class CompanyDevicesModel
     public string CompanyName { get; set; } = string.Empty;
     public string Icon { get; set; } = string.Empty;
     public string IconClass { get; set; } = string.Empty;
-    public List<PosDeviceConfigurationItem> Items { get; set; } = new();
+    public List<PosDeviceConfigurationItemDto> Items { get; set; } = new();
 
     /// <summary>
     /// Treated as having no children when Items is null as well as when it is empty.

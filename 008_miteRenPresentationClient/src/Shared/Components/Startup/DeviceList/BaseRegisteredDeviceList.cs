@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using MediatR;
 using miteRen.Common.Models;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Presentation.Client.Model;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Domain.Client.Entities;
@@ -17,7 +17,7 @@ public class BaseRegisteredDeviceList : ComponentBase
     {
     }
     [Parameter]
-    public EventCallback<PosDeviceConfigurationItem> OnDeviceSelected { get; set; }
+    public EventCallback<PosDeviceConfigurationItemDto> OnDeviceSelected { get; set; }
 
     [Inject]
     private GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer Loc { get; set; }

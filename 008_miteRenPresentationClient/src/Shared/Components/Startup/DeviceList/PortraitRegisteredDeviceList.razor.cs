@@ -1,5 +1,5 @@
 using MediatR;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Presentation.Client.Model;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Common.Localization;
@@ -16,7 +16,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.DeviceList
         /// <summary>
         /// Two-way bound to the radio layout; stays null until the user picks a device.
         /// </summary>
-        private PosDeviceConfigurationItem SelectedItem { get; set; }
+        private PosDeviceConfigurationItemDto SelectedItem { get; set; }
 
         /// <summary>
         /// The confirm button is disabled while nothing is selected, but this guard still stops a

@@ -8,7 +8,7 @@ using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Presentation.Client.Model;
 using Telerik.Blazor.Components;
 using Telerik.Blazor.Components.Common.Icon;
-using Com = miteRen.Common.Models.PosDeviceConfiguration;
+using Com = miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 
 namespace miteRen.Presentation.Client.Shared.Components.Startup.DeviceList;
 
@@ -85,7 +85,7 @@ public class RegisteredDeviceList : BaseRegisteredDeviceList
         /// <value>
         /// The device configuration that contains the device details and settings
         /// </value>
-        public Com.PosDeviceConfigurationItem Device { get; }
+        public Com.PosDeviceConfigurationItemDto Device { get; }
 
         /// <summary>
         /// Gets the display text for the device, returns the device ID
@@ -108,7 +108,7 @@ public class RegisteredDeviceList : BaseRegisteredDeviceList
         /// Initializes a new instance of the RegisteredDeviceListItem class
         /// </summary>
         /// <param name="device">The POS device configuration item to be associated with this list item</param>
-        public RegisteredDeviceListItem(Com.PosDeviceConfigurationItem device)
+        public RegisteredDeviceListItem(Com.PosDeviceConfigurationItemDto device)
         {
             Device = device;
         }

@@ -3,7 +3,7 @@ using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.Models;
 using miteRen.Common.Models.Grpc;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Common.Models.RegistrationQR;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Services.Dialog;
@@ -157,7 +157,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.DeviceRegistrati
         {
             var command = new AddPosDeviceConfigCommand()
             {
-                ItemToAdd = new PosDeviceConfigurationItem
+                ItemToAdd = new PosDeviceConfigurationItemDto
                 {
                     Url = Model.Url,
                     CompanyID = config.CompanyID,
