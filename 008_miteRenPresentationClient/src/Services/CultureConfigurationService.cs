@@ -9,30 +9,30 @@ public class CultureConfigurationService : ICultureConfiguration
 {
     public const string CultureConfiguration = "Culture";
 
-    public CultureInfo GetCultureInfo(GetCultureQuery query, CancellationToken cancellationToken = default)
+    public Task<CultureInfo> GetCultureInfo(GetCultureQuery query, CancellationToken cancellationToken = default)
     {
         // An empty stored value means no language was chosen and the current system culture is
         // used.
         string cultureString = Preferences.Default.Get(CultureConfiguration, string.Empty);
         if (string.IsNullOrEmpty(cultureString))
         {
-            return CultureInfo.CurrentCulture;
+            return Task.FromResult(CultureInfo.CurrentCulture);
         }
 
         // An unknown tag throws here rather than returning null.
         var c = CultureInfo.GetCultureInfoByIetfLanguageTag(cultureString);
         if (c == null)
         {
-            return CultureInfo.CurrentCulture;
+            return Task.FromResult(CultureInfo.CurrentCulture);
         }
 
-        return c;
+        return Task.FromResult(c);
     }
 
-    public bool SetCultureInfo(SetCultureInfoCommand command, CancellationToken cancellationToken = default)
+    public Task<bool> SetCultureInfo(SetCultureInfoCommand command, CancellationToken cancellationToken = default)
     {
         // Stores Name, e.g. "sl-SI", which is read back as an IETF tag.
         Preferences.Default.Set(CultureConfiguration, command.CurrentCulture.Name);
-        return true;
+        return Task.FromResult(true);
     }
 }
