@@ -64,7 +64,7 @@ namespace miteRen.Core.Domain.Client.Entities.Invoice
         /// CompoundId is null on a component-free line. With CompoundItem and ComponentItems it
         /// links a component to its parent line.
         /// </summary>
-        public string CompoundId { get; set; } = null;
+        public string? CompoundId { get; set; } = null;
         public InvoiceItem? CompoundItem { get; set; } = null;
         /// <summary>
         /// Starts as an empty list, so a line without components can be enumerated at once.

@@ -1504,7 +1504,6 @@ namespace miteRen.Infrastructure.Client.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("CompoundId")
-                        .IsRequired()
                         .HasColumnType("TEXT");
 
                     b.Property<int?>("ConnectedDocumentConsecutiveNr")
@@ -3498,8 +3497,7 @@ namespace miteRen.Infrastructure.Client.Migrations
                     b.HasOne("miteRen.Core.Domain.Client.Entities.Invoice.InvoiceItem", "CompoundItem")
                         .WithMany("ComponentItems")
                         .HasForeignKey("CompoundId")
-                        .OnDelete(DeleteBehavior.Cascade)
-                        .IsRequired();
+                        .OnDelete(DeleteBehavior.Cascade);
 
                     b.HasOne("miteRen.Core.Domain.Client.Entities.Invoice.Invoice", "Invoice")
                         .WithMany("InvoiceItems")

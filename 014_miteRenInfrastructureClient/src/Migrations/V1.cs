@@ -238,7 +238,7 @@ namespace miteRen.Infrastructure.Client.Migrations
                     VATBase = table.Column<double>(type: "REAL", nullable: true),
                     VATAmount = table.Column<double>(type: "REAL", nullable: true),
                     VATRate = table.Column<double>(type: "REAL", nullable: true),
-                    CompoundId = table.Column<string>(type: "TEXT", nullable: false),
+                    CompoundId = table.Column<string>(type: "TEXT", nullable: true),
                     Type = table.Column<string>(type: "TEXT", nullable: false),
                     VoucherType = table.Column<int>(type: "INTEGER", nullable: false),
                     AdvanceId = table.Column<string>(type: "TEXT", nullable: true),
