@@ -778,15 +778,16 @@ public class InvoiceService : IInvoiceService
 
     /// <summary>
     /// What is paid over the total is change given back: it comes off the manual (cash) payments,
-    /// last first, so the stored payments add up to the total. Terminal payments stay as paid.
+    /// last first, so the stored payments add up to the total. Terminal payments stay as paid, and
+    /// a return (negative total) gives no change.
     /// </summary>
     private static void TakeOffChange(List<InvoicePayment> payments, decimal total)
     {
-        var change = payments.Sum(p => p.Amount ?? 0) - total;
         if (total < 0)
         {
             return;
         }
+        var change = payments.Sum(p => p.Amount ?? 0) - total;
         foreach (var payment in payments.Where(p => (p.AutoPayments ?? 0) == 0).Reverse())
         {
             if (change <= 0)
