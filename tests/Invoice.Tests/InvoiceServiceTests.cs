@@ -135,4 +135,43 @@ public class InvoiceServiceTests : IClassFixture<InvoiceDatabase>
         Assert.Equal("K", changed.Payments.Single().PaymentMethod);
         Assert.Equal([(0, "G"), (1, "K"), (2, "K")], changed.PaymentsChanges.OrderBy(c => c.Sequence).Select(c => (c.Sequence, c.PaymentMethod)));
     }
+
+    [Fact]
+    public async Task IssuedInvoice_PrintCopiesCountFromZero_AndCopiesOrFiscalDataAloneGoOutOnceSynchronized()
+    {
+        var id = await NewDraft("COPY", Line(10m, 1, 22, "S"));
+        var invoice = await service.FinishInvoice(new FinishInvoiceCommand { Id = id, Payments = [Cash(10m)] });
+        Assert.Null(await service.GetInvoicePrintCopyCounter(new GetInvoicePrintCopyCounterCommand { Id = id }));
+
+        Assert.Equal(0, (await service.AddInvoicePrintCopy(new AddInvoicePrintCopyCommand { Id = id })).CopyNumber);
+        Assert.Equal(SynchronizationStatus.FullSync, (await service.GetInvoice(new GetInvoiceQuery { Id = id })).SynchronizationStatus);
+        await service.MarkInvoiceForSynchronization(new SetInvoiceForSynchronizationCommand { InvoiceNumber = invoice.InvoiceNumber!.Value, Year = 2026, SynchronizationStatus = SynchronizationStatus.Synchronized });
+        Assert.Equal(1, (await service.AddInvoicePrintCopy(new AddInvoicePrintCopyCommand { Id = id, Description = "copy" })).CopyNumber);
+        Assert.Equal(1, await service.GetInvoicePrintCopyCounter(new GetInvoicePrintCopyCounterCommand { Id = id }));
+        Assert.Equal(SynchronizationStatus.PrintCopySync, (await service.GetInvoice(new GetInvoiceQuery { Id = id })).SynchronizationStatus);
+
+        await service.MarkInvoiceForSynchronization(new SetInvoiceForSynchronizationCommand { InvoiceNumber = invoice.InvoiceNumber!.Value, Year = 2026, SynchronizationStatus = SynchronizationStatus.Synchronized });
+        Assert.Equal(1, (await service.GetNumberOfUnfiscalizedInvoices(new GetNumberOfUnfiscalizedInvoicesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "COPY" })).Data);
+        Assert.True(await service.UpdateInvoiceEOR(new UpdateInvoiceEORCommand { Id = id, EOR = "eor-1", ZOI = "zoi-1", RequiresSync = true }));
+        var fiscalized = await service.GetInvoice(new GetInvoiceQuery { Id = id });
+        Assert.Equal((SynchronizationStatus.FiscalizationSync, FiscalizationState.Fiscalized), (fiscalized.SynchronizationStatus, fiscalized.VATConfirmationStatus));
+        Assert.Equal(0, (await service.GetNumberOfUnfiscalizedInvoices(new GetNumberOfUnfiscalizedInvoicesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "COPY" })).Data);
+    }
+
+    [Fact]
+    public async Task IsFullVoid_TakingBackEveryLineOfTheReferencedInvoice()
+    {
+        var id = await NewDraft("VOID", Line(10m, 1, 22, "S"), Line(5m, 1, 22, "S"));
+        var original = await service.FinishInvoice(new FinishInvoiceCommand { Id = id, Payments = [Cash(15m)] });
+        InvoiceDto Return(int lines) => new()
+        {
+            RefInvoiceNumber = original.InvoiceNumber.ToString()!, RefInvoiceYear = original.Year,
+            RefInvoiceBusinessPremiseId = "P1", RefInvoiceElectroniceDeviceId = "VOID",
+            Items = original.Items.Take(lines).ToList(),
+        };
+
+        Assert.True(await service.IsFullVoid(Return(2)));
+        Assert.False(await service.IsFullVoid(Return(1)));
+        Assert.Null(await service.IsFullVoid(new InvoiceDto { Items = original.Items }));
+    }
 }
