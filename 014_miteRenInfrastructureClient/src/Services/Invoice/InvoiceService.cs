@@ -737,7 +737,7 @@ public class InvoiceService : IInvoiceService
         foreach (var item in items)
         {
             var dto = Mapper.Map<InvoiceItemDto>(item);
-            CalculationService.CalculateDocumentItem(dto, false, compoundMode);
+            CalculationService.CalculateDocumentItem(dto, true, compoundMode);
             CopyAmounts(dto, item);
             foreach (var component in item.ComponentItems)
             {
