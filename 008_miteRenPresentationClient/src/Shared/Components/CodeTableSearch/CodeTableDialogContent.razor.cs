@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using RtfPipe;
 using System.Reflection;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.Grid;
 using GridColumnAttribute = miteRen.Common.Attributes.CodeTableSearch.GridColumn;
 using GridSelectionMode = Telerik.Blazor.GridSelectionMode;
 

@@ -7,7 +7,6 @@ using miteRen.Presentation.Client.Model.Invoice;
 using System.Linq.Expressions;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.DropDownList;
 
 namespace miteRen.Presentation.Client.Shared.Components.Invoice;
 

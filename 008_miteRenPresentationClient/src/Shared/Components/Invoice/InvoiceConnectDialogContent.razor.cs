@@ -9,7 +9,6 @@ using miteRen.Presentation.Client.Model.Invoice;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.DropDownList;
 
 namespace miteRen.Presentation.Client.Shared.Components.Invoice;
 

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 
 namespace miteRen.Presentation.Client.Shared.Components.Invoice
 {
+    using PaymentMethod = miteRen.Common.Enumerations.PaymentMethod;
     /// <summary>
     /// Shows the document total and one button per payment method. Cash and Card always appear. POS
     /// terminal appears on request, and Other appears only when a cached payment method exists

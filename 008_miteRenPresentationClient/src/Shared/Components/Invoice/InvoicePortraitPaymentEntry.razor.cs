@@ -16,6 +16,8 @@ using GeneratedLocalization.miteRen.Infrastructure.Client;
 
 namespace miteRen.Presentation.Client.Shared.Components.Invoice;
 
+using PaymentMethod = miteRen.Common.Enumerations.PaymentMethod;
+
 public class InvoicePortraitPaymentEntry : ComponentBase
 {
     private const string PaymentEntryStyle = """

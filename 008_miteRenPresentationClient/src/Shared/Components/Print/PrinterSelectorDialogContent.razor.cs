@@ -6,7 +6,6 @@ using TabletApp.Core.Features.Terminal.Queries;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.Grid;
 using mojloc = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
 
 namespace miteRen.Presentation.Client.Shared.Components.Print;

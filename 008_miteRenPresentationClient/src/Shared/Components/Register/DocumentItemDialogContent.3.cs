@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using DevExpress.XtraPrinting.Native;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

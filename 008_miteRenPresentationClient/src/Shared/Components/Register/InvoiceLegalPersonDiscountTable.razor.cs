@@ -16,7 +16,6 @@ using miteRen.Presentation.Client.Services.Dialog;
 using Telerik.Blazor.Components;
 using Microsoft.AspNetCore.Components.Web;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
-using Telerik.Blazor.Components.DropDownList;
 using miteRen.Core.Application.Client.Services;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register

@@ -223,7 +223,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
             builder.AddComponentParameter(45, "ActionId", PosActionId.FinishInvoiceCash);
             builder.AddComponentParameter(46, "ShortcutString", GetShortcut(PosActionId.FinishInvoiceCash));
             builder.AddComponentParameter(47, "Class", "FinishButton " + Class);
-            builder.AddComponentParameter(48, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(PaymentMethod.Cash)));
+            builder.AddComponentParameter(48, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.Cash)));
             builder.AddComponentParameter(49, "ChildContent", (RenderFragment)(content => content.AddContent(50, Loc.GetInvoicesCash())));
             builder.CloseComponent();
 
@@ -232,7 +232,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
             builder.AddComponentParameter(53, "ActionId", PosActionId.FinishInvoiceCard);
             builder.AddComponentParameter(54, "ShortcutString", GetShortcut(PosActionId.FinishInvoiceCard));
             builder.AddComponentParameter(55, "Class", "FinishButton " + Class);
-            builder.AddComponentParameter(56, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(PaymentMethod.Card)));
+            builder.AddComponentParameter(56, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.Card)));
             builder.AddComponentParameter(57, "ChildContent", (RenderFragment)(content => content.AddContent(58, Loc.GetInvoicesCard())));
             builder.CloseComponent();
 
@@ -246,7 +246,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
                 builder.AddComponentParameter(60, "ActionId", PosActionId.FinishInvoicePosTerminal);
                 builder.AddComponentParameter(61, "ShortcutString", GetShortcut(PosActionId.FinishInvoicePosTerminal));
                 builder.AddComponentParameter(62, "Class", "FinishButton " + Class);
-                builder.AddComponentParameter(63, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(PaymentMethod.PosTerminal)));
+                builder.AddComponentParameter(63, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.PosTerminal)));
                 builder.AddComponentParameter(64, "ChildContent", (RenderFragment)(content => content.AddContent(65, Loc.GetInvoicesPosTerminal())));
                 builder.CloseComponent();
             }
@@ -351,7 +351,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
         InvokeAsync(StateHasChanged);
     }
 
-    public async Task OnClicked(PaymentMethod? paymentMethod = null)
+    public async Task OnClicked(Common.Enumerations.PaymentMethod? paymentMethod = null)
     {
         // IsClicked guards against re-entry while an earlier click is still awaiting dialogs or
         // the finish call. It is cleared only in the finally block, so every return path releases
@@ -479,7 +479,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
         await InvoiceModel.RefreshRegisterState();
     }
 
-    private async Task HandleStandardInvoiceAsync(PaymentMethod? paymentMethod)
+    private async Task HandleStandardInvoiceAsync(Common.Enumerations.PaymentMethod? paymentMethod)
     {
         // A customer name is required when a service-card voucher line carries a serial number and
         // the parameter demands a legal person. It is also always required when the document has

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DevExpress.Xpo.Helpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using miteRen.Common.DTOs;
@@ -32,14 +31,11 @@ using miteRen.Presentation.Client.Shared.Components.Invoice;
 using miteRen.Presentation.Client.Shared.Components.LegalPerson;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.TabStrip;
-using DocumentExtensions = miteRen.Common.Extensions.DocumentExtensions;
 using InvoicePaymentDto = miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto;
 using MediatR;
 using AutoMapper;
 using Microsoft.AspNetCore.Components.Forms;
 using miteRen.Core.Domain.Client.Entities;
-using DocumentMapper = miteRen.Common.Mapper.DocumentMapper;
 using miteRen.Common.UI.Shared.Layout;
 using Tim.Common.DTOs;
 

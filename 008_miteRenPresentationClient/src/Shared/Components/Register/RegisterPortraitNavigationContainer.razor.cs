@@ -1,3 +1,17 @@
+using miteRen.Common.DTOs.Document.Invoice;
+using System.Collections.ObjectModel;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using miteRen.Common.DTOs;
+using miteRen.Common.Interfaces;
+using miteRen.Common.UI.Model;
+using miteRen.Common.UI.Services.Dialog.Model;
+using miteRen.Core.Application.Client.Common;
+using miteRen.Presentation.Client.Model;
+using miteRen.Presentation.Client.Model.Register;
+using miteRen.Presentation.Client.Services;
+using miteRen.Presentation.Client.Shared.Components.Invoice;
+using miteRen.Presentation.Client.Shared.Components.Print;
 namespace miteRen.Presentation.Client.Shared.Components.Register;
 
 public partial class RegisterPortraitNavigationContainer // razor code behind file

@@ -1,6 +1,3 @@
-using DevExpress.Blazor;
-using DevExpress.Blazor.RichEdit;
-using DevExpress.XtraRichEdit;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;

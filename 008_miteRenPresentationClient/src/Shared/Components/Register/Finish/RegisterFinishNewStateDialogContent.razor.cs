@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Components;
+using miteRen.Common.DTOs;
 namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;
 
 public partial class RegisterFinishNewStateDialogContent : ComponentBase

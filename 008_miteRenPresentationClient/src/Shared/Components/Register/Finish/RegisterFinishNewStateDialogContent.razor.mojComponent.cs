@@ -1,3 +1,5 @@
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using Microsoft.AspNetCore.Components;
 namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;
 
 public partial class RegisterFinishNewStateDialogContent

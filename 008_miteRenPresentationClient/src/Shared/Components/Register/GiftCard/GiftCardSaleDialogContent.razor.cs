@@ -24,6 +24,8 @@ using System.Threading.Tasks;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.GiftCard;
 
+using PaymentMethod = miteRen.Common.Enumerations.PaymentMethod;
+
 public partial class GiftCardSaleDialogContent : ComponentBase
 {
     
