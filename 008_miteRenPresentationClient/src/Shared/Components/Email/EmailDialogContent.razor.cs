@@ -7,6 +7,7 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models.Email;
+using EmailAttachment = miteRen.Common.Models.Email.EmailAttachment;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Services;

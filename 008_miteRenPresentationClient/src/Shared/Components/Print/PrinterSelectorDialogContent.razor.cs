@@ -2,7 +2,6 @@ using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Services;
-using TabletApp.Core.Features.Terminal.Queries;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor.Components;

@@ -17,7 +17,6 @@ using miteRen.Logger.Interfaces;
 using miteRen.Presentation.Client.Services;
 using System.Collections.Generic;
 using miteRen.Infrastructure.Client;
-using TimApi;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register
 {

@@ -37,7 +37,6 @@ using AutoMapper;
 using Microsoft.AspNetCore.Components.Forms;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Common.UI.Shared.Layout;
-using Tim.Common.DTOs;
 
 
 namespace miteRen.Presentation.Client.Shared.Components.Register;

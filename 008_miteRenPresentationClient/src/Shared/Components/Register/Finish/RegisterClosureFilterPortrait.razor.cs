@@ -1,3 +1,4 @@
+using GeneratedLocalization.miteRen.Infrastructure.Client;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

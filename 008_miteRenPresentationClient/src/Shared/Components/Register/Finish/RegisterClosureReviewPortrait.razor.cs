@@ -1,3 +1,4 @@
+using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.DTOs;

@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Components;
+using miteRen.Common.Models;
 using miteRen.Common.Interfaces;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;

@@ -1,3 +1,7 @@
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using Microsoft.AspNetCore.Components;
+using miteRen.Core.Application.Client.Services;
 using miteRen.Common.Interfaces;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;
