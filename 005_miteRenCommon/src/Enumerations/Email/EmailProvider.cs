@@ -8,4 +8,6 @@ public enum EmailProvider
     Manual = 0,
     Gmail = 1,
     Office365 = 2,
+    Default = Manual,
+    Outlook365 = Office365,
 }

@@ -9,4 +9,7 @@ public enum MailResultStatus
     OK = 1,
     NeedAuth = 2,
     InQueue = 3,
+    Success = OK,
+    SucceededBeforeOAuth = NeedAuth,
+    RegularAuthenticationFailed = 4,
 }
