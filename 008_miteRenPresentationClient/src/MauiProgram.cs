@@ -271,7 +271,7 @@ public static class MauiProgram
 		#region Email Services Registration
 		// Register Email Service and Composer
 		builder.Services.AddScoped<IEmailSettingsLoader, EmailSettingsLoader>();
-		builder.Services.AddScoped<IEmailService, Services.Email.EmailService>();
+		builder.Services.AddScoped<IEmailService, Core.Application.Client.Services.Email.EmailService>();
 		// Register Microsoft Graph API Service with email adress sender
 		builder.Services.AddMicrosoftGraphAPI();
 		#endregion

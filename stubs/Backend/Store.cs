@@ -87,8 +87,12 @@ public sealed class Store
 
     public Seed Seed { get; }
 
+    /// <summary>The folder the store keeps its files in (also the installer/ folder VersionRpc serves).</summary>
+    public string DataDirectory { get; }
+
     public Store(string seedFile, string dataDirectory)
     {
+        DataDirectory = dataDirectory;
         Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)) ?? new Seed();
         Directory.CreateDirectory(dataDirectory);
         dataFile = Path.Combine(dataDirectory, "backend-data.json");

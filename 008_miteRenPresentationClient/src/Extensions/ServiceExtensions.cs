@@ -181,7 +181,7 @@ public static class ServiceExtensions
 			// The IMemoryCache registered here is scoped, so each scope gets a separate cache.
 			services.AddScoped<IMemoryCache, MemoryCache>();
 		}
-		EmailService.GraphAPIRegistered = true;
+		Core.Application.Client.Services.Email.EmailService.GraphAPIRegistered = true;
 		return services;
 	}
 
