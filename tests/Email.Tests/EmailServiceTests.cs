@@ -83,6 +83,31 @@ public sealed class EmailServiceTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Gmail_account_without_a_token_signs_in_first_then_sends()
+    {
+        Environment.SetEnvironmentVariable("GMAIL_STANDIN_OUTBOX", Path.Combine(folder, "gmail"));
+        var settings = new Settings { EmailProvider = EmailProvider.Gmail, Username = "shop@gmail.test" };
+        IEmailService service = new EmailService(settings);
+        var signIns = 0;
+        bool sent = false;
+        await service.SendMailDirectAsync(new EmailModel { ToEmailAddresses = ["customer@example.test"], Subject = "Receipt" },
+            () =>
+            {
+                // What 008's sign-in does once the user consents: the token is saved, the account tests OK.
+                signIns++;
+                service.SaveRefreshToken("token-from-consent");
+                return service.TestEmailAsync();
+            },
+            () => sent = true, _ => { }, false);
+
+        Assert.Equal(1, signIns);
+        Assert.True(sent);
+        Assert.Equal("token-from-consent", settings.RefreshToken);
+        var received = MimeMessage.Load(Assert.Single(Directory.GetFiles(Path.Combine(folder, "gmail"))));
+        Assert.Equal("Receipt", received.Subject);
+    }
+
+    [Fact]
     public async Task Unreachable_server_reports_the_failure_instead_of_success()
     {
         smtp.Stop();
