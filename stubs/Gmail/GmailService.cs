@@ -1,8 +1,9 @@
-// Stand-in for the Gmail API client (Google.Apis.Gmail.v1, not served): Users.Messages.Send takes a
-// message in RFC 822 form (Raw, base64url) and, instead of posting it to Google, saves it as .eml to
-// the outbox folder (GMAIL_STANDIN_OUTBOX, default <temp>/gmail-standin); the sign-in credential in
-// the initializer is kept but not used.
+// Stand-in for the Gmail API client (Google.Apis.Gmail.v1, not served): Users.Messages.Send uploads a
+// message in RFC 822 form and, instead of posting it to Google, saves it as .eml to the outbox folder
+// (GMAIL_STANDIN_OUTBOX, default <temp>/gmail-standin); the sign-in credential in the initializer is
+// kept but not used.
 using Google.Apis.Services;
+using Google.Apis.Upload;
 
 namespace Google.Apis.Gmail.v1;
 
@@ -11,12 +12,11 @@ public class GmailService : IDisposable
     public GmailService(BaseClientService.Initializer initializer)
     {
         Initializer = initializer;
-        Users = new UsersResource();
     }
 
     public BaseClientService.Initializer Initializer { get; }
 
-    public UsersResource Users { get; }
+    public UsersResource Users { get; } = new();
 
     public static string OutboxFolder =>
         Environment.GetEnvironmentVariable("GMAIL_STANDIN_OUTBOX") ?? Path.Combine(Path.GetTempPath(), "gmail-standin");
@@ -30,19 +30,27 @@ public class UsersResource
 
     public class MessagesResource
     {
-        public SendRequest Send(Data.Message body, string userId) => new(body, userId);
+        public SendMediaUpload Send(Data.Message body, string userId, Stream stream, string contentType) => new(userId, stream);
 
-        public class SendRequest(Data.Message body, string userId)
+        public class SendMediaUpload(string userId, Stream stream)
         {
-            public async Task<Data.Message> ExecuteAsync(CancellationToken cancellationToken = default)
+            public async Task<IUploadProgress> UploadAsync(CancellationToken cancellationToken = default)
             {
-                var raw = body.Raw.Replace('-', '+').Replace('_', '/');
-                raw = raw.PadRight(raw.Length + (4 - raw.Length % 4) % 4, '=');
-                var id = Guid.NewGuid().ToString("N");
-                Directory.CreateDirectory(GmailService.OutboxFolder);
-                await File.WriteAllBytesAsync(Path.Combine(GmailService.OutboxFolder, $"{userId}-{id}.eml"), Convert.FromBase64String(raw), cancellationToken);
-                return new Data.Message { Id = id, ThreadId = id, Raw = body.Raw };
+                try
+                {
+                    Directory.CreateDirectory(GmailService.OutboxFolder);
+                    stream.Position = 0;
+                    await using var file = File.Create(Path.Combine(GmailService.OutboxFolder, $"{userId}-{Guid.NewGuid():N}.eml"));
+                    await stream.CopyToAsync(file, cancellationToken);
+                    return new Progress(UploadStatus.Completed, file.Length, null);
+                }
+                catch (Exception ex)
+                {
+                    return new Progress(UploadStatus.Failed, 0, ex);
+                }
             }
         }
+
+        private sealed record Progress(UploadStatus Status, long BytesSent, Exception? Exception) : IUploadProgress;
     }
 }

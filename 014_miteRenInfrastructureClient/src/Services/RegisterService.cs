@@ -2,8 +2,6 @@
 using AutoMapper;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common;
-using miteRen.Common.Entities.App;
-using miteRen.Common.Entities.App.Payment;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
@@ -16,25 +14,15 @@ using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Infrastructure.Client.Services;
 using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
-using miteRen.Common.Report;
 using miteRen.Core.Application.Client.Features.Register.Queries;
-using miteRen.Core.Application.Client.Features.Register.Templates.ProductMovement;
 using miteRen.Core.Domain.Client.Enums;
 using miteRen.Core.Domain.Client.Exceptions;
-using miteRen.Core.Domain.Client.Utilities;
 using MediatR;
 using miteRen.CodeTableMigrations;
 using Microsoft.EntityFrameworkCore;
-using miteRen.Common.Entities.App.Register;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Register;
-using miteRen.Core.Application.Client.Features.Company.Queries;
-using miteRen.Core.Application.Client.Features.Register.Query;
-using miteRen.Core.Domain.Client.Result.Register;
-using miteRen.Core.Domain.Client.Entities.Register.Views;
 using miteRen.Common.DTOs.Document.Invoice;
-using miteRen.Core.Domain.Client.MccCodes;
-using ColumnAlignment = DevExpress.XtraPrinting.BrickAlignment;
 
 namespace miteRen.Infrastructure.Client.Services;
 

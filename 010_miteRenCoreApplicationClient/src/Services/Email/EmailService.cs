@@ -206,9 +206,11 @@ public class EmailService : IEmailService
         using var gmail = new GmailService(new BaseClientService.Initializer { HttpClientInitializer = credential });
         using var raw = new MemoryStream();
         await message.WriteToAsync(raw);
-        var encoded = Convert.ToBase64String(raw.ToArray()).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        var sent = await gmail.Users.Messages.Send(new Google.Apis.Gmail.v1.Data.Message { Raw = encoded }, "me").ExecuteAsync();
-        return new MailResult(MailResultStatus.OK, string.Empty, sent.Id, EmailProvider.Gmail);
+        // The message goes as an RFC 822 upload, as the client's GmailHelper sends it.
+        var response = await gmail.Users.Messages.Send(null, credential.UserId, raw, "message/rfc822").UploadAsync();
+        if (response.Status == Google.Apis.Upload.UploadStatus.Failed)
+            return new MailResult(MailResultStatus.Error, response.Exception?.Message ?? string.Empty, null, EmailProvider.Gmail);
+        return new MailResult(MailResultStatus.OK, string.Empty, message.MessageId, EmailProvider.Gmail);
     }
 
     private async Task<string?> MicrosoftTokenAsync(bool test)

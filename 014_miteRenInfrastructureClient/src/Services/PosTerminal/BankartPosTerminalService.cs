@@ -16,7 +16,6 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Utils;
 using System.Reactive;
 using System.Reactive.Concurrency;
-using miteRen.Device.Common.Entities;
 using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
@@ -91,7 +90,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
     internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.Full;
 
     public PosTerminalVoidScope VoidScope => SupportedVoidScope;
-    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.Unsupported;
+    public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
 
     public bool? TerminalConnected { get; private set; }
 
