@@ -64,7 +64,7 @@ namespace miteRen.Core.Application.Client.Services
         /// </summary>
         Task OpenCashDrawer(string printerId = "");
 
-        List<miteRen.Core.Domain.Client.Entities.PosReport> GetReportModels();
+        Task<List<miteRen.Core.Domain.Client.Entities.PosReport>> GetReportModels();
         List<PosHardwareDto> GetPrinters();
 
         void LogCopyPrinted(InvoiceDto data);
@@ -98,7 +98,7 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// Empty selectedPrinter requests defaults without a specific printer.
         /// </summary>
-        PrintSettingsDto GetDefaultSettings(string selectedPrinter = "");
+        Task<PrintSettingsDto> GetDefaultSettings(string selectedPrinter = "");
 
         void SetDefaultSettings(PrintSettingsDto PrintSettings);
 

@@ -15,6 +15,7 @@ using System.Reactive.Subjects;
 using System.Text.Json;
 using ISubject = System.Reactive.Subjects.ISubject<bool>;
 using TerminalStatus = miteRen.Device.Common.Enums.TerminalStatus;
+using TransactionType = SIX.TimApi.Constants.TransactionType;
 using BalanceFinished = System.Func<string, System.Threading.Tasks.Task>;
 using BalanceFailed = System.Func<string, System.Threading.Tasks.Task>;
 
@@ -135,7 +136,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
 
             // Processing is set before the connection starts, and the messages are cleared so the
             // UI does not show text from an earlier session.
-            Status = TerminalStatus.Processing;
+            Status = TerminalStatus.Working;
             LastErrorMessage = string.Empty;
             LastMessage = string.Empty;
 
@@ -243,7 +244,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
             View.OnNext(true);
             LastMessage = Loc.GetPosHardwarePosTerminalSending();
 
-            Status = TerminalStatus.Processing;
+            Status = TerminalStatus.Working;
 
             Cancelable.OnNext(true);
 
@@ -274,7 +275,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
             View.OnNext(true);
             LastMessage = Loc.GetPosHardwarePosTerminalSending();
 
-            Status = TerminalStatus.Processing;
+            Status = TerminalStatus.Working;
             Cancelable.OnNext(true);
 
             // The transaction type sent to the terminal follows the resolved operation: Credit for
@@ -316,7 +317,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
                 Success = false
             });
 
-            Status = TerminalStatus.Idle;
+            Status = TerminalStatus.None;
             View.OnNext(false);
         }
     }
@@ -372,7 +373,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
         if (!supportsCredit)
             return PosTerminalVoidScope.LastInvoiceOnly;
 
-        return PosTerminalVoidScope.AnyTransaction;
+        return PosTerminalVoidScope.AnyInvoice;
     }
 
     public async Task ExecuteBalance(BalanceFinished balanceFinishedAction, BalanceFailed balanceFailedAction)
@@ -523,7 +524,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
                     Response = transactionCompletedEventArgs.Error,
                     Success = false
                 });
-                Status = TerminalStatus.Idle;
+                Status = TerminalStatus.None;
                 View.OnNext(false);
                 return;
             }
@@ -585,7 +586,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
             // These lines run after every branch except the missing-response case, which already
             // reset the status and view and returned early.
             Cancelable.OnNext(true);
-            Status = TerminalStatus.Idle;
+            Status = TerminalStatus.None;
             View.OnNext(false);
 
         }
