@@ -6,7 +6,7 @@ namespace miteRen.Core.Application.Client.Services.PosTerminal;
 public interface IBankartPosTerminalService : IBasePosTerminalService
 {
     PosTerminalVoidScope VoidScope { get; }
-    PosHardwarePosTerminalSettings GetSettings();
+    Task<PosHardwarePosTerminalSettings?> GetSettings();
     Task<bool> PosTerminalConnected();
     Task ExecuteCancel(CancellationToken cancellationToken = default);
     Task ExecuteTest();

@@ -11,6 +11,7 @@ using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Utils;
@@ -136,7 +137,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
     private int PosTerminalResponseDelay { get; init; } = 100;
     private readonly Subject<InvoicePosTerminalLogDto?> _logSubject = new();
 
-    private async Task<PosHardwarePosTerminalSettings?> GetSettings()
+    public async Task<PosHardwarePosTerminalSettings?> GetSettings()
     {
         var posSettings = (await PosHardwareCacheService.GetPosTerminals()).Where(f => f.TypeId == POSTerminal.Bankart.ToString()).FirstOrDefault();
 
