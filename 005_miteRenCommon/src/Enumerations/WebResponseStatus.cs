@@ -7,5 +7,6 @@ public enum WebResponseStatus
     /// </summary>
     Error = 0,
     Ok = 1,
-    Custom = 2
+    Custom = 2,
+    Success = Ok
 }
