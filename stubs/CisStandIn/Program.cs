@@ -5,6 +5,7 @@ var server = new FiscalStandIn.CisServer { TrustCertificate = args.Contains("--t
 await server.StartAsync(args.Length > 0 && int.TryParse(args[0], out var port) ? port : 8449);
 Console.WriteLine($"CIS stand-in on {server.Address}" + (server.TrustCertificate ? " (its certificate is trusted while it runs)" : ""));
 var stop = new TaskCompletionSource();
-Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.TrySetResult(); };
+using var onInterrupt = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGINT, c => { c.Cancel = true; stop.TrySetResult(); });
+using var onTerminate = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGTERM, c => { c.Cancel = true; stop.TrySetResult(); });
 await stop.Task;
 await server.Stop();

@@ -4,6 +4,7 @@ var server = new FiscalStandIn.FursServer { TrustCertificate = args.Contains("--
 await server.StartAsync(args.Length > 0 && int.TryParse(args[0], out var port) ? port : 9003);
 Console.WriteLine($"FURS stand-in on {server.BaseAddress}" + (server.TrustCertificate ? " (its certificate is trusted while it runs)" : ""));
 var stop = new TaskCompletionSource();
-Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.TrySetResult(); };
+using var onInterrupt = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGINT, c => { c.Cancel = true; stop.TrySetResult(); });
+using var onTerminate = System.Runtime.InteropServices.PosixSignalRegistration.Create(System.Runtime.InteropServices.PosixSignal.SIGTERM, c => { c.Cancel = true; stop.TrySetResult(); });
 await stop.Task;
 await server.Stop();
