@@ -2,11 +2,9 @@ using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Services;
-using TabletApp.Core.Features.Terminal.Queries;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.Grid;
 using mojloc = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
 
 namespace miteRen.Presentation.Client.Shared.Components.Print;
