@@ -1,22 +1,19 @@
 using System.Net.Http.Json;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using System.Text.Json;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
 using miteRen.Infrastructure.Client.Helpers;
 using miteRen.Infrastructure.Client.Services;
-using miteRen.Common.Helpers;
 using miteRen.Core.Application.Client.Features.FURS.Model;
-using miteRen.Device.Common.Helpers;
 
 namespace Fiscal.Tests;
 
 /// <summary>
 /// A Slovenian invoice through the FURS stand-in, built from the program's FURS model (010),
-/// FURSConverter, ZOIGenerator, Base64Url (005) and SignatureHelper (003). 014's FURSService and
-/// JWTService are not in the build yet, so the JWS is joined here as JWTService joins it. The address comes from
-/// the program's FURS setting (FiscalAddressSettings).
+/// FURSConverter, ZOIGenerator and JWTService (014). 014's FURSService is not in the build yet, so its
+/// token header and HTTPS call are made here as it makes them; the address comes from the program's
+/// FURS setting (FiscalAddressSettings).
 /// </summary>
 [Collection(nameof(StandIns))]
 public class FursTests
@@ -48,17 +45,15 @@ public class FursTests
             IssuerName = signer.IssuerName.Name.Replace(", ", ","),
             Serial = long.Parse(signer.SerialNumber, System.Globalization.NumberStyles.HexNumber),
         };
-        var input = Base64Url.Encode(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(header, FURSConverter.Settings))) + "."
-            + Base64Url.Encode(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(payload, FURSConverter.Settings)));
-        var token = input + "." + Base64Url.Encode(await SignatureHelper.SignWithCertificate(signer, input));
+        var jwt = new JWTService(Fakes.Signature(), Fake<ICertificateAliasProvider>.With([]), new CertificateCacheService());
+        var token = jwt.Token(header, payload, signer, FURSConverter.Settings).Token;
 
         using var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true };
         handler.ClientCertificates.Add(tlsCert);
         using var http = new HttpClient(handler);
         var response = await http.PostAsJsonAsync(FiscalAddressSettings.FURS(FURSURL) + "/invoices", new { token });
         var answer = (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("token").GetString()!;
-        var answerPayload = Encoding.UTF8.GetString(Base64Url.Decode(answer.Split('.')[1]));
-        return JsonSerializer.Deserialize<InvoiceRespWrapper>(answerPayload, FURSConverter.Settings)!.InvoiceResponse;
+        return JsonSerializer.Deserialize<InvoiceRespWrapper>(jwt.ParseToken(answer, false).PayloadString, FURSConverter.Settings)!.InvoiceResponse;
     }
 
     [Fact]
