@@ -30,7 +30,6 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Options;
 using MimeKit.IO.Filters;
 using miteRen.Logger.Configurations;
-using Telerik.Blazor.Extensions;
 using static GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
 using miteRen.Common.Models.PosDeviceConfiguration;
 

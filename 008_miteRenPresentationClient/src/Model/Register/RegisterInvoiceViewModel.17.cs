@@ -29,7 +29,6 @@ using System.Diagnostics;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using Telerik.Blazor.Extensions;
 using Telerik.DataSource;
 using static miteRen.Common.Models.Sqlite.Register.RegisterData;
 

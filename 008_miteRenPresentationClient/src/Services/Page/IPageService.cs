@@ -1,5 +1,5 @@
 using Microsoft.UI.Windowing;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using Windows.Graphics;
 
 namespace miteRen.Presentation.Client.Services.Page
@@ -16,7 +16,7 @@ namespace miteRen.Presentation.Client.Services.Page
         bool IsFullScreen();
         void EnterFullScreen();
         void ExitFullScreen();
-        Task<WindowConfiguration> GetWindowConfig();
+        Task<WindowConfigurationDto> GetWindowConfig();
         Task SetupWindow();
         Task UpdateMinimizedConfig(AppWindowPresenter presenter, PointInt32 windowPosition);
         Task UpdateMaximizedConfig(AppWindowPresenter presenter, PointInt32 windowPosition, SizeInt32 windowSize);

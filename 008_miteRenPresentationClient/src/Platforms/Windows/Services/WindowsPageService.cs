@@ -1,7 +1,7 @@
 using MediatR;
 using Microsoft.UI.Xaml;
 using miteRen.Common.Helpers;
-using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Presentation.Client.Services.Page;
@@ -49,7 +49,7 @@ namespace miteRen.Presentation.Client.Platforms.Windows.Services
             AppWindow?.SetPresenter(Microsoft.UI.Windowing.AppWindowPresenterKind.Overlapped);
         }
 
-        public async Task<WindowConfiguration> GetWindowConfig()
+        public async Task<WindowConfigurationDto> GetWindowConfig()
         {
             var query = new GetWindowConfigQuery();
             return await Mediator.Send(query);

@@ -13,7 +13,6 @@ using Telerik.Blazor.Components;
 using Telerik.Blazor.Components.Common.Commands;
 using Telerik.Blazor.Components.Editor;
 using Telerik.Blazor.Components.Grid.Models;
-using Telerik.Blazor.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Reactive.Linq;
