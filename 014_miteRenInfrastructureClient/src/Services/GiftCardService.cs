@@ -1,3 +1,4 @@
+using Grpc.Core;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using miteRen.Common.DTOs;
@@ -9,6 +10,7 @@ using miteRen.Core.Application.Client.Features.RPC;
 using miteRen.gRPC.Client;
 using miteRen.gRPC.Protos;
 using miteRen.gRPC.Protos.GiftCards;
+using static miteRen.gRPC.Protos.GiftCards.GiftCards;
 
 namespace miteRen.Infrastructure.Client.Services;
 
