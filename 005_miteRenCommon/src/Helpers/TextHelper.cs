@@ -5,7 +5,7 @@ namespace miteRen.Common.Helpers
 {
     public static class TextHelper
     {
-        public static string RemoveDiacritics(string text)
+        public static string RemoveDiacritics(this string text)
         {
             if (string.IsNullOrWhiteSpace(text))
             {

@@ -19,7 +19,7 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// The result reports whether the given hardware could be opened as a display.
         /// </summary>
-        Task<bool> InitializeDisplay(PosHardwareDto display);
+        Task<bool> InitializeDisplay(PosHardwareDto? display, CancellationToken cancellationToken = default);
         /// <summary>
         /// Both lines default to empty, and a null encoding leaves the choice to the
         /// implementation.
