@@ -11,10 +11,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Telerik.Blazor.Components;
 using Telerik.Blazor.Components.Editor;
-<<<<<<< HEAD
-=======
-using Telerik.Blazor.Components.Grid.Models;
->>>>>>> p008
 using System;
 using System.Collections.Concurrent;
 using System.Reactive.Linq;
