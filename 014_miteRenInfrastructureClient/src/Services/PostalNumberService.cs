@@ -26,7 +26,7 @@ namespace miteRen.Infrastructure.Client.Services
             {
                 var postalNumber = new PostalNumberDto();
                 var codeTable = db.PostalNumbers.AsQueryable();
-                var postalCode = query.PostalNumbers;
+                var postalCode = query.PostalNumber;
                 if (!string.IsNullOrWhiteSpace(postalCode))
                 {
                     // Short codes are zero-padded to five characters, so "123" becomes "00123";
