@@ -91,6 +91,16 @@ public class LannezoPosTerminalService : ILannezoPosTerminalService
     public ISubject<bool> View { get; set; }
     public ISubject<bool> Cancelable { get; set; }
 
+    public LannezoPosTerminalService(IHttpClientFactory httpClientFactory, ClientLocalizer loc, IAppService appService)
+    {
+        HttpClientFactory = httpClientFactory;
+        Loc = loc;
+        AppService = appService;
+        Message = new Subject<string>();
+        View = new BehaviorSubject<bool>(false);
+        Cancelable = new BehaviorSubject<bool>(false);
+    }
+
     public TerminalStatus Status { get; set; }
 
     /// <summary>

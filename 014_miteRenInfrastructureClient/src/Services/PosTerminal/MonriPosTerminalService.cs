@@ -57,6 +57,16 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal
         public ISubject<bool> Cancelable { get; set; }
         #endregion
 
+        public MonriPosTerminalService(ILogger logger, ClientLocalizer loc, IMediator mediator)
+        {
+            Logger = logger;
+            Loc = loc;
+            Mediator = mediator;
+            Message = new Subject<string>();
+            View = new BehaviorSubject<bool>(false);
+            Cancelable = new BehaviorSubject<bool>(false);
+        }
+
         #region Initialization
         public async Task InitializeTerminal(PosHardwareDto posTerminal)
         {

@@ -64,6 +64,17 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
     private Func<string, Task> BalanceFinishedAction { get; set; }
     private Func<string, Task> BalanceFailedAction { get; set; }
     private Action VoidCancelledAction { get; set; }
+    public SIXPaymentsPosTerminalService(ClientLocalizer loc, IMediator mediator, IPosPrintService printService, ILogger logger)
+    {
+        Loc = loc;
+        Mediator = mediator;
+        PrintService = printService;
+        Logger = logger;
+        Message = new Subject<string>();
+        View = new BehaviorSubject<bool>(false);
+        Cancelable = new BehaviorSubject<bool>(false);
+    }
+
     public async Task InitializeTerminal(PosHardwareDto posTerminal)
     {
 
