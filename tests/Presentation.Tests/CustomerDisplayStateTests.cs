@@ -1,0 +1,39 @@
+using miteRen.Common.DTOs.CustomerDisplay;
+using miteRen.Presentation.Client.Services.CustomerDisplay;
+
+namespace Presentation.Tests;
+
+/// <summary>Job 15 (customer display): activating a package resolves where each item is loaded from.</summary>
+public class CustomerDisplayStateTests
+{
+    [Fact]
+    public void Activate_resolves_package_files_under_the_package_folder_and_keeps_external_urls()
+    {
+        var state = new CustomerDisplayStateService();
+        var changes = 0;
+        state.Changed += (_, _) => changes++;
+        var manifest = new CustomerDisplayManifestDto
+        {
+            Revision = 7,
+            Items =
+            [
+                new CustomerDisplayItemDto { Source = CustomerDisplaySourceType.Package, PackagePath = @"media\promo 1.png" },
+                new CustomerDisplayItemDto { Source = CustomerDisplaySourceType.Url, Url = "https://example.test/a.html" },
+                new CustomerDisplayItemDto { Source = CustomerDisplaySourceType.Package },
+            ]
+        };
+
+        state.Activate("C1", Path.Combine(Path.GetTempPath(), "CustomerDisplay", "C1", "7") + Path.DirectorySeparatorChar, manifest);
+
+        Assert.Equal("https://customer-display.local/7/media/promo 1.png", manifest.Items[0].ResolvedUrl);
+        Assert.Equal("https://example.test/a.html", manifest.Items[1].ResolvedUrl);
+        Assert.Null(manifest.Items[2].ResolvedUrl);
+        Assert.True(state.Enabled);
+        Assert.Equal(7, state.Revision);
+
+        state.Disable();
+        Assert.False(state.Enabled);
+        Assert.Equal("C1", state.CompanyId);
+        Assert.Equal(2, changes);
+    }
+}
