@@ -10,28 +10,15 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.Common.Commands;
 using Telerik.Blazor.Components.Editor;
-using Telerik.Blazor.Components.Grid.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using DeliveryNoteItemDto = miteRen.Common.DTOs.Document.DeliveryNote.DeliveryNoteItemDto;
-using OfferItemDto = miteRen.Common.DTOs.Document.Offer.OfferItemDto;
 using InvoiceItemDto = miteRen.Common.DTOs.Document.Invoice.InvoiceItemDto;
 using InvoiceDto = miteRen.Common.DTOs.Document.Invoice.InvoiceDto;
-using InvoiceMetadataDto = miteRen.Common.DTOs.Document.Invoice.InvoiceMetadataDto;
 using VatItemRateDto = miteRen.Common.DTOs.VatItemRateDto;
-using PurchaseInvoiceItemDto = miteRen.Common.DTOs.Document.PurchaseInvoice.PurchaseInvoiceItemDto;
-using RetailPrepareInvoiceDto = miteRen.Common.DTOs.Retail.RetailPrepareInvoiceDto;
-using RetailOrderDocumentDto = miteRen.Common.DTOs.Retail.RetailOrderDocumentDto;
-using RetailOrderItemDto = miteRen.Common.DTOs.Retail.RetailOrderItemDto;
-using RetailOrderBillDto = miteRen.Common.DTOs.Retail.RetailOrderBillDto;
-using RetailOrderBillGroupingDto = miteRen.Common.DTOs.Retail.RetailOrderBillGroupingDto;
-using OrderDto = miteRen.Common.DTOs.Document.Order.OrderDto;
-using OrderMetadataDto = miteRen.Common.DTOs.Document.Order.OrderMetadataDto;
-using OrderItemDto = miteRen.Common.DTOs.Document.Order.OrderItemDto;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register;
 
