@@ -73,7 +73,7 @@ public static class TaskHelper
         }, cts.Token);
     }
 
-    public static void ExecuteTask(Func<CancellationToken, Task> Action, TaskResultWrapper TaskResultWrapper = null, int StartDelay = 0, bool Loop = false)
+    public static void ExecuteTask(this Func<CancellationToken, Task> Action, TaskResultWrapper TaskResultWrapper = null, int StartDelay = 0, bool Loop = false)
     {
         TaskResultWrapper?.Start();
 

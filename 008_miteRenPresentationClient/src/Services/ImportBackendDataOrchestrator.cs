@@ -47,12 +47,12 @@ public class ImportBackendDataOrchestrator
     /// Repeated calls while a run is in progress return the same task instead of starting a second
     /// sync.
     /// </summary>
-    public Task StartAsync(Func<Task> notifyUi, Action navigate, Action updateClient, Func<VersionCompatibilityDto, Task> versionIncompatibleAction, Func<Task> backendCompatibilityAction, Action? syncFinished = null)
+    public Task StartAsync(Func<Task> notifyUi, Action navigate, Action updateClient, Func<VersionCompatibilityDto, Task> onVersionIncompatible, Func<Task> backendCompatibilityAction, Action? completed = null)
     {
         if (_runningTask != null && !_runningTask.IsCompleted)
             return _runningTask;
 
-        _runningTask = ExecuteAsync(notifyUi, navigate, updateClient, versionIncompatibleAction, backendCompatibilityAction, syncFinished);
+        _runningTask = ExecuteAsync(notifyUi, navigate, updateClient, onVersionIncompatible, backendCompatibilityAction, completed);
         return _runningTask;
     }
 

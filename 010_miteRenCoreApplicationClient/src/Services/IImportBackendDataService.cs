@@ -18,10 +18,19 @@ public interface IImportBackendDataService
     List<ServerSyncExceptionDto> ServerSyncErrorMessages { get; }
     Result<bool> SyncResult { get; }
 
+    /// <summary>
+    /// Raised when a sync starts.
+    /// </summary>
+    event EventHandler? SyncStarted;
+
     Task<Result<bool>> StartSync(int chunkSize = 262144);
     Task<bool> CancelSync();
     Task StopSync();
     bool AllowOffline();
+    /// <summary>
+    /// Forgets the errors of an earlier sync, so a retry starts clean.
+    /// </summary>
+    void ClearErrors();
     /// <summary>
     /// Records a failure raised outside the sync so it is reported with sync errors.
     /// </summary>
