@@ -21,7 +21,6 @@ using miteRen.Presentation.Client.Shared.Components.Item;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using Telerik.DataSource.Extensions;
 using Microsoft.AspNetCore.Components.Routing;
-using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Microsoft.Maui.Networking;
