@@ -98,9 +98,9 @@ public partial class CustomerDisplayPage
         var manifest = _stateService.Manifest;
         // External HTML shows only in fullscreen mode, and only for the first Html item from an
         // external URL that has a resolved address.
-        var htmlItem = manifest?.Mode == Common.DTOs.CustomerDisplay.CustomerDisplayMode.Fullscreen
+        var htmlItem = manifest?.Mode == Common.DTOs.CustomerDisplay.CustomerDisplayMode.Html
             ? manifest.Items.FirstOrDefault(item => item.Type == Common.DTOs.CustomerDisplay.CustomerDisplayContentType.Html
-                && item.Source == Common.DTOs.CustomerDisplay.CustomerDisplaySourceType.ExternalUrl
+                && item.Source == Common.DTOs.CustomerDisplay.CustomerDisplaySourceType.Url
                 && !string.IsNullOrWhiteSpace(item.ResolvedUrl))
             : null;
         var showRemoteHtml = _stateService.Enabled && htmlItem is not null;

@@ -278,7 +278,7 @@ public partial class CustomerDisplayRoot : ComponentBase, IDisposable
     {
         // _scheduledImageId stops every re-render from restarting the timer for the image already
         // shown. Nothing is scheduled while hidden or transitioning.
-        if (_transitioning || Manifest is null || Manifest.Mode != CustomerDisplayMode.Images ||
+        if (_transitioning || Manifest is null || Manifest.Mode != CustomerDisplayMode.Playlist ||
             CurrentItem?.Type != CustomerDisplayContentType.Image || _scheduledImageId == CurrentItem.Id ||
             !_mediaVisible)
         {
@@ -328,7 +328,7 @@ public partial class CustomerDisplayRoot : ComponentBase, IDisposable
         }
 
         CancelImageTimer();
-        if (Manifest is null || Manifest.Mode != CustomerDisplayMode.Images || Manifest.Items.Count == 0)
+        if (Manifest is null || Manifest.Mode != CustomerDisplayMode.Playlist || Manifest.Items.Count == 0)
             return;
 
         _transitioning = true;
