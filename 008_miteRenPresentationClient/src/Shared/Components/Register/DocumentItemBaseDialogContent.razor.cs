@@ -1,3 +1,4 @@
+using miteRen.Common.DTOs.Document.Invoice;
 using AutoMapper;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.DTOs;
@@ -166,7 +167,7 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 	{
 		if (item is not null)
 		{
-			if (item.ItemPriceSource == (int)DocumentItemCalculationPriceSource.Manual)
+			if (item.ItemPriceSource == (int)ItemPriceSourceEnum.ManuallyEntered)
 			{
 				// The price-list price is only added to the manual description when it is
 				// positive.
@@ -188,7 +189,7 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 	{
 		if (item is not null)
 		{
-			if (item.ItemDiscountSource == (int)DocumentItemCalculationDiscountSource.Manual)
+			if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.ManuallyEntered)
 			{
 				if (item.PricelistItemDiscount > default(decimal))
 				{
@@ -220,10 +221,10 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 		// Price and discount go back to the price-list values and are marked NotCalculated, so the
 		// recalculation below does not keep them as manual overrides.
 		ItemToEdit.ItemPrice = ItemToEdit.PricelistItemPrice;
-		ItemToEdit.ItemPriceSource = (int)DocumentItemCalculationPriceSource.NotCalculated;
+		ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
 
 		ItemToEdit.DiscountPercent = ItemToEdit.PricelistItemDiscount;
-		ItemToEdit.ItemDiscountSource = (int)DocumentItemCalculationDiscountSource.NotCalculated;
+		ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
 
 		// OnPriceSegmentChanged must be set and return the updated item; a null result throws and
 		// leaves ItemToEdit unchanged.
@@ -282,7 +283,7 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 
 		// The stock check reads Item, not ItemToEdit; they are the same object once Item was set.
 		// It applies only to type "A" items with positive quantity above the current stock.
-		if (ItemCheck is ItemInventoryCheck.SaleFromInventory && Item.Type == "A" && Item.Quantity > default(decimal) && Item.Quantity > Item.Inventory)
+		if (ItemCheck is ItemInventoryCheck.Prevent && Item.Type == "A" && Item.Quantity > default(decimal) && Item.Quantity > Item.Inventory)
 		{
 			// Both numbers use QuantityNumberOfDecimals, falling back to 2. For example, 3 in
 			// stock shows as "3.00".

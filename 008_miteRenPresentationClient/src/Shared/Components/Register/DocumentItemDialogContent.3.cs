@@ -9,7 +9,6 @@ using miteRen.Common.DTOs.Inventory;
 using miteRen.Common.DTOs.POS;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Device.Common.Extensions;
-using static miteRen.Presentation.Client.Shared.Components.Dialogs.DialogResults.YesNoResult;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register
 {

@@ -25,7 +25,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register;
 public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentItemBaseDialogContent<TItem, TCalculation> where TItem : miteRen.Common.DTOs.Document.DocumentItemDto where TCalculation : miteRen.Common.DTOs.Document.DocumentItemDto
 {
 
-	protected override async Task OnVATRateChange(string Id)
+	protected override async Task OnVATRateChanged(string Id)
 	{
 		// Only delivery-note items under reverse charge take this path. Every other item,
 		// including other delivery-note transaction types, gets the chosen rate directly.
