@@ -132,7 +132,7 @@ public class CodeTableDialogContent<TEntity, TDto> : ComponentBase, IComponentDa
                 continue;
 
             var title = string.Empty;
-            var format = Format.None;
+            var format = Format.PlainText;
 
             // Only the first attribute instance is used. Arguments are read as named arguments, so
             // values passed positionally through a constructor are not seen here, and the title
@@ -148,11 +148,11 @@ public class CodeTableDialogContent<TEntity, TDto> : ComponentBase, IComponentDa
 
                 var formatArgument = namedArguments.FirstOrDefault(a => a.MemberName.Equals("Format"));
                 // The boxed enum value from attribute metadata is unboxed back to Format. A
-                // missing argument falls back to None.
-                format = (Format)(formatArgument.TypedValue.Value ?? Format.None);
+                // missing argument falls back to PlainText.
+                format = (Format)(formatArgument.TypedValue.Value ?? Format.PlainText);
             }
 
-            if (format == Format.None)
+            if (format == Format.PlainText)
             {
                 // Each format branch uses its own sequence range (0-2, 3-6, 7-10). Sequence
                 // numbers repeat across loop iterations, which is normal for a builder loop.
@@ -161,7 +161,7 @@ public class CodeTableDialogContent<TEntity, TDto> : ComponentBase, IComponentDa
                 builder.AddComponentParameter(2, "Field", property.Name);
                 builder.CloseComponent();
             }
-            else if (format == Format.Html)
+            else if (format == Format.HTML)
             {
                 builder.OpenComponent<Telerik.Blazor.Components.GridColumn>(3);
                 builder.AddComponentParameter(4, "Title", Loc.Get(title));
@@ -174,7 +174,7 @@ public class CodeTableDialogContent<TEntity, TDto> : ComponentBase, IComponentDa
                 }));
                 builder.CloseComponent();
             }
-            else if (format == Format.Rtf)
+            else if (format == Format.RTF)
             {
                 builder.OpenComponent<Telerik.Blazor.Components.GridColumn>(7);
                 builder.AddComponentParameter(8, "Title", Loc.Get(title));

@@ -11,6 +11,7 @@ using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
+using GetInvoiceQuery = miteRen.Core.Application.Client.Features.RPC.Invoices.Queries.GetInvoiceQuery;
 using miteRen.Core.Domain.Client.Exceptions;
 using miteRen.Common.Models;
 using Telerik.Blazor.Components;
@@ -43,7 +44,7 @@ public partial class RemoteInvoicesDialogContent : ComponentBase, IComponentData
         base.OnInitialized();
         // The 150 ms delay lets the first render assign the SearchBox reference before focus is
         // set; a cancelled token skips the call.
-        TaskHelper.ExecuteTask(cancellationToken => cancellationToken.IsCancellationRequested ? Task.CompletedTask : InvokeAsync(SearchBox.SetFocus), delay: 150);
+        TaskHelper.ExecuteTask(cancellationToken => cancellationToken.IsCancellationRequested ? Task.CompletedTask : InvokeAsync(SearchBox.SetFocus), StartDelay: 150);
     }
 
     private async Task LoadInvoiceData(string searchQuery = "")

@@ -140,7 +140,7 @@ public abstract class DocumentItems<T, TItem, H>: BaseComponent, IDocumentItems
 
     public void ScrollToEnd()
     {
-        _ = TaskHelper.ExecuteTask(async cancellationToken =>
+        TaskHelper.ExecuteTask(async cancellationToken =>
         {
             try
             {
@@ -154,12 +154,12 @@ public abstract class DocumentItems<T, TItem, H>: BaseComponent, IDocumentItems
 
             // Cleared even when cancelled, since it sits outside the try.
             LastAddeditem = null;
-        }, delay: 250);
+        }, StartDelay: 250);
     }
     
     public void ScrollToStart()
     {
-        _ = TaskHelper.ExecuteTask(async cancellationToken =>
+        TaskHelper.ExecuteTask(async cancellationToken =>
         {
             try
             {
@@ -172,7 +172,7 @@ public abstract class DocumentItems<T, TItem, H>: BaseComponent, IDocumentItems
             {
                 // Task was canceled, no further action needed
             }
-        }, delay: 250);
+        }, StartDelay: 250);
     }
     public async Task RefreshScrollBeforeDelete()
     {
