@@ -125,7 +125,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
                 builder.AddComponentParameter(26, "Selectable", false);
                 builder.AddComponentParameter(27, "ImageUrl", "_content/miteRen.Common.UI/images/pos.svg");
                 builder.AddComponentParameter(28, "Text", Loc.GetInvoicesPosTerminal());
-                builder.AddComponentParameter(29, "OnButtonClicked", EventCallback.Factory.Create<bool>(this, () => OnPaymentMethodClicked(PaymentMethod.POSTerminal)));
+                builder.AddComponentParameter(29, "OnButtonClicked", EventCallback.Factory.Create<bool>(this, () => OnPaymentMethodClicked(PaymentMethod.PosTerminal)));
                 builder.CloseComponent();
             }
 

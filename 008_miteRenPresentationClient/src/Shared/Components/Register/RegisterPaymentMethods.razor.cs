@@ -202,7 +202,7 @@ public class RegisterPaymentMethods : ComponentBase
                         contentBuilder.CloseComponent();
                         break;
                     }
-                    case miteRen.Common.Enumerations.PaymentMethod.POSTerminal:
+                    case miteRen.Common.Enumerations.PaymentMethod.PosTerminal:
                         contentBuilder.OpenComponent<PosTerminalPaymentMethod>(54);
                         contentBuilder.AddComponentParameter(55, "Currency", Currency);
                         contentBuilder.AddComponentParameter(56, "InputMode", InputMode);
@@ -368,7 +368,7 @@ public class RegisterPaymentMethods : ComponentBase
                 }
                 else if (ShowPOSTerminal && ViewModel != null && ViewModel.Rows.Count() < MaxPaymentMethods)
                 {
-                    SelectedPaymentMethod = miteRen.Common.Enumerations.PaymentMethod.POSTerminal;
+                    SelectedPaymentMethod = miteRen.Common.Enumerations.PaymentMethod.PosTerminal;
                     if (PaymentMethodButtonContainer != null)
                     {
                         await PaymentMethodButtonContainer.OnPosButtonClicked(true);
@@ -770,7 +770,7 @@ public class RegisterPaymentMethods : ComponentBase
     {
         if (!allowCardOnly && ShowPOSTerminal && ViewModel != null && ViewModel.Rows.Count() < MaxPaymentMethods)
         {
-            SelectedPaymentMethod = miteRen.Common.Enumerations.PaymentMethod.POSTerminal;
+            SelectedPaymentMethod = miteRen.Common.Enumerations.PaymentMethod.PosTerminal;
             if (PaymentMethodButtonContainer != null)
             {
                 await PaymentMethodButtonContainer.OnPosButtonClicked(true);

@@ -53,7 +53,7 @@ public class SupervisorAuthorizationDialogContent : ComponentBase, IComponentDat
     /// The on-screen keypad is used only for touchscreen input in non-portrait layouts. Every other
     /// combination falls back to the password text box.
     /// </summary>
-    private bool UseKeypad => InputMode == PosInputMode.Touchscreen
+    private bool UseKeypad => InputMode == PosInputMode.Touch
         && LayoutService.Mode != ScreenMode.Portrait;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

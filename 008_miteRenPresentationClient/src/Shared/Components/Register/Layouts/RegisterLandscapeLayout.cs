@@ -326,7 +326,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                         // The configured input mode picks between an on-screen keypad and a text
                         // box with a confirm button. Both lead to a login, and both need the
                         // register heading and the read-only lock while the loader shows.
-                        if (this.InputService.InputMode == miteRen.Common.Enumerations.PosInputMode.NumericKeyPad)
+                        if (this.InputService.InputMode == miteRen.Common.Enumerations.PosInputMode.Touch)
                         {
                             __builder2.OpenComponent<miteRen.Common.UI.Shared.Components.KeyPad.NumericKeyPad>(118);
 

@@ -54,7 +54,7 @@ public abstract class BasePaymentMethodField : BasePaymentMethod
         // caller passes a value string that does not match.
         DecimalValue = maxValue;
 
-        if (InputMode == PosInputMode.Keypad)
+        if (InputMode == PosInputMode.Touch)
         {
             if (NumericKeyPad != null)
             {
@@ -79,7 +79,7 @@ public abstract class BasePaymentMethodField : BasePaymentMethod
 
     public override async Task Focus()
     {
-        if (InputMode == PosInputMode.Keypad)
+        if (InputMode == PosInputMode.Touch)
         {
             if (NumericKeyPad != null)
             {

@@ -45,10 +45,10 @@ public class CardPaymentMethod : BasePaymentMethodList
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(13, "\r\n                        ");
                 __builder2.OpenElement(14, "td");
-                // In Value mode the amount is typed with an on-screen keypad. Otherwise a plain
+                // In Touch mode the amount is typed with an on-screen keypad. Otherwise a plain
                 // numeric text box is used. Each mode keeps its component references in a separate
                 // dictionary.
-                if (InputMode == PosInputMode.Value)
+                if (InputMode == PosInputMode.Touch)
                 {
                     __builder2.OpenElement(15, "span");
                     __builder2.AddAttribute(16, "class", "tb-btn-container");

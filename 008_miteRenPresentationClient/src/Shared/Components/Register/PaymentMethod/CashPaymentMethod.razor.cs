@@ -98,7 +98,7 @@ public class CashPaymentMethod : BasePaymentMethodField
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
-        if (InputMode == PosInputMode.Value)
+        if (InputMode == PosInputMode.Touch)
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "CashPaymentMethod");

@@ -52,13 +52,13 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.PaymentMethod
                 OtherState = false;
                 await OnPaymentMethodSelected.InvokeAsync(Common.Enumerations.PaymentMethod.Card);
             }
-            else if (this.PaymentMethod == Common.Enumerations.PaymentMethod.POSTerminal)
+            else if (this.PaymentMethod == Common.Enumerations.PaymentMethod.PosTerminal)
             {
                 CashState = false;
                 CardState = false;
                 PosState = true;
                 OtherState = false;
-                await OnPaymentMethodSelected.InvokeAsync(Common.Enumerations.PaymentMethod.POSTerminal);
+                await OnPaymentMethodSelected.InvokeAsync(Common.Enumerations.PaymentMethod.PosTerminal);
             }
             else if (this.PaymentMethod == Common.Enumerations.PaymentMethod.Other)
             {
@@ -104,14 +104,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.PaymentMethod
 
         public Task OnPosButtonClicked(bool state)
         {
-            this.PaymentMethod = Common.Enumerations.PaymentMethod.POSTerminal;
+            this.PaymentMethod = Common.Enumerations.PaymentMethod.PosTerminal;
 
             CashState = false;
             CardState = false;
             PosState = true;
             OtherState = false;
 
-            return OnPaymentMethodSelected.InvokeAsync(Common.Enumerations.PaymentMethod.POSTerminal);
+            return OnPaymentMethodSelected.InvokeAsync(Common.Enumerations.PaymentMethod.PosTerminal);
         }
 
         /// <summary>

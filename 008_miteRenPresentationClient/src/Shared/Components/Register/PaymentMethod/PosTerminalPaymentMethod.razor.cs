@@ -80,7 +80,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.PaymentMethod
         private async Task SetNewValue()
         {
             NumericKeyPadValue valueFromKeyboard;
-            if (InputService.InputMode == PosInputMode.Keypad)
+            if (InputService.InputMode == PosInputMode.Touch)
             {
                 valueFromKeyboard = await DialogService.ShowKeyPad(
                     Loc.GetInvoicesEnterValue(),
