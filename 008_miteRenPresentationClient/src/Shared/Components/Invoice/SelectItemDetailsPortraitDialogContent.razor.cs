@@ -160,14 +160,14 @@ public partial class SelectItemDetailsPortraitDialogContent : IComponentDataProv
             return false;
         }
 
-        if (Item.SerialNumberMode == SerialNumberMode.ManualRequired && string.IsNullOrEmpty(serialNumber))
+        if (Item.SerialNumberMode == SerialNumberMode.Mandatory && string.IsNullOrEmpty(serialNumber))
         {
             return false;
         }
 
         // With serial control on, an optional empty serial number passes. Any entered value must
         // match the unused list.
-        if (SerialNumberControl && (!string.IsNullOrEmpty(serialNumber) || Item.SerialNumberMode == SerialNumberMode.ManualRequired))
+        if (SerialNumberControl && (!string.IsNullOrEmpty(serialNumber) || Item.SerialNumberMode == SerialNumberMode.Mandatory))
         {
             return ValidSerialNumbers.Any(validSerialNumber => validSerialNumber.Value.Equals(serialNumber));
         }

@@ -82,7 +82,7 @@ public partial class CopiedItemsCard : ComponentBase
         // Unknown document types fall back to a short number-only title.
         return item.ConnectedDocumentType switch
         {
-            miteRen.Common.Enumerations.ItemCopyDocumentType.Proforma
+            miteRen.Common.Enumerations.ItemCopyDocumentType.ProformaInvoice
                 => Loc.GetInvoicesInvoiceItemCopyDocumentProformaTitle(item.ConnectedDocumentNumber),
 
             miteRen.Common.Enumerations.ItemCopyDocumentType.CustomerOrder

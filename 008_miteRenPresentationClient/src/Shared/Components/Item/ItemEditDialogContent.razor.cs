@@ -35,7 +35,7 @@ public partial class ItemEditDialogContent : DocumentItemBaseDialogContent<Regis
     /// </summary>
     private const decimal MaximumPrice = 10000000m;
     private decimal MaximumValue => MaximumPrice * MaxQuantity;
-    private bool ShowSerialNumber => ItemToEdit.SerialNumberMode != Common.Enumerations.SerialNumberMode.No && (ParameterLoader?.CommonParameters?.SerialNumbersModule ?? false);
+    private bool ShowSerialNumber => ItemToEdit.SerialNumberMode != Common.Enumerations.SerialNumberMode.None && (ParameterLoader?.CommonParameters?.SerialNumbersModule ?? false);
 
     // Computed per-field editable rules
     private bool CanEditQuantity => !IsReadOnly && ItemToEdit.Type != "V" && WorkOrderAllow;

@@ -19,7 +19,7 @@ public partial class PosTerminalPortraitDialogContent : IComponentDataProvider, 
     private const int MonriDefaultPort = 6666;
 
     [Parameter]
-    public PosHardwareDto Model { get; set; } = new(PosDeviceType.Payment_Terminal);
+    public PosHardwareDto Model { get; set; } = new(PosDeviceType.POSTerminal);
 
     private PosHardwarePosTerminalSettings Settings { get; set; } = new();
 
@@ -43,7 +43,7 @@ public partial class PosTerminalPortraitDialogContent : IComponentDataProvider, 
     {
         base.OnInitialized();
 
-        Model.DeviceType = PosDeviceType.Payment_Terminal;
+        Model.DeviceType = PosDeviceType.POSTerminal;
 
         if (!string.IsNullOrWhiteSpace(Model.Settings))
             Settings = JsonSerializer.Deserialize<PosHardwarePosTerminalSettings>(Model.Settings!) ?? new PosHardwarePosTerminalSettings();

@@ -287,11 +287,11 @@ public partial class InvoiceVoidConnectDialogContent : ComponentBase, IComponent
     /// </summary>
     private string GetFormat()
     {
-        if (Country == Country.SI)
+        if (Country == Country.Slovenia)
         {
             return $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()} - {Loc.GetInvoicesInvoiceVoidElectronicDevice()} - {Loc.GetInvoicesInvoiceVoidInvoiceNumber()}";
         }
-        else if (Country == Country.BA)
+        else if (Country == Country.BosniaHerzegovina)
         {
             return $"{Loc.GetInvoicesInvoiceVoidInvoiceNumber()} - {Loc.GetInvoicesInvoiceVoidElectronicDevice()} - {Loc.GetInvoicesInvoiceVoidBusinessPremise()}";
         }

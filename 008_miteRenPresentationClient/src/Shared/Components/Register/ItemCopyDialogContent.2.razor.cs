@@ -168,7 +168,7 @@ public partial class ItemCopyDialogContent : IComponentDataProvider, IComponentD
         // type; unknown types get an empty title.
         switch (DocumentType)
         {
-            case ItemCopyDocumentType.Proforma:
+            case ItemCopyDocumentType.ProformaInvoice:
                 title = loc.GetInvoicesInvoiceItemCopyDocumentProformaItemsTitle($"{doc.DocumentNumber}.{doc.DocumentYear}");
                 break;
             case ItemCopyDocumentType.CustomerOrder:

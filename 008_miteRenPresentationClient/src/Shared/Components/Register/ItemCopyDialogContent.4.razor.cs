@@ -105,7 +105,7 @@ public partial class ItemCopyDialogContent : ComponentBase, IComponentDataProvid
 
     Dictionary<ItemCopyDocumentType, string> DocumentTypesEnum { get; set; } = [];
 
-    public ItemCopyDocumentType DocumentType { get; set; } = ItemCopyDocumentType.Proforma;
+    public ItemCopyDocumentType DocumentType { get; set; } = ItemCopyDocumentType.ProformaInvoice;
     bool IsOk { get; set; } = true;
 
     List<ItemCopyDocumentDto> DocumentsToCopy { get; set; } = new();
@@ -145,7 +145,7 @@ public partial class ItemCopyDialogContent : ComponentBase, IComponentDataProvid
                 // Each setting removes its type with First(), so the enum localizer must return
                 // every ItemCopyDocumentType; a missing entry would throw here instead of being
                 // skipped.
-                this.DocumentTypes.Remove(this.DocumentTypes.Where(w => w.DocumentType == ItemCopyDocumentType.Proforma).First());
+                this.DocumentTypes.Remove(this.DocumentTypes.Where(w => w.DocumentType == ItemCopyDocumentType.ProformaInvoice).First());
             }
             if (!commParams.CopyFromCustomerOrder)
             {
@@ -178,7 +178,7 @@ public partial class ItemCopyDialogContent : ComponentBase, IComponentDataProvid
                 // Fallback order is the stored default, then the first allowed type, then
                 // Proforma. Proforma is used even when settings removed it, if every type was
                 // disabled.
-                this.DocumentType = result?.Data ?? DocumentTypes.FirstOrDefault()?.DocumentType ?? ItemCopyDocumentType.Proforma;
+                this.DocumentType = result?.Data ?? DocumentTypes.FirstOrDefault()?.DocumentType ?? ItemCopyDocumentType.ProformaInvoice;
             }
         }
 

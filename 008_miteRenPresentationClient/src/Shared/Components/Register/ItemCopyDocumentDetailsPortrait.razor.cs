@@ -35,7 +35,7 @@ public partial class ItemCopyDocumentDetailsPortrait : ComponentBase
         // Unlisted types fall back to a generic numbered title.
         return Document.DocumentType switch
         {
-            ItemCopyDocumentType.Proforma => Loc.GetInvoicesInvoiceItemCopyDocumentProformaTitle(number),
+            ItemCopyDocumentType.ProformaInvoice => Loc.GetInvoicesInvoiceItemCopyDocumentProformaTitle(number),
             ItemCopyDocumentType.CustomerOrder => Loc.GetInvoicesInvoiceItemCopyDocumentCustomerOrderTitle(number),
             ItemCopyDocumentType.DeliveryNote => Loc.GetInvoicesInvoiceItemCopyDocumentDeliveryNoteTitle(number),
             ItemCopyDocumentType.WorkOrder => Loc.GetInvoicesInvoiceItemCopyDocumentWorkOrderTitle(number),

@@ -420,7 +420,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
         {
             // For Slovenian registers, payments may be changed only on the day the invoice was
             // issued; any other day shows an error and leaves payments untouched.
-            if (PreviewInvoiceModel.Country == Country.SI)
+            if (PreviewInvoiceModel.Country == Country.Slovenia)
             {
                 if (PreviewInvoiceModel.Document.IssueDateTime?.Date != DateTime.Today)
                 {
@@ -441,7 +441,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
     {
         if (PreviewInvoiceModel is not null)
         {
-            if (PreviewInvoiceModel.Country == Country.SI)
+            if (PreviewInvoiceModel.Country == Country.Slovenia)
             {
                 if (PreviewInvoiceModel.Document.IssueDateTime?.Date != DateTime.Today)
                 {
@@ -461,7 +461,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
     {
         if (PreviewInvoiceModel is not null)
         {
-            if (PreviewInvoiceModel.Country == Country.SI)
+            if (PreviewInvoiceModel.Country == Country.Slovenia)
             {
                 if (PreviewInvoiceModel.Document.IssueDateTime?.Date != DateTime.Today)
                 {
@@ -479,7 +479,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
     {
         if (PreviewInvoiceModel is not null)
         {
-            if (PreviewInvoiceModel.Country == Country.SI)
+            if (PreviewInvoiceModel.Country == Country.Slovenia)
             {
                 if (PreviewInvoiceModel.Document.IssueDateTime?.Date != DateTime.Today)
                 {

@@ -60,7 +60,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             var devices = result.Data.ToList();
             // Only printers and payment terminals are kept. Devices of any other type are dropped
             // from this screen.
-            Printers = devices.Where(device => device.DeviceType is PosDeviceType.POSPrinter).ToList();
+            Printers = devices.Where(device => device.DeviceType is PosDeviceType.Printer).ToList();
             PosTerminals = devices.Where(device => device.DeviceType is PosDeviceType.PosTerminal).ToList();
             // This is raised after every successful load, including the first one from
             // OnInitializedAsync, so the parent hears about the initial list as well as later
@@ -115,7 +115,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         {
             // The Id is assigned before the dialog opens, so the model already has its identity
             // when it is inserted.
-            var newPrinter = new PosHardwareDto(PosDeviceType.POSPrinter)
+            var newPrinter = new PosHardwareDto(PosDeviceType.Printer)
             {
                 Id = GuidHelper.GetUUID()
             };
