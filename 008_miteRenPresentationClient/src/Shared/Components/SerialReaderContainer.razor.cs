@@ -88,7 +88,7 @@ public class SerialReaderContainer : ComponentBase, IDisposable
             if (posHardwareList.Data.Any())
             {
                 // Only the first serial scanner in the list is used; further scanners are ignored.
-                var posHardware = posHardwareList.Data.Where(w => w.DeviceType == PosDeviceType.SerialScanner).FirstOrDefault();
+                var posHardware = posHardwareList.Data.Where(w => w.DeviceType == PosDeviceType.BarcodeReader).FirstOrDefault();
                 if (posHardware != null)
                 {
                     // A port found here overrides the Port parameter; a failed or empty query

@@ -160,7 +160,7 @@ namespace miteRen.Presentation.Client.Shared.Components
             // an error, cancel or failure. Any other status continues to printing.
             if (!String.IsNullOrEmpty(posTerminalService.LastErrorMessage))
             {
-                if (posTerminalService.Status == TerminalStatus.TerminalError || posTerminalService.Status == TerminalStatus.TransactionCanceled || posTerminalService.Status == TerminalStatus.TransactionFailed)
+                if (posTerminalService.Status == TerminalStatus.Error || posTerminalService.Status == TerminalStatus.Cancel || posTerminalService.Status == TerminalStatus.Timeout)
                 {
                     var errorMessage = "";
                     switch (posTerminalService.Status)
@@ -168,15 +168,15 @@ namespace miteRen.Presentation.Client.Shared.Components
                         default:
                             errorMessage = posTerminalService.LastErrorMessage;
                             break;
-                        // The terminal's own text is only wrapped for TerminalError; failure and
+                        // The terminal's own text is only wrapped for Error; timeout and
                         // cancel use fixed texts, and the raw message is dropped for them.
-                        case TerminalStatus.TerminalError:
+                        case TerminalStatus.Error:
                             errorMessage = Loc.GetPosHardwarePosTerminalError(posTerminalService.LastErrorMessage);
                             break;
-                        case TerminalStatus.TransactionFailed:
+                        case TerminalStatus.Timeout:
                             errorMessage = Loc.GetPosHardwarePosTerminalTimeout();
                             break;
-                        case TerminalStatus.TransactionCanceled:
+                        case TerminalStatus.Cancel:
                             errorMessage = Loc.GetPosHardwarePosTerminalCancel();
                             break;
                     }

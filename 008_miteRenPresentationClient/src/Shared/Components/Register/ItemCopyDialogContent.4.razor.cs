@@ -161,7 +161,7 @@ public partial class ItemCopyDialogContent : ComponentBase, IComponentDataProvid
             }
             if (!commParams.CopyFromConsigmentNote)
             {
-                this.DocumentTypes.Remove(this.DocumentTypes.Where(w => w.DocumentType == ItemCopyDocumentType.ConsigmentNote).First());
+                this.DocumentTypes.Remove(this.DocumentTypes.Where(w => w.DocumentType == ItemCopyDocumentType.ConsignmentNote).First());
             }
 
             // A preselected type is honoured only when it survived the settings filter, so a
