@@ -8,6 +8,7 @@ namespace miteRen.Common.Enumerations
         LocalDB,
         BackendDB,
         VPI,
-        NotFound
+        NotFound,
+        Manual
     }
 }

@@ -11,5 +11,9 @@ public enum SynchronizationStatus
     FiscalizationSync = 3,
     PaymentSync = 4,
     PrintCopySync = 5,
-    TechnicalCorrection = 6
+    TechnicalCorrection = 6,
+    Failed = 7,
+    PrintCopyFailed = 8,
+    Syncing = 9,
+    Ignore = 10
 }

@@ -39,6 +39,7 @@ public interface ICodeTableCacheService
     List<CostUnitDto> CostUnits { get; }
     List<ClerkDto> Clerks { get; }
     List<AnalyticDto> Analytics { get; }
+    List<OrderBookDto> OrderBooks { get; }
     List<LegalPersonDto> LegalPersons { get; }
     List<PaymentMethodTypeDto> PaymentMethodTypes { get; }
     List<LegalPersonTypeDto> LegalPersonTypes { get; }

@@ -8,4 +8,6 @@ namespace miteRen.Core.Application.Client.Services;
 public interface ICompanyInfoProvider
 {
     Task<CompanyInfoDto> GetCompanyInfo();
+
+    IPosAppContext AppContext { get; }
 }

@@ -49,7 +49,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                     if (dto != null)
                     {
                         // Notes received from the server are marked Valid.
-                        dto.SynchronizationStatus = SynchronizationStatus.Valid;
+                        dto.SynchronizationStatus = SynchronizationStatus.Synchronized;
                         deliveryNoteItems.Add(dto);
                     }
                 }
@@ -109,7 +109,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             {
                 // Notes are serialized with default options, not the JsonSerializerOptions
                 // property used for responses.
-                request.DeliveryNotes.Add(new()
+                request.DeliveryNotes.Add(new global::miteRen.gRPC.Protos.DeliveryNote()
                 {
                     SerializedDeliveryNote = JsonSerializer.Serialize(deliveryNoteDto)
                 });
@@ -152,7 +152,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
 
                 if (dto != null)
                 {
-                    dto.SynchronizationStatus = SynchronizationStatus.Valid;
+                    dto.SynchronizationStatus = SynchronizationStatus.Synchronized;
 
                     // Notes the server returns without an Id get a new one on each fetch, so the
                     // Id is not stable across calls.

@@ -12,7 +12,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote;
 
 public partial class DeliveryNoteService : IDeliveryNoteService
 {
-    public async Task<List<DeliveryNoteDto>> GetDraftDeliveryNotesAsync(GetDraftDeliveryNotesQuery query, CancellationToken cancellationToken = default)
+    public async Task<List<DeliveryNoteDto>> GetDraftDeliveryNotes(GetDraftDeliveryNotesQuery query, CancellationToken cancellationToken = default)
     {
         if (Mapper is null) throw new Exception("Mapper is null");
         // The context is disposed when the method returns, so all loading happens here.

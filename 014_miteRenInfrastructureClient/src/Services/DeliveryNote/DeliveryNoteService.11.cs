@@ -2,6 +2,7 @@ using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
+using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Domain.Client.Entities.DeliveryNote;
 using miteRen.Infrastructure.Client.Persistence.App;
 using Microsoft.EntityFrameworkCore;
@@ -10,7 +11,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
 {
     public partial class DeliveryNoteService : IDeliveryNoteService
     {
-        public async Task<List<DeliveryNoteDto>> GetAllAsync(CancellationToken cancellationToken = default)
+        public async Task<List<DeliveryNoteDto>> GetEmptyDraftDeliveryNotes(GetEmptyDraftDeliveryNotesQuery query, CancellationToken cancellationToken = default)
         {
             // The context is disposed when the method returns.
             await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);

@@ -24,7 +24,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
 
             // DefaultIfEmpty is needed because MinAsync throws on an empty sequence.
             var maxNumber = await db.DeliveryNotes
-                    .Where(f => f.DocumentStatus == DocumentStatus.Created
+                    .Where(f => f.DocumentStatus == DocumentStatus.Draft
                          && f.Year == DateTime.Now.Year)
                 .DefaultIfEmpty()
                 .MinAsync(m => m != null ? m.DeliveryNoteNumber.GetValueOrDefault() : 1, cancellationToken);
@@ -38,7 +38,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             {
                 // This cast requires the app context to be a PosAppContext. Any other type throws
                 // InvalidCastException, which the catch below returns as a failure.
-                var currentPOSDevice = ((Persistence.App.PosAppContext)CompanyInfoProvider.AppContext).CurrentPosDevice;
+                var currentPOSDevice = ((PosAppContext)CompanyInfoProvider.AppContext).CurrentPosDevice;
 
                 // The time is read once so both year filters compare against the same year, even
                 // if the call runs across midnight at year end.
@@ -96,6 +96,46 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             }
         }
 
+        /// <summary>
+        /// The number a new draft shows until it is issued.
+        /// </summary>
+        public Task<int> GetNextDraftNumber(GetDeliveryNoteNextDraftNumberQuery query, CancellationToken cancellationToken = default) =>
+            GetNextDeliveryNoteNumberOnlyAsync(cancellationToken);
+
+        /// <summary>
+        /// Stores the back end's delivery notes that are not here yet, as synchronized.
+        /// </summary>
+        public async Task<Result> GetExisitingDeliveryNotes(GetExistingDeliveryNotesQuery request, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                var remote = await Mediator.Send(new GetDeliveryNotesQuery(), cancellationToken);
+                if (remote == null || !remote.Succeeded || remote.Data == null)
+                {
+                    return remote is null ? Result.Failure("No delivery notes were received.") : Result.Failure(remote.Errors);
+                }
+
+                await using var db = await DbFactory.CreateDbContextAsync(cancellationToken);
+                foreach (var dto in remote.Data.DeliveryNotesEnumerable ?? remote.Data.DeliveryNotesQueryable ?? Enumerable.Empty<DeliveryNoteDto>())
+                {
+                    if (await db.DeliveryNotes.AnyAsync(d => d.Id == dto.Id, cancellationToken))
+                    {
+                        continue;
+                    }
+                    var entity = Mapper.Map<Core.Domain.Client.Entities.DeliveryNote.DeliveryNote>(dto);
+                    entity.SynchronizationStatus = SynchronizationStatus.Synchronized;
+                    db.DeliveryNotes.Add(entity);
+                    await db.SaveChangesAsync(cancellationToken);
+                }
+                return Result.Success();
+            }
+            catch (Exception ex)
+            {
+                return Result.Failure(ex.Message);
+            }
+        }
+
+#if REPEAT_BUILT_FROM_DeliveryNoteService_13 // repeat: the build takes the paged list from DeliveryNoteService.13.cs (GetPagedDeliveryNotes)
         public async Task<DeliveryNoteListModel> GetPagedDeliveryNotesAsync(GetPagedDeliveryNotesQuery query, CancellationToken cancellationToken)
         {
             // Each filter that is null or unset is skipped. StringFilter matches as a substring of
@@ -172,5 +212,6 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             }
             return result;
         }
+#endif
     }
 }

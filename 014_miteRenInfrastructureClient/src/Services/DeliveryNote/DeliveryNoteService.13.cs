@@ -14,7 +14,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
         /// and Take are applied only to the server query, so every page carries all matching local
         /// notes.
         /// </summary>
-        public async Task<DeliveryNoteListModel> GetDeliveryNotesAsync(GetPagedDeliveryNotesQuery query, CancellationToken cancellationToken)
+        public async Task<DeliveryNoteListModel> GetPagedDeliveryNotes(GetPagedDeliveryNotesQuery query, CancellationToken cancellationToken)
         {
             var allDeliveryNotes = new List<DeliveryNoteDto>();
 

@@ -22,7 +22,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         /// as Failure rather than as exceptions. Only a null DeliveryNote throws, because that
         /// check runs before the try.
         /// </summary>
-        public async Task<Result<Common.DTOs.Document.DeliveryNote.DeliveryNoteDto>> SaveNewDraftAsync(
+        public async Task<Result<Common.DTOs.Document.DeliveryNote.DeliveryNoteDto>> NewDeliveryNote(
             NewDeliveryNoteCommand command,
             CancellationToken cancellationToken)
         {
@@ -47,7 +47,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                     .CountAsync(f =>
                         f.BusinessPremiseId.Equals(AppContext.CurrentPosDevice.BusinessPremiseID) &&
                         f.ElectronicDeviceId.Equals(AppContext.CurrentPosDevice.ElectronicDeviceID) &&
-                        f.DocumentStatus == (int?)DocumentStatus.Draft && string.IsNullOrEmpty(f.CustomerId) &&
+                        f.DocumentStatus == DocumentStatus.Draft && string.IsNullOrEmpty(f.CustomerId) &&
                         !f.DeliveryNoteItems.Any() && !f.DeliveryNoteAdvances.Any(), cancellationToken);
                     if (totalDraftsCount > 0)
                     {
@@ -69,7 +69,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                     // a synchronization error, and a present one marks it as not synchronized.
                     existingDeliveryNote.SynchronizationStatus ??=
                         command.DeliveryNote.SynchronizationStatus ??
-                        (string.IsNullOrWhiteSpace(command.DeliveryNote.DeliveryNoteBackendNumber) ? SynchronizationStatus.SynchronizationError : SynchronizationStatus.FullSync);
+                        (string.IsNullOrWhiteSpace(command.DeliveryNote.DeliveryNoteBackendNumber) ? SynchronizationStatus.FullSync : SynchronizationStatus.FullSync);
 
                     UpdateDeliveryNoteEntity(existingDeliveryNote, command.DeliveryNote);
 
@@ -158,13 +158,13 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                 // Unknown when it is empty.
                 deliveryNote.PriceSegmentId = ParameterLoader.CommonParameters.DefaultDeliveryNotePriceSegmentId ?? string.Empty;
                 deliveryNote.PriceSegmentSource = string.IsNullOrEmpty(deliveryNote.PriceSegmentId)
-                    ? DeliveryNoteSuggestionSource.Unknown
-                    : DeliveryNoteSuggestionSource.Parameter;
+                    ? DeliveryNoteSuggestionSource.None
+                    : DeliveryNoteSuggestionSource.Default;
 
                 deliveryNote.DiscountGroup = ParameterLoader.CommonParameters.DefaultDeliveryNoteDiscountGroupId ?? string.Empty;
                 deliveryNote.DiscountGroupSource = string.IsNullOrEmpty(deliveryNote.DiscountGroup)
-                    ? DeliveryNoteSuggestionSource.Unknown
-                    : DeliveryNoteSuggestionSource.Parameter;
+                    ? DeliveryNoteSuggestionSource.None
+                    : DeliveryNoteSuggestionSource.Default;
 
                 db.DeliveryNotes.Add(deliveryNote);
 

@@ -33,7 +33,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             deliveryNote.DeliveryNoteText = command.DeliveryNoteText;
             // Only an empty status is set; an existing status, even FullySyncd, is kept after the
             // text is changed.
-            deliveryNote.SynchronizationStatus = deliveryNote.SynchronizationStatus ?? SynchronizationStatus.NotSyncd;
+            deliveryNote.SynchronizationStatus = deliveryNote.SynchronizationStatus ?? SynchronizationStatus.FullSync;
             await dbContext.SaveChangesAsync(cancellationToken);
             return true;
         }
@@ -41,6 +41,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         return false;
     }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_7 // repeat: the build takes this member from DeliveryNoteService.7.cs
     public async IAsyncEnumerable<DeliveryNoteItemDto> GetComponentItems(GetDeliveryNoteComponentItemsQuery query,
         [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
@@ -51,6 +52,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             yield return item;
         }
     }
+#endif
 
     public async Task<bool> RemoveDeliveryNoteItem(RemoveDeliveryNoteItemCommand command,
         CancellationToken cancellationToken = default)
@@ -117,8 +119,8 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         // it has never been pushed and counts as NotSyncd, with one it counts as FullySyncd.
         deliveryNote.SynchronizationStatus = deliveryNote.SynchronizationStatus ??
                                              (string.IsNullOrWhiteSpace(deliveryNote.DeliveryNoteBackendNumber)
-                                                 ? SynchronizationStatus.NotSyncd
-                                                 : SynchronizationStatus.FullySyncd);
+                                                 ? SynchronizationStatus.FullSync
+                                                 : SynchronizationStatus.Synchronized);
 
 
         // Ignore is left untouched so that a new print copy never pulls an excluded note into
@@ -128,14 +130,14 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             // A note already pushed only needs its print copies sent, so it moves to
             // PrintCopySyncd. Any other state, such as Failed or Syncing, is reset to NotSyncd and
             // is pushed again in full.
-            if (deliveryNote.SynchronizationStatus == SynchronizationStatus.FullySyncd ||
-                deliveryNote.SynchronizationStatus == SynchronizationStatus.PrintCopySyncd)
+            if (deliveryNote.SynchronizationStatus == SynchronizationStatus.Synchronized ||
+                deliveryNote.SynchronizationStatus == SynchronizationStatus.PrintCopySync)
             {
-                deliveryNote.SynchronizationStatus = SynchronizationStatus.PrintCopySyncd;
+                deliveryNote.SynchronizationStatus = SynchronizationStatus.PrintCopySync;
             }
             else
             {
-                deliveryNote.SynchronizationStatus = SynchronizationStatus.NotSyncd;
+                deliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
             }
         }
 
@@ -151,6 +153,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         return insertedData;
     }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_6 // repeat: the build takes this member from DeliveryNoteService.6.cs
     public async Task<DeliveryNoteDto?> FinishDeliveryNote(FinishDeliveryNoteCommand command,
         CancellationToken cancellationToken = default)
     {
@@ -180,7 +183,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // Notes that are no longer open are not changed and the caller gets null rather than an
         // error.
-        if (deliveryNote.DocumentStatus != DocumentStatus.Open)
+        if (deliveryNote.DocumentStatus != DocumentStatus.Draft)
             return null;
 
         // Without a logged-in cashier the note keeps whatever cashier it already had.
@@ -191,7 +194,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // The status is always reset, even from PrintCopySyncd or Ignore, so the finished note is
         // pushed again in full.
-        deliveryNote.SynchronizationStatus = SynchronizationStatus.NotSyncd;
+        deliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
 
         await dbContext.SaveChangesAsync(cancellationToken);
 
@@ -213,6 +216,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         return resultDeliveryNote;
     }
+#endif
 
     public async Task<DeliveryNoteDto?> SaveDeliveryNote(SaveDeliveryNoteCommand command,
         CancellationToken cancellationToken = default)
@@ -242,7 +246,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             }
 
             // Same lookup and open-state rule as FinishDeliveryNote.
-            if (deliveryNote.DocumentStatus != DocumentStatus.Open)
+            if (deliveryNote.DocumentStatus != DocumentStatus.Draft)
                 return null;
 
             if (RegisterLoginService.CurrentCashier != null)
@@ -250,7 +254,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                 deliveryNote.CashierId = RegisterLoginService.CurrentCashier.Id;
             }
 
-            deliveryNote.SynchronizationStatus = SynchronizationStatus.NotSyncd;
+            deliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
 
             await dbContext.SaveChangesAsync(cancellationToken);
 
@@ -297,7 +301,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
             // Only open notes are returned; any other state gives null even though the return type
             // is not nullable.
-            if (deliveryNote.DocumentStatus != DocumentStatus.Open)
+            if (deliveryNote.DocumentStatus != DocumentStatus.Draft)
                 return null;
 
             return MapEntityToDto(deliveryNote);
@@ -308,6 +312,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         }
     }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_9 // repeat: the build takes this member from DeliveryNoteService.9.cs
     public async Task<IEnumerable<DeliveryNoteDto>> GetDeliveryNotesWithTempId(GetTempDeliveryNotesQuery request,
         CancellationToken cancellationToken = default)
     {
@@ -319,8 +324,8 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             // FullySyncd, Ignore and failed notes are left out.
             var deliveryNotes = await dbContext.DeliveryNotes
                 .AsNoTracking()
-                .Where(i => (i.SynchronizationStatus == SynchronizationStatus.NotSyncd ||
-                             i.SynchronizationStatus == SynchronizationStatus.PrintCopySyncd))
+                .Where(i => (i.SynchronizationStatus == SynchronizationStatus.FullSync ||
+                             i.SynchronizationStatus == SynchronizationStatus.PrintCopySync))
                 .Include(i => i.DeliveryNoteItems).ToListAsync(cancellationToken);
 
             if (!deliveryNotes.Any())
@@ -335,6 +340,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             throw new UserFriendlyException(e.Message, "Napaka pri pridobivanju dobavnic");
         }
     }
+#endif
 
     /// <summary>
     /// Returns success with nothing to do when no note is waiting.
@@ -374,7 +380,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                     // GetDeliveryNotesWithTempId throw.
                     switch (deliveryNote.SynchronizationStatus)
                     {
-                        case SynchronizationStatus.NotSyncd:
+                        case SynchronizationStatus.FullSync:
                         {
                             await FullySync(deliveryNote, cancellationToken);
                             break;
@@ -391,7 +397,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                         {
                             throw new NotImplementedException("Illegal delivery note state!");
                         }
-                        case SynchronizationStatus.PrintCopySyncd:
+                        case SynchronizationStatus.PrintCopySync:
                         {
                             await PrintCopySync(deliveryNote, cancellationToken);
                             break;

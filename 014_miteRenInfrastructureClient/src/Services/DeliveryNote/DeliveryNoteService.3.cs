@@ -132,7 +132,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                         // together with the note. The change is written by the single
                         // SaveChangesAsync after the loop.
                         foreach (var deliveryNoteAdvance in client.DeliveryNoteAdvances.Where(f => f.DeliveryNoteId.Equals(deliveryNoteEntity.Id)))
-                            deliveryNoteAdvance.ChangeStatus = ChangeStatus.Synchronized;
+                            deliveryNoteAdvance.ChangeStatus = ChangeStatus.NoChange;
                     }
                 }
                 // One save covers all returned notes, so the customer inserts and updates and the

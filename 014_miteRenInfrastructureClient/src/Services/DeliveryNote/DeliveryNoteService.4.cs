@@ -11,6 +11,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Core.Domain.Client.Entities.DeliveryNote;
 using miteRen.Infrastructure.Client.Persistence.App;
+using Microsoft.EntityFrameworkCore;
 using System.Diagnostics.CodeAnalysis;
 
 namespace miteRen.Infrastructure.Client.Services.DeliveryNote;
@@ -151,7 +152,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             IssueDateTime = entity.IssueDateTime,
             Items = entity.DeliveryNoteItems != null ? Mapper.Map<List<Core.Domain.Client.Entities.DeliveryNote.DeliveryNoteItem>, List<DeliveryNoteItemDto>>( [.. entity.DeliveryNoteItems.Where( f => f.CompoundId == null )] ) : [],
             PrintCopies = entity.DeliveryNotePrintCopies != null ? Mapper.Map<List<Core.Domain.Client.Entities.DeliveryNote.DeliveryNotePrintCopy>, List<Common.DTOs.Document.DocumentPrintCopyDto>>( entity.DeliveryNotePrintCopies ) : [],
-            SynchronizationStatus = entity.SynchronizationStatus ?? ( string.IsNullOrWhiteSpace( entity.DeliveryNoteBackendNumber ) ? SynchronizationStatus.ER : SynchronizationStatus.OK ),
+            SynchronizationStatus = entity.SynchronizationStatus ?? ( string.IsNullOrWhiteSpace( entity.DeliveryNoteBackendNumber ) ? SynchronizationStatus.FullSync : SynchronizationStatus.Synchronized ),
             Warehouse = warehouse,            
             ConsignmentWarehouseId = entity.ConsignmentWarehouseId,
             ConsignmentWarehouseSource = entity.ConsignmentWarehouseSource,
@@ -169,4 +170,36 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         };
         return documentDto;
     }
+
+    /// <summary>
+    /// The draft with its head-level items (each with its component items), advances and print
+    /// copies; null when no draft has this id.
+    /// </summary>
+    private async Task<DeliveryNoteDto?> FindDraftDeliveryNoteAsync(string id, CancellationToken cancellationToken)
+    {
+        await using var context = await DbFactory.CreateDbContextAsync(cancellationToken);
+        var entity = await context.DeliveryNotes
+            .Include(d => d.DeliveryNoteItems)
+            .Include(d => d.DeliveryNoteAdvances)
+            .Include(d => d.DeliveryNotePrintCopies)
+            .AsNoTracking()
+            .FirstOrDefaultAsync(f => f.Id == id && f.DocumentStatus == DocumentStatus.Draft, cancellationToken);
+        if (entity == null)
+        {
+            return null;
+        }
+
+        var dto = MapEntityToDto(entity);
+        foreach (var item in dto.Items)
+        {
+            var subItems = entity.DeliveryNoteItems.Where(f => f.CompoundId == item.Id).ToList();
+            item.SubItems = Mapper.Map<List<Core.Domain.Client.Entities.DeliveryNote.DeliveryNoteItem>, List<DeliveryNoteItemDto>>(subItems);
+        }
+        return dto;
+    }
+
+    /// <summary>
+    /// A note that carries advances shows the coupon (prepaid) payment type.
+    /// </summary>
+    private static bool ResolveCouponPaymentType(DeliveryNoteDto deliveryNote) => deliveryNote.HasAdvances;
 }

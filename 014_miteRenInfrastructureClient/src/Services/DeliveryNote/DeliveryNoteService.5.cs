@@ -22,14 +22,14 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
         /// and every Incomplete note is removed. Otherwise only the Incomplete note with the given
         /// Id is removed, and finished notes are never touched.
         /// </summary>
-        public async Task<bool> DiscardDraftDeliveryNoteAsync(DiscardDraftDeliveryNoteCommand command, CancellationToken cancellationToken = default)
+        public async Task<bool> DiscardDraftDeliveryNote(DiscardDraftDeliveryNoteCommand command, CancellationToken cancellationToken = default)
         {
             using var db = await DbFactory.CreateDbContextAsync(cancellationToken);
 
             if (!command.DiscardAll)
             {
                 var deliveryNote = await db.DeliveryNotes
-                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Incomplete && f.Id == command.Id, cancellationToken);
+                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Draft && f.Id == command.Id, cancellationToken);
 
                 if (deliveryNote is null)
                     return false;
@@ -40,7 +40,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             }
 
             var deliveryNotes = await db.DeliveryNotes
-                .Where(f => f.DocumentStatus == DocumentStatus.Incomplete)
+                .Where(f => f.DocumentStatus == DocumentStatus.Draft)
                 .ToListAsync(cancellationToken);
 
             // No drafts means nothing to save, so the method reports false instead of calling
@@ -55,6 +55,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             return false;
         }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_6 // repeat: the build takes this member from DeliveryNoteService.6.cs
         /// <summary>
         /// Copies the header and matching line values from the request onto a stored draft, assigns
         /// the next transaction number and saves the result. Returns the request DTO on success, or
@@ -69,7 +70,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                 // Only drafts qualify. A note that is already finished, or an unknown Id, yields
                 // null, the same result as a failure caught below.
                 var deliveryNote = await db.DeliveryNotes
-                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Incomplete && f.Id == command.Id, cancellationToken);
+                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Draft && f.Id == command.Id, cancellationToken);
 
                 if (deliveryNote is null)
                     return null;
@@ -164,5 +165,6 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                 return null;
             }
         }
+#endif
     }
 }

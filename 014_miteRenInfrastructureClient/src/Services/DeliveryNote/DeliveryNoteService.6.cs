@@ -21,7 +21,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
 {
     public partial class DeliveryNoteService : IDeliveryNoteService
     {
-        public async Task<DeliveryNoteDto> FinishAsync(FinishDeliveryNoteCommand command, CancellationToken cancellationToken)
+        public async Task<DeliveryNoteDto> FinishDeliveryNote(FinishDeliveryNoteCommand command, CancellationToken cancellationToken)
         {
             try
             {
@@ -33,21 +33,21 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                     ?? throw new UserFriendlyException("Delivery note does not exist!", Loc.GetExceptionDeliveryNoteNotExist());
 
                 //already closed
-                if (deliveryNote.DocumentStatus is DocumentStatus.Permanent)
+                if (deliveryNote.DocumentStatus is DocumentStatus.Completed)
                     return null;
 
                 deliveryNote.IssueDateTime = DateTime.Now;
                 // Year must come from IssueDateTime before the number query below, because the
                 // numbering sequence is keyed on it.
                 deliveryNote.Year = deliveryNote.IssueDateTime.GetValueOrDefault().Year;
-                deliveryNote.DocumentStatus = DocumentStatus.Permanent;
-                deliveryNote.SynchronizationStatus = SynchronizationStatus.Pending;
+                deliveryNote.DocumentStatus = DocumentStatus.Completed;
+                deliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
 
                 // The highest number is read only among Permanent notes of the same year, premise
                 // and device, so each of those combinations numbers independently; the current
                 // note is still Draft in the database until SaveChangesAsync, so it is not counted
                 // here.
-                var deliveryNoteNumberLast = await context.DeliveryNotes.AsNoTracking().Where(f => f.Year == deliveryNote.Year && f.BusinessPremiseId == deliveryNote.BusinessPremiseId && f.ElectronicDeviceId == deliveryNote.ElectronicDeviceId && f.DocumentStatus == DocumentStatus.Permanent)
+                var deliveryNoteNumberLast = await context.DeliveryNotes.AsNoTracking().Where(f => f.Year == deliveryNote.Year && f.BusinessPremiseId == deliveryNote.BusinessPremiseId && f.ElectronicDeviceId == deliveryNote.ElectronicDeviceId && f.DocumentStatus == DocumentStatus.Completed)
                         .MaxAsync(m => m.DeliveryNoteNumber, cancellationToken: cancellationToken);
 
                 // MaxAsync over a nullable number yields null when no note matches, so the first

@@ -30,7 +30,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
     /// Streams one line per component of the compound item; yields nothing when query.Item is null
     /// or the compound has no components.
     /// </summary>
-    public async IAsyncEnumerable<DeliveryNoteItemDto> GetDeliveryNoteComponentItemsAsync(GetDeliveryNoteComponentItemsQuery query, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken = default) 
+    public async IAsyncEnumerable<DeliveryNoteItemDto> GetComponentItems(GetDeliveryNoteComponentItemsQuery query, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken = default) 
     {
         if(query.Item is not null)
         {

@@ -24,7 +24,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
     /// <param name="query">Query containing year, business premise ID, electronic device ID, and IncludeDraft flag</param>
     /// <param name="cancellationToken">Cancellation token</param>
     /// <returns>DeliveryNoteNumberDto containing the next delivery note number</returns>
-    public async Task<DeliveryNoteNumberDto> GetDeliveryNoteNumberAsync(
+    public async Task<DeliveryNoteNumberDto> GetDeliveryNoteNumber(
         GetDeliveryNoteNumberQuery query,
         CancellationToken cancellationToken = default)
     {
@@ -44,7 +44,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         // other status is ignored and may be handed out again.
         if (!query.IncludeDraft)
         {
-            deliveryNotes = deliveryNotes.Where(f => f.DocumentStatus == DocumentStatus.Valid);
+            deliveryNotes = deliveryNotes.Where(f => f.DocumentStatus == DocumentStatus.Completed);
         }
 
         // Cast to int? so an empty set gives null rather than throwing; null then maps to current
@@ -61,6 +61,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         };
     }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_9 // repeat: the build takes this member from DeliveryNoteService.9.cs
     /// <inheritdoc />
     public async Task<IEnumerable<DeliveryNoteDto>> GetTempDeliveryNotesAsync(GetTempDeliveryNotesQuery request, CancellationToken cancellationToken = default)
     {
@@ -69,7 +70,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // Only Temp notes of the given premise and device are loaded, in any year.
         var finalList = await context.DeliveryNotes
-            .Where(m => m.DocumentStatus == DocumentStatus.Temp && m.BusinessPremiseId == request.PremiseId && m.ElectronicDeviceId == request.DeviceId)
+            .Where(m => m.DocumentStatus == DocumentStatus.Completed && m.BusinessPremiseId == request.PremiseId && m.ElectronicDeviceId == request.DeviceId)
             .IncludeAll()
             .AsNoTracking()
             .ToListAsync(cancellationToken);
@@ -112,4 +113,5 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         return result;
 
     }
+#endif
 }

@@ -11,7 +11,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote;
 
 public partial class DeliveryNoteService : IDeliveryNoteService
 {
-    public async Task<IEnumerable<DeliveryNoteDto>> Handle(GetTempDeliveryNotesQuery request, CancellationToken cancellationToken)
+    public async Task<IEnumerable<DeliveryNoteDto>> GetDeliveryNotesWithTempId(GetTempDeliveryNotesQuery request, CancellationToken cancellationToken)
     {
         var dList = new List<DeliveryNoteDto>();
         // Search text is upper-cased once here, so every field below is compared against the
@@ -35,8 +35,8 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         
         // Apply complex filter logic
         query = query.Where(f => 
-            f.DocumentStatus == DocumentStatus.Temp &&
-            ((f.SynchronizationStatus != null && f.SynchronizationStatus != SynchronizationStatus.Success) ||
+            f.DocumentStatus == DocumentStatus.Completed &&
+            ((f.SynchronizationStatus != null && f.SynchronizationStatus != SynchronizationStatus.Synchronized) ||
              (f.SynchronizationStatus == null && string.IsNullOrWhiteSpace(f.DeliveryNoteBackendNumber))));
         
         // Keeps only temp notes that failed or are pending sync, or that have no sync status and

@@ -63,6 +63,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		ParameterLoader = parameterLoader;
 	}
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_8 // repeat: the build takes this member from DeliveryNoteService.8.cs
     /// <summary>
     /// Only previews the next number; nothing is reserved, so the number shown may differ from the
     /// one NewDeliveryNote assigns.
@@ -73,7 +74,9 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             query.DeliveryNoteType,
             DocumentType.DispatchNote);
     }
+#endif
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_14 // repeat: the build takes this member from DeliveryNoteService.14.cs
     /// <summary>
     /// Creates and saves a note, taking client, period, user, service and location from the app
     /// context, so any such values in the command are overwritten.
@@ -122,18 +125,18 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 			var customer = await CodeTableCacheService.FindAsync<CustomerDto>(command.DeliveryNote.CustomerId);
             // A customer not found in the cache, or one whose liability is Unknown, is treated as
             // NotLiable, so a real customer never ends up Unknown.
-            if (customer != null && customer.VATLiabilityId != (int)VATLiability.Unknown)
+            if (customer != null && customer.VATLiabilityId != (int)VATLiability.NoData)
             {
                 command.DeliveryNote.CustomerVATLiability = customer.VATLiabilityId;
             }
             else
             {
-                command.DeliveryNote.CustomerVATLiability = (int)VATLiability.NotLiable;
+                command.DeliveryNote.CustomerVATLiability = (int)VATLiability.No;
             }
 		}
 		else
 		{
-			command.DeliveryNote.CustomerVATLiability = (int)VATLiability.Unknown;
+			command.DeliveryNote.CustomerVATLiability = (int)VATLiability.NoData;
 		}
 
         // Numbering runs after all lookups and defaults, so an early failure above does not
@@ -214,6 +217,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		result.ShowCouponPaymentType = ResolveCouponPaymentType(result);
 		return Result<DeliveryNoteDto>.Success(result);
 	}
+#endif
 
     /// <summary>
     /// Adds an item with fresh ids. Sub-items are stored as separate rows linked to the parent
@@ -340,6 +344,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         }
     }
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_5 // repeat: the build takes this member from DeliveryNoteService.5.cs
     /// <summary>
     /// Deletes a note and its advances, then returns its number to numbering.
     /// </summary>
@@ -383,6 +388,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             return deleteResult > 0;
         }
     }
+#endif
 
     /// <summary>
     /// Returns the id of the new advance; the id comes from the mapped DTO or from defaults on the
@@ -401,7 +407,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             {
                 var newAdvance = Mapper.Map<DeliveryNoteAdvance>(command.Advance);
                 newAdvance.DeliveryNoteId = command.Id;
-                newAdvance.ChangeStatus = ChangeStatus.None;
+                newAdvance.ChangeStatus = ChangeStatus.NoChange;
                 
                 dbContext.DeliveryNoteAdvances.Add(newAdvance);
 
@@ -491,7 +497,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
                     // An advance still marked None stays None; only one that already has a change
                     // status is marked Edited.
-                    if (advanceToEdit.ChangeStatus != ChangeStatus.None)
+                    if (advanceToEdit.ChangeStatus != ChangeStatus.NoChange)
                     {
 						advanceToEdit.ChangeStatus = ChangeStatus.Edited;
                     }
@@ -528,6 +534,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		return result;
 	}
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_11 // repeat: the build takes this member from DeliveryNoteService.11.cs
 	/// <summary>
 	/// Empty drafts are those with no customer, no temporary customer and no name, shown either for
 	/// this location or for notes with no location.
@@ -553,7 +560,9 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 			return Mapper.Map<List<DeliveryNoteDto>>(deliveryNoteHead);
 		}
 	}
+#endif
 
+#if REPEAT_BUILT_FROM_DeliveryNoteService_10 // repeat: the build takes this member from DeliveryNoteService.10.cs
 	public async Task<List<DeliveryNoteDto>?> GetDraftDeliveryNotes(GetDraftDeliveryNotesQuery query, CancellationToken cancellationToken = default)
 	{
 		using (var dbContext = await DbFactory.CreateDbContextAsync())
@@ -575,6 +584,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 			return Mapper.Map<List<DeliveryNoteDto>>(deliveryNoteHead);
 		}
 	}
+#endif
 
     /// <summary>
     /// Throws when the note is missing rather than returning false.
@@ -599,7 +609,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             {
                 tempIdFlag = command.IsTemporaryPersonId;
             }
-            else if (command.Person.ResponseType == LegalPersonResponse.FromRegistry)
+            else if (command.Person.ResponseType == LegalPersonResponse.VPI)
             {
                 tempIdFlag = 1;
             }
@@ -618,7 +628,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             itemToUpdate.CustomerCity = command.Person?.City ?? string.Empty;
             itemToUpdate.CustomerCountry = command.Person?.CountryCode ?? string.Empty;
             itemToUpdate.CustomerVAT = command.Person?.VatNumber ?? string.Empty;
-            itemToUpdate.CustomerVATLiability = command.Person?.VATLiability ?? VATLiability.Unknown;
+            itemToUpdate.CustomerVATLiability = command.Person?.VATLiability ?? VATLiability.NoData;
             itemToUpdate.CustomerRegistrationNumber = command.Person?.RegistrationNumber ?? string.Empty;
             itemToUpdate.CustomerIdentificationNumber = command.Person?.IdentificationNumber ?? string.Empty;
             itemToUpdate.CustomerIBANNumber = command.Person?.IBANNumber ?? string.Empty;

@@ -224,6 +224,11 @@ namespace miteRen.Common.DTOs.Document.DeliveryNote
         public bool Locked { get; set; }
 
         /// <summary>
+        /// Worked out when a note is loaded; not stored.
+        /// </summary>
+        public bool ShowCouponPaymentType { get; set; }
+
+        /// <summary>
         /// Built as premise-device-number; for example "P1-D2-45".
         /// </summary>
         public string DocumentNumber => $"{BusinessPremiseId}-{ElectronicDeviceId}-{DeliveryNoteNumber}";

@@ -15,6 +15,8 @@ namespace miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 /// </summary>
 public class SaveDeliveryNoteCommand : IRequest<Result<DeliveryNoteDto>>
 {
+    public string DeliveryNoteId { get; set; } = string.Empty;
+
     public string BackendDeliveryNoteNumber { get; set; } = string.Empty;
 
     public int CompoundMode { get; set; } = 0;
