@@ -14,6 +14,11 @@ namespace miteRen.Common.Enumerations
         /// <summary>
         /// Invoice fiscalized
         /// </summary>
-        Fiscalized = 1
+        Fiscalized = 1,
+
+        /// <summary>
+        /// Fiscalized invoice whose data (payment method, buyer) changed and must be reported again
+        /// </summary>
+        DataChangePending = 2
     }
 }

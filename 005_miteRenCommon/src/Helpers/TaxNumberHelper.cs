@@ -53,7 +53,7 @@ namespace miteRen.Common.Helpers
             return checkDigit == number[7] - '0';
         }
 
-        public static bool IsCroatianTax(string number)
+        public static bool IsCroatianTax(this string number)
         {
             if (number.Length != 11 || !number.All(char.IsDigit))
             {

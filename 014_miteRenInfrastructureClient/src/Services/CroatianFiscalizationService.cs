@@ -1,6 +1,7 @@
 namespace miteRen.Infrastructure.Client.Services
 {
     using GeneratedLocalization.miteRen.Infrastructure.Client;
+    using miteRen.Common;
     using miteRen.Common.DTOs;
     using miteRen.Common.DTOs.Document.Invoice;
     using miteRen.Common.Enumerations;
@@ -145,7 +146,7 @@ namespace miteRen.Infrastructure.Client.Services
         }
 
         /// <summary>
-        /// Chooses the request type from the confirmation status. NotConfirmed builds a new invoice
+        /// Chooses the request type from the confirmation status. FullFiscalization (not yet fiscalized) builds a new invoice
         /// request, DataChangePending builds a change-of-data request, and any other status is
         /// logged as already fiscalized and is then sent as a new invoice request. Returns the
         /// outcome together with the protective code that was sent.
@@ -156,7 +157,7 @@ namespace miteRen.Infrastructure.Client.Services
             PromijeniPodatkeRacunaZahtjev? invoiceDataChangeRequest = null;
             string signedInvoice = string.Empty;
 
-            if (invoice.VATConfirmationStatus == FiscalizationState.NotConfirmed)
+            if (invoice.VATConfirmationStatus == FiscalizationState.FullFiscalization)
             {
                 invoiceRequest = BuildRequest(invoice, certificate);
                 signedInvoice = SignInvoiceXml(invoiceRequest, certificate);
@@ -188,7 +189,7 @@ namespace miteRen.Infrastructure.Client.Services
                 response = (IsSuccessfulInvoiceDataChangeResponse(response.message), response.message);
             }
 
-            if (invoice.VATConfirmationStatus == FiscalizationState.NotConfirmed && invoiceRequest != null)
+            if (invoice.VATConfirmationStatus == FiscalizationState.FullFiscalization && invoiceRequest != null)
             {
                 await AddFursLog(invoice, invoiceRequest, soapEnvelope, response, (decimal)duration.TotalMilliseconds, isTest);
                 return (response.isOk, response.message, invoiceRequest.Racun.ZastKod);
@@ -277,7 +278,7 @@ namespace miteRen.Infrastructure.Client.Services
                         Context.CurrentPosDevice.BusinessPremiseID,
                         Context.CurrentPosDevice.ElectronicDeviceID,
                         iznosUkupnoStr),
-                    OibPrimateljaRacuna = invoice.CustomerVATLiability == VATLiability.Registered && isBuyerVatRegistered
+                    OibPrimateljaRacuna = invoice.CustomerVATLiability == VATLiability.Yes && isBuyerVatRegistered
                     ? invoice.CustomerVAT : null,
                     ParagonBrRac = !string.IsNullOrEmpty(invoice.SalesBookInvoiceNumber) ? invoice.SalesBookInvoiceNumber : null,
                 }
@@ -317,7 +318,7 @@ namespace miteRen.Infrastructure.Client.Services
 
             var buyerCountry = GetBuyerCountry(invoice.CustomerCountry);
             var isBuyerVatRegistered = buyerCountry == Country.Croatia && invoice.CustomerVAT.IsCroatianTax();
-            var changedVatReceiverNumber = invoice.CustomerVATLiability == VATLiability.Registered && isBuyerVatRegistered
+            var changedVatReceiverNumber = invoice.CustomerVATLiability == VATLiability.Yes && isBuyerVatRegistered
                     ? invoice.CustomerVAT : null;
 
             var changeDataRequest = new PromijeniPodatkeRacunaZahtjev

@@ -402,7 +402,7 @@ namespace miteRen.Infrastructure.Client.Services
 			// fallback zero-base tax line.
 			if (!invoiceDto.Items.Any() && !fiscalizeAll)
 			{
-				LogService.AddToLog("Fiscalization", "Račun nima postavk!", LogType.User); ;
+				LogService.AddToLog("Fiscalization", "Račun nima postavk!", LogType.Warning); ;
 				return Result<InvoiceRequest>.Failure("Račun nima postavk!");
 			}
 
@@ -507,25 +507,25 @@ namespace miteRen.Infrastructure.Client.Services
 				// Dodam stopnje DDV, Rate/TaxType
 				if (rateS != null && rateS.Base != 0.00M)
 				{
-					invoice.AddTax(TaxType.ZDDV, rateS.Base.GetValueOrDefault(), rateS.Rate.GetValueOrDefault(), rateS.VATAmount.GetValueOrDefault());
+					invoice.AddTax(TaxType.VAT, rateS.Base.GetValueOrDefault(), rateS.Rate.GetValueOrDefault(), rateS.VATAmount.GetValueOrDefault());
 					noTax = true;
 				}
 
 				if (rateR2 != null && rateR2.Base != 0.00M)
 				{
-					invoice.AddTax(TaxType.ZDDV, rateR2.Base.GetValueOrDefault(), rateR2.Rate.GetValueOrDefault(), rateR2.VATAmount.GetValueOrDefault());
+					invoice.AddTax(TaxType.VAT, rateR2.Base.GetValueOrDefault(), rateR2.Rate.GetValueOrDefault(), rateR2.VATAmount.GetValueOrDefault());
 					noTax = true;
 				}
 
 				if (rateR1 != null && rateR1.Base != 0.00M)
 				{
-					invoice.AddTax(TaxType.ZDDV, rateR1.Base.GetValueOrDefault(), rateR1.Rate.GetValueOrDefault(), rateR1.VATAmount.GetValueOrDefault());
+					invoice.AddTax(TaxType.VAT, rateR1.Base.GetValueOrDefault(), rateR1.Rate.GetValueOrDefault(), rateR1.VATAmount.GetValueOrDefault());
 					noTax = true;
 				}
 
 				if (rateN != null && rateN.Base != 0.00M)
 				{
-					invoice.AddTax(TaxType.OO, rateN.Base.GetValueOrDefault(), decimal.Zero, decimal.Zero);
+					invoice.AddTax(TaxType.Exempt, rateN.Base.GetValueOrDefault(), decimal.Zero, decimal.Zero);
 					noTax = true;
 				}
 
@@ -540,11 +540,11 @@ namespace miteRen.Infrastructure.Client.Services
 						taxItem = (await VATProvider.GetVATRates()).FirstOrDefault();
 
 					if (taxItem != null)
-						invoice.AddTax(TaxType.ZDDV, 0.00m, taxItem.Rate.GetValueOrDefault(), decimal.Zero);
+						invoice.AddTax(TaxType.VAT, 0.00m, taxItem.Rate.GetValueOrDefault(), decimal.Zero);
 				}
 
 
-				if (!string.IsNullOrEmpty(invoiceDto.CustomerIdentificationNumber) && invoiceDto.CustomerVATLiability is VATLiability.Obvezen)
+				if (!string.IsNullOrEmpty(invoiceDto.CustomerIdentificationNumber) && invoiceDto.CustomerVATLiability is VATLiability.Yes)
 				{
 					invoice.CustomerVatNumber = invoiceDto.CustomerIdentificationNumber;
 				}
@@ -571,7 +571,7 @@ namespace miteRen.Infrastructure.Client.Services
 				}
 
 				// referenčni račun
-				if (invoiceDto.VoidStatus is InvoiceVoidStatus.ReferenceForVoidInvoice)
+				if (invoiceDto.VoidStatus is InvoiceVoidStatus.Voiding)
 				{
 					// A reference is added only when number, premise and device are all present. A
 					// missing issue time becomes DateTime's default.

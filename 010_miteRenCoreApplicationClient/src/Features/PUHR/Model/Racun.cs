@@ -36,4 +36,10 @@ public class Racun
     public string NacinPlac { get; set; } = string.Empty;
     [XmlElement("NakDost")]
     public bool NakDost { get; set; } = false;
+    [XmlElement("ParagonBrRac")]
+    public string ParagonBrRac { get; set; }
+    [XmlElement("OibPrimateljaRacuna")]
+    public string OibPrimateljaRacuna { get; set; }
+    [XmlElement("PromijenjeniOibPrimateljaRacuna")]
+    public string PromijenjeniOibPrimateljaRacuna { get; set; }
 }
