@@ -4,6 +4,7 @@ using miteRen.Common.DTOs;
 using miteRen.Core.Application.Client.Features.FURS.Commands;
 using miteRen.Core.Application.Client.Features.FURS.Queries;
 using miteRen.Core.Application.Client.Features.FURS.Services;
+using miteRen.Core.Domain.Client.Entities.Invoice;
 using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace miteRen.Infrastructure.Client.Services;
@@ -55,6 +56,7 @@ public class FURSLogService : IFURSLogService
     {
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
 
+#if FURSLOG_OTHER_MODEL // written for another FURSLog model (IssuerTaxNumber, OrdinalNumber, StoreToken, Take); the build filters by the query's fields below
         // Projecting into a subtype lets the store filter run on the invoice's StoreToken while
         // callers receive plain FURSLogDto rows.
         var g = dbContext.FURSLog.AsNoTracking()
@@ -92,9 +94,22 @@ public class FURSLogService : IFURSLogService
         }
 
         return await t.ToListAsync(cancellationToken);
+#else
+        var logs = dbContext.FURSLog.AsNoTracking()
+            .Where(w => w.BuisnessPremiseId == query.BusinessPremiseID && w.ElectronicDeviceId == query.ElectronicDeviceID);
+
+        if (query.Year != null)
+            logs = logs.Where(w => w.InvoiceYear == query.Year);
+
+        if (int.TryParse(query.InvoiceNumber, out var invoiceNumber))
+            logs = logs.Where(w => w.InvoiceNumber == invoiceNumber);
+
+        return Mapper.Map<List<FURSLogDto>>(await logs.ToListAsync(cancellationToken));
+#endif
 
     }
 }
+#if FURSLOG_OTHER_MODEL
 
 /// <summary>
 /// File-scoped so the extra Id and StoreToken fields stay inside this service.
@@ -105,3 +120,4 @@ file class FURSLogWithIdAndStore : FURSLogDto
     
     public string? StoreToken { get; init; }
 }
+#endif
