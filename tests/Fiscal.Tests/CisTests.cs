@@ -41,7 +41,7 @@ public class CisTests
 
         var invoice = new InvoiceDto
         {
-            IssueDateTime = DateTime.Now, InvoiceNumber = 5, CashierId = "k1", VATConfirmationStatus = FiscalizationState.NotConfirmed,
+            IssueDateTime = DateTime.Now, InvoiceNumber = 5, CashierId = "k1", VATConfirmationStatus = FiscalizationState.FullFiscalization,
             Items = [new InvoiceItemDto { Quantity = 1, BaseValue = 12.5m, VATBase = 10m, VATRate = 25m, VATAmount = 2.5m, VATRateId = "25" }],
             Payments = [new InvoicePaymentDto { PaymentMethod = "cash" }],
         };
