@@ -1,49 +1,60 @@
 using System.Security.Cryptography.X509Certificates;
+using System.Text.Json;
+using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Cashier;
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.FURS.Model;
+using miteRen.Core.Application.Client.Features.FURS.Services;
+using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Services;
+using miteRen.Logger.Interfaces;
 
 namespace Fiscal.Tests;
 
 /// <summary>
-/// A Slovenian invoice through the program's FURSService and JWTService to the FURS stand-in: the
-/// company certificate is found in the current user's "My" store by the device's alias (serial
-/// number), as FURSService.GetCert looks it up.
+/// A finished Slovenian invoice through the program's SloveneFiscalizationService, FURSService,
+/// JWTService and ZOIGenerator to the FURS stand-in. FURSService finds the company certificate in
+/// the current user's "My" store by the device's alias (its serial number).
 /// </summary>
 [Collection(nameof(StandIns))]
 public class FursServiceTests
 {
-    static async Task<(InvResp Response, FURSService Furs)> Fiscalise(X509Certificate2 cert)
+    static async Task<(InvoiceDto Invoice, FiscalizationResult Result, FURSService Furs)> Fiscalise(X509Certificate2 cert)
     {
         using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
         store.Open(OpenFlags.ReadWrite);
         store.Add(cert);
         try
         {
-            var device = new PosDeviceConfigurationItemDto { VATNumber = "12345678", CertificateAliasID = cert.SerialNumber };
+            var device = new PosDeviceConfigurationItemDto { CompanyID = "c1", VATNumber = "12345678", CertificateAliasID = cert.SerialNumber };
+            var context = Fake<IPosAppContext>.With(new() { ["get_HasContext"] = _ => true, ["get_CurrentPosDevice"] = _ => device });
             var alias = Fake<ICertificateAliasProvider>.With(new() { ["GetFURSCertificateAlias"] = _ => "company" });
             var cache = new CertificateCacheService();
-            var furs = new FURSService(
-                new JWTService(Fakes.Signature(), alias, cache), alias, null!,
-                Fake<IPosAppContext>.With(new() { ["get_CurrentPosDevice"] = _ => device }), null!,
-                Fake<ICommonParametersLoader>.With(new() { ["LoadSettings"] = _ => Task.FromResult(new CommonParamModel()) }));
-
-            var request = furs.NewInvoiceRequest();
-            request.CertAlias = "company";
-            var invoice = request.Invoice;
-            invoice.TaxNumber = 12345678;
-            invoice.IssueDateTime = DateTime.Now;
-            invoice.InvoiceIdentifier = new IdentifierType { BusinessPremiseId = "PP1", ElectronicDeviceId = "B1", InvoiceNumber = "7" };
-            invoice.InvoiceAmount = invoice.PaymentAmount = 12.2m;
-            invoice.AddTax(TaxType.VAT, 10m, 22m, 2.2m);
             cache.SetCertificate(cert, "company", false);
-            invoice.ProtectedId = await new ZOIGenerator(Fakes.Signature(), alias, cache).GenerateZOIAsync(
-                new ZOIGeneratorModel(invoice.IssueDateTime, 7, "PP1", "B1", invoice.InvoiceAmount, "12345678"));
+            var furs = new FURSService(new JWTService(Fakes.Signature(), alias, cache), alias, null!, context, null!,
+                Fake<ICommonParametersLoader>.With(new() { ["LoadSettings"] = _ => Task.FromResult(new CommonParamModel()) }));
+            var company = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "12345678" });
+            var slovene = new SloveneFiscalizationService(context,
+                Fake<IParameterService>.With(new() { ["GetParameterAsync"] = _ => Task.FromResult(new ParameterDto { Value = company }) }),
+                furs,
+                Fake<ICashierService>.With(new() { ["GetCashier"] = _ => Task.FromResult(new CashierDto { Name = "Ana", VatNumber = "87654321" }) }),
+                Fake<IVATRateProvider>.With([]),
+                Fake<IFURSLogService>.With(new() { ["AddFURSLog"] = _ => Task.FromResult(true) }),
+                new ZOIGenerator(Fakes.Signature(), alias, cache), alias,
+                Fake<ILogger>.With(new() { ["AddToLog"] = _ => null }));
 
-            return (await furs.SendInvoice(new InvoiceRequestWrapper(request)), furs);
+            var invoice = new InvoiceDto
+            {
+                IssueDateTime = DateTime.Now, InvoiceNumber = 7, InternalInvoiceNumber = "7", Year = DateTime.Now.Year,
+                BusinessPremiseId = "PP1", ElectronicDeviceId = "B1", CashierId = "k1",
+                Items = [new InvoiceItemDto { Quantity = 1, Value = 12.2m, BaseValue = 12.2m, VATBase = 10m, VATRate = 22m, VATAmount = 2.2m, VATRateId = "S" }],
+            };
+            return (invoice, await slovene.FiscalizeInvoice(invoice), furs);
         }
         finally
         {
@@ -54,20 +65,23 @@ public class FursServiceTests
     [Fact]
     public async Task InvoiceGetsEorAndZoi()
     {
-        var (response, furs) = await Fiscalise(TestCompany.Certificate("CN=Test d.o.o., O=Test d.o.o., C=SI"));
+        var (invoice, result, furs) = await Fiscalise(TestCompany.Certificate("CN=Test d.o.o., O=Test d.o.o., C=SI"));
 
-        Assert.True(response.Success, furs.ErrorCode + " " + furs.Message);
-        Assert.True(Guid.TryParse(response.UniqueInvoiceId, out _));
-        Assert.Matches("^[0-9a-f]{32}$", response.ProtectedId);
+        Assert.True(result.IsOk, furs.ErrorCode + " " + result.Message);
+        Assert.True(Guid.TryParse(result.EOR, out _));
+        Assert.Matches("^[0-9a-f]{32}$", result.ZOI);
+        Assert.Equal(result.EOR, invoice.EOR);
+        Assert.Equal(FiscalizationState.Fiscalized, invoice.VATConfirmationStatus);
     }
 
     [Fact]
-    public async Task CertificateNotYetValidIsRefusedAndLeavesNoEor()
+    public async Task CertificateNotYetValidIsRefusedAndLeavesInvoiceUnfiscalised()
     {
-        var (response, furs) = await Fiscalise(TestCompany.Certificate("CN=New d.o.o., C=SI", DateTimeOffset.UtcNow.AddDays(1)));
+        var (invoice, result, furs) = await Fiscalise(TestCompany.Certificate("CN=New d.o.o., C=SI", DateTimeOffset.UtcNow.AddDays(1)));
 
-        Assert.False(response.Success);
-        Assert.Equal("", response.UniqueInvoiceId);
+        Assert.False(result.IsOk);
         Assert.False(string.IsNullOrEmpty(furs.ErrorCode));
+        Assert.Equal("", invoice.EOR);
+        Assert.NotEqual(FiscalizationState.Fiscalized, invoice.VATConfirmationStatus);
     }
 }
