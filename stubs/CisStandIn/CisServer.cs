@@ -72,7 +72,7 @@ public sealed class CisServer : IAsyncDisposable
         if (refusal != null)
         {
             var name = request?.LocalName.Replace("Zahtjev", "Odgovor") ?? "RacunOdgovor";
-            body = $"<tns:{name}>{header}<tns:Greske><tns:Greska><tns:SifraGreske>s004</tns:SifraGreske><tns:PorukaGreske>{SecurityElement(refusal)}</tns:PorukaGreske></tns:Greska></tns:Greske></tns:{name}>";
+            body = $"<tns:{name}>{header}<tns:Greske><tns:Greska><tns:SifraGreske>s004</tns:SifraGreske><tns:PorukaGreske>{Escape(refusal)}</tns:PorukaGreske></tns:Greska></tns:Greske></tns:{name}>";
         }
         else if (request!.LocalName == "RacunZahtjev")
         {
@@ -88,7 +88,7 @@ public sealed class CisServer : IAsyncDisposable
         else
         {
             refusal = "Unknown request " + request.LocalName;
-            body = $"<tns:Odgovor>{header}<tns:Greske><tns:Greska><tns:SifraGreske>s001</tns:SifraGreske><tns:PorukaGreske>{SecurityElement(refusal)}</tns:PorukaGreske></tns:Greska></tns:Greske></tns:Odgovor>";
+            body = $"<tns:Odgovor>{header}<tns:Greske><tns:Greska><tns:SifraGreske>s001</tns:SifraGreske><tns:PorukaGreske>{Escape(refusal)}</tns:PorukaGreske></tns:Greska></tns:Greske></tns:Odgovor>";
         }
         if (refusal != null) Log?.Invoke($"refused: {refusal}");
 
@@ -121,5 +121,5 @@ public sealed class CisServer : IAsyncDisposable
         return signed.CheckSignature(certificate, true) ? null : "The signature does not verify.";
     }
 
-    private static string SecurityElement(string text) => System.Security.SecurityElement.Escape(text);
+    private static string Escape(string text) => System.Security.SecurityElement.Escape(text);
 }
