@@ -1,3 +1,4 @@
+using miteRen.Common.UI.Shared.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.Enumerations.Report;

@@ -1,3 +1,4 @@
+using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Interfaces;

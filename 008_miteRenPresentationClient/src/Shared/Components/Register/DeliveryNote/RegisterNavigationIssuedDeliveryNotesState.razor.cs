@@ -1,3 +1,6 @@
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using miteRen.Common.DTOs.Document.DeliveryNote;
 using AutoMapper;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;

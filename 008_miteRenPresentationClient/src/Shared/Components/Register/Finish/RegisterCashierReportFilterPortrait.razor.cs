@@ -1,3 +1,4 @@
+using miteRen.Common.UI.Shared.Components.Controls;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
