@@ -279,7 +279,7 @@ public class RegisterFinishEntryGridDialogContent : ComponentBase
     /// <param name="entry">The register entry.</param>
     private void RenderCommandCell(RenderTreeBuilder builder, RegisterEntryDto entry)
     {
-        if (entry.BookingType != RegisterEntryBookingType.CashIn && entry.BookingType != RegisterEntryBookingType.Expense) return;
+        if (entry.BookingType != RegisterEntryBookingType.Manual && entry.BookingType != RegisterEntryBookingType.Expense) return;
 
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "button-grid");
