@@ -186,7 +186,7 @@ public partial class CertificateSelectionContainer : CertificateSelectionBase
                     {
                         certWindows = cert;
                         CertificateCaption = item.Name;
-                        CertificateCacheService.SetCertificate(cert, item.Name);
+                        CertificateCacheService.SetCertificate(cert, item.Name, false);
                         return;
                     }
                 }
