@@ -26,7 +26,7 @@ namespace miteRen.Core.Domain.Client.Entities.DeliveryNote
         
         public string? ItemCode { get; set; }
         
-        public string WarehouseId { get; set; }
+        public string? WarehouseId { get; set; }
         
         public decimal? Quantity { get; set; }
         

@@ -707,7 +707,6 @@ namespace miteRen.Infrastructure.Client.Migrations
                         .HasColumnType("INTEGER");
 
                     b.Property<string>("WarehouseId")
-                        .IsRequired()
                         .HasColumnType("TEXT");
 
                     b.Property<string>("WorkOrder")

@@ -121,7 +121,7 @@ namespace miteRen.Infrastructure.Client.Migrations
                     Name = table.Column<string>(type: "TEXT", nullable: false),
                     MeasurementUnit = table.Column<string>(type: "TEXT", nullable: false),
                     ItemCode = table.Column<string>(type: "TEXT", nullable: true),
-                    WarehouseId = table.Column<string>(type: "TEXT", nullable: false),
+                    WarehouseId = table.Column<string>(type: "TEXT", nullable: true),
                     Quantity = table.Column<double>(type: "REAL", nullable: true),
                     VATRateId = table.Column<string>(type: "TEXT", nullable: true),
                     VATBase = table.Column<double>(type: "REAL", nullable: true),

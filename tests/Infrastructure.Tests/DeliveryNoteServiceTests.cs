@@ -1,0 +1,125 @@
+using System.Reflection;
+using AutoMapper;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using Microsoft.EntityFrameworkCore;
+using miteRen.CodeTableMigrations;
+using miteRen.Common.DTOs.Document.DeliveryNote;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Localization.Shared.Interfaces;
+using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
+using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
+using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Infrastructure.Client.Mapping;
+using miteRen.Infrastructure.Client.Services;
+using miteRen.Infrastructure.Client.Services.DeliveryNote;
+
+namespace Infrastructure.Tests;
+
+public class DeliveryNoteServiceTests
+{
+    /// <summary>
+    /// Answers every call with an empty value: empty lists and objects, completed tasks with no
+    /// result; the current device is premise "P1", device "D1".
+    /// </summary>
+    public class Empty : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            if (targetMethod!.Name == "get_CurrentPosDevice")
+            {
+                return new PosDeviceConfigurationItemDto { BusinessPremiseID = "P1", ElectronicDeviceID = "D1" };
+            }
+            return EmptyOf(targetMethod.ReturnType);
+        }
+
+        private static object? EmptyOf(Type type)
+        {
+            if (type == typeof(Task)) return Task.CompletedTask;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+            {
+                var inner = type.GetGenericArguments()[0];
+                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner)
+                    .Invoke(null, [inner.IsValueType ? Activator.CreateInstance(inner) : null]);
+            }
+            if (type.IsValueType) return Activator.CreateInstance(type);
+            if (type != typeof(string) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                return Activator.CreateInstance(type);
+            return null;
+        }
+
+        public static T Create<T>() where T : class => DispatchProxy.Create<T, Empty>();
+    }
+
+    private static async Task<IDeliveryNoteService> NewService(TestDatabase db)
+    {
+        var options = new DbContextOptionsBuilder<CodeTableDbContext>()
+            .UseSqlite($"Data Source={db.Paths.GetCodeTableDbFilePath()};Pooling=false").Options;
+        await using (var codeTable = new CodeTableDbContext(options))
+        {
+            await codeTable.Database.EnsureCreatedAsync();
+        }
+        await new MainDbMigrator(db.Factory).Migrate();
+        var mapper = new MapperConfiguration(c => c.AddProfile<DeliveryNoteProfile>()).CreateMapper();
+        var loc = new ClientLocalizer(Empty.Create<IZenmerexStringLocalizer<ClientLocalizationLoader>>());
+        return new DeliveryNoteService(db.Factory, loc, mapper, Empty.Create<IRegisterLoginService>(), null!,
+            Empty.Create<IPosAppContext>(), Empty.Create<IMediator>(), Empty.Create<ICodeTableCacheService>(),
+            Empty.Create<ICommonParametersLoader>());
+    }
+
+    private static async Task<DeliveryNoteDto> IssueOne(IDeliveryNoteService service, string itemCode)
+    {
+        var note = new DeliveryNoteDto { Year = DateTime.Now.Year, DeliveryNoteDate = DateTime.Today, Items = [], Advances = [] };
+        // The form hands over blank, not missing, text fields.
+        foreach (var text in typeof(DeliveryNoteDto).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite && p.GetValue(note) == null))
+        {
+            text.SetValue(note, "");
+        }
+        var draft = await service.NewDeliveryNote(new NewDeliveryNoteCommand { DeliveryNote = note });
+        Assert.True(draft.Succeeded, draft.ErrorLines);
+
+        var item = await service.AddDeliveryNoteItem(new AddDeliveryNoteItemCommand
+        {
+            DeliveryNoteItem = new DeliveryNoteItemDto { ItemCode = itemCode, Name = itemCode, Quantity = 2, Price = 5, Value = 10, DeliveryNoteId = draft.Data!.Id }
+        });
+        Assert.True(item.Succeeded, item.ErrorLines);
+
+        return await service.FinishDeliveryNote(new FinishDeliveryNoteCommand { Id = draft.Data.Id });
+    }
+
+    [Fact]
+    public async Task DraftWithAnItemIsIssuedNumberedAndQueuedForSync()
+    {
+        using var db = new TestDatabase();
+        var service = await NewService(db);
+
+        var issued = await IssueOne(service, "A");
+
+        Assert.Equal(DocumentStatus.Completed, issued.DocumentStatus);
+        Assert.Equal(1, issued.DeliveryNoteNumber);
+        Assert.Equal(SynchronizationStatus.FullSync, issued.SynchronizationStatus);
+        var line = Assert.Single(issued.Items);
+        Assert.Equal("A", line.ItemCode);
+        Assert.Equal(10m, issued.ValueFromItems);
+
+        var waiting = await service.GetDeliveryNotesWithTempId(new GetTempDeliveryNotesQuery { SearchQuery = "" });
+        Assert.Equal(issued.Id, Assert.Single(waiting).Id);
+    }
+
+    [Fact]
+    public async Task IssuedNotesAreNumberedInSequence_AndAnIssuedNoteIsNotIssuedAgain()
+    {
+        using var db = new TestDatabase();
+        var service = await NewService(db);
+
+        var first = await IssueOne(service, "A");
+        var second = await IssueOne(service, "B");
+
+        Assert.Equal(2, second.DeliveryNoteNumber);
+        Assert.Null(await service.FinishDeliveryNote(new FinishDeliveryNoteCommand { Id = first.Id }));
+        Assert.Empty(await service.GetDraftDeliveryNotes(new GetDraftDeliveryNotesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "D1" }));
+    }
+}
