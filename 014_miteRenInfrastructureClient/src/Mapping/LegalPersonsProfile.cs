@@ -54,7 +54,7 @@ namespace miteRen.Infrastructure.Client.Mapping
             .ForMember(m => m.Name, opt => opt.MapFrom(p => string.IsNullOrEmpty(p.ShortName) ? p.FullName : p.ShortName))
             .ForMember(m => m.IdentificationNumber, opt => opt.MapFrom(p => p.ID))
             .ForMember(m => m.RegistrationNumber, opt => opt.MapFrom(p => p.CompanyRegistrationNumber))
-            .ForMember(m => m.ResponseType, opt => opt.MapFrom(p => LegalPersonResponse.BackEnd))
+            .ForMember(m => m.ResponseType, opt => opt.MapFrom(p => LegalPersonResponse.BackendDB))
             .AfterMap((src, dest) => dest.PhoneNumber = src.ContactList?.Where(w => w.Type == 1).Select(s => s.Contact).FirstOrDefault() ?? "")
             .AfterMap((src, dest) => dest.GSM = src.ContactList?.Where(w => w.Type == 6).Select(s => s.Contact).FirstOrDefault() ?? "")
             .AfterMap((src, dest) => dest.EMail = src.ContactList?.Where(w => w.Type == 4).Select(s => s.Contact).FirstOrDefault() ?? "");
@@ -70,7 +70,7 @@ namespace miteRen.Infrastructure.Client.Mapping
             .ForMember(m => m.Name, opt => opt.MapFrom(p => string.IsNullOrEmpty(p.ShortName) ? p.FullName : p.ShortName))
             .ForMember(m => m.IdentificationNumber, opt => opt.MapFrom(p => p.ID))
             .ForMember(m => m.RegistrationNumber, opt => opt.MapFrom(p => p.CompanyRegistrationNumber))
-            .ForMember(m => m.ResponseType, opt => opt.MapFrom(p => LegalPersonResponse.BackEnd))
+            .ForMember(m => m.ResponseType, opt => opt.MapFrom(p => LegalPersonResponse.BackendDB))
             .AfterMap((src, dest) => dest.PhoneNumber = src.ContactList?.Where(w => w.Type == 1).Select(s => s.Contact).FirstOrDefault() ?? "")
             .AfterMap((src, dest) => dest.GSM = src.ContactList?.Where(w => w.Type == 6).Select(s => s.Contact).FirstOrDefault() ?? "")
             .AfterMap((src, dest) => dest.EMail = src.ContactList?.Where(w => w.Type == 4).Select(s => s.Contact).FirstOrDefault() ?? "");
@@ -114,7 +114,7 @@ namespace miteRen.Infrastructure.Client.Mapping
             // Here VATLiability is a bool on the server item and is turned into YesVAT or NoVAT,
             // so no other enum value can come from this path.
             CreateMap<LegalPersonsItem, LegalPersonSearchDto>()
-             .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => p.VATLiability ? VATLiability.YesVAT : VATLiability.NoVAT));
+             .ForMember(m => m.VATLiability, opt => opt.MapFrom(p => p.VATLiability ? VATLiability.Yes : VATLiability.No));
 
             CreateMap<LegalPersonDto, LegalPersonSearchDto>();
 

@@ -889,7 +889,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     Name = code,
                     IsCode = true,
-                    UseBusinessDirectory = false,
+                    UseVPI = false,
                 };
 
 

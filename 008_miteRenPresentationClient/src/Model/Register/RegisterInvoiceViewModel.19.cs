@@ -75,7 +75,7 @@ public partial class RegisterInvoiceViewModel :
                     GetLegalPersonByVATQuery request = new()
                     {
                         VAT = document.DocumentCustomerVAT,
-                        UseBusinessDirectory = false
+                        UseVPI = false
                     };
 
                     Result<IAsyncEnumerable<LegalPersonSearchDto>> result = await Mediator.Send(request);

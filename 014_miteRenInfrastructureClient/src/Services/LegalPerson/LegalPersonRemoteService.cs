@@ -80,7 +80,7 @@ public class LegalPersonRemoteService(IPosDbContextFactory dbFactory, IMapper ma
         var result = Mapper.Map<LegalPersonSearchDto>(response);
         // The DTO is marked as coming from the server so callers can tell it apart from search
         // results that keep the mapped response type.
-        result.ResponseType = LegalPersonResponse.Server;
+        result.ResponseType = LegalPersonResponse.BackendDB;
         return result;
     }
     

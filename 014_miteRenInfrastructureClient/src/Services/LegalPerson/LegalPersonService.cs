@@ -61,7 +61,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 {
                     foreach (var item in result.Data)
                     {
-                        item.ResponseType = LegalPersonResponse.Backend;
+                        item.ResponseType = LegalPersonResponse.BackendDB;
                         legalPersons.Add(item);
                     }
                     Logger.AddToLog("LegalPersonSearch", $"Backend: {legalPersons.Count}", LogType.Debug);
@@ -80,7 +80,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 {
                     foreach (var item in locals)
                     {
-                        item.ResponseType = LegalPersonResponse.Local;
+                        item.ResponseType = LegalPersonResponse.LocalDB;
                         legalPersons.Add(item);
                     }
                 }
@@ -91,7 +91,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 yield return item;
             }
 
-            if (!query.UseBusinessDirectory)
+            if (!query.UseVPI)
             {
                 yield break;
             }
@@ -131,9 +131,9 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
             {
                 // A directory entry with no identification number and undefined VAT liability is
                 // treated as tax-enclosed.
-                if (string.IsNullOrEmpty(item.IdentificationNumber) && item.VATLiability == VATLiability.Undefined)
+                if (string.IsNullOrEmpty(item.IdentificationNumber) && item.VATLiability == VATLiability.NoData)
                 {
-                    item.VATLiability = VATLiability.TaxEnclosed;
+                    item.VATLiability = VATLiability.No;
                 }
                 // An entry is dropped only when a backend or local row has the same VatNumber and
                 // Equals reports it equal. A row whose VatNumber differs, or is equal but not
@@ -177,7 +177,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 {
                     foreach (var item in result.Data)
                     {
-                        item.ResponseType = LegalPersonResponse.Backend;
+                        item.ResponseType = LegalPersonResponse.BackendDB;
                         legalPersons.Add(item);
                     }
                     Logger.AddToLog("LegalPersonSearch", $"Backend: {legalPersons.Count}", LogType.Debug);
@@ -209,7 +209,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 {
                     foreach (var item in locals)
                     {
-                        item.ResponseType = LegalPersonResponse.Local;
+                        item.ResponseType = LegalPersonResponse.LocalDB;
                         legalPersons.Add(item);
                     }
                 }
@@ -220,7 +220,7 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 yield return item;
             }
 
-            if (!query.UseBusinessDirectory)
+            if (!query.UseVPI)
             {
                 yield break;
             }
@@ -252,9 +252,9 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
             await foreach (var item in businessDirectory.Data)
             {
                 var json = Mapper.Map<LegalPersonSearchDto>(item);
-                if (string.IsNullOrEmpty(json.IdentificationNumber) && json.VATLiability == VATLiability.Undefined)
+                if (string.IsNullOrEmpty(json.IdentificationNumber) && json.VATLiability == VATLiability.NoData)
                 {
-                    json.VATLiability = VATLiability.TaxEnclosed;
+                    json.VATLiability = VATLiability.No;
                 }
                 // Duplicates are suppressed on the same terms as the VAT search, with null
                 // VatNumbers skipped.

@@ -497,7 +497,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
                     var query = new GetLegalPersonByVATQuery
                     {
                         VAT = SearchQuery,
-                        UseBusinessDirectory = true
+                        UseVPI = true
                     };
 
                     var result = await Mediator.Send(query);
@@ -525,7 +525,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
                     var query = new GetLegalPersonByNameQuery
                     {
                         Name = SearchQuery,
-                        UseBusinessDirectory = true
+                        UseVPI = true
                     };
 
                     var result = await Mediator.Send(query);

@@ -172,7 +172,7 @@ public partial class LegalPersonSearch : ComponentBase
                     GetLegalPersonByVATQuery query = new GetLegalPersonByVATQuery()
                     {
                         VAT = AutoCompleteValue,
-                        UseBusinessDirectory = true
+                        UseVPI = true
                     };
 
                     Result<IAsyncEnumerable<LegalPersonSearchDto>>? legalPersonResult =
@@ -197,7 +197,7 @@ public partial class LegalPersonSearch : ComponentBase
                     GetLegalPersonByNameQuery query = new GetLegalPersonByNameQuery()
                     {
                         Name = AutoCompleteValue,
-                        UseBusinessDirectory = true
+                        UseVPI = true
                     };
 
                     Result<IAsyncEnumerable<LegalPersonSearchDto>>? legalPersonResult =
