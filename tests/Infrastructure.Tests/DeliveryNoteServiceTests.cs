@@ -38,6 +38,7 @@ public class DeliveryNoteServiceTests
 
         private static object? EmptyOf(Type type)
         {
+            if (type == typeof(void)) return null;
             if (type == typeof(Task)) return Task.CompletedTask;
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
             {
