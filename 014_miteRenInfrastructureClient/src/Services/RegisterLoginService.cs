@@ -71,33 +71,33 @@ public class RegisterLoginService(IMediator mediator,
             // setup. So does a till with no printer, unless the printer check itself failed.
             if (cert == null || !cert.IsSet || !cert.IsValid || (!hasPrinter && !hasPrinterError))
             {
-                _currentState = RegisterState.RequestCertificate;
+                _currentState = RegisterState.SetupWizard;
             }
-            else if (hasPrinterError && _currentState != RegisterState.Authenticate) 
+            else if (hasPrinterError && _currentState != RegisterState.Ready) 
             {
-                _currentState = RegisterState.FixPrinter;
+                _currentState = RegisterState.PrinterFix;
             }
             else
             {
                 // Only a till coming out of certificate setup, with a valid certificate, asks
                 // whether any printers exist before going on to login.
-                bool postPrinter = _currentState == RegisterState.RequestCertificate && cert.IsSet && cert.IsValid;
+                bool postPrinter = _currentState == RegisterState.SetupWizard && cert.IsSet && cert.IsValid;
                 if (postPrinter)
                     postPrinter = await Mediator.Send(hasPrintersQuery);
                 if (postPrinter && AppContext.HasContext)
                 {
-                    _currentState = RegisterState.LoginUser;
+                    _currentState = RegisterState.CashierContextRequired;
                 }
-                else if ((_currentState == RegisterState.RequestWizardStep ||
-                    _currentState == RegisterState.RequestCertificate ||
-                    _currentState == RegisterState.FixPrinter) &&
+                else if ((_currentState == RegisterState.DeviceContextRequired ||
+                    _currentState == RegisterState.SetupWizard ||
+                    _currentState == RegisterState.PrinterFix) &&
                     AppContext.HasContext)
                 {
-                    _currentState = RegisterState.LoginUser;
+                    _currentState = RegisterState.CashierContextRequired;
                 }
                 else if (!AppContext.HasContext)
                 {
-                    _currentState = RegisterState.RequestWizardStep;
+                    _currentState = RegisterState.DeviceContextRequired;
                 }
             }
             return (_currentState, errorTitle, errorMessage);
@@ -113,31 +113,31 @@ public class RegisterLoginService(IMediator mediator,
     public async Task<RegisterState> SkipPrinterFix()
     {
         // Skipping is refused while no printer is present; the till stays on the printer fix step.
-        if (_currentState == RegisterState.FixPrinter && !await Mediator.Send(new HasPrinterQuery()))
+        if (_currentState == RegisterState.PrinterFix && !await Mediator.Send(new HasPrinterQuery()))
         {
-            _currentState = RegisterState.FixPrinter;
+            _currentState = RegisterState.PrinterFix;
             return _currentState;
         }
         var isCertSetAndValidQuery = new IsCertificateSetAndValidQuery();
         var certQueue = await Mediator.Send(isCertSetAndValidQuery);
         var hasPrintersQuery = new HasPrintersQuery();
-        bool postPrinter = _currentState == RegisterState.RequestCertificate && certQueue?.IsSet == true && certQueue?.IsValid == true;
+        bool postPrinter = _currentState == RegisterState.SetupWizard && certQueue?.IsSet == true && certQueue?.IsValid == true;
         if (postPrinter)
             postPrinter = await Mediator.Send(hasPrintersQuery);
         if (postPrinter && AppContext.HasContext)
         {
-            _currentState = RegisterState.LoginUser;
+            _currentState = RegisterState.CashierContextRequired;
         }
-        else if ((_currentState == RegisterState.RequestWizardStep ||
-            _currentState == RegisterState.RequestCertificate ||
-            _currentState == RegisterState.FixPrinter) &&
+        else if ((_currentState == RegisterState.DeviceContextRequired ||
+            _currentState == RegisterState.SetupWizard ||
+            _currentState == RegisterState.PrinterFix) &&
             AppContext.HasContext)
         {
-            _currentState = RegisterState.LoginUser;
+            _currentState = RegisterState.CashierContextRequired;
         }
         else if (!AppContext.HasContext)
         {
-            _currentState = RegisterState.RequestWizardStep;
+            _currentState = RegisterState.DeviceContextRequired;
         }
 
         return _currentState;
@@ -176,14 +176,14 @@ public class RegisterLoginService(IMediator mediator,
     /// service and survive a new instance being created; GlobalLogout relies on this to reset them
     /// without an instance.
     /// </summary>
-    static RegisterState _currentState = RegisterState.RequestCertificate;
+    static RegisterState _currentState = RegisterState.SetupWizard;
     /// <summary>
     /// Login and ChangeCashier are accepted only in LoginUser; otherwise they return false without
     /// querying.
     /// </summary>
     public ValueTask<bool> Login(GetCashierQuery query)
     {
-        if (_currentState != RegisterState.LoginUser)
+        if (_currentState != RegisterState.CashierContextRequired)
         {
             return ValueTask.FromResult(false);
         }
@@ -193,7 +193,7 @@ public class RegisterLoginService(IMediator mediator,
 
     public ValueTask<bool> ChangeCashier(GetCashierQuery query)
     {
-        if (_currentState != RegisterState.LoginUser)
+        if (_currentState != RegisterState.CashierContextRequired)
         {
             return ValueTask.FromResult(false);
         }
@@ -217,7 +217,7 @@ public class RegisterLoginService(IMediator mediator,
         if (result.Succeeded && result.Data is not null)
         {
             _currentCashier = result.Data;
-            _currentState = RegisterState.Authenticate;
+            _currentState = RegisterState.Ready;
 
             // Not awaited: the version report runs in the background and login returns without
             // waiting for it. Any exception other than NoInternetAccessException is lost with the
@@ -269,7 +269,7 @@ public class RegisterLoginService(IMediator mediator,
     public static void GlobalLogout()
     {
         _currentCashier = null;
-        _currentState = RegisterState.LoginUser;
+        _currentState = RegisterState.CashierContextRequired;
     }
     /// <summary>
     /// Returns false unless a cashier is authenticated. GlobalLogout resets the same state
@@ -277,12 +277,12 @@ public class RegisterLoginService(IMediator mediator,
     /// </summary>
     public bool Logout()
     {
-        if (_currentState != RegisterState.Authenticate)
+        if (_currentState != RegisterState.Ready)
         {
             return false;
         }
         _currentCashier = null;
-        _currentState = RegisterState.LoginUser;
+        _currentState = RegisterState.CashierContextRequired;
         return true;
     }
 }

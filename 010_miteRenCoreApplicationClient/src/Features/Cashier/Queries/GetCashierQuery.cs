@@ -23,6 +23,11 @@ namespace miteRen.Core.Application.Client.Features.Cashier.Queries
         public string? Password { get; set; }
 
         /// <summary>
+        /// Run once the cashier has logged in, with that cashier.
+        /// </summary>
+        public Func<CashierDto, Task>? AfterLoginAction { get; set; }
+
+        /// <summary>
         /// Stores only the hash, so the raw PIN is not kept on the query.
         /// </summary>
         public void SetPinComputeHash(string pinValue) {
