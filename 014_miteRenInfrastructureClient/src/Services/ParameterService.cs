@@ -16,6 +16,7 @@ using miteRen.Core.Application.Client.Features.Parameter.Commands;
 using ParameterDto = miteRen.Core.Application.Client.Features.Parameter.DTOs.ParameterDto;
 using SaveParameterCommand = miteRen.Core.Application.Client.Features.Parameter.Commands.SaveParameterCommand;
 using SaveViewParameterCommand = miteRen.Core.Application.Client.Features.Parameter.Commands.SaveViewParameterCommand;
+using RefreshParametersCommand = miteRen.Core.Application.Client.Features.RPC.Parameters.Commands.RefreshParametersCommand;
 using miteRen.Common.Models;
 using miteRen.Common.DTOs;
 using System.Text.Json;
@@ -52,7 +53,7 @@ namespace miteRen.Infrastructure.Client.Services
                     && ((string.IsNullOrEmpty(query.UserId) && string.IsNullOrEmpty(w.UserId)) || w.UserId.Equals(query.UserId))
                     && ((string.IsNullOrEmpty(query.BusinessPremiseId) && string.IsNullOrEmpty(w.BuisnessPremiseId)) || w.BuisnessPremiseId.Equals(query.BusinessPremiseId))
                     && ((string.IsNullOrEmpty(query.ElectronicDeviceId) && string.IsNullOrEmpty(w.ElectronicDeviceId)) || w.ElectronicDeviceId.Equals(query.ElectronicDeviceId))
-                    && (query.PresetViewMode == null || w.ViewMode == (int?)query.PresetViewMode))
+                    && (query.PresetViewMode == null || w.ViewMode == query.PresetViewMode))
             .Select(s => new ParameterDto
             {
                 Id = s.Id,
@@ -86,7 +87,7 @@ namespace miteRen.Infrastructure.Client.Services
                 && ((string.IsNullOrEmpty(query.UserId) && string.IsNullOrEmpty(w.UserId)) || w.UserId.Equals(query.UserId))
                 && ((string.IsNullOrEmpty(query.BusinessPremiseId) && string.IsNullOrEmpty(w.BuisnessPremiseId)) || w.BuisnessPremiseId.Equals(query.BusinessPremiseId))
                 && ((string.IsNullOrEmpty(query.ElectronicDeviceId) && string.IsNullOrEmpty(w.ElectronicDeviceId)) || w.ElectronicDeviceId.Equals(query.ElectronicDeviceId))
-                && (query.PresetViewMode == null || w.ViewMode == (int?)query.PresetViewMode))
+                && (query.PresetViewMode == null || w.ViewMode == query.PresetViewMode))
                 .Select(s => new ParameterDto()
                 {
                     Id = s.Id, 
@@ -296,7 +297,7 @@ namespace miteRen.Infrastructure.Client.Services
 					var applicationCommand = new miteRen.Core.Application.Client.Features.RPC.Parameters.Commands.SaveViewParameterCommand()
 					{
 						Parameter = parameter,
-						Mode = command.Mode
+						Mode = (miteRen.gRPC.Protos.Mode)command.Mode
 					};
 
 					var result = await Mediator.Send(applicationCommand, cancellationToken);
@@ -308,7 +309,7 @@ namespace miteRen.Infrastructure.Client.Services
                 // DefaultCompanyView row of the company. This covers all premises, devices, users
                 // and view modes. The same context is reused, so the row saved above is already
                 // tracked and can be in this list.
-                if(command.Mode == ViewLayoutMode.Company)
+                if(command.Mode == (int)ViewLayoutMode.Company)
                 {
                     var defaultCompanyView = await dbContext.Parameter.Where(w => w.CompanyId == parameter.BackendCompanyId && 
                     (w.Name == "PresetViewState" || w.Name == "DefaultCompanyView")).ToListAsync(cancellationToken); 
