@@ -15,5 +15,6 @@ public enum SynchronizationStatus
     Failed = 7,
     PrintCopyFailed = 8,
     Syncing = 9,
-    Ignore = 10
+    Ignore = 10,
+    Ansent = 11
 }

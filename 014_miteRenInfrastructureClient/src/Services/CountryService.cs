@@ -43,7 +43,7 @@ public class CountryService : ICountryService
         return await dbContext.Countries
             .AsNoTracking()
             .ProjectTo<CountryDto>(Mapper.ConfigurationProvider)
-            .SingleOrDefaultAsync(w => w.Id == query.Id, cancellationToken);
+            .SingleOrDefaultAsync(w => w.Code == query.Id, cancellationToken);
     }
     
     /// <summary>

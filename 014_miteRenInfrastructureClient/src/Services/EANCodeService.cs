@@ -68,7 +68,7 @@ namespace miteRen.Infrastructure.Client.Services
             // order of the result follows PLU number.
             var plucodes = localcontext                                                
                                                             .PLUCodes
-                                                            .OrderBy(x => x.PluNumber)
+                                                            .OrderBy(x => x.EANCode)
                                                             .AsNoTracking()
                                                             .ToList()
                                                             .Select(x => Mapper.Map<PLUCodeDto>(x))

@@ -32,13 +32,13 @@ namespace miteRen.Infrastructure.Client.Services
                     // Short codes are zero-padded to five characters, so "123" becomes "00123";
                     // codes longer than five are left unchanged.
                     postalCode = postalCode.Trim().PadLeft(5, '0');
-                    codeTable = codeTable.Where(p => p.PostalNo == postalCode);
+                    codeTable = codeTable.Where(p => p.Code == postalCode);
                 }
 
-                // A CountryId of zero or less means no country filter.
-                if (query.CountryId > 0)
+                // An empty CountryCode means no country filter.
+                if (!string.IsNullOrEmpty(query.CountryCode))
                 {
-                    codeTable = codeTable.Where(p => p.Country == query.CountryId);
+                    codeTable = codeTable.Where(p => p.CountryCode == query.CountryCode);
                 }
 
                 // With neither filter set, the first row of the table is returned. When nothing

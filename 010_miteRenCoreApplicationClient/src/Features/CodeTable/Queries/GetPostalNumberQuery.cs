@@ -15,6 +15,11 @@ public class GetPostalNumberQuery : IRequest<Result<PostalNumberDto>>
     /// Defaults to empty rather than null, so the service always receives a string.
     /// </summary>
     public string PostalNumber { get; set; } = string.Empty;
+
+    /// <summary>
+    /// Empty means any country.
+    /// </summary>
+    public string CountryCode { get; set; } = string.Empty;
 }
 
 public class GetPostalNumberQueryHandler(IServiceScopeFactory serviceScopeFactory)
