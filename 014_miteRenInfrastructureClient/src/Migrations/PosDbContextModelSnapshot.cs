@@ -97,6 +97,30 @@ namespace miteRen.Infrastructure.Client.Migrations
                         });
                 });
 
+            modelBuilder.Entity("miteRen.Core.Domain.Client.Entities.ButtonSchema", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnType("TEXT");
+
+                    b.Property<bool>("Active")
+                        .HasColumnType("INTEGER");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnType("TEXT");
+
+                    b.Property<string>("Schema")
+                        .IsRequired()
+                        .HasColumnType("TEXT");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("_CodeTable.ButtonSchema", null, t =>
+                        {
+                            t.ExcludeFromMigrations();
+                        });
+                });
+
             modelBuilder.Entity("miteRen.Core.Domain.Client.Entities.Cashier", b =>
                 {
                     b.Property<string>("Id")

@@ -103,6 +103,7 @@ namespace miteRen.Infrastructure.Client.Persistence.App
         public DbSet<VatItemRate> VatItemsRates { get; set; }
 
         public DbSet<Country> Countries { get; set; }
+        public DbSet<ButtonSchema> ButtonSchema { get; set; }
         public DbSet<EANCode> EANCodes { get; set; }
         public DbSet<EANCodeConfig> EANCodeConfigurations { get; set; }
         public DbSet<PLUCode> PLUCodes { get; set; }
@@ -216,6 +217,7 @@ namespace miteRen.Infrastructure.Client.Persistence.App
             CodeTableMigrations.Configurations.CashierConfiguration.ApplyConfiguration(modelBuilder.Entity<Cashier>(), PosDbContext.CodeTableAlias + ".Cashier", enableCodeTableAlias: true);
 
             CodeTableMigrations.Configurations.CountryConfiguration.ApplyConfiguration(modelBuilder.Entity<Country>(), PosDbContext.CodeTableAlias + ".Country", enableCodeTableAlias: true);
+            CodeTableMigrations.Configuration.ButtonSchemaConfiguration.ApplyConfiguration(modelBuilder.Entity<ButtonSchema>(), PosDbContext.CodeTableAlias + ".ButtonSchema", enableCodeTableAlias: true);
             CodeTableMigrations.Configurations.EANCodeConfiguration.ApplyConfiguration(modelBuilder.Entity<EANCode>(), PosDbContext.CodeTableAlias + ".EANCode", enableCodeTableAlias: true);
             CodeTableMigrations.Configurations.EANCodeConfigConfiguration.ApplyConfiguration(modelBuilder.Entity<EANCodeConfig>(), PosDbContext.CodeTableAlias + ".EANCodeConfig", enableCodeTableAlias: true);
             CodeTableMigrations.Configurations.PLUCodeConfiguration.ApplyConfiguration(modelBuilder.Entity<PLUCode>(), PosDbContext.CodeTableAlias + ".PLUCode", enableCodeTableAlias: true);

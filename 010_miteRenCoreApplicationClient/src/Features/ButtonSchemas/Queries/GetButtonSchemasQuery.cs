@@ -13,6 +13,10 @@ namespace miteRen.Core.Application.Client.Features.ButtonSchemas.Queries
 {
     public class GetButtonSchemasQuery : IRequest<Result<List<ButtonSchemaDto>>>
     {
+        /// <summary>
+        /// Ids of the schemas wanted; empty, or holding CommonStrings.ALL, asks for all.
+        /// </summary>
+        public string[]? ButtonSchemasRequested { get; set; }
     }
 
     /// <summary>
