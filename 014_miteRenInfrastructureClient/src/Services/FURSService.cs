@@ -35,7 +35,7 @@ public class FURSService : IFURSService
     private void SetupClient()
     {
         ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-        _client = new RestClient(_test ? FURSTESTURL : FURSURL);
+        _client = new RestClient(FiscalAddressSettings.FURS(_test ? FURSTESTURL : FURSURL));
         _client.Timeout = 10000;
         _client.ReadWriteTimeout = 10000;
         if (Context != null)
