@@ -22,6 +22,7 @@ using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Utilities;
 using miteRen.Logger.Interfaces;
+using TransactionType = miteRen.Device.Common.Enums.TransactionType;
 
 namespace miteRen.Infrastructure.Client.Services.PosTerminal;
 
@@ -88,7 +89,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
     /// <summary>
     /// Bankart supports voiding only a whole transaction.
     /// </summary>
-    internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.Full;
+    internal static PosTerminalVoidScope SupportedVoidScope => PosTerminalVoidScope.AnyInvoice;
 
     public PosTerminalVoidScope VoidScope => SupportedVoidScope;
     public bool SupportsVoid => VoidScope != PosTerminalVoidScope.None;
@@ -155,7 +156,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
             if (posTerminal != null)
             {
-                Status = miteRen.Device.Common.Enums.TerminalStatus.Connecting;
+                Status = miteRen.Device.Common.Enums.TerminalStatus.Working;
                 LastErrorMessage = "";
                 LastMessage = Loc.GetPosHardwarePosTerminalEstablishingConnection();
 
@@ -250,7 +251,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
         var request = POSTerminalHelper.MakeRequest(new POSTerminalRequest(GuidHelper.GetUUID(), paymentAmount));
 
         POSTerminalHelper.TerminalParseResponse? posTerminalParseResponse = new POSTerminalHelper.TerminalParseResponse();
-        posTerminalParseResponse.Type = PosResponseType.Confirmed;
+        posTerminalParseResponse.Type = PosResponseType.Hold;
         var posTerminalResponse = new POSTerminalResponse();
 
         try
@@ -263,7 +264,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 try
                 {
                     var result = BankartTestResponse.POSTerminalTestResponsePayment;
-                    if (result.Contains(POSTerminalHelper.ACK1))
+                    if (result.Contains(ControlCharacters.ACK))
                     {
                         LastMessage = Loc.GetPosHardwarePosTerminalWaiting();
                         break;
@@ -273,12 +274,12 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                 }
 
-                if (i + 1 > MaxRequestRetries) posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ErrorSendingRequest;
+                if (i + 1 > MaxRequestRetries) posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.SendingError;
             }
 
             var delayDem = 1;
             var now = DateTime.Now;
-            while (posTerminalParseResponse.Type == PosResponseType.Confirmed && DateTime.Now < (now).AddMinutes(2))
+            while (posTerminalParseResponse.Type == PosResponseType.Hold && DateTime.Now < (now).AddMinutes(2))
             {
                 await Task.Delay(3000, cancellationToken);
 
@@ -333,8 +334,8 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
 
 
-                    result = POSTerminalHelper.STX + result + POSTerminalHelper.ETX +
-                             (char)POSTerminalHelper.CalculateLRC(POSTerminalHelper.STX + result + POSTerminalHelper.ETX);
+                    result = ControlCharacters.STX + result + ControlCharacters.ETX +
+                             (char)POSTerminalHelper.CalculateLRC(ControlCharacters.STX + result + ControlCharacters.ETX);
 
 
                     var lastMessage = POSTerminalHelper.GetLastMessage(result);
@@ -346,17 +347,17 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                         if (validResponse.Item1 == PosResponseValid.Valid)
                         {
                             var parseResponse = POSTerminalHelper.ParseResponse(validResponse.Item2!);
-                            if (parseResponse != null && parseResponse.Type == PosResponseType.Confirmed)
+                            if (parseResponse != null && parseResponse.Type == PosResponseType.Hold)
                             {
-                                Status = miteRen.Device.Common.Enums.TerminalStatus.Busy;
+                                Status = miteRen.Device.Common.Enums.TerminalStatus.Working;
                                 posTerminalParseResponse = parseResponse;
                                 LastMessage = posTerminalParseResponse.Message;
                             }
-                            else if (parseResponse != null && parseResponse.Type == PosResponseType.Result)
+                            else if (parseResponse != null && parseResponse.Type == PosResponseType.Answer)
                             {
                                 if (parseResponse.ResponseData != null)
                                 {
-                                    Status = miteRen.Device.Common.Enums.TerminalStatus.Finished;
+                                    Status = miteRen.Device.Common.Enums.TerminalStatus.Success;
                                     posTerminalParseResponse = parseResponse;
                                     LastMessage = posTerminalParseResponse.Message;
                                 }
@@ -368,34 +369,34 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                 View.OnNext(false);
                                 return (POSTerminalResponse)parseResponse.ResponseData;
                             }
-                            else if (parseResponse != null && (parseResponse.Type == PosResponseType.Rejected ||
-                                                               parseResponse.Type == PosResponseType.NoConnection))
+                            else if (parseResponse != null && (parseResponse.Type == PosResponseType.Error ||
+                                                               parseResponse.Type == PosResponseType.Cancel))
                             {
-                                Status = parseResponse.Type == PosResponseType.Rejected
-                                             ? miteRen.Device.Common.Enums.TerminalStatus.Rejected
-                                             : miteRen.Device.Common.Enums.TerminalStatus.NoConnection;
+                                Status = parseResponse.Type == PosResponseType.Error
+                                             ? miteRen.Device.Common.Enums.TerminalStatus.Error
+                                             : miteRen.Device.Common.Enums.TerminalStatus.Cancel;
 
                                 LastErrorMessage = parseResponse.Message;
                                 View.OnNext(false);
-                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TerminalError;
+                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Error;
                                 return null;
                             }
                             else
                             {
-                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TerminalError;
+                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Error;
                             }
                         }
                         else
                         {
-                            if (validResponse.Item1 == PosResponseValid.EmptyResponse ||
-                                validResponse.Item1 == PosResponseValid.Timeout)
+                            if (validResponse.Item1 == PosResponseValid.Invalid ||
+                                validResponse.Item1 == PosResponseValid.Invalid)
                             {
-                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.NoResponse;
+                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ResponseError;
                                 LastErrorMessage = "";
                             }
-                            else if (validResponse.Item1 == PosResponseValid.InvalidLRC)
+                            else if (validResponse.Item1 == PosResponseValid.IncorrectLRC)
                             {
-                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ResponseLRCError;
+                                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ControlError;
                             }
                         }
                     }
@@ -410,7 +411,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
             if (DateTime.Now > (now).AddMinutes(2))
             {
                 Status = miteRen.Device.Common.Enums.TerminalStatus.Timeout;
-                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Timeout;
+                posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TimeoutError;
                 LastErrorMessage = Loc.GetPosHardwarePosTerminalTimeout();
             }
         }
@@ -448,7 +449,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
     {
         return isLastTransaction
             ? new POSTerminalRequest(invoiceId, paymentAmount, true) { TransactionNumber = transSeq }
-            : new POSTerminalRequest(invoiceId, Math.Abs(paymentAmount)) { TransactionType = TransactionType.Void };
+            : new POSTerminalRequest(invoiceId, Math.Abs(paymentAmount)) { TransactionType = TransactionType.VoidTransaction };
     }
 
     private async Task ProcessTransaction(POSTerminalRequest paymentRequest,
@@ -460,7 +461,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
             if (posSettings?.PrintWithMiteRen == true)
             {
-                paymentRequest.PrinterFlag = PrinterFlag.NoFlag;
+                paymentRequest.PrinterFlag = PrinterFlag.miteRen;
             }
 
             var request = POSTerminalHelper.MakeRequest(paymentRequest);
@@ -470,7 +471,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 Amount = paymentRequest.PaymentAmount,
                 Cashier = paymentRequest.CashierID,
                 When = DateTime.Now,
-                PaymentVoid = paymentRequest.TransactionType == TransactionType.PaymentVoid ? "STORNO" : "PLACILO",
+                PaymentVoid = paymentRequest.TransactionType == TransactionType.VoidTransaction ? "STORNO" : "PLACILO",
                 PosRequest = request,
                 DeviceId = paymentRequest.TerminalID,
                 TerminalId = paymentRequest.TerminalID,
@@ -478,7 +479,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
             };
 
             POSTerminalHelper.TerminalParseResponse? posTerminalParseResponse = new POSTerminalHelper.TerminalParseResponse();
-            posTerminalParseResponse.Type = PosResponseType.Confirmed;
+            posTerminalParseResponse.Type = PosResponseType.Hold;
             var posTerminalResponse = new POSTerminalResponse();
 
             try
@@ -507,16 +508,16 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                         try
                         {
                             var result = await PosTerminal.Send(request, cancellationToken, true);
-                            if (result.Item1 == POSTerminalResponseType.None)
+                            if (result.Item1 == POSTerminalResponseType.Success)
                             {
                                 LoggerService.AddToLog("Bankart", $"Transaction initialized: {result.Item2}", LogType.Info);
-                                if (result.Item2!.Contains(POSTerminalHelper.NAK))
+                                if (result.Item2!.Contains(ControlCharacters.NAK))
                                 {
                                     SenderName = TerminalLabel;
                                     LastMessage = "NAK";
                                     LoggerService.AddToLog(LogTag, "NAK after request -> retry", LogType.Warning);
                                 }
-                                else if (result.Item2!.Contains(POSTerminalHelper.ACK1))
+                                else if (result.Item2!.Contains(ControlCharacters.ACK))
                                 {
                                     SenderName = PosLabel;
                                     LastMessage = Loc.GetPosHardwarePosTerminalWaiting();
@@ -550,7 +551,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                         }
                         catch
                         {
-                            posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ErrorSendingRequest;
+                            posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.SendingError;
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalSendError();
                         }
 
@@ -566,7 +567,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                 _logSubject.OnNext(Log);
                             }
 
-                            posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.NAKError;
+                            posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ConfirmationError;
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalNAKError();
                             return;
                         }
@@ -576,7 +577,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 }
                 else
                 {
-                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ErrorConnecting;
+                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ConnectionError;
                     LastErrorMessage = Loc.GetPosHardwarePosTerminalConnError();
                     LoggerService.AddToLog("Bankart", "Error connecting to POS terminal", LogType.Error);
 
@@ -607,8 +608,8 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 #region RECEIVE POSTERMINAL RESPONSE
 
                 var now = DateTime.Now;
-                while ((posTerminalParseResponse.Type == PosResponseType.Confirmed ||
-                        posTerminalParseResponse.Type == PosResponseType.Authorized) &&
+                while ((posTerminalParseResponse.Type == PosResponseType.Hold ||
+                        posTerminalParseResponse.Type == PosResponseType.ExtendedHold) &&
                        DateTime.Now < (now).AddMinutes(TransactionTimeoutMinutes))
                 {
                     SenderName = TerminalLabel;
@@ -639,10 +640,10 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                 }
 
                                 var parseResponse = POSTerminalHelper.ParseResponse(validResponse.Item2!);
-                                if (parseResponse != null && (parseResponse.Type == PosResponseType.Confirmed ||
-                                                               posTerminalParseResponse.Type == PosResponseType.Authorized))
+                                if (parseResponse != null && (parseResponse.Type == PosResponseType.Hold ||
+                                                               posTerminalParseResponse.Type == PosResponseType.ExtendedHold))
                                 {
-                                    Status = miteRen.Device.Common.Enums.TerminalStatus.Busy;
+                                    Status = miteRen.Device.Common.Enums.TerminalStatus.Working;
                                     posTerminalParseResponse = parseResponse;
 
                                     if (posTerminalParseResponse.Message.Contains('/'))
@@ -651,11 +652,11 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                     } else
                                     {IsCancelable = false;}
                                 }
-                                else if (parseResponse != null && parseResponse.Type == PosResponseType.Result)
+                                else if (parseResponse != null && parseResponse.Type == PosResponseType.Answer)
                                 {
                                     if (parseResponse.ResponseData != null)
                                     {
-                                        Status = miteRen.Device.Common.Enums.TerminalStatus.Finished;
+                                        Status = miteRen.Device.Common.Enums.TerminalStatus.Success;
                                         posTerminalParseResponse = parseResponse;
                                         IsCancelable = false;
                                     }
@@ -703,15 +704,15 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                     LoggerService.AddToLog("Bankart", "Transaction finished", LogType.Info);
                                     return;
                                 }
-                                else if (parseResponse != null && (parseResponse.Type == PosResponseType.Rejected ||
-                                                                   posTerminalParseResponse.Type == PosResponseType.Declined || parseResponse.Type == PosResponseType.NoConnection))
+                                else if (parseResponse != null && (parseResponse.Type == PosResponseType.Error ||
+                                                                   posTerminalParseResponse.Type == PosResponseType.ExtendedError || parseResponse.Type == PosResponseType.Cancel))
                                 {
-                                    Status = parseResponse.Type == PosResponseType.Rejected ? miteRen.Device.Common.Enums.TerminalStatus.Rejected : miteRen.Device.Common.Enums.TerminalStatus.NoConnection;
+                                    Status = parseResponse.Type == PosResponseType.Error ? miteRen.Device.Common.Enums.TerminalStatus.Error : miteRen.Device.Common.Enums.TerminalStatus.Cancel;
                                     IsCancelable = false;
 
                                     LastErrorMessage = parseResponse.Message;
 
-                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TerminalError;
+                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Error;
                                     await CloseTerminal();
                                     transactionCancelled?.Invoke();
 
@@ -744,12 +745,12 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                 }
                                 else
                                 {
-                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TerminalError;
+                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Error;
                                 }
                             }
                             else
                             {
-                                if (validResponse.Item1 != PosResponseValid.Timeout)
+                                if (validResponse.Item1 != PosResponseValid.Invalid)
                                 {
                                     await PosTerminal.SendNAK(cancellationToken);
                                 }
@@ -760,10 +761,10 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                     _logSubject.OnNext(Log);
                                 }
 
-                                if (validResponse.Item1 == PosResponseValid.EmptyResponse ||
-                                    validResponse.Item1 == PosResponseValid.Timeout)
+                                if (validResponse.Item1 == PosResponseValid.Invalid ||
+                                    validResponse.Item1 == PosResponseValid.Invalid)
                                 {
-                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.NoResponse;
+                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ResponseError;
                                     LastErrorMessage = Loc.GetPosHardwarePosTerminalLRCNAKError();
 
                                     if (Log != null)
@@ -772,9 +773,9 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                         _logSubject.OnNext(Log);
                                     }
                                 }
-                                else if (validResponse.Item1 == PosResponseValid.InvalidLRC)
+                                else if (validResponse.Item1 == PosResponseValid.IncorrectLRC)
                                 {
-                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ResponseLRCError;
+                                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ControlError;
                                     LastErrorMessage = Loc.GetPosHardwarePosTerminalResponseError();
 
                                     if (Log != null)
@@ -796,7 +797,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 if (DateTime.Now > now.AddMinutes(TransactionTimeoutMinutes))
                 {
                     Status = miteRen.Device.Common.Enums.TerminalStatus.Timeout;
-                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.Timeout;
+                    posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TimeoutError;
                     LastErrorMessage = Loc.GetPosHardwarePosTerminalTimeout();
                     LoggerService.AddToLog(LogTag, "Transaction timeout", LogType.Error);
                 }
