@@ -1,0 +1,78 @@
+using System.Reflection;
+using System.Text;
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Models;
+using miteRen.Core.Application.Client.Features.Invoice.Commands;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Device.Common.Model;
+using miteRen.Device.Common.Services;
+using miteRen.Infrastructure.Client.Services.PosTerminal;
+using miteRen.Logger.Interfaces;
+using TerminalStandIns;
+
+namespace Terminal.Tests;
+
+/// <summary>
+/// A card payment through the program's BankartPosTerminalService and NetworkPosTerminal to the
+/// Bankart stand-in; the terminal log is saved through the mediator.
+/// </summary>
+public sealed class BankartServiceTests : IDisposable
+{
+    private readonly BankartTerminal _terminal = new(0) { CardDelayMs = 2000 };
+
+    static BankartServiceTests() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
+    public BankartServiceTests() => _terminal.StartAsync().Wait();
+
+    public void Dispose() => _terminal.Stop();
+
+    [Fact]
+    public async Task PaymentCompletesForTheRequestedAmountAndIsLogged()
+    {
+        var logs = new List<InvoicePosTerminalLogDto>();
+        var hardware = new PosHardwareDto { TypeId = POSTerminal.Bankart.ToString(), IP = "127.0.0.1", Port = _terminal.Port, DeviceName = "Bankart", Id = "1", Settings = "{}" };
+        var service = new BankartPosTerminalService(new NetworkPosTerminal(new CommonLocalizer(null!)), new KeyLocalizer(),
+            Proxy<ILogger>.Create(_ => null), Proxy<IMediator>.Create(a =>
+            {
+                var log = ((SetPOSTerminalLogCommand)a[0]!).Log;
+                lock (logs) logs.Add(log);
+                return Task.FromResult(Result<InvoicePosTerminalLogDto>.Success(log));
+            }), 100, Proxy<IPosHardwareCacheService>.Create(_ => Task.FromResult(new List<PosHardwareDto> { hardware })));
+
+        var finished = new TaskCompletionSource<POSTerminalResponseDto>();
+        await service.ExecutePaymentRequest("INV-1", 12.50m, r => finished.TrySetResult(r));
+        var result = await finished.Task.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.True(result.Success, service.LastErrorMessage + " / " + service.LastMessage);
+        var answer = Assert.IsType<POSTerminalResponse>(result.Response);
+        Assert.Equal("000000001250", answer.TransactionAmount1);
+        lock (logs) Assert.Contains(logs, l => l.InvoiceId == "INV-1" && l.TransactionId == answer.TransactionNumber);
+    }
+
+    private sealed class KeyLocalizer() : ClientLocalizer(null!)
+    {
+        public override string Get(string key, params object[] arguments) => key;
+    }
+
+    /// <summary>An interface whose every call goes to one body.</summary>
+    public class Proxy<T> : DispatchProxy where T : class
+    {
+        private Func<object?[], object?> _body = null!;
+
+        public static T Create(Func<object?[], object?> body)
+        {
+            var proxy = Create<T, Proxy<T>>();
+            ((Proxy<T>)(object)proxy)._body = body;
+            return proxy;
+        }
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => _body(args ?? []);
+    }
+}
