@@ -4,6 +4,7 @@ using MediatR;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common;
 using miteRen.Common.Enumerations.Shortcut;
+using Shortcut = miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;

@@ -1,6 +1,7 @@
 using GeneratedLocalization.miteRen.Common.Localization;
 
 using miteRen.Common.Enumerations;
+using miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models.Actions;
 using miteRen.Core.Application.Client.Services.PosTerminal;
@@ -105,8 +106,8 @@ public class PosActionRepository : IActionRepository
         // IPosAction instances from an earlier GetActions or GetActionById call sees the new
         // modifier without fetching again. The indexer assumes both entries exist, which
         // LoadDefaultActions guarantees.
-        Actions[PosActionId.AmountCash].Shortcut.Modifier = hasTerminal ? Shortcut.ModCode.ctrl : Shortcut.ModCode.none;
-        Actions[PosActionId.AmountCard].Shortcut.Modifier = hasTerminal ? Shortcut.ModCode.none : Shortcut.ModCode.ctrl;
+        Actions[PosActionId.PayCash].Shortcut.Modifier = hasTerminal ? ModCode.Ctrl : ModCode.None;
+        Actions[PosActionId.PayCard].Shortcut.Modifier = hasTerminal ? ModCode.None : ModCode.Ctrl;
     }
 
     /// <summary>
@@ -147,19 +148,19 @@ public class PosActionRepository : IActionRepository
                Group = Loc.GetActionGroupGlobal(),
                Shortcut = new Shortcut
                {
-                   Key = Shortcut.Key.F9
+                   Key = Key.F9
                }
            });
 
-        Actions.Add(PosActionId.ConfirmAdditional,
+        Actions.Add(PosActionId.ConfirmEnter,
             new PosAction
             {
-                Id = PosActionId.ConfirmAdditional,
+                Id = PosActionId.ConfirmEnter,
                 Caption = Loc.GetActionCaptionConfirm(),
                 Group = Loc.GetActionGroupGlobal(),
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.Enter
+                    Key = Key.Enter
                 }
             });
 
@@ -171,7 +172,7 @@ public class PosActionRepository : IActionRepository
                 Group = Loc.GetActionGroupGlobal(),
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.Escape
+                    Key = Key.Escape
                 }
             });
 
@@ -185,8 +186,8 @@ public class PosActionRepository : IActionRepository
                 Group = Loc.GetActionGroupRegister(),
                 Shortcut = new Shortcut
                 {
-                    Code = Shortcut.Code.F2,
-                    Key = Shortcut.Key.F2
+                    Code = Code.F2,
+                    Key = Key.F2
                 }
             });
 
@@ -209,8 +210,8 @@ public class PosActionRepository : IActionRepository
                 Group = Loc.GetActionGroupRegister(),
                 Shortcut = new Shortcut
                 {
-                    Code = Shortcut.Code.F7,
-                    Key = Shortcut.Key.F7
+                    Code = Code.F7,
+                    Key = Key.F7
                 }
             });
 
@@ -223,8 +224,8 @@ public class PosActionRepository : IActionRepository
                 Group = Loc.GetActionGroupRegister(),
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.I,
-                    Modifier = Shortcut.ModCode.ctrl | Shortcut.ModCode.shift
+                    Key = Key.I,
+                    Modifier = ModCode.Ctrl | ModCode.Shift
                 }
             });
 
@@ -236,8 +237,8 @@ public class PosActionRepository : IActionRepository
                 Group = Loc.GetActionGroupRegister(),
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.S,
-                    Modifier = Shortcut.ModCode.ctrl | Shortcut.ModCode.shift
+                    Key = Key.S,
+                    Modifier = ModCode.Ctrl | ModCode.Shift
                 }
             });
 
@@ -249,7 +250,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F3
+                    Key = Key.F3
                 }
             });
 
@@ -270,7 +271,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F6
+                    Key = Key.F6
                 }
             });
 
@@ -282,7 +283,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F12
+                    Key = Key.F12
                 }
             });
 
@@ -294,7 +295,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.Insert   
+                    Key = Key.Insert   
                 }
             });
 
@@ -306,7 +307,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F11
+                    Key = Key.F11
                 }
             });
 
@@ -337,37 +338,37 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F9
+                    Key = Key.F9
                 }
             });
 
         // No Modifier is set here, so cash starts on plain F10. That matches the no-terminal
         // layout until InitializePaymentShortcutsAsync has run.
-        Actions.Add(PosActionId.AmountCash,
+        Actions.Add(PosActionId.PayCash,
             new PosAction
             {
-                Id = PosActionId.AmountCash,
+                Id = PosActionId.PayCash,
                 Caption = "",
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F10
+                    Key = Key.F10
                         // Modifier will be set when PosTerminal will be read from db
                 }
             });
 
         // Ctrl is set here so that card and cash do not share the same F10 combination before the
         // terminal check completes. InitializePaymentShortcutsAsync may later overwrite it.
-        Actions.Add(PosActionId.AmountCard,
+        Actions.Add(PosActionId.PayCard,
             new PosAction
             {
-                Id = PosActionId.AmountCard,
+                Id = PosActionId.PayCard,
                 Caption = "",
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F10,
-                    Modifier = Shortcut.ModCode.ctrl
+                    Key = Key.F10,
+                    Modifier = ModCode.Ctrl
                         // Modifier will be set when PosTerminal will be read from db
                 }
             });
@@ -380,7 +381,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F4
+                    Key = Key.F4
                 }
             });
 
@@ -401,8 +402,8 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F1,
-                    Modifier = Shortcut.ModCode.ctrl
+                    Key = Key.F1,
+                    Modifier = ModCode.Ctrl
                 }
             });
 
@@ -414,8 +415,8 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F2,
-                    Modifier = Shortcut.ModCode.ctrl
+                    Key = Key.F2,
+                    Modifier = ModCode.Ctrl
                 }
             });
 
@@ -427,8 +428,8 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F3,
-                    Modifier = Shortcut.ModCode.ctrl
+                    Key = Key.F3,
+                    Modifier = ModCode.Ctrl
                 }
             });
 
@@ -440,7 +441,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F9
+                    Key = Key.F9
                 }
             });
 
@@ -452,7 +453,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.Enter
+                    Key = Key.Enter
                 }
             });
 
@@ -465,8 +466,8 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F11,
-                    Modifier = Shortcut.ModCode.shift
+                    Key = Key.F11,
+                    Modifier = ModCode.Shift
                 }
             });
 
@@ -486,284 +487,284 @@ public class PosActionRepository : IActionRepository
                     {
                         // This matches pressing the Shift key on its own. Holding Shift reports
                         // the shift modifier, so both are set.
-                        Key = Shortcut.Key.Shift,
-                        Modifier = Shortcut.ModCode.shift
+                        Key = Key.Shift,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.A,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.A,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.B,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.B,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.C,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.C,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.D,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.D,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.E,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.E,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.F,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.F,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.G,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.G,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.H,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.H,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.I,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.I,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.J,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.J,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.K,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.K,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.L,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.L,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.M,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.M,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.N,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.N,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.O,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.O,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.P,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.P,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.R,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.R,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.S,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.S,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.T,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.T,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.U,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.U,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.V,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.V,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.Z,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.Z,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.W,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.W,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.X,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.X,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.Y,
-                        Modifier = Shortcut.ModCode.shift
+                        Code = Code.Y,
+                        Modifier = ModCode.Shift
                     },
                     new Shortcut
                     {
-                        Code = Shortcut.Code.Q,
-                        Modifier = Shortcut.ModCode.shift
-                    },
-
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.A
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.B
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.C
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.D
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.E
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.F
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.G
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.H
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.I
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.J
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.K
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.L
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.M
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.N
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.O
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.P
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.R
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.S
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.T
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.U
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.V
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.Z
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.W
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.X
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.Y
-                    },
-                    new Shortcut
-                    {
-                        Code = Shortcut.Code.Q
+                        Code = Code.Q,
+                        Modifier = ModCode.Shift
                     },
 
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num0
+                        Code = Code.A
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num1
+                        Code = Code.B
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num2
+                        Code = Code.C
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num3
+                        Code = Code.D
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num4
+                        Code = Code.E
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num5
+                        Code = Code.F
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num6
+                        Code = Code.G
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num7
+                        Code = Code.H
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num8
+                        Code = Code.I
                     },
                     new Shortcut
                     {
-                        Key = Shortcut.Key.Num9
+                        Code = Code.J
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.K
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.L
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.M
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.N
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.O
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.P
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.R
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.S
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.T
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.U
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.V
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.Z
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.W
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.X
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.Y
+                    },
+                    new Shortcut
+                    {
+                        Code = Code.Q
+                    },
+
+                    new Shortcut
+                    {
+                        Key = Key.Num0
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num1
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num2
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num3
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num4
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num5
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num6
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num7
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num8
+                    },
+                    new Shortcut
+                    {
+                        Key = Key.Num9
                     }
                 }
             });
@@ -777,7 +778,7 @@ public class PosActionRepository : IActionRepository
                 Group = "",
                 Shortcut = new Shortcut
                 {
-                    Key = Shortcut.Key.F8
+                    Key = Key.F8
                 }
             });
     }

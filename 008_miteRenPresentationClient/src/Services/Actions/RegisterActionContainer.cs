@@ -52,9 +52,9 @@ namespace miteRen.Presentation.Client.Services.Actions
         protected override void OnCreateActions()
         {
             AddAction(typeof(NewInvoiceAction), PosActionId.NewInvoice);
-            AddAction(typeof(FinishDocumentAction), PosActionId.FinishTransaction);
-            AddAction(typeof(DiscardDocumentAction), PosActionId.DiscardTransaction);
-            AddAction(typeof(FocusSearchAction), PosActionId.FocusSearch);
+            AddAction(typeof(FinishDocumentAction), PosActionId.FinishInvoice);
+            AddAction(typeof(DiscardDocumentAction), PosActionId.DiscardInvoice);
+            AddAction(typeof(FocusSearchAction), PosActionId.FocusItemSearch);
             AddAction(typeof(FocusLegalPersonAction), PosActionId.FocusLegalPerson);
             AddAction(typeof(OpenDiscountDialogAction), PosActionId.OpenDiscountDialog);
             AddAction(typeof(RemoveLastItemAction), PosActionId.RemoveLastItem);
@@ -62,7 +62,7 @@ namespace miteRen.Presentation.Client.Services.Actions
             AddAction(typeof(EditItemDataAction), PosActionId.EditItemData);
             AddAction(typeof(PayCashAction), PosActionId.PayCash);
             AddAction(typeof(PayCardAction), PosActionId.PayCard);
-            AddAction(typeof(PayPOSAction), PosActionId.PayStoreAccount);
+            AddAction(typeof(PayPOSAction), PosActionId.PayPOS);
             AddAction(typeof(OpenRegisterAction), PosActionId.OpenRegister);
             AddAction(typeof(ConfirmAction), PosActionId.Confirm);
             AddAction(typeof(AdminAccessAction), PosActionId.AdminAccess);
