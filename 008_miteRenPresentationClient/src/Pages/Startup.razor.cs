@@ -90,7 +90,7 @@ namespace miteRen.Presentation.Client.Pages
             {
                 Code = new Shortcut.Code(e.Code),
                 Key = new Shortcut.Key(e.Key),
-                Modifier = e.Modifiers
+                Modifier = (Shortcut.ModCode)e.Modifiers
             });
         }
 

@@ -40,7 +40,7 @@ public readonly struct Key : IEquatable<Key>
     public static readonly Key Num8 = new("8");
     public static readonly Key Num9 = new("9");
 
-    public static explicit operator string(Key key) => key.Value ?? string.Empty;
+    public static implicit operator string(Key key) => key.Value ?? string.Empty;
 
     public bool Equals(Key other) => string.Equals(Value, other.Value, StringComparison.OrdinalIgnoreCase);
     public override bool Equals(object? obj) => obj is Key other && Equals(other);
