@@ -7,4 +7,7 @@ public class RegisterInfoDto
 {
     public string RegisterId { get; set; } = string.Empty;
     public string RegisterCode { get; set; } = string.Empty;
+    public int RegisterLastNumber { get; set; }
+    public int RegisterLastYear { get; set; }
+    public DateTime StartDate { get; set; }
 }

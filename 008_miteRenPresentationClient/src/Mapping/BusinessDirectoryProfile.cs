@@ -47,7 +47,7 @@ namespace miteRen.Presentation.Client.Mapping
             // Nested accounts and contacts in a directory item need their own maps so that
             // collections of them can be converted element by element.
             CreateMap<TransactionAccount, LegalPersonTransactionAccount>();
-            CreateMap<Contact, LegalPersonContact>();
+            CreateMap<miteRen.gRPC.Protos.Contact, LegalPersonContact>();
         }
     }
 }

@@ -104,7 +104,7 @@ namespace miteRen.Presentation.Client.Mapping
 
             // The reverse maps let the register screen model be mapped back to invoice and item
             // records. Properties with matching names flow both ways.
-            CreateMap<InvoiceDto, RegisterInvoice>().ReverseMap();
+            CreateMap<InvoiceDto, miteRen.Presentation.Client.Model.Register.RegisterInvoice>().ReverseMap();
             CreateMap<InvoiceItemDto, RegisterInvoiceItem>().ReverseMap();
             // The item's Id becomes the register ItemCode and its Barcode becomes the EAN. The
             // reverse map also undoes these renames.
@@ -117,7 +117,7 @@ namespace miteRen.Presentation.Client.Mapping
             // The customer fields flattened on the register invoice are gathered back into a legal
             // person. DiscountPercent becomes the person's Discount, and HasLoyalityCard becomes
             // LoyalityCardValid.
-            CreateMap<RegisterInvoice, miteRen.Common.DTOs.LegalPersonDto>()
+            CreateMap<miteRen.Presentation.Client.Model.Register.RegisterInvoice, miteRen.Common.DTOs.LegalPersonDto>()
             .ForMember(m => m.Address, opt => opt.MapFrom(p => p.CustomerAddress))
             .ForMember(m => m.City, opt => opt.MapFrom(p => p.CustomerCity))
             .ForMember(m => m.CountryCode, opt => opt.MapFrom(p => p.CustomerCountry))

@@ -1,6 +1,6 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
-using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
+using miteRen.Core.Application.Client.Features.RPC.RegisterEntries.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
 using miteRen.gRPC.Protos;
 
