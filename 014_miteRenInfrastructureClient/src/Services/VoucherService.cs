@@ -211,7 +211,7 @@ public class VoucherService : BaseRpcClient<VoucherRpcClient>, IVoucherService
         // Translate vouchers.
         foreach (var voucher in command.SoldVouchers)
         {
-            request.Vouchers.Add(new()
+            request.Vouchers.Add(new VoucherRequest()
             {
                 ItemCode = voucher.ItemCode,
                 Serial = voucher.Serial,
