@@ -4,6 +4,7 @@ using MediatR;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common;
 using miteRen.Common.Enumerations.Shortcut;
+using Shortcut = miteRen.Common.Enumerations.Shortcut;
 using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
@@ -89,7 +90,7 @@ namespace miteRen.Presentation.Client.Pages
             {
                 Code = new Shortcut.Code(e.Code),
                 Key = new Shortcut.Key(e.Key),
-                Modifier = e.Modifiers
+                Modifier = (Shortcut.ModCode)e.Modifiers
             });
         }
 
