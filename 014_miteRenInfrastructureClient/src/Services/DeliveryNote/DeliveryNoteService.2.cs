@@ -183,7 +183,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // Notes that are no longer open are not changed and the caller gets null rather than an
         // error.
-        if (deliveryNote.DocumentStatus != DocumentStatus.Draft)
+        if (deliveryNote.DocumentStatus != DocumentStatus.Open)
             return null;
 
         // Without a logged-in cashier the note keeps whatever cashier it already had.
@@ -194,7 +194,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // The status is always reset, even from PrintCopySyncd or Ignore, so the finished note is
         // pushed again in full.
-        deliveryNote.SynchronizationStatus = SynchronizationStatus.FullSync;
+        deliveryNote.SynchronizationStatus = SynchronizationStatus.NotSyncd;
 
         await dbContext.SaveChangesAsync(cancellationToken);
 
@@ -324,8 +324,8 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             // FullySyncd, Ignore and failed notes are left out.
             var deliveryNotes = await dbContext.DeliveryNotes
                 .AsNoTracking()
-                .Where(i => (i.SynchronizationStatus == SynchronizationStatus.FullSync ||
-                             i.SynchronizationStatus == SynchronizationStatus.PrintCopySync))
+                .Where(i => (i.SynchronizationStatus == SynchronizationStatus.NotSyncd ||
+                             i.SynchronizationStatus == SynchronizationStatus.PrintCopySyncd))
                 .Include(i => i.DeliveryNoteItems).ToListAsync(cancellationToken);
 
             if (!deliveryNotes.Any())

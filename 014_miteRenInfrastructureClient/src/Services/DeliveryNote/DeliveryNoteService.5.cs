@@ -70,7 +70,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                 // Only drafts qualify. A note that is already finished, or an unknown Id, yields
                 // null, the same result as a failure caught below.
                 var deliveryNote = await db.DeliveryNotes
-                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Draft && f.Id == command.Id, cancellationToken);
+                    .FirstOrDefaultAsync(f => f.DocumentStatus == DocumentStatus.Incomplete && f.Id == command.Id, cancellationToken);
 
                 if (deliveryNote is null)
                     return null;

@@ -70,7 +70,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         // Only Temp notes of the given premise and device are loaded, in any year.
         var finalList = await context.DeliveryNotes
-            .Where(m => m.DocumentStatus == DocumentStatus.Completed && m.BusinessPremiseId == request.PremiseId && m.ElectronicDeviceId == request.DeviceId)
+            .Where(m => m.DocumentStatus == DocumentStatus.Temp && m.BusinessPremiseId == request.PremiseId && m.ElectronicDeviceId == request.DeviceId)
             .IncludeAll()
             .AsNoTracking()
             .ToListAsync(cancellationToken);

@@ -125,18 +125,18 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 			var customer = await CodeTableCacheService.FindAsync<CustomerDto>(command.DeliveryNote.CustomerId);
             // A customer not found in the cache, or one whose liability is Unknown, is treated as
             // NotLiable, so a real customer never ends up Unknown.
-            if (customer != null && customer.VATLiabilityId != (int)VATLiability.NoData)
+            if (customer != null && customer.VATLiabilityId != (int)VATLiability.Unknown)
             {
                 command.DeliveryNote.CustomerVATLiability = customer.VATLiabilityId;
             }
             else
             {
-                command.DeliveryNote.CustomerVATLiability = (int)VATLiability.No;
+                command.DeliveryNote.CustomerVATLiability = (int)VATLiability.NotLiable;
             }
 		}
 		else
 		{
-			command.DeliveryNote.CustomerVATLiability = (int)VATLiability.NoData;
+			command.DeliveryNote.CustomerVATLiability = (int)VATLiability.Unknown;
 		}
 
         // Numbering runs after all lookups and defaults, so an early failure above does not
