@@ -31,13 +31,13 @@ namespace miteRen.Presentation.Client.Services
         private PosDbContext Context { get; set; }
 
         /// <summary>
-        /// Inner printers and terminals on the MiteRen interface count as read-only. Update,
+        /// Inner printers and terminals on the internal device interface count as read-only. Update,
         /// delete and settings changes refuse them by returning false.
         /// </summary>
         private static bool IsReadOnly(PosHardware hardware)
         {
             return miteRen.Core.Application.Client.Features.PosHardware.InnerPrinterConfiguration.IsInnerPrinter(hardware)
-                || (hardware.DeviceType == PosDeviceType.Terminal && hardware.DeviceInterface == PosDeviceInterface.MiteRen);
+                || (hardware.DeviceType == (int)PosDeviceType.POSTerminal && hardware.DeviceInterface == (int)PosDeviceInterface.internal_device);
         }
 
         public async Task<bool> AddDevice(AddPosHardwareCommand command, CancellationToken cancellationToken = default)
@@ -130,17 +130,17 @@ namespace miteRen.Presentation.Client.Services
             // through to the full list below.
             if (query.DeviceType != null)
             {
-                if (query.DeviceType == PosDeviceType.Terminal)
+                if (query.DeviceType == PosDeviceType.POSTerminal)
                 {
                     var posTerminals = await HardwareCacheService.GetPosTerminals();
                     var filteredTerminals = new List<PosHardwareDto>();
 
                     foreach (var term in posTerminals)
                     {
-                        // MiteRen terminals are always listed. Any other terminal is listed only
+                        // Internal device terminals are always listed. Any other terminal is listed only
                         // when its provider flag on the query is set. A provider type matching
                         // none of the four checks is dropped.
-                        if (term.DeviceInterface == PosDeviceInterface.MiteRen)
+                        if (term.DeviceInterface == PosDeviceInterface.internal_device)
                         {
                             filteredTerminals.Add(term);
                             continue;
@@ -195,7 +195,7 @@ namespace miteRen.Presentation.Client.Services
                     var barCodeReaders = await HardwareCacheService.GetBarCodeReaders();
                     return barCodeReaders;
                 }
-                if (query.DeviceType == PosDeviceType.Display)
+                if (query.DeviceType == PosDeviceType.POSDisplay)
                 {
                     var posDisplays = await HardwareCacheService.GetPosDisplays();
                     return posDisplays;
@@ -208,9 +208,9 @@ namespace miteRen.Presentation.Client.Services
             {
                 // Terminals in the full list follow the same provider filter as the terminal
                 // branch above. Every other device type is added unconditionally.
-                if (device.DeviceType == PosDeviceType.Terminal)
+                if (device.DeviceType == PosDeviceType.POSTerminal)
                 {
-                    if (device.DeviceInterface == PosDeviceInterface.MiteRen)
+                    if (device.DeviceInterface == PosDeviceInterface.internal_device)
                     {
                         devices.Add(device);
                         continue;
@@ -453,7 +453,7 @@ namespace miteRen.Presentation.Client.Services
                 case PosDeviceType.BarcodeReader:
                     Hardware.Settings = System.Text.Json.JsonSerializer.Serialize(command.SettingsToUpdate.ReaderSettings);
                     break;
-                case PosDeviceType.Display:
+                case PosDeviceType.POSDisplay:
                     Hardware.Settings = System.Text.Json.JsonSerializer.Serialize(command.SettingsToUpdate.DisplaySettings);
                     break;
             }
@@ -474,7 +474,7 @@ namespace miteRen.Presentation.Client.Services
             var printerName = string.Empty;
             switch (command.Printer.DeviceInterface)
             {
-                case PosDeviceInterface.Os:
+                case PosDeviceInterface.RawPrinter:
                     printerName = command.Printer.PrinterName;
                     break;
                 case PosDeviceInterface.Serial:

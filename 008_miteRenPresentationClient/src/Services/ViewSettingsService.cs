@@ -58,8 +58,8 @@ public class ViewSettingsService : IViewSettingsService
                 }
                 else
                 {
-                    Logger.AddToLog("InputMode", $"Parameter does not exist, selected {PosInputMode.Normal}");
-                    return PosInputMode.Normal;
+                    Logger.AddToLog("InputMode", $"Parameter does not exist, selected {PosInputMode.Keyboard}");
+                    return PosInputMode.Keyboard;
                 }
             }
             finally
@@ -70,8 +70,8 @@ public class ViewSettingsService : IViewSettingsService
         }
         else
         {
-            Logger.AddToLog("InputMode", $"POS device does not exist, selected {PosInputMode.Normal}");
-            return PosInputMode.Normal;
+            Logger.AddToLog("InputMode", $"POS device does not exist, selected {PosInputMode.Keyboard}");
+            return PosInputMode.Keyboard;
         }        
     }
 

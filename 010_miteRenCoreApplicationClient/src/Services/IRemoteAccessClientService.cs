@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using miteRen.Common.Models;
 
 namespace miteRen.Core.Application.Client.Services
 {
@@ -8,11 +9,11 @@ namespace miteRen.Core.Application.Client.Services
     public interface IRemoteAccessClientService
     {
         /// <summary>
-        /// Reports whether the download succeeded, so OpenRemoteAccessClient is only meaningful
-        /// after it.
+        /// Reports whether the download succeeded (with the reason when it did not), so
+        /// OpenRemoteAccessClient is only meaningful after it.
         /// </summary>
-        Task<bool> DownloadRemoteAccessClient();
+        Task<Result> DownloadRemoteAccessClient();
 
-        Task OpenRemoteAccessClient();
+        Task<Result> OpenRemoteAccessClient();
     }
 }

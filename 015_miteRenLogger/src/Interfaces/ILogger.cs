@@ -16,5 +16,5 @@ public interface ILogger
     void OnFirstChanceException(object? sender, FirstChanceExceptionEventArgs e);
     void AddToLog(Log log);
     void AddToLog(LogDto log);
-    void AddToLog(string Title, string Value, LogType LogType);
+    void AddToLog(string Title, string Value, LogType LogType = LogType.Info);
 }

@@ -270,7 +270,7 @@ public class LoggerService : ILogger
         }
     }
 
-    public void AddToLog(string Title, string Value, LogType LogType)
+    public void AddToLog(string Title, string Value, LogType LogType = LogType.Info)
     {
         try
         {

@@ -5,6 +5,6 @@ namespace miteRen.Presentation.Client.Platforms.Windows.Services
 {
     public class PlatformInfoWindows : IPlatformInfo
     {
-        public PlatformId Id => PlatformId.WindowsDesktop;
+        public PlatformId Id => PlatformId.Windows;
     }
 }

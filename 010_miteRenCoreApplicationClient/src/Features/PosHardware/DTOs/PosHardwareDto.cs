@@ -30,6 +30,11 @@ public class PosHardwareDto
     public string Settings { get; set; } = string.Empty;
     public string InterfaceValue { get; set; } = string.Empty;
     public bool IsValid { get; set; } = true;
+    /// <summary>
+    /// Inner printers and terminals on the internal device interface can't be added, changed or removed.
+    /// </summary>
+    public bool IsReadOnly => InnerPrinterConfiguration.IsInnerPrinter(this)
+        || (DeviceType == Device.Common.Enums.PosDeviceType.POSTerminal && DeviceInterface == Device.Common.Enums.PosDeviceInterface.internal_device);
 
     /// <summary>
     /// A null or unlisted type leaves DeviceType null and the interface at its enum default.
