@@ -18,7 +18,7 @@ namespace miteRen.Device.Common.Utilities
         /// Builds one printer line of LineCharCount copies of the character, e.g. 5 and '-' give
         /// "-----"; yields no bytes without an emitter or width.
         /// </summary>
-        public byte[] CharLine(char character)
+        public byte[] CharLine(char character = '-')
         {
             if (Emitter == null || Settings.LineCharCount == 0)
             {

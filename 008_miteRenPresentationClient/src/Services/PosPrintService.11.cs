@@ -14,7 +14,6 @@ using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Reporting;
 using miteRen.Device.Common.Utilities;
 using miteRen.Logger;
-using TimApi;
 using static LinqToDB.Common.Configuration;
 using miteRen.Common.DTOs.Document.Invoice;
 
@@ -22,7 +21,7 @@ namespace miteRen.Presentation.Client.Services;
 
 public partial class PosPrintService : IPosPrintService
 {
-    public async Task<byte[]> CreateBytePrintInvoice(InvoiceReportModel model, InvoiceDto data, bool issueNote)
+    public async Task<byte[]> CreateBytePrintInvoice(PosReportModel model, InvoiceDto data, bool issueNote)
     {
         var context = await ContextFactory.CreateDbContextAsync();
 
@@ -55,7 +54,7 @@ public partial class PosPrintService : IPosPrintService
             {
                 // An item shows VAT-liable pricing only when the customer is VAT liable and the
                 // invoice is fiscal; either one alone is not enough.
-                rDataItem.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.IsVATLiable && data.IsFiscalInvoice;
+                rDataItem.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.Yes && data.IsFiscalInvoice;
                 rDataItem.VATLiable4Decimals = isNaturalPersonInvoice;
             }
 
@@ -68,7 +67,7 @@ public partial class PosPrintService : IPosPrintService
             // rewrites.
             foreach (var line in model.ItemLines)
                 foreach (var column in line.Cols)
-                    if (((commonParams.PriceIsFourDecimals == true) || (commonParams.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.IsVATLiable)) && column.IsExpression && column.Expression.Contains("#119#"))
+                    if (((commonParams.PriceIsFourDecimals == true) || (commonParams.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.Yes)) && column.IsExpression && column.Expression.Contains("#119#"))
                         column.Expression = column.Expression.Replace("#119#", $"#119!{PriceFormat}#");
                     else
                         if (commonParams.QuantityNumberOfDecimals != 2 && column.IsExpression && column.Expression.Contains("#110#"))
@@ -136,7 +135,7 @@ public partial class PosPrintService : IPosPrintService
             {
                 // Customers that are not VAT liable print their VAT field under the tax-number
                 // label; VAT-liable customers print their identification number.
-                if (rData.Customer.VATLiability != VATLiability.IsVATLiable)
+                if (rData.Customer.VATLiability != VATLiability.Yes)
                     bytes.AddRange(Emitter.PrintLine($"{reportLocalizer.GetReportInvoiceTaxNumber()} {rData.Customer.VAT}", false, 1, 1, null, Settings.DiacriticSupport));
                 else
                     bytes.AddRange(Emitter.PrintLine($"{reportLocalizer.GetReportInvoiceVATId()} {rData.Customer.IdentificationNumber ?? string.Empty}", false, 1, 1, null, Settings.DiacriticSupport));
@@ -227,7 +226,7 @@ public partial class PosPrintService : IPosPrintService
                 bytes.AddRange(helper.CharLine('-'));
             }
 
-            if (issueNote == false && rData.Customer.VATLiability == VATLiability.IsVATLiable)
+            if (issueNote == false && rData.Customer.VATLiability == VATLiability.Yes)
             {
                 var str = reportLocalizer.GetReportInvoiceTotalWithoutVATText();
                 string strTotalWithoutVAT = (rData.TotalWithoutVAT ?? 0).ToString("0.00", culture);
@@ -347,9 +346,9 @@ public partial class PosPrintService : IPosPrintService
                     // Printers without QR support get the same data rendered as a logo image.
                     if (Settings.HasQRSupport == true)
                         bytes.AddRange(Emitter.PrintQRCode(ReportHelper.GetQRCodeData(rData.ZOI, rData.Company.VATNumber, rData.IssueDateTime.GetValueOrDefault()),
-                        TwoDimensionCodeType.QR_CODE_MODEL2,
-                        Size2DCode.Size5,
-                        CorrectionLevel2DCode.LevelL));
+                        TwoDimensionCodeType.QRCODE_MODEL2,
+                        Size2DCode.LARGE,
+                        CorrectionLevel2DCode.PERCENT_7));
                     else
                         bytes.AddRange(Emitter.GetLogo(ReportHelper.GetQRCodeData(rData.ZOI, rData.Company.VATNumber, rData.IssueDateTime.GetValueOrDefault()), Printer.PrinterType));
 
@@ -381,7 +380,7 @@ public partial class PosPrintService : IPosPrintService
             {
                 bytes.AddRange(Emitter.PrintLine());
                 // Code 128 subset B carries the hyphens and alphanumerics of the number.
-                bytes.AddRange(Emitter.PrintBarcode(BarcodeType.CODE_128, $"{rData.BusinessPremiseId}-{rData.ElectronicDeviceId}-{rData.InvoiceNumber}-{rData.Year}", BarcodeCode.CODE128B));
+                bytes.AddRange(Emitter.PrintBarcode(BarcodeType.CODE128, $"{rData.BusinessPremiseId}-{rData.ElectronicDeviceId}-{rData.InvoiceNumber}-{rData.Year}", BarcodeCode.CODE_B));
             }
 
             // With line-feed support the paper is fed 3 lines before the cut so the last text

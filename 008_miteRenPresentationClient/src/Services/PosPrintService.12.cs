@@ -21,7 +21,7 @@ using miteRen.Infrastructure.Client.Persistence.App;
 namespace miteRen.Presentation.Client.Services;
 public partial class PosPrintService : IPosPrintService
 {
-	private async Task<XtraReport?> CreateInvoiceReportAsync(PosReportModel model, InvoiceDto data, bool addCopyWatermark = false)
+	public async Task<XtraReport?> GetIssueNote(PosReportModel model, InvoiceDto data, bool addCopyWatermark = false)
 	{
 		try
 		{
@@ -46,12 +46,12 @@ public partial class PosPrintService : IPosPrintService
 
 			if (rData.Customer != null && !string.IsNullOrEmpty(data.CustomerCountry))
 			{
-				rData.Customer.Country = CodeTableCacheService.Countries.FirstOrDefault(p => p.NationalId == data.CustomerCountry);
+				rData.Customer.Country = CodeTableCacheService.Countries.FirstOrDefault(p => IsCustomerCountry(p, data));
 			}
 
 			foreach (ReportInvoiceItem item in rData.Items)
 			{
-				item.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.Liable && data.IsFiscalInvoice;
+				item.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.Yes && data.IsFiscalInvoice;
 				item.VATLiable4Decimals = parameters.InvoicePrintPriceNumberOfDecimalsVAT == 1;
 			}
 
@@ -62,7 +62,7 @@ public partial class PosPrintService : IPosPrintService
 					// Price placeholders get an explicit price format only when four-decimal
 					// prices are on, or the four-decimal VAT print option is set and the customer
 					// is VAT liable.
-					if (parameters.PriceIsFourDecimals || (parameters.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.Liable))
+					if (parameters.PriceIsFourDecimals || (parameters.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.Yes))
 					{
 						// Only columns holding #119# are rewritten; #190# to #198# in a column
 						// without #119# keep their default format.
@@ -98,16 +98,14 @@ public partial class PosPrintService : IPosPrintService
 
 			// Voucher details are looked up only when some voucher line has a positive value, but
 			// then every voucher line is looked up, including zero-valued ones.
-			if (rData.Items.Any(w => w.VoucherType == VoucherType.Voucher && w.Value > 0))
+			if (rData.Items.Any(w => w.VoucherType == VoucherType.MultiPurpose && w.Value > 0))
 			{
 				await Task.WhenAll(rData.Items
-				   .Where(w => w.VoucherType == VoucherType.Voucher)
+				   .Where(w => w.VoucherType == VoucherType.MultiPurpose)
 				   .ToList()
 				   .Select(async item =>
 				   {
-					   SaleVoucherDto? soucher = await GetVoucher(item);
-					   // A voucher that cannot be found leaves an empty string rather than null.
-					   item.AdditionalDataHRK = soucher?.SaleVoucher ?? string.Empty;
+					   await FillVoucherClause(item);
 				   }));
 			}
 
@@ -149,7 +147,7 @@ public partial class PosPrintService : IPosPrintService
 		}
 	}
 
-	private async Task<List<PosReportDto>> GetReportList(PaperType paperType)
+	public async Task<List<PosReportDto>> GetReportList(PaperType paperType)
 	{
 		// Each call opens and disposes its own context.
 		await using PosDbContext context = await ContextFactory.CreateDbContextAsync();

@@ -93,7 +93,7 @@ namespace miteRen.Presentation.Client.Services
 
                         // The generic driver renders through XtraReports; any other driver prints
                         // the model directly via the ESC path.
-                        if (selectedPrinter.PrinterDriverId == PrinterDriver.GlobalPrinterDriver)
+                        if (selectedPrinter.PrinterDriverId == Device.Common.PrinterDriver.WINDOWS)
                         {
                             SetPrinter(selectedPrinter);
 
@@ -102,7 +102,7 @@ namespace miteRen.Presentation.Client.Services
                             {
                                 //Print direct synchronously
                                 await PrintXtraReport(report, data.Id, DocumentType.DeliveryNote, onPrintFinished,
-                                    onPrintingFailed, saveSettings: true, printReason: printReason);
+                                    onPrintingFailed, addCopy: true, printReason: printReason);
                             }
                         }
                         else

@@ -12,7 +12,6 @@ using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Reporting;
-using static miteRen.Device.Common.Printer.ESCPOSLib;
 
 namespace miteRen.Presentation.Client.Services;
 
@@ -101,7 +100,7 @@ public partial class PosPrintService : IPosPrintService
 
                     model.DeserializeLines();
 
-                    if (printerDto.PrinterDriverId == PrinterDriver.DevExpress)
+                    if (printerDto.PrinterDriverId == Device.Common.PrinterDriver.WINDOWS)
                     {
                         SetPrinter(printerDto);
 
@@ -111,7 +110,7 @@ public partial class PosPrintService : IPosPrintService
                         {
                             // The report engine path renders through DevExpress; every other
                             // driver gets receipt-printer commands.
-                            await PrintXtraReport(xtraReport, data.Id, DocumentType.Sales, onPrintFinished, onPrintingFailed, true, printReason, waitForPrint);
+                            await PrintXtraReport(xtraReport, data.Id, DocumentType.Invoice, onPrintFinished, onPrintingFailed, true, printReason, waitForPrint);
                         }
                     }
                     else
@@ -219,7 +218,7 @@ public partial class PosPrintService : IPosPrintService
 
                 if (xtraReport is not null)
                 {
-                    var b = await PrintXtraReportAsPDF(xtraReport, data.Id, DocumentType.Sales, true, printReason);
+                    var b = await PrintXtraReportAsPDF(xtraReport, data.Id, DocumentType.Invoice, true, printReason);
                     return b ?? [];
                 }
             }

@@ -73,7 +73,7 @@ namespace miteRen.Presentation.Client.Services
                             // report.
                             report.DeserializeLines();
 
-                            if (hardware.PrinterDriverId == PrinterDriver.XtraReport)
+                            if (hardware.PrinterDriverId == Device.Common.PrinterDriver.WINDOWS)
                             {
                                 SetPrinter(hardware);
 
@@ -81,7 +81,7 @@ namespace miteRen.Presentation.Client.Services
 
                                 if (reportData != null)
                                 {
-                                    await PrintXtraReport(reportData, data.Id, DocumentType.InvoiceIssueNote, onPrintFinished, onPrintingFailed, false, printReason, waitForPrint);
+                                    await PrintXtraReport(reportData, data.Id, DocumentType.Invoice, onPrintFinished, onPrintingFailed, false, printReason, waitForPrint);
                                 }
                             }
                             else
@@ -159,7 +159,7 @@ namespace miteRen.Presentation.Client.Services
 
                     if (report is not null && hardware is not null)
                     {
-                        if (hardware.PrinterDriverId == PrinterDriver.XtraReport)
+                        if (hardware.PrinterDriverId == Device.Common.PrinterDriver.WINDOWS)
                         {
                             SetPrinter(hardware);
                             var reportData = await GetPosSlip(report, data, issuer);
@@ -167,7 +167,7 @@ namespace miteRen.Presentation.Client.Services
                             {
                                 // Slips have no completion callback, so a no-op is passed and the
                                 // print reason is left empty.
-                                await PrintXtraReport(reportData, data.Id, DocumentType.InvoiceIssueNote, () => Task.CompletedTask, onPrintingFailed, false, "", waitForPrint);
+                                await PrintXtraReport(reportData, data.Id, DocumentType.Invoice, () => Task.CompletedTask, onPrintingFailed, false, "", waitForPrint);
                             }
                         }
                         else

@@ -3,8 +3,6 @@ using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Reporting;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Loc = miteRen.Common.Localization.Shared.Resources.Localization.Localization;
-using ReportUtils = miteRen.Common.Utils.Utils;
 using miteRen.Common;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
@@ -66,7 +64,7 @@ public partial class PosPrintService : IPosPrintService
                 {
                     // Every driver except ESC/POS renders through the report engine; ESC/POS sends
                     // the slip as raw receipt commands.
-                    if (printer.PrinterDriverId != PrinterDriver.Escpos)
+                    if (printer.PrinterDriverId != Device.Common.PrinterDriver.ESCPOS)
                     {
                         // Xtra Print
                         SetPrinter(printer);
@@ -76,7 +74,7 @@ public partial class PosPrintService : IPosPrintService
                         {
                             // The print-success callback does nothing here, so only failures reach
                             // the caller.
-                            await PrintXtraReport(report, string.Empty, DocumentType.Undefined, () => Task.CompletedTask, onPrintingFailed, false, string.Empty, waitForPrint);
+                            await PrintXtraReport(report, string.Empty, default, () => Task.CompletedTask, onPrintingFailed, false, string.Empty, waitForPrint);
                         }
                     }
                     else
@@ -98,7 +96,7 @@ public partial class PosPrintService : IPosPrintService
     /// Prints a daily sales report with default data so the printer can be checked, preferring a
     /// report whose paper type matches the printer.
     /// </summary>
-    public async Task PrintTestReport(PosHardwareDto printer)
+    public async Task TestPrint(PosHardwareDto printer)
     {
         SetPrinter(printer);
         // SetPrinter must run first because these checks read the state it sets; without a printer
@@ -132,7 +130,7 @@ public partial class PosPrintService : IPosPrintService
                 if (deResult != null && invoiceDto != null)
                 {
                     //ESC/POS
-                    if (printer.PrinterDriverId == PrinterDriver.Escpos)
+                    if (printer.PrinterDriverId == Device.Common.PrinterDriver.ESCPOS)
                         await PrintESCTestReport(deResult);
                     else
                     {
@@ -141,7 +139,7 @@ public partial class PosPrintService : IPosPrintService
                         {
                             // Failures here show an error dialog and are not passed back to the
                             // caller.
-                            await PrintXtraReport(report, "", DocumentType.Undefined, () => Task.CompletedTask, async () =>
+                            await PrintXtraReport(report, "", default, () => Task.CompletedTask, async () =>
                             {
                                 await DialogService.ShowMessageBox(
                                 Loc.GetInvoicesPrintError(), Loc.GetInvoicesPrintErrorMessage(),

@@ -49,7 +49,7 @@ namespace miteRen.Presentation.Client.Services
                     // VAT-liable pricing is flagged per item only for fiscal invoices to
                     // VAT-liable customers; the delivery note variant below skips the fiscal
                     // check.
-                    item.IsCustomerVATLiable = data.CustomerVATLiability == Common.Enumerations.VATLiability.VATLiableSubject && data.IsFiscalInvoice;
+                    item.IsCustomerVATLiable = data.CustomerVATLiability == Common.Enumerations.VATLiability.Yes && data.IsFiscalInvoice;
                     item.VATLiable4Decimals = commonParams.InvoicePrintPriceNumberOfDecimalsVAT == 1;
                 }
 
@@ -66,7 +66,7 @@ namespace miteRen.Presentation.Client.Services
                         // price condition holds.
                         if ((commonParams.PriceIsFourDecimals ||
                             (commonParams.InvoicePrintPriceNumberOfDecimalsVAT == 1
-                            && data.CustomerVATLiability == Common.Enumerations.VATLiability.VATLiableSubject)) &&
+                            && data.CustomerVATLiability == Common.Enumerations.VATLiability.Yes)) &&
                             col.IsExpression &&
                             col.Expression.Contains("#119#"))
                         {
@@ -101,9 +101,9 @@ namespace miteRen.Presentation.Client.Services
 
                 // Gift card numbers are appended to every power-of-attorney item, but only when at
                 // least one of them has a positive value.
-                if (rData.Items.Any(w => w.VoucherType == Common.Enumerations.VoucherType.PowerOfAttorney && w.Value > 0))
+                if (rData.Items.Any(w => w.VoucherType == Common.Enumerations.VoucherType.MultiPurpose && w.Value > 0))
                 {
-                    await Task.WhenAll(rData.Items.Where(w => w.VoucherType == Common.Enumerations.VoucherType.PowerOfAttorney).ToList().Select(AppendGiftCardNrForPOA));
+                    await Task.WhenAll(rData.Items.Where(w => w.VoucherType == Common.Enumerations.VoucherType.MultiPurpose).ToList().Select(FillVoucherClause));
                 }
 
                 // A preview lowers the copy number by one, so the rendered copy number matches
@@ -229,7 +229,7 @@ namespace miteRen.Presentation.Client.Services
 
                 foreach (var item in rData.Items)
                 {
-                    item.IsCustomerVATLiable = data.CustomerVATLiability == Common.Enumerations.VATLiability.VATLiableSubject;
+                    item.IsCustomerVATLiable = data.CustomerVATLiability == Common.Enumerations.VATLiability.Yes;
                     item.VATLiable4Decimals = param.InvoicePrintPriceNumberOfDecimalsVAT == 1;
                 }
                 foreach (var line in model.ItemLines)
@@ -238,7 +238,7 @@ namespace miteRen.Presentation.Client.Services
                     {
                         if ((param.PriceIsFourDecimals ||
                             (param.InvoicePrintPriceNumberOfDecimalsVAT == 1
-                            && data.CustomerVATLiability == Common.Enumerations.VATLiability.VATLiableSubject)) &&
+                            && data.CustomerVATLiability == Common.Enumerations.VATLiability.Yes)) &&
                             col.IsExpression &&
                             col.Expression.Contains("#119#"))
                         {
@@ -439,8 +439,8 @@ namespace miteRen.Presentation.Client.Services
             }
         }
         /// <summary>
-        /// Renders the invoice to PDF through the template id and passes it to the ESC print path.
-        /// issueNote is not used here.
+        /// Renders the invoice (or its issue note) to ESC/POS bytes and passes them to the ESC print
+        /// path.
         /// </summary>
         public Task PrintESCReport(PosReportModel model, InvoiceDto data,
             Func<Task> onPrintFinished, Func<Task> onPrintingFailed,
@@ -449,7 +449,7 @@ namespace miteRen.Presentation.Client.Services
         {
             return BasePrintESCReport(async () =>
             {
-                return await GetReportAsPDF(model, data);
+                return await CreateBytePrintInvoice(model, data, issueNote);
             }, onPrintFinished, onPrintingFailed, data.Id, addCopy, printReason, waitForPrint, Common.Enumerations.DocumentType.Invoice);
         }
     }

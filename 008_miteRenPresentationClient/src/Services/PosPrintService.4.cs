@@ -9,6 +9,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Emitters;
 using miteRen.Device.Common.Model;
+using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Reporting;
 using miteRen.Device.Common.Utilities;
 using miteRen.Infrastructure.Client.Persistence.App;
@@ -23,6 +24,7 @@ namespace miteRen.Presentation.Client.Services
     public partial class PosPrintService : IPosPrintService
     {
         
+#if REPEAT_BUILT_FROM_PosPrintService // repeat: the build takes these members from PosPrintService.cs
         private readonly ICommonParametersLoader ParametersLoader;
         public IParameterService ParameterService { get; }
         private IPosDbContextFactory ContextFactory { get; set; }
@@ -31,6 +33,7 @@ namespace miteRen.Presentation.Client.Services
 
         private string PriceFormat { get; }
         private string QuantityFormat { get; }
+#endif
         
         /// <summary>
         /// Builds the delivery note as one raw printer byte stream; BasePrintESCReport runs the
@@ -40,7 +43,7 @@ namespace miteRen.Presentation.Client.Services
         public Task PrintESCReport(PosReportModel model, Common.DTOs.Document.DeliveryNote.DeliveryNoteDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, bool addCopy = true, string printReason = "")
         {
             return BasePrintESCReport(
-                renderReportAction: async () =>
+                reportGenerator: async () =>
                 {
                     // The context is created inside the render step, so each print run opens and
                     // disposes its own database context.
@@ -58,7 +61,7 @@ namespace miteRen.Presentation.Client.Services
                         // Every item gets the same two flags, taken from the delivery note's
                         // customer liability and the parameter read above, so the item rows format
                         // prices consistently.
-                        item.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.VAT;
+                        item.IsCustomerVATLiable = data.CustomerVATLiability == VATLiability.Yes;
                         item.VATLiable4Decimals = VATLiable4Decimals;
                     }
 
@@ -72,7 +75,7 @@ namespace miteRen.Presentation.Client.Services
                             // The price expression is widened when four-decimal prices are on
                             // globally, or when the VAT decimals parameter is 1 and the customer
                             // is VAT liable.
-                            if (parameters.PriceIsFourDecimals || (parameters.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.VAT))
+                            if (parameters.PriceIsFourDecimals || (parameters.InvoicePrintPriceNumberOfDecimalsVAT == 1 && data.CustomerVATLiability == VATLiability.Yes))
                             {
                                 // Because the placeholder is replaced in place on the model's
                                 // columns, a second print with the same model no longer finds the
@@ -101,9 +104,9 @@ namespace miteRen.Presentation.Client.Services
                     // VAT, discounts and advances are computed on rData before it is written into
                     // the model segments and printed, so the totals and tax rows below read these
                     // results.
-                    CalculateVAT(rData);
-                    CalculateDiscounts(rData);
-                    ProcessAdvances(rData);
+                    CalculateDeliveryNoteVAT(rData);
+                    CalculateDiscounts<ReportDeliveryNoteData, ReportDeliveryNoteItem>(rData);
+                    ProcessAdvances<ReportDeliveryNoteData, ReportDeliveryNoteItem>(rData);
                     
                     var issuer = rData.Issuer;
                     // FirstAsync throws when no cashier matches CashierId, which fails the whole
@@ -124,7 +127,7 @@ namespace miteRen.Presentation.Client.Services
                     
                     // Segment data has to be written before the header, item and footer lines turn
                     // it into bytes.
-                    model.WriteSegments(rData);
+                    model.WriteSegments<ReportDeliveryNoteData, ReportDeliveryNoteItem>(rData);
 
                     
 
@@ -171,7 +174,7 @@ namespace miteRen.Presentation.Client.Services
                     {
                         // Customers who are not VAT liable show the tax number, and VAT liable
                         // ones show the identification number.
-                        if (rData.Customer.VATLiability != VATLiability.VAT)
+                        if (rData.Customer.VATLiability != VATLiability.Yes)
                         {
                             bytes.AddRange(Emitter.PrintLine(CommonLoc.GetReportInvoiceTaxNumber() + " " + rData.Customer.VAT, false, 1, 1, null, Settings.DiacriticSupport));
                         }
@@ -307,7 +310,7 @@ namespace miteRen.Presentation.Client.Services
                     }
 
                     // The net total and the VAT total are printed only for VAT liable customers.
-                    if (rData.Customer.VATLiability == VATLiability.VAT)
+                    if (rData.Customer.VATLiability == VATLiability.Yes)
                     {
                         string valueTxtWithoutVAt = CommonLoc.GetReportInvoiceTotalWithoutVATText();
                         string valueTxtWithoutVAtAmount = rData.TotalWithoutVAT.GetValueOrDefault().ToString("0.00", reportCulture);
@@ -394,7 +397,6 @@ namespace miteRen.Presentation.Client.Services
                 documentId: data.Id,
                 addCopy: addCopy,
                 printReason: printReason,
-                forceEmulate: false,
                 documentType: DocumentType.DeliveryNote
 
             );

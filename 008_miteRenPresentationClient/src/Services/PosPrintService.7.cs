@@ -44,41 +44,41 @@ public partial class PosPrintService : IPosPrintService
             commands.AddRange(Emitter.CodePage(codePage));
 
             commands.AddRange(Emitter.PrintLine(""));
-            commands.AddRange(Emitter.PrintLine("Test levo", diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("Test levo", useDiacritics: Settings.DiacriticSupport));
 
             // Alignment persists on the printer until it is changed, so each test line sets the
             // alignment it needs.
             commands.AddRange(Emitter.CenterAlign());
-            commands.AddRange(Emitter.PrintLine("Test sredina", diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("Test sredina", useDiacritics: Settings.DiacriticSupport));
 
             commands.AddRange(Emitter.RightAlign());
-            commands.AddRange(Emitter.PrintLine("Test desno", diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("Test desno", useDiacritics: Settings.DiacriticSupport));
 
             commands.AddRange(Emitter.SetStyles(PrintStyle.Bold, true));
-            commands.AddRange(Emitter.PrintLine("Test bold", diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("Test bold", useDiacritics: Settings.DiacriticSupport));
             // Bold and underline are switched off right after their sample lines so the styles do
             // not carry over to the following lines.
             commands.AddRange(Emitter.SetStyles(PrintStyle.Bold, false));
 
-            commands.AddRange(Emitter.SetStyles(PrintStyle.Underline1dot, true));
-            commands.AddRange(Emitter.PrintLine("Test underline", diacriticSupport: Settings.DiacriticSupport));
-            commands.AddRange(Emitter.SetStyles(PrintStyle.Underline1dot, false));
+            commands.AddRange(Emitter.SetStyles(PrintStyle.Underline, true));
+            commands.AddRange(Emitter.PrintLine("Test underline", useDiacritics: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.SetStyles(PrintStyle.Underline, false));
 
-            commands.AddRange(Emitter.PrintLine("Test čČćĆžŽšŠđĐ", diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("Test čČćĆžŽšŠđĐ", useDiacritics: Settings.DiacriticSupport));
 
-            commands.AddRange(Emitter.PrintLine("ZOI " + data.ZOI, diacriticSupport: Settings.DiacriticSupport));
-            commands.AddRange(Emitter.PrintLine("EOR " + data.EOR, diacriticSupport: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("ZOI " + data.ZOI, useDiacritics: Settings.DiacriticSupport));
+            commands.AddRange(Emitter.PrintLine("EOR " + data.EOR, useDiacritics: Settings.DiacriticSupport));
 
             commands.AddRange(Emitter.CenterAlign());
 
             // The QR code and the logo both use the same data, built from the sample ZOI, VAT
             // number and issue time.
-            commands.AddRange(Emitter.PrintQRCode(miteRen.Device.Common.Utilities.ReportHelper.GetQRCodeData(data.ZOI, data.Company.VATNumber!, data.IssueDateTime.GetValueOrDefault()), TwoDimensionCodeType.EscPrtUnic, Size2DCode.Standard, CorrectionLevel2DCode.L));
+            commands.AddRange(Emitter.PrintQRCode(miteRen.Device.Common.Utilities.ReportHelper.GetQRCodeData(data.ZOI, data.Company.VATNumber!, data.IssueDateTime.GetValueOrDefault()), TwoDimensionCodeType.QRCODE_MODEL2, Size2DCode.NORMAL, CorrectionLevel2DCode.PERCENT_7));
             commands.AddRange(Emitter.GetLogo(miteRen.Device.Common.Utilities.ReportHelper.GetQRCodeData(data.ZOI, data.Company.VATNumber!, data.IssueDateTime.GetValueOrDefault()), Printer.PrinterType));
 
             commands.AddRange(Emitter.PrintLine(""));
-            commands.AddRange(Emitter.PrintBarcode(BarcodeType.Code128, $"{data.BusinessPremiseId}-{data.ElectronicDeviceId}-{data.InvoiceNumber}-{data.Year}",
-               BarcodeCode.EANB));
+            commands.AddRange(Emitter.PrintBarcode(BarcodeType.CODE128, $"{data.BusinessPremiseId}-{data.ElectronicDeviceId}-{data.InvoiceNumber}-{data.Year}",
+               BarcodeCode.CODE_B));
             // The blank lines feed the paper past the cutter so that the full cut does not slice
             // through the barcode.
             commands.AddRange(Emitter.PrintLine(""));
@@ -110,6 +110,7 @@ public partial class PosPrintService : IPosPrintService
 
     }
 
+#if REPEAT_BUILT_FROM_PosPrintService_14 // repeat in an older report API: the build takes PrintInvoice from PosPrintService.14.cs and PrintIssueNote from PosPrintService.15.cs, through PosPrintService.Callers.cs
     public async Task PrintInvoice(
     InvoiceDto data,
     Func<Task> onPrintFinished,
@@ -325,6 +326,7 @@ public partial class PosPrintService : IPosPrintService
 
         }
     }
+#endif
 
     /// <summary>
     /// This method has no try/catch, so a missing printer or an unknown printerId throws to the
@@ -365,6 +367,7 @@ public partial class PosPrintService : IPosPrintService
         }
     }
 
+#if REPEAT_BUILT_FROM_PosPrintService_14 // repeat in an older report API: the build takes PrintInvoiceToPdf from PosPrintService.14.cs (PrintInvoiceAsPdf) and PrintDeliveryNoteToPdf from PosPrintService.13.cs (PrintInvoiceAsPdfAsync), through PosPrintService.Callers.cs
     /// <summary>
     /// Returns the PDF bytes. It returns null when an error occurs or when no printer or settings
     /// are available.
@@ -546,6 +549,7 @@ public partial class PosPrintService : IPosPrintService
 
         }
     }
+#endif
 
     /// <summary>
     /// Fills the tax summary in two passes. The first pass groups ordinary items; the second groups
@@ -591,9 +595,9 @@ public partial class PosPrintService : IPosPrintService
     /// </summary>
     private static void ProcessItems(ReportDeliveryNoteData document, List<ReportDocumentTax> taxes, bool isArticle76a)
     {
-        foreach (var item in document.Items.Where(w => w.Article76a == isArticle76a))
+        foreach (var item in document.Items.Where(w => MatchesArticle76a(w, isArticle76a)))
         {
-            if (document.Customer.VATLiability == Common.Enumerations.VATLiability.ReverseCharge)
+            if (document.Customer.VATLiability == Common.Enumerations.VATLiability.Yes)
             {
                 item.IsCustomerVATLiable = true;
             }
@@ -651,7 +655,7 @@ public partial class PosPrintService : IPosPrintService
         {
             // Both operands are plain bools, so the non-short-circuit & gives the same result as
             // &&. Reverse charge marks items as customer-liable only on fiscal invoices.
-            if (document.Customer.VATLiability == Common.Enumerations.VATLiability.ReverseCharge & isFiscalInvoice)
+            if (document.Customer.VATLiability == Common.Enumerations.VATLiability.Yes & isFiscalInvoice)
             {
                 item.IsCustomerVATLiable = true;
             }

@@ -310,7 +310,7 @@ public partial class PosPrintService : IPosPrintService
                 // The lines are deserialized after the columns are added, before either print path
                 // reads the model.
                 model.DeserializeLines();
-                if (p.PrinterDriverId == PrinterDriver.XtraReport)
+                if (p.PrinterDriverId == Device.Common.PrinterDriver.WINDOWS)
                 {
                     // The printer is selected before the report is built in both branches.
                     SetPrinter(p);
@@ -349,12 +349,12 @@ public partial class PosPrintService : IPosPrintService
         {
             // The A4 and receipt branches pick the printer the same way and differ only in the
             // report id.
-            var p = printers.Where(w => w.PrinterCommunicationId == PosCommunicationType.LOCAL).FirstOrDefault();
+            var p = printers.Where(w => w.DeviceInterface == miteRen.Device.Common.Enums.PosDeviceInterface.RawPrinter).FirstOrDefault();
             return await PrintInvoiceToPdf(data, p?.Id ?? string.Empty, ParametersLoader.DefaultReports.DefaultA4InvoiceReport ?? string.Empty, false);
         }
         else
         {
-            var p = printers.Where(w => w.PrinterCommunicationId == PosCommunicationType.LOCAL).FirstOrDefault();
+            var p = printers.Where(w => w.DeviceInterface == miteRen.Device.Common.Enums.PosDeviceInterface.RawPrinter).FirstOrDefault();
             return await PrintInvoiceToPdf(data, p?.Id ?? string.Empty, ParametersLoader.DefaultReports.DefaultInvoiceReport ?? string.Empty, false);
         }
     }
@@ -377,7 +377,7 @@ public partial class PosPrintService : IPosPrintService
         // rows.
         data.CalculateSummary();
 
-        var report = new InventoryReport(PosReportProvider, LocalizerFactory, Country.Slovenia, new miteRen.Device.Common.Reporting.ReportModel(true)
+        var report = new InventoryReport(PosReportProvider, LocalizerFactory, miteRen.Common.Enumerations.Country.Slovenia, new miteRen.Device.Common.Reporting.ReportModel(true)
         {
             PaperType = PaperType.A4Landscape,
             ReportName = "InventoryReport",

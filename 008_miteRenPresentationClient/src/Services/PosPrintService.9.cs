@@ -18,7 +18,6 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Interfaces;
 using System;
 using System.Threading.Tasks;
-using static miteRen.Infrastructure.Client.Extensions.ClientLocalizerProvider;
 using System.IO.Compression;
 using System.Text.Json.Nodes;
 using miteRen.Common.UI.Services.Dialog.Model;

@@ -276,7 +276,7 @@ public partial class PosPrintService : IPosPrintService
                         return true;
                     }
                     break;
-                case PosDeviceInterface.Windows:
+                case PosDeviceInterface.RawPrinter:
                     if ((Printer = PosPrinterProvider.GetWindowsPrinter(printer.PrinterName, PosPrinterType?.Type ?? types.First().Type)) != null)
                     {
                         Printer.TimeoutInMilliseconds = Settings.TimeoutInMilliseconds;
@@ -301,6 +301,7 @@ public partial class PosPrintService : IPosPrintService
         return false;
     }
 
+#if REPEAT_BUILT_FROM_PosPrintService_16 // repeat: the build takes TestPrint from PosPrintService.16.cs (named PrintTestReport there)
     public async Task TestPrint(PosHardwareDto printer)
     {
         // A failed fiscal lookup does nothing, and so does a successful one.
@@ -310,6 +311,7 @@ public partial class PosPrintService : IPosPrintService
 
         }
     }
+#endif
 
     public async Task<List<PosReport>?> GetReportModels(System.Linq.Expressions.Expression<Func<PosReport, bool>>? predicate = null)
     {
@@ -360,7 +362,7 @@ public partial class PosPrintService : IPosPrintService
                 SIXPaymentsEnabled = param.SIXPaymentsEnabled,
                 MonriEnabled = param.MonriEnabled,
                 PosTerminalEnabled = param.BankartEnabled || param.LannezoEnabled || param.SIXPaymentsEnabled || param.MonriEnabled,
-                DeviceType = PosDeviceType.Terminal
+                DeviceType = PosDeviceType.POSTerminal
             };
 
             var result = await Mediator.Send(query);
@@ -401,7 +403,7 @@ public partial class PosPrintService : IPosPrintService
                 SIXPaymentsEnabled = param.SIXPaymentsEnabled,
 
                 PosTerminalEnabled = param.BankartEnabled || param.LannezoEnabled || param.SIXPaymentsEnabled,
-                DeviceType = PosDeviceType.Terminal
+                DeviceType = PosDeviceType.POSTerminal
             };
 
             var result = await Mediator.Send(query);
@@ -433,7 +435,7 @@ public partial class PosPrintService : IPosPrintService
 
         // odluči koj je parametar koji se pri generaciji koristi
         if (useCountryLanguage)
-            return (ParametersLoader.CommonParameters?.Country ?? default(Country)).GetLanguage();
+            return (ParametersLoader.CommonParameters?.Country ?? default(miteRen.Common.Enumerations.Country)).GetLanguage();
         else
             return model.Language;
     }
@@ -460,6 +462,7 @@ public partial class PosPrintService : IPosPrintService
         // ReportInvoiceItem.
         return GetPosSlip<ReportInvoiceData, ReportInvoiceItem>(model, serializedSlip);
     }
+#if REPEAT_BUILT_FROM_PosPrintService_12 // repeat: the build takes GetIssueNote from PosPrintService.12.cs (named CreateInvoiceReportAsync there)
     public async Task<XtraReport?> GetIssueNote(PosReportModel model, InvoiceDto data, bool addCopyWatermark = false)
     {
         try
@@ -469,13 +472,14 @@ public partial class PosPrintService : IPosPrintService
                             PosReportProvider,
                             LocalizerFactory,
                             model,
-                            data, ParametersLoader.CommonParameters?.Country ?? Country.RS, addCopyWatermark);
+                            data, ParametersLoader.CommonParameters?.Country ?? miteRen.Common.Enumerations.Country.Slovenia, addCopyWatermark);
         }
         catch (System.Exception)
         {
             throw;
         }
     }
+#endif
 
 
 
@@ -490,14 +494,14 @@ public partial class PosPrintService : IPosPrintService
             // Bankart and Monri slips are stored as single objects and get wrapped into a
             // one-element list of POSTerminalResponse. Lannezo and SIX slips are passed through
             // unchanged. Any other terminal leaves PosTerminalSlip null.
-            if (data.POSTerminal == POSTerminal.BankartCards)
+            if (data.POSTerminal == POSTerminal.Bankart)
             {
                 dto.PosTerminalSlip = System.Text.Json.JsonSerializer.Serialize(new List<POSTerminalResponse>()
                 {
                     System.Text.Json.JsonSerializer.Deserialize<POSTerminalResponse>(data.Slip)!
                 });
             }
-            else if (data.POSTerminal == POSTerminal.NovaGLannezo)
+            else if (data.POSTerminal == POSTerminal.Lannezo)
             {
                 dto.PosTerminalSlip = data.Slip;
             }
@@ -523,9 +527,9 @@ public partial class PosPrintService : IPosPrintService
             var model = await GetModel(defaultSetting.SelectedPrinter);
             if (model != null)
             {
-                // Falls back to Country.RS when no common parameters are loaded, the same as
+                // Falls back to Country.Slovenia when no common parameters are loaded, the same as
                 // GetIssueNote.
-                return new PosSlipReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? Country.RS, data.POSTerminal, issuer);
+                return new PosSlipReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? miteRen.Common.Enumerations.Country.Slovenia, data.POSTerminal, issuer);
             }
             return null;
         }

@@ -26,6 +26,7 @@ public interface ICodeTableCacheService
     ILookup<string, PLUCodeDto> PLUCodesLookup { get; }
     Dictionary<int, EANCodeConfigDto> EANCodeConfigurationsLookup { get; }
     List<PaymentMethodDto> PaymentMethods { get; }
+    Dictionary<string, PaymentMethodDto> PaymentMethodsDictionary { get; }
     List<CountryDto> Countries { get; }
     List<PriceSegmentDto> PriceSegments { get; }
     List<miteRen.Common.DTOs.Cashier.CashierDto> Cashiers { get; }

@@ -24,55 +24,61 @@ namespace miteRen.Core.Application.Client.Services
         /// <summary>
         /// preview is false by default, so normal printing is assumed.
         /// </summary>
-        XtraReport GetReport(PosReportModel model, InvoiceDto data, bool preview = false);
+        Task<XtraReport> GetReport(PosReportModel model, InvoiceDto data, bool preview = false);
        
         /// <summary>
         /// issuer selects the issuer's copy of the slip; the default is the customer copy.
         /// </summary>
-        Task<XtraReport> GetPosSlip(PosReportModel model, InvoiceDto data, bool issuer = false);
-        XtraReport GetPosSlip(PosTerminalLogDto data, bool issuer = false);
+        Task<XtraReport?> GetPosSlip(PosReportModel model, InvoiceDto data, bool issuer = false);
+        Task<XtraReport?> GetPosSlip(PosTerminalLogDto data, bool issuer = false);
+        Task<XtraReport?> GetPosSlip(PosReportModel model, string serializedSlip);
+        Task<XtraReport?> GetIssueNote(PosReportModel model, InvoiceDto data, bool addCopyWatermark = false);
 
         /// <summary>
         /// Takes the report model by name rather than as a PosReportModel.
         /// </summary>
-        byte[] GetReportAsPDF(string model, InvoiceDto data, bool preview = false);
+        Task<byte[]> GetReportAsPDF(string model, InvoiceDto data, bool preview = false);
 
         PosReportModel GetModel(miteRen.Core.Domain.Client.Entities.PosReport report);
-        PosReportModel GetModel(string report);
+        Task<PosReportModel> GetModel(string report);
 
         /// <summary>
         /// By default a copy record is added under the document id and type; pass addCopy false to
         /// skip it.
         /// </summary>
-        Task PrintXtraReport(XtraReport report, string documentId, DocumentType documentType, bool addCopy = true, string printReason = "");
+        Task PrintXtraReport(XtraReport report, string documentId, DocumentType documentType, Func<Task> OnPrintFinished, Func<Task> OnPrintFailed, bool addCopy = true, string printReason = "", bool waitForPrint = false);
         /// <summary>
         /// Overload that prints to the given printer without recording a copy.
         /// </summary>
         Task PrintXtraReport(XtraReport report, string printerId);
         /// <param name="printReason">Description which explains why we printed invoice instead of just one copy.</param>
-        Task PrintESCReport(PosReportModel model, InvoiceDto data, bool addCopy = true, string printReason = "");
+        Task PrintESCReport(PosReportModel model, InvoiceDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, bool addCopy = true, string printReason = "", bool waitForPrint = false, bool issueNote = false);
 
-        Task PrintESCPosSlip(PosReportModel model, InvoiceDto data, bool issuer = false);
+        Task PrintESCPosSlip(PosReportModel model, InvoiceDto data, Func<Task> onPrintingFailed, bool issuer = false, bool waitForPrint = false);
        
-        Task PrintPosSlip(InvoiceDto data, bool issuer = false, string printerId = "", string reportId = "");
+        Task PrintPosSlip(InvoiceDto data, Func<Task> onPrintingFailed, bool issuer = false, string printerId = "", string reportId = "", bool waitForPrint = false);
         /// <summary>
         /// Prints a slip that was already serialized.
         /// </summary>
-        Task PrintPosSlip(string SerializedSlip, string printerId = "", string reportId = "");
+        Task PrintPosSlip(string SerializedSlip, Func<Task> onPrintingFailed, string printerId = "", string reportId = "", bool waitForPrint = false);
         /// <summary>
         /// Empty printerId leaves the printer choice to the implementation.
         /// </summary>
         Task OpenCashDrawer(string printerId = "");
 
-        Task<List<miteRen.Core.Domain.Client.Entities.PosReport>> GetReportModels();
-        List<PosHardwareDto> GetPrinters();
+        Task<List<miteRen.Core.Domain.Client.Entities.PosReport>?> GetReportModels(System.Linq.Expressions.Expression<Func<miteRen.Core.Domain.Client.Entities.PosReport, bool>>? predicate = null);
+        Task<List<PosHardwareDto>?> GetPrinters();
 
         void LogCopyPrinted(InvoiceDto data);
 
         /// <summary>
         /// saveSettings false means the chosen printer and report are not stored as defaults.
         /// </summary>
-        Task PrintInvoice(InvoiceDto data, string printerId = "", string reportId = "", bool saveSettings = false, string printReason = "");
+        Task PrintInvoice(InvoiceDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string printerId = "", string reportId = "", bool saveSettings = false, string printReason = "", bool waitForPrint = false);
+
+        Task PrintIssueNote(InvoiceDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string printerId = "", string printReason = "", bool waitForPrint = false, bool addCopyWatermark = false);
+
+        ValueTask<bool> AddInvoicePrintCopy(string documentId, string printReason = "");
 
         Task<byte[]> PrintInvoiceToPdf(InvoiceDto data, string printerId="", string reportId = "", bool saveSettings = false,string printReason = "");
 
@@ -83,7 +89,7 @@ namespace miteRen.Core.Application.Client.Services
 
         Task<byte[]> PrintDeliveryNoteToPdf(DeliveryNoteDto data, bool A4);
 
-        Task PrintDeliveryNote(DeliveryNoteDto data, string printerId = "", string reportId = "", bool saveSettings = false,string printReason = "");
+        Task PrintDeliveryNote(DeliveryNoteDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string printerId = "", string reportId = "", bool saveSettings = false, string printReason = "");
 
         /// <summary>
         /// Renders the inventory report from weight entries.
@@ -100,14 +106,14 @@ namespace miteRen.Core.Application.Client.Services
         /// </summary>
         Task<PrintSettingsDto> GetDefaultSettings(string selectedPrinter = "");
 
-        void SetDefaultSettings(PrintSettingsDto PrintSettings);
+        Task SetDefaultSettings(PrintSettingsDto PrintSettings);
 
-        Task PrintGiftCardRecepit(GiftCardSaleDto GiftCard,string printerId = "");
+        Task PrintGiftCardRecepit(GiftCardSaleDto? GiftCard, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string printerId = "");
 
         /// <summary>
         /// Returns list of reports excluding the ones that are missing in json file
         /// </summary>
         /// <returns></returns>
-        List<PosReportDto> GetReportList(PaperType paperType);
+        Task<List<PosReportDto>> GetReportList(PaperType paperType);
     }
 }
