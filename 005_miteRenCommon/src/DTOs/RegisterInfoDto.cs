@@ -10,4 +10,9 @@ public class RegisterInfoDto
     public int RegisterLastNumber { get; set; }
     public int RegisterLastYear { get; set; }
     public DateTime StartDate { get; set; }
+
+    /// <summary>
+    /// A register counts once the device is bound to one, i.e. it carries the register's id.
+    /// </summary>
+    public static bool IsRegisterValid(RegisterInfoDto? register) => !string.IsNullOrEmpty(register?.RegisterId);
 }

@@ -53,7 +53,7 @@ public class RegisterMenuService
             Id = SaleOfGoods,
             Text = Loc.GetRegisterNavigationSaleOfGoods(),
             Icon = "shopping-cart",
-            InvoiceState = RegisterInvoiceState.SalesOfGoods,
+            InvoiceState = RegisterInvoiceState.ReadyToEdit,
         });
 
         MenuItems.Add(new RegisterMenuItem()
@@ -82,7 +82,7 @@ public class RegisterMenuService
             Id = Synchrhonize,
             Text = Loc.GetRegisterNavigationSynchronization(),
             Icon = "sync",
-            InvoiceState = RegisterInvoiceState.Sync,
+            InvoiceState = RegisterInvoiceState.Synchronize,
         });
 
         MenuItems.Add(new RegisterMenuItem()
@@ -124,7 +124,7 @@ public class RegisterMenuService
             Id = IssuedInvoices,
             Text = Loc.GetPortraitToolbarSales(),
             Icon = "shopping-cart",
-            PortraitState = RegisterPortraitState.SideCenter,
+            PortraitState = RegisterPortraitState.NewInvoice,
         });
 
         MenuItems.Add(new RegisterMenuItem()
@@ -132,7 +132,7 @@ public class RegisterMenuService
             Id = IssuedInvoices,
             Text = Loc.GetRegisterNavigationIssuedInvoices(),
             Icon = "receipt",
-            PortraitState = RegisterPortraitState.IssuedInvoices,
+            PortraitState = RegisterPortraitState.IssuedInvoicesList,
         });
 
         if (ParameterLoader.CommonParameters?.AllowDeliveryNotes ?? false)
@@ -142,7 +142,7 @@ public class RegisterMenuService
                 Id = IssuedDeliveryNotes,
                 Text = Loc.GetRegisterNavigationIssuedDeliveryNotes(),
                 Icon = "truck",
-                PortraitState = RegisterPortraitState.DeliveryNotes,
+                PortraitState = RegisterPortraitState.IssuedDeliveryNotes,
             });
         }
 
@@ -155,7 +155,7 @@ public class RegisterMenuService
                 Id = RegisterCashManagement,
                 Text = Loc.GetRegisterNavigationCashManagement(),
                 Icon = "pay",
-                PortraitState = RegisterPortraitState.CashManagemnt,
+                PortraitState = RegisterPortraitState.RegisterCashManagement,
             });
         }
 
@@ -165,14 +165,14 @@ public class RegisterMenuService
             Id = RegisterFinish,
             Text = Loc.GetRegisterNavigationDailyTakings(),
             Icon = "money-bills",
-            PortraitState = RegisterPortraitState.DailyTakings,
+            PortraitState = RegisterPortraitState.RegisterFinish,
         });
         MenuItems.Add(new RegisterMenuItem()
         {
             Id = Synchrhonize,
             Text = Loc.GetRegisterNavigationSynchronization(),
             Icon = "sync",
-            PortraitState = RegisterPortraitState.Synchrhonize,
+            PortraitState = RegisterPortraitState.Synchronization,
         });
 
         MenuItems.Add(new RegisterMenuItem()
