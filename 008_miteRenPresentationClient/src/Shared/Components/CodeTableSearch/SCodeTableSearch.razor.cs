@@ -226,12 +226,12 @@ public class SCodeTableSearch<TEntity, TDto> : ComponentBase where TEntity : cla
             // description text, keeping the previous Value and key.
             if (foundDtos.Count > 1)
             {
-                var result = await DialogService.GetCodeTableDialog<TEntity, TDto>(parameters: null, predicate: null, dtos: foundDtos, builder: null, include: null, contextOverride: false);
+                var result = await DialogService.GetCodeTableDialog<TEntity, TDto>(DtoList: foundDtos);
 
-                if (result.Success)
+                if (result.confirmed)
                 {
-                    SetValue(result.SelectedEntity);
-                    await ValueChanged.InvokeAsync(result.SelectedEntity);
+                    SetValue(result.result);
+                    await ValueChanged.InvokeAsync(result.result);
                 }
                 else
                 {
@@ -259,11 +259,11 @@ public class SCodeTableSearch<TEntity, TDto> : ComponentBase where TEntity : cla
             return;
         }
 
-        var result = await DialogService.GetCodeTableDialog<TEntity, TDto>(parameters: null, predicate: null, dtos: null, builder: null, include: null, contextOverride: false);
-        if (result.Success)
+        var result = await DialogService.GetCodeTableDialog<TEntity, TDto>();
+        if (result.confirmed)
         {
-            SetValue(result.SelectedEntity);
-            await ValueChanged.InvokeAsync(result.SelectedEntity);
+            SetValue(result.result);
+            await ValueChanged.InvokeAsync(result.result);
         }
     }
 }
