@@ -25,7 +25,8 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
         try
         {
             lastErrorMessage = "";
-            await WaitWithTimeout(client.ConnectAsync(PrinterName, 9100), "Connect");
+            var (host, port) = Endpoint();
+            await WaitWithTimeout(client.ConnectAsync(host, port), "Connect");
             return client.Connected;
         }
         catch (Exception ex)
@@ -33,6 +34,13 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
             lastErrorMessage = ex.Message;
             return false;
         }
+    }
+
+    // PosPrintService.SetPrinter passes "IP:Port"; a name without a port means port 9100.
+    private (string host, int port) Endpoint()
+    {
+        var i = PrinterName.LastIndexOf(':');
+        return i > 0 && int.TryParse(PrinterName[(i + 1)..], out var port) ? (PrinterName[..i], port) : (PrinterName, 9100);
     }
 
     public override async Task<bool> Print(string dokName = "")
@@ -45,7 +53,8 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
         try
         {
             lastErrorMessage = "";
-            _client.Connect(PrinterName, 9100);
+            var (host, port) = Endpoint();
+            _client.Connect(host, port);
 
             if (!_client.Connected)
             {

@@ -1,0 +1,121 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+using AutoMapper;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Options;
+using miteRen.Common.Localization.Shared.Services;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Device.Common.Reporting;
+using miteRen.Device.Common.Services;
+using miteRen.Device.Windows;
+using miteRen.Infrastructure.Client.Persistence.App;
+using miteRen.Infrastructure.Client.Services;
+using miteRen.Presentation.Client.Services;
+
+namespace Presentation.Tests;
+
+/// <summary>Job 13 (printing): an invoice receipt goes through PrintESCReport to an ESC/POS network printer.</summary>
+public class PosPrintServiceReceiptTests
+{
+    [Fact]
+    public async Task Invoice_receipt_reaches_the_network_printer_as_esc_pos_bytes()
+    {
+        var root = Path.Combine(Path.GetTempPath(), "prt-" + Guid.NewGuid().ToString("N"));
+        var paths = new TempPaths(root);
+        paths.EnsureAppDataStoragePath();
+        var options = new DbContextOptionsBuilder<PosDbContext>()
+            .UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false", m => m.MigrationsAssembly(typeof(PosDbContext).Assembly.FullName))
+            .Options;
+        var factory = new PosDbContextFactory(options, paths);
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        // Connect() probes with an empty connection; the receipt comes on the next one.
+        var received = Task.Run(async () =>
+        {
+            while (true)
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                using var ms = new MemoryStream();
+                await client.GetStream().CopyToAsync(ms);
+                if (ms.Length > 0) return ms.ToArray();
+            }
+        });
+
+        var mapper = new MapperConfiguration(c => c.AddMaps(typeof(PosPrintService).Assembly)).CreateMapper();
+        var service = new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, factory,
+            null!, Fake.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
+            Fake.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
+            Fake.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
+            Fake.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
+            new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))),
+            null!, null!, null!, null!, null!);
+
+        var data = service.GetDefaultData();
+        var codeTableOptions = new DbContextOptionsBuilder<miteRen.CodeTableMigrations.CodeTableDbContext>()
+            .UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options;
+        await using (var codeTable = new miteRen.CodeTableMigrations.CodeTableDbContext(codeTableOptions))
+        {
+            await codeTable.Database.EnsureCreatedAsync();
+            codeTable.Cashiers!.Add(new miteRen.Core.Domain.Client.Entities.Cashier { Id = data.CashierId, Name = "Blagajnik Test" });
+            await codeTable.SaveChangesAsync();
+        }
+        await new MainDbMigrator(factory).Migrate();
+        data.Payments = [];
+
+        Assert.True(service.SetPrinter(new PosHardwareDto
+        {
+            DeviceInterface = miteRen.Device.Common.Enums.PosDeviceInterface.Network,
+            IP = "127.0.0.1",
+            Port = port,
+            Settings = JsonSerializer.Serialize(new miteRen.Device.Common.Model.PosHardwarePrinterSettings { LineCharCount = 48 }),
+        }));
+
+        var failed = false;
+        await service.PrintESCReport(new PosReportModel { ReportLineCharCount = 48 }, data, () => Task.CompletedTask,
+            () => { failed = true; return Task.CompletedTask; }, addCopy: false, waitForPrint: true);
+
+        Assert.False(failed);
+        var bytes = await received.WaitAsync(TimeSpan.FromSeconds(10));
+        listener.Stop();
+        Assert.Equal(new byte[] { 0x1B, 0x61, 0x00 }, bytes[..3]);
+        var text = Encoding.Latin1.GetString(bytes);
+        Assert.Contains("001-001-1", text);
+        Assert.Contains("Testni kupec", text);
+    }
+
+    private sealed class TempPaths(string root) : PosAppDataStoragePathProviderBase
+    {
+        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
+        public override string GetAppDataStoragePath() => root;
+        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
+        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
+        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
+        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
+    }
+
+    /// <summary>Test helper: an interface whose members return empty values (0, false, null, completed tasks).</summary>
+    private class Fake : DispatchProxy
+    {
+        public static T Of<T>() where T : class => Create<T, Fake>();
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            var type = method!.ReturnType;
+            if (type == typeof(Task)) return Task.CompletedTask;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+            {
+                var inner = type.GetGenericArguments()[0];
+                var value = inner.IsValueType ? Activator.CreateInstance(inner) : null;
+                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner).Invoke(null, [value]);
+            }
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+}
