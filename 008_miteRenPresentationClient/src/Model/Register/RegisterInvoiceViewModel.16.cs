@@ -21,13 +21,21 @@ namespace miteRen.Presentation.Client.Model.Register;
 
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
   private CommonParamModel CommonParameters { get; }
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
   public InvoiceRecalculationService InvoiceRecalculationService { get; init; } = null!;
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
   public IDocumentCalculationService<InvoiceItemDto> InvoiceCalculationService { get; init; } = null!;
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
   public override RegisterHeader<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel> RegisterHeader { get; set; } = null!;
+#endif
 
   public override async Task ChangeQuantity(RegisterInvoiceItem item, decimal delta)
   {

@@ -172,7 +172,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// the server reports true. Failures made up entirely of cancellations return quietly,
         /// skipping the draft save.
         /// </summary>
-        private async Task UpdateItem(RegisterInvoiceItem source, RegisterInvoiceItem dest, bool raiseOnInvoiceItemsChanged = true, CancellationToken cancellationToken = default)
+        public override async Task UpdateItem(RegisterInvoiceItem source, RegisterInvoiceItem dest, bool raiseOnInvoiceItemsChanged = true, CancellationToken cancellationToken = default)
         {
             if (!RegisterStateViewModel.IsTechnicalCorrection)
             {

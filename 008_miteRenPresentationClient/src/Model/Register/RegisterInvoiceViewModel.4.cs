@@ -18,9 +18,12 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>,
         Core.Application.Client.Features.Document.Services.IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
 	public bool SyncRunning { get; set; }
     public bool FailFiscalization { get; set; }
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     private CommonParamModel CommonParameters { get; }
     private Common.Models.PosDeviceConfiguration.PosDeviceConfigurationItem CurrentPosDevice { get; }
     public override RegisterInvoiceHeaderViewModel HeaderViewModel { get; set; }
@@ -31,6 +34,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public Presentation.Client.Services.Dialog.IDialogProxyService DialogProxyService { get; init; }
     public Core.Application.Client.Services.IFURSNumberStatusProvider FURSNumberStatusProvider { get; init; }
     public override RegisterHeader<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel> RegisterHeader { get; set; }
+#endif
 
     public async Task ExecuteVoidInvoice(string invoiceToVoidId, List<string> partialInvoiceItems,
         LegalPersonSearchDto newLegalPerson, Action<Invoice.InvoiceDto> OnVoidFinished,

@@ -21,14 +21,20 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     /// <summary>
     ///     Represents a lock object used for synchronizing access to the RegisterInvoice's DocumentItems.
     /// </summary>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     private readonly Lock documentItemsLock = new();
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     public bool IsAdvanceInvoice => HeaderViewModel.IsAdvanceDocument;
+#endif
 
     /// <summary>
     ///     Represents the current POS (Point of Sale) device configuration item.
     /// </summary>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     private PosDeviceConfigurationItem CurrentPosDevice => ParameterLoader.CurrentPOSDevice;
+#endif
 
     /// <summary>
     ///     Gets or sets the view model for the register header.
@@ -36,17 +42,25 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     /// <value>
     ///     The <see cref="RegisterInvoiceHeaderViewModel" /> object representing the view model for the register header.
     /// </value>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     public override RegisterInvoiceHeaderViewModel HeaderViewModel { get; set; } = new();
+#endif
 
     /// <summary>
     /// Recalculation service to prevent race condition of recalculation on multiple invoice item change
     /// </summary>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     public InvoiceRecalculationService InvoiceRecalculationService { get; init; }
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     public IDocumentCalculationService<InvoiceItemDto> InvoiceCalculationService { get; init; }
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
     public IssueInvoiceButton IssueInvoiceButton { get; set; }
     public InvoiceLegalPersonDiscountTable InvoiceLegalPersonDiscountTable { get; set; }
+#endif
 
     public async Task<bool> UpdateInvoiceReferenceConnection(InvoiceConnectViewModel data)
     {
@@ -326,6 +340,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await Task.CompletedTask;
     }
 
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel_37 // repeat: the build takes UpdateItem from RegisterInvoiceViewModel.37.cs (base.UpdateItem is abstract)
     public override async Task UpdateItem(RegisterInvoiceItem source, RegisterInvoiceItem dest, bool raiseOnInvoiceItemsChanged = true, CancellationToken cancellationToken = default)
     {
         // The recalculation is queued before the base update runs, so it goes through
@@ -334,6 +349,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await InvoiceRecalculationService.RequestRecalculation(cancellationToken, async (cancellationToken) => await RecalculateAllInvoiceItems(Document, cancellationToken));
         await base.UpdateItem(source, dest, raiseOnInvoiceItemsChanged, cancellationToken);
     }
+#endif
 
     public decimal GetInvoiceSummary()
     {

@@ -26,20 +26,26 @@ namespace miteRen.Presentation.Client.Model.Register
         /// <summary>
         /// DiscountMode is passed as-is into the price-list and discount queries.
         /// </summary>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
         public int DiscountMode { get; set; }
         private CommonParamModel CommonParameters { get; }
         private PosDeviceConfigurationItem CurrentPosDevice { get; }
+#endif
         
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
         public required IDocumentCalculationService<InvoiceItemDto> InvoiceCalculationService { get; init; }
         public required IInvoiceService InvoiceService { get; init; }
+#endif
 
         /// <summary>
         /// These flags record whether the other tax rate is currently applied. They are set by
         /// ApplySmallAdjustment.
         /// </summary>
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel // repeat: the build takes these members from RegisterInvoiceViewModel.cs
         public bool SmallAdjustmentApplied { get; set; }
         public bool SmallAdjustmentNew { get; set; }
         public bool SmallAdjustmentPrompted { get; set; }
+#endif
 
         public async Task PrintAsPdf(InvoiceDto Invoice, string printerId = "", string printReason = "", bool forceShow = false)
         {

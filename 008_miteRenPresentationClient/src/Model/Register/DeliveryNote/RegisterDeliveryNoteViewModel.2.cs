@@ -29,12 +29,18 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
     RegisterHeaderDeliveryNoteViewModel>,
     IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // repeat: the build takes these members from RegisterDeliveryNoteViewModel.cs
     public readonly IDocumentCalculationService<DeliveryNoteItemDto> DeliveryNoteCalculationService;
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // repeat: the build takes these members from RegisterDeliveryNoteViewModel.cs
     public override Shared.Components.Register.RegisterHeader<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>? RegisterHeader { get; set; }
+#endif
 
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // repeat: the build takes these members from RegisterDeliveryNoteViewModel.cs
     private CommonParamModel CommonParameters{ get; }
+#endif
 
 
     /// <summary>

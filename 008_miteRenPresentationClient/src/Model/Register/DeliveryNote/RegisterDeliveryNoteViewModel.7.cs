@@ -309,6 +309,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         }
     }
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_10 // repeat: the build takes SyncDeliveryNotes from RegisterDeliveryNoteViewModel.10.cs
     /// <summary>
     /// Sinhronizira neobdelane dobavnice
     /// </summary>
@@ -336,6 +337,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             return "Synchronize_Delivery_Notes_Completed";
         }, SynchronizationWrapper);
     }
+#endif
 
     public async Task<int> GetUnsynchronizedDeliveryNotesCount()
     {
