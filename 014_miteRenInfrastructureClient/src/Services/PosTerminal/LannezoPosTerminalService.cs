@@ -19,7 +19,7 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal;
 /// <summary>
 /// Service for processing POS terminal transactions.
 /// </summary>
-public class LannezoPosTerminalService : ILannezoPosTerminalService
+public class LannezoPosTerminalService : ILannezoPosTerminalService, IAppPosTerminalProvider
 {
     /// <summary>
     /// Package name of the payment app that SendRequest and PosTerminalConnected launch or probe
