@@ -37,7 +37,6 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.Form;
 using Telerik.SvgIcons;
 using System.ComponentModel;
 using System.Net.NetworkInformation;

@@ -16,7 +16,6 @@ using Microsoft.AspNetCore.Components;
 using Telerik.Blazor.Components;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.JSInterop;
-using Telerik.Licensing.Runtime;
 using Microsoft.Identity.Client.AppConfig;
 using System.Threading;
 using miteRen.Core.Application.Client.Features.CodeTable;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DevExpress.Xpo.DB.Helpers;
 using DevExpress.XtraPrinting;
 using MediatR;
 using Microsoft.AspNetCore.Components;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json;
 using AutoMapper;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.DataNodes;
 using DevExpress.XtraReports;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Win32;
@@ -16,7 +15,6 @@ using miteRen.Common.Models;
 using miteRen.Common.Utils;
 using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
-using static DevExpress.Xpo.DB.DataStoreLongrunnersWatch;
 using miteRen.Common.DTOs.Document.Invoice;
 using System.ComponentModel.Design;
 using miteRen.Core.Application.Client.Features.Document.Services;
@@ -42,8 +40,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.Intrinsics.Arm;
 using System.Threading.Tasks;
-using Telerik.Charting.Styles;
-using Windows.Devices.Enumeration;
 
 
 #endregion

@@ -13,7 +13,6 @@ using miteRen.Presentation.Client.Shared.Components.Register;
 using SIX.TimApi;
 using System.Globalization;
 using System.Text.Json;
-using TimApi;
 using miteRen.Common.Models.Lannezo.Response;
 using miteRen.Common.Models.Lannezo.Request;
 

@@ -1,5 +1,3 @@
-using DevExpress.DataProcessing.InMemoryDataAnalysis;
-using DevExpress.Utils.Filtering.Internal;
 using DevExpress.XtraReports.UI;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common;
@@ -35,8 +33,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
-using Device.Net.Utilities;
-using DevExpress.CodeParser;
 using System.Runtime.InteropServices.JavaScript;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Services;
 

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DevExpress.ClipboardSource.SpreadsheetML;
 using Grpc.Net.Client.Balancer;
 using miteRen.Common;
 using miteRen.Common.DTOs;
