@@ -61,14 +61,15 @@ public class FlexibleDialogService
     }
 
     /// <summary>
-    /// Shows a dialog with value selection.
+    /// Shows a dialog with value selection. Blank value and text fields select the items
+    /// themselves, as for a list of strings.
     /// </summary>
     public Task<SDialogResult?> ShowValueSelection<TItem, TValue>(
         string title,
         IEnumerable<TItem> data,
-        TValue? selectedValue,
-        string valueField,
-        string textField,
+        TValue? selectedValue = default,
+        string valueField = "",
+        string textField = "",
         EventCallback<TValue> valueSelected = default,
         EventCallback<string> textSelected = default,
         Action<SDialogOptions>? options = null)
