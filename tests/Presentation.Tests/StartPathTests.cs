@@ -1,0 +1,86 @@
+using System.Reflection;
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using miteRen.Common.DTOs;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Enumerations.Shortcut;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
+using miteRen.Core.Application.Client.Common;
+using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Presentation.Client.Services;
+using miteRen.Presentation.Client.Services.Actions;
+using Microsoft.AspNetCore.Components;
+
+namespace Presentation.Tests;
+
+/// <summary>Pieces the start path joins: the "/" route, the shortcut table, the register menu.</summary>
+public class StartPathTests
+{
+    [Fact]
+    public void StartupPageAnswersTheRootRoute()
+    {
+        // Main's router serves the 008 assembly; "/" must be the Startup page.
+        var assembly = typeof(miteRen.Presentation.Client.Pages.Startup).Assembly;
+        var root = assembly.GetTypes().Where(t => t.GetCustomAttributes<RouteAttribute>().Any(r => r.Template == "/")).ToList();
+        Assert.Equal(typeof(miteRen.Presentation.Client.Pages.Startup), Assert.Single(root));
+    }
+
+    [Theory]
+    [InlineData(true, ModCode.Ctrl, ModCode.None)]
+    [InlineData(false, ModCode.None, ModCode.Ctrl)]
+    public async Task BareF10GoesToThePaymentTheTillHasHardwareFor(bool hasTerminal, ModCode cash, ModCode card)
+    {
+        var terminal = Proxy<IPosTerminalService>.Create(m => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
+        var repository = new PosActionRepository(new KeyLocalizer(), terminal);
+
+        await repository.InitializeAsync();
+
+        Assert.Equal(Key.F10, repository.GetActionById(PosActionId.PayCash).Shortcut.Key);
+        Assert.Equal(cash, repository.GetActionById(PosActionId.PayCash).Shortcut.Modifier);
+        Assert.Equal(card, repository.GetActionById(PosActionId.PayCard).Shortcut.Modifier);
+    }
+
+    [Theory]
+    [InlineData(null, false)]
+    [InlineData("", false)]
+    [InlineData("REG-1", true)]
+    public void PortraitMenuOffersCashManagementOnlyForABoundRegister(string? registerId, bool offered)
+    {
+        var parameters = Proxy<ICommonParametersLoader>.Create(m => m.Name switch
+        {
+            "get_CommonParameters" => new CommonParamModel(),
+            "get_Register" => registerId is null ? null : new RegisterInfoDto { RegisterId = registerId },
+            _ => null
+        });
+        var items = new RegisterMenuService(new ClientKeyLocalizer(), parameters).GetPortraitMenuItems();
+
+        Assert.Equal(offered, items.Any(i => i.PortraitState == RegisterPortraitState.RegisterCashManagement));
+        Assert.Contains(items, i => i.PortraitState == RegisterPortraitState.IssuedInvoicesList);
+    }
+
+    private sealed class KeyLocalizer() : CommonLocalizer(null!)
+    {
+        public override string Get(string key, params object[] arguments) => key;
+    }
+
+    private sealed class ClientKeyLocalizer() : ClientLocalizer(null!)
+    {
+        public override string Get(string key, params object[] arguments) => key;
+    }
+
+    /// <summary>An interface whose every call goes to one body.</summary>
+    public class Proxy<T> : DispatchProxy where T : class
+    {
+        private Func<MethodInfo, object?> _body = null!;
+
+        public static T Create(Func<MethodInfo, object?> body)
+        {
+            T proxy = DispatchProxy.Create<T, Proxy<T>>();
+            ((Proxy<T>)(object)proxy)._body = body;
+            return proxy;
+        }
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args) => _body(method!);
+    }
+}
