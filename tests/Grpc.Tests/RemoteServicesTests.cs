@@ -1,0 +1,122 @@
+extern alias backend;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using AutoMapper;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
+using miteRen.Core.Application.Client.Features.RPC.Auth.Queries;
+using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
+using miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
+using miteRen.gRPC.Client;
+using miteRen.Infrastructure.Client.Services;
+using miteRen.Infrastructure.Client.Services.Invoice;
+using miteRen.Presentation.Client.Services;
+using BackendServer = backend::Backend.BackendServer;
+
+namespace Grpc.Tests;
+
+/// <summary>
+/// Calls the back-end stand-in through 014's remote services, built from the program's own channel provider,
+/// AutoMapper registration and version service. The stand-in's certificate is trusted through the test
+/// process's SSL_CERT_FILE (see StandInTrust), since the program's channel accepts only certificates that validate.
+/// </summary>
+public sealed class RemoteServicesTests : IAsyncLifetime
+{
+    private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "grpc-remote-" + Guid.NewGuid().ToString("N"));
+    private Microsoft.AspNetCore.Builder.WebApplication app = null!;
+    private ServiceProvider services = null!;
+    private string url = null!;
+
+    public async Task InitializeAsync()
+    {
+        // The stand-in serves the certificate that StandInTrust made trusted.
+        Directory.CreateDirectory(dataDirectory);
+        foreach (var file in new[] { "backend.pfx", "backend.crt" })
+            File.Copy(Path.Combine(StandInTrust.Directory, file), Path.Combine(dataDirectory, file));
+        app = BackendServer.Build(dataDirectory, port: 0);
+        await app.StartAsync();
+        var port = new Uri(app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First()).Port;
+        url = $"https://localhost:{port}";
+
+        // As 008 ServiceExtensions.AddAutoMapperConfigurations registers AutoMapper (that file is not in the build yet).
+        services = new ServiceCollection().AddAutoMapper(cfg =>
+        {
+            cfg.AddMaps("miteRen.Presentation.Client");
+            cfg.AddMaps("miteRen.gRPC");
+            cfg.AddMaps("miteRen.Infrastructure.Client");
+        }).BuildServiceProvider();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await services.DisposeAsync();
+        await app.StopAsync();
+        await app.DisposeAsync();
+        Directory.Delete(dataDirectory, true);
+    }
+
+    [Fact]
+    public async Task Device_registers_and_logs_in_through_AuthClientService()
+    {
+        var auth = new AuthClientService(services.GetRequiredService<IMapper>(), new GrpcChannelProvider(), services, new VersionService());
+
+        var device = await auth.RegisterDevice(new RegisterDeviceCommand { Url = url, ServerID = "DEMO-1", ClientID = "client-1" });
+        Assert.True(device.Status.Success);
+
+        var login = await auth.Login(new GetLoginQuery
+        {
+            Url = url,
+            ClientID = "client-1",
+            CompanyID = device.CompanyID,
+            BusinessPremiseID = device.BusinessPremiseID,
+            ElectronicDeviceID = device.ElectronicDeviceID,
+        });
+        Assert.True(login.Status.Success);
+        Assert.NotEmpty(login.APIKey);
+    }
+
+    [Fact]
+    public async Task Invoice_set_through_InvoiceRemoteService_comes_back_from_GetInvoice()
+    {
+        var invoices = new InvoiceRemoteService(services.GetRequiredService<IMapper>(), new GrpcChannelProvider(), new VersionService(), null!, null!);
+        var invoice = new InvoiceDto { Year = 2026, BusinessPremiseId = "PP1", ElectronicDeviceId = "BLG1" };
+
+        var saved = await invoices.SetInvoices(new SetInvoicesCommand { Url = url, Invoices = [invoice], RequestInvoiceNumber = true }).SingleAsync();
+
+        var found = await invoices.GetInvoice(new GetInvoiceQuery
+        {
+            Url = url,
+            Year = 2026,
+            BusinessPremiseId = "PP1",
+            ElectronicDeviceId = "BLG1",
+            InternalInvoiceNumber = saved.InternalInvoiceNumber,
+        });
+        Assert.NotNull(found);
+        Assert.Equal("1", found.InternalInvoiceNumber);
+        Assert.Equal(1, found.InvoiceNumber);
+    }
+}
+
+/// <summary>
+/// Makes one stand-in certificate trusted for this test process: OpenSSL reads SSL_CERT_FILE from the native
+/// environment when .NET first loads the trusted roots, so it is set there before any TLS use. (Adding the
+/// certificate to the current user's Root store did not make it trusted here.)
+/// </summary>
+internal static class StandInTrust
+{
+    public static readonly string Directory = Path.Combine(Path.GetTempPath(), "grpc-tests-trust-" + Environment.ProcessId);
+
+    [DllImport("libc")]
+    private static extern int setenv(string name, string value, int overwrite);
+
+    [ModuleInitializer]
+    internal static void Trust()
+    {
+        BackendServer.LoadOrCreateCertificate(Directory);
+        setenv("SSL_CERT_FILE", Path.Combine(Directory, "backend.crt"), 1);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => System.IO.Directory.Delete(Directory, true);
+    }
+}
