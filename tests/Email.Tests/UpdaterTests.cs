@@ -5,6 +5,8 @@ using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Features.Updater.Queries;
 using miteRen.gRPC.Client;
 using miteRen.Infrastructure.Client.Services;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using BackendServer = backend::Backend.BackendServer;
 
 namespace Email.Tests;
@@ -17,7 +19,7 @@ public sealed class UpdaterTests
         var data = Path.Combine(Path.GetTempPath(), "updater-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(data, "installer"));
         // The back end serves with the certificate this test run trusts.
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "backend", "backend.pfx"), Path.Combine(data, "backend.pfx"));
+        File.Copy(Path.Combine(StandInTrust.Directory, "backend.pfx"), Path.Combine(data, "backend.pfx"));
         var installer = new byte[150_000];
         new Random(7).NextBytes(installer);
         File.WriteAllBytes(Path.Combine(data, "installer", "miteRen.exe"), installer);
@@ -36,5 +38,25 @@ public sealed class UpdaterTests
             await app.StopAsync();
             Directory.Delete(data, true);
         }
+    }
+}
+
+/// <summary>
+/// The client's gRPC channel takes only certificates the system trusts: this test process trusts one
+/// back-end stand-in certificate, made here, through OpenSSL's SSL_CERT_FILE (set natively, before any TLS).
+/// </summary>
+internal static class StandInTrust
+{
+    public static readonly string Directory = Path.Combine(Path.GetTempPath(), "email-tests-trust-" + Environment.ProcessId);
+
+    [DllImport("libc")]
+    private static extern int setenv(string name, string value, int overwrite);
+
+    [ModuleInitializer]
+    internal static void Trust()
+    {
+        BackendServer.LoadOrCreateCertificate(Directory);
+        setenv("SSL_CERT_FILE", Path.Combine(Directory, "backend.crt"), 1);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => System.IO.Directory.Delete(Directory, true);
     }
 }
