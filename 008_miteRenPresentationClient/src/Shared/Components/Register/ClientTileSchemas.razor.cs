@@ -244,7 +244,7 @@ public partial class ClientTileSchemas
 		var confirmed = await DialogService.ShowYesNoMessageBox(
 			CommonLoc.GetCommonTextConfirmation() ?? string.Empty,
 			Loc.GetSettingsTileSchemaDeleteConfirmation(schema.Name) ?? string.Empty,
-			yesAction: (button) =>
+			btnYesSetup: (button) =>
 			{
 				// Marks the confirm button as critical, since deleting cannot be undone from this
 				// screen.

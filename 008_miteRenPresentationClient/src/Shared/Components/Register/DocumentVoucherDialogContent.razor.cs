@@ -341,8 +341,8 @@ public class DocumentVoucherDialogContent<TItem> : ComponentBase, IComponentData
             if (selectedSerial.Count == 0)
             {
                 await DialogService.ShowMessageBox(Common.GetCommonTextDataValidation(), Loc.GetDialogsAddVoucherSerialNotFound(), Common.GetButtonsbtnOk(),
-                options: o => o.EnterConfirms = true,
-                messageBoxButtons: b => b.ButtonType = SDialogButtonType.OK);
+                dialogOptions: o => o.EnterConfirms = true,
+                btnYesSetup: b => b.ButtonType = SDialogButtonType.OK);
 
                 return false;
             }
@@ -365,8 +365,8 @@ public class DocumentVoucherDialogContent<TItem> : ComponentBase, IComponentData
                 {
                     await DialogService.ShowMessageBox(Common.GetCommonTextDataValidation(), Loc.GetDialogsAddVoucherSerialNonissued(),
                     Common.GetButtonsbtnOk(),
-                    options: o => o.EnterConfirms = true,
-                    messageBoxButtons: b => b.ButtonType = SDialogButtonType.OK);
+                    dialogOptions: o => o.EnterConfirms = true,
+                    btnYesSetup: b => b.ButtonType = SDialogButtonType.OK);
                     await (SearchBox?.SetValueAsync("") ?? Task.CompletedTask);
                     return false;
                 }
@@ -377,8 +377,8 @@ public class DocumentVoucherDialogContent<TItem> : ComponentBase, IComponentData
                 {
                     await DialogService.ShowMessageBox(Common.GetCommonTextDataValidation(), Loc.GetDialogsAddVoucherSerialSold(),
                     Common.GetButtonsbtnOk(),
-                    options: o => o.EnterConfirms = true,
-                    messageBoxButtons: b => b.ButtonType = SDialogButtonType.OK);
+                    dialogOptions: o => o.EnterConfirms = true,
+                    btnYesSetup: b => b.ButtonType = SDialogButtonType.OK);
                     await (SearchBox?.SetValueAsync("") ?? Task.CompletedTask);
                     return false;
                 }
@@ -388,8 +388,8 @@ public class DocumentVoucherDialogContent<TItem> : ComponentBase, IComponentData
         {
             await DialogService.ShowMessageBox(Common.GetCommonTextDataValidation(), Loc.GetExceptionAdminConnectionErrror(),
             Common.GetButtonsbtnOk(),
-            options: o => o.EnterConfirms = true,
-            messageBoxButtons: b => b.ButtonType = SDialogButtonType.OK);
+            dialogOptions: o => o.EnterConfirms = true,
+            btnYesSetup: b => b.ButtonType = SDialogButtonType.OK);
             return false;
         }
         return true;

@@ -118,7 +118,7 @@ public class InvoiceDiscountDialogContent : ComponentBase, IComponentDataProvide
     {
         if (firstRender && Input is not null)
         {
-            await Input.Focus();
+            await Input.FocusAsync();
         }
 
         await OnAfterRenderAsync(firstRender);

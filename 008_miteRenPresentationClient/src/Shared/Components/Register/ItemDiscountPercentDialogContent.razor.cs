@@ -108,7 +108,7 @@ public class ItemDiscountPercentDialogContent : ComponentBase, IComponentDataPro
             // The short delay runs before focusing the input on first render. Removing it changes
             // when Focus runs relative to the rest of rendering.
             await Task.Delay(TimeSpan.FromMilliseconds(10));
-            await ctrlRef.Focus();
+            await ctrlRef.FocusAsync();
         }
 
         await OnAfterRenderAsync(firstRender);

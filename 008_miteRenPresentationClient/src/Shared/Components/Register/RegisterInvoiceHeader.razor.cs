@@ -427,7 +427,7 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
                 await DialogService.ShowMessageBox(
                     CommonLoc.GetCommonTextError(),
                     Loc.GetExceptionErrorSavingInvoice(),
-                    okText: "OK");
+                    yesText: "OK");
             }
             else
             {

@@ -88,7 +88,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.PaymentMethod
                     2,
                     0,
                     MaxValue,
-                    options: new Action<SDialogOptions>(d =>
+                    dialogOptions: new Action<SDialogOptions>(d =>
                     {
                         // Lets Enter confirm the keypad dialog, matching the Enter handling of the
                         // inline field.
