@@ -94,6 +94,8 @@ namespace Telerik.DataSource.Extensions
         public static DataSourceResult ToDataSourceResult(this IQueryable source, DataSourceRequest request)
             => ((IEnumerable)source).ToDataSourceResult(request);
 
+        public static int Count(this IQueryable source) => source.Cast<object>().Count();
+
         private static bool Matches(object item, IFilterDescriptor filter)
         {
             if (filter is CompositeFilterDescriptor c)
