@@ -21,4 +21,5 @@ public interface IFURSService
     /// Yields null when no response could be used.
     /// </summary>
     Task<InvResp?> SendInvoice(InvoiceRequestWrapper invoiceRequest, bool forceFail = false);
+    void ResetClient();
 }

@@ -162,6 +162,12 @@ public class FURSService : IFURSService
         CommonParametersLoader = commonParametersLoader;
         CommonParametersLoader.LoadSettings().GetAwaiter().GetResult();
     }
+
+    public void ResetClient()
+    {
+        _client = null;
+    }
+
     public async Task<bool> Ping()
     {
         //force new client

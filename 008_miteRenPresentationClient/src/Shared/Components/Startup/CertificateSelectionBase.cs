@@ -128,7 +128,7 @@ public abstract class CertificateSelectionBase : ComponentBase
         return pingSucceeded;
     }
 
-    protected async Task SaveCertificateConfigurationAsync(string certificateId, bool usesServerCertificate)
+    protected async Task SaveCertificateConfigurationAsync(string certificateId, bool usesServerCertificate = false)
     {
         var currentPosDevice = AppContext.Context.CurrentPosDevice ?? throw new InvalidOperationException("Current POS device is not available.");
 
