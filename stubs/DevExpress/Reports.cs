@@ -267,7 +267,7 @@ namespace DevExpress.XtraReports.UI
             PrintingSystem.Pages.AddRange(ReportPdfWriter.Paginate(this));
         }
 
-        public Task CreateDocumentAsync() { CreateDocument(); return Task.CompletedTask; }
+        public Task CreateDocumentAsync(CancellationToken cancellationToken = default) { CreateDocument(); return Task.CompletedTask; }
 
         public Task ExportToPdfAsync(Stream stream) { ReportPdfWriter.Write(this, stream); return Task.CompletedTask; }
         public void ExportToPdf(Stream stream) => ReportPdfWriter.Write(this, stream);

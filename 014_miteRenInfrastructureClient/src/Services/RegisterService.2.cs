@@ -13,6 +13,7 @@ using miteRen.Core.Application.Client.Features.Register.Commands;
 using miteRen.Core.Application.Client.Features.Register.Services;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
+using miteRen.Core.Application.Client.Features.RPC.RegisterEntries.Commands;
 using miteRen.Core.Application.Client.Features.Warehouse.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.CodeTableMigrations;
@@ -259,7 +260,7 @@ public partial class RegisterService : IRegisterService
         // Date.
         command.Entry.Year = DateTime.Today.Year;
         command.Entry.Type = RegisterEntryType.Expense;
-        command.Entry.BookingType = RegisterEntryBookingType.CashRegistryWithdrawal;
+        command.Entry.BookingType = RegisterEntryBookingType.Expense;
         command.Entry.OriginalDate = DateTime.Now;
 
         command.Entry.IsSynced = false;
@@ -327,7 +328,7 @@ public partial class RegisterService : IRegisterService
                 logArray.Add($"{invoice.FullInvoiceNumber}-");
 
                 // Loaded once per booked invoice, while the result is not used in this loop.
-                var prms = await ParametersLoader.LoadParameters(InfrastructureConstants.PARAMETERS_ID, cancellationToken);
+                var prms = await ParametersLoader.LoadSettings();
 
                 var registerEntry = new
                 {
@@ -344,7 +345,7 @@ public partial class RegisterService : IRegisterService
                 // not set here, so they take the column defaults.
                 await dbContext.Database.ExecuteSqlAsync(
                     $@"insert into RegisterEntry (RegisterId, LegalPersonId, LegalPersonName, Year, Description, Inflow, BookingType)
-                    values ({registerEntry.RegisterId}, {registerEntry.LegalPersonId}, {registerEntry.LegalPersonName}, {DateTime.Today.Year}, '', {registerEntry.Cash}, {(int)RegisterEntryBookingType.FromInvoice})", cancellationToken);
+                    values ({registerEntry.RegisterId}, {registerEntry.LegalPersonId}, {registerEntry.LegalPersonName}, {DateTime.Today.Year}, '', {registerEntry.Cash}, {(int)RegisterEntryBookingType.Invoice})", cancellationToken);
 
                 // Keeps the running Inflow on the Register row in step with the entry just
                 // inserted; coalesce treats a null total as 0, so the first booking of 150 yields
@@ -372,7 +373,7 @@ public partial class RegisterService : IRegisterService
                     await dbContext.Invoices
                         .Where(w => w.Id == invoice.Id)
                         .ExecuteUpdateAsync(u => u
-                            .SetProperty(p => p.RegisterNumber, p => 0)
+                            .SetProperty(p => p.RegisterNumber, p => "0")
                             .SetProperty(p => p.RegisterYear, p => 0), cancellationToken);
 
                     // The register number reuses the invoice's own InvoiceNumber and the current
@@ -381,7 +382,7 @@ public partial class RegisterService : IRegisterService
                     await dbContext.Invoices
                         .Where(w => w.Id == invoice.Id)
                         .ExecuteUpdateAsync(u => u
-                            .SetProperty(p => p.RegisterNumber, p => p.InvoiceNumber)
+                            .SetProperty(p => p.RegisterNumber, p => p.InvoiceNumber.ToString())
                             .SetProperty(p => p.RegisterYear, p => register_Year), cancellationToken);
                 }
             }
@@ -404,6 +405,7 @@ public partial class RegisterService : IRegisterService
 
     }
 
+#if REPEAT_BUILT_FROM_RegisterService_4 // repeat: the build takes this member from RegisterService.4.cs
     public async Task<(bool, string)> BookRegisterEntry(List<GiftCardSaleDto> GiftCards, CancellationToken cancellationToken = default)
     {
         // First, refresh data for the Register from the server
@@ -459,12 +461,44 @@ public partial class RegisterService : IRegisterService
 
         return (true, string.Empty);
     }
+#endif
 
     public async Task<bool> TriggerSynchronization(SynchronizationRegisterTriggerCommand command, CancellationToken cancellationToken = default)
     {
         var result = await CallRegisters(cancellationToken);
 
         return result;
+    }
+
+    /// <summary>
+    /// Sends the register entries not yet synced to the server and marks those it sends back as
+    /// synced, taking the number the server gave them.
+    /// </summary>
+    private async Task<bool> CallRegisters(CancellationToken cancellationToken = default)
+    {
+        await using var dbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
+
+        var unsynced = await dbContext.RegisterEntry.Where(w => !w.IsSynced).ToListAsync(cancellationToken);
+        if (unsynced.Count == 0)
+            return true;
+
+        // CLIENT --> SERVER | (gRPC Request)
+        var result = await Mediator.Send(new SetRegisterEntriesCommand { Entries = Mapper.Map<List<RegisterEntryDto>>(unsynced) }, cancellationToken);
+        if (!result.Succeeded || result.Data == null)
+            return false;
+
+        await foreach (var item in result.Data.WithCancellation(cancellationToken))
+        {
+            var entry = unsynced.FirstOrDefault(f => f.Id == item.Id);
+            if (entry != null)
+            {
+                entry.IsSynced = true;
+                entry.Number = string.IsNullOrEmpty(item.Number) ? entry.Number : item.Number;
+            }
+        }
+
+        await dbContext.SaveChangesAsync(cancellationToken);
+        return true;
     }
 
     // =====================================================================================
@@ -500,7 +534,9 @@ public partial class RegisterService : IRegisterService
         return report;
 
     }
+#endif
 
+#if REPEAT_BUILT_FROM_RegisterService_6 // repeat: the build takes this member from RegisterService.6.cs
     public async Task<XtraReport> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken = default)
     {
 

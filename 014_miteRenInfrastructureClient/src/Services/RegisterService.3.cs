@@ -19,7 +19,7 @@ namespace miteRen.Infrastructure.Client.Services;
 
 public partial class RegisterService : IRegisterService
 {
-    public async Task<(bool, List<string>)> SynchronizationRegister(CancellationToken cancellationToken = default)
+    public async Task<(bool, List<string>)> SynchronizationRegister(List<RegisterInvoiceDto> Invoices, CancellationToken cancellationToken = default)
     {
         List<string>? numbers = [];
 
@@ -119,8 +119,8 @@ public partial class RegisterService : IRegisterService
  
                     Date = date?.ToDateTime(TimeOnly.MinValue),
                     Inflow = group.Sum(s => s.Cash),
-                    Type = RegisterEntryType.Register,
-                    BookingType = RegisterEntryBookingType.EntryAndExit,
+                    Type = RegisterEntryType.Inflow,
+                    BookingType = RegisterEntryBookingType.Invoice,
                     OriginalDate = DateTime.Now,
                     WarehouseCode = warehouse?.Code ?? string.Empty,
                     IsSynced = false,
@@ -131,8 +131,8 @@ public partial class RegisterService : IRegisterService
                     InternalInvoiceNumber = group.Key.Item6,
                     InvoiceYear = group.Key.Item7,
                     InvoiceNumber = group.Key.Item5,
-                    BusinessPremiseId = group.Key.Rest.Item1,
-                    ElectronicDeviceId = group.Key.Rest.Item2
+                    BusinessPremiseId = group.Key.Item8.BusinessPremiseId,
+                    ElectronicDeviceId = group.Key.Item8.ElectronicDeviceId
                 };
 
                 posDbContext.RegisterEntry!.Add(Mapper.Map<Core.Domain.Client.Entities.RegisterEntry>(registerEntry));
@@ -146,7 +146,7 @@ public partial class RegisterService : IRegisterService
                     var oDictInvoice = await posDbContext.Invoices!.Where(w => group.Select(s => s.Id).Contains(w.Id)).ToDictionaryAsync(f => f.Id, cancellationToken);
                     foreach (var invoice in group)
                     {
-                        if (oDictInvoice.TryGetValue(invoice.Id, out Invoice? oWorkInvoice) && oWorkInvoice != null)
+                        if (oDictInvoice.TryGetValue(invoice.Id, out Core.Domain.Client.Entities.Invoice.Invoice? oWorkInvoice) && oWorkInvoice != null)
                         {
                             oWorkInvoice.RegisterId = registerEntry.RegisterId;
                             oWorkInvoice.RegisterTempNumber = registerEntry.Id;
@@ -171,7 +171,7 @@ public partial class RegisterService : IRegisterService
                 var oDictInvoice = await posDbContext.Invoices!.Where(w => group.Select(s => s.Id).Contains(w.Id)).ToDictionaryAsync(f => f.Id, cancellationToken);
                 foreach (var invoice in group)
                 {
-                    if (oDictInvoice.TryGetValue(invoice.Id, out Invoice? dbInvoice) && dbInvoice != null)
+                    if (oDictInvoice.TryGetValue(invoice.Id, out Core.Domain.Client.Entities.Invoice.Invoice? dbInvoice) && dbInvoice != null)
                     {
                         // Zero-total invoices get no temp number and no sync flag. Their
                         // settlement date is the invoice date, or DateTime's default when the date

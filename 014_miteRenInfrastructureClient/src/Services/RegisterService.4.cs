@@ -27,6 +27,7 @@ namespace miteRen.Infrastructure.Client.Services;
 /// </summary>
 public partial class RegisterService : IRegisterService
 {
+#if REPEAT_BUILT_FROM_RegisterService_2 // other version of the register sync (TriggerSynchronization in RegisterService.2.cs), written against another model
     /// <summary>
     /// Initializes the post sync close receipt
     /// </summary>
@@ -86,11 +87,12 @@ public partial class RegisterService : IRegisterService
 
         return (closeReceipt, issues);
     }
+#endif
 
     /// <summary>
     /// Print x report
     /// </summary>
-    public async Task<(bool, string)> PrintXReport(List<GiftCardSaleDto> GiftCards, CancellationToken cancellationToken)
+    public async Task<(bool, string)> BookRegisterEntry(List<GiftCardSaleDto> GiftCards, CancellationToken cancellationToken = default)
     {
         await using var posDbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
         // RefreshRegister decides whether a current register exists. Without one, no entry is
@@ -122,8 +124,8 @@ public partial class RegisterService : IRegisterService
             Year = DateTime.Today.Year,
             Date = DateTime.Today.Date,
             Inflow = GiftCards.Select(s => s.PurchaseAmount).Sum(),
-            Type = miteRen.Common.Enumerations.RegisterEntryType.Report,
-            BookingType = miteRen.Common.Enumerations.RegisterEntryBookingType.XReport,
+            Type = miteRen.Common.Enumerations.RegisterEntryType.Inflow,
+            BookingType = miteRen.Common.Enumerations.RegisterEntryBookingType.GiftCard,
             OriginalDate = DateTime.Now,
             IsSynced = false,
             LedgerAccount = parameterDto?.LedgerAccount ?? string.Empty
@@ -143,6 +145,7 @@ public partial class RegisterService : IRegisterService
         return (true, number ?? string.Empty);
     }
 
+#if REPEAT_BUILT_FROM_RegisterService_5 // repeat: the build takes this member from RegisterService.5.cs (GetCashierReportPDF)
     /// <summary>
     /// Get cashier report
     /// </summary>
@@ -347,5 +350,6 @@ public partial class RegisterService : IRegisterService
             return new CashierAll(query.FromDate, query.ToDate, new List<CashierReportData>());
         }
     }
+#endif
 
 }

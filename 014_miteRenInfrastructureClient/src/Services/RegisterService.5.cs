@@ -22,12 +22,12 @@ public partial class RegisterService : IRegisterService
 
         var exportData = await db.RegisterEntry
             .GroupBy(g => g.Date)
-            .Select(s => new bc<DateTime?, List<RegisterEntry>>(s.Key, s.ToList()))
+            .Select(s => new { Date = s.Key, Entries = s.ToList() })
             .ToListAsync(cancellationToken);
 
         // The date filter runs in memory after every register entry has been loaded and grouped,
         // so the whole table is read regardless of the range.
-        exportData = exportData.Where(w => w.Date >= query.Filter.Start && w.Date <= query.Filter.End).ToList();
+        exportData = exportData.Where(w => w.Date >= query.FromDate && w.Date <= query.ToDate).ToList();
 
         var type = await cds.RegisterExpenseType.ToListAsync(cancellationToken);
 
@@ -93,6 +93,7 @@ public partial class RegisterService : IRegisterService
         return report;
     }
 
+#if REPEAT_BUILT_FROM_RegisterService_6 // repeat: the build takes this member from RegisterService.6.cs
     public async Task<DevExpress.XtraReports.UI.XtraReport?> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken)
     {
         await using var db = await ContextFactory.CreateDbContextAsync(cancellationToken);
@@ -100,10 +101,10 @@ public partial class RegisterService : IRegisterService
 
         var exportData = await db.RegisterEntry
             .GroupBy(g => g.Date)
-            .Select(s => new bc<DateTime?, List<RegisterEntry>>(s.Key, s.ToList()))
+            .Select(s => new { Date = s.Key, Entries = s.ToList() })
             .ToListAsync(cancellationToken);
 
-        exportData = exportData.Where(w => w.Date >= query.Filter.Start && w.Date <= query.Filter.End).ToList();
+        exportData = exportData.Where(w => w.Date >= query.FromDate && w.Date <= query.ToDate).ToList();
 
         var type = await cds.RegisterExpenseType.ToListAsync(cancellationToken);
 
@@ -147,4 +148,5 @@ public partial class RegisterService : IRegisterService
 
         return report;
     }
+#endif
 }

@@ -20,7 +20,7 @@ public partial class RegisterService : IRegisterService
     /// Builds the entry report; returns null when no company info is available, so callers must
     /// handle a missing report.
     /// </summary>
-    public async Task<XtraReport?> GetEntryReportPDFAsync(GetEntryReportPDFQuery query, CancellationToken cancellationToken)
+    public async Task<XtraReport?> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken = default)
     {
         await using PosDbContext context = await ContextFactory.CreateDbContextAsync(cancellationToken);
         await using CodeTableDbContext codeTableDb = await CodeTableDbContextFactory.CreateDbContextAsync(cancellationToken);
@@ -64,7 +64,7 @@ public partial class RegisterService : IRegisterService
         {
             EntryReport? report = new(PosReportProvider,
                 LocalizerFactory,
-                ParametersLoader.CommonParameters?.Country ?? miteRen.Common.Enumerations.Country.Invalid,
+                ParametersLoader.CommonParameters?.Country ?? default,
                 dataSource,
                 companyInfo,
                 query.RegisterEntry);

@@ -12,6 +12,7 @@ namespace miteRen.Infrastructure.Client.Services;
 
 public partial class RegisterService : IRegisterService
 {
+#if REPEAT_BUILT_FROM_RegisterService_2 // repeat: the build takes this member from RegisterService.2.cs (GetRegisterExpenseTypes)
     /// <summary>
     /// Reads every expense type variant from the code table database with no filter; the list is
     /// empty, not null, when the table has no rows.
@@ -28,6 +29,7 @@ public partial class RegisterService : IRegisterService
                 Code2 = s.Code2
             }).ToListAsync(cancellationToken);
     }
+#endif
 
     /// <summary>
     /// Returns null only when the query carries no entry; otherwise returns a list, which may be

@@ -12,7 +12,7 @@ namespace miteRen.Infrastructure.Client.Services
 {
     public partial class RegisterService : IRegisterService
     {
-        public async Task<List<RegisterInvoiceDto>> GetRegisterInvoicesAsync(GetRegisterCashFlowDataQuery query, CancellationToken cancellationToken = default)
+        public async Task<List<RegisterInvoiceDto>> GetRegisterInvoiceData(GetRegisterCashFlowDataQuery query, CancellationToken cancellationToken = default)
         {
             await using var appContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
 

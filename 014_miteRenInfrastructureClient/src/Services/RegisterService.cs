@@ -421,6 +421,7 @@ public partial class RegisterService(
 
         return paymentSummaryList.ToList();
     }
+#if REPEAT_BUILT_FROM_RegisterService_8 // repeat: the build takes this member from RegisterService.8.cs
     /// <summary>
     /// Invoices are loaded by the given ids. Only those with a ZKI are returned, each marked as
     /// fiscalized, with empty VAT and payment summaries.
@@ -470,4 +471,5 @@ public partial class RegisterService(
         }
         return registerInvoiceData;
     }
+#endif
 }
