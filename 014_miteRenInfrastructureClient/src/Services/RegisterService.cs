@@ -52,6 +52,7 @@ public partial class RegisterService(
     private readonly ICommonParametersLoader ParametersLoader = parametersLoader;
     private readonly ICodeTableCacheService CodeTableCacheService = codeTableCacheService;
     public IPosAppContext AppContext { get; } = appContext;
+#if REPEAT_BUILT_FROM_RegisterService // other version, written against another model: the build takes GetRegisterReportData below
     public async Task<RegisterReportDataListDto> GetRegisterReportData(
         GetRegisterReportDataQuery query,
         CancellationToken cancellationToken = default)
@@ -370,6 +371,69 @@ public partial class RegisterService(
             vatSummary.ValueWithVAT = vatSummary.ValueWithoutVAT + vatSummary.VAT;
             registerInvoice.VATSummary.Add(vatSummary);
         }
+    }
+#endif
+    /// <summary>
+    /// The closing report of the current model: the completed invoices issued in the period, per
+    /// cashier (or all together when GroupCashiers is set) and per day, with the VAT and payment
+    /// summaries of each day and of the whole part.
+    /// </summary>
+    public async Task<RegisterReportDataListDto> GetRegisterReportData(GetRegisterReportDataQuery query, CancellationToken cancellationToken = default)
+    {
+        await using var posDb = await ContextFactory.CreateDbContextAsync(cancellationToken);
+        var fromDate = (query.Filter.DateFrom ?? DateTime.MinValue).Date;
+        var toDate = (query.Filter.DateTo ?? DateTime.MaxValue.AddDays(-1)).Date.AddDays(1).AddTicks(-1);
+        var invoices = await posDb.Invoices.Include(i => i.InvoiceItems).Include(i => i.InvoicePayments)
+            .Where(e => e.IssueDateTime >= fromDate && e.IssueDateTime <= toDate && e.DocumentStatus != miteRen.Common.Enumerations.DocumentStatus.Draft
+                && (string.IsNullOrEmpty(query.Filter.CashierId) || e.CashierId == query.Filter.CashierId))
+            .OrderBy(e => e.IssueDateTime).ToListAsync(cancellationToken);
+        var paymentNames = await posDb.PaymentCards.ToDictionaryAsync(p => p.Id, p => p.Name, cancellationToken);
+
+        var registerData = new RegisterReportDataListDto { ShowAllInvoices = query.Filter.ShowAllInvoices };
+        foreach (var cashierInvoices in invoices.GroupBy(g => query.Filter.GroupCashiers ? string.Empty : g.CashierId))
+        {
+            var fiscal = new RegisterReportDataDto { DateFrom = query.Filter.DateFrom, DateTo = query.Filter.DateTo, CashierId = cashierInvoices.Key, Cashier = cashierInvoices.Key };
+            foreach (var day in cashierInvoices.GroupBy(g => g.IssueDateTime!.Value.Date))
+            {
+                var dayData = new RegisterReportDayDataDto { DateString = day.Key.ToString("dd.MM.yyyy") };
+                var vat = new List<RegisterReportDataVATSummary>();
+                foreach (var invoice in day)
+                {
+                    var invoiceVat = invoice.InvoiceItems.GroupBy(i => i.VATRateId).Select(s => new RegisterReportDataVATSummary
+                    {
+                        DateString = dayData.DateString,
+                        VATRateID = s.Key,
+                        Rate = s.First().VATRate,
+                        ValueWithoutVAT = s.Sum(i => i.VATBase),
+                        VAT = s.Sum(i => i.VATAmount),
+                        ValueWithVAT = s.Sum(i => i.VATBase + i.VATAmount)
+                    }).ToList();
+                    vat.AddRange(invoiceVat);
+                    dayData.Invoices.Add(new RegisterReportInvoiceDto
+                    {
+                        FURSNumber = invoice.ToString(),
+                        DateString = dayData.DateString,
+                        TimeString = invoice.IssueDateTime!.Value.ToString("HH:mm"),
+                        ValueWithoutVAT = invoiceVat.Sum(s => s.ValueWithoutVAT),
+                        VAT = invoiceVat.Sum(s => s.VAT),
+                        ValueWithVAT = invoiceVat.Sum(s => s.ValueWithVAT)
+                    });
+                }
+                dayData.VATSummary = SummarizeVat(vat);
+                dayData.PaymentSummary = SummarizePayments(day.SelectMany(i => i.InvoicePayments).Select(p => new RegisterReportDataPaymentSummary
+                {
+                    DateString = dayData.DateString,
+                    PaymentID = p.PaymentMethod,
+                    PaymentName = paymentNames.GetValueOrDefault(p.PaymentMethod) ?? p.PaymentMethod,
+                    Amount = p.Amount
+                }).ToList());
+                fiscal.DayData.Add(dayData);
+            }
+            fiscal.VATSummary = SummarizeVat(fiscal.DayData.SelectMany(d => d.VATSummary).ToList(), true);
+            fiscal.PaymentSummary = SummarizePayments(fiscal.DayData.SelectMany(d => d.PaymentSummary).ToList());
+            registerData.ReportList.Add(fiscal);
+        }
+        return registerData;
     }
     /// <summary>
     /// This groups entries by VAT rate id. NumberOfInvoices counts the entries in each group, or,
