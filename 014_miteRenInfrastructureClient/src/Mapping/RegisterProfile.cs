@@ -1,0 +1,15 @@
+using AutoMapper;
+using miteRen.Common.DTOs;
+using miteRen.Core.Domain.Client.Entities;
+
+namespace miteRen.Infrastructure.Client.Mapping
+{
+    public class RegisterProfile : Profile
+    {
+        public RegisterProfile()
+        {
+            CreateMap<RegisterEntryDto, RegisterEntry>()
+                .ReverseMap();
+        }
+    }
+}

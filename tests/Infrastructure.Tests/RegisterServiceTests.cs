@@ -1,0 +1,123 @@
+using System.Reflection;
+using AutoMapper;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using Microsoft.EntityFrameworkCore;
+using miteRen.CodeTableMigrations;
+using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Register;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Localization.Shared.Interfaces;
+using miteRen.Core.Application.Client.Features.PosHardware.Queries;
+using miteRen.Core.Application.Client.Features.PosParameter.Service;
+using miteRen.Core.Application.Client.Features.Register.Commands;
+using miteRen.Core.Application.Client.Features.Register.Queries;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Core.Domain.Client.Entities;
+using miteRen.Core.Domain.Client.Entities.Invoice;
+using miteRen.Device.Common.Interfaces;
+using miteRen.Infrastructure.Client.Mapping;
+using miteRen.Infrastructure.Client.Services;
+using Empty = Infrastructure.Tests.DeliveryNoteServiceTests.Empty;
+
+namespace Infrastructure.Tests;
+
+public class RegisterServiceTests
+{
+    /// <summary>The parameters loader with register R1 (code K1); everything else empty.</summary>
+    public class Loader : Empty
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) =>
+            targetMethod!.Name == "get_Register"
+                ? new RegisterInfoDto { RegisterId = "R1", RegisterCode = "K1" }
+                : base.Invoke(targetMethod, args);
+    }
+
+    /// <summary>The mediator with the back end out of reach: every request answers an empty, unsucceeded result.</summary>
+    public class Offline : Empty
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            var inner = targetMethod!.ReturnType.GetGenericArguments().FirstOrDefault();
+            return inner?.GetConstructor(Type.EmptyTypes) is null
+                ? base.Invoke(targetMethod, args)
+                : typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner).Invoke(null, [Activator.CreateInstance(inner)]);
+        }
+    }
+
+    private static async Task<RegisterService> NewService(TestDatabase db)
+    {
+        await new MainDbMigrator(db.Factory).Migrate();
+        var codeTables = new CodeTableDbContextFactory(new DbContextOptionsBuilder<CodeTableDbContext>()
+            .UseSqlite($"Data Source={db.Paths.GetCodeTableDbFilePath()};Pooling=false").Options);
+        await using (var codeTable = codeTables.CreateDbContext())
+        {
+            await codeTable.Database.EnsureCreatedAsync();
+            codeTable.Register!.Add(new Register { Id = "R1", Name = "Main", StartingBalance = 100m });
+            await codeTable.SaveChangesAsync();
+        }
+        await using (var posDb = db.Factory.CreateDbContext())
+        {
+            posDb.PaymentCards.Add(new PaymentCards { Id = "G", Name = "Cash", IsCash = true });
+            var invoice = new Invoice
+            {
+                RegisterCode = "K1", IssueDateTime = DateTime.Now, InvoiceNumber = 1,
+                InvoiceItems = [new InvoiceItem { VATRateId = "S", VATRate = 25m, VATBase = 40m, VATAmount = 10m, Value = 50m }],
+                InvoicePayments = [new InvoicePayment { PaymentMethod = "G", Amount = 50m }]
+            };
+            // The issue form hands over blank, not missing, text fields.
+            foreach (object row in new object[] { invoice, invoice.InvoiceItems[0] })
+            {
+                foreach (var text in row.GetType().GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite && p.GetValue(row) == null))
+                {
+                    text.SetValue(row, "");
+                }
+            }
+            posDb.Invoices.Add(invoice);
+            await posDb.SaveChangesAsync();
+        }
+        var mapper = new MapperConfiguration(c => c.AddProfile<RegisterProfile>()).CreateMapper();
+        return new RegisterService(db.Factory, mapper, Empty.Create<IPosAppContext>(), codeTables,
+            DispatchProxy.Create<IMediator, Offline>(), Empty.Create<IPosParameterService>(), Empty.Create<ICompanyInfoProvider>(),
+            Empty.Create<IPosReportProvider>(), new ClientLocalizer(Empty.Create<IZenmerexStringLocalizer<ClientLocalizationLoader>>()),
+            Empty.Create<IZenmerexStringLocalizerFactory>(), DispatchProxy.Create<ICommonParametersLoader, Loader>(),
+            Empty.Create<ICodeTableCacheService>());
+
+    }
+
+    [Fact]
+    public async Task BookedExpenseAndTheDaysCashInvoiceMakeTheRegisterBalance()
+    {
+        using var db = new TestDatabase();
+        var service = await NewService(db);
+
+        Assert.True(await service.InsertExpense(new InsertRegisterEntryExpenseCommand
+        {
+            Entry = new RegisterEntryDto { Expense = 20m, Date = DateTime.Today, Note = "Postage" }
+        }));
+
+        var balance = await service.GetRegisterBalance(new GetRegisterBalanceQuery());
+        Assert.Equal(80m, balance.BookedBalance);
+        Assert.Equal(50m, balance.UnBookedBalance);
+        Assert.Equal(130m, balance.Balance);
+    }
+
+    [Fact]
+    public async Task ClosingReportSumsTheDaysInvoicesByVatRateAndPayment()
+    {
+        using var db = new TestDatabase();
+        var service = await NewService(db);
+
+        var report = await service.GetRegisterReportData(new GetRegisterReportDataQuery
+        {
+            Filter = new RegisterReportDto { DateFrom = DateTime.Today, DateTo = DateTime.Today }
+        });
+
+        var day = Assert.Single(Assert.Single(report.ReportList).DayData);
+        Assert.Single(day.Invoices);
+        var vat = Assert.Single(day.VATSummary);
+        Assert.Equal((40m, 10m, 50m, 1), (vat.ValueWithoutVAT, vat.VAT, vat.ValueWithVAT, vat.NumberOfInvoices));
+        var cash = Assert.Single(day.PaymentSummary);
+        Assert.Equal(("Cash", 50m, 100m), (cash.PaymentName, cash.Amount, cash.PercentOfTotal));
+    }
+}
