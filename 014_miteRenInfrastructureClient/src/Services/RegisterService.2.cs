@@ -79,7 +79,7 @@ public partial class RegisterService : IRegisterService
 
     public async Task<List<RegisterInvoiceDto>?> GetRegisterEntryInvoices(GetRegisterEntryInvoicesQuery query, CancellationToken cancellationToken = default)
     {
-        return null;
+        return await GetRegisterEntryInvoicesAsync(query, cancellationToken);
     }
 
     public async Task<List<RegisterExpenseTypeDto>?> GetRegisterExpenseTypes(GetRegisterExpenseTypesQuery query, CancellationToken cancellationToken = default)
@@ -493,7 +493,7 @@ public partial class RegisterService : IRegisterService
             if (entry != null)
             {
                 entry.IsSynced = true;
-                entry.Number = string.IsNullOrEmpty(item.Number) ? entry.Number : item.Number;
+                entry.Number = item.Number;
             }
         }
 
