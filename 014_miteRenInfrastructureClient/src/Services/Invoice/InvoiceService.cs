@@ -13,6 +13,7 @@ using miteRen.Core.Application.Client.Features.Invoice.DTOs;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
+using GetMissingFiscalizationInvoicesQuery = miteRen.Core.Application.Client.Features.RPC.Invoices.Queries.GetMissingFiscalizationInvoicesQuery;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities.Invoice;
 using miteRen.Infrastructure.Client.Persistence.App;
@@ -1174,6 +1175,71 @@ public class InvoiceService : IInvoiceService
             count++;
         }
         return count;
+    }
+
+    /// <summary>
+    /// Asks the back end which invoices fiscalized here it holds without fiscal data, and sends
+    /// it their EOR/ZOI. A back end without the lookup is reported as unsupported.
+    /// </summary>
+    public async Task<Result<SyncEorZoiResultDto>> SyncEORZOI(CancellationToken cancellationToken = default)
+    {
+        var result = new SyncEorZoiResultDto();
+        try
+        {
+            await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+            var fiscalized = await Issued(dbContext.Invoices.AsNoTracking()).Where(i => i.EOR != null && i.EOR != "").ToListAsync(cancellationToken);
+            result.CheckedCount = fiscalized.Count;
+            var query = new GetMissingFiscalizationInvoicesQuery
+            {
+                Invoices = fiscalized.Select(i => new InvoiceFiscalizationLookupDto
+                {
+                    Id = i.Id,
+                    InternalInvoiceNumber = i.InternalInvoiceNumber,
+                    Year = i.Year ?? 0,
+                    InvoiceNumber = i.InvoiceNumber ?? 0,
+                    BusinessPremiseId = i.BusinessPremiseId,
+                    ElectronicDeviceId = i.ElectronicDeviceId
+                }).ToList()
+            };
+            var missing = new List<InvoiceFiscalizationLookupDto>();
+            await foreach (var lookup in RemoteService.GetMissingFiscalizationInvoices(query, cancellationToken))
+            {
+                missing.Add(lookup);
+            }
+            result.MatchedCount = missing.Count;
+            foreach (var lookup in missing)
+            {
+                var invoice = fiscalized.FirstOrDefault(i => i.Id == lookup.Id);
+                if (invoice is null)
+                {
+                    result.SkippedCount++;
+                    continue;
+                }
+                try
+                {
+                    var fiscal = Mapper.Map<InvoiceUpdateFiscalizationDto>(Mapper.Map<InvoiceDto>(invoice));
+                    var sent = await Count(RemoteService.SetFiscalizationInvoices(new SetFiscalizationInvoicesCommand { Invoices = [fiscal] }, cancellationToken));
+                    if (sent > 0) result.RepairedCount++; else result.FailedCount++;
+                }
+                catch (Exception e)
+                {
+                    result.FailedCount++;
+                    result.ErrorMessage = e.Message;
+                }
+            }
+            result.Succeeded = result.FailedCount == 0;
+        }
+        catch (Grpc.Core.RpcException e) when (e.StatusCode == Grpc.Core.StatusCode.Unimplemented)
+        {
+            result.Succeeded = false;
+            result.UnsupportedBackend = true;
+        }
+        catch (Exception e)
+        {
+            result.Succeeded = false;
+            result.ErrorMessage = e.Message;
+        }
+        return Result<SyncEorZoiResultDto>.Success(result);
     }
 
     /// <summary>

@@ -143,6 +143,12 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Services
         Task<Result> GetExisitingInvoices(GetExistingInvoicesQuery query, CancellationToken cancellationToken = default);
 
         /// <summary>
+        /// Repairs fiscal data (EOR/ZOI) the back end is missing for invoices fiscalized here; the
+        /// tally is returned even when the repair fails or the back end does not support it.
+        /// </summary>
+        Task<Result<SyncEorZoiResultDto>> SyncEORZOI(CancellationToken cancellationToken = default);
+
+        /// <summary>
         /// Invoices are streamed from the remote source as they arrive.
         /// </summary>
         IAsyncEnumerable<InvoiceDto> GetRemoteInvoices(GetRemoteInvoicesQuery request, CancellationToken cancellationToken = default);
