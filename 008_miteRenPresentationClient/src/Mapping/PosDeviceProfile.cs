@@ -1,5 +1,6 @@
 using AutoMapper;
 using miteRen.Common.Models.PosDeviceConfiguration;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
 
 namespace miteRen.Presentation.Client.Mapping;
@@ -10,5 +11,9 @@ public class PosDeviceProfile:Profile
     {
         // No member rules: only members with the same name on both types are copied.
         CreateMap<RegisterDeviceDto, PosDeviceConfigurationItem>();
+        // The stored configuration is handed out through IPosDeviceConfigurationService as DTOs.
+        CreateMap<PosDeviceConfiguration, PosDeviceConfigurationDto>();
+        CreateMap<PosDeviceConfigurationItem, PosDeviceConfigurationItemDto>().ReverseMap();
+        CreateMap<WindowConfiguration, WindowConfigurationDto>();
     }
 }

@@ -5,6 +5,7 @@ using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.Certificate.DTOs;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
 using miteRen.Core.Application.Client.Features.RPC.Warehouse.Commands;
@@ -12,6 +13,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.Device.Common.Helpers;
 using miteRen.Device.Common.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
+using IPosDeviceConfigurationService = miteRen.Core.Application.Client.Services.IPosDeviceConfigurationService;
 
 namespace miteRen.Presentation.Client.Services
 {
@@ -45,6 +47,13 @@ namespace miteRen.Presentation.Client.Services
         {
             DeviceConfigurationService.SetConfiguration(config);
         }
+
+        // The interface hands out DTOs; the methods below work on the stored models.
+        async Task<PosDeviceConfigurationDto> IPosDeviceConfigurationService.GetConfiguration(GetConfigurationsQuery query, CancellationToken cancellationToken) => Mapper.Map<PosDeviceConfigurationDto>(await GetConfiguration(query, cancellationToken));
+        async Task<IEnumerable<PosDeviceConfigurationItemDto>> IPosDeviceConfigurationService.GetDeviceConfigList(GetDeviceConfigListQuery query, CancellationToken cancellationToken) => Mapper.Map<List<PosDeviceConfigurationItemDto>>(await GetDeviceConfigList(query, cancellationToken));
+        async Task<PosDeviceConfigurationItemDto> IPosDeviceConfigurationService.GetDevice(GetDeviceQuery query, CancellationToken cancellationToken) => Mapper.Map<PosDeviceConfigurationItemDto>(await GetDevice(query, cancellationToken));
+        async Task<PosDeviceConfigurationItemDto> IPosDeviceConfigurationService.GetFirstDevice(GetFirstDeviceQuery query, CancellationToken cancellationToken) => Mapper.Map<PosDeviceConfigurationItemDto>(await GetFirstDevice(query, cancellationToken));
+        async Task<WindowConfigurationDto> IPosDeviceConfigurationService.GetWindowConfig(GetWindowConfigQuery query, CancellationToken cancellationToken) => Mapper.Map<WindowConfigurationDto>(await GetWindowConfig(query, cancellationToken));
 
         #region CLIENT ID
 
@@ -102,7 +111,7 @@ namespace miteRen.Presentation.Client.Services
             // LastUrl is set only after the duplicate check passes, so a rejected add leaves the
             // remembered server address unchanged.
             config.LastUrl = command.ItemToAdd.Url;
-            config.AddRegisteredItem(command.ItemToAdd);
+            config.AddRegisteredItem(Mapper.Map<PosDeviceConfigurationItem>(command.ItemToAdd));
             SetConfiguration(config);
             return true;
         }
