@@ -1,3 +1,14 @@
+using AutoMapper;
+using Microsoft.EntityFrameworkCore;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Extensions;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Device.Common.Enums;
+using miteRen.Infrastructure.Client.Persistence.App;
 namespace miteRen.Presentation.Client.Services;
 
 public class PosHardwareCacheService(
@@ -54,9 +65,9 @@ public class PosHardwareCacheService(
 	/// succeeds.
 	/// </summary>
 	public async Task<List<PosHardwareDto>?> GetPosPrinters() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.Printer).ToList();
-	public async Task<List<PosHardwareDto>?> GetPosTerminals() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.PaymentTerminal).ToList();
-	public async Task<List<PosHardwareDto>?> GetBarCodeReaders() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.BarCodeReader).ToList();
-	public async Task<List<PosHardwareDto>?> GetPosDisplays() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.Display).ToList();
+	public async Task<List<PosHardwareDto>?> GetPosTerminals() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.POSTerminal).ToList();
+	public async Task<List<PosHardwareDto>?> GetBarCodeReaders() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.BarcodeReader).ToList();
+	public async Task<List<PosHardwareDto>?> GetPosDisplays() => (await GetPosDevices())!.Where(f => f.DeviceType == PosDeviceType.POSDisplay).ToList();
 
 	private async Task<List<PosHardwareDto>?> LoadPosDevices()
 	{
@@ -72,7 +83,7 @@ public class PosHardwareCacheService(
 			await EnsureAppPosTerminalsConfigured(devices, context);
 		}
 
-		var persistedDevices = HardwareProvider.MapHardware(hardware);
+		var persistedDevices = Mapper.Map<List<PosHardwareDto>>(hardware).Where(d => !FilterUnsupportedPaymentProviders(d));
 		devices.AddRange(persistedDevices ?? []);
 
 		await EnsureAppPosTerminalsConfigured(devices);
@@ -100,7 +111,7 @@ public class PosHardwareCacheService(
 					continue;
 				}
 
-				var hasPaymentTerminalData = devices.Any(device => device.DeviceType == PosDeviceType.PaymentTerminal);
+				var hasPaymentTerminalData = devices.Any(device => device.DeviceType == PosDeviceType.POSTerminal);
 				// A terminal app is registered only when it is installed and the list holds no
 				// payment terminal of any kind, so an already configured terminal is never joined
 				// by an app-based one.
@@ -133,8 +144,8 @@ public class PosHardwareCacheService(
 		var existingTerminal = await dbContext.PosHardware
 			.AsNoTracking()
 			.FirstOrDefaultAsync(hardware =>
-				hardware.DeviceType == PosDeviceType.PaymentTerminal
-				&& hardware.DeviceInterface == PosDeviceInterface.API
+				hardware.DeviceType == (int)PosDeviceType.POSTerminal
+				&& hardware.DeviceInterface == (int)PosDeviceInterface.App
 				&& hardware.TypeId == appTerminal.TypeId);
 
 		if (existingTerminal == null)
@@ -154,8 +165,8 @@ public class PosHardwareCacheService(
 	/// uses plain equality.
 	/// </summary>
 	private static bool IsSameAppTerminal(PosHardwareDto configured, PosHardwareDto detected) => 
-		configured.DeviceType == PosDeviceType.PaymentTerminal
-		&& configured.DeviceInterface == PosDeviceInterface.API
+		configured.DeviceType == PosDeviceType.POSTerminal
+		&& configured.DeviceInterface == PosDeviceInterface.App
 		&& string.Equals(configured.TypeId, detected.TypeId, StringComparison.OrdinalIgnoreCase);
 
 	public async Task AddDeviceToCache(PosHardwareDto posHardware)
@@ -221,7 +232,7 @@ public class PosHardwareCacheService(
 	/// </summary>
 	private bool FilterUnsupportedPaymentProviders(PosHardwareDto d)
 	{
-		if (d.DeviceType == PosDeviceType.PaymentTerminal && d.DeviceInterface != PosDeviceInterface.API)
+		if (d.DeviceType == PosDeviceType.POSTerminal && d.DeviceInterface != PosDeviceInterface.App)
 		{
 			if (CommonParameters.BankartEnabled == false && d.TypeId == nameof(POSTerminal.Bankart) ||
 				CommonParameters.SIXPaymentsEnabled == false && d.TypeId == nameof(POSTerminal.SIXPayments) ||
