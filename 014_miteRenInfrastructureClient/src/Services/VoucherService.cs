@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using AutoMapper;
+using Microsoft.EntityFrameworkCore;
 using Google.Protobuf.WellKnownTypes;
 using miteRen.Common.DTOs;
 using miteRen.Common.Models.Grpc;
@@ -49,10 +50,9 @@ public class VoucherService : BaseRpcClient<VoucherRpcClient>, IVoucherService
     public async Task<List<ItemDto>> GetVouchers(GetVoucherListQuery query, CancellationToken cancellationToken = default)
     {
         await using var context = await DbFactory.CreateDbContextAsync(cancellationToken);
-        // Page and PageSize are narrowed to int. Passing the Voucher code-table type limits the
-        // item-group query to voucher items.
-        var vouchers = await context.ArpGetItemGroupsPaged((int)query.Page, (int)query.PageSize, query.Search, query.Sort, typeof(Common.CodeTables.Voucher));
-        return vouchers;
+        // Voucher items are the stored items with a voucher type.
+        var vouchers = await context.Items.AsNoTracking().Where(i => i.VoucherType != (int)Common.Enumerations.VoucherType.None).ToListAsync(cancellationToken);
+        return Mapper.Map<List<ItemDto>>(vouchers);
     }
 
     public async IAsyncEnumerable<VoucherDto> GetVoucherSerials(
