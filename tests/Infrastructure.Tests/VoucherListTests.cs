@@ -6,7 +6,7 @@ using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Infrastructure.Client.Services;
 
-namespace Voucher.Tests;
+namespace Infrastructure.Tests;
 
 public class VoucherListTests
 {

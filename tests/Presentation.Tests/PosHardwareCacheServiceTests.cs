@@ -9,7 +9,7 @@ using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Infrastructure.Client.Services;
 using miteRen.Presentation.Client.Services;
 
-namespace PosHardwareCache.Tests;
+namespace Presentation.Tests;
 
 public class PosHardwareCacheServiceTests
 {

@@ -12,7 +12,7 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Infrastructure.Client.Services.Invoice;
 
-namespace EorZoi.Tests;
+namespace Invoice.Tests;
 
 public class SyncEorZoiTests : IClassFixture<InvoiceDatabase>
 {

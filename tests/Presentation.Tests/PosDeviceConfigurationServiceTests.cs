@@ -7,7 +7,7 @@ using miteRen.Presentation.Client.Services;
 using Store = miteRen.Device.Common.Interfaces.IPosDeviceConfigurationService;
 using IConfigurationService = miteRen.Core.Application.Client.Services.IPosDeviceConfigurationService;
 
-namespace PosDeviceConfig.Tests;
+namespace Presentation.Tests;
 
 public class PosDeviceConfigurationServiceTests
 {
