@@ -26,20 +26,20 @@ public class IssuedInvoiceItemsGridColumnsModel : GridModel<RegisterInvoiceItem>
 
         // The order numbers run 0 to 8 and are independent of the property order. Batch number is
         // declared fourth but placed last at 8.
-        ItemCode = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 0, "ItemCode", "Items.BarcodeOrID", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, rowClass: "hCenter");
-        Item = new GridColumnSettingsModel(PresetViewMode.ALL, 1, "Name", "Invoices.Item", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, rowClass: "btnItemName");
+        ItemCode = new GridColumnSettingsModel(PresetViewMode.Extended, 0, "ItemCode", "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
+        Item = new GridColumnSettingsModel(PresetViewMode.Simple, 1, "Name", "Invoices.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName");
         // Serial and batch numbers are typed as integer columns while their cells are centred and
         // their headers right-aligned.
-        SerialNumber = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 2, "SerialNumber", "Items.SerialNumber", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, headerClass: "hRight", rowClass: "hCenter", columnType: ColumnType.NUMERIC_INTEGER);
+        SerialNumber = new GridColumnSettingsModel(PresetViewMode.Extended, 2, "SerialNumber", "Items.SerialNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: ColumnType.Decimal);
         // Discount, quantity and value use different numeric types: a plain double, three decimals
         // for quantity and two for money.
-        DiscountPercent = new GridColumnSettingsModel(PresetViewMode.ALL, 3, "DiscountPercent", "Invoices.Discount", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "100px", headerClass: "hCenter", rowClass: "iconBlueColor btnDiscount", columnType: ColumnType.NUMERIC_DOUBLE);
-        Quantity = new GridColumnSettingsModel(PresetViewMode.ALL, 4, "Quantity", "Invoices.Quantity", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "170px", headerClass: "hCenter", rowClass: "btnItemQuantity", columnType: ColumnType.NUMERIC_3RD_DECIMAL);
-        Value = new GridColumnSettingsModel(PresetViewMode.ALL, 5, "Value", "Invoices.Value", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "120px", headerClass: "hRight", rowClass: "hRight", columnType: ColumnType.NUMERIC_2ND_DECIMAL);
+        DiscountPercent = new GridColumnSettingsModel(PresetViewMode.Simple, 3, "DiscountPercent", "Invoices.Discount", textAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "100px", className: "hCenter", itemClassName: "iconBlueColor btnDiscount", columnType: ColumnType.Percentage);
+        Quantity = new GridColumnSettingsModel(PresetViewMode.Simple, 4, "Quantity", "Invoices.Quantity", textAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "170px", className: "hCenter", itemClassName: "btnItemQuantity", columnType: ColumnType.Decimal);
+        Value = new GridColumnSettingsModel(PresetViewMode.Simple, 5, "Value", "Invoices.Value", textAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "120px", className: "hRight", itemClassName: "hRight", columnType: ColumnType.Currency);
         // Price is shown only in the extended view, so the simple view shows value without a unit
         // price.
-        Price = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 6, "Price", "Invoices.Price", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "120px", headerClass: "hRight", rowClass: "hRight", columnType: ColumnType.NUMERIC_2ND_DECIMAL);
-        Unit = new GridColumnSettingsModel(PresetViewMode.ALL, 7, "MeasurementUnit", "Items.Unit", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left);
-        BatchNumber = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 8, "BatchNumber", "Items.BatchNumber", columnTextAlign: Telerik.Blazor.ColumnTextAlign.Left, headerClass: "hRight", rowClass: "hCenter", columnType: ColumnType.NUMERIC_INTEGER);
+        Price = new GridColumnSettingsModel(PresetViewMode.Extended, 6, "Price", "Invoices.Price", textAlign: Telerik.Blazor.ColumnTextAlign.Left, width: "120px", className: "hRight", itemClassName: "hRight", columnType: ColumnType.Currency);
+        Unit = new GridColumnSettingsModel(PresetViewMode.Simple, 7, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
+        BatchNumber = new GridColumnSettingsModel(PresetViewMode.Extended, 8, "BatchNumber", "Items.BatchNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: ColumnType.Decimal);
     }
 }

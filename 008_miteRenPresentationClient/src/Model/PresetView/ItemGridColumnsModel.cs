@@ -24,45 +24,45 @@ namespace miteRen.Presentation.Client.Model.PresetView
         public GridColumnSettingsModel Supplier { get; set; }
 
         public ItemGridColumnsModel() {
-            BarcodeOrId = new GridColumnSettingsModel(PresetViewMode.ALL, 0, "BarcodeOrId","Items.BarcodeOrID") {
+            BarcodeOrId = new GridColumnSettingsModel(PresetViewMode.Simple, 0, "BarcodeOrId","Items.BarcodeOrID") {
                 
             };
-            ItemName = new GridColumnSettingsModel(PresetViewMode.ALL, 1, "Item.Name","Items.Name") {
+            ItemName = new GridColumnSettingsModel(PresetViewMode.Simple, 1, "Item.Name","Items.Name") {
                 
             };
-            ItemName2 = new GridColumnSettingsModel(PresetViewMode.ALL, 2, "Item.Name2", "Items.Name2") {
+            ItemName2 = new GridColumnSettingsModel(PresetViewMode.Simple, 2, "Item.Name2", "Items.Name2") {
                 
             };
             // Price, stock and purchase price share one format: two fixed decimals, 130px wide and
             // right-aligned.
-            Price = new GridColumnSettingsModel(PresetViewMode.ALL, 3, "Item.Price","Items.Price",format:"{0:F2}",width:"130px",columnTextAlign: Telerik.Blazor.ColumnTextAlign.Right) {
+            Price = new GridColumnSettingsModel(PresetViewMode.Simple, 3, "Item.Price","Items.Price",displayFormat:"{0:F2}",width:"130px",textAlign: Telerik.Blazor.ColumnTextAlign.Right) {
                 
             };
-            Inventory = new GridColumnSettingsModel(PresetViewMode.ALL, 4, "Inventory", "Items.Stock", format: "{0:F2}", width:"130px",columnTextAlign: Telerik.Blazor.ColumnTextAlign.Right) {
+            Inventory = new GridColumnSettingsModel(PresetViewMode.Simple, 4, "Inventory", "Items.Stock", displayFormat: "{0:F2}", width:"130px",textAlign: Telerik.Blazor.ColumnTextAlign.Right) {
 
             };
-            ItemGroupName = new GridColumnSettingsModel(PresetViewMode.ALL, 5, "Item.ItemGroup.Name", "Items.GroupName") {
+            ItemGroupName = new GridColumnSettingsModel(PresetViewMode.Simple, 5, "Item.ItemGroup.Name", "Items.GroupName") {
                 
             };
             // Barcode, unit, consignator and supplier appear only in the extended view. All other
             // columns show in both views.
-            EAN = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 6, "Item.Barcode", "Items.Barcode") {
+            EAN = new GridColumnSettingsModel(PresetViewMode.Extended, 6, "Item.Barcode", "Items.Barcode") {
                 
             };
-            Unit = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 7, "Item.MeasurementUnit", "Items.Unit") {
+            Unit = new GridColumnSettingsModel(PresetViewMode.Extended, 7, "Item.MeasurementUnit", "Items.Unit") {
                 
             };
-            ItemType = new GridColumnSettingsModel(PresetViewMode.ALL, 8, "ItemType", "Items.Type") {
+            ItemType = new GridColumnSettingsModel(PresetViewMode.Simple, 8, "ItemType", "Items.Type") {
 
             };
-            Consignator = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 9, "Item.Consignator", "Items.Consignator") {
+            Consignator = new GridColumnSettingsModel(PresetViewMode.Extended, 9, "Item.Consignator", "Items.Consignator") {
                 
             };
-            Supplier = new GridColumnSettingsModel(PresetViewMode.ONLY_EXTENDED, 10, "Item.Supplier", "Items.Supplier") {
+            Supplier = new GridColumnSettingsModel(PresetViewMode.Extended, 10, "Item.Supplier", "Items.Supplier") {
                 
             };
             // Purchase price is declared after price but takes the last position, 11.
-            PurchasePrice = new GridColumnSettingsModel(PresetViewMode.ALL, 11, "Item.PurchasePrice", "Items.PurchasePrice",format: "{0:F2}", width:"130px",columnTextAlign: Telerik.Blazor.ColumnTextAlign.Right) {
+            PurchasePrice = new GridColumnSettingsModel(PresetViewMode.Simple, 11, "Item.PurchasePrice", "Items.PurchasePrice",displayFormat: "{0:F2}", width:"130px",textAlign: Telerik.Blazor.ColumnTextAlign.Right) {
 
             };
         }

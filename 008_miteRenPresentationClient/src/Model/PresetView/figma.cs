@@ -204,18 +204,18 @@ namespace miteRen.Presentation.Client.Model.PresetView
             // and Unit uses "MeasurementUnit" instead of the property names here. Order sets the
             // position of each column. BatchNumber has Order 8, so it appears after Unit (7), even
             // though it is declared before it.
-            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
-            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 1, "Name", "Invoices.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName", columnType: Common.Enumerations.ColumnType.LinkButton);
-            SerialNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 2, nameof(SerialNumber), "Items.SerialNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: Common.Enumerations.ColumnType.Entry);
-            VAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 3, "VATRateString", "Items.VATRate", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
-            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 4, "DiscountPercent", "Invoices.Discount", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.DiscountButton);
+            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
+            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, "Name", "Invoices.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName", columnType: Common.Enumerations.ColumnType.Button);
+            SerialNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 2, nameof(SerialNumber), "Items.SerialNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: Common.Enumerations.ColumnType.Enter);
+            VAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 3, "VATRateString", "Items.VATRate", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
+            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, "DiscountPercent", "Invoices.Discount", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.Percentage);
             // This runs after the constructor, so Right overrides the Left passed in the argument
             // list.
             Discount.TextAlign = Telerik.Blazor.ColumnTextAlign.Right;
-            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 5, nameof(Quantity), "Invoices.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.QuantityButton);
-            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 6, nameof(Value), "Invoices.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 7, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
-            BatchNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 8, nameof(BatchNumber), "Items.BatchNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: Common.Enumerations.ColumnType.Entry);
+            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 5, nameof(Quantity), "Invoices.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.AddRemove);
+            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 6, nameof(Value), "Invoices.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.Decimal);
+            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
+            BatchNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 8, nameof(BatchNumber), "Items.BatchNumber", textAlign: Telerik.Blazor.ColumnTextAlign.Left, className: "hRight", itemClassName: "hCenter", columnType: Common.Enumerations.ColumnType.Enter);
 
         }
         #endregion
@@ -307,26 +307,26 @@ namespace miteRen.Presentation.Client.Model.PresetView
         {
             // SerialNumber and VAT are not assigned in this constructor, so they stay null and
             // GetColumns leaves them out. This is also why Order 2 and 3 are unused.
-            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
-            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 1, "Name", "Items.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName", columnType: Common.Enumerations.ColumnType.LinkButton);
-            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 4, "DiscountPercent", "Items.Discount", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.DiscountButton);
+            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
+            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, "Name", "Items.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName", columnType: Common.Enumerations.ColumnType.Button);
+            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, "DiscountPercent", "Items.Discount", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.Percentage);
             // This overrides the default alignment. It must stay after the constructor call to
             // take effect.
             Discount.TextAlign = Telerik.Blazor.ColumnTextAlign.Right;
-            Discount2 = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 5, "DiscountPercent2", "Items.Discount2", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.DiscountButton);
+            Discount2 = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 5, "DiscountPercent2", "Items.Discount2", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.Percentage);
             Discount2.TextAlign = Telerik.Blazor.ColumnTextAlign.Right;
             // The column is hidden by default but stays in the list, so a saved layout can turn it
             // on. The bool overload of the constructor would set the same thing.
             Discount2.Visible = false;
-            Discount3 = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 6, "DiscountPercent3", "Items.Discount3", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.DiscountButton);
+            Discount3 = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 6, "DiscountPercent3", "Items.Discount3", "n2", itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.Percentage);
             Discount3.TextAlign = Telerik.Blazor.ColumnTextAlign.Right;
             Discount3.Visible = false;
-            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 7, nameof(Quantity), "Items.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.QuantityButton);
+            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, nameof(Quantity), "Items.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.AddRemove);
             // Value and ValueWithoutVAT use the same control type and classes. Only Field and
             // title differ.
-            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 8, nameof(Value), "Items.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            ValueWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 9, nameof(ValueWithoutVAT), "Items.ValueWithoutVAT", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 10, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
+            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 8, nameof(Value), "Items.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.Decimal);
+            ValueWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 9, nameof(ValueWithoutVAT), "Items.ValueWithoutVAT", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.Decimal);
+            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 10, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
         }
         #endregion
     }
@@ -513,16 +513,16 @@ namespace miteRen.Presentation.Client.Model.PresetView
             int btn = 250;
             // The nameof references on the DTO keep each Field in step with the property names, so
             // renaming a DTO property updates the Field at compile time.
-            InternalNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 0, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteBackendNumber), "DeliveryNotes.Issued.Number", maxResizableWidth: (decimal)btn);
-            Year = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 1, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.Year), "DeliveryNotes.Issued.Year", maxResizableWidth: (decimal)btn);
-            Date = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 2, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteDate), "DeliveryNotes.Issued.Date", displayFormat: "dd.MM.yyyy", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.DatePicker);
-            Amount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 3, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmount), "DeliveryNotes.Issued.Amount", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            AmountWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 4, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmountWithoutVAT), "DeliveryNotes.Issued.AmountWithoutVAT", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            LegalPerson = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 5, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.CustomerName), "DeliveryNotes.Issued.Customer", maxResizableWidth: (decimal)btn);
+            InternalNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 0, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteBackendNumber), "DeliveryNotes.Issued.Number", maxResizableWidth: (decimal)btn);
+            Year = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.Year), "DeliveryNotes.Issued.Year", maxResizableWidth: (decimal)btn);
+            Date = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 2, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteDate), "DeliveryNotes.Issued.Date", displayFormat: "dd.MM.yyyy", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Date);
+            Amount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 3, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmount), "DeliveryNotes.Issued.Amount", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Decimal);
+            AmountWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmountWithoutVAT), "DeliveryNotes.Issued.AmountWithoutVAT", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Decimal);
+            LegalPerson = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 5, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.CustomerName), "DeliveryNotes.Issued.Customer", maxResizableWidth: (decimal)btn);
             // Passing "N2" as the fourth positional argument sets the display format for this
             // column.
-            Shop = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 6, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.ShopName), "DeliveryNotes.Issued.Shop", "N2", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment));
-            PaymentDueDate = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 7, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.PaymentDate), "DeliveryNotes.Issued.PaymentDueDate", "dd.MM.yyyy", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment), columnType: Common.Enumerations.ColumnType.DatePicker);
+            Shop = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 6, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.ShopName), "DeliveryNotes.Issued.Shop", "N2", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment));
+            PaymentDueDate = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.PaymentDate), "DeliveryNotes.Issued.PaymentDueDate", "dd.MM.yyyy", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment), columnType: Common.Enumerations.ColumnType.Date);
         }
         #endregion
     }
@@ -601,20 +601,20 @@ namespace miteRen.Presentation.Client.Model.PresetView
         /// </summary>
         public IssuedDeliveryNoteItemsGridColumnsModel()
         {
-            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Registered_Customer, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
+            ItemCode = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Extended, 0, nameof(ItemCode), "Items.BarcodeOrID", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "hCenter");
             // Unlike the editable delivery note model, this Item column keeps the default column
             // type, and discount and quantity use label types. This makes the issued items
             // read-only, with no buttons.
-            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 1, "Name", "Items.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName");
+            Item = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, "Name", "Items.Item", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemName");
             // The Left passed here is replaced by Right on the next line.
-            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 4, "DiscountPercent", "Items.Discount", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.DiscountLabel);
+            Discount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, "DiscountPercent", "Items.Discount", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "iconBlueColor btnDiscount", columnType: Common.Enumerations.ColumnType.Percentage);
             Discount.TextAlign = Telerik.Blazor.ColumnTextAlign.Right;
-            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 5, nameof(Quantity), "Items.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.QuantityLabel);
+            Quantity = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 5, nameof(Quantity), "Items.Quantity", "n2", textAlign: Telerik.Blazor.ColumnTextAlign.Left, itemClassName: "btnItemQuantity", columnType: Common.Enumerations.ColumnType.Decimal);
             // Orders 2 and 3 are unused because SerialNumber and VAT are not assigned here and
             // stay null.
-            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 6, nameof(Value), "Items.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            ValueWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 7, nameof(ValueWithoutVAT), "Items.ValueWithoutVAT", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.NumericTextBoxWithArrows);
-            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.All, 8, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
+            Value = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 6, nameof(Value), "Items.Value", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.Decimal);
+            ValueWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, nameof(ValueWithoutVAT), "Items.ValueWithoutVAT", "n2", className: "hRight", itemClassName: "hRight", columnType: Common.Enumerations.ColumnType.Decimal);
+            Unit = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 8, "MeasurementUnit", "Items.Unit", textAlign: Telerik.Blazor.ColumnTextAlign.Left);
         }
         #endregion
     }
