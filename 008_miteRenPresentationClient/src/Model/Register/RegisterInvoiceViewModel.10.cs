@@ -11,7 +11,6 @@ using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Domain.Client;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using System.Text.Json;
-using CashierMessagesSystemEvent = miteRen.Core.Application.Client.Common.Client.CashierMessages.CashierMessagesSystemEvent;
 using Microsoft.AspNetCore.Components;
 using Telerik.Blazor.Components;
 using Microsoft.EntityFrameworkCore;
@@ -19,10 +18,8 @@ using Microsoft.JSInterop;
 using Microsoft.Identity.Client.AppConfig;
 using System.Threading;
 using miteRen.Core.Application.Client.Features.CodeTable;
-using static miteRen.Logger.Common.Logger;
 using miteRen.Common.Localization;
 using miteRen.Common.Enumerations;
-using Loc = miteRen.Common.Localization.Loc;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

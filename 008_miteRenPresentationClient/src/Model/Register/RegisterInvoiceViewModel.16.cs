@@ -14,7 +14,6 @@ using miteRen.Core.Application.Client.Features.Register.Commands;
 using miteRen.Core.Application.Client.Features.Register.Queries;
 using miteRen.Infrastructure.Client.Services.Invoice;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using XmlResponse = miteRen.Common.UI.Helpers.XmlResponse;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

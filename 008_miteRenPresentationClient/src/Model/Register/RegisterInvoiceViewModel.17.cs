@@ -29,7 +29,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Telerik.DataSource;
-using static miteRen.Common.Models.Sqlite.Register.RegisterData;
 
 namespace miteRen.Presentation.Client.Model.Register
 {

@@ -7,7 +7,6 @@ using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Presentation.Client.Helpers;
 using miteRen.Presentation.Client.Services;
 using System.Linq;
-using static miteRen.Common.Extensions.FmtHtmlUiExtensions;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

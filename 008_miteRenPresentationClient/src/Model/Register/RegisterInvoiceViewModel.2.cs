@@ -23,14 +23,12 @@ using miteRen.Common;
 using miteRen.Core.Application.Client.Common;
 using MediatR;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
-using Module = miteRen.Common.Enumerations.Module;
 using miteRen.Core.Application.Client.Features.Inventory.Queries;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Localization;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-using StyledNotification = miteRen.Presentation.Client.Shared.Components.Register.StyledNotification;
 
 
 namespace miteRen.Presentation.Client.Model.Register

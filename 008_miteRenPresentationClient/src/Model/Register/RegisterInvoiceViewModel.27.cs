@@ -23,7 +23,6 @@ using System.Runtime.ExceptionServices;
 using System.Text.Json;
 using System.Threading.Tasks;
 using tempUri = System.Uri;
-using static miteRen.Presentation.Client.Shared.Components.Register.SideButtonsSharedComponent;
 using SDialogOptions = miteRen.Common.UI.Services.Dialog.Model.SDialogOptions;
 
 namespace miteRen.Presentation.Client.Model.Register;

@@ -19,7 +19,6 @@ using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC;
 using miteRen.Presentation.Client.Enumerations;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using static miteRen.Common.Extensions.FiscalizationExtensions;
 using Telerik.Blazor;
 
 namespace miteRen.Presentation.Client.Model.Register;

@@ -21,9 +21,6 @@ using miteRen.Logger.Interfaces;
 using miteRen.Presentation.Client.Enumerations;
 using miteRen.Presentation.Client.Helpers;
 using miteRen.Presentation.Client.Shared.Components.Print;
-using Generr = miteRen.Common.DTOs.Generator.Responses;
-using Genreq = miteRen.Common.DTOs.Generator.Requests;
-using static miteRen.Presentation.Client.Helpers.AppThemeHelper;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

@@ -3,7 +3,6 @@ using miteRen.Common.Models.Actions;
 using miteRen.Common.Constants;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using Microsoft.AspNetCore.Components;
-using static miteRen.Presentation.Client.Model.System.ApplicationSetting;
 using miteRen.Common.Models;
 using miteRen.Common.DTOs.Document;
 using miteRen.Core.Domain.Client.Entities;

@@ -27,7 +27,6 @@ using miteRen.Presentation.Client.Extensions;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using Result = miteRen.Common.Models.Result;
-using Event = miteRen.Common.Models.Event;
 using Microsoft.AspNetCore.Components.Web;
 #if WINDOWS
 using Windows.UI.Popups;

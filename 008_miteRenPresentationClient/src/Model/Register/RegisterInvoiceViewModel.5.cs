@@ -25,7 +25,6 @@ using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Extensions;
 using miteRen.Presentation.Client.Shared.Components.Invoice;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using static miteRen.Presentation.Client.Components.EventMessageRenderer;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

@@ -16,8 +16,6 @@ using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
-using static miteRen.Device.Common.Models.DeviceCommon;
-using static miteRen.Presentation.Client.Enums.ViewInvoiceState;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using Microsoft.Maui.Dispatching;
 using miteRen.Core.Domain.Client.Enums;

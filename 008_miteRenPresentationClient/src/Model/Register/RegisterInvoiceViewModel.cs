@@ -35,7 +35,6 @@ using miteRen.Common.DTOs;
 using miteRen.Presentation.Client.Pages;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
-using static miteRen.Common.Enumerations.ComputerEnums;
 using Telerik.DataSource.Extensions;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using GeneratedLocalization.miteRen.Common.Localization;

@@ -23,7 +23,6 @@ using System.Linq;
 using System.Security;
 using miteRen.Common;
 using Telerik.Blazor;
-using RegisterMode = miteRen.Common.Enumerations.RegisterMode;
 
 namespace miteRen.Presentation.Client.Model.Register.DeliveryNote;
 
