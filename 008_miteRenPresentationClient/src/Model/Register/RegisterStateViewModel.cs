@@ -57,7 +57,7 @@ public class RegisterStateViewModel
         private set
         {
             registerState = value;
-            Logger.AddToLog("Register state", $"{registerState}", LogType.Information);
+            Logger.AddToLog("Register state", $"{registerState}", LogType.Info);
         }
     }
     #endregion
