@@ -47,7 +47,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                 if (InvoiceModel != null && InvoiceModel.Document.Items.Any())
                 {
                     // A missing issue button completes without issuing anything.
-                    await (InvoiceModel.IssueInvoiceButton?.OnClicked(PaymentMethod.POS) ?? Task.CompletedTask);
+                    await (InvoiceModel.IssueInvoiceButton?.OnClicked(PaymentMethod.PosTerminal) ?? Task.CompletedTask);
                 }
             }
             catch
