@@ -87,7 +87,7 @@ namespace miteRen.Presentation.Client.Model.Register
         public RegisterLayoutService LayoutService { get; init; } = null!;
         public bool AskDraftName { get; set; }
 
-        public Country Country { get; set; }
+        public miteRen.Common.Enumerations.Country Country { get; set; }
 
         public int AfterItemAddedClicks { get; set; } = 0;
 

@@ -110,7 +110,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
                 // Croatia puts the sequence number first; other countries put it last. For
                 // example, 44-P1-D2 versus P1-D2-44. The number is clamped to at least 1.
-                if (Country == Country.Republic_of_Croatia)
+                if (Country == Country.Croatia)
                 {
                     newFursNumber = $"{Math.Max(nextNumber, 1)}-{device.BusinessPremiseID}-{device.ElectronicDeviceID}";
                 }
@@ -137,12 +137,12 @@ namespace miteRen.Presentation.Client.Model.Register
                 // Countries other than Croatia and Slovenia get no suffix.
                 if (!string.IsNullOrEmpty(Document?.SalesBookInvoiceNumber))
                 {
-                    var country = ParameterLoaderService.CommonParameters?.Country ?? Country.Republic_of_Slovenia;
-                    if (country == Country.Republic_of_Croatia)
+                    var country = ParameterLoaderService.CommonParameters?.Country ?? Country.Slovenia;
+                    if (country == Country.Croatia)
                     {
                         AdvanceSuffix = "UK";
                     }
-                    else if (country == Country.Republic_of_Slovenia)
+                    else if (country == Country.Slovenia)
                     {
                         AdvanceSuffix = "VK";
                     }
@@ -193,7 +193,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// on and any non-advance ("V") line has a negative quantity.
         /// </summary>
         private bool ShouldUseVoidHeaderText =>
-            Document?.VoidStatus == InvoiceVoidStatus.InProgress
+            Document?.VoidStatus == InvoiceVoidStatus.Voiding
             || (ParameterLoaderService.NegativeQuantityControl && (Document?.Items?.Any(f => f.Quantity < 0 && f.Type != "V") ?? false));
 
         private string VoidHeaderText(string documentNumber, string saleBookPrefix)

@@ -1,3 +1,6 @@
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Core.Application.Client.Features.Document.Services;
+
 namespace miteRen.Presentation.Client.Model.Register;
 
 public partial class RegisterInvoiceViewModel

@@ -26,7 +26,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
-    public void SetDtoInvoiceReference(InvoiceDto referenceInvoice, InvoiceDto destInvoice, InvoiceVoidStatus destVoidStatus = InvoiceVoidStatus.VoidLocal, RefInvoiceStorage storage = RefInvoiceStorage.None, string? invoiceBookNumber = null)
+    public void SetDtoInvoiceReference(InvoiceDto referenceInvoice, InvoiceDto destInvoice, InvoiceVoidStatus destVoidStatus = InvoiceVoidStatus.Voiding, RefInvoiceStorage storage = RefInvoiceStorage.Device, string? invoiceBookNumber = null)
     {
         destInvoice.VoidStatus = destVoidStatus;
         destInvoice.RefInvoiceStorage = storage;
@@ -75,7 +75,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         await InitializeNewInvoiceHeader(result.Data);
         InitializeFromDto(result.Data);
-        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.VoidLocal, RefInvoiceStorage.None, null);
+        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, null);
         // Set to false for a partial void and left null for a full void.
         Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
         var newInvoiceCommand = new NewInvoiceCommand { Invoice = Document };
@@ -127,7 +127,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         await InitializeNewInvoiceHeader(invoiceToVoid);
         InitializeFromDto(invoiceToVoid);
-        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.VoidLocal, RefInvoiceStorage.None);
+        SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device);
         Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
         var newInvoiceCommand = new NewInvoiceCommand { Invoice = Document };
         var newInvoice = await Mediator.Send(newInvoiceCommand);

@@ -37,7 +37,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 #endif
 
     public async Task ExecuteVoidInvoice(string invoiceToVoidId, List<string> partialInvoiceItems,
-        LegalPersonSearchDto newLegalPerson, Action<Invoice.InvoiceDto> OnVoidFinished,
+        LegalPersonSearchDto newLegalPerson, Action<miteRen.Common.DTOs.Document.Invoice.InvoiceDto> OnVoidFinished,
         Action OnVoidStarted, Action OnVoidOnPOS, Action OnVoidCancelled)
     {
         var posDeviceId = CurrentPosDevice;
@@ -50,14 +50,14 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // The deep copy via a JSON round trip keeps the issued invoice's original state;
         // invoiceToVoid.Data is then reused and overwritten as the corrective document, so the
         // reference and the later item count checks must use this copy.
-        var originalInvoice = JsonSerializer.Deserialize<Invoice.InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(invoiceToVoid.Data)) ?? throw new Exception("Failed to deserialize original invoice");
+        var originalInvoice = JsonSerializer.Deserialize<miteRen.Common.DTOs.Document.Invoice.InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(invoiceToVoid.Data)) ?? throw new Exception("Failed to deserialize original invoice");
 
         // The corrective invoice starts with no terminal logs and no register numbering, so none
         // of the issued invoice's terminal or register data carries over to the new document.
-        invoiceToVoid.Data.PosTerminalLogs = new List<Invoice.InvoicePosTerminalLogDto>();
-        invoiceToVoid.Data.SIXPaymentsPosTerminalLogs = new List<Invoice.InvoiceSIXPaymentsPosTerminalLogDto>();
-        invoiceToVoid.Data.MonriPosTerminalLogs = new List<Invoice.InvoiceMonriPosTerminalLogDto>();
-        invoiceToVoid.Data.LannezoPosTerminalLogs = new List<Invoice.InvoiceLannezoPosTerminalLogDto>();
+        invoiceToVoid.Data.PosTerminalLogs = new List<miteRen.Common.DTOs.Document.Invoice.InvoicePosTerminalLogDto>();
+        invoiceToVoid.Data.SIXPaymentsPosTerminalLogs = new List<miteRen.Common.DTOs.Document.Invoice.InvoiceSIXPaymentsPosTerminalLogDto>();
+        invoiceToVoid.Data.MonriPosTerminalLogs = new List<miteRen.Common.DTOs.Document.Invoice.InvoiceMonriPosTerminalLogDto>();
+        invoiceToVoid.Data.LannezoPosTerminalLogs = new List<miteRen.Common.DTOs.Document.Invoice.InvoiceLannezoPosTerminalLogDto>();
         invoiceToVoid.Data.RegisterId = string.Empty;
         invoiceToVoid.Data.RegisterNumber = string.Empty;
         invoiceToVoid.Data.RegisterSynced = null;
@@ -175,14 +175,14 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
     }
 
-    public async Task ExecuteVoidRemoteInvoice(Invoice.InvoiceDto invoiceToVoid, LegalPersonSearchDto newLegalPerson, Action<Invoice.InvoiceDto> OnVoidFinished, Action OnVoidStarted)
+    public async Task ExecuteVoidRemoteInvoice(miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoiceToVoid, LegalPersonSearchDto newLegalPerson, Action<miteRen.Common.DTOs.Document.Invoice.InvoiceDto> OnVoidFinished, Action OnVoidStarted)
     {
         // Every copied payment is multiplied by -1, so a payment of 12.50 becomes -12.50 on the
         // corrective invoice.
         decimal amount = -1;
         var posDeviceId = CurrentPosDevice;
 
-        Invoice.InvoiceDto? originalInvoice = JsonSerializer.Deserialize<Invoice.InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(invoiceToVoid));
+        miteRen.Common.DTOs.Document.Invoice.InvoiceDto? originalInvoice = JsonSerializer.Deserialize<miteRen.Common.DTOs.Document.Invoice.InvoiceDto>(JsonSerializer.SerializeToUtf8Bytes(invoiceToVoid));
 
         // The extra true argument asks DeleteExistingDraftInvoice for its other mode, unlike the
         // local void path.
@@ -289,7 +289,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         OnVoidFinished.Invoke(invoice);
     }
 
-    private async Task InitializeNewInvoiceHeader(Invoice.InvoiceDto invoiceDto)
+    private async Task InitializeNewInvoiceHeader(miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoiceDto)
     {
         var posDeviceId = CurrentPosDevice;
 
@@ -329,7 +329,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         };
     }
 
-    public async Task<Invoice.InvoiceDto?> ConfirmCurrentInvoice()
+    public async Task<miteRen.Common.DTOs.Document.Invoice.InvoiceDto?> ConfirmCurrentInvoice()
     {
 		// An empty invoice is rejected before anything is saved or sent to the terminal.
 		if (Document.Items.Count == 0)
@@ -380,7 +380,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
     }
 
-    public async Task<Invoice.InvoiceDto?> CorrectInvoice(Dictionary<PaymentMethodDto, Invoice.InvoicePaymentDto> payments,
+    public async Task<miteRen.Common.DTOs.Document.Invoice.InvoiceDto?> CorrectInvoice(Dictionary<PaymentMethodDto, miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto> payments,
         IssuedInvoiceChangeModel change)
     {
         try
@@ -416,7 +416,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
     }
 
-    public Task<bool> UpdateCloseCustomerOrderType(Invoice.InvoiceDto invoice)
+    public Task<bool> UpdateCloseCustomerOrderType(miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoice)
     {
         return InvoiceService.UpdateInvoiceCloseCustomerOrderType(invoice);
     }

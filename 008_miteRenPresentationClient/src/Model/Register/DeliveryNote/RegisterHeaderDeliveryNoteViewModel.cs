@@ -31,7 +31,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                         // Posted notes, and notes in payment or pay-and-post state, show the
                         // backend number with the year. Other notes show the draft name, or the
                         // generated draft number when there is none.
-                        if (Document.DocumentStatus == DocumentStatus.Posted)
+                        if (Document.DocumentStatus == DocumentStatus.Completed)
                         {
                             return Loc.GetDeliveryNotesDeliveryNoteReturnTitle($"{Document.DeliveryNoteBackendNumber}.{Document.Year}");
                         }
@@ -46,7 +46,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                     }
                     else
                     {
-                        if (Document.DocumentStatus == DocumentStatus.Posted)
+                        if (Document.DocumentStatus == DocumentStatus.Completed)
                         {
                             return Loc.GetDeliveryNotesDeliveryNoteTitle($"{Document.DeliveryNoteBackendNumber}.{Document.Year}");
                         }
