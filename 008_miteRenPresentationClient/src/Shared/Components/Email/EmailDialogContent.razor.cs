@@ -37,7 +37,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Email;
 public class EmailDialogContent : ComponentBase , IComponentDataProvider, IComponentDataValidator
 {
     [Inject] private IToastService ToastService { get; set; }
-    [Inject] private EmailService EmailSendService { get; set; }
+    [Inject] private miteRen.Presentation.Client.Services.EmailService EmailSendService { get; set; }
     [Inject] IEmailService EmailService { get; set; }
     [Inject] private ICodeTableCacheService CodeTableCacheService { get; set; }
     [Inject] private CommonLocalizer CommonLoc { get; set; }

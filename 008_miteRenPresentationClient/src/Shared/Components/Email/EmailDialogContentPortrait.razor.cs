@@ -23,7 +23,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Email
         private IToastService ToastService { get; set; } = default!;
 
         [Inject]
-        private EmailService EmailSendService { get; set; } = default!;
+        private miteRen.Presentation.Client.Services.EmailService EmailSendService { get; set; } = default!;
 
         [Inject]
         private ICodeTableCacheService CodeTableCacheService { get; set; } = default!;

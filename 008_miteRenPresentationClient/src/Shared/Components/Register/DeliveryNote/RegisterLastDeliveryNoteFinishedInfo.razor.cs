@@ -37,7 +37,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         [Inject] private IDialogProxyService PrintDialogService { get; set; }
         [Inject] private ISDialogService DialogService { get; set; }
         [Inject] private IEmailService CommonEmailService { get; set; }
-        [Inject] private EmailService EmailService { get; set; }
+        [Inject] private miteRen.Presentation.Client.Services.EmailService EmailService { get; set; }
         [Inject] private CommonLocalizer CommonLoc { get; set; }
 
         [Inject] private GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer Loc { get; set; }
