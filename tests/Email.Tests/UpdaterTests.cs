@@ -5,8 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using miteRen.Core.Application.Client.Features.Updater.Queries;
 using miteRen.gRPC.Client;
 using miteRen.Infrastructure.Client.Services;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
+using StandIns;
 using BackendServer = backend::Backend.BackendServer;
 
 namespace Email.Tests;
@@ -38,25 +37,5 @@ public sealed class UpdaterTests
             await app.StopAsync();
             Directory.Delete(data, true);
         }
-    }
-}
-
-/// <summary>
-/// The client's gRPC channel takes only certificates the system trusts: this test process trusts one
-/// back-end stand-in certificate, made here, through OpenSSL's SSL_CERT_FILE (set natively, before any TLS).
-/// </summary>
-internal static class StandInTrust
-{
-    public static readonly string Directory = Path.Combine(Path.GetTempPath(), "email-tests-trust-" + Environment.ProcessId);
-
-    [DllImport("libc")]
-    private static extern int setenv(string name, string value, int overwrite);
-
-    [ModuleInitializer]
-    internal static void Trust()
-    {
-        BackendServer.LoadOrCreateCertificate(Directory);
-        setenv("SSL_CERT_FILE", Path.Combine(Directory, "backend.crt"), 1);
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => System.IO.Directory.Delete(Directory, true);
     }
 }

@@ -1,6 +1,4 @@
 extern alias backend;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using AutoMapper;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -15,6 +13,8 @@ using miteRen.Infrastructure.Client.Services;
 using miteRen.Infrastructure.Client.Services.Invoice;
 using miteRen.Presentation.Client.Services;
 using BackendServer = backend::Backend.BackendServer;
+
+using StandIns;
 
 namespace Grpc.Tests;
 
@@ -97,26 +97,5 @@ public sealed class RemoteServicesTests : IAsyncLifetime
         Assert.NotNull(found);
         Assert.Equal("1", found.InternalInvoiceNumber);
         Assert.Equal(1, found.InvoiceNumber);
-    }
-}
-
-/// <summary>
-/// Makes one stand-in certificate trusted for this test process: OpenSSL reads SSL_CERT_FILE from the native
-/// environment when .NET first loads the trusted roots, so it is set there before any TLS use. (Adding the
-/// certificate to the current user's Root store did not make it trusted here.)
-/// </summary>
-internal static class StandInTrust
-{
-    public static readonly string Directory = Path.Combine(Path.GetTempPath(), "grpc-tests-trust-" + Environment.ProcessId);
-
-    [DllImport("libc")]
-    private static extern int setenv(string name, string value, int overwrite);
-
-    [ModuleInitializer]
-    internal static void Trust()
-    {
-        BackendServer.LoadOrCreateCertificate(Directory);
-        setenv("SSL_CERT_FILE", Path.Combine(Directory, "backend.crt"), 1);
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => System.IO.Directory.Delete(Directory, true);
     }
 }
