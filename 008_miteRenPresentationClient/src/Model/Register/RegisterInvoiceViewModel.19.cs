@@ -29,7 +29,7 @@ public partial class RegisterInvoiceViewModel :
     /// document's customer differs, it is adopted first. Items not in the local cache are fetched
     /// and cached. Lines that need serial numbers prompt the cashier for them.
     /// </summary>
-    public async Task CopyDocumentItems(DocumentHead document)
+    public async Task CopyDocumentItems(ItemCopyDocumentDto document)
     {
         GetItemCopyDocumentItemsQuery query = new()
         {

@@ -23,7 +23,6 @@ using miteRen.Common;
 using miteRen.Core.Application.Client.Common;
 using MediatR;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
-using miteRen.Core.Application.Client.Features.Inventory.Queries;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Localization;
 using miteRen.Presentation.Client.Services.Dialog;

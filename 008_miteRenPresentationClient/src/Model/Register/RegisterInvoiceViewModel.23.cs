@@ -22,6 +22,7 @@ public partial class RegisterInvoiceViewModel
         >
         , IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
+#if INVOICE_VM_OTHER_MODEL // written against another model (an _envService environment, _invoice, _loc, DialogModel.SetButtonData): stands nowhere in this program; no callers
     public async Task<bool> OnVoidBeforeClearItemChangesTAInternalAsync(DialogModel dialog, bool isLastTransaction, Action OnVoidOnPOS, Action OnVoidCancelled)
     {
         // Voids the newest card payment on the terminal and books one negative cash row for all
@@ -412,4 +413,5 @@ public partial class RegisterInvoiceViewModel
         // The method always returns false; the void outcome stays inside the local function.
         return false;
     }
+#endif
 }

@@ -17,6 +17,7 @@ namespace miteRen.Presentation.Client.Model.Register
 {
     public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
     {
+#if INVOICE_VM_OTHER_MODEL // written against another view model (document, Items, RegisterItem, ScaleCalculator, SetDialogParameters, DialogProxyService.ShowDialogAsync, base EditItem/AfterAddingItem): none stands in this program
         public async void AddInvoiceItem(AdvanceDto advance)
         {
             ItemDto item = Items.FirstOrDefault(w => w.Id == advance.ItemCode);
@@ -229,5 +230,6 @@ namespace miteRen.Presentation.Client.Model.Register
                     document.Items.Insert(0, newItem);
             }
         }
+#endif
     }
 }

@@ -83,7 +83,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// Opens the edit dialog for the given line, or for the last line when none is passed; an
         /// empty invoice does nothing.
         /// </summary>
-        private async Task SaveDraft(RegisterInvoiceItem? item)
+        public override async Task ShowItemEditDialog(RegisterInvoiceItem? item = null)
         {
             item ??= (RegisterInvoiceItem)Document.Items.LastOrDefault();
             if (item is null)
