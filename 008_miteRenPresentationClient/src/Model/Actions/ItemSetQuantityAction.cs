@@ -182,7 +182,7 @@ namespace miteRen.Presentation.Client.Model.Actions
 
                 if (await model.HasDialogOpen())
                 {
-                    LoggerService.AddToLog("EAN scan", "Ignore due to dialog being open", LogType.SystemEvent);
+                    LoggerService.AddToLog("EAN scan", "Ignore due to dialog being open", LogType.Info);
                     return new(false, result);
                 }
             }
@@ -193,7 +193,7 @@ namespace miteRen.Presentation.Client.Model.Actions
 
                 if (await dn.HasDialogOpen())
                 {
-                    LoggerService.AddToLog("EAN scan", "Ignore due to dialog being open", LogType.SystemEvent);
+                    LoggerService.AddToLog("EAN scan", "Ignore due to dialog being open", LogType.Info);
                     return new(false, result);
                 }
             }
@@ -203,25 +203,25 @@ namespace miteRen.Presentation.Client.Model.Actions
 
             if (RegisterStateViewModel.RegisterState == RegisterInvoiceState.Logout)
             {
-                LoggerService.AddToLog("EAN scan", "Ignore due to being in logout state", LogType.SystemEvent);
+                LoggerService.AddToLog("EAN scan", "Ignore due to being in logout state", LogType.Info);
                 return new(false, result);
             }
 
             if (processing)
             {
-                LoggerService.AddToLog("EAN scan", "Ignore due to processing in progress", LogType.SystemEvent);
+                LoggerService.AddToLog("EAN scan", "Ignore due to processing in progress", LogType.Info);
                 return new(false, result);
             }
 
             if (!result.IsScanner && !afterItemAddedState)
             {
-                LoggerService.AddToLog("EAN scan", "Ignore due to after item added state", LogType.SystemEvent);
+                LoggerService.AddToLog("EAN scan", "Ignore due to after item added state", LogType.Info);
                 return new(false, result);
             }
 
             if (!isTextBoxFocused)
             {
-                LoggerService.AddToLog("EAN scan", "Ignore due to textbox focused", LogType.SystemEvent);
+                LoggerService.AddToLog("EAN scan", "Ignore due to textbox focused", LogType.Info);
                 return new(false, result); //ignore
             }
 
@@ -277,11 +277,11 @@ namespace miteRen.Presentation.Client.Model.Actions
                             if (result.EANValue.Length >= 5)
                             {
                                 ResetAfterItemAddedState(context);
-                                LoggerService.AddToLog("EAN scan", $"\"{result.EANValue}\"", LogType.SystemEvent);
+                                LoggerService.AddToLog("EAN scan", $"\"{result.EANValue}\"", LogType.Info);
                                 return await Task.FromResult(new PosActionResult<ScannerResult>(true, result));
                             } else
                             {
-                                LoggerService.AddToLog("EAN scan", $"Not long enough for EAN", LogType.SystemEvent);
+                                LoggerService.AddToLog("EAN scan", $"Not long enough for EAN", LogType.Info);
                                 break;
                             }
                         }
@@ -296,7 +296,7 @@ namespace miteRen.Presentation.Client.Model.Actions
             if (string.IsNullOrEmpty(result.Value))
             {
                 if (string.IsNullOrEmpty(result.EANValue)) { 
-                    LoggerService.AddToLog("EAN scan", $"Value not recognized: \"{result.Value}\"/\"{result.EANValue}\"", LogType.SystemEvent);
+                    LoggerService.AddToLog("EAN scan", $"Value not recognized: \"{result.Value}\"/\"{result.EANValue}\"", LogType.Info);
                     return new(false, result);
                 }
             }
@@ -305,12 +305,12 @@ namespace miteRen.Presentation.Client.Model.Actions
 
                 if (string.IsNullOrEmpty(result.EANValue))
                 {
-                    LoggerService.AddToLog("EAN scan", $"Value not recognized: \"{result.Value}\"/\"{result.EANValue}\"", LogType.SystemEvent);
+                    LoggerService.AddToLog("EAN scan", $"Value not recognized: \"{result.Value}\"/\"{result.EANValue}\"", LogType.Info);
                     return new(false, result);
                 }
             }
 
-            LoggerService.AddToLog("EAN scan", $"Not EAN code: \"{result.Value}\"/\"{result.EANValue}\"", LogType.SystemEvent);
+            LoggerService.AddToLog("EAN scan", $"Not EAN code: \"{result.Value}\"/\"{result.EANValue}\"", LogType.Info);
             // With no quantity, the code becomes the search value so item search gets a single
             // field to use.
             if (string.IsNullOrEmpty(result.Value))
@@ -418,8 +418,8 @@ namespace miteRen.Presentation.Client.Model.Actions
 
                 if (searchResult != null)
                 {
-                    LoggerService.AddToLog("EAN scan", "Searching " + searchResult.EANValue + "/" + searchResult.Value, LogType.SystemEvent);
-                    LoggerService.AddToLog("EAN scan", $"Is scanner: {searchResult.IsScanner}", LogType.SystemEvent);
+                    LoggerService.AddToLog("EAN scan", "Searching " + searchResult.EANValue + "/" + searchResult.Value, LogType.Info);
+                    LoggerService.AddToLog("EAN scan", $"Is scanner: {searchResult.IsScanner}", LogType.Info);
 
                     if (context is RegisterInvoiceViewModel model)
                     {

@@ -73,7 +73,7 @@ namespace miteRen.Presentation.Client.Model.Actions
             {
                 // Only invoices loaded from the database with an Id are re-read, so the correction
                 // starts from current stored data.
-                bool needsFreshFetch = invoiceToCorrect.InvoiceSource == InvoiceSource.DB && !string.IsNullOrEmpty(invoiceToCorrect.Id);
+                bool needsFreshFetch = invoiceToCorrect.InvoiceSource == InvoiceSource.Local && !string.IsNullOrEmpty(invoiceToCorrect.Id);
 
                 if (needsFreshFetch)
                 {

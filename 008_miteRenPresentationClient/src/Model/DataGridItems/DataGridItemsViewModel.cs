@@ -31,14 +31,14 @@ namespace miteRen.Presentation.Client.Model.DataGridItems;
 /// search text, ReadItems pages it, prices each page and starts a background stock load per new
 /// page.
 /// </summary>
-public class DataGridItemsViewModel<T, TItem, H>(IPricelistService pricelistService)
+public class DataGridItemsViewModel<T, TItem, H>(IPosAppContext posContext, IMediator mediator, IInventoryService inventoryService, IPricelistService pricelistService, ClientLocalizer loc, CommonLocalizer commonLoc, ILogger logger)
   where T : DocumentHeadDto
   where TItem : DocumentItemDto
   where H : RegisterHeaderViewModel<T>
 {
-  private readonly ClientLocalizer Loc = ClientLocalizer.Instance;
-  private readonly CommonLocalizer CommonLoc = CommonLocalizer.Instance;
-  private readonly ILogger Logger = Container.Instance.Resolve<ILogger>();
+  private readonly ClientLocalizer Loc = loc;
+  private readonly CommonLocalizer CommonLoc = commonLoc;
+  private readonly ILogger Logger = logger;
   public int RowHeight { get; set; }
   public int PageSize { get; set; }
   public RegisterBaseItemViewModel<T, TItem, H> ViewModel { get; private set; }
@@ -46,13 +46,13 @@ public class DataGridItemsViewModel<T, TItem, H>(IPricelistService pricelistServ
   public TileSchemaDefinition LastTileSchema { get; set; }
   public ObservableCollection<RegisterDataGridItem> ItemsToShow { get; set; }
   public string SearchQuery { get; set; }
-  public IMediator Mediator { get; set; }
+  public IMediator Mediator { get; set; } = mediator;
   public TelerikGrid<RegisterDataGridItem> Grid { get; set; }
-  public IPosAppContext PosContext { get; } = Container.Instance.Resolve<IPosAppContext>();
+  public IPosAppContext PosContext { get; } = posContext;
   public string PriceSegmentId { get; set; }
   public LegalPersonDto LegalPerson { get; set; }
   public bool IsInventoryLoading { get; set; }
-  private IInventoryService InventoryService { get; } = Container.Instance.Resolve<IInventoryService>();
+  private IInventoryService InventoryService { get; } = inventoryService;
 
   private List<RegisterDataGridItem> CachedItems { get; set; } = [];
   private List<string> lastLoadedItemIds = [];

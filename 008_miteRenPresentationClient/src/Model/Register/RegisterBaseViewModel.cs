@@ -571,7 +571,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     if (newInventory >= 0)
                     {
-                        item.QuantityOk = ItemInventoryCheck.Ok;
+                        item.QuantityOk = ItemInventoryCheck.None;
                         item.QuantityWarned = false;
                     }
                     else
@@ -592,7 +592,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     return;
                 }
 
-                item.QuantityOk = ItemInventoryCheck.Ok;
+                item.QuantityOk = ItemInventoryCheck.None;
                 item.QuantityWarned = false;
             }
 

@@ -68,7 +68,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             }).Distinct());
         }
 
-        if (Document.VoidStatus == InvoiceVoidStatus.None && RegisterStateViewModel.IsReadyToEdit)
+        if (Document.VoidStatus == InvoiceVoidStatus.NotVoided && RegisterStateViewModel.IsReadyToEdit)
         {
             await RefreshSmallAdjustment(invoice, SmallAdjustmentMode, false, cancellationToken);
         }

@@ -93,7 +93,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     ItemCopyDocumentType.CustomerOrder => CommonParameters.CopyFromCustomerOrder,
                     ItemCopyDocumentType.DeliveryNote => CommonParameters.CopyFromDeliveryNote,
                     ItemCopyDocumentType.WorkOrder => CommonParameters.CopyFromWorkOrder,
-                    ItemCopyDocumentType.ConsigmentNote => CommonParameters.CopyFromConsigmentNote,
+                    ItemCopyDocumentType.ConsignmentNote => CommonParameters.CopyFromConsigmentNote,
                     _ => false
                 })
                 .OrderBy(item => item.Key)
@@ -394,7 +394,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     {
         // Redeeming is offered only when the invoice has no voucher line with a positive price.
         // Otherwise the use prompt is shown instead.
-        if (!Document.Items.Any(w => w.VoucherType != VoucherType.NotVoucher && w.Price > 0m))
+        if (!Document.Items.Any(w => w.VoucherType != VoucherType.None && w.Price > 0m))
         {
             await PosDialogService.GetAddVoucherDialog<InvoiceItemDto>(
                 dialogViewModel: new DocumentVoucherAddModel<InvoiceItemDto>

@@ -170,7 +170,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 return false;
             }
         }
-        else if (Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0) && Document.VoidStatus == InvoiceVoidStatus.Normal)
+        else if (Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0) && Document.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             List<InvoiceTaxDto> taxes = new();
             List<string> vatErrorList = new();
@@ -257,7 +257,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
 
         // Uzmi samo vaucere čiji je status pripreme i oni čija je važnost poništena nekim drugim narudžbama
-        if (Document.VoidStatus == InvoiceVoidStatus.Normal)
+        if (Document.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             // On a normal invoice, lines with positive quantity are marked sold. On a voided
             // invoice, negative-quantity lines are refunded instead.
@@ -295,7 +295,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task UseVouchers()
     {
         // Redemption is recorded only for negative-price voucher lines on a normal invoice.
-        if (!(Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0)) || Document.VoidStatus != InvoiceVoidStatus.Normal)
+        if (!(Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0)) || Document.VoidStatus != InvoiceVoidStatus.NotVoided)
         {
             await Task.CompletedTask;
             return;

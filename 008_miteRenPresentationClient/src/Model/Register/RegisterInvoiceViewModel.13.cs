@@ -210,7 +210,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     {
         // The dialog is blocked only when negative-quantity control is off, the document is a
         // storno, and it is not a full void override.
-        if (!ParameterLoader.NegativeQuantityControl && Document?.VoidStatus == InvoiceVoidStatus.Storno && Document.IsFullVoidOverride == false)
+        if (!ParameterLoader.NegativeQuantityControl && Document?.VoidStatus == InvoiceVoidStatus.Voided && Document.IsFullVoidOverride == false)
         {
             return false;
         }
@@ -260,7 +260,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 : Loc.GetInvoicesInvoiceIssueFiscalCroatia();
             Document.IsFiscalInvoice = await DialogService.ShowYesNoMessageBox(CommonLoc.GetActionCaptionConfirm(), question) ?? false;
         }
-        else if (!string.IsNullOrEmpty(Document.CustomerVAT) && Document.CustomerVATLiability == VATLiability.TaxPayer)
+        else if (!string.IsNullOrEmpty(Document.CustomerVAT) && Document.CustomerVATLiability == VATLiability.Yes)
         {
             Document.IsFiscalInvoice = true;
         }
@@ -304,7 +304,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // the print branch.
                 bool shouldSendEmailAutomatically = 
                     invoice.OutputType == (int)InvoiceOutputType.Email ||
-                    (invoice.OutputType == (int)InvoiceOutputType.AskWhenSettling && (IssueInvoiceButton?.IsSelectedInvoiceOutputEmail() ?? false));
+                    (invoice.OutputType == (int)InvoiceOutputType.Ask && (IssueInvoiceButton?.IsSelectedInvoiceOutputEmail() ?? false));
                 
                 if (shouldSendEmailAutomatically)
                 {
@@ -384,7 +384,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     private async Task<InvoiceOutputType> SelectInvoiceOutput()
     {
         // The selection dialog appears only for AskWhenSettling. Cancelling it yields None.
-        if (DefaultInvoiceOutput != InvoiceOutputType.AskWhenSettling)
+        if (DefaultInvoiceOutput != InvoiceOutputType.Ask)
         {
             return DefaultInvoiceOutput;
         }

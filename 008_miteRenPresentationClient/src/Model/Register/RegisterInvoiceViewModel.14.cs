@@ -143,7 +143,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 	private Task<bool> ShowNoConnectionDialog()
 	{
 		Document.VoidConnectionType = VoidConnectionType.Offline;
-		Document.VoidStatus = InvoiceVoidStatus.FullyVoided;
+		Document.VoidStatus = InvoiceVoidStatus.Voided;
 		return UpdateVoidRef(Document);
 	}
 

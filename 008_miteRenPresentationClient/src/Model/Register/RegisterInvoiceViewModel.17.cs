@@ -111,7 +111,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 //alert on overstock
                 if (!item.QuantityWarned && (item.Quantity ?? 0m) > 0m)
                 {
-                    if (item.QuantityOk == ItemInventoryCheck.Positive)
+                    if (item.QuantityOk == ItemInventoryCheck.Prevent)
                     {
                         await DialogProxyService.ShowMessageBox(Loc.GetInvoicesInvoiceInventoryMessageTitle(),
                             new MarkupString(Loc.GetInvoicesInvoiceInventoryMessageItemPrevent(
@@ -130,7 +130,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
                             item.QuantityWarned = true;
                     }
-                    else if (item.QuantityOk == ItemInventoryCheck.Warned)
+                    else if (item.QuantityOk == ItemInventoryCheck.Warn)
                     {
                         await DialogProxyService.ShowMessageBox(Loc.GetInvoicesInvoiceInventoryMessageTitle(),
                             new MarkupString(Loc.GetInvoicesInvoiceInventoryMessageItemWarn(

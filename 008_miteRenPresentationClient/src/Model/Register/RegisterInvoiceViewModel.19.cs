@@ -122,7 +122,7 @@ public partial class RegisterInvoiceViewModel :
 
                 if (legalPersonSearch != null)
                 {
-                    legalPersonSearch.ResponseType = LegalPersonResponse.Local;
+                    legalPersonSearch.ResponseType = LegalPersonResponse.LocalDB;
                 }
                 else
                 {
@@ -220,7 +220,7 @@ public partial class RegisterInvoiceViewModel :
 
                     // Only modes above OptionalEntry require a serial number. One already on the
                     // source line is reused without asking.
-                    if (addItem.SerialNumberMode > SerialNumberMode.OptionalEntry && string.IsNullOrEmpty(addItem.SerialNumber))
+                    if (addItem.SerialNumberMode > SerialNumberMode.Optional && string.IsNullOrEmpty(addItem.SerialNumber))
                     {
                         var (result, ids) = await PosDialogService.GetSerialNumberDialog(addItem, CommonParameters.SerialNumberControl, null);
 

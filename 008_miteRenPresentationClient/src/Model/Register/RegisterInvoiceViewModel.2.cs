@@ -142,7 +142,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // without a range check.
             if (int.TryParse(await PosParameterService.GetParameter(PosParameter.InvoiceSmallAdjustmentSetting).ConfigureAwait(false), out int smallAdjSetting))
                 SmallAdjustmentMode = (InvoiceSmallAdjustmentMode)smallAdjSetting;
-            var posHardwareQuery = new GetHardwareListQuery { DeviceType = PosDeviceType.Display };
+            var posHardwareQuery = new GetHardwareListQuery { DeviceType = PosDeviceType.POSDisplay };
             var posHardwares = await Mediator.Send(posHardwareQuery).ConfigureAwait(false);
             if (posHardwares.Succeeded && posHardwares.Data is not null && posHardwares.Data.Any())
             {
@@ -162,7 +162,7 @@ namespace miteRen.Presentation.Client.Model.Register
         public async Task<List<InvoiceItemDto>> GetSubItems(RegisterInvoiceItem item)
         {
             var resultSubItems = new List<InvoiceItemDto>();
-            if (item.Type.Equals(ItemType.CompositeItem))
+            if (item.Type.Equals(ItemType.Compound))
             {
                 // Only InvalidOperationException is turned into a message box, and the components
                 // collected so far are still returned. Any other exception propagates to the
@@ -239,7 +239,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // An open document with connected documents, unless it is Finished or Issued, must be
             // discarded with the user's consent first. Declining keeps it and returns to the menu
             // in portrait layout.
-            if (checkConnectedDocuments && Document.ConnectedDocuments.Count != 0 && Document.DocumentStatus != DocumentStatus.Finished && Document.DocumentStatus is not DocumentStatus.Issued)
+            if (checkConnectedDocuments && Document.ConnectedDocuments.Count != 0 && Document.DocumentStatus != DocumentStatus.Completed && Document.DocumentStatus is not DocumentStatus.Completed)
             {
                 bool? res = await DialogProxyService.ShowYesNoMessageBox(Loc.GetInvoicesConnectedDocumentNewInvoice(), new MarkupString(Loc.GetInvoicesConnectedDocumentNewInvoiceMessage(Document.GetFURSNumber(Country))));
                 if (res == true)
@@ -450,7 +450,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // SmallAdjustmentNew marks an article or service line with VAT rate SN that
                     // has no adjustment rate yet. This is a line added after the adjustment was
                     // last applied.
-                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == ItemType.Article || w.Type == ItemType.Service) && w.VATRateId == VatType.SN))
+                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == ItemType.Item || w.Type == ItemType.Service) && w.VATRateId == VatType.SN))
                         SmallAdjustmentNew = true;
                     else
                         SmallAdjustmentNew = false;

@@ -36,6 +36,7 @@ public partial class RegisterInvoiceViewModel :
         RegisterInvoiceItem, 
         RegisterInvoiceHeaderViewModel>,
     Core.Application.Client.Features.Document.Services.IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem> {
+#if INVOICE_VM_OTHER_MODEL // written against another view model (OnPOSOperationNeeded, ErrorProcessingService, Sender, InvoiceStatus, ClientErrorLog, GetPOSTransactionConfigureRequest): none stands in this program; VoidInvoice(bool…)/ReturnInvoice have no callers
     /// <summary>
     /// Performs the full invoice void / cancellation flow
     /// </summary>
@@ -403,11 +404,11 @@ public partial class RegisterInvoiceViewModel :
         var selectedOption = -1;
 
         // Refunds by cash whatever was not paid by automatic payments (and voucher items with negative price)
-        if (invoice.Payments.Any(f => f.AutoPayments == 0) || invoice.Items.Any(f => f.VoucherType is not VoucherType.NONE && f.Price < 0)) {
+        if (invoice.Payments.Any(f => f.AutoPayments == 0) || invoice.Items.Any(f => f.VoucherType is not VoucherType.None && f.Price < 0)) {
             var autoPaymentsSum = invoice.Payments.Where(f => f.AutoPayments == 0).Sum(f => f.Amount) ?? 0;
             // The cash refund is minus the manual payments plus the (negative) voucher values. For
             // example, 30.00 paid manually with a voucher item of -5.00 gives -30 + -5 = -35.00.
-            var voidMoneyOnly = -autoPaymentsSum + (invoice.Items.Where(f => f.VoucherType is not VoucherType.NONE && f.Price < 0).Sum(s => s.Value) ?? 0);
+            var voidMoneyOnly = -autoPaymentsSum + (invoice.Items.Where(f => f.VoucherType is not VoucherType.None && f.Price < 0).Sum(s => s.Value) ?? 0);
 
             // When no cash method is configured, the id falls back to the empty string, the
             // dictionary lookup fails, and PaymentMethodObj stays null.
@@ -660,4 +661,5 @@ public partial class RegisterInvoiceViewModel :
             await this.ClearReferenceBlocked();
         }
     }
+#endif
 }

@@ -19,6 +19,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>
     , IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
+#if INVOICE_VM_OTHER_MODEL // written against another model (App.Document, App.TerminalService, newInvoice, cardInsPay, completionSource, POSTerminalResponse.Response/PaymentMethod): none stands in this program; no callers
     /// <summary>
     /// Final steps of invoice payment
     /// </summary>
@@ -126,7 +127,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     TransactionId = transactionRes.TransactionInformation?.SixTrxRefNum ?? string.Empty,
                     ErrorId = string.Empty,
                     When = DateTime.Now,
-                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.None ? "PLACILO" : "STORNO",
+                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                     Slip = transactionRes.PrintData?.CardholderReceipt ?? string.Empty,
                     MerchantSlip = transactionRes.PrintData?.MerchantReceipt ?? string.Empty,
                     AutorizationCode = transactionRes.TransactionInformation?.AuthCode ?? string.Empty,
@@ -158,7 +159,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     TransactionId = globalRes.TransactionNumber,
                     ErrorId = globalRes.LocalErrorId.ToString() ?? string.Empty,
                     When = DateTime.Now,
-                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.None ? "PLACILO" : "STORNO",
+                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                     Slip = JsonSerializer.Serialize(globalRes)
                 };
 
@@ -184,7 +185,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     TransactionId = paymentResponse?.POIData.POITransactionID.TransactionId ?? reversalResponse?.POIData.POITransactionID.TransactionId ?? string.Empty,
                     ReferenceId = paymentResponse?.PaymentResult.ProprietaryTags.SequenceNumber ?? string.Empty,
                     When = DateTime.Now,
-                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.None ? "PLACILO" : "STORNO",
+                    PaymentVoid = App.Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                     Slip = String.Join(Environment.NewLine, paymentResponse?.PaymentReceipt.FirstOrDefault(f => f.DocumentQualifier.Equals("CustomerReceipt"))?.OutputContent.OutputText.Select(s => s.Text) ?? Array.Empty<string>()),
                     MerchantSlip = String.Join(Environment.NewLine, paymentResponse?.PaymentReceipt.FirstOrDefault(f => f.DocumentQualifier.Equals("CashierReceipt"))?.OutputContent.OutputText.Select(s => s.Text) ?? Array.Empty<string>()),
                     Error = paymentResponse?.Response.AdditionalResponse ?? reversalResponse?.Response.AdditionalResponse ?? string.Empty
@@ -302,4 +303,5 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             completionSource.TrySetResult(false); // We do not want to finish document if POSTermnial payment failed.
         }
     }
+#endif
 }

@@ -175,8 +175,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // DateTime.MinValue and fails. Any unknown permission value denies the void.
         return CommonParameters.InvoiceVoidPermission switch
         {
-            InvoiceVoidPermission.OnlyToday => DateOnly.FromDateTime(invoice.IssueDateTime.GetValueOrDefault()) == DateOnly.FromDateTime(DateTime.Today),
-            InvoiceVoidPermission.Unlimited => true,
+            InvoiceVoidPermission.AllowedToday => DateOnly.FromDateTime(invoice.IssueDateTime.GetValueOrDefault()) == DateOnly.FromDateTime(DateTime.Today),
+            InvoiceVoidPermission.Allowed => true,
             _ => false
         };
     }
@@ -208,7 +208,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 return false;
             }
             // Any void status other than None blocks a second void.
-            if (invoiceToVoid.VoidStatus != InvoiceVoidStatus.None)
+            if (invoiceToVoid.VoidStatus != InvoiceVoidStatus.NotVoided)
             {
                 await DialogProxyService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesAlreadyVoided());
                 return false;

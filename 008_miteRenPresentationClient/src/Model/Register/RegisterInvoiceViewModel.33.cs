@@ -29,7 +29,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 var firstDocumentItem = GetFirstDocumentItem();
                 if (firstDocumentItem != null && RegisterStateViewModel.RegisterState != Core.Application.Client.Common.RegisterInvoiceState.StornoSelected)
                 {
-                    Logger.AddToLog("EAN scan", "Quantity " + scannerResult.Value, LogType.Information);
+                    Logger.AddToLog("EAN scan", "Quantity " + scannerResult.Value, LogType.Info);
                     // The scanned value prefills the quantity dialog; ShortcutKeyValue is never
                     // used here because Value is already known to be non-empty.
                     var ret = await PosDialogService.GetQuantityDialog(firstDocumentItem.Name, 0.0m, CommonParameters.QuantityNumberOfDecimals, !string.IsNullOrEmpty(scannerResult.Value) ? scannerResult.Value : ShortcutKeyValue ?? "", false);
@@ -53,7 +53,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // Items and customers are looked up with the same code; the branches below act
                 // automatically only when exactly one kind matches exactly once.
                 var legalPersonSearchResultPage = await GetLegalPersonByCode(scannerResult.Value);
-                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Information);
+                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Info);
                 // In this branch items are matched by supplier id, not by EAN as in the scanner
                 // branch.
                 var itemEanList = GetItemsBySupplierId(scannerResult.Value);
@@ -101,13 +101,13 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         else if (scannerResult.IsScanner && !string.IsNullOrEmpty(scannerResult.EANValue))
         {
-            Logger.AddToLog("EAN scan", "EAN " + scannerResult.EANValue, LogType.Information);
+            Logger.AddToLog("EAN scan", "EAN " + scannerResult.EANValue, LogType.Info);
             var itemEanList = await GetItemsByEAN(scannerResult.EANValue);
             
-            Logger.AddToLog("EAN scan", $"Items found: {itemEanList.Count}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Items found: {itemEanList.Count}", LogType.Info);
             
             var legalPersonSearchResultPage = await GetLegalPersonByCode(scannerResult.EANValue);
-            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Info);
             var itemCodes = itemEanList.Select(s => s.ItemCode).ToArray();
 
             // Distinct removes repeated cache entries so one item found through several EAN rows

@@ -98,7 +98,7 @@ namespace miteRen.Presentation.Client.Model.Register
             {
                 string DocName = !string.IsNullOrEmpty(Document.DraftName) ? Document.DraftName : Document.GetFURSNumber(ParameterLoader.CommonParameters?.Country ?? Country.Slovenia);
 
-                if (await PosDialogService.GetDiscardCurrentDocumentPromptDialog(DocumentType.InvoiceDocument, DocName))
+                if (await PosDialogService.GetDiscardCurrentDocumentPromptDialog(DocumentType.Invoice, DocName))
                 {
                     if (await DiscardDraftDocument(Document.Id, true, true))
                     {

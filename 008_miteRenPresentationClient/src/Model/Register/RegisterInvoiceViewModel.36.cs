@@ -59,7 +59,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     TransactionId = response.SaleToPOIResponse.PaymentResponse?.POIData.POITransactionID.TransactionId ?? string.Empty,
 
                     When = DateTime.Now,
-                    PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoid ? "PLACILO" : "STORNO",
+                    PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                     Slip = string.Join(Environment.NewLine, response.SaleToPOIResponse.PaymentResponse?.PaymentReceipt.FirstOrDefault(f => f.DocumentQualifier.Equals("CustomerReceipt"))?.OutputContent.OutputText.Select(s => s.Text).ToList() ?? []),
                     Cashier = LoginService.CurrentCashier?.Id ?? string.Empty,
                     Error = response.SaleToPOIResponse.PaymentResponse?.Response.ErrorCondition ?? string.Empty,
@@ -178,7 +178,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     PosRequest = request ?? string.Empty,
                     DateTime = now.UtcDateTime,
                     When = DateTime.Now,
-                    PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoid ? "PLACILO" : "STORNO",
+                    PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                 };
 
                 onPaymentsCancelledCallback();

@@ -118,7 +118,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // Equal counts mean every item was kept. Voucher lines priced under 0.1 are left
                 // out of the count, so with 5 lines of which one is a 0.05 voucher, 4 kept items
                 // count as a full void.
-                if (Document.Items.Count == originalInvoice.Items.Where(f => f.VoucherType == Common.Enumerations.VoucherType.NOVOUCHER || (f.VoucherType != Common.Enumerations.VoucherType.NOVOUCHER && f.Price >= 0.1m)).Count())
+                if (Document.Items.Count == originalInvoice.Items.Where(f => f.VoucherType == Common.Enumerations.VoucherType.None || (f.VoucherType != Common.Enumerations.VoucherType.None && f.Price >= 0.1m)).Count())
                 {
                     var voidScope = TerminalService.VoidScope;
                     bool isVoidFromLastPosTerminalInvoice = false;
@@ -207,7 +207,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         if (Document != null && originalInvoice != null)
         {    
 
-            if (Document.Items.Count == originalInvoice.Items.Where(f => f.VoucherType == Common.Enumerations.VoucherType.NOVOUCHER || (f.VoucherType != Common.Enumerations.VoucherType.NOVOUCHER && f.Price >= 0.1m)).Count())
+            if (Document.Items.Count == originalInvoice.Items.Where(f => f.VoucherType == Common.Enumerations.VoucherType.None || (f.VoucherType != Common.Enumerations.VoucherType.None && f.Price >= 0.1m)).Count())
             {
                 // Payments are filled in only when the void covers every item, each under a new Id
                 // so it does not collide with the original payment row.
@@ -296,7 +296,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // A new Id and the next number, which also counts drafts, make this a new invoice in the
         // current year on this device and premises, separate from the one it was copied from.
         invoiceDto.Id = GuidHelper.GetUUID();
-        invoiceDto.DocumentStatus = DocumentStatus.Open;
+        invoiceDto.DocumentStatus = DocumentStatus.Draft;
         invoiceDto.SynchronizationStatus = SynchronizationStatus.New;
         invoiceDto.IssueDateTime = DateTime.Now;
         invoiceDto.Year = DateTime.Now.Year;
@@ -350,7 +350,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 			// A nonzero total with no payments is only logged, not blocked.
 			if (payments.Count == 0 && Document.TotalPayment != 0)
 			{
-                Logger.AddToLog("Invoice finish", $"No payments for invoice {Document.GetFURSNumber(CommonParameters.Country)}", LogType.Warn);
+                Logger.AddToLog("Invoice finish", $"No payments for invoice {Document.GetFURSNumber(CommonParameters.Country)}", LogType.Warning);
 			}
 
 			var result = await Mediator.Send(new FinishInvoiceCommand()

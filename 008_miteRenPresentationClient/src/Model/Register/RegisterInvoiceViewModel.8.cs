@@ -302,7 +302,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // fraction. Base 10.00 at rate 20 gives 10.00 + 10.00 * 0.20 = 12.00, rounded
                     // to PriceNumberOfDecimals.
                     item.ItemPrice = (item.BasePriceWithoutVAT + item.BasePriceWithoutVAT * (item.VATRate / cfg)).RoundTo(ParameterLoader.PriceNumberOfDecimals);
-                    item.ItemPriceSource = ItemPriceSourceEnum.CurrentPricelist;
+                    item.ItemPriceSource = ItemPriceSourceEnum.FromPricelist;
                     InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
                     // During a technical correction the changed line stays only in memory and is
                     // not sent as an update command.

@@ -15,7 +15,7 @@ public partial class RegisterInvoiceViewModel :
         InvoiceSmallAdjustmentMode mode, bool Apply = false,
         CancellationToken cancellationToken = default)
     {
-        if (mode == InvoiceSmallAdjustmentMode.Off)
+        if (mode == InvoiceSmallAdjustmentMode.Disabled)
             return;
 
         // Only Error mode without Apply is evaluated here; every other mode, or Apply set to true,

@@ -346,7 +346,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // number. If the chosen value is empty, the text stays empty and the name is shown
             // without parentheses.
             var customerLiabilityText = string.Empty;
-            if (item.CustomerVATLiability == VATLiability.NonVATLiable)
+            if (item.CustomerVATLiability == VATLiability.No)
             {
                 if (!string.IsNullOrEmpty(item.CustomerIdentificationNumber))
                 {
@@ -392,7 +392,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     // Selling a voucher is allowed only when the menu option is on and no item has
                     // VoucherType.NotVoucher. An invoice with no items therefore allows it.
-                    return !Document.Items.Any(w => w.VoucherType == VoucherType.NotVoucher);
+                    return !Document.Items.Any(w => w.VoucherType == VoucherType.None);
                 }
                 return false;
             }
@@ -404,7 +404,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// Only single-use voucher lines with a positive price count. Zero-price and negative lines
         /// do not make this a voucher invoice.
         /// </summary>
-        public bool IsVoucherInvoice => Document.Items.Any(w => w.VoucherType == VoucherType.SingleUse && w.Price > default(decimal));
+        public bool IsVoucherInvoice => Document.Items.Any(w => w.VoucherType == VoucherType.SinglePurpose && w.Price > default(decimal));
 
         /// <summary>
         /// This checks each item code against the cached items whose type is "V", with a positive
