@@ -388,6 +388,13 @@ namespace miteRen.Common.Extensions
         }
 
         /// <summary>
+        /// The ignored property names given one by one (the register view model's copy constructor
+        /// passes them so).
+        /// </summary>
+        public static void CopyPropertiesFrom(this object self, object parent, params string[] ignoreFields)
+            => CopyPropertiesFrom(self, parent, ignoreFields.ToList());
+
+        /// <summary>
         /// Same as the other CopyPropertiesFrom overload, but target properties named in
         /// ignoreFields are skipped. Matching is case-sensitive, and ignoreFields must not be null.
         /// </summary>

@@ -17,7 +17,7 @@ public class AdminAccessAction(IPosAction action) : PosAction(action)
   public override async Task<bool> OnBeforeExecute(object context)
   {
     var viewModel = (RegisterStateViewModel)context;
-    var result = (await viewModel.DialogService
+    var result = await (viewModel.DialogService
     .Show<AdminModeAuthorizationDialogContent>(viewModel.Loc.GetAdminPanelDialogTitle(),
     param => { },
     opt =>

@@ -66,7 +66,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                             // while the password box is not focused, so Enter typed into that box
                             // is not also taken as a confirm.
                             var allowButtonConfirmOnLogin = State != Core.Application.Client.Common.RegisterInvoiceState.LogIn ||
-                                (invoiceViewModel.LoginFocusMode == Common.Enumerations.LoginFocusMode.Password && !await invoiceViewModel.IsTextboxPasswordFocused());
+                                (invoiceViewModel.LoginFocusMode == Common.Enumerations.LoginFocusMode.PIN && !await invoiceViewModel.IsTextboxPasswordFocused());
 
                             if (allowReadyToEdit && allowButtonConfirmOnLogin)
                             {

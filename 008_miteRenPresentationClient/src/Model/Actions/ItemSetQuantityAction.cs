@@ -7,6 +7,7 @@ using miteRen.Common.Models.Actions;
 using miteRen.Logger.Interfaces;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
+using miteRen.Core.Application.Client.Common;
 
 
 namespace miteRen.Presentation.Client.Model.Actions

@@ -219,7 +219,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
         }
 
-        private miteRen.Common.Models.PosDeviceConfiguration.PosDeviceConfigurationItem CurrentPosDevice
+        private miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs.PosDeviceConfigurationItemDto CurrentPosDevice
         {
             get
             {
@@ -755,7 +755,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     foreach (var invItem in DocumentItemList)
                     {
-                        if (invItem.ItemCode == item?.Code)
+                        if (invItem.ItemCode == item?.Id)
                         {
                             return true;
                         }
@@ -896,7 +896,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
                 if (result?.Succeeded == true && result.Data != null)
                 {
-                    await foreach (var partner in result.Data)
+                    foreach (var partner in result.Data)
                     {
                         partners.Add(partner);
                     }

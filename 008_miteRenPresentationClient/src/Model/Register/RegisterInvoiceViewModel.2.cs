@@ -28,6 +28,7 @@ using miteRen.Common.UI.Services.Localization;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Core.Application.Client.Features.FURS.Model;
 
 
 namespace miteRen.Presentation.Client.Model.Register

@@ -1,5 +1,7 @@
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Core.Application.Client.Features.Document.Services;
+using miteRen.Common.Utils;
+using miteRen.Core.Application.Client.Features.FURS.Model;
 
 namespace miteRen.Presentation.Client.Model.Register;
 

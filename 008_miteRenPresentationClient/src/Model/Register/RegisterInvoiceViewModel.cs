@@ -182,9 +182,9 @@ namespace miteRen.Presentation.Client.Model.Register
             // The cash limits depend on the configured country. With no common parameters loaded
             // this falls back to Slovenia. Any other country keeps the property defaults: a
             // VAT-liable cap of 420 and a CanAcceptCash that always accepts.
-            switch (ParameterLoader.CommonParameters?.Country ?? Country.Slovenia)
+            switch (ParameterLoader.CommonParameters?.Country ?? miteRen.Common.Enumerations.Country.Slovenia)
             {
-                case Country.Slovenia:
+                case miteRen.Common.Enumerations.Country.Slovenia:
                     VatLiableMaxCashPayment = 420;
                     // The hasVAT argument is accepted but ignored here. Only the cash total
                     // decides, and a refusal shows a message box before returning false.
@@ -205,7 +205,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         return true;
                     };
                     break;
-                case Country.Croatia:
+                case miteRen.Common.Enumerations.Country.Croatia:
                     VatLiableMaxCashPayment = 700;
                     CanAcceptCash = async (totalCash, _) =>
                     {
@@ -304,7 +304,7 @@ namespace miteRen.Presentation.Client.Model.Register
         private async Task<TResponse> SendInScope<TResponse>(IRequest<TResponse> request, CancellationToken cancellationToken = default)
         {
             await using var scope = ServiceScopeFactory.CreateAsyncScope();
-            var scopedMediator = scope.ServiceProvider.GetRequiredService<IMediator>();
+            var scopedMediator = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<IMediator>(scope.ServiceProvider);
 
             return await scopedMediator.Send(request, cancellationToken).ConfigureAwait(false);
         }
@@ -434,7 +434,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// A missing POS device raises a user-facing exception with a localized message rather than
         /// a null reference.
         /// </summary>
-        private PosDeviceConfigurationItem CurrentPosDevice => PosContext?.CurrentPosDevice
+        private miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs.PosDeviceConfigurationItemDto CurrentPosDevice => PosContext?.CurrentPosDevice
                                                                ?? throw new UserFriendlyException("PosContext.CurrentPosDevice does not exist!", Loc.GetExceptionNoContext());
 
         /// <summary>
@@ -577,32 +577,32 @@ namespace miteRen.Presentation.Client.Model.Register
         public ParameterDto? DefaultInvoiceOutputParameter { get; private set; }
 
         /// <summary>
-        /// Falls back to PrintCopy when the value is missing, is not an integer, or is not a
+        /// Falls back to Print when the value is missing, is not an integer, or is not a
         /// defined InvoiceOutputType member.
         /// </summary>
         public InvoiceOutputType DefaultInvoiceOutput =>
             int.TryParse(DefaultInvoiceOutputParameter?.Value, out var raw) &&
             Enum.IsDefined(typeof(InvoiceOutputType), raw)
             ? (InvoiceOutputType)raw
-            : InvoiceOutputType.PrintCopy;
+            : InvoiceOutputType.Print;
 
         /// <summary>
         /// The print-last-copy action is offered only when issuing does not already print a copy by
         /// default.
         /// </summary>
-        public bool ShowPrintLastInvoiceCopy => DefaultInvoiceOutput != InvoiceOutputType.PrintCopy;
+        public bool ShowPrintLastInvoiceCopy => DefaultInvoiceOutput != InvoiceOutputType.Print;
 
 
         public ParameterDto? LoginFocusModeParameter { get; private set; }
 
         /// <summary>
-        /// Any parsable integer is cast directly to LoginFocusMode. FirstLine is used only when the
+        /// Any parsable integer is cast directly to LoginFocusMode. Cashier is used only when the
         /// value is missing or not an integer.
         /// </summary>
         public LoginFocusMode LoginFocusMode =>
             int.TryParse(LoginFocusModeParameter?.Value, out var raw)
             ? (LoginFocusMode)raw
-            : LoginFocusMode.FirstLine;
+            : miteRen.Common.Enumerations.LoginFocusMode.Cashier;
 
         public bool Syncing { get; set; }
         public bool Synced { get; set; } = false;
