@@ -315,7 +315,7 @@ namespace miteRen.Presentation.Client.Model.Register
          /// is flagged so it is reported only once per item. Only items that allow discount changes
          /// are checked.
          /// </summary>
-         private async Task AlertForInsufficientMargin(InvoiceDto invoice)
+         public async Task AlertMargin(InvoiceDto invoice)
         {
             if (!CommonParameters.ColorInsufficientMargin || RegisterNavigationContainer is null)
                 return;
@@ -323,7 +323,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // Items that are not RegisterInvoiceItem become null after the cast. They pass the
             // alerted filter and are listed, but cannot be flagged, so they can show again on the
             // next call.
-            var itemsWithNoEnoughMargin = invoice.Items.Where(item => item.AllowChangeDiscount && item.Margin <= CommonParameters.MinimalMargin)
+            var itemsWithNoEnoughMargin = invoice.Items.Where(item => !item.DisableManualDiscount && item.Margin <= CommonParameters.MinimalMargin)
                 .Select(item => item as RegisterInvoiceItem)
                 .Where(item => item?.InsufficientMarginAlerted != true)
                 .ToList();

@@ -205,6 +205,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
     }
 
+#if INVOICE_VM_OTHER_MODEL // written against another item model (UnitPrice, PricelistItemPriceNoVat, BaseUnitPriceListPriceVatInCard, PriceSource, DiscountSource, MaxBGNInvoiceDiscount): none stands in this program; no callers
     public async Task SetDiscountAndPriceOnItem(RegisterInvoiceItem item, decimal price, decimal discount)
     {
         decimal oldDiscount = item.DiscountPercent ?? 0.0m;
@@ -288,6 +289,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             await UpdateDraftDocument(Document).ConfigureAwait(false);
         }
     }
+#endif
 
     /// <summary>
     /// Removes all invoice items connected to the given work order.
