@@ -63,15 +63,15 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task<bool> CheckVouchersBeforeSale()
     {
         // Provera vaucera pre prodaje i provera vaucera registara vaucera pri povraćaju / vraćanju
-        if (!Document.Items.Any(w => w.VoucherType != VoucherType.Payment)) return true;
+        if (!Document.Items.Any(w => w.VoucherType != VoucherType.None)) return true;
 
         // provera prodaje ili prodaje
-        if (Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) > 0))
+        if (Document.Items.Any(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) > 0))
         {
             // provera svojstava vaučera koji se prodaju, da li nemaju rok važenja kao i da je status u pripremi
             List<string> listSerials = new();
 
-            foreach (var item in Document.Items.Where(w => w.VoucherType != VoucherType.Payment).ToList())
+            foreach (var item in Document.Items.Where(w => w.VoucherType != VoucherType.None).ToList())
             {
                 // Lines without a serial number are not looked up and cannot block the sale.
                 if (item.SerialNumber != null)
@@ -120,12 +120,12 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             }
         }
         // provera povraćaja
-        else if (Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) < 0))
+        else if (Document.Items.Any(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) < 0))
         {
             // provera svojstava vaučera koji se prodaju, da li nemaju rok važenja kao i da je status u pripremi
             List<string> listSerials = new();
 
-            foreach (var item in Document.Items.Where(w => w.VoucherType != VoucherType.Payment).ToList())
+            foreach (var item in Document.Items.Where(w => w.VoucherType != VoucherType.None).ToList())
             {
                 if (item.SerialNumber != null)
                 {
@@ -170,7 +170,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 return false;
             }
         }
-        else if (Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0) && Document.VoidStatus == InvoiceVoidStatus.NotVoided)
+        else if (Document.Items.Any(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) < 0) && Document.VoidStatus == InvoiceVoidStatus.NotVoided)
         {
             List<InvoiceTaxDto> taxes = new();
             List<string> vatErrorList = new();
@@ -250,7 +250,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     {
         // Returns at once when no voucher line has a positive price, so neither sale nor refund
         // commands go out.
-        if (!(Document.Items.Where(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) > 0).Any()))
+        if (!(Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0).Any()))
         {
             await Task.CompletedTask;
             return;
@@ -261,7 +261,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         {
             // On a normal invoice, lines with positive quantity are marked sold. On a voided
             // invoice, negative-quantity lines are refunded instead.
-            foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) > 0).ToList())
+            foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) > 0).ToList())
             {
                 SetVoucherSoldCommand spproc = new()
                 {
@@ -277,7 +277,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         else
         {
-            foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) < 0).ToList())
+            foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) < 0).ToList())
             {
                 VoucherRefundCommand spproc = new()
                 {
@@ -295,14 +295,14 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task UseVouchers()
     {
         // Redemption is recorded only for negative-price voucher lines on a normal invoice.
-        if (!(Document.Items.Any(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0)) || Document.VoidStatus != InvoiceVoidStatus.NotVoided)
+        if (!(Document.Items.Any(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) < 0)) || Document.VoidStatus != InvoiceVoidStatus.NotVoided)
         {
             await Task.CompletedTask;
             return;
         }
 
         // Uzmi samo vaucere čiji je status pripreme i oni čija je važnost poništena nekim drugim narudžbama
-        foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.Payment && (w.Price ?? 0) < 0).ToList())
+        foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) < 0).ToList())
         {
             SetVoucherUsedCommand spproc = new()
             {

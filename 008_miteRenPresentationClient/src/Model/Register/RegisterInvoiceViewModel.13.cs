@@ -236,8 +236,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task<bool> FinishInvoiceAndPrint(Dictionary<PaymentMethodDto, InvoicePaymentDto> payments, string selectedPrinter = "", Func<Task>? stateChanged = null)
     {
         await using AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope();
-        IFileManagerService fileManagerService = serviceScope.ServiceProvider.GetRequiredService<IFileManagerService>();
-        IBluetoothPermissionsService bluetoothPermissionsService = serviceScope.ServiceProvider.GetRequiredService<IBluetoothPermissionsService>();
+        IFileManagerService fileManagerService = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<IFileManagerService>(serviceScope.ServiceProvider);
+        IBluetoothPermissionsService bluetoothPermissionsService = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<IBluetoothPermissionsService>(serviceScope.ServiceProvider);
 
 
         // SyncRunning works as a re-entry guard. A second call while one is still running returns
@@ -462,7 +462,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             await using (AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope())
             {
 
-                EmailService? emailService = serviceScope.ServiceProvider.GetRequiredService<EmailService>();
+                EmailService? emailService = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<EmailService>(serviceScope.ServiceProvider);
            
                 // The callback asks the user to continue after OAuth authentication. A null answer
                 // counts as cancel.

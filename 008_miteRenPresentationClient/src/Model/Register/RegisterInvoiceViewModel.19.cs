@@ -173,7 +173,7 @@ public partial class RegisterInvoiceViewModel :
 
             foreach (InvoiceItemDto item in items)
             {
-                ItemDto? searchItem = CodeTableCacheService.Items.FirstOrDefault(x => x.Code == item.ItemCode);
+                ItemDto? searchItem = CodeTableCacheService.Items.FirstOrDefault(x => x.Id == item.ItemCode);
 
                 // Items missing from the code table cache are fetched and inserted locally, so
                 // later copies find them without a query.

@@ -62,7 +62,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // Only codes present in the cached item table count; a code found by lookup but
                 // missing from the cache is treated as no item.
                 var filteredItems = CodeTableCacheService.Items
-                    .Where(x => itemCodes.Contains(x.Code))
+                    .Where(x => itemCodes.Contains(x.Id))
                     .ToList();
 
                 // One item and no customer: add it. itemEanList.FirstOrDefault() pairs with that
@@ -113,7 +113,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             // Distinct removes repeated cache entries so one item found through several EAN rows
             // still counts as one.
             var filteredItems = CodeTableCacheService.Items
-                .Where(x => itemCodes.Contains(x.Code))
+                .Where(x => itemCodes.Contains(x.Id))
                 .Distinct()
                 .ToList();
 

@@ -123,7 +123,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // Only lines whose discount came from the customer are reverted. Their
                     // discount is taken from the price list when it is non-zero, otherwise from
                     // the cached item, otherwise zero.
-                    if (item.ItemDiscountSource == ItemPriceSourceEnum.LegalPerson)
+                    if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.LegalPerson)
                     {
                         var discount = discounts.FirstOrDefault(f => f.ItemCode.Equals(item.ItemCode));
                         if (discount != null && discount.Discount != 0)
@@ -195,22 +195,22 @@ namespace miteRen.Presentation.Client.Model.Register
                             item.DiscountPercent = Discount;
                             // Marking the source as LegalPerson lets a later clear pass, or
                             // UpdateDiscountSourceFromLegalPerson, find exactly these lines.
-                            item.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
+                            item.ItemDiscountSource = (int)ItemPriceSourceEnum.LegalPerson;
                         }
                         else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LegalPersonAlwaysFirst)
                         {
                             item.DiscountPercent = Discount;
-                            item.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
+                            item.ItemDiscountSource = (int)ItemPriceSourceEnum.LegalPerson;
                         }
                         else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.HigherFirst && Document.LegalPerson.Discount >= item.DiscountPercent)
                         {
                             item.DiscountPercent = Discount;
-                            item.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
+                            item.ItemDiscountSource = (int)ItemPriceSourceEnum.LegalPerson;
                         }
                         else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LowerFirst && Document.LegalPerson.Discount <= item.DiscountPercent)
                         {
                             item.DiscountPercent = Discount;
-                            item.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
+                            item.ItemDiscountSource = (int)ItemPriceSourceEnum.LegalPerson;
                         }
                     }
 
@@ -227,8 +227,8 @@ namespace miteRen.Presentation.Client.Model.Register
         {
             foreach (InvoiceItemDto item in Document.Items)
             {
-                if (item.ItemDiscountSource == ItemPriceSourceEnum.LegalPerson)
-                    item.ItemDiscountSource = source;
+                if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.LegalPerson)
+                    item.ItemDiscountSource = (int)source;
 
                 // Lines are recalculated even when their source is unchanged, and document totals
                 // are refreshed afterwards.
@@ -302,7 +302,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // fraction. Base 10.00 at rate 20 gives 10.00 + 10.00 * 0.20 = 12.00, rounded
                     // to PriceNumberOfDecimals.
                     item.ItemPrice = (item.BasePriceWithoutVAT + item.BasePriceWithoutVAT * (item.VATRate / cfg)).RoundTo(ParameterLoader.PriceNumberOfDecimals);
-                    item.ItemPriceSource = ItemPriceSourceEnum.FromPricelist;
+                    item.ItemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
                     InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
                     // During a technical correction the changed line stays only in memory and is
                     // not sent as an update command.
