@@ -1,5 +1,6 @@
 using miteRen.Common.Localization.Services;
 using Telerik.Blazor.Services;
+using miteRen.Common.UI.Services.Localization;
 
 namespace miteRen.Presentation.Client.Services
 {

@@ -35,23 +35,23 @@ public class FURSService : IFURSService
     private void SetupClient()
     {
         ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-        _client = new RestClient(FiscalAddressSettings.FURS(_test ? FURSTESTURL : FURSURL));
-        _client.Timeout = 10000;
-        _client.ReadWriteTimeout = 10000;
+        var options = new RestClientOptions(FiscalAddressSettings.FURS(_test ? FURSTESTURL : FURSURL));
+        options.Timeout = TimeSpan.FromMilliseconds(10000);
         if (Context != null)
         {
             var clientCert = GetCert();
             if (clientCert != null)
             {
                 X509Certificate2[] certs = { clientCert };
-                _client.ClientCertificates = [.. certs];
+                options.ClientCertificates = [.. certs];
             }
         }
 
         if (_test || IgnorirajNapakeStrezniskegaCertifikata)
         {
-            _client.RemoteCertificateValidationCallback = IgnoreServerCertErrorCallback;
+            options.RemoteCertificateValidationCallback = IgnoreServerCertErrorCallback;
         }
+        _client = new RestClient(options);
     }
 
     public string HeaderString { get; set; } = string.Empty;
@@ -137,13 +137,8 @@ public class FURSService : IFURSService
                 _test = value;
                 if (_client != null)
                 {
-                    Client.BaseUrl = new Uri(FiscalAddressSettings.FURS(_test ? FURSTESTURL : FURSURL));
-                    if (Test)
-                    {
-                        Client.RemoteCertificateValidationCallback = IgnoreServerCertErrorCallback;
-                    }
-                    else if (!IgnorirajNapakeStrezniskegaCertifikata)
-                        Client.RemoteCertificateValidationCallback = null;
+                    // The client's address and certificate check are fixed when it is made.
+                    SetupClient();
                 }
             }
         }
@@ -181,12 +176,12 @@ public class FURSService : IFURSService
             Test = true;
         }
 
-        _req = new RestRequest("/echo", Method.POST, DataFormat.Json);
+        _req = new RestRequest("/echo", Method.Post);
         _req.AddParameter("EchoRequest", "furs", ParameterType.RequestBody);
         ErrorCode = "";
         Message = "";
 
-        IRestResponse resp;
+        RestResponse resp;
         try
         {
             resp = await Client.ExecuteAsync(_req);
@@ -240,12 +235,12 @@ public class FURSService : IFURSService
 
         var token = JWT.Token(GetTokenHeader(cert), w, cert, FURSConverter.Settings);
 
-        _req = new RestRequest("/invoices", Method.POST);
+        _req = new RestRequest("/invoices", Method.Post);
         _req.AddHeader("Content-Type", "application/json; charset=UTF-8");
         _req.AddJsonBody(new { token = token.Token });
 
         ErrorCode = ""; Message = null;
-        IRestResponse resp;
+        RestResponse resp;
         try
         {
             resp = await Client.ExecuteAsync(_req);
