@@ -8,6 +8,23 @@ namespace miteRen.Common.Enumerations
         None,
         Validated,
         Inserted,
-        NoValidation
+        NoValidation,
+        // Names the presentation code uses for the modes above.
+        NoBatchNumber = None,
+        Disabled = None,
+        Required = Validated,
+        ManualRequired = Inserted,
+        RequiredManual = Inserted,
+        NoControll = NoValidation,
+        // Modes the presentation code tells apart that the values above do not carry.
+        Default,
+        Optional,
+        OptionalManual,
+        RequiredInternal,
+        PredefinedNoEmpty,
+        EnterAndSearch,
+        EnterEditChoose,
+        SearchLowestDateExpiration,
+        NoBatchNumberSkip
     }
 }

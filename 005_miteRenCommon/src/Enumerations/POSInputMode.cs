@@ -6,6 +6,7 @@ namespace miteRen.Common.Enumerations
     public enum PosInputMode
     {
         Keyboard,
-        Touch
+        Touch,
+        Mouse
     }
 }

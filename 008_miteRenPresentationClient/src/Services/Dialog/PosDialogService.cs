@@ -191,7 +191,7 @@ namespace miteRen.Presentation.Client.Services.Dialog
             if (DialogService == null)
                 return (false, null);
 
-            var result = await DialogService.ShowKeyPad(Loc.GetInvoicesChangeQuantity(), quantity, numberOfDecimals, parameters: p =>
+            var result = await DialogService.ShowKeyPad(Loc.GetInvoicesChangeQuantity(), quantity, numberOfDecimals, parametersSetup: p =>
             {
                 // These keypad parameters are passed by string name, so they must match the keypad
                 // component's parameter names exactly.
@@ -552,7 +552,7 @@ namespace miteRen.Presentation.Client.Services.Dialog
                     btn.ButtonId = SDialogButtonId.FileUpload;
                 });
                 options.AddCancelButton();
-            })!).Result;
+            })!.Result);
 
             return result?.BtnId?.ButtonId;
         }
@@ -585,7 +585,7 @@ namespace miteRen.Presentation.Client.Services.Dialog
                     btn.ButtonId = SDialogButtonId.FileUpload;
                 });
                 options.AddCancelButton();
-            })!).Result;
+            })!.Result);
 
             return result?.BtnId?.ButtonId;
         }
@@ -637,7 +637,7 @@ namespace miteRen.Presentation.Client.Services.Dialog
                     btnNo.ButtonType = SDialogButtonType.Confirm;
                     btnNo.Text = CommonLoc.GetButtonsbtnOk();
                 },
-                options: null,
+                messageBoxOptions: null,
                 dialog =>
                 {
                     dialog.Width = "300px";
@@ -801,7 +801,7 @@ namespace miteRen.Presentation.Client.Services.Dialog
                    ParameterLoader.CommonParameters?.NumberOfDiscountDecimals ?? 2,
                    0,
                    100,
-                   parameters: p =>
+                   parametersSetup: p =>
                    {
                        p.Add("KeyboardEnabled", true);
                        if ((discount ?? 0) == 0) p.Add("Value", string.Empty);
