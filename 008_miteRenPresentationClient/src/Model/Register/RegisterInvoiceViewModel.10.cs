@@ -131,12 +131,12 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                             // The price-list discount is copied only when no discount source is
                             // set. Legal-person and manual discounts are kept, and only their
                             // descriptions are updated.
-                            if (subItem.ItemDiscountSource == (int)ItemDiscountSource.None)
+                            if (subItem.ItemDiscountSource == (int)ItemPriceSourceEnum.FromPricelist)
                             {
                                 subItem.DiscountPercent = priceAndDiscountInfoForItem.Discount;
                                 subItem.ItemDiscountCalculationDescription = priceAndDiscountInfoForItem.DiscountDescription;
                             }
-                            else if (subItem.ItemDiscountSource == (int)ItemDiscountSource.LegalPerson)
+                            else if (subItem.ItemDiscountSource == (int)ItemPriceSourceEnum.LegalPerson)
                             {
                                 subItem.ItemDiscountCalculationDescription = Loc.GetItemsPriceLegalPerson();
                             }
@@ -147,7 +147,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
                             // Likewise, the price-list price replaces ItemPrice only when no price
                             // source is set. A manual or small-adjustment price stays as entered.
-                            if (subItem.ItemPriceSource == (int)ItemPriceSource.None)
+                            if (subItem.ItemPriceSource == (int)ItemPriceSourceEnum.FromPricelist)
                             {
                                 subItem.ItemPrice = priceAndDiscountInfoForItem.SellingPrice;
                                 subItem.ItemPriceCalculationDescription = priceAndDiscountInfoForItem.PriceDescription;
@@ -156,10 +156,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                             {
                                 switch (subItem.ItemPriceSource)
                                 {
-                                    case (int)ItemPriceSource.ManualEntry:
+                                    case (int)ItemPriceSourceEnum.ManuallyEntered:
                                         subItem.ItemPriceCalculationDescription = Loc.GetItemsPriceManualEntry();
                                         break;
-                                    case (int)ItemPriceSource.SmallAdjustment:
+                                    case (int)ItemPriceSourceEnum.SmallAdjustment:
                                         subItem.ItemPriceCalculationDescription = Loc.GetItemsPriceSmallAdjustment();
                                         break;
                                 }
@@ -192,7 +192,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 item.ValueWithoutVAT = item.SubItems.Sum(s => s.ValueWithoutVAT);
                 item.BaseValue = item.SubItems.Sum(s => s.BaseValue);
                 item.BaseValueWithoutVAT = item.SubItems.Sum(s => s.BaseValueWithoutVAT);
-                item.ItemPriceSource = (int)ItemPriceSource.ComponetItems;
+                item.ItemPriceSource = (int)ItemPriceSourceEnum.ComponentItems;
                 InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
                 raiseOnInvoiceItemsChanged = true;
             }
@@ -222,7 +222,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     // or legal-person discount.
                     item.DisableManualDiscount = priceAndDiscountInfoForMainItem.DisableManualItemDiscount;
 
-                    if (item.ItemDiscountSource == (int)ItemDiscountSource.None)
+                    if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.FromPricelist)
                     {
                         // A zero discount from the price data is applied only when DiscountToZero
                         // is set. Otherwise a zero leaves the existing DiscountPercent as it is.
@@ -232,7 +232,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                         }
                         item.ItemDiscountCalculationDescription = priceAndDiscountInfoForMainItem.DiscountDescription;
                     }
-                    else if (item.ItemDiscountSource == (int)ItemDiscountSource.LegalPerson)
+                    else if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.LegalPerson)
                     {
                         item.ItemDiscountCalculationDescription = Loc.GetItemsPriceLegalPerson();
                     }
@@ -241,7 +241,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                         item.ItemDiscountCalculationDescription = Loc.GetItemsPriceManualEntry();
                     }
 
-                    if (item.ItemPriceSource == (int)ItemPriceSource.None)
+                    if (item.ItemPriceSource == (int)ItemPriceSourceEnum.FromPricelist)
                     {
                         item.ItemPrice = priceAndDiscountInfoForMainItem.SellingPrice;
                         item.ItemPriceCalculationDescription = priceAndDiscountInfoForMainItem.PriceDescription;
@@ -250,13 +250,13 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     {
                         switch (item.ItemPriceSource)
                         {
-                            case (int)ItemPriceSource.ManualEntry:
+                            case (int)ItemPriceSourceEnum.ManuallyEntered:
                                 item.ItemPriceCalculationDescription = Loc.GetItemsPriceManualEntry();
                                 break;
-                            case (int)ItemPriceSource.SmallAdjustment:
+                            case (int)ItemPriceSourceEnum.SmallAdjustment:
                                 item.ItemPriceCalculationDescription = Loc.GetItemsPriceSmallAdjustment();
                                 break;
-                            case (int)ItemPriceSource.ComponetItems:
+                            case (int)ItemPriceSourceEnum.ComponentItems:
                                 item.ItemPriceCalculationDescription = Loc.GetItemsPriceComponentItems();
                                 break;
                         }

@@ -136,9 +136,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // Both sides are rounded to two decimals before they are compared, so 12.004 and 12.0 both
         // count as the pricelist discount of 12.00 and the source stays Pricelist.
         if (item.PricelistItemDiscount.GetValueOrDefault().RoundTo2(MidpointRounding.AwayFromZero) == discount.RoundTo2(MidpointRounding.AwayFromZero))
-            item.ItemDiscountSource = DiscountSource.Pricelist;
+            item.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
         else
-            item.ItemDiscountSource = DiscountSource.Manual;
+            item.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
 
         InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
         if (RegisterStateViewModel.IsCompoundEdit && CompoundItem != null)

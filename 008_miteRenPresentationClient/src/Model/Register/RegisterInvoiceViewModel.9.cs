@@ -61,7 +61,7 @@ public partial class RegisterInvoiceViewModel :
             }
 
             // Reached when there are no "S" lines, or goods are not less than services.
-            var totalManuals = invoice.Items.Where(w => w.ItemPriceSource == (int)PriceSource.Manual)
+            var totalManuals = invoice.Items.Where(w => w.ItemPriceSource == (int)ItemPriceSourceEnum.ManuallyEntered)
                 .Sum(s => s.ValueWithoutVAT);
             var totalServicesB = invoice.Items.Where(w => w.Type == "S").Sum(s => s.ValueWithoutVAT);
 
