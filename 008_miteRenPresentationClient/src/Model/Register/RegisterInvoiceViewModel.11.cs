@@ -311,7 +311,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 {
                     ClearReturnItemsConnection();
                     Document.VoidConnectionType = VoidConnectionType.SalesBook;
-                    Document.RefInvoiceStorage = RefInvoiceStorage.SalesBook;
+                    Document.RefInvoiceStorage = RefInvoiceStorage.InvoiceBook;
                     Document.RefSalesBookInvoiceNumber = salesBookConnection.InvoiceNumber;
                     Document.RefSalesBookSetNumber = salesBookConnection.SetNumber;
                     Document.RefSalesBookSerialNumber = salesBookConnection.SerialNumber;

@@ -118,7 +118,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 		{
 			InvoiceVoidSalesBookConnectionModel data = (InvoiceVoidSalesBookConnectionModel)result.Data;
 			Document.VoidConnectionType = VoidConnectionType.SalesBook;
-			Document.RefInvoiceStorage = RefInvoiceStorage.Salesbook;
+			Document.RefInvoiceStorage = RefInvoiceStorage.InvoiceBook;
 			Document.RefSalesBookInvoiceNumber = data.InvoiceNumber;
 			Document.RefSalesBookSetNumber = data.SetNumber;
 			Document.RefSalesBookSerialNumber = data.SerialNumber;

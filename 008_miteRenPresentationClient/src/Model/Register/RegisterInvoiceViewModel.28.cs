@@ -71,6 +71,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await fileManagerService.SavePdfAsync($"{invoice.GetFURSNumber(Country)}.pdf", () => PrintContainer != null ? PrintContainer.GetReportBytes(invoice, selectedPrinter) : Task.FromResult(Array.Empty<byte>()));
     }
 
+#if INVOICE_VM_OTHER_MODEL // written against another model (PrintPdfBasedOnSetting, HandleInvoicePostPrinting(isPrinted)): none stands in this program; no callers
     /// <summary>
     /// Prints the invoice according to the printing setting. On success the invoices are
     /// synchronised. On failure the post-printing handling runs, at most once per call, and offers
@@ -112,7 +113,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
         await PrintPdfBasedOnSetting(invoice, handleManuallyPrintingSuccess, printingFailure);
     }
+#endif
 
+#if INVOICE_VM_OTHER_MODEL // written against another dialog API (PricePromptDialog, DialogService.Confirm, string-keyed parameters): none stands in this program; no callers
     /// <summary>
     /// Shows the price prompt and reports whether the cashier confirmed it. The ShowNoneOption
     /// parameter controls whether the dialog offers a none choice.
@@ -127,4 +130,5 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // an explicit confirmation.
         return dialog?.HasConfirmed ?? false;
     }
+#endif
 }

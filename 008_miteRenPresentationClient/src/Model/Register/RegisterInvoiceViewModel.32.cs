@@ -12,6 +12,7 @@ namespace miteRen.Presentation.Client.Model.Register
 {
     public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
     {
+#if INVOICE_VM_OTHER_MODEL // another version of the advance check (deductions matched by ExternalDocId, which InvoiceItemDto lacks); the build checks advances with CheckAdvancesBeforeSale (.12); no callers
         /// <summary>
         /// Validates every advance deduction on the invoice before it is finalised. Stops at the
         /// first failing line after showing its warning, so the user sees at most one message per
@@ -47,5 +48,6 @@ namespace miteRen.Presentation.Client.Model.Register
 
             return true;
         }
+#endif
     }
 }

@@ -592,6 +592,12 @@ namespace miteRen.Presentation.Client.Model.Register
         /// </summary>
         public bool ShowPrintLastInvoiceCopy => DefaultInvoiceOutput != InvoiceOutputType.Print;
 
+        /// <summary>
+        /// The confirm action (Enter) OKs the finished invoice as the ready-to-edit panel's OK
+        /// button does; with no panel shown nothing happens.
+        /// </summary>
+        public Task OnOkInvoice() => RegisterNavigationContainer?.RegisterNavigationReadyToEditState?.OnOkInvoice() ?? Task.CompletedTask;
+
 
         public ParameterDto? LoginFocusModeParameter { get; private set; }
 

@@ -297,7 +297,7 @@ public class RegisterViewModel
 				}
 				else if (state.State == RegisterInvoiceState.Invoice && InvoiceViewModel?.Document.LegalPerson != null && !string.IsNullOrEmpty(InvoiceViewModel.Document.LegalPerson.ToString()))
 				{
-					await InvoiceViewModel.GetLegalPersonAdvances(false);
+					await InvoiceViewModel.CheckCustomerForOpenAdvances(false);
 				}
 				else if (state.State == RegisterInvoiceState.RestoredInvoice && state.Params != null)
 				{
@@ -467,8 +467,8 @@ public class RegisterViewModel
 
 	private void SetActionContainerContext(object ViewModel)
 	{
-		// If no RegisterBottom container exists, nothing happens.
-		ActionContainerProvider.GetActionContainer(PosActionGroupId.RegisterBottom)?.SetContext(ViewModel);
+		// If no Register container exists, nothing happens.
+		ActionContainerProvider.GetActionContainer(PosActionGroupId.Register)?.SetContext(ViewModel);
 	}
 
 	public async Task ReloadRegisterState()
