@@ -177,11 +177,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						}
 						else if (response.Response is TimException)
 						{
-							await SaveSIXPaymentsErrorLog(response.Request as string, response.Response as TimException, onPaymentsCancelledCallback);
+							await ProcessFinishedPosPaymentResultAsync(response.Response as TimException, response.Request as string, onPaymentsCancelledCallback);
 						}
 						break;
 					case POSTerminal.Lannezo:
-						await SaveLannezoTerminalLog(response.Request as string, response.Response as LannezoResponse, onPaymentsFinishedCallback, onPaymentsCancelledCallback);
+						await ProcessFinishedPosPaymentResultAsync(response.Response as LannezoResponse, response.Request as string, onPaymentsFinishedCallback, onPaymentsCancelledCallback);
 						break;
 					case POSTerminal.Monri:
 						await SaveMonriTerminalLog(response.Request as string, response.Response as Dratetia.ePay.Messages.ePayTrRsp, response.Success, onPaymentsFinishedCallback, onPaymentsCancelledCallback);

@@ -52,6 +52,7 @@ namespace miteRen.Presentation.Client.Model.Register
         : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>,
         IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
     {
+#if INVOICE_VM_OTHER_MODEL // written against another model (SixLoggDto, RegisterInvoice.SixLoggs, IInvoiceService.SaveSixLoggAsync, TimException.AsJson); the payment flow (.14) takes ProcessFinishedPosPaymentResultAsync(TimException…) (.36)
         private async Task SaveSIXPaymentsErrorLog(string request, TimException response, Action onPaymentsCancelledCallback)
         {
             // A SIX log is only saved and attached to the document when there is a response.
@@ -80,7 +81,9 @@ namespace miteRen.Presentation.Client.Model.Register
             // Every path ends in the cancel callback, whether or not a response was logged.
             onPaymentsCancelledCallback.Invoke();
         }
+#endif
 
+#if INVOICE_VM_OTHER_MODEL // written against a flat Lannezo response (AcquirerTransactionData, AcquirerInfo, ResponseCode…) and LannezoPosTerminalLogDto, neither stands in this program; the payment flow (.14) takes ProcessFinishedPosPaymentResultAsync (.36)
         private async Task SaveLannezoTerminalLog(string request, LannezoResponse response, Action<RegisterInvoicePayment> onPaymentsFinishedCallback, Action onPaymentsCancelledCallback)
         {
             if (response != null)
@@ -235,6 +238,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 onPaymentsCancelledCallback.Invoke();
             }
         }
+#endif
 
         private async Task SaveMonriTerminalLog(string request, ePayTrRsp response, bool success, Action<RegisterInvoicePayment> onPaymentsFinishedCallback, Action onPaymentsCancelledCallback)
         {
