@@ -232,6 +232,7 @@ namespace miteRen.Presentation.Client.Model.Register
         }
 
 
+#if INVOICE_VM_OTHER_MODEL // written against another model (ScannerResult.ScannerVariables, GeneratedWebDatabase, ItemWithStockDto, GetDynamicQuery): none stands in this program; the build scans through ExecuteScannerQuery in .33
         public override async Task ExecuteScannerQuery(ScannerResult scannerResult, string ShortcutKeyValue)
         {
             StringBuilder sql = new();
@@ -422,6 +423,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
             }
         }
+#endif
 
         public override async Task SetBatchNumber(RegisterInvoiceItem InvoiceItem, bool UpdateItem = false)
         {

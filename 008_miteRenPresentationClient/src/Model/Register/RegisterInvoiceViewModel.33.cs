@@ -18,7 +18,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     /// is resolved against items and customers. Otherwise only a scanner event with a non-empty
     /// EANValue is resolved. Empty input does nothing.
     /// </summary>
-    public async Task OnScannerTouch(ScannerResult scannerResult, string ShortcutKeyValue)
+    public override async Task ExecuteScannerQuery(ScannerResult scannerResult, string ShortcutKeyValue)
     {
         if (RegisterStateViewModel.IsReadyToEdit)
         {
@@ -34,10 +34,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     // used here because Value is already known to be non-empty.
                     var ret = await PosDialogService.GetQuantityDialog(firstDocumentItem.Name, 0.0m, CommonParameters.QuantityNumberOfDecimals, !string.IsNullOrEmpty(scannerResult.Value) ? scannerResult.Value : ShortcutKeyValue ?? "", false);
 
-                    if (ret.result == true)
+                    if (ret.confirmed == true)
                         {
                         // A null quantity from a confirmed dialog is applied as zero.
-                        await SetQuantity(firstDocumentItem, ret.quantity ?? new decimal(0), true);
+                        await SetQuantity(firstDocumentItem, ret.value ?? new decimal(0), true);
                         // Short pause before the delayed items-changed handler so the quantity
                         // change is in place first.
                         await Task.Delay(50);

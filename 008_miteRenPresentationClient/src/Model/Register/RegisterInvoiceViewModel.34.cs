@@ -14,6 +14,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 {
     #region Methods
 
+#if INVOICE_VM_OTHER_MODEL // written against another model (RegisterNavigationContainer.PosDialogService.Confirm, CultureResources, VoidItem, customer-display live entry, BaseDocumentId): none stands in this program; callers use RemoveItem(item) / RemoveItem(item, onRemovalConfirmed) (.17)
     /// <summary>
     /// Removes an item from the invoice with optional confirmation and additional processing
     /// </summary>
@@ -89,6 +90,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // Step 4: Reset the rerender state
         ResetRerender();
     }
+#endif
 
     /// <summary>
     /// Create a new invoice from existing invoice
