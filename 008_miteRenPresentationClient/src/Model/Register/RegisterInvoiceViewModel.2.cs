@@ -28,7 +28,6 @@ using miteRen.Common.UI.Services.Localization;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Register;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
-using miteRen.Core.Application.Client.Features.FURS.Model;
 
 
 namespace miteRen.Presentation.Client.Model.Register
@@ -163,7 +162,7 @@ namespace miteRen.Presentation.Client.Model.Register
         public async Task<List<InvoiceItemDto>> GetSubItems(RegisterInvoiceItem item)
         {
             var resultSubItems = new List<InvoiceItemDto>();
-            if (item.Type.Equals(ItemType.Compound))
+            if (item.Type.Equals(ItemType.CompositeItem))
             {
                 // Only InvalidOperationException is turned into a message box, and the components
                 // collected so far are still returned. Any other exception propagates to the
@@ -451,7 +450,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // SmallAdjustmentNew marks an article or service line with VAT rate SN that
                     // has no adjustment rate yet. This is a line added after the adjustment was
                     // last applied.
-                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == ItemType.Item || w.Type == ItemType.Service) && w.VATRateId == VatType.SN))
+                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == ItemType.Article || w.Type == ItemType.Service) && w.VATRateId == VatType.SN))
                         SmallAdjustmentNew = true;
                     else
                         SmallAdjustmentNew = false;

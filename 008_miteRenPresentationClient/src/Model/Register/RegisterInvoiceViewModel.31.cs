@@ -36,7 +36,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// configuredItem carries values already fixed elsewhere and skips the serial/batch
         /// prompts. EAN can supply quantity and value.
         /// </summary>
-        public async Task AddItem(ItemDto item, RegisterInvoiceItem? configuredItem = null, ItemEANDto? EAN = null, bool showSelectionEntryDialog = false)
+        public async Task AddSelectedItemRequest(ItemDto item, ItemEANDto? EAN = null, RegisterInvoiceItem? configuredItem = null, bool showSelectionEntryDialog = false)
         {
             if (!AllowItemInsert)
                 return;
