@@ -81,7 +81,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         });
     }
 
-    protected override void ChangeTransactionType(TransactionType newTransactionType)
+    protected void ChangeTransactionType(TransactionType newTransactionType)
     {
         // A type the document does not offer is ignored, leaving the document, its items and its
         // totals unchanged.

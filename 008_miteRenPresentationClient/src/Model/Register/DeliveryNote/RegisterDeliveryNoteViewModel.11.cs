@@ -5,6 +5,7 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Common;
+using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
@@ -20,7 +21,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     RegisterDeliveryNoteItem,
     RegisterHeaderDeliveryNoteViewModel>, IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
-    public async Task AddItemToDocument(PluItem item, decimal? quantity = null, decimal? value = null, bool isLoyalityBenefit = false)
+    public async Task AddItemToDocument(ItemDto item, decimal? quantity = null, decimal? value = null, bool isLoyalityBenefit = false)
     {
         RegisterDeliveryNoteItem invoiceItem;
         if (CommonParameters.EnableDeliveryNoteAnalytics)

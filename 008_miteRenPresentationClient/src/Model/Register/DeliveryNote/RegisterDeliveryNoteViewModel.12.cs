@@ -17,7 +17,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
     /// added sets that item's quantity; otherwise the value is matched against items and partners.
     /// Outside that state only real scanner input with a non-empty EAN is handled.
     /// </summary>
-    protected override async Task HandleScanner(ScannerResult scannerResult, string? ShortcutKeyValue)
+    public override async Task ExecuteScannerQuery(ScannerResult scannerResult, string? ShortcutKeyValue)
     {
         if (RegisterStateViewModel.IsDeliveryNoteState)
         {
@@ -145,6 +145,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
     #endregion
     #region IDraftDocumentService implementation
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_13 // other version, written against another IDraftDocumentService (no PrepareNewDraftDocument, no PrepareDocument): the build takes SwitchDraft from RegisterDeliveryNoteViewModel.13.cs
     /// <summary>
     /// The loaded document is discarded here. Callers only learn whether preparation succeeded.
     /// </summary>
@@ -155,6 +156,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         return result;
 
     }
+#endif
 
     #endregion
 

@@ -75,6 +75,27 @@ public partial class RegisterDeliveryNoteViewModel :
     }
 
     /// <summary>
+    /// Loads a draft through SwitchDraft. When none is found a new delivery note is started, and
+    /// deleteExistingDraft tells whether the current draft is deleted first.
+    /// </summary>
+    public override Task<bool> InitializeFromDraftDocument(string documentId, bool lastDraft = false, bool changeState = true, bool clearLastIssued = false, bool emptyDraft = false)
+        => InitializeFromDraftDocument(documentId, lastDraft, changeState, clearLastIssued, emptyDraft, deleteExistingDraft: true);
+
+    public async Task<bool> InitializeFromDraftDocument(string documentId, bool lastDraft = false, bool changeState = true, bool clearLastIssued = false, bool emptyDraft = false, bool deleteExistingDraft = true)
+    {
+        if (!await SwitchDraft(documentId, lastDraft, emptyDraft, clearLastIssued))
+        {
+            await InitializeNewDocument(deleteExistingDraft, changeState: changeState);
+            return false;
+        }
+
+        if (changeState)
+            await GoToState(RegisterInvoiceState.ReadyToCreateDeliveryNote, true);
+
+        return true;
+    }
+
+    /// <summary>
     /// Removes an item from the draft. Unless in technical correction, the server must confirm
     /// first; a failed or false result throws and leaves the draft unchanged.
     /// </summary>

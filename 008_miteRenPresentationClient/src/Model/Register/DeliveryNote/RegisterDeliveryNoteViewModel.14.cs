@@ -257,7 +257,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         /// <param name="legalPersonSelectionType">Legal person selection type</param>
         /// <returns></returns>
         /// <exception cref="Common.UserFriendlyException"></exception>
-        public async Task<bool> SelectLegalPerson(LegalPersonInfoDto? LegalPerson, LegalPersonSelectionType legalPersonSelectionType)
+        public override async Task<bool> UpdateLegalPerson(LegalPersonInfoDto? LegalPerson, LegalPersonSelectionType legalPersonSelectionType)
         {
             // Each discount and the payment term are copied only when the partner has a value.
             // Null fields keep the note's current values rather than clearing them, and a null

@@ -387,4 +387,64 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
         }
     }
 
+    public override async Task SetBatchNumber(RegisterDeliveryNoteItem deliveryNoteItem, bool UpdateItem = false)
+    {
+        var item = CodeTableCacheService.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.ItemCode));
+
+        if (item != null)
+        {
+            var (isSuccessful, newBatchNumber) = await PosDialogService.GetBatchNumberDialog(item, deliveryNoteItem.BatchNumberMode, deliveryNoteItem.BatchNumber);
+
+            if (isSuccessful)
+            {
+                deliveryNoteItem.BatchNumber = newBatchNumber;
+
+                if (UpdateItem && !RegisterStateViewModel.IsTechnicalCorrection)
+                {
+                    var command = new UpdateDeliveryNoteItemCommand()
+                    {
+                        DeliveryNoteItem = deliveryNoteItem
+                    };
+
+                    var result = await Mediator.Send(command);
+
+                    if (result == null || !result.Succeeded || result.Data == null)
+                    {
+                        OnDocumentItemChanged?.Invoke(deliveryNoteItem, this);
+                    }
+                    else
+                    {
+                        var dto = Document.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.Id));
+
+                        if (dto != null)
+                            dto.CopyPropertiesFrom(deliveryNoteItem);
+                    }
+                }
+            }
+        }
+    }
+
+    public override async Task ShowVoucherEditDialog(RegisterDeliveryNoteItem item)
+    {
+        // A negative price opens the dialog in usage mode; the edited line is left out of the list.
+        await PosDialogService.GetAddVoucherDialog<DeliveryNoteItemDto>(new DocumentVoucherAddModel<DeliveryNoteItemDto>()
+        {
+            Item = Mapper.Map<ItemDto>(item) ?? new ItemDto(),
+            Items = Document.Items.Where(w => w.Id != item.Id).ToList(),
+            UsageMode = (item.Price ?? 0) < 0
+        }, true
+        , EventCallback.Factory.Create<List<ItemDto>>(this, async (vouchers) =>
+        {
+            foreach (var voucher in vouchers)
+            {
+                if (voucher.Id == item.ItemCode)
+                {
+                    item.SerialNumber = voucher.SerialNumber;
+                    await UpdateItem(item, item);
+                }
+            }
+        }), false);
+
+        await (UpdateDraftDocument(Document).ConfigureAwait(false));
+    }
 }

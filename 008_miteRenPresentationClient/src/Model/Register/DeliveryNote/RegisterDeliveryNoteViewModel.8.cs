@@ -20,8 +20,8 @@ using System.Text.Json.Serialization.Metadata;
 
 namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 {
-    public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNote, Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>
-        , IDraftDocumentService<Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNote, Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem>
+    public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>
+        , IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
     {
         public async Task OpenRegisterRequest()
         {
@@ -46,8 +46,8 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
             return false;
         }
 
-        public List<Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem> GetDraftDocumentItems(Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNote document) =>
-            Mapper.Map<List<Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem>>(document.Items);
+        public List<RegisterDeliveryNoteItem> GetDraftDocumentItems(RegisterDeliveryNote document) =>
+            Mapper.Map<List<RegisterDeliveryNoteItem>>(document.Items);
 
         public async Task SetLastFinishedDeliveryNote(DeliveryNoteDto deliveryNote, bool showInfoPanel = true)
         {
@@ -166,7 +166,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 
         public override async Task RemoveLastItem()
         {
-            Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem? lastItem = (Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNoteItem?)Document.Items.LastOrDefault();
+            RegisterDeliveryNoteItem? lastItem = (RegisterDeliveryNoteItem?)Document.Items.LastOrDefault();
             if (lastItem != null)
             {
                 await RemoveItem(lastItem);
@@ -179,7 +179,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         {
             // The field is resolved by name at run time, so an unknown name does nothing. A value
             // that is null or not a decimal also ends here without showing the dialog.
-            PropertyInfo? property = typeof(Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNote).GetProperty(fieldName);
+            PropertyInfo? property = typeof(RegisterDeliveryNote).GetProperty(fieldName);
 
             if (property != null)
             {
@@ -262,7 +262,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         /// Stores the document query for the delivery note.
         /// </summary>
         /// <param name="deliveryNote">The delivery note to query.</param>
-        public void SetDeliveryNoteToQuery(Core.Domain.Client.Features.Document.DeliveryNote.RegisterDeliveryNote deliveryNote)
+        public void SetDeliveryNoteToQuery(RegisterDeliveryNote deliveryNote)
         {
             // A null note clears the stored query instead of keeping the previous one.
             if (deliveryNote == null)

@@ -16,7 +16,6 @@ using miteRen.Presentation.Client.Model.DeliveryNote;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Shared.Components.Register;
-using SearchItemsQuery = miteRen.Core.Application.Client.Features.CodeTable.Queries.SearchItemsQuery;
 
 using System;
 using System.Linq;
@@ -28,6 +27,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote;
 
 public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>, IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version, written against another model (Strings, DialogService.FromContext/FromComponent, SalesDocumentItemAdd, SalesItemEdit, ItemsSearchEAN, FinaliseDocumentWithDraft, Fields: none exist); no caller uses these members: the build takes item adding from AddSelectedItemRequest (RegisterDeliveryNoteViewModel.cs) and issuing from FinishDeliveryNote (RegisterDeliveryNoteViewModel.7.cs)
 	#region Methods
 
 	public override Task FinaliseEmptyDocument()
@@ -794,4 +794,5 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 	}
 
 	#endregion Methods
+#endif
 }
