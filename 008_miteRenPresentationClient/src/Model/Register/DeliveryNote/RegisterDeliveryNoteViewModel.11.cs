@@ -7,6 +7,7 @@ using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
+using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
@@ -21,7 +22,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     RegisterDeliveryNoteItem,
     RegisterHeaderDeliveryNoteViewModel>, IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
-    public async Task AddItemToDocument(ItemDto item, decimal? quantity = null, decimal? value = null, bool isLoyalityBenefit = false)
+    public async Task AddDeliveryNoteItem(ItemDto item, decimal? quantity = null, decimal? value = null, bool isLoyalityBenefit = false)
     {
         RegisterDeliveryNoteItem invoiceItem;
         if (CommonParameters.EnableDeliveryNoteAnalytics)
@@ -46,7 +47,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         // Adding leaves the compound view, and the container render is skipped here because a
         // rerender is flagged at the end.
         if (RegisterStateViewModel.RegisterState == RegisterInvoiceState.ReadyToEditDeliveryNoteCompound)
-            await GoToState(RegisterInvoiceState.ReadyToEditDeliveryNoteAddItems, suppressNavigationContainerRender:true);
+            await GoToState(RegisterInvoiceState.ReadyToEditDeliveryNoteAddItems, invokeStateChanged: false);
 
         int defaultQuantity = 1;
         RegisterDeliveryNoteItem? existingItem = null;
@@ -54,7 +55,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         {
             // Matching is by item code only, so the first line with that code takes the increment.
             existingItem = Document.Items.Where(x =>
-               x.ItemCode == item.ItemCode)
+               x.ItemCode == item.Id)
                 .Cast<RegisterDeliveryNoteItem>()
                 .FirstOrDefault();
 
@@ -130,7 +131,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                             priceWithoutVAT = resultDecimal.GetValueOrDefault();
                         }
 
-                        itemPriceSource = (int)ItemPriceSource.Entry;
+                        itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                     }
                 }
                 else return;
@@ -147,22 +148,22 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             //Ako je posebno porezna stopa N
             if (item.VATRateId == "N")
             {
-                //onda je transakcija TransactionType.Delivery
-                invoiceItem.TransactionType = TransactionType.Delivery;
+                //onda je transakcija TransactionType.Untaxed
+                invoiceItem.TransactionType = TransactionType.Untaxed;
 
                 //pa ako je trenutno aktiviran za partnera Transaction.Regular pita.
-                if (Document.TransactionType == TransactionType.Regular)
+                if (Document.TransactionType == TransactionType.Taxed)
                 {
                     // The whole document is switched to Delivery, not just this line. Declining
                     // abandons the add, because a Regular document would not accept this line.
                     var confirmed = await DialogService.ShowConfirmCancelMessageBox(
                         title: Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
                         markupString: new MarkupString($"{Loc.GetDeliveryNotesDeliveryNoteTransactionTypeNotAllowed()}<br />{
-                            Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(TransactionTypeList.FirstOrDefault(x => x.Id == (int)TransactionType.Delivery)?.Name,
-                            TransactionTypeList.FirstOrDefault(x => x.Id == (int)TransactionType.Regular)?.Name)}"));
+                            Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Untaxed)?.Name,
+                            TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Taxed)?.Name)}"));
                     if (confirmed == true)
                     {
-                        Document.TransactionType = TransactionType.Delivery;
+                        Document.TransactionType = TransactionType.Untaxed;
                     }
                     else
                     {
@@ -198,7 +199,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
             // For any non-Regular transaction, the real VAT data is kept in the Original fields.
             // The line is then taxed at rate N with zero percent.
-            if (invoiceItem.TransactionType != TransactionType.Regular)
+            if (invoiceItem.TransactionType != TransactionType.Taxed)
             {
                 invoiceItem.OriginalVATRateId = invoiceItem.VATRateId;
                 invoiceItem.OriginalVATRate = invoiceItem.VATRate;
@@ -214,7 +215,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             {
                 if (discountPercent != 0M)
                 {
-                    itemDiscountSource = (int)ItemPriceSource.Entry;
+                    itemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
 
                 invoiceItem.Quantity = quantity;
@@ -222,11 +223,11 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
             if (value != null)
             {
-                itemPriceSource = (int)ItemPriceSource.Entry;
+                itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
 
                 if (discountPercent != 0M)
                 {
-                    itemDiscountSource = (int)ItemPriceSource.Entry;
+                    itemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
 
                 if (Document.CalculateFromVAT)
@@ -301,7 +302,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
                 // Show is reported every time it is hit. Warn is reported only once per line, as
                 // tracked by QuantityWarned.
-                if (invoiceItem.QuantityOk == ItemInventoryCheck.NotAvailableInStockShow)
+                if (invoiceItem.QuantityOk == ItemInventoryCheck.Prevent)
                 {
                     await DialogService.ShowMessageBox(Loc.GetInvoicesInvoiceInventoryMessageTitle(),
                     new MarkupString(
@@ -313,7 +314,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
                     invoiceItem.QuantityWarned = true;
                 }
-                else if (invoiceItem.QuantityOk == ItemInventoryCheck.NotAvailableInStockWarn && !invoiceItem.QuantityWarned)
+                else if (invoiceItem.QuantityOk == ItemInventoryCheck.Warn && !invoiceItem.QuantityWarned)
                 {
                     await DialogService.ShowMessageBox(Loc.GetInvoicesInvoiceInventoryMessageTitle(),
                     new MarkupString(
@@ -334,7 +335,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             AfterItemAddedState = true;
             // A changed event fires only for compound edits or entered prices. Otherwise the
             // delayed items-changed notice below covers it.
-            if (RegisterStateViewModel.IsCompoundEdit || itemPriceSource == (int)ItemPriceSource.Entry)
+            if (RegisterStateViewModel.IsCompoundEdit || itemPriceSource == (int)ItemPriceSourceEnum.ManuallyEntered)
             {
                 OnDocumentItemChanged?.Invoke(invoiceItem, this);
             }
@@ -344,7 +345,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
         OnDocumentItemsChangedDelayed();
 
-        TaskHelper.ExecuteTask(RecalculateParametersTask, RecalculateWrapper);
+        TaskHelper.ExecuteTask(RecalculateAllDeliveryNoteItems, RecalculateWrapper);
 
         if (RegisterNavigationContainer != null) RegisterNavigationContainer.RegisterNavigationReadyToEditDeliveryNoteState.ShouldRerender = true;
 

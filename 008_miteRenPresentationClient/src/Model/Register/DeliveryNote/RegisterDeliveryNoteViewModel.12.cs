@@ -30,7 +30,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                 RegisterDeliveryNoteItem? documentItem = GetFirstDocumentItem();
                 if (documentItem != null && RegisterStateViewModel.RegisterState != RegisterInvoiceState.CashingDoc)
                 {
-                    Logger.AddToLog("EAN scan", $"Quantity {scannerResult.Value}", LogType.Information);
+                    Logger.AddToLog("EAN scan", $"Quantity {scannerResult.Value}", LogType.Info);
                     decimal defaultQuantity = 0.1m;
                     (bool result, decimal? quantity) inputQuantity = await PosDialogService.GetQuantityDialog(documentItem.Name, defaultQuantity, CommonParameters.QuantityNumberOfDecimals, string.IsNullOrEmpty(scannerResult.Value) ? ShortcutKeyValue ?? "" : scannerResult.Value, false);
 
@@ -38,7 +38,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                     // value falls back to 1.
                     if (inputQuantity.result)
                     {
-                        await SetQuantity(documentItem, inputQuantity.quantity ?? 1, true, true);
+                        await SetQuantity(documentItem, inputQuantity.quantity ?? 1, true);
                         // The short delay runs before the delayed change notification so that the
                         // quantity update is applied first.
                         await Task.Delay(50);
@@ -53,12 +53,12 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
             {
                 // Values shorter than 3 characters are never looked up in this branch.
                 var legalPerson = await GetLegalPersonByCode(scannerResult.Value);
-                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPerson.Count}", LogType.Information);
-                var filterResult = await GetItemsBySupplierId(scannerResult.Value);
+                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPerson.Count}", LogType.Info);
+                var filterResult = GetItemsBySupplierId(scannerResult.Value);
                 // Supplier-code hits are mapped to cached items by item code. Hits whose code is
                 // missing from the cache drop out, so the count can be lower than the lookup
                 // count.
-                var filterItems = CodeTableCacheService.Items.Where(x =>  filterResult.Select(s=>s.ItemCode).ToArray().Contains(x.Code)).ToList();
+                var filterItems = CodeTableCacheService.Items.Where(x =>  filterResult.Select(s=>s.ItemCode).ToArray().Contains(x.Id)).ToList();
                 // Only an unambiguous single item with no partner match is added directly. The
                 // scanned supplier record is passed along with it.
                 if (filterItems.Count == 1 && legalPerson.Count == 0)
@@ -99,16 +99,16 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         else if (scannerResult.IsScanner && !string.IsNullOrEmpty(scannerResult.EANValue)) //scanner
         {
 
-            Logger.AddToLog("EAN scan", $"EAN {scannerResult.EANValue}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"EAN {scannerResult.EANValue}", LogType.Info);
             var itemList = await GetItemsByEAN(scannerResult.EANValue);
             var itemCodeList = itemList.ToArray();
-            Logger.AddToLog("EAN scan", $"Items found: {itemCodeList.Count()}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Items found: {itemCodeList.Count()}", LogType.Info);
             var legalPerson = await GetLegalPersonByCode(scannerResult.EANValue);
-            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPerson.Count}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPerson.Count}", LogType.Info);
             var ids = itemList.Select(s => s.ItemCode).ToArray();
             // Cache items are filtered by the codes from the EAN lookup, so duplicate lookup rows
             // for one code collapse into a single item.
-            var items = CodeTableCacheService.Items.Where(x => ids.Contains(x.Code)).ToList();
+            var items = CodeTableCacheService.Items.Where(x => ids.Contains(x.Id)).ToList();
             // Scenario a - ItemCode and Supplier Code not found - > open Select Dialog with filter = scannerResult.EANValue
             if (items.Count == 1 && legalPerson.Count == 0)
             {

@@ -10,6 +10,7 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Helpers;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services;
+using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;
@@ -95,6 +96,7 @@ public partial class RegisterDeliveryNoteViewModel :
         return true;
     }
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_3 // other version, written against another model (item Cardinal, DocumentType.CreditNote: none exist); no caller uses it: the build takes RemoveItem from RegisterDeliveryNoteViewModel.3.cs
     /// <summary>
     /// Removes an item from the draft. Unless in technical correction, the server must confirm
     /// first; a failed or false result throws and leaves the draft unchanged.
@@ -178,4 +180,5 @@ public partial class RegisterDeliveryNoteViewModel :
                 .ConfigureAwait(false);
         
     }
+#endif
 }

@@ -44,12 +44,12 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         /// </summary>
         /// <param name="item"></param>
         /// <returns></returns>
-        public async Task EditItem(RegisterDeliveryNoteItem? item = null)
+        public override async Task ShowItemEditDialog(RegisterDeliveryNoteItem? item = null)
         {
             // With no argument the last line of the note is edited. On an empty note item stays
             // null and the method does nothing.
             if (item == null)
-                item = Document.Items.LastOrDefault();
+                item = (RegisterDeliveryNoteItem)Document.Items.LastOrDefault();
 
             // The JSON round trip gives a detached deep copy of the item as it was before editing.
             // A cancelled dialog copies it back over the item, because the dialog edits the live
@@ -86,7 +86,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 
                     if (item != null)
                     {
-                        IDialogContent? dialog;
+                        ISDialogReference dialog;
 
                         if (CommonParameters.ExtendedDeliveryNoteItemData)
                         {
@@ -112,8 +112,11 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                    par.Add("DialogService", DialogService);
                                    par.Add("EnumLoc", EnumLoc);
                                    par.Add("PriceEditable", priceEditable);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("IsReduced", CommonParameters.AllowDiscountOnDailyReducedPrice);
+#endif
                                    par.Add("DeliveryNote", Document);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    // This throws if the item's tax rate id is missing from
                                    // TaxRateList, because the null-forgiving operator does not
                                    // guard the Rate access.
@@ -122,7 +125,9 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                    // item has no lots.
                                    par.Add("InventoryLot", item.InventoryItems?.FirstOrDefault());
                                    par.Add("SelectedInventoryItem", item.InventoryItems?.FirstOrDefault());
+#endif
                                    par.Add("OnPriceSegmentChanged", onPriceSegmentChanged);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    // Stock checks from inside the dialog always call
                                    // GetInventoryItems with true.
                                    par.Add("CheckInventory", new Func<DeliveryNoteItemDto, Result<List<InventoryItemDto>?>?>(item => GetInventoryItems(item, true)));
@@ -130,6 +135,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                    par.Add("IsWholesalePriceAvailable", CommonParameters.EnableWholesalePrice);
                                    par.Add("IsReceived", Document.IsReceived);
                                    par.Add("ItemCodeLookupService", ItemCodeLookupService);
+#endif
                                },
                                 d =>
                                 {
@@ -163,17 +169,23 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                    par.Add("DialogService", DialogService);
                                    par.Add("EnumLoc", EnumLoc);
                                    par.Add("PriceEditable", priceEditable);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("IsReduced", CommonParameters.AllowDiscountOnDailyReducedPrice);
+#endif
                                    par.Add("DeliveryNote", Document);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("ReductionRate", TaxRateList.FirstOrDefault(tr => tr.Id == item.TaxRateId)!.Rate);
                                    par.Add("InventoryLot", item.InventoryItems?.FirstOrDefault());
                                    par.Add("SelectedInventoryItem", item.InventoryItems?.FirstOrDefault());
+#endif
                                    par.Add("OnPriceSegmentChanged", onPriceSegmentChanged);
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("CheckInventory", new Func<DeliveryNoteItemDto, Result<List<InventoryItemDto>?>?>(item => GetInventoryItems(item, true)));
                                    par.Add("IsVatExempt", IsVatExempt);
                                    par.Add("IsWholesalePriceAvailable", CommonParameters.EnableWholesalePrice);
                                    par.Add("IsReceived", Document.IsReceived);
                                    par.Add("ItemCodeLookupService", ItemCodeLookupService);
+#endif
                                },
                                d =>
                                {

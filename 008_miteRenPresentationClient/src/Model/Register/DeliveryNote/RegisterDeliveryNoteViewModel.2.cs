@@ -195,7 +195,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
     public override async Task ChangeQuantity(RegisterDeliveryNoteItem item, decimal delta)
     {
         //Do not edit quantities connected documents types 4 if setting turned on.
-        if ((item.ConnectedDocumentType ?? ItemCopyDocumentType.Unknown) == ItemCopyDocumentType.WorkOrder
+        if ((item.ConnectedDocumentType ?? ItemCopyDocumentType.None) == ItemCopyDocumentType.WorkOrder
             && CommonParameters.PreventEditingWorkOrders)
         {
             await DialogService.ShowMessageBox(
@@ -280,7 +280,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
                 if (item.QuantityWarned == false
                    && item.Quantity > 0)
                 {
-                    if (item.QuantityOk == ItemInventoryCheck.Stop)
+                    if (item.QuantityOk == ItemInventoryCheck.Prevent)
                     {
                         await DialogService.ShowMessageBox(
                            Loc.GetInvoicesInvoiceInventoryMessageTitle(),

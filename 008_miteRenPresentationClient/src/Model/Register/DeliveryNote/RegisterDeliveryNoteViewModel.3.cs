@@ -155,7 +155,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                     (o => { o.EnterConfirms = true; }));
                 item.QuantityWarned = true;
             }
-            else if (item.QuantityOk == ItemInventoryCheck.Warning)
+            else if (item.QuantityOk == ItemInventoryCheck.Warn)
             {
                 await DialogService.ShowMessageBox(
                     Loc.GetInvoicesInvoiceInventoryMessageTitle(),
@@ -183,6 +183,11 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         await UpdateDraftDocument(Document).ConfigureAwait(false);
     }
     /// <summary>
+    /// Raised after a removed row has left the note and the draft is saved.
+    /// </summary>
+    public event Action<RegisterDeliveryNoteItem>? OnItemRemoved;
+
+    /// <summary>
     /// The row leaves the local list only after the server confirms the removal; on failure nothing
     /// changes and no error is raised.
     /// </summary>
@@ -190,8 +195,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     {
         var command = new RemoveDeliveryNoteItemCommand()
         {
-            DocumentID = Document.Id,
-            DocumentItem = item
+            DeliveryNote = item
         };
 
         var result = await Mediator.Send(command);
@@ -327,11 +331,11 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 // matches the price list is still recorded as coming from the price list.
                 if (item.PricelistItemDiscount.GetValueOrDefault().RoundTo2(MidpointRounding.AwayFromZero) == discount.RoundTo2(MidpointRounding.AwayFromZero))
                 {
-                    item.ItemDiscountSource = ItemDiscountSource.PriceList;
+                    item.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
                 }
                 else
                 {
-                    item.ItemDiscountSource = ItemDiscountSource.Manual;
+                    item.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
             }
             else
@@ -436,6 +440,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     }
 
 
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_14 // other version, written against another model (GetDeliveryNoteItemEditDialog, PosSecurityService, ItemPriceType, ApplyCustomPrice: none exist): the build takes ShowItemEditDialog from RegisterDeliveryNoteViewModel.14.cs
     public override async Task ShowItemEditDialog(RegisterDeliveryNoteItem? item = null)
     {
         if (item == null) item = (RegisterDeliveryNoteItem)Document.Items.LastOrDefault();
@@ -486,4 +491,5 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             }
         }
     }
+#endif
 }

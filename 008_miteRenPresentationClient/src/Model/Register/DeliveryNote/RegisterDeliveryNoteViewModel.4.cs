@@ -133,7 +133,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             Document = new RegisterDeliveryNote
             {
                 Id = GuidHelper.GetUUID(),
-                SynchronizationStatus = SynchronizationStatus.New,
+                SynchronizationStatus = SynchronizationStatus.FullSync,
                 WarehouseId = warehouseResult?.Code ?? string.Empty,
                 BusinessPremiseId = posDevice.BusinessPremiseID ?? string.Empty,
                 ElectronicDeviceId = posDevice.ElectronicDeviceID ?? string.Empty,
@@ -213,7 +213,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             // Gets the next delivery note number each time a new draft is created, so a draft that
             // is later discarded still uses up a number.
             deliveryNoteDto.DeliveryNoteNumber = await GetNextDeliveyNoteNumber(true);
-            deliveryNoteDto.DocumentStatus = DocumentStatus.Temporary;
+            deliveryNoteDto.DocumentStatus = DocumentStatus.Draft;
             deliveryNoteDto.DeliveryNoteDate = DateTime.Now;
             // Year is taken from a second read of the clock. Around midnight on New Year's Eve it
             // can differ from the year of DeliveryNoteDate.
@@ -229,7 +229,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         {
             // A draft that is not new is marked unfinished and given to the current cashier. Its
             // number and date are left as they were.
-            deliveryNoteDto.DocumentStatus = DocumentStatus.Unfinished;
+            deliveryNoteDto.DocumentStatus = DocumentStatus.Draft;
             deliveryNoteDto.CashierId = LoginService?.CurrentCashier?.Id ?? string.Empty;
         }
 
@@ -345,26 +345,26 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         var defaultDiscountGroupId = CommonParameters.DefaultDeliveryNoteDiscountGroupId ?? string.Empty;
 
         if (!string.IsNullOrEmpty(defaultPriceSegmentId) &&
-            CanApplySuggestion(deliveryNote.PriceSegmentSource, DeliveryNoteSuggestionSource.DefaultSetting))
+            CanApplySuggestion(deliveryNote.PriceSegmentSource, DeliveryNoteSuggestionSource.Default))
         {
             deliveryNote.PriceSegmentId = defaultPriceSegmentId;
-            deliveryNote.PriceSegmentSource = DeliveryNoteSuggestionSource.DefaultSetting;
+            deliveryNote.PriceSegmentSource = DeliveryNoteSuggestionSource.Default;
         }
         else if (string.IsNullOrEmpty(defaultPriceSegmentId) &&
-                 deliveryNote.PriceSegmentSource == DeliveryNoteSuggestionSource.DefaultSetting)
+                 deliveryNote.PriceSegmentSource == DeliveryNoteSuggestionSource.Default)
         {
             deliveryNote.PriceSegmentId = string.Empty;
             deliveryNote.PriceSegmentSource = DeliveryNoteSuggestionSource.None;
         }
 
         if (!string.IsNullOrEmpty(defaultDiscountGroupId) &&
-            CanApplySuggestion(deliveryNote.DiscountGroupSource, DeliveryNoteSuggestionSource.DefaultSetting))
+            CanApplySuggestion(deliveryNote.DiscountGroupSource, DeliveryNoteSuggestionSource.Default))
         {
             deliveryNote.DiscountGroup = defaultDiscountGroupId;
-            deliveryNote.DiscountGroupSource = DeliveryNoteSuggestionSource.DefaultSetting;
+            deliveryNote.DiscountGroupSource = DeliveryNoteSuggestionSource.Default;
         }
         else if (string.IsNullOrEmpty(defaultDiscountGroupId) &&
-                 deliveryNote.DiscountGroupSource == DeliveryNoteSuggestionSource.DefaultSetting)
+                 deliveryNote.DiscountGroupSource == DeliveryNoteSuggestionSource.Default)
         {
             deliveryNote.DiscountGroup = string.Empty;
             deliveryNote.DiscountGroupSource = DeliveryNoteSuggestionSource.None;
@@ -439,7 +439,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     private void ApplyAccountingBookGroupFromLegalPerson(LegalPersonDto legalPerson)
     {
         // A value the user chose is never replaced or cleared by a suggestion.
-        if (Document.AccountingBookGroupSource == DeliveryNoteSuggestionSource.UserSelected)
+        if (Document.AccountingBookGroupSource == DeliveryNoteSuggestionSource.Manual)
         {
             return;
         }
@@ -458,7 +458,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
     private void ApplyAccountingBookGroupFromOrderBook(OrderBookDto orderBook, bool allowLegalPersonFallback = false)
     {
-        if (Document.AccountingBookGroupSource == DeliveryNoteSuggestionSource.UserSelected)
+        if (Document.AccountingBookGroupSource == DeliveryNoteSuggestionSource.Manual)
         {
             return;
         }

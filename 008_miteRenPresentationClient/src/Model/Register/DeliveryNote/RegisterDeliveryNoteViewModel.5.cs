@@ -57,7 +57,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
             Document.AccountingBookGroup = null;
             // Clearing also resets the source to NNAIReqeust, so a later suggestion is treated as
             // coming from that source rather than the previous one.
-            Document.AccountingBookGroupSource = DeliveryNoteSuggestionSource.NNAIReqeust;
+            Document.AccountingBookGroupSource = DeliveryNoteSuggestionSource.None;
             SelectedAccountingBookGroup = string.Empty;
         }
 
@@ -207,7 +207,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                     if (clearComponents)
                     {
                         if (LegalPersonSearch is not null)
-                            await LegalPersonSearch.Clear(changeRegisterState: false, raiseLegalPersonSearchEvents: true);
+                            await LegalPersonSearch.Clear(invokeOnClear: true, onChangeTrigger: false);
                     }
                 }
 
@@ -234,7 +234,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
             }
 
             if (LegalPersonSearch is not null)
-                await LegalPersonSearch.Clear(changeRegisterState: true, raiseLegalPersonSearchEvents: true);
+                await LegalPersonSearch.Clear(invokeOnClear: true, onChangeTrigger: true);
 
             if (ShopAutoComplete is not null)
                 await ShopAutoComplete.Clear();

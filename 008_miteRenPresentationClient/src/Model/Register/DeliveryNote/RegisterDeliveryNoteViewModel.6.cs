@@ -2,6 +2,8 @@ using AutoMapper;
 using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.DeliveryNote;
+using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.CodeTable;
@@ -146,10 +148,10 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                 {
                                     switch (childItem.ItemPriceSource)
                                     {
-                                        case PriceSourceEnum.ManualEntry:
+                                        case (int)ItemPriceSourceEnum.ManuallyEntered:
                                             childItem.ItemPriceCalculationDescription = Loc.GetItemsPriceManualEntry();
                                             break;
-                                        case PriceSourceEnum.SmallAdjustment:
+                                        case (int)ItemPriceSourceEnum.SmallAdjustment:
                                             childItem.ItemPriceCalculationDescription = Loc.GetItemsPriceSmallAdjustment();
                                             break;
                                     }
@@ -180,7 +182,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                     item.BaseValueWithoutVAT = item.SubItems.Sum(s => s.BaseValueWithoutVAT);
                     // This marks the parent as priced from sub-items, so in the parent pricing
                     // below it keeps the summed price and gets the component-items description.
-                    item.ItemPriceSource = PriceSourceEnum.Subitems;
+                    item.ItemPriceSource = (int)ItemPriceSourceEnum.ComponentItems;
                    
                     DeliveryNoteCalculationService.CalculateDocumentItem(item, Document.CalculateFromVAT, ParameterLoader.CompoundItemMode);
                     changed = true;
@@ -230,13 +232,13 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                         {
                             switch (item.ItemPriceSource)
                             {
-                                case PriceSourceEnum.ManualEntry:
+                                case (int)ItemPriceSourceEnum.ManuallyEntered:
                                     item.ItemPriceCalculationDescription = Loc.GetItemsPriceManualEntry();
                                     break;
-                                case PriceSourceEnum.SmallAdjustment:
+                                case (int)ItemPriceSourceEnum.SmallAdjustment:
                                     item.ItemPriceCalculationDescription = Loc.GetItemsPriceSmallAdjustment();
                                     break;
-                                case PriceSourceEnum.Subitems:
+                                case (int)ItemPriceSourceEnum.ComponentItems:
                                     item.ItemPriceCalculationDescription = Loc.GetItemsPriceComponentItems();
                                     break;
                             }

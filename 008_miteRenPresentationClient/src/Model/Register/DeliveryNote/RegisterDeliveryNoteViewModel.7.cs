@@ -309,7 +309,6 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         }
     }
 
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_10 // repeat: the build takes SyncDeliveryNotes from RegisterDeliveryNoteViewModel.10.cs
     /// <summary>
     /// Sinhronizira neobdelane dobavnice
     /// </summary>
@@ -332,12 +331,11 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
         TaskHelper.ExecuteTask(async (token) =>
         {
-            await Mediator.Send(new SyncDeliveryNotesCommand());
+            await Mediator.Send(new SynchronizationDeliveryNoteTriggerCommand());
 
             return "Synchronize_Delivery_Notes_Completed";
         }, SynchronizationWrapper);
     }
-#endif
 
     public async Task<int> GetUnsynchronizedDeliveryNotesCount()
     {

@@ -196,7 +196,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 
                         // Short pause between the discount dialog and the yes/no box.
                         await Task.Delay(500);
-                        var response = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), options: opt => opt.EnterConfirms = true);
+                        var response = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), dialogOptions: opt => opt.EnterConfirms = true);
 
                         if (response == true)
                         {

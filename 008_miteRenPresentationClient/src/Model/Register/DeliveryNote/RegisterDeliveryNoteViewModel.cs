@@ -24,6 +24,7 @@ using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.Parameter.Queries;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.SerialNumber.Queries;
 using miteRen.Core.Application.Client.Services;
@@ -97,7 +98,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     /// Only voucher lines with a positive price make this a voucher document.
     /// </summary>
     public bool IsVoucherDocument =>
-        Document.Items.Any(w => w.VoucherType == VoucherType.Voucher && w.Price > decimal.Zero);
+        Document.Items.Any(w => w.VoucherType != VoucherType.None && w.Price > decimal.Zero);
 
     /// <summary>
     /// A note counts as an advance document when any line with a positive price uses a code-table
@@ -188,7 +189,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     /// <summary>
     /// Throws a user-facing exception when no POS device is set on the context.
     /// </summary>
-    private PosDeviceConfigurationItem CurrentPosDevice =>
+    private PosDeviceConfigurationItemDto CurrentPosDevice =>
         PosContext?.CurrentPosDevice ?? throw new UserFriendlyException("PosContext.CurrentPosDevice does not exist!", Loc.GetExceptionNoContext());
 
     public override ReportType ReportType => ReportType.DeliveryNote;
@@ -258,7 +259,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         existingViewModel.PrintService, existingViewModel.LayoutService)
     {
         // It's not desired to copy all properties, because those are not pointing to separate objects.
-        this.CopyPropertiesFrom(existingViewModel, propertyNameList: new List<string>(10) { "Document", "CompoundItem", "HeaderViewModel", "DisplayedDocumentItems", "ItemSearch", "LegalPersonSearch", "IssueDeliveryNoteButton", "RegisterHeader", "ItemsToolbarPanel", "TransactionTypes" });
+        this.CopyPropertiesFrom(existingViewModel, ignoreFields: new List<string>(10) { "Document", "CompoundItem", "HeaderViewModel", "DisplayedDocumentItems", "ItemSearch", "LegalPersonSearch", "IssueDeliveryNoteButton", "RegisterHeader", "ItemsToolbarPanel", "TransactionTypes" });
     }
 
 
@@ -285,7 +286,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         // Customers without VAT liability are identified by their identification number. All other
         // customers are identified by their VAT number. If the chosen value is empty, no ID is
         // shown.
-        if (item.CustomerVATLiability == VATLiability.None)
+        if (item.CustomerVATLiability == VATLiability.NoData)
         {
             if (!string.IsNullOrEmpty(item.CustomerIdentificationNumber))
             {
@@ -408,7 +409,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 }
                 else
                 {
-                    await InitializeNewDocument(setMinQuantity: true);
+                    await InitializeNewDocument();
                 }
             }
             else
@@ -419,7 +420,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         }
         else
         {
-            await InitializeNewDocument(setMinQuantity: true);
+            await InitializeNewDocument();
         }
     }
 
@@ -460,7 +461,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
         // Items that need a serial number are added only after the serial dialog succeeds. The
         // value stored is the one returned with its prefix.
-        if (CommonParameters.SerialNumbersModule && newItem.SerialNumberMode > SerialNumberMode.NoSerialNumber)
+        if (CommonParameters.SerialNumbersModule && newItem.SerialNumberMode > SerialNumberMode.None)
         {
             (bool successfullySavedSore, string serialNumberWithPrefix) =
                 await PosDialogService.GetSerialNumberDialog(newItem, CommonParameters.SerialNumberControl);
@@ -474,13 +475,13 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             newItem.SerialNumber = serialNumberWithPrefix;
         }
 
-        if (CommonParameters.EnableBatch && newItem.BatchNumberMode != BatchNumberMode.NoBatchNumber)
+        if (CommonParameters.EnableBatch && newItem.BatchNumberMode != BatchNumberMode.None)
         {
             (bool result, string batchNumber) = await PosDialogService.GetBatchNumberDialog(newItem, newItem.BatchNumberMode);
 
             // When the batch dialog is cancelled, the item is dropped unless its mode allows
             // skipping. In that case the item keeps whatever batch number it was copied with.
-            if (!result && newItem.BatchNumberMode != BatchNumberMode.NoBatchNumberSkip)
+            if (!result && newItem.BatchNumberMode != BatchNumberMode.NoValidation)
             {
                 return;
             }
