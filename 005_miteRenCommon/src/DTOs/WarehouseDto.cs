@@ -8,4 +8,5 @@ public class WarehouseDto
     public string Code { get; set; } = string.Empty;
     [GridColumn(Name = "Warehouse.Name")]
     public string Name { get; set; } = string.Empty;
+    public string CodeName => string.IsNullOrEmpty(Code) ? Name.Trim() : $"({Code}) {Name}".Trim();
 }

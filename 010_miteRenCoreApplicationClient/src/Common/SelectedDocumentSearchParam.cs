@@ -11,4 +11,6 @@ public class SelectedDocumentSearchParam
 	public int InvoiceNumber { get; set; }
 	public bool Unfiscalized { get; set; } = false;
 	public bool Unsynchronized { get; set; } = false;
+
+	public void SetUnsynchronized(bool unsynchronized) => Unsynchronized = unsynchronized;
 }

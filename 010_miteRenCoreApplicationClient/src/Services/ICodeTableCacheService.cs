@@ -29,6 +29,7 @@ public interface ICodeTableCacheService
     Dictionary<string, PaymentMethodDto> PaymentMethodsDictionary { get; }
     List<CountryDto> Countries { get; }
     List<PriceSegmentDto> PriceSegments { get; }
+    List<LegalPersonDiscountGroupDto> LegalPersonDiscountGroups { get; }
     List<miteRen.Common.DTOs.Cashier.CashierDto> Cashiers { get; }
     Dictionary<string, miteRen.Common.DTOs.Cashier.CashierDto> CashiersMap { get; }
     List<TextDto> Texts { get; }

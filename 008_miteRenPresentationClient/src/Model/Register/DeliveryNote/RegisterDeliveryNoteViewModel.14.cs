@@ -269,7 +269,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
         /// <param name="legalPersonSelectionType">Legal person selection type</param>
         /// <returns></returns>
         /// <exception cref="Common.UserFriendlyException"></exception>
-        public override async Task<bool> UpdateLegalPerson(LegalPersonInfoDto? LegalPerson, LegalPersonSelectionType legalPersonSelectionType)
+        public override async Task<bool> UpdateLegalPerson(LegalPersonInfoDto? LegalPerson, LegalPersonSelectionType legalPersonSelectionType = LegalPersonSelectionType.Normal)
         {
             // Each discount and the payment term are copied only when the partner has a value.
             // Null fields keep the note's current values rather than clearing them, and a null

@@ -176,7 +176,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
 
 
                     // Only an explicit yes prints; a null answer counts as no.
-                    if (await DialogService.ShowYesNoMessageBox(this.Loc.GetDeliveryNotesPrintTitle(), new MarkupString(this.Loc.GetDeliveryNotesPrintQuestionDeliveryNote()), opt =>
+                    if (await DialogService.ShowYesNoMessageBox(this.Loc.GetDeliveryNotesPrintTitle(), new MarkupString(this.Loc.GetDeliveryNotesPrintQuestionDeliveryNote()), dialogOptions: opt =>
                     {
                         opt.EnterConfirms = true;
                     }) == true)
@@ -266,7 +266,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 {
 
 
-                    if (await DialogService.ShowYesNoMessageBox(this.Loc.GetDeliveryNotesPrintTitle(), new MarkupString(this.Loc.GetDeliveryNotesPrintQuestionDeliveryNote()), opt =>
+                    if (await DialogService.ShowYesNoMessageBox(this.Loc.GetDeliveryNotesPrintTitle(), new MarkupString(this.Loc.GetDeliveryNotesPrintQuestionDeliveryNote()), dialogOptions: opt =>
                     {
                         opt.EnterConfirms = true;
                     }) == true)

@@ -13,6 +13,7 @@ using miteRen.Common.Localization.Services;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.LegalPersons.Queries;
@@ -472,7 +473,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 DeliveryNoteViewModel.Document.ConsignmentWarehouseId = Item2?.Code ?? string.Empty;
                 // Picking a consignment warehouse by hand marks its source as BusinessPremise, as
                 // the other manual overrides do.
-                DeliveryNoteViewModel.Document.ConsignmentWarehouseSource = DeliveryNoteSuggestionSource.BusinessPremise;
+                DeliveryNoteViewModel.Document.ConsignmentWarehouseSource = DeliveryNoteSuggestionSource.Default;
                 await (ConsignmentWarehouseAutoComplete?.SetById(Item2?.Code) ?? Task.CompletedTask);
                 await OnDocumentChanged();
             }
@@ -482,7 +483,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         {
             // The filter passes every type when no payment method is set or it is "0"; otherwise
             // only the current type is offered.
-            var (Item1, Item2) = await PosDialogService.GetCodeTableDialog<Core.Domain.Client.Entities.PaymentMethodType, PaymentMethodTypeDto>(filterCondition: (paymentMethodType) => string.IsNullOrEmpty(DeliveryNoteViewModel.Document.PaymentMethodType) ||
+            var (Item1, Item2) = await PosDialogService.GetCodeTableDialog<Core.Domain.Client.Entities.PaymentMethodType, PaymentMethodTypeDto>(EntityFilter: (paymentMethodType) => string.IsNullOrEmpty(DeliveryNoteViewModel.Document.PaymentMethodType) ||
                 DeliveryNoteViewModel.Document.PaymentMethodType.Equals("0") ||
                 (DeliveryNoteViewModel.Document.PaymentMethodType != null &&
                 paymentMethodType.Id.Equals(DeliveryNoteViewModel.Document.PaymentMethodType)));
@@ -538,7 +539,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         {
             DeliveryNoteViewModel.Document.ConsignmentWarehouse = warehouse;
             DeliveryNoteViewModel.Document.ConsignmentWarehouseId = warehouse?.Code ?? string.Empty;
-            DeliveryNoteViewModel.Document.ConsignmentWarehouseSource = DeliveryNoteSuggestionSource.BusinessPremise;
+            DeliveryNoteViewModel.Document.ConsignmentWarehouseSource = DeliveryNoteSuggestionSource.Default;
 
             return OnDocumentChanged();
         }
@@ -583,7 +584,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         private Task OnInvoiceBookChanged(string invoiceBookId)
         {
             DeliveryNoteViewModel.Document.InvoiceBookId = invoiceBookId;
-            DeliveryNoteViewModel.Document.InvoiceBookSource = DeliveryNoteSuggestionSource.BusinessPremise;
+            DeliveryNoteViewModel.Document.InvoiceBookSource = DeliveryNoteSuggestionSource.Default;
 
             return OnDocumentChanged();
         }
@@ -600,22 +601,22 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             // payer the chosen type goes straight to the item checks.
             if (DeliveryNoteViewModel.Document.LegalPerson != null && !string.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id))
             {
-                if (DeliveryNoteViewModel.Document.LegalPerson.VATLiability != VATLiability.WithVAT && transactionType == TransactionType.VATPayerTwoVATRates)
+                if (DeliveryNoteViewModel.Document.LegalPerson.VATLiability != VATLiability.Yes && transactionType == TransactionType.Article76a)
                 {
                     var result = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextError(), (MarkupString)Loc.GetDeliveryNotesDeliveryNote76aInvalid(DeliveryNoteViewModel.Document.LegalPerson?.Name));
                     if (result == true)
                     {
-                        transactionType = TransactionType.VATPayer;
+                        transactionType = TransactionType.Taxed;
                     }
                 }
                 else if (!DeliveryNoteViewModel.Document.LegalPerson.CountryCode.Equals(DeliveryNoteViewModel.Country) && DeliveryNoteViewModel.Document.LegalPerson.Country != null && DeliveryNoteViewModel.Document.LegalPerson.Country.EU)
                 {
                     var result = await DeliveryNoteViewModel.DialogService.ShowYesNoMessageBox(Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
                         Loc.GetDeliveryNotesDeliveryNoteChangeTransactionType(DeliveryNoteViewModel.TransactionTypeList .FirstOrDefault(transactionTypePredicate)?.Name,
-                                                                                            DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.VATPayerIntraCom)?.Name));
+                                                                                            DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.UntaxedItemEU)?.Name));
                     if (result == true)
                     {
-                        transactionType = TransactionType.VATPayerIntraCom;
+                        transactionType = TransactionType.UntaxedItemEU;
                     }
                 }
             }
@@ -623,14 +624,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             // Only a switch to VATPayer checks the items first, because items on another type have
             // had their VAT zeroed and must get their stored original rates back. Declining that
             // confirmation returns early, so the header type and the items stay unchanged.
-            if (transactionType == TransactionType.VATPayer)
+            if (transactionType == TransactionType.Taxed)
             {
-                if (DeliveryNoteViewModel.Document.Items.Any(f => f.TransactionType != TransactionType.VATPayer))
+                if (DeliveryNoteViewModel.Document.Items.Any(f => f.TransactionType != TransactionType.Taxed))
                 {
                     var result = await DeliveryNoteViewModel.DialogService.ShowConfirmCancelMessageBox(Loc.GetDeliveryNotesDeliveryNoteTransactionType()!,
                         (MarkupString)(Loc.GetDeliveryNotesDeliveryNoteTransactionTypeNotAllowed() + "<br />" +
                         Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(transactionTypePredicate)?.Name,
-                                                                                                              DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.VATPayer)?.Name)));
+                                                                                                              DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.Taxed)?.Name)));
                     if (result == true)
                     {
                         // The header type is set before the loop because each item copies it from
@@ -644,7 +645,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                             // This branch cannot run here, since the header was just set to
                             // VATPayer; every item goes through the restore branch and takes back
                             // its Original* values.
-                            if (item.TransactionType != TransactionType.VATPayer)
+                            if (item.TransactionType != TransactionType.Taxed)
                             {
                                 item.OriginalVATRateId = item.VATRateId;
                                 item.OriginalVATRate = item.VATRate;
@@ -687,7 +688,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 var result = await DeliveryNoteViewModel.DialogService.ShowYesNoMessageBox(Loc.GetDeliveryNotesDeliveryNoteTransactionType()!,
                     Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(transactionTypePredicate)?.Name,
                                                                                                 DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(TransactionTypePredicate)?.Name),
-                    options => options.EnterConfirms = true);
+                    dialogOptions: options => options.EnterConfirms = true);
 
                 if (result == true)
                 {
@@ -699,7 +700,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                         // rate. If an item is already on a non-VATPayer type and is switched to
                         // another one, the Original* values are overwritten with the zeroed ones,
                         // and a later restore brings back 0.
-                        if (item.TransactionType != TransactionType.VATPayer)
+                        if (item.TransactionType != TransactionType.Taxed)
                         {
                             item.OriginalVATRateId = item.VATRateId;
                             item.OriginalVATRate = item.VATRate;
@@ -767,22 +768,22 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 // This checks Document.LegalPerson, not the legalPerson argument, so it tests
                 // whatever payer the document holds when this runs, which may still be the
                 // previous one.
-                if (DeliveryNoteViewModel.Document.TransactionType == TransactionType.VATPayerTwoVATRates && DeliveryNoteViewModel.Document.LegalPerson?.VATLiability != VATLiability.WithVAT)
+                if (DeliveryNoteViewModel.Document.TransactionType == TransactionType.Article76a && DeliveryNoteViewModel.Document.LegalPerson?.VATLiability != VATLiability.Yes)
                 {
                     var result = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextError(), (MarkupString)Loc.GetDeliveryNotesDeliveryNote76aInvalid(DeliveryNoteViewModel.Document.LegalPerson?.Name));
                     if (result == true)
                     {
-                        DeliveryNoteViewModel.Document.TransactionType = TransactionType.VATPayer;
+                        DeliveryNoteViewModel.Document.TransactionType = TransactionType.Taxed;
                     }
                 }
                 else if (legalPerson.Country != null && !legalPerson.Country.Abbreviation.Equals(DeliveryNoteViewModel.Country.GetCode()) && legalPerson.Country.EU)
                 {
                     var result = await DeliveryNoteViewModel.DialogService.ShowYesNoMessageBox(Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
                         Loc.GetDeliveryNotesDeliveryNoteChangeTransactionType(DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == DeliveryNoteViewModel.Document.TransactionType)?.Name,
-                                                                                            DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.VATPayerIntraCom)?.Name));
+                                                                                            DeliveryNoteViewModel.TransactionTypeList.FirstOrDefault(f => f.Id == TransactionType.UntaxedItemEU)?.Name));
                     if (result == true)
                     {
-                        DeliveryNoteViewModel.Document.TransactionType = TransactionType.VATPayerIntraCom;
+                        DeliveryNoteViewModel.Document.TransactionType = TransactionType.UntaxedItemEU;
                     }
                 }
             }
@@ -796,7 +797,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         private Task OnPriceSegmentChanged(string priceSegment)
         {
             DeliveryNoteViewModel.Document.PriceSegmentId = priceSegment;
-            DeliveryNoteViewModel.Document.PriceSegmentSource = DeliveryNoteSuggestionSource.BusinessPremise;
+            DeliveryNoteViewModel.Document.PriceSegmentSource = DeliveryNoteSuggestionSource.Default;
 
             return OnDocumentChanged();
         }
@@ -804,7 +805,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         private Task OnDiscountGroupChanged(string discountGroup)
         {
             DeliveryNoteViewModel.Document.DiscountGroup = discountGroup;
-            DeliveryNoteViewModel.Document.DiscountGroupSource = DeliveryNoteSuggestionSource.BusinessPremise;
+            DeliveryNoteViewModel.Document.DiscountGroupSource = DeliveryNoteSuggestionSource.Default;
 
             return OnDocumentChanged();
         }
@@ -847,7 +848,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         {
             var result = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), 
                                                                  Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(),
-                                                                 options => options.EnterConfirms = true);
+                                                                 dialogOptions: options => options.EnterConfirms = true);
             if (result == true)
             {
                 //Document Items

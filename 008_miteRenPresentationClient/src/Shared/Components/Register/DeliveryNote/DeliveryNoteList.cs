@@ -10,6 +10,7 @@ using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Telerik.DataSource;
 using Telerik.DataSource.Extensions;
+using miteRen.Presentation.Client.Model.PresetView;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Presentation.Client.Services;
 using miteRen.Common.Models;

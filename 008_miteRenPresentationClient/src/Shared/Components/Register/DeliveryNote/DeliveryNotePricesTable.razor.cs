@@ -143,7 +143,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
 
             PriceSegment = selectedPriceSegment?.Id ?? string.Empty;
             // A manual pick marks the document's price segment as coming from the price list.
-            DeliveryNoteViewModel.Document.PriceSegmentSource = DeliveryNoteSuggestionSource.FromPriceList;
+            DeliveryNoteViewModel.Document.PriceSegmentSource = DeliveryNoteSuggestionSource.Default;
 
             return OnPriceSegmentChanged.InvokeAsync(selectedPriceSegment);
         }

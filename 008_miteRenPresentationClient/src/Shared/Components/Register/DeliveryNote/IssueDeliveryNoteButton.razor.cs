@@ -36,7 +36,7 @@ public class IssueDeliveryNoteButton : ComponentBase
             builder.AddAttribute(5, "ChildContent", (RenderFragment)RenderCompoundButtonText);
             builder.CloseComponent();
         }
-        else if (ViewModel.Document.DocumentStatus.GetValueOrDefault() == DocumentStatus.Finished)
+        else if (ViewModel.Document.DocumentStatus.GetValueOrDefault() == DocumentStatus.Completed)
         {
             builder.OpenComponent<SPrimaryButton>(10);
             builder.AddComponentParameter(11, "Class", "FinishButton " + Class);
@@ -124,7 +124,7 @@ public class IssueDeliveryNoteButton : ComponentBase
                 // Only a temporary document is finished here; any other status, including
                 // Finished, goes to the save path. This matches the button text chosen in
                 // BuildRenderTree.
-                if (ViewModel.Document.DocumentStatus == DocumentStatus.Temporary)
+                if (ViewModel.Document.DocumentStatus == DocumentStatus.Draft)
                 {
                     await InvokeAsync(async () =>
                     {

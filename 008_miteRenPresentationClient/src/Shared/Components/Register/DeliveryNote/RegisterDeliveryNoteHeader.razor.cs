@@ -249,7 +249,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             {
                 // The shortcut is read once per render and passed into the lambda, so the title
                 // and the button text show the same value.
-                var shortcutKey = GetShortcut(PosActionId.NewDeliveryNote);
+                var shortcutKey = GetShortcut(PosActionId.NewInvoice);
 
                 builder.OpenComponent<ToolBarTemplateItem>(17);
                 builder.AddAttribute(18, "ChildContent", (RenderFragment)(itemBuilder => BuildNewDocumentButton(itemBuilder, shortcutKey)));
@@ -259,7 +259,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             builder.OpenComponent<SWhiteToolBarButton>(40);
             builder.AddComponentParameter(41, "ActionId", (PosActionId?)PosActionId.OpenRegister);
             builder.AddComponentParameter(42, "ShortcutString", GetShortcut(PosActionId.OpenRegister));
-            builder.AddComponentParameter(43, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Always);
+            builder.AddComponentParameter(43, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Overflow);
             builder.AddComponentParameter(44, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnOpenRegisterClicked));
             builder.AddAttribute(45, "ChildContent", (RenderFragment)(contentBuilder =>
             {
@@ -278,9 +278,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                     ViewModel.Document.DocumentStatus == DocumentStatus.Draft)
                 {
                     builder.OpenComponent<SWhiteToolBarButton>(47);
-                    builder.AddComponentParameter(48, "ActionId", (PosActionId?)PosActionId.DiscardDocument);
-                    builder.AddComponentParameter(49, "ShortcutString", GetShortcut(PosActionId.DiscardDocument));
-                    builder.AddComponentParameter(50, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Always);
+                    builder.AddComponentParameter(48, "ActionId", (PosActionId?)PosActionId.DiscardInvoice);
+                    builder.AddComponentParameter(49, "ShortcutString", GetShortcut(PosActionId.DiscardInvoice));
+                    builder.AddComponentParameter(50, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Overflow);
                     builder.AddComponentParameter(51, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDiscardCurrentDeliveryNoteClicked));
                     builder.AddComponentParameter(52, "Enabled", Model.Document.DocumentStatus == DocumentStatus.Draft);
                     builder.AddAttribute(53, "ChildContent", (RenderFragment)(contentBuilder =>
@@ -293,11 +293,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                          RegisterStateViewModel.RegisterState != RegisterInvoiceState.ViewDocument)
                 {
                     builder.OpenComponent<SWhiteToolBarButton>(55);
-                    builder.AddComponentParameter(56, "ActionId", (PosActionId?)PosActionId.DiscardDocument);
-                    builder.AddComponentParameter(57, "ShortcutString", GetShortcut(PosActionId.DiscardDocument));
-                    builder.AddComponentParameter(58, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Always);
+                    builder.AddComponentParameter(56, "ActionId", (PosActionId?)PosActionId.DiscardInvoice);
+                    builder.AddComponentParameter(57, "ShortcutString", GetShortcut(PosActionId.DiscardInvoice));
+                    builder.AddComponentParameter(58, "Overflow", (SToolbarButtonBase.SToolBarItemOverflow?)SToolbarButtonBase.SToolBarItemOverflow.Overflow);
                     builder.AddComponentParameter(59, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDiscardChangesClicked));
-                    builder.AddComponentParameter(60, "Enabled", Model.Document.DocumentStatus == DocumentStatus.Issued);
+                    builder.AddComponentParameter(60, "Enabled", Model.Document.DocumentStatus == DocumentStatus.Completed);
                     builder.AddAttribute(61, "ChildContent", (RenderFragment)(contentBuilder =>
                     {
                         contentBuilder.AddContent(62, Loc.GetDeliveryNotesDiscardChanges());
@@ -448,7 +448,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
 
         private string GetBtnResizeIconClass()
         {
-            if (LayoutService.PresetViewMode != PresetViewMode.ExpandedPane)
+            if (LayoutService.PresetViewMode != PresetViewMode.Extended)
             {
                 return "oi oi-fullscreen-enter";
             }

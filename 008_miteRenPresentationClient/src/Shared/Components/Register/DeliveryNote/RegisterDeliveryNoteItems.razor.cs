@@ -446,7 +446,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddComponentParameter(36, "Title", Loc.Get("Items.BarcodeOrID"));
                 // The item code shows only in the detailed preset view, but can still be turned on
                 // from the column menu.
-                builder.AddComponentParameter(37, "Visible", RegisterLayoutService.PresetViewMode == PresetViewMode.Detailed);
+                builder.AddComponentParameter(37, "Visible", RegisterLayoutService.PresetViewMode == PresetViewMode.Extended);
                 builder.AddComponentParameter(38, "TextAlign", ColumnTextAlign.Left);
                 builder.AddComponentParameter(39, "MinResizableWidth", 75m);
                 builder.AddComponentParameter(40, "Sortable", false);
@@ -682,7 +682,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             builder.OpenComponent<SWhiteButton>(138);
             // The increase button is also off when stock is Insufficient. The decrease button
             // stays on so the quantity can still be lowered.
-            builder.AddComponentParameter(139, "Enabled", editable && item?.QuantityOk != ItemInventoryCheck.Insufficient);
+            builder.AddComponentParameter(139, "Enabled", editable && item?.QuantityOk != ItemInventoryCheck.Prevent);
             builder.AddComponentParameter(140, "Class", "iconBlueColor");
             builder.AddComponentParameter(141, "Icon", FontIcon.ChevronUp);
             builder.AddComponentParameter(142, "FillMode", "flat");
@@ -734,7 +734,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 return;
             }
 
-            if (item.QuantityOk == ItemInventoryCheck.Insufficient)
+            if (item.QuantityOk == ItemInventoryCheck.Prevent)
             {
                 builder.OpenElement(155, "div");
                 builder.AddAttribute(156, "class", "tcolumn");
@@ -742,7 +742,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddContent(158, quantity.ToString("n2"));
                 builder.CloseElement();
             }
-            else if (item.QuantityOk == ItemInventoryCheck.Low)
+            else if (item.QuantityOk == ItemInventoryCheck.Warn)
             {
                 builder.OpenElement(159, "div");
                 builder.AddAttribute(160, "class", "tcolumn");
@@ -795,7 +795,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             // The serial button also shows for lines that only have batch tracking, so batch-only
             // items can be handled from the serial cell as well.
             if (!IsReadonly && item != null
-                && (item.SerialNumberMode != SerialNumberMode.Disabled || item.BatchNumberMode != BatchNumberMode.None))
+                && (item.SerialNumberMode != SerialNumberMode.None || item.BatchNumberMode != BatchNumberMode.None))
             {
                 builder.OpenElement(248, "span");
                 builder.OpenComponent<SWhiteButton>(249);

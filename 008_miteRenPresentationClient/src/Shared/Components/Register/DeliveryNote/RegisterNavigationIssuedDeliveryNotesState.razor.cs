@@ -3,6 +3,7 @@ using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using AutoMapper;
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Cashier;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization;
@@ -12,6 +13,7 @@ using miteRen.Common.UI.Shared.Layout.LeftRightLayout;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
+using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Application.Client.Features.LegalPersons.Queries;
@@ -321,7 +323,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         {
             // Uses the same partner rule as ShopFilter, so the dialog and the autocomplete offer
             // the same shops. Adding new shops from the dialog is turned off.
-            var (found, shop) = await PosDialogs.GetCodeTableDialog<Shop, ShopDto>(filterFunc: shop => DeliveryNoteViewModel.Document.LegalPerson != null && !String.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id) ? DeliveryNoteViewModel.Document.LegalPerson != null && shop.LegalPersonId.Equals(DeliveryNoteViewModel.Document.LegalPerson.Id) : true, allowAdd: false);
+            var (found, shop) = await PosDialogs.GetCodeTableDialog<Shop, ShopDto>(EntityFilter: shop => DeliveryNoteViewModel.Document.LegalPerson != null && !String.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id) ? DeliveryNoteViewModel.Document.LegalPerson != null && shop.LegalPersonId.Equals(DeliveryNoteViewModel.Document.LegalPerson.Id) : true, allowAdd: false);
             if (found)
             {
                 DeliveryNoteViewModel.Document.Shop = shop;
@@ -360,15 +362,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 // button in the razor.
                 await PreviewDeliveryNoteViewModel.GoToState(RegisterInvoiceState.Start, true);
 
-                await PreviewDeliveryNoteViewModel.RefreshRegisterState();
+                await PreviewDeliveryNoteViewModel.RefreshRegisterState(null);
             }
         }
 
         protected Task OnNewDeliveryNoteClicked()
         {
-            // Asks for confirmation only when a document exists and has no items. With no main
-            // view model nothing happens.
-            return DeliveryNoteViewModel?.InitializeNewDocument(askForConfirmation: DeliveryNoteViewModel.Document != null && !DeliveryNoteViewModel.Document.Items.Any()) ?? Task.CompletedTask;
+            // With no main view model nothing happens.
+            return DeliveryNoteViewModel?.InitializeNewDocument() ?? Task.CompletedTask;
         }
 
         /// <summary>

@@ -314,7 +314,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     /// </summary>
     private async Task OnLegalPersonClear(bool onChangeTrigger = true)
     {
-        var isUpdated = await DeliveryNoteViewModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.Id, onChangeTrigger);
+        var isUpdated = await DeliveryNoteViewModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.Normal, onChangeTrigger);
         ApplyLegalPersonSuggestions(null);
         await RefreshAnalytics();
         await UpdateDeliveryNote();
@@ -470,7 +470,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         var result = await PosDialogs.GetCodeTableDialog<miteRen.Core.Domain.Client.Entities.OrderBook, OrderBookDto>();
 
-        if (result.success && result.result != null)
+        if (result.confirmed && result.result != null)
         {
             await (OrderBookAutoComplete?.SetById(result.result.Id) ?? Task.CompletedTask);
         }
@@ -529,7 +529,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         var result = await PosDialogs.GetCodeTableDialog<Shop, ShopDto>(default, default, default, shop => DeliveryNoteViewModel.Document.LegalPerson != null && !string.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id) ? DeliveryNoteViewModel.Document.LegalPerson != null && shop.LegalPersonId.Equals(DeliveryNoteViewModel.Document.LegalPerson.Id): true);
 
-        if (result.success && result.result != null)
+        if (result.confirmed && result.result != null)
         {
             DeliveryNoteViewModel.Document.Shop = result.result;
 
@@ -562,7 +562,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         DeliveryNoteViewModel.Document.DiscountPercent = value;
 
-        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), options: opt => { opt.EnterConfirms = true; });
+        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), dialogOptions: opt => { opt.EnterConfirms = true; });
 
         if (refreshItems ?? false)
         {
@@ -585,7 +585,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         DeliveryNoteViewModel.Document.DiscountPercent2 = value;
 
-        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), options: opt => { opt.EnterConfirms = true; });
+        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), dialogOptions: opt => { opt.EnterConfirms = true; });
 
         if (refreshItems ?? false)
         {
@@ -608,7 +608,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         DeliveryNoteViewModel.Document.DiscountPercent3 = value;
 
-        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), options: opt => { opt.EnterConfirms = true; });
+        var refreshItems = await DialogService.ShowYesNoMessageBox(CommonLoc.GetCommonTextWarning(), Loc.GetDeliveryNotesDeliveryNoteDiscountSetItems(), dialogOptions: opt => { opt.EnterConfirms = true; });
 
         if (refreshItems ?? false)
         {
