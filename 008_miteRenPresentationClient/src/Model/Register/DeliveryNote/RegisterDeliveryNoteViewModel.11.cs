@@ -158,7 +158,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                     // abandons the add, because a Regular document would not accept this line.
                     var confirmed = await DialogService.ShowConfirmCancelMessageBox(
                         title: Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
-                        markupString: new MarkupString($"{Loc.GetDeliveryNotesDeliveryNoteTransactionTypeNotAllowed()}<br />{
+                        markupMessage: new MarkupString($"{Loc.GetDeliveryNotesDeliveryNoteTransactionTypeNotAllowed()}<br />{
                             Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Untaxed)?.Name,
                             TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Taxed)?.Name)}"));
                     if (confirmed == true)

@@ -323,7 +323,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         {
             // Uses the same partner rule as ShopFilter, so the dialog and the autocomplete offer
             // the same shops. Adding new shops from the dialog is turned off.
-            var (found, shop) = await PosDialogs.GetCodeTableDialog<Shop, ShopDto>(EntityFilter: shop => DeliveryNoteViewModel.Document.LegalPerson != null && !String.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id) ? DeliveryNoteViewModel.Document.LegalPerson != null && shop.LegalPersonId.Equals(DeliveryNoteViewModel.Document.LegalPerson.Id) : true, allowAdd: false);
+            var (found, shop) = await PosDialogs.GetCodeTableDialog<Shop, ShopDto>(EntityFilter: shop => DeliveryNoteViewModel.Document.LegalPerson != null && !String.IsNullOrEmpty(DeliveryNoteViewModel.Document.LegalPerson.Id) ? DeliveryNoteViewModel.Document.LegalPerson != null && shop.LegalPersonId.Equals(DeliveryNoteViewModel.Document.LegalPerson.Id) : true);
             if (found)
             {
                 DeliveryNoteViewModel.Document.Shop = shop;
