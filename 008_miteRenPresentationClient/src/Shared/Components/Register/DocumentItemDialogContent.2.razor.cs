@@ -18,6 +18,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     where TItem : DocumentItemDto
     where TCalculation : DocumentItemDto
 {
+#if REPEAT_BUILT_FROM_DocumentItemDialogContent_2 // repeat: the build takes these members from DocumentItemDialogContent.2.cs
     #region Fields + Props
 
     List<TransactionTypeModel> TransactionTypeList;
@@ -37,6 +38,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     private ClientLocalizer Loc { get; set; }
 
     #endregion Fields + Props
+#endif
 
     #region Template
 

@@ -16,7 +16,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         where TItem : DocumentItemDto
         where TCalculation : DocumentItemDto
     {
+#if REPEAT_BUILT_FROM_DocumentItemDialogContent_razor // repeat: the build takes this member from DocumentItemDialogContent.razor.cs
         private const decimal MaxDiscountPercent = 100m;
+#endif
 
         /// <summary>
         /// A voucher line, a line flagged against manual discount, a work order that forbids it, or
@@ -88,6 +90,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             builder.CloseComponent();
         }
 
+#if REPEAT_BUILT_FROM_DocumentItemDialogContent_razor // repeat: the build takes this member from DocumentItemDialogContent.razor.cs
         /// <summary>
         /// The final value is computed from quantity, price and discounts, so it is shown but never
         /// typed. Input and keypad are both forced off here, whatever DiscountInputEnabled says.
@@ -109,6 +112,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             builder.AddComponentReferenceCapture(208, component => CtrlFinalValue = (SLabelNumericKeyPadInput)component);
             builder.CloseComponent();
         }
+#endif
 
         /// <summary>
         /// Variant of the first discount input for the alternate layout. Its sequence range 213–227

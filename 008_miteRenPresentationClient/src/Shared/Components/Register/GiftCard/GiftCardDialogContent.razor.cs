@@ -11,6 +11,7 @@ using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Exceptions;
 using miteRen.Presentation.Client.Services.Dialog;
+using miteRen.Presentation.Client.Shared.Components.CodeTableSearch;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
