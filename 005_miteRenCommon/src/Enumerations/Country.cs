@@ -8,6 +8,7 @@ namespace miteRen.Common.Enumerations
         Slovenia,
         Croatia,
         BosniaHerzegovina,
-        Montenegro
+        Montenegro,
+        LT
     }
 }

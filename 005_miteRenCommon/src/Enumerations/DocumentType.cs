@@ -7,6 +7,7 @@ namespace miteRen.Common.Enumerations
     {
         Invoice,
         DeliveryNote,
-        GiftCard
+        GiftCard,
+        CreditNote
     }
 }

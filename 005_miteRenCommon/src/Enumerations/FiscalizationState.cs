@@ -19,6 +19,7 @@ namespace miteRen.Common.Enumerations
         /// <summary>
         /// Fiscalized invoice whose data (payment method, buyer) changed and must be reported again
         /// </summary>
-        DataChangePending = 2
+        DataChangePending = 2,
+        NotConfirmed = 3
     }
 }

@@ -7,6 +7,7 @@ namespace miteRen.Common.Enumerations
     {
         Display,
         Print,
-        PDF
+        PDF,
+        None
     }
 }

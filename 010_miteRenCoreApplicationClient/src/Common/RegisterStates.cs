@@ -12,7 +12,8 @@ namespace miteRen.Core.Application.Client.Common
         PrinterFix = 1,
         DeviceContextRequired = 2,
         CashierContextRequired = 3,
-        Ready = 4
+        Ready = 4,
+        Initializing = 5
     }
 
     /// <summary>

@@ -50,4 +50,6 @@ public interface ICodeTableCacheService
     /// </summary>
     Task<bool> LoadCodeTables();
     Task<bool> RefreshTileSchema();
+    /// <summary>Starts loading the tables the register needs first; the task ends when they are loaded.</summary>
+    Task WarmUpAsync();
 }

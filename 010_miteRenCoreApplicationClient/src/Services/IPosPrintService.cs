@@ -1,5 +1,6 @@
 using DevExpress.XtraReports.UI;
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Register;
 using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.DTOs.Inventory;
@@ -53,6 +54,8 @@ namespace miteRen.Core.Application.Client.Services
         Task PrintXtraReport(XtraReport report, string printerId);
         /// <param name="printReason">Description which explains why we printed invoice instead of just one copy.</param>
         Task PrintESCReport(PosReportModel model, InvoiceDto data, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, bool addCopy = true, string printReason = "", bool waitForPrint = false, bool issueNote = false);
+        /// <summary>Prints the register closing report on the ESC/POS printer; one of the callbacks runs after.</summary>
+        Task PrintESCReport(PosReportModel model, RegisterReportDataListDto data, Func<Task> onSucceeded, Func<Task> onCanceled);
 
         Task PrintESCPosSlip(PosReportModel model, InvoiceDto data, Func<Task> onPrintingFailed, bool issuer = false, bool waitForPrint = false);
        

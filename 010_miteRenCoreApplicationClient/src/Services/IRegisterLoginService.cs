@@ -26,6 +26,8 @@ namespace miteRen.Core.Application.Client.Services
         /// Switches cashier using the same query type as Login.
         /// </summary>
         ValueTask<bool> ChangeCashier(GetCashierQuery query);
+        /// <summary>Switches the cashier of the open invoice, whatever the register state.</summary>
+        Task<bool> ChangeCashierOnInvoice(GetCashierQuery query);
         bool Logout();
     }
 }

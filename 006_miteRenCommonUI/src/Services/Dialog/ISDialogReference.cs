@@ -25,4 +25,7 @@ public interface ISDialogReference
     void InjectRenderFragment(RenderFragment rf);
     void InjectDialogInstance(object inst);
     void Refresh();
+
+    /// <summary>Lets a shown dialog be awaited directly: the await yields its Result.</summary>
+    System.Runtime.CompilerServices.TaskAwaiter<SDialogResult> GetAwaiter() => Result.GetAwaiter();
 }

@@ -19,6 +19,11 @@ namespace miteRen.Presentation.Client.Model.Register
         public RegisterDataGridTileItem Item { get; set; }
 
         /// <summary>
+        /// The tiles of one grid row, one per column.
+        /// </summary>
+        public List<RegisterDataGridTileItem> GroupItems { get; set; } = [];
+
+        /// <summary>
         /// The actual choice between the group color and the item's header color is made by
         /// TileSchemaResolver; Item may be null here.
         /// </summary>

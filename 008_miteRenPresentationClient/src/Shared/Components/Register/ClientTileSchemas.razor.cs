@@ -310,8 +310,8 @@ public partial class ClientTileSchemas
 		var groupsStreamResponse = await Mediator.Send(new GetItemGroupsQuery());
 		if (groupsStreamResponse.Succeeded && groupsStreamResponse.Data != null)
 		{
-			// Item groups arrive as an async stream and are gathered into a list for the editor.
-			await foreach (var group in groupsStreamResponse.Data)
+			// Item groups are gathered into a list for the editor.
+			foreach (var group in groupsStreamResponse.Data)
 			{
 				allItemGroups.Add(group);
 			}

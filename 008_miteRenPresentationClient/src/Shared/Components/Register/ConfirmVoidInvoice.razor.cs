@@ -74,7 +74,7 @@ public class ConfirmVoidInvoice : ComponentBase
         {
             // The OK button is hidden only when both hold: PIN login focus and logout after
             // issuing. Either condition alone still shows it.
-            if (InvoiceModel.LoginFocusMode != LoginFocusMode.Pin || !InvoiceModel.LogoutAfterIssuing)
+            if (InvoiceModel.LoginFocusMode != LoginFocusMode.PIN || !InvoiceModel.LogoutAfterIssuing)
             {
                 content.OpenElement(2, "div");
                 content.AddAttribute(3, "class", "InvoiceOkButtonContainer");

@@ -42,7 +42,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             if (!IsLoaderVisible &&
                 (firstRender || _restoreLoginFocus) &&
                 PinTextBoxRef != null &&
-                InvoiceModel.LoginFocusMode != LoginFocusMode.BarCode)
+                InvoiceModel.LoginFocusMode != LoginFocusMode.Cashier)
             {
                 // The flag is reset before awaiting Focus, so later renders do not steal focus
                 // again.
@@ -190,7 +190,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     content.AddComponentParameter(20, "OnValueConfirmed", EventCallback.Factory.Create<NumericKeyPadValue>(this, OnCashierPinValueConfirmed));
                     content.AddAttribute(21, "ChildContent", (RenderFragment)(caption =>
                     {
-                        if (InvoiceModel.LoginFocusMode != LoginFocusMode.PinOnly)
+                        if (InvoiceModel.LoginFocusMode != LoginFocusMode.PINMandatory)
                         {
                             caption.OpenElement(22, "h2");
                             caption.AddContent(23, Loc.GetInvoicesInvoiceLoginAfterIssue());
@@ -211,7 +211,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 // This outer h2 wraps the inner h2 headings.
                 content.OpenElement(26, "h2");
-                if (InvoiceModel.LoginFocusMode != LoginFocusMode.PinOnly)
+                if (InvoiceModel.LoginFocusMode != LoginFocusMode.PINMandatory)
                 {
                     content.OpenElement(27, "h2");
                     content.AddContent(28, Loc.GetInvoicesInvoiceLoginAfterIssue());

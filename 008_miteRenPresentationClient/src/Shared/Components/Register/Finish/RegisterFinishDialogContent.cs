@@ -17,6 +17,7 @@ using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
 using miteRen.Common.Models.Email;
 using miteRen.Common.UI.Services.Dialog.Model;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Common.UI.Shared.Layout.LeftRightLayout;
@@ -388,14 +389,14 @@ public class RegisterFinishDialogContent : ComponentBase
                     var balanceResult = new TaskCompletionSource<(string receipt, string? error)>(TaskCreationOptions.RunContinuationsAsynchronously);
 
                     await POSTerminalService.ExecuteBalance(
-                        showMessage: false,
-                        onSucceeded: selectedData =>
+                        resetBalance: false,
+                        balanceFinishedAction: selectedData =>
                         {
                             balanceResult.TrySetResult((selectedData, null));
 
                             return Task.CompletedTask;
                         },
-                        onCanceled: error =>
+                        balanceFailedAction: error =>
                         {
                             balanceResult.TrySetResult((string.Empty, error));
 
@@ -411,7 +412,7 @@ public class RegisterFinishDialogContent : ComponentBase
                         await DialogService.ShowMessageBox(
                             Loc.GetRegisterFinishErrorTitle(),
                             Loc.GetPosHardwarePosTerminalError(error),
-                            onCancel: null);
+                            cancelText: null);
                     }
 
                     // The report is produced even after a terminal error; the receipt is then an
@@ -453,7 +454,7 @@ public class RegisterFinishDialogContent : ComponentBase
             }
             else
             {
-                await DialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishUnsupportedError(), onCancel: null);
+                await DialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishUnsupportedError(), cancelText: null);
             }
         }
         else
@@ -461,7 +462,7 @@ public class RegisterFinishDialogContent : ComponentBase
             // PdfShown is held true while the message box is open, so OnAfterRenderAsync does not
             // pull focus to the date picker.
             PdfShown = true;
-            await DialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishErrorNoData(), onCancel: null);
+            await DialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishErrorNoData(), cancelText: null);
             PdfShown = false;
         }
     }
@@ -643,7 +644,7 @@ public class RegisterFinishDialogContent : ComponentBase
                         // Raw-driver printers get ESC commands built from the report data, not the
                         // rendered document. The rendered document is used only to check the paper
                         // kind.
-                        if (printerRecord.PrinterDriverId == Device.Common.PrinterDriver.PrintRaw)
+                        if (printerRecord.PrinterDriverId == Device.Common.PrinterDriver.ESCPOS)
                         {
                             if (ReportData == null)
                             {
@@ -667,7 +668,7 @@ public class RegisterFinishDialogContent : ComponentBase
                                 },
                                 ReportData,
                                 onSucceeded: () => Task.CompletedTask,
-                                onCanceled: () => PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesPrintErrorMessage(), onCancel: null));
+                                onCanceled: () => PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesPrintErrorMessage(), cancelText: null));
                         }
                         else
                         {
@@ -676,18 +677,18 @@ public class RegisterFinishDialogContent : ComponentBase
                     }
                     else
                     {
-                        await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishPaperError(), onCancel: null);
+                        await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishPaperError(), cancelText: null);
                     }
                 }
                 else
                 {
-                    await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishPrinterSettingsError(), onCancel: null);
+                    await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), Loc.GetRegisterFinishPrinterSettingsError(), cancelText: null);
                 }
             }
         }
         catch (Exception ex)
         {
-            await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), ex.Message, onCancel: null);
+            await PrintDialogService.ShowMessageBox(Loc.GetRegisterFinishErrorTitle(), ex.Message, cancelText: null);
         }
     }
 
@@ -789,7 +790,7 @@ public class RegisterFinishDialogContent : ComponentBase
             else
             {
                 /*No data on register*/
-                await DialogService.ShowMessageBox(Loc.GetRegisterFinishWarning(), Loc.GetRegisterFinishNoData(), onCancel: null);
+                await DialogService.ShowMessageBox(Loc.GetRegisterFinishWarning(), Loc.GetRegisterFinishNoData(), cancelText: null);
             }
         }
 
@@ -839,7 +840,7 @@ public class RegisterFinishDialogContent : ComponentBase
         dialog.Close();
 
         await DialogService.ShowMessageBox(Loc.GetExceptionTitle(),
-            Loc.GetExceptionAdminConnectionErrror(), onCancel: null);
+            Loc.GetExceptionAdminConnectionErrror(), cancelText: null);
     }
 
     public async Task GetRegisterEntry()
@@ -926,7 +927,7 @@ public class RegisterFinishDialogContent : ComponentBase
                 }
                 else
                 {
-                    await DialogService.ShowMessageBox(Loc.GetRegisterFinishWarning(), Loc.GetRegisterFinishNoData(), onCancel: null);
+                    await DialogService.ShowMessageBox(Loc.GetRegisterFinishWarning(), Loc.GetRegisterFinishNoData(), cancelText: null);
                 }
             }
             finally
@@ -1229,7 +1230,7 @@ public class RegisterFinishDialogContent : ComponentBase
                 }
                 else
                 {
-                    await PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetReportsNoA4(), onCancel: null);
+                    await PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetReportsNoA4(), cancelText: null);
                 }
             }
             else
@@ -1239,7 +1240,7 @@ public class RegisterFinishDialogContent : ComponentBase
         }
         catch
         {
-            await PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesPrintErrorMessage(), onCancel: null);
+            await PrintDialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesPrintErrorMessage(), cancelText: null);
         }
     }
 

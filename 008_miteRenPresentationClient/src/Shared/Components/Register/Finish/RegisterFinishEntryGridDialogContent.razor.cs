@@ -20,6 +20,7 @@ using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Telerik.DataSource;
 using Telerik.FontIcons;
+using PrintPDFModel = miteRen.Presentation.Client.Model.PrintPDFModel;
 
 namespace miteRen.Presentation.Client.Shared.Components.Register.Finish;
 

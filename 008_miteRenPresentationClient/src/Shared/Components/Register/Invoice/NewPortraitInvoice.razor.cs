@@ -146,12 +146,12 @@ public class NewPortraitInvoice : ComponentBase
 
     private Task OnSellVoucherClicked()
     {
-        return ViewModel.AddSelectedVoucherRequest();
+        return ViewModel.AddSelectedVoucherRequest(null);
     }
 
     private Task OnUseVoucherClicked()
     {
-        return ViewModel.UseVoucherRequest();
+        return ViewModel.UseVoucherRequest(null);
     }
 
     private Task OnCopyItemsClicked()

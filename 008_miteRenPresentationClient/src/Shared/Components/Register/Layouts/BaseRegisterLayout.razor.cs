@@ -353,11 +353,11 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
             // until setup or printer-fix callbacks start it.
             var state = await RegisterLoginService.RequestState();
 
-            ViewModel.CurrentState = state.currentState;
+            ViewModel.CurrentState = state.state;
 
-            if (!string.IsNullOrEmpty(state.dialogHeader) || !string.IsNullOrEmpty(state.dialogMessage))
+            if (!string.IsNullOrEmpty(state.errorTitle) || !string.IsNullOrEmpty(state.errorMessage))
             {
-                await DialogService.ShowMessageBox(state.dialogHeader, state.dialogMessage);
+                await DialogService.ShowMessageBox(state.errorTitle, state.errorMessage);
             }
 
             // Started without awaiting; login waits on PreloadTaskResultWrapper so the first login
@@ -424,7 +424,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
 
         // Outside the Register state (login, setup, printer fix) register shortcuts must not fire,
         // so their container is removed and recreated on return.
-        if (ViewModel.CurrentState != RegisterState.Register)
+        if (ViewModel.CurrentState != RegisterState.Ready)
         {
             if (_registerActionContainer != null)
             {
@@ -553,7 +553,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
 
                     if (!_disposed)
                     {
-                        _restoreLoginFocus = ViewModel.CurrentState == RegisterState.Login;
+                        _restoreLoginFocus = ViewModel.CurrentState == RegisterState.CashierContextRequired;
                         StateHasChanged();
                     }
                 });
@@ -583,11 +583,11 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
 
             var state = await RegisterLoginService.RequestState();
 
-            ViewModel.CurrentState = state.currentState;
+            ViewModel.CurrentState = state.state;
 
-            if (!string.IsNullOrEmpty(state.dialogHeader) || !string.IsNullOrEmpty(state.dialogMessage))
+            if (!string.IsNullOrEmpty(state.errorTitle) || !string.IsNullOrEmpty(state.errorMessage))
             {
-                await DialogService.ShowMessageBox(state.dialogHeader, state.dialogMessage);
+                await DialogService.ShowMessageBox(state.errorTitle, state.errorMessage);
             }
 
             await InvokeAsync(StateHasChanged);
@@ -613,7 +613,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
             return;
         }
 
-        if (ViewModel.CurrentState != RegisterState.Login)
+        if (ViewModel.CurrentState != RegisterState.CashierContextRequired)
         {
             return;
         }
@@ -803,16 +803,16 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
         if (ViewModel.InvoiceViewModel?.Document is not null && ViewModel.InvoiceViewModel.Document.Items.Count == 0)
         {
             ViewModel.InvoiceViewModel.DiscardDraftDocument(ViewModel.InvoiceViewModel.Document.Id, true,
-                withSelectNewDraft: true);
+                changeState: true);
         }
 
         var state = await RegisterLoginService.RequestState();
-        ViewModel.CurrentState = state.currentState;
+        ViewModel.CurrentState = state.state;
 
-        if (!string.IsNullOrEmpty(state.dialogHeader) ||
-        !string.IsNullOrEmpty(state.dialogMessage))
+        if (!string.IsNullOrEmpty(state.errorTitle) ||
+        !string.IsNullOrEmpty(state.errorMessage))
         {
-            await DialogService.ShowMessageBox(state.dialogHeader, state.dialogMessage);
+            await DialogService.ShowMessageBox(state.errorTitle, state.errorMessage);
         }
 
         Navigation.NavigateTo("/register");
@@ -838,12 +838,12 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
     protected async Task OnSetupFinished()
     {
         var state = await RegisterLoginService.RequestState();
-        ViewModel.CurrentState = state.currentState;
+        ViewModel.CurrentState = state.state;
 
-        if (!string.IsNullOrEmpty(state.dialogHeader) ||
-            !string.IsNullOrEmpty(state.dialogMessage))
+        if (!string.IsNullOrEmpty(state.errorTitle) ||
+            !string.IsNullOrEmpty(state.errorMessage))
         {
-            await DialogService.ShowMessageBox(state.dialogHeader, state.dialogMessage);
+            await DialogService.ShowMessageBox(state.errorTitle, state.errorMessage);
         }
 
         WarmupStart();
@@ -943,7 +943,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
         {
             Code = new ShortcutCode(e.Code),
             Key = new ShortcutKey(e.Key),
-            Modifier = e.Modifiers,
+            Modifier = (miteRen.Common.Enumerations.Shortcut.ModCode)e.Modifiers,
         });
 
         // Overlay logic for Alt. Because Alt returns early above, this block only ever runs the

@@ -85,7 +85,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
             {
                 // Shown while the device is still being fetched: a spinner and a localized
                 // message, with no input controls.
-                case RegisterState.GettingPosDevice:
+                case RegisterState.Initializing:
                     __builder.OpenComponent<LeftRightLayout>(20);
 
                     __builder.AddAttribute(21, "LeftContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
@@ -147,7 +147,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                     }));
                     __builder.CloseComponent();
                     break;
-                case RegisterState.Login:
+                case RegisterState.SetupWizard:
                     __builder.OpenComponent<LeftRightLayout>(46);
 
                     __builder.AddAttribute(47, "LeftContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
@@ -200,7 +200,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                     }));
                     __builder.CloseComponent();
                     break;
-                case RegisterState.FixPrinter:
+                case RegisterState.PrinterFix:
                     __builder.OpenComponent<LeftRightLayout>(66);
 
                     __builder.AddAttribute(67, "LeftContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
@@ -224,7 +224,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                             {
                                 __builder4.OpenComponent<PrinterFix>(76);
                                 // Confirming the printer fix returns control here, so the register
-                                // state can move on from FixPrinter.
+                                // state can move on from PrinterFix.
                                 __builder4.AddAttribute(77, "OnConfirm", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, OnPrinterFix));
                                 __builder4.CloseComponent();
                             }));
@@ -253,7 +253,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                     break;
                 // This error screen uses no side logo, header or footer buttons. It shows only the
                 // alert, so help and full screen are not offered in this state.
-                case RegisterState.FailureMissingContext:
+                case RegisterState.DeviceContextRequired:
                     __builder.OpenComponent<ScreenCenter>(85);
 
                     __builder.AddAttribute(86, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
@@ -269,7 +269,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                 // PIN entry builds its own container instead of HeaderContentFooterLayout because
                 // it needs the loader overlay, the inert lock and the sync errors inside the same
                 // panel.
-                case RegisterState.EnterPin:
+                case RegisterState.CashierContextRequired:
                     __builder.OpenComponent<LeftRightLayout>(91);
 
                     __builder.AddAttribute(92, "LeftContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
@@ -407,7 +407,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                     }));
                     __builder.CloseComponent();
                     break;
-                case RegisterState.Operational:
+                case RegisterState.Ready:
                     // The working register gets the view model and the shortcut display flag as
                     // cascading values, so nested components can read them without each being
                     // passed down by hand.
@@ -424,7 +424,7 @@ public class RegisterLandscapeLayout : BaseRegisterLayout
                             __builder3.OpenComponent<RegisterNavigationContainer>(159);
                             // Menu item clicks pass an args object that carries a cancel flag, so
                             // the handler can stop the navigation.
-                            __builder3.AddAttribute(160, "OnMenuItemCallback", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<miteRen.Common.EventArgsWithCancel<RegisterMenuItem>>(this, RegisterNavigationMenuItemCallback));
+                            __builder3.AddAttribute(160, "OnMenuItemCallback", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<EventArgsWithCancel<RegisterMenuItem>>(this, RegisterNavigationMenuItemCallback));
                             __builder3.AddAttribute(161, "OnLanguageChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, OnLanguageChanged));
 
                             // Keeps a reference to the navigation container so this layout can

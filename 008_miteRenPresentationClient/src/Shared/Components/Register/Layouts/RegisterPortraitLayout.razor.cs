@@ -67,10 +67,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.Layouts
                         RenderFramedContent(builder, RenderInitializing);
                         builder.CloseRegion();
                         break;
-                    case RegisterState.BasicSettings:
+                    case RegisterState.SetupWizard:
                         RenderSettingsWizard(builder);
                         break;
-                    case RegisterState.PrinterError:
+                    case RegisterState.PrinterFix:
                         builder.OpenRegion(2);
                         RenderFramedContent(builder, content =>
                         {
@@ -80,10 +80,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.Layouts
                         });
                         builder.CloseRegion();
                         break;
-                    case RegisterState.ContextMissing:
+                    case RegisterState.DeviceContextRequired:
                         RenderContextMissing(builder);
                         break;
-                    case RegisterState.Login:
+                    case RegisterState.CashierContextRequired:
                         // The wrapper uses display: contents so it adds no box to the layout. It
                         // only carries inert and aria-busy for the login content.
                         builder.OpenElement(3, "div");

@@ -185,8 +185,8 @@ public class IssuedInvoicePaymentChangePortrait : ComponentBase
     public bool CanSave => HasChanges && RemainingAmount == decimal.Zero && !IsSaving;
 
     private bool CanAddPayments => Invoice != null &&
-                                   Invoice.InvoiceSource == InvoiceSource.POS &&
-                                   Invoice.VoidStatus != InvoiceVoidStatus.Confirmed;
+                                   Invoice.InvoiceSource == InvoiceSource.Local &&
+                                   Invoice.VoidStatus != InvoiceVoidStatus.Voided;
 
     private InvoiceDto Invoice
     {
@@ -414,8 +414,8 @@ public class IssuedInvoicePaymentChangePortrait : ComponentBase
     private bool CanShowPaymentActions(RegisterInvoicePayment payment)
     {
         return Invoice != null &&
-               Invoice.InvoiceSource == InvoiceSource.POS &&
-               Invoice.VoidStatus != InvoiceVoidStatus.Confirmed &&
+               Invoice.InvoiceSource == InvoiceSource.Local &&
+               Invoice.VoidStatus != InvoiceVoidStatus.Voided &&
                payment.AutoPayments != 1;
     }
 
@@ -675,7 +675,7 @@ public class IssuedInvoicePaymentChangePortrait : ComponentBase
                 var result = await ViewModel.FiscalService.FiscalizeInvoice(invoiceToSave, ViewModel.FailFiscalization);
                 if (result?.IsOk == true)
                 {
-                    await ViewModel.UpdateEOR(invoiceToSave.Id, result.EOR, result.ZOI, sended: true);
+                    await ViewModel.UpdateEOR(invoiceToSave.Id, result.EOR, result.ZOI, requiresSync: true);
                 }
             }
 
