@@ -49,6 +49,8 @@ namespace Telerik.Blazor.Components
 
     public class GridColumnState
     {
+        public GridColumnState() { }
+        public GridColumnState(int index, string? width, bool? visible) { Index = index; Width = width; Visible = visible; }
         public string? Id { get; set; }
         public string? Field { get; set; }
         public int Index { get; set; }

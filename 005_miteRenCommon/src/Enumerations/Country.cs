@@ -9,6 +9,8 @@ namespace miteRen.Common.Enumerations
         Croatia,
         BosniaHerzegovina,
         Montenegro,
-        LT
+        LT,
+        Italy,
+        Serbia
     }
 }

@@ -7,5 +7,6 @@ public enum VoidConnectionType
     /// </summary>
     Backend = 0,
     SalesBook = 1, // storno je mogoče samo v prodajni knjigi
-    None = 2  // storno ni mogoč
+    None = 2,  // storno ni mogoč
+    Cashier = 3
 }

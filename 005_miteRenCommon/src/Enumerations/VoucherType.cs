@@ -7,5 +7,6 @@ public enum VoucherType
     /// </summary>
     None = 0,
     SinglePurpose = 1,
-    MultiPurpose = 2
+    MultiPurpose = 2,
+    ServiceCard = 3
 }

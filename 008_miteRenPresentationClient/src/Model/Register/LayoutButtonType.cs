@@ -7,4 +7,5 @@ public enum LayoutButtonType
 {
 	btnTileList,
 	btnTableList,
+	btnDetails,
 }

@@ -83,7 +83,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
                 // For a write-off the dialog shows the VAT id saved before the switch, not the "N"
                 // the item now carries.
                 TransactionType = deliveryNoteItem.TransactionType;
-                if (TransactionType == TransactionType.WriteOff)
+                if (TransactionType == TransactionType.Article76a)
                 {
                     VATRateId = deliveryNoteItem.OriginalVATRateId;
                 }
@@ -144,7 +144,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
             // only the field is stored.
             if (ItemToEdit is TCalculation item)
             {
-                DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? CompoundItemModeEnum.None);
+                DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? 0);
             }
         }
     }
@@ -180,7 +180,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 
         if (ItemToEdit is TCalculation item)
         {
-            DocumentCalculationService.CalculateDocumentItem(item, false, ParameterLoader?.CompoundItemMode ?? CompoundItemModeEnum.None);
+            DocumentCalculationService.CalculateDocumentItem(item, false, ParameterLoader?.CompoundItemMode ?? 0);
         }
     }
 
@@ -220,7 +220,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 
         if (ItemToEdit is TCalculation item)
         {
-            DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? CompoundItemModeEnum.None);
+            DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? 0);
         }
     }
 
@@ -304,7 +304,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 
             // On write-off the current VAT id, rate and amount are saved first. The following
             // branch overwrites them with "N" and 0, so this must run before it.
-            if (transactionType == TransactionType.WriteOff)
+            if (transactionType == TransactionType.Article76a)
             {
                 deliveryNoteItem.OriginalVATRateId = deliveryNoteItem.VATRateId;
                 deliveryNoteItem.OriginalVATRate = deliveryNoteItem.VATRate;
@@ -313,7 +313,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 
 
             // Every transaction type other than Sale is set to VAT id "N" at rate 0.
-            if (transactionType != TransactionType.Sale)
+            if (transactionType != TransactionType.Taxed)
             {
                 deliveryNoteItem.VATRateId = "N";
                 deliveryNoteItem.VATRate = 0;
@@ -334,7 +334,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
             // VAT has just changed, so line totals are recalculated here.
             if (ItemToEdit is TCalculation item)
             {
-                DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? CompoundItemModeEnum.None);
+                DocumentCalculationService.CalculateDocumentItem(item, true, ParameterLoader?.CompoundItemMode ?? 0);
             }
         }
     }
@@ -346,7 +346,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     {
         if (ItemToEdit is DeliveryNoteItemDto deliveryNote)
         {
-            return deliveryNote.TransactionType == TransactionType.WriteOff
+            return deliveryNote.TransactionType == TransactionType.Article76a
                 ? Loc.GetDeliveryNotesDeliveryNoteExtendedItemInfoVATID76a()
                 : Loc.GetDeliveryNotesDeliveryNoteExtendedItemInfoVATID();
         }

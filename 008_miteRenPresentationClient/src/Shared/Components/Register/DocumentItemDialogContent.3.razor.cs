@@ -29,7 +29,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 	{
 		// Only delivery-note items under reverse charge take this path. Every other item,
 		// including other delivery-note transaction types, gets the chosen rate directly.
-		if (ItemToEdit is DeliveryNoteItemDto deliveryNoteItem && deliveryNoteItem.TransactionType == TransactionType.ReverseCharge)
+		if (ItemToEdit is DeliveryNoteItemDto deliveryNoteItem && deliveryNoteItem.TransactionType == TransactionType.Article76a)
 		{
 			VATRateId = Id;
 			// The chosen rate is kept as the original one, so the rate the user picked stays

@@ -100,13 +100,13 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                         content.AddComponentParameter(33, "Label", VATRateLabel());
                         content.AddComponentParameter(34, "Value", VATRateId);
                         content.AddAttribute(35, "class", "delivery-note-item-dropdown");
-                        content.AddAttribute(36, "highlighted-item-class", "delivery-note-item-dropdown-label-vat");
+                        content.AddAttribute(36, "LabelClass", "delivery-note-item-dropdown-label-vat");
                         // The VAT rate can be changed only when the price is editable. The picker
                         // lists FilteredVATRates, keyed by Id and showing IdName.
-                        content.AddComponentParameter(37, "InputEnabled", IsPriceEditable);
+                        content.AddComponentParameter(37, "Enabled", IsPriceEditable);
                         content.AddComponentParameter(38, "Data", FilteredVATRates);
-                        content.AddComponentParameter(39, "DataValueField", "Id");
-                        content.AddComponentParameter(40, "DataTextField", "IdName");
+                        content.AddComponentParameter(39, "ValueField", "Id");
+                        content.AddComponentParameter(40, "TextField", "IdName");
                         content.AddComponentParameter(41, "ValueChanged", EventCallback.Factory.Create<string>(this, async (string id) => await OnVATRateChanged(id)));
                         content.CloseComponent();
                     }
@@ -176,10 +176,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     {
                         content.OpenComponent<SLabelDropdownList<IdTextModel<string>, string>>(75);
                         content.AddComponentParameter(76, "Label", Loc.GetItemsSelectedPrice());
-                        content.AddComponentParameter(77, "InputEnabled", IsPriceEditable && WorkOrderAllow);
+                        content.AddComponentParameter(77, "Enabled", IsPriceEditable && WorkOrderAllow);
                         content.AddComponentParameter(78, "Data", PriceSegmentList);
-                        content.AddComponentParameter(79, "DataValueField", "Id");
-                        content.AddComponentParameter(80, "DataTextField", "Text");
+                        content.AddComponentParameter(79, "ValueField", "Id");
+                        content.AddComponentParameter(80, "TextField", "Text");
                         content.AddComponentParameter(81, "Value", SelectedSegment);
                         // SelectedSegment is set before ResetPrices runs. The handler then sees
                         // the new segment whether it reads the argument or the field. The reset
@@ -578,8 +578,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     {
                         content.OpenComponent<SLabelDropdownList<TransactionTypeModel, miteRen.Common.Enumerations.TransactionType>>(346);
                         content.AddComponentParameter(347, "Data", TransactionTypeList);
-                        content.AddComponentParameter(348, "DataValueField", "Id");
-                        content.AddComponentParameter(349, "DataTextField", "Name");
+                        content.AddComponentParameter(348, "ValueField", "Id");
+                        content.AddComponentParameter(349, "TextField", "Name");
                         content.AddComponentParameter(350, "Value", TransactionType);
                         // The full enum type name is spelled out where TransactionType is used as
                         // a type, because TransactionType is also a member name in this class.

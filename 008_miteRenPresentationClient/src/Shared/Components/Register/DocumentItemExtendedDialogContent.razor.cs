@@ -742,7 +742,7 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
         ItemToEdit.ItemPriceWithoutVAT = value;
         // Marking the price as user-entered records that the value was typed by staff rather than
         // taken from another source.
-        ItemToEdit.ItemPriceSource = (int)ItemPriceSource.User;
+        ItemToEdit.ItemPriceSource = (int)Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
         // The user edited the price without VAT, so the recalculation must derive the VAT price
         // from it. Passing false selects that direction.
         RecalculateItem(false);
@@ -751,7 +751,7 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
     private void OnPriceChanged(decimal? value)
     {
         ItemToEdit.ItemPrice = value;
-        ItemToEdit.ItemPriceSource = (int)ItemPriceSource.User;
+        ItemToEdit.ItemPriceSource = (int)Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
         // The user edited the price with VAT, so the recalculation must work back to the non-VAT
         // price from it. Passing true selects that direction.
         RecalculateItem(true);
@@ -761,7 +761,7 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
     {
         SetDiscountPercent(discountNumber, value);
         // Marks the discount as user-entered, in the same way as manual price edits.
-        ItemToEdit.ItemDiscountSource = (int)ItemDiscountSource.User;
+        ItemToEdit.ItemDiscountSource = (int)Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
         // The discount fields do not choose a VAT direction, so the dialog-wide mode decides
         // whether prices are recomputed from the VAT or non-VAT price.
         RecalculateItem(PriceCalculationWithVAT);
@@ -779,7 +779,7 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
         // value is 0 the percent is set to 0 rather than divided by zero. A null amount counts as
         // 0.
         SetDiscountPercent(discountNumber, discountableValue == 0 ? 0 : (value ?? 0) / discountableValue * 100);
-        ItemToEdit.ItemDiscountSource = (int)ItemDiscountSource.User;
+        ItemToEdit.ItemDiscountSource = (int)Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
         // The recalculation runs with the dialog's VAT mode. This keeps the base used here, which
         // also depends on PriceCalculationWithVAT, consistent with the base the calculation
         // service works from.

@@ -248,8 +248,8 @@ public class DocumentItemSearchBox : ComponentBase
         {
             // The serial check comes first, so an article needing both a serial and a batch gets
             // the serial dialog now and the batch dialog from the serial box's Enter. Only
-            // articles in BeforeScan serial mode are asked here.
-            if (ViewModel.ParameterLoader.CommonParameters?.SerialNumbersModule == true && Item.SerialNumberMode == Common.Enumerations.SerialNumberMode.BeforeScan)
+            // articles in Mandatory serial mode are asked here.
+            if (ViewModel.ParameterLoader.CommonParameters?.SerialNumbersModule == true && Item.SerialNumberMode == Common.Enumerations.SerialNumberMode.Mandatory)
             {
                 var (confirmed, serialNumber) = await PosDialogService.GetSerialNumberDialog(Item, ViewModel.ParameterLoader.CommonParameters!.SerialNumberControl);
                 // A cancelled dialog adds nothing and leaves focus where it was, so the line stays

@@ -185,14 +185,14 @@ public abstract class DocumentItems<T, TItem, H>: BaseComponent, IDocumentItems
     {
         if (IsReadonly) return;
         var result = await ViewModel!.PosDialogService.GetItemPriceDialog(item.Id, item.Name, item.ItemPrice);
-        // Both results null means the dialog was dismissed; nothing changes.
-        if (result.newPrice == null && result.newPercent == null)
+        // A null ItemId means the dialog was dismissed; nothing changes.
+        if (result.ItemId == null)
         {
             return;
         }
 
-        // A percent-only result sets the price to 0.
-        item.ItemPrice = result.newPrice ?? 0;
+        // A confirmed empty price sets the price to 0.
+        item.ItemPrice = result.Value ?? 0;
         // Marks the price as manually entered before recalculating all items.
         item.ItemPriceSource = 1;
         await ViewModel.RecalculateAllItems();

@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components.Web;
 using miteRen.Common.DTOs;
 using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Buttons;
+using miteRen.Common.UI.Shared.Components.TreeList;
 using miteRen.Presentation.Client.Model.Register;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;

@@ -8,6 +8,7 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Helpers;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Services;
@@ -227,7 +228,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 // discounts are forbidden the hint is hidden.
                 builder.AddContent(55, discountForbidden
                     ? ""
-                    : "(" + PosActionRepository.GetActionById(PosActionId.InvoiceDiscount)?.ShortcutKeyValue + ")");
+                    : "(" + PosActionRepository.GetActionById(PosActionId.OpenDiscountDialog)?.ShortcutKeyValue + ")");
             }
             builder.CloseElement();
             builder.AddMarkupContent(56, "\r\n        ");

@@ -176,7 +176,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
 
         // Command and checkbox columns match when RefreshInvoicePayments adds the blank line; for
         // other invoices the grid is read-only.
-        if (InvoiceModel.Document.InvoiceSource == InvoiceSource.Register && InvoiceModel.Document.VoidStatus != InvoiceVoidStatus.Voided)
+        if (InvoiceModel.Document.InvoiceSource == InvoiceSource.Local && InvoiceModel.Document.VoidStatus != InvoiceVoidStatus.Voided)
         {
             builder.OpenComponent<GridCommandColumn>(33);
             builder.AddComponentParameter(34, "Width", "120px");
@@ -304,7 +304,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
         }
 
         // Add new empty line
-        if (InvoiceModel.Document.InvoiceSource == InvoiceSource.Register && InvoiceModel.Document.VoidStatus != InvoiceVoidStatus.Voided)
+        if (InvoiceModel.Document.InvoiceSource == InvoiceSource.Local && InvoiceModel.Document.VoidStatus != InvoiceVoidStatus.Voided)
         {
             // The blank line has an empty Id; the cell builders use this to show the add button on
             // it.

@@ -131,7 +131,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
         if (RegisterStateViewModel.IsCompoundEdit)
         {
             builder.OpenComponent<SPrimaryButton>(0);
-            builder.AddComponentParameter(1, "ActionId", PosActionId.FinishCompoundItem);
+            builder.AddComponentParameter(1, "ActionId", PosActionId.FinishInvoice);
             builder.AddComponentParameter(2, "Class", Class);
             builder.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked()));
             builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(content => content.AddContent(5, ButtonText)));
@@ -161,7 +161,7 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
                 builder.AddContent(15, ")");
                 builder.CloseElement();
             }
-            else if ((model.SmallAdjustmentViable || model.SmallAdjustmentApplied) && model.SmallAdjustmentMode == InvoiceSmallAdjustmentMode.Manual)
+            else if ((model.SmallAdjustmentViable || model.SmallAdjustmentApplied) && model.SmallAdjustmentMode == InvoiceSmallAdjustmentMode.Prompt)
             {
                 builder.OpenElement(16, "td");
                 builder.AddAttribute(17, "class", "PriceLabel");
@@ -220,8 +220,8 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
             builder.AddAttribute(43, "class", "FinishInvoiceButtons " + (Visible ? string.Empty : "Hidden"));
 
             builder.OpenComponent<SPrimaryButton>(44);
-            builder.AddComponentParameter(45, "ActionId", PosActionId.FinishInvoiceCash);
-            builder.AddComponentParameter(46, "ShortcutString", GetShortcut(PosActionId.FinishInvoiceCash));
+            builder.AddComponentParameter(45, "ActionId", PosActionId.PayCash);
+            builder.AddComponentParameter(46, "ShortcutString", GetShortcut(PosActionId.PayCash));
             builder.AddComponentParameter(47, "Class", "FinishButton " + Class);
             builder.AddComponentParameter(48, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.Cash)));
             builder.AddComponentParameter(49, "ChildContent", (RenderFragment)(content => content.AddContent(50, Loc.GetInvoicesCash())));
@@ -229,8 +229,8 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
 
             builder.AddMarkupContent(51, "\r\n        ");
             builder.OpenComponent<SButtonBase>(52);
-            builder.AddComponentParameter(53, "ActionId", PosActionId.FinishInvoiceCard);
-            builder.AddComponentParameter(54, "ShortcutString", GetShortcut(PosActionId.FinishInvoiceCard));
+            builder.AddComponentParameter(53, "ActionId", PosActionId.PayCard);
+            builder.AddComponentParameter(54, "ShortcutString", GetShortcut(PosActionId.PayCard));
             builder.AddComponentParameter(55, "Class", "FinishButton " + Class);
             builder.AddComponentParameter(56, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.Card)));
             builder.AddComponentParameter(57, "ChildContent", (RenderFragment)(content => content.AddContent(58, Loc.GetInvoicesCard())));
@@ -243,8 +243,8 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
                 && (model.ParameterLoader.CommonParameters?.PosTerminalEnabled ?? false) && !RegisterStateViewModel.IsTechnicalCorrection)
             {
                 builder.OpenComponent<SButtonBase>(59);
-                builder.AddComponentParameter(60, "ActionId", PosActionId.FinishInvoicePosTerminal);
-                builder.AddComponentParameter(61, "ShortcutString", GetShortcut(PosActionId.FinishInvoicePosTerminal));
+                builder.AddComponentParameter(60, "ActionId", PosActionId.PayPOS);
+                builder.AddComponentParameter(61, "ShortcutString", GetShortcut(PosActionId.PayPOS));
                 builder.AddComponentParameter(62, "Class", "FinishButton " + Class);
                 builder.AddComponentParameter(63, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClicked(Common.Enumerations.PaymentMethod.PosTerminal)));
                 builder.AddComponentParameter(64, "ChildContent", (RenderFragment)(content => content.AddContent(65, Loc.GetInvoicesPosTerminal())));
@@ -472,11 +472,11 @@ public class IssueInvoiceButton : ComponentBase, IDisposable
         if (RegisterStateViewModel.IsTechnicalCorrection)
         {
             var stateData = new System.Collections.Generic.Dictionary<string, object> { { "InvoiceToCorrect", InvoiceModel!.Document } };
-            await InvoiceModel!.GoToState(RegisterInvoiceState.RegisterInvoiceReadyToEdit, shouldRaiseEvent: true, stateData);
+            await InvoiceModel!.GoToState(RegisterInvoiceState.RegisterInvoiceReadyToEdit, invokeStateChanged: true, stateData);
         }
         else await InvoiceModel!.GoToState(RegisterInvoiceState.RegisterInvoiceBusy);
 
-        await InvoiceModel.RefreshRegisterState();
+        await InvoiceModel.RefreshRegisterState(null);
     }
 
     private async Task HandleStandardInvoiceAsync(Common.Enumerations.PaymentMethod? paymentMethod)

@@ -180,8 +180,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             builder.AddComponentParameter(15, "QuantityNumberOfDecimals", ViewModel.ParameterLoader.CommonParameters?.QuantityNumberOfDecimals ?? 2);
             builder.AddComponentParameter(16, "DiscountNumberOfDecimals", ViewModel.ParameterLoader.CommonParameters?.NumberOfDiscountDecimals ?? 2);
             builder.AddComponentParameter(17, "ReadOnly", true);
-            // Any void status other than NONE, whether partial or full, marks the items as voided.
-            builder.AddComponentParameter(18, "IsVoided", invoice.VoidStatus != InvoiceVoidStatus.NONE);
+            // Any void status other than NotVoided, whether partial or full, marks the items as voided.
+            builder.AddComponentParameter(18, "IsVoided", invoice.VoidStatus != InvoiceVoidStatus.NotVoided);
             builder.AddComponentParameter(19, "OnPartialVoidClicked", EventCallback.Factory.Create(this, OnPartialVoidClicked));
             builder.CloseComponent();
 
@@ -250,7 +250,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             builder.AddComponentParameter(1, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnPrintClicked));
             // Printing a copy is disabled for voided invoices and while a print is in progress.
             // This prevents a second click from starting a duplicate print.
-            builder.AddComponentParameter(2, "Enabled", invoice.VoidStatus == InvoiceVoidStatus.NONE && !IsPrinting);
+            builder.AddComponentParameter(2, "Enabled", invoice.VoidStatus == InvoiceVoidStatus.NotVoided && !IsPrinting);
             builder.AddAttribute(3, "ChildContent", (RenderFragment)(content => content.AddContent(0, Loc.GetInvoicesPrintCopyInvoiceShort())));
             builder.CloseComponent();
         }

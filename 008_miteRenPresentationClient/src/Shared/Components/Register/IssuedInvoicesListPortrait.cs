@@ -144,11 +144,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             string invoiceClass = string.Empty;
             // Confirmation status is checked first, so an unconfirmed invoice that is also voided
             // still gets the red style.
-            if (invoice.VATConfirmationStatus != FiscalizationState.FISCALIZED)
+            if (invoice.VATConfirmationStatus != FiscalizationState.Fiscalized)
             {
                 invoiceClass = "unfiscalized-invoice-container";
             }
-            else if (invoice.VoidStatus == InvoiceVoidStatus.VOIDED)
+            else if (invoice.VoidStatus == InvoiceVoidStatus.Voided)
             {
                 invoiceClass = "voided-invoice-container";
             }

@@ -152,9 +152,9 @@ public partial class ItemsContainer<T,TItem,H> : RegisterLayoutChangeAwareCompon
              {
                  if (ViewModel == null) return;
 
-                 // A voucher type of Undefined marks an ordinary item; any other value is added as
+                 // A voucher type of None marks an ordinary item; any other value is added as
                  // a voucher.
-                 if (item.VoucherType == VoucherType.Undefined)
+                 if (item.VoucherType == VoucherType.None)
                      await ViewModel.AddPickerSelectedItemRequest(item);
                  else
                      await ViewModel.AddSelectedVoucherRequest(item);

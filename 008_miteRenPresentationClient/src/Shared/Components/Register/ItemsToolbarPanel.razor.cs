@@ -24,7 +24,7 @@ public partial class ItemsToolbarPanel<T,TItem, H> : ComponentBase
     {
         base.OnInitialized();
         // The initial selection comes from the last saved layout state, not from CurrentLayout.
-        SelectedButtonId = LayoutService.LastItemsStateItemGrid ? LayoutButtonType.btnItemGrid : LayoutButtonType.btnTableList;
+        SelectedButtonId = LayoutService.LastItemsStateItemGrid ? LayoutButtonType.btnTileList : LayoutButtonType.btnTableList;
     }
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
