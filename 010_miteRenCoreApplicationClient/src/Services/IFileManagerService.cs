@@ -7,6 +7,5 @@ public interface IFileManagerService
 {
     Task<string> PickFolderAsync();
     Task SaveFileAsync(string filePath, string fileName, byte[] data);
-    /// <summary>Asks where to save the PDF, then builds and writes it; a cancel writes nothing.</summary>
     Task SavePdfAsync(string fileName, Func<Task<byte[]>> getData);
 }
