@@ -53,7 +53,7 @@ public partial class BatchNumberDialogContent : ComponentBase, IComponentDataPro
         await base.OnAfterRenderAsync(firstRender);
         if (firstRender)
         {
-            if (BatchNumberMode != BatchNumberMode.Validated)
+            if (BatchNumberMode != BatchNumberMode.Default)
             {
                 await JS.InvokeVoidAsync("selectText", "batchField", false, 150);
             }
@@ -91,11 +91,11 @@ public partial class BatchNumberDialogContent : ComponentBase, IComponentDataPro
     public async Task<bool> IsValid()
     {
         Valid = true;
-        if (BatchNumberMode != BatchNumberMode.None)
+        if (BatchNumberMode != BatchNumberMode.Disabled)
         {
-            if (BatchNumberMode == BatchNumberMode.Inserted && string.IsNullOrEmpty(SelectedBatchNumber))
+            if (BatchNumberMode == BatchNumberMode.Required && string.IsNullOrEmpty(SelectedBatchNumber))
                 Valid = false;
-            else if (BatchNumberMode == BatchNumberMode.Validated)
+            else if (BatchNumberMode == BatchNumberMode.Default)
             {
                 var selectedBatchNumber = ValidBatchNumbers.FirstOrDefault(f => f.Value.Equals(SelectedBatchNumber));
                 if (selectedBatchNumber is null || selectedBatchNumber.Amount <= 0)
