@@ -37,6 +37,7 @@ public class Amount(decimal value, string currency)
 {
     public decimal Value { get; } = value;
     public string Currency { get; } = currency;
+    public decimal DecValue => Value;
 
     public override string ToString() => Value.ToString("0.00", CultureInfo.InvariantCulture) + " " + Currency;
 }

@@ -84,6 +84,12 @@ namespace miteRen.Common.Enumerations
         OpenInvoicesGroupByFiscalReceipt,
         PaymentReport,
         PaymentReportL2,
-        ShortcutList
+        ShortcutList,
+        // Register header toolbar actions; no default shortcut is registered for them.
+        ConnectedInvoice,
+        ConnectFromSalesBook,
+        SearchGiftCard,
+        LoyalityCards,
+        AddAdditionalData
     }
 }

@@ -12,5 +12,7 @@ public class CertificateValidityResponseModel
     public string CertificateId { get; set; } = string.Empty;
     public string CertificateAlias { get; set; } = string.Empty;
     public DateTime? ExpirationDate { get; set; }
+    /// <summary>True when the certificate expires within the next 30 days.</summary>
+    public bool WarnExpiration => ExpirationDate.HasValue && ExpirationDate.Value <= DateTime.Now.AddDays(30);
     public string ErrorMessage { get; set; } = string.Empty;
 }

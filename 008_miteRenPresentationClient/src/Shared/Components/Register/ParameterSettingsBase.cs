@@ -79,7 +79,7 @@ public abstract class ParameterSettingsBase : ComponentBase
     protected PosInputMode InputMode { get; set; }
 
     protected List<IdTextModel<LogType>> LoggingLevels { get; } = new();
-    protected LogType LoggingLevel { get; set; } = LogType.Trace;
+    protected LogType LoggingLevel { get; set; } = LogType.Debug;
 
     /// <summary>Logging archive period in days. Default 30.</summary>
     protected int LogArchiveInDays { get; set; } = 30;
@@ -151,7 +151,7 @@ public abstract class ParameterSettingsBase : ComponentBase
         //
         // Load logging level and archive period
         //
-        LoggingLevel = LogSettingsProvider.LoggingLevel ?? LogType.Trace;
+        LoggingLevel = LogSettingsProvider.LoggingLevel ?? LogType.Debug;
         LogArchiveInDays = LogSettingsProvider.ArchiveAfterDays;
 
         //
@@ -238,7 +238,7 @@ public abstract class ParameterSettingsBase : ComponentBase
         if (saved)
         {
             InputService.InputMode = InputMode;
-            Logger.AddToLog("InputMode", $"Parameter saved: {InputMode}", LogType.Trace);
+            Logger.AddToLog("InputMode", $"Parameter saved: {InputMode}", LogType.Debug);
         }
 
         // Reloads the invoice's parameters after the input-mode save and before the logging

@@ -290,7 +290,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         private async Task CashierReportPortrait()
         {
             var dialogResult = await FlexibleDialogService.Show<Finish.RegisterCashierReportFilterPortrait>(
-                options =>
+                options: options =>
                 {
                     options.Title = Loc.GetRegisterFinishCashierReport();
                     options.AddConfirmCancelButton();
@@ -341,7 +341,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     ShowEmail = EmailConfigurationService.HasEmailSet(),
                     DownloadAsync = () => OnDownloadClicked(pdfData, fileName),
                     SendEmailAsync = () => OnPortraitEmailClicked(pdfData, $"{fileName}.pdf", Loc.GetRegisterFinishCashierReport()),
-                    PrintAsync = () => OnPrintClicked(report, portrait: true)
+                    PrintAsync = () => OnPrintClicked(report, true)
                 });
             }
             finally
@@ -359,7 +359,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         public async Task<bool> BookInvoicesPortrait()
         {
             var dialogResult = await FlexibleDialogService.Show<Finish.RegisterClosureFilterPortrait>(
-                options =>
+                options: options =>
                 {
                     options.Title = Loc.GetRegisterFinishBookInvoicesTitle();
                     options.AddConfirmCancelButton();
@@ -443,8 +443,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // The balance is refreshed before the summary dialog opens, so the dialog receives the
             // post-booking RegisterBalance instead of the one read during synchronization.
             await RefreshBalance();
-            await FlexibleDialogService.Show<Finish.RegisterClosureBalancePortrait>(
-                parameters => parameters.Add(nameof(Finish.RegisterClosureBalancePortrait.RegisterBalance), RegisterBalance),
+            await FlexibleDialogService.Show<Finish.RegisterFinishNewStateDialogContent>(
+                parameters => parameters.Add(nameof(Finish.RegisterFinishNewStateDialogContent.RegisterBalance), RegisterBalance),
                 options =>
                 {
                     options.Title = Loc.GetRegisterFinishNewStateTitle();

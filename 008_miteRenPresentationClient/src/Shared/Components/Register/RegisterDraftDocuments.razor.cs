@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.Document.Services;
 using miteRen.Presentation.Client.Model.Register;

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.DTOs.Cashier;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Shared.Components.Card;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Presentation.Client.Shared.Components.Register.Finish;

@@ -54,6 +54,7 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
     private string NewInvoiceShortcut;
     private string ChangeDocumentShortcut;
     private IDisposable Subscription { get; set; }
+    private TelerikButton LabelText;
     bool GiftCardsEnabled;
 
     string NewInvoiceTitle;
@@ -63,13 +64,13 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
     {
         base.OnInitialized();
 
-        SellVoucherShortcut = PosActionRepository.GetActionById(PosActionId.VoucherSell)?.ShortcutKeyValue;
-        UseVoucherShortcut = PosActionRepository.GetActionById(PosActionId.VoucherUse)?.ShortcutKeyValue;
+        SellVoucherShortcut = PosActionRepository.GetActionById(PosActionId.SellVoucher)?.ShortcutKeyValue;
+        UseVoucherShortcut = PosActionRepository.GetActionById(PosActionId.UseVoucher)?.ShortcutKeyValue;
         OpenRegisterShortcut = PosActionRepository.GetActionById(PosActionId.OpenRegister)?.ShortcutKeyValue;
         CopyItemsShortcut = PosActionRepository.GetActionById(PosActionId.CopyItems)?.ShortcutKeyValue;
         DiscardInvoiceShortcut =
-            PosActionRepository.GetActionById(PosActionId.DiscardDocument)?.ShortcutKeyValue;
-        NewInvoiceShortcut = PosActionRepository.GetActionById(PosActionId.NewDocument)?.ShortcutKeyValue;
+            PosActionRepository.GetActionById(PosActionId.DiscardInvoice)?.ShortcutKeyValue;
+        NewInvoiceShortcut = PosActionRepository.GetActionById(PosActionId.NewInvoice)?.ShortcutKeyValue;
         ChangeDocumentShortcut =
             PosActionRepository.GetActionById(PosActionId.ChangeDocument)?.ShortcutKeyValue;
         // Gift-card buttons stay hidden when common parameters are not loaded.
@@ -110,7 +111,7 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
     string GetBtnResizeIconClass()
     {
         // Any mode other than NormalView shows the "enter fullscreen" icon.
-        if (Model.LayoutService.PresetViewMode != PresetViewMode.NormalView)
+        if (Model.LayoutService.PresetViewMode != PresetViewMode.Simple)
         {
             return "oi oi-fullscreen-enter";
         }
@@ -277,7 +278,7 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
 
     protected Task OnAddVoucherClicked()
     {
-        return Model?.AddSelectedVoucherRequest() ?? Task.CompletedTask;
+        return Model?.AddSelectedVoucherRequest(null) ?? Task.CompletedTask;
     }
 
     protected Task OnOpenRegisterClicked()
@@ -287,7 +288,7 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
 
     protected Task OnUseVoucherClicked()
     {
-        return Model?.UseVoucherRequest() ?? Task.CompletedTask;
+        return Model?.UseVoucherRequest(null) ?? Task.CompletedTask;
     }
 
     protected Task OnCopyItemsClicked()

@@ -180,7 +180,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                         _ = await DialogService.ShowMessageBox(
                                             CommonLoc.GetCommonTextError(),
                                             $"Napaka pri izvedbi stornacije POS terminala! {terminalResponse.ResponseAsString}",
-                                            cancelButtonText: "OK");
+                                            cancelText: "OK");
                                     }
                                 }
                             },
@@ -190,7 +190,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     }
                     else
                     {
-                        await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), "POS terminal ne podpira stornacije!", cancelButtonText: "OK");
+                        await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), "POS terminal ne podpira stornacije!", cancelText: "OK");
                     }
                 }
                 else

@@ -30,6 +30,7 @@ using Telerik.Blazor.Components;
 using Telerik.Blazor.Components.Drawer;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components.Web;
+using PointerEventArgs = Microsoft.AspNetCore.Components.Web.PointerEventArgs;
 using miteRen.Common;
 using miteRen.Common.UI.Shared.Components.CultureSelector;
 using GeneratedLocalization.miteRen.Common.Localization;
@@ -525,7 +526,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                 options.AddWhiteFooterButton(btn =>
                             {
                                 btn.Text = ClientLoc.GetRegisterFinishCashierReport();
-                                btn.Overflow = SToolbarButtonBase.SToolBarItemOverflow.OnSmallMedium;
+                                btn.Overflow = SToolbarButtonBase.SToolBarItemOverflow.Auto;
                                 btn.CustomAction = () =>
                                 {
                                     if (dialog != null)
@@ -548,7 +549,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                             options.AddWhiteFooterButton(btn =>
                             {
                                 btn.Text = ClientLoc.GetRegisterFinishEntryView();
-                                btn.Overflow = SToolbarButtonBase.SToolBarItemOverflow.OnSmallMedium;                                
+                                btn.Overflow = SToolbarButtonBase.SToolBarItemOverflow.Auto;                                
                                 btn.CustomAction = () =>
                                 {
                                     if (dialog != null)

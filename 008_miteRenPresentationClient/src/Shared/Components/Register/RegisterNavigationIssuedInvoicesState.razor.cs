@@ -36,6 +36,7 @@ using MediatR;
 using AutoMapper;
 using Microsoft.AspNetCore.Components.Forms;
 using miteRen.Core.Domain.Client.Entities;
+using Country = miteRen.Common.Enumerations.Country;
 using miteRen.Common.UI.Shared.Layout;
 
 
@@ -195,7 +196,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
         if (PreviewInvoiceModel is not null)
         {
             await PreviewInvoiceModel.GoToState(RegisterInvoiceState.ReadyToEditInvoice, true);
-            await PreviewInvoiceModel.RefreshRegisterState();
+            await PreviewInvoiceModel.RefreshRegisterState(null);
         }
     }
 
@@ -227,7 +228,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
             bool isSuccess;
             // Invoices issued on this register are voided by id; invoices from other sources pass
             // the whole document to the remote void.
-            if (PreviewInvoiceModel.Document.InvoiceSource == InvoiceSource.Pos)
+            if (PreviewInvoiceModel.Document.InvoiceSource == InvoiceSource.Local)
             {
                 isSuccess = await InvoiceModel.InitializeVoidInvoice(PreviewInvoiceModel.Document.Id, 
                     PartialSelectedItems.Select(s=>s.Id).ToList(), SelectedPartner);
@@ -274,7 +275,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
             // to confirm on the card terminal, any other source shows only the spinner.
             if (await InvoiceModel.FullVoidInvoice(PreviewInvoiceModel.Document, SelectedPartner,
                     () => {
-                        if (invoiceSource == InvoiceSource.Pos)
+                        if (invoiceSource == InvoiceSource.Local)
                         {
                             VoidingInvoiceUsingPOS = true;
                         }
@@ -286,11 +287,11 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
                         // instead of awaited.
                         _ = InvokeAsync(StateHasChanged);
                     },
-                    showValidationOverlay: () => {
+                    onVoidOnPOS: () => {
                         VoidingInvoice = true;
                         _ = InvokeAsync(StateHasChanged);
                     },
-                    hideValidationOverlay: () => {
+                    onVoidCancelled: () => {
                         VoidingInvoice = false;
                         _ = InvokeAsync(StateHasChanged);
                     }))
@@ -300,7 +301,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
 
                 // After voiding an invoice from another source the screen returns to the list
                 // instead of staying on the preview.
-                if (invoiceSource != InvoiceSource.Pos)
+                if (invoiceSource != InvoiceSource.Local)
                 {
                     await OnBackClicked();
                 }
@@ -367,8 +368,8 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
 
             // Issued invoices are read-only here, so every header menu action is hidden for the
             // preview.
-            PreviewInvoiceModel.HeaderViewModel.EnableMenuItems(showFullVoid: false, showIssueInvoice: false,
-                showPartialVoid: false, showFiscalize: false, showCompound: false, showNewWindow: false
+            PreviewInvoiceModel.HeaderViewModel.EnableMenuItems(false, false,
+                false, false, false, false
             );
         }
 
@@ -401,7 +402,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
     {
         if (LayoutRef is not null)
         {
-            if (viewMode == PresetViewMode.Bigger)
+            if (viewMode == PresetViewMode.Extended)
             {
                 await LayoutRef.ExpandRightContent();
             }

@@ -7,6 +7,7 @@ using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Presentation.Client.Enumerations;
 using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Shared.Components.Print;
+using miteRen.Device.Common.Model;
 using Microsoft.AspNetCore.Components.Web;
 using G = GeneratedLocalization.miteRen.Common.Localization;
 using C = GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer;
@@ -26,6 +27,7 @@ using miteRen.Common.UI.Shared.Layout;
 using miteRen.Core.Domain.Client.Exceptions;
 using miteRen.Common.UI.Shared.Layout;
 using miteRen.Common.UI.Shared.Components.Buttons;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Presentation.Client.Services;
 using miteRen.Common.UI.Services;
 using Telerik.Blazor;
@@ -677,7 +679,7 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
                     // Printing to screen produces a PDF without a dialog and skips the terminal
                     // slips.
                     if (InvoiceModel.PrintToScreen)
-                        await PrintCont.PrintAsPdf(invoice, SelectedPrinter, showDialog: false);
+                        await PrintCont.PrintAsPdf(invoice, SelectedPrinter);
                     else
                     {
                         await PrintCont.Print(invoice, OnPrintCopy, onPrintingFailed);
@@ -689,7 +691,7 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
                             var posHardwareSettings = await InvoiceModel.TerminalService.GetSettings();
                             if (posHardwareSettings != null)
                             {
-                                if (posHardwareSettings.POSTerminalType == POSTerminal.IngenicoIPP350.ToString())
+                                if (posHardwareSettings.POSTerminalType == POSTerminal.Bankart.ToString())
                                 {
                                     // For this terminal type the slip is stored as a JSON list of
                                     // terminal responses. A malformed slip throws here and lands
@@ -706,9 +708,9 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
                                         }
                                     }
                                 }
-                                else if (posHardwareSettings.POSTerminalType == POSTerminal.SilverbullDigital.ToString() && posHardwareSettings.PrintIssuerCopy)
+                                else if (posHardwareSettings.POSTerminalType == POSTerminal.SIXPayments.ToString() && posHardwareSettings.PrintIssuerCopy)
                                     await PrintCont.PrintTextSlip(invoice.PosTerminalMerchantSlip, onPrintingFailed);
-                                else if (posHardwareSettings.POSTerminalType == POSTerminal.SilverbullAnalog.ToString() && posHardwareSettings.PrintIssuerCopy)
+                                else if (posHardwareSettings.POSTerminalType == POSTerminal.Lannezo.ToString() && posHardwareSettings.PrintIssuerCopy)
                                     await PrintCont.PrintTextSlip(invoice.PosTerminalMerchantSlip, onPrintingFailed);
                             }
                         }
@@ -734,7 +736,7 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
             {
                 InvoiceModel.SetLastPrintedInvoice(invoice, payments, true);
 
-                await InvoiceModel.InitializeFromDraftDocument("", createNewInvoice: true, syncCashiers: true, syncDevices: false);
+                await InvoiceModel.InitializeFromDraftDocument("", emptyDraft: true);
                 await InvoiceModel.GoToState(RegisterInvoiceState.SalesInvoicesStart);
             }
         }
@@ -754,7 +756,7 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
 
     protected Task OnResizeClicked(PresetViewMode viewMode)
     {
-        if (viewMode == PresetViewMode.ZoomBetween)
+        if (viewMode == PresetViewMode.Extended)
             return LayoutRef?.ExpandRightContent() ?? Task.CompletedTask;
 
         return LayoutRef?.StretchRightContent() ?? Task.CompletedTask;

@@ -12,6 +12,13 @@ using miteRen.Presentation.Client.Model.Register;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Shared.Components.Invoice;
 using miteRen.Presentation.Client.Shared.Components.Print;
+using System.Globalization;
+using Microsoft.AspNetCore.Components.Web;
+using miteRen.Common.Enumerations;
+using miteRen.Common.UI.Helpers;
+using miteRen.Common.UI.Shared.Components.Buttons;
+using miteRen.Core.Application.Client.Features.FURS.Model;
+using miteRen.Presentation.Client.Shared.Components.Email;
 namespace miteRen.Presentation.Client.Shared.Components.Register;
 
 public partial class RegisterPortraitNavigationContainer // razor code behind file
@@ -335,7 +342,7 @@ public partial class RegisterPortraitNavigationContainer // razor code behind fi
             return;
          }
 
-         FiscalizationResponse response = await invoiceViewModel.RefiscalizeInvoices();
+         RefiscalizationResult response = await invoiceViewModel.RefiscalizeInvoices();
          // Synchronization is started only when at least one invoice was fiscalized, as only those
          // have anything new to send.
          if (response.SuccessfullCount > 0)
@@ -709,7 +716,7 @@ public partial class RegisterPortraitNavigationContainer // razor code behind fi
          await OnStateChanged();
          try
          {
-            await invoiceViewModel.FullVoidInvoice(invoice);
+            await invoiceViewModel.FullVoidInvoice(invoice, null);
          }
          finally
          {
@@ -747,9 +754,9 @@ public partial class RegisterPortraitNavigationContainer // razor code behind fi
          List<string> itemIds = selectedItems.Select(item => item.Id).ToList();
          // Fiscalized invoices are voided by id, and other sources pass the whole invoice to the
          // remote path. Only successful initialization refreshes the header menu and header.
-         bool initialized = invoice.InvoiceSource == InvoiceSource.Fiscalized
-                               ? await invoiceViewModel.InitializeVoidInvoice(invoice.Id, itemIds)
-                               : await invoiceViewModel.InitializeRemoteVoidInvoice(invoice, itemIds);
+         bool initialized = invoice.InvoiceSource == InvoiceSource.Local
+                               ? await invoiceViewModel.InitializeVoidInvoice(invoice.Id, itemIds, null)
+                               : await invoiceViewModel.InitializeRemoteVoidInvoice(invoice, itemIds, null);
          if (initialized)
          {
             invoiceViewModel.HeaderViewModel.SetMenuItemsEnabled();
@@ -878,7 +885,7 @@ public partial class RegisterPortraitNavigationContainer // razor code behind fi
    /// view model refuses a full void.
    /// </summary>
    private bool IsIssuedInvoiceFullVoidLocked                      => IssuedInvoice == null
-                                                                      || IssuedInvoice.VoidStatus != InvoiceVoidStatus.None
+                                                                      || IssuedInvoice.VoidStatus != InvoiceVoidStatus.NotVoided
                                                                       || ViewModel.InvoiceViewModel?.CanFullVoidInvoice(IssuedInvoice) != true;
 
    private string IssuedInvoiceFursNumber
@@ -966,7 +973,7 @@ public partial class RegisterPortraitNavigationContainer // razor code behind fi
    /// Finishing is skipped for an empty document. If there is no view model, the count check passes
    /// and the null-conditional call falls back to a completed task.
    /// </summary>
-   private Task OnInvoiceSummaryConfirmClicked()                 => ViewModel.InvoiceViewModel?.Document.Items.Count != 0 ? ViewModel.InvoiceViewModel?.FinishInvoice() ?? Task.CompletedTask : Task.CompletedTask;
+   private Task OnInvoiceSummaryConfirmClicked()                 => ViewModel.InvoiceViewModel?.Document.Items.Count != 0 ? ViewModel.InvoiceViewModel?.Pay() ?? Task.CompletedTask : Task.CompletedTask;
 
    private async Task OnSelectItemsConfirmClicked()
    {

@@ -32,6 +32,10 @@ namespace miteRen.Core.Application.Client.Features.Document.Services
         /// <returns>True if discard was succesfull or false</returns>
         Task<bool> DiscardAllDrafts();
 
+        Task<bool> DiscardDraftDocument(string documentId, bool clearComponents = true, bool changeState = true);
+
+        Task<bool> InitializeFromDraftDocument(string documentId, bool lastDraft = false, bool changeState = true, bool clearLastIssued = false, bool emptyDraft = false);
+
         /// <summary>
         /// Get all items of a selected draft
         /// </summary>
