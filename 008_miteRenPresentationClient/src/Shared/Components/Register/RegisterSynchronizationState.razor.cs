@@ -144,7 +144,7 @@ public partial class RegisterSynchronizationState
                         // Only one container's state is reloaded: landscape when present,
                         // otherwise portrait.
                         await (InvoiceModel.RegisterNavigationContainer?.ViewModel.ReloadRegisterState() ?? InvoiceModel.RegisterPortraitNavigationContainer?.ViewModel.ReloadRegisterState() ?? Task.CompletedTask);
-                        await PricelistService.ReloadData(reloadInvoiceDetails: true);
+                        await PricelistService.ReloadData(overrideExisting: true);
                         await InvoiceModel.ReloadParameters();
                         await DeliveryNoteModel.ReloadParameters();
                     }

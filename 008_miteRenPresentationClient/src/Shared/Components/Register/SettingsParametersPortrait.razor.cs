@@ -1,6 +1,7 @@
 using System;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.Enumerations;
+using Platform = miteRen.Common.Enumerations.Platform;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Shared.Model.Card;

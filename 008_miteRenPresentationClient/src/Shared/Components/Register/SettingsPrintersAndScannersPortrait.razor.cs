@@ -61,7 +61,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // Only printers and payment terminals are kept. Devices of any other type are dropped
             // from this screen.
             Printers = devices.Where(device => device.DeviceType is PosDeviceType.Printer).ToList();
-            PosTerminals = devices.Where(device => device.DeviceType is PosDeviceType.PosTerminal).ToList();
+            PosTerminals = devices.Where(device => device.DeviceType is PosDeviceType.POSTerminal).ToList();
             // This is raised after every successful load, including the first one from
             // OnInitializedAsync, so the parent hears about the initial list as well as later
             // saves.
@@ -93,9 +93,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // Any interface not listed here, including an unset one, shows "-".
             return printer.DeviceInterface switch
             {
-                PosDeviceInterface.SerialPort => Loc.GetPosHardwareSerial(),
-                PosDeviceInterface.NetworkDevice => Loc.GetPosHardwareNetwork(),
-                PosDeviceInterface.Printer => $"{Loc.GetPosHardwareWindows()} {Loc.GetPosHardwarePrinter()}",
+                PosDeviceInterface.Serial => Loc.GetPosHardwareSerial(),
+                PosDeviceInterface.Network => Loc.GetPosHardwareNetwork(),
+                PosDeviceInterface.RawPrinter => $"{Loc.GetPosHardwareWindows()} {Loc.GetPosHardwarePrinter()}",
                 PosDeviceInterface.Bluetooth => "Bluetooth",
                 _ => "-"
             };
@@ -106,7 +106,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             return printer.PrinterDriverId switch
             {
                 PrinterDriver.ESCPOS => Loc.GetPosHardwareESCPOS(),
-                PrinterDriver.Graphic => Loc.GetPosHardwareGraphic(),
+                PrinterDriver.WINDOWS => Loc.GetPosHardwareGraphic(),
                 _ => "-"
             };
         }
@@ -195,7 +195,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         private async Task OnAddPosTerminalClick()
         {
-            var newPosTerminal = new PosHardwareDto(PosDeviceType.PosTerminal)
+            var newPosTerminal = new PosHardwareDto(PosDeviceType.POSTerminal)
             {
                 Id = GuidHelper.GetUUID()
             };

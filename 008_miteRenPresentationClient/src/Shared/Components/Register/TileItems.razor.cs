@@ -58,7 +58,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         /// <summary>
         /// A missing schema resolves from the default mode value.
         /// </summary>
-        private bool UsesGroupNavigation => TileSchemaModes.Resolve(TileSchema?.Mode ?? default) == TileSchemaMode.L1Group;
+        private bool UsesGroupNavigation => TileSchemaModes.Resolve(TileSchema?.Mode ?? default) == TileSchemaModes.GroupNavigation;
 
         /// <summary>
         /// Null at the root level, and also when the stored id matches no group in the current
