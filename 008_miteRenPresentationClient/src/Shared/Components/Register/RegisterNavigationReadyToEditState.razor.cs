@@ -806,7 +806,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
             if(InvoiceModel != null)
             {
-                bool isInitializedNewDocumentSuccess = await InvoiceModel.InitializeNewDocument(draftName: draftName, createDocument: true, fromNewInvoice: true);
+                bool isInitializedNewDocumentSuccess = await InvoiceModel.InitializeNewDocument(draftName: draftName);
 
                 if (InvoiceModel.LegalPersonSearch != null && isInitializedNewDocumentSuccess)
                 {
@@ -857,7 +857,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         protected async Task OnSelectAdvance(AdvanceDto selectedAdvance)
         {
-            await (InvoiceModel?.AddSelectedAdvanceRequest(selectedAdvance) ?? Task.CompletedTask);
+            await (InvoiceModel?.AddAdvanceItem(selectedAdvance) ?? Task.CompletedTask);
         }
 
         /// <summary>
@@ -877,7 +877,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         {
             try
             {
-                await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.ByCode, onChangeTrigger);
+                await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.Normal, onChangeTrigger);
                 if (InvoiceModel.RegisterNavigationContainer is { } registerNavigation)
                     registerNavigation.RegisterNavigationReadyToEditState.ShouldRerender = true;
             }
@@ -903,7 +903,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     // Starts document creation first; the finished invoice is queued and the
                     // printed invoice cleared while it runs. It is awaited before changing state
                     // so the New state starts with the merged document.
-                    Task initializeTask = InvoiceModel.InitializeNewDocument(merge: true, createDocument: true, fromNewInvoice: true);
+                    Task initializeTask = InvoiceModel.InitializeNewDocument();
 
                     InvoiceModel.SetInvoiceToQuery(InvoiceModel.LastFinishedDocument);
                     await InvoiceModel.ClearLastPrintedInvoice();
@@ -911,7 +911,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     await initializeTask;
 
                     // Asks the New state to preselect all copied items.
-                    await InvoiceModel.GoToState(RegisterInvoiceState.New, previousStateData: new Dictionary<string, object>
+                    await InvoiceModel.GoToState(RegisterInvoiceState.New, parameters: new Dictionary<string, object>
                     {
                         ["SelectAllInvoiceItems"] = true
                     });
@@ -962,7 +962,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                          success = await DialogService.ShowMessageBox(
                              title: Loc.GetEmailAuthentication(),
                              message: Loc.GetEmailAfterOAuth(),
-                             confirmText: CommonLoc.GetButtonsbtnContinue(),
+                             yesText: CommonLoc.GetButtonsbtnContinue(),
                              cancelText: CommonLoc.GetButtonsbtnCancel());
                      });
 
@@ -971,13 +971,13 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 // Callbacks may come from another context, so toasts go through InvokeAsync.
                 // Errors are logged in full but shown only as a generic message.
-                await EmailService.SendEmail(emailModel, onAuthenticationRequired, onSuccess: async () =>
+                await EmailService.SendEmail(emailModel, onAuthenticationRequired, SendingSuccessful: async () =>
                 {
                     await InvokeAsync(() =>
                     {
                         ToastService.Success(Loc.GetEmailSent());
                     });
-                }, onError: async (string message) =>
+                }, SendingFailed: async (string message) =>
                 {
                     Logger.AddToLog("Email", message, LogType.Error);
 
@@ -1074,7 +1074,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         /// </summary>
         private async Task SynchronizeInvoices()
         {
-            var choice = await InvoiceModel.PosDialogService.GetResynchronizePromptDialog(DocumentType.Received, InvoiceModel.UnsynchronizedInvoices, InvoiceModel.UnsyncError ?? string.Empty);
+            var choice = await InvoiceModel.PosDialogService.GetResynchronizePromptDialog(DocumentType.Invoice, InvoiceModel.UnsynchronizedInvoices, InvoiceModel.UnsyncError ?? string.Empty);
 
             if (InvoiceModel.RegisterNavigationContainer is { } registerNavigation)
                 if (registerNavigation.RegisterNavigationReadyToEditState is { } state)

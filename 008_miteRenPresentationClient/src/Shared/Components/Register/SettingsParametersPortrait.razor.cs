@@ -119,7 +119,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 builder2.CloseComponent();
                 // Input mode is only offered outside the browser platform; in the browser the card
                 // is not rendered and InputMode keeps whatever value it already has.
-                if (PlatformHelper.Platform != Platform.mojBrowser)
+                if (PlatformHelper.Platform != Platform.Browser)
                 {
                     builder2.OpenComponent<miteRen.Common.UI.Shared.Components.RadioButton.SRadioButtonLayout<miteRen.Common.Enumerations.PosInputMode>>(56);
                     builder2.AddComponentParameter(57, "Value", InputMode);
