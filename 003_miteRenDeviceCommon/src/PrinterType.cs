@@ -5,6 +5,7 @@ namespace miteRen.Device.Common
     /// </summary>
     public enum PrinterType
     {
+        Undefined = 0,
         EPSON = 1,
 
         CUSTOM = 2,

@@ -5,6 +5,7 @@ namespace miteRen.Device.Common.Enums
     /// </summary>
     public enum PosDeviceInterface
     {
+        Undefined = 0,
         Serial = 1,
         Network = 2,
         RawPrinter = 3,

@@ -5,10 +5,12 @@ namespace miteRen.Device.Common.Enums
     /// </summary>
     public enum PosDeviceType
     {
+        Undefined = 0,
         Printer = 1,
         BarcodeReader = 2,
         POSDisplay = 3,
         POSTerminal = 4,
-        POSCommon = 5
+        POSCommon = 5,
+        RollerblindStore = 6
     }
 }

@@ -11,6 +11,8 @@ namespace miteRen.Common.Enumerations
         [Country(Country.Slovenia)] Bankart,
         [Country(Country.Slovenia, Country.Croatia)] SIXPayments,
         [Country(Country.Slovenia, Country.Croatia)] Lannezo,
-        [Country(Country.Croatia)] Monri
+        [Country(Country.Croatia)] Monri,
+        Simulator,
+        System
     }
 }

@@ -7,4 +7,5 @@ public interface IFileManagerService
 {
     Task<string> PickFolderAsync();
     Task SaveFileAsync(string filePath, string fileName, byte[] data);
+    Task SavePdfAsync(string fileName, Func<Task<byte[]>> getData);
 }

@@ -236,11 +236,11 @@ namespace miteRen.Presentation.Client.Shared.Components
                     {
                         // OPOS printers get the slip as a rendered report; other drivers receive
                         // ESC/POS output directly.
-                        if (printer.PrinterDriverId == PrinterDriver.OPOS)
+                        if (printer.PrinterDriverId == miteRen.Device.Common.PrinterDriver.WINDOWS)
                         {
                             var posSlip = await printService.GetPosSlip(printService.GetModel(report), data, true);
 
-                            await printService.PrintXtraReport(posSlip ?? new XtraReport(), "", DocumentType.PosSlip, onPrintFinished, onPrintFailed, false, string.Empty, false);
+                            await printService.PrintXtraReport(posSlip ?? new XtraReport(), "", DocumentType.Invoice, onPrintFinished, onPrintFailed, false, string.Empty, false);
                         }
                         else
                         {

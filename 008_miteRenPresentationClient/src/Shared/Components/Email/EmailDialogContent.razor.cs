@@ -324,7 +324,7 @@ public class EmailDialogContent : ComponentBase , IComponentDataProvider, ICompo
             Func<Task<bool>> _showDialog = async () =>
             {
                 bool? success = false;
-                await InvokeAsync(async () => { success = await DialogService.ShowMessageBox(Loc.GetEmailAuthentication(), Loc.GetEmailAfterOAuth(), CommonLoc.GetButtonsbtnContinue(), cancelCaption: CommonLoc.GetButtonsbtnCancel()); });
+                await InvokeAsync(async () => { success = await DialogService.ShowMessageBox(Loc.GetEmailAuthentication(), Loc.GetEmailAfterOAuth(), CommonLoc.GetButtonsbtnContinue(), cancelText: CommonLoc.GetButtonsbtnCancel()); });
                 return success.GetValueOrDefault();
             };
             var loaderDialog = DialogService.ShowLoader();

@@ -187,7 +187,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Email
                 Subject = Subject,
                 Body = Body,
                 IsHtml = true,
-                EmailAttachments = ViewAttachments.Cast<EmailAttachment>().ToList(),
+                EmailAttachments = ViewAttachments.Cast<miteRen.Common.Models.Email.EmailAttachment>().ToList(),
             };
         }
 
@@ -241,7 +241,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Email
             return await DialogService.ShowMessageBox(Loc.GetEmailAuthentication(),
                 Loc.GetEmailAfterOAuth(),
                 CommonLoc.GetButtonsbtnContinue(),
-                cancel: CommonLoc.GetButtonsbtnCancel()) ?? false;
+                cancelText: CommonLoc.GetButtonsbtnCancel()) ?? false;
         }
 
         private async Task OnAttachmentClick(byte[] bytes)

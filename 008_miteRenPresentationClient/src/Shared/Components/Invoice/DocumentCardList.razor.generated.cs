@@ -119,11 +119,11 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Invoice.Documen
         /// </summary>
         public static void CreateCardList_0<TCardListItem>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder, int seq, int __seq0, global::System.Object __arg0, int __seq1, global::System.Object __arg1, int __seq2, global::System.Object __arg2, int __seq3, global::System.Object __arg3)
         {
-            __builder.OpenComponent<global::miteRen.Common.UI.Shared.Model.CardList.CardList<TCardListItem>>(seq);
-            __builder.AddComponentParameter(__seq0, "CardList", __arg0);
-            __builder.AddComponentParameter(__seq1, "HeaderActionClicked", __arg1);
-            __builder.AddComponentParameter(__seq2, "FooterActionClicked", __arg2);
-            __builder.AddAttribute(__seq3, "DocumentsTemplate", __arg3);
+            __builder.OpenComponent<global::miteRen.Common.UI.Shared.Components.CardList<TCardListItem>>(seq);
+            __builder.AddComponentParameter(__seq0, "CardModel", __arg0);
+            __builder.AddComponentParameter(__seq1, "OnHeaderActionCalled", __arg1);
+            __builder.AddComponentParameter(__seq2, "OnFooterActionCalled", __arg2);
+            __builder.AddAttribute(__seq3, "ContentTemplate", __arg3);
             __builder.CloseComponent();
         }
     }

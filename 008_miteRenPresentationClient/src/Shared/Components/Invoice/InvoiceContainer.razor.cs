@@ -441,7 +441,7 @@ public partial class InvoiceContainer : ComponentBase
             await PrintDialogService.ShowMessageBox(
                 title: CommonLoc.GetCommonTextWarning(),
                 message: Loc.GetInvoicesPrintNoIssueNoteItems(),
-                buttonText: "OK");
+                yesText: "OK");
             return;
         }
 
@@ -463,8 +463,7 @@ public partial class InvoiceContainer : ComponentBase
             // Prints to the default printer, not silently, with an empty reason. The finish step
             // is a no-op.
             await PrintCont.PrintIssueNote(queryResult.Data, () => Task.CompletedTask,
-                onPrintingFailed: onPrintingFailed, printerId: defaultSettings.SelectedPrinter, printReason: "",
-                silentPrint: false, isIssueNote: true);
+                onPrintingFailed: onPrintingFailed, printerId: defaultSettings.SelectedPrinter, printReason: "");
         }
         catch
         {
@@ -741,8 +740,8 @@ public partial class InvoiceContainer : ComponentBase
 
     /// <summary>
     /// The non-short-circuit | evaluates both sources. The result is true if either the enumerable
-    /// or the queryable holds a Basket-sourced invoice; a null source counts as false.
+    /// or the queryable holds a Remote-sourced invoice; a null source counts as false.
     /// </summary>
-    public bool HasRemoteInvoices => (InvoiceListModel.InvoicesEnumerable?.Any(i => i.InvoiceSource == InvoiceSource.Basket) ?? false) |
-        (InvoiceListModel.InvoicesQueryable?.Any(i => i.InvoiceSource == InvoiceSource.Basket) ?? false);
+    public bool HasRemoteInvoices => (InvoiceListModel.InvoicesEnumerable?.Any(i => i.InvoiceSource == InvoiceSource.Remote) ?? false) |
+        (InvoiceListModel.InvoicesQueryable?.Any(i => i.InvoiceSource == InvoiceSource.Remote) ?? false);
 }

@@ -62,7 +62,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
         /// Relies on the PaymentMethod enum order: any cached method whose type is greater than
         /// Card counts as an other method. It is false when the code table cache is null.
         /// </summary>
-        public bool ShowOther => ViewModel.CodeTableCacheService?.PaymentMethods.Any(f => f.Type > PaymentMethod.Card) == true;
+        public bool ShowOther => ViewModel.CodeTableCacheService?.PaymentMethods.Any(f => f.Type > PaymentMethodType.Card) == true;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -122,7 +122,7 @@ public class InvoicePortraitPaymentEntry : ComponentBase
         ViewModel.CodeTableCacheService?.PaymentMethods ?? new List<PaymentMethodDto>();
 
     private List<PaymentMethodDto> CardPaymentMethods =>
-        PaymentMethods.Where(paymentMethod => paymentMethod.Type == PaymentMethodType.POSTerminal).ToList();
+        PaymentMethods.Where(paymentMethod => paymentMethod.Type == PaymentMethodType.Card).ToList();
 
     private List<PaymentMethodDto> OtherPaymentMethods =>
         PaymentMethods.Where(paymentMethod => paymentMethod.Type == PaymentMethodType.Other).ToList();

@@ -104,6 +104,6 @@ public class InvoiceSummaryPortrait : ComponentBase
 
     private async Task OnUseVoucherClicked()
     {
-        await ViewModel.UseVoucherRequest();
+        await ViewModel.UseVoucherRequest(null);
     }
 }

@@ -383,7 +383,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
                 // A VAT number is required unless the liability is NotLiable or NonDeductible; the
                 // same rule sets IsVATLiabilityOk.
-                if (Partner.VATLiability != VATLiability.NotLiable && Partner.VATLiability != VATLiability.NonDeductible
+                if (Partner.VATLiability != VATLiability.No && Partner.VATLiability != VATLiability.NoData
                     && string.IsNullOrEmpty(Partner.VatNumber))
                 {
                     builder.OpenElement(141, "span");
@@ -484,7 +484,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
             {
                 // Only an existing partner that was found successfully is reloaded from the back
                 // end; with no internet the passed-in data is kept unchanged.
-                if (!string.IsNullOrEmpty(Partner.Id) && Partner.ResponseType == Common.Enumerations.LegalPersonResponse.Success)
+                if (!string.IsNullOrEmpty(Partner.Id) && Partner.ResponseType == Common.Enumerations.LegalPersonResponse.BackendDB)
                 {
                     try
                     {
@@ -521,7 +521,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
                 Partner?.StreetNumber = string.Empty;
             }
 
-            if (Partner?.ResponseType == Common.Enumerations.LegalPersonResponse.Failed)
+            if (Partner?.ResponseType == Common.Enumerations.LegalPersonResponse.NotFound)
             {
                 // For a failed response, only the part before the first space is treated as the
                 // postal code, and it is looked up again to fill city and country.
@@ -707,12 +707,12 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
             // The tax number check runs only when both the installation and the partner are in
             // Croatia. Outside that case IsTaxNumberOk keeps its previous value.
-            if (CommonParameters.Country == Country.Croatia && Partner.CountryCode == Country.Croatia.GetCode())
+            if (CommonParameters.Country == Common.Enumerations.Country.Croatia && Partner.CountryCode == Common.Enumerations.Country.Croatia.GetCode())
             {
                 IsTaxNumberOk = TaxNumberHelper.IsCroatianTax(Partner.VatNumber);
             }
 
-            IsVATLiabilityOk = (Partner.VATLiability == VATLiability.NotLiable || Partner.VATLiability == VATLiability.NonDeductible)
+            IsVATLiabilityOk = (Partner.VATLiability == VATLiability.No || Partner.VATLiability == VATLiability.NoData)
                 || (!string.IsNullOrEmpty(Partner.VatNumber));
 
             // The registration number is optional but may not exceed ten characters; the matching
@@ -800,15 +800,13 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
         async Task OnPostalCodeSearch()
         {
             var (isSuccessful, postalCode) = await PosDialogService.GetCodeTableDialog<PostalNumber, PostalNumberDto>(
-                filterExpression: param =>
+                EntityFilter: param =>
                 {
                     // An empty country shows codes of every country; otherwise only codes of the
                     // selected country are offered.
                     return string.IsNullOrEmpty(Partner.CountryCode) || param.CountryCode == Partner.CountryCode;
                 },
-                onCodePicked: null,
-                onNothingPicked: null,
-                orderBy: "Code");
+                OrderField: "Code");
 
             if (isSuccessful)
             {

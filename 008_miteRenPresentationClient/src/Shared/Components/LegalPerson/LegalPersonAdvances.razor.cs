@@ -114,7 +114,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
             // empty; one row with Available above zero is enough to pass.
             if (!Advances.Where(w => w.Available > 0).Any())
             {
-                await DialogService.ShowMessageBox(loc.GetDialogsAdvanceUsedTitle(), loc.GetDialogsAdvanceUsedMessage(), okText: "OK");
+                await DialogService.ShowMessageBox(loc.GetDialogsAdvanceUsedTitle(), loc.GetDialogsAdvanceUsedMessage(), yesText: "OK");
                 return false;
             }
 

@@ -367,11 +367,11 @@ public class LegalPersonCard : ComponentBase
             }
         }
 
-        updatedLegalPerson.SelectionType = LegalPersonSelectionType.Preselected;
+        updatedLegalPerson.SelectionType = LegalPersonSelectionType.Updated;
 
         // The override keeps Preselected, because GetSelectionType would otherwise derive the type
         // from ResponseType.
-        await SaveLegalPersonToInvoice(updatedLegalPerson, LegalPersonSelectionType.Preselected);
+        await SaveLegalPersonToInvoice(updatedLegalPerson, LegalPersonSelectionType.Updated);
     }
 
     private async Task SaveLegalPersonToInvoice(
@@ -387,7 +387,7 @@ public class LegalPersonCard : ComponentBase
         // passed as the selection type because no customer remains.
         if (legalPerson == null)
         {
-            await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.Manually);
+            await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.NewManual);
             if (InvoiceModel.ItemsContainer != null)
             {
                 InvoiceModel.ItemsContainer.OnLegalPersonChanged(null);
@@ -554,9 +554,8 @@ public class LegalPersonCard : ComponentBase
     {
         return legalPerson?.ResponseType switch
         {
-            LegalPersonResponse.RegistrationNumber => LegalPersonSelectionType.BusinessDirectoryRegistration,
-            LegalPersonResponse.VatNumber => LegalPersonSelectionType.BusinessDirectoryTax,
-            _ => LegalPersonSelectionType.Manually
+            LegalPersonResponse.VPI => LegalPersonSelectionType.New,
+            _ => LegalPersonSelectionType.NewManual
         };
     }
 

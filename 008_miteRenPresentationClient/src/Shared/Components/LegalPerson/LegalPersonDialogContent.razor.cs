@@ -504,10 +504,9 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
                     if (result?.Succeeded == true && result.Data != null)
                     {
-                        // Results arrive as an async stream, so the version is rechecked per item.
-                        // A newer keystroke stops this loop partway through instead of appending
-                        // stale rows.
-                        await foreach (var partner in result.Data)
+                        // The version is rechecked per item. A newer keystroke stops this loop
+                        // partway through instead of appending stale rows.
+                        foreach (var partner in result.Data)
                         {
                             if (searchVersion != SearchVersion)
                             {
@@ -532,7 +531,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
                     if (result?.Succeeded == true && result.Data != null)
                     {
-                        await foreach (var partner in result.Data)
+                        foreach (var partner in result.Data)
                         {
                             if (searchVersion != SearchVersion)
                             {
@@ -563,7 +562,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
         {
             // Any response type other than the public directory is drawn with the local
             // background.
-            return partner.ResponseType == LegalPersonResponse.PublicBusinessDirectory
+            return partner.ResponseType == LegalPersonResponse.VPI
                 ? "legal-person-entry-public"
                 : "legal-person-entry-local";
         }
@@ -618,7 +617,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
             // Only rows from the backend server with an id are reloaded. Rows from the local
             // database or the public register are kept as they were found.
             if (!String.IsNullOrEmpty(partner.Id) &&
-                partner.ResponseType == LegalPersonResponse.BackendServer)
+                partner.ResponseType == LegalPersonResponse.BackendDB)
             {
                 // Without internet access the row is kept as it was found instead of failing the
                 // selection. Other exceptions still propagate.

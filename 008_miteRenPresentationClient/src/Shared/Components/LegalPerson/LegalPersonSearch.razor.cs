@@ -175,12 +175,12 @@ public partial class LegalPersonSearch : ComponentBase
                         UseVPI = true
                     };
 
-                    Result<IAsyncEnumerable<LegalPersonSearchDto>>? legalPersonResult =
+                    Result<List<LegalPersonSearchDto>>? legalPersonResult =
                         await Mediator.Send(query);
 
                     if (legalPersonResult?.Succeeded == true && legalPersonResult.Data is not null)
                     {
-                        await foreach (LegalPersonSearchDto dto in legalPersonResult.Data)
+                        foreach (LegalPersonSearchDto dto in legalPersonResult.Data)
                         {
                             // A newer keystroke or a clear has started; leaving here keeps stale
                             // results out of Partners.
@@ -200,12 +200,12 @@ public partial class LegalPersonSearch : ComponentBase
                         UseVPI = true
                     };
 
-                    Result<IAsyncEnumerable<LegalPersonSearchDto>>? legalPersonResult =
+                    Result<List<LegalPersonSearchDto>>? legalPersonResult =
                         await Mediator.Send(query);
 
                     if (legalPersonResult?.Succeeded == true && legalPersonResult.Data is not null)
                     {
-                        await foreach (LegalPersonSearchDto dto in legalPersonResult.Data)
+                        foreach (LegalPersonSearchDto dto in legalPersonResult.Data)
                         {
                             if (searchVersion != SearchVersion)
                                 return;
@@ -250,6 +250,24 @@ public partial class LegalPersonSearch : ComponentBase
     private string? LastChange { get; set; } = null;
 
     /// <summary>
+    /// The autocomplete commits its text (pick, Enter or blur): text equal to a listed partner's
+    /// ToString() selects that partner, once per committed value.
+    /// </summary>
+    private async Task OnChange(object value)
+    {
+        string? text = value as string;
+        if (string.IsNullOrEmpty(text) || text.Equals(LastChange))
+            return;
+
+        LegalPersonInfoDto? partner = Partners.FirstOrDefault(p => p.ToString().Equals(text));
+        if (partner is null)
+            return;
+
+        LastChange = text;
+        await SelectPartner(partner);
+    }
+
+    /// <summary>
     /// With ShowDialog the partner is confirmed in the add dialog before being selected, and then
     /// compared with the business directory; without it the partner is taken as is and reported as
     /// Existing.
@@ -278,7 +296,7 @@ public partial class LegalPersonSearch : ComponentBase
                 // Only partners that are not PosOffice or WebLegalPerson entries are checked
                 // against the directory, and a new lookup runs only when no directory entry is
                 // held or the held entry has a tax number differing from the partner's.
-                if ((SelectedPartner.ResponseType is not (LegalPersonResponse.PosOffice or LegalPersonResponse.WebLegalPerson))
+                if ((SelectedPartner.ResponseType is not (LegalPersonResponse.VPI or LegalPersonResponse.Manual))
                     && (VPIPartner is null
                         || !(string.IsNullOrEmpty(VPIPartner.TaxNumber)
                             || VPIPartner.TaxNumber.Equals(SelectedPartner.VatNumber))))
@@ -360,7 +378,7 @@ public partial class LegalPersonSearch : ComponentBase
             SelectedPartner = Partner;
 
             if (InvokeCallback)
-                await InvokeAsync(async () => { await OnSelect.InvokeAsync((Partner, LegalPersonSelectionType.Existing)); });
+                await InvokeAsync(async () => { await OnSelect.InvokeAsync((Partner, LegalPersonSelectionType.Normal)); });
                 
 
             AdvanceTask = GetAdvances(ShowDialog);
@@ -432,7 +450,7 @@ public partial class LegalPersonSearch : ComponentBase
                 SelectedPartner.HasDisplayedAdvances = true;
                 await OnAdvancesDisplayed.InvokeAsync();
 
-                SDialogResult? advanceDialogResult = (await DialogService.Show<LegalPersonAdvances>(
+                SDialogResult? advanceDialogResult = await (DialogService.Show<LegalPersonAdvances>(
                         Loc.GetLegalPersonsAdvancesTitle(),
                         p =>
                         {
@@ -543,7 +561,7 @@ public partial class LegalPersonSearch : ComponentBase
     {
         if (SelectedPartner is not null)
         {
-            var partnerDialogResult = (await DialogService.Show<LegalPersonOutdated>(
+            var partnerDialogResult = await (DialogService.Show<LegalPersonOutdated>(
                 Loc.GetLegalPersonsDataIsNotEqual(),
                 o =>
                 {
@@ -572,9 +590,9 @@ public partial class LegalPersonSearch : ComponentBase
                         {
                             SelectedPartner.UpdateLegalPerson(VPIPartner);
                             AutoCompleteValue = SelectedPartner.ToString();
-                            SelectedPartner.SelectionType = LegalPersonSelectionType.Edited;
+                            SelectedPartner.SelectionType = LegalPersonSelectionType.Updated;
                             SelectedPartner.Id = id;
-                            await OnSelect.InvokeAsync((SelectedPartner, SelectedPartner?.SelectionType ?? LegalPersonSelectionType.Existing));
+                            await OnSelect.InvokeAsync((SelectedPartner, SelectedPartner?.SelectionType ?? LegalPersonSelectionType.Normal));
                         }
                         else
                         {
@@ -582,7 +600,7 @@ public partial class LegalPersonSearch : ComponentBase
                             // null partner to OnSelect.
                             SelectedPartner = null;
                             AutoCompleteValue = string.Empty;
-                            await OnSelect.InvokeAsync((SelectedPartner, SelectedPartner?.SelectionType ?? LegalPersonSelectionType.Existing));
+                            await OnSelect.InvokeAsync((SelectedPartner, SelectedPartner?.SelectionType ?? LegalPersonSelectionType.Normal));
                         }
                     }
 
@@ -636,10 +654,10 @@ public partial class LegalPersonSearch : ComponentBase
     {
         switch (partner.ResponseType)
         {
-            case LegalPersonResponse.Fiscalized:
-            case LegalPersonResponse.Local:
+            case LegalPersonResponse.BackendDB:
+            case LegalPersonResponse.LocalDB:
 
-                int index = Partners.FindIndex(item => item.ResponseType is LegalPersonResponse.PosOffice);
+                int index = Partners.FindIndex(item => item.ResponseType is LegalPersonResponse.VPI);
 
                 if (index >= 0)
                 {
@@ -658,21 +676,21 @@ public partial class LegalPersonSearch : ComponentBase
     /// </summary>
     private LegalPersonSelectionType GetSelectionType(LegalPersonInfoDto legalPerson, bool edited)
     {
-        if (legalPerson.ResponseType is LegalPersonResponse.WebLegalPerson)
-            return LegalPersonSelectionType.Temporary;
+        if (legalPerson.ResponseType is LegalPersonResponse.Manual)
+            return LegalPersonSelectionType.NewManual;
 
-        if (legalPerson.ResponseType is LegalPersonResponse.PosOffice)
+        if (legalPerson.ResponseType is LegalPersonResponse.VPI)
             return LegalPersonSelectionType.New;
 
-        if (legalPerson.ResponseType is LegalPersonResponse.Fiscalized || legalPerson.ResponseType is LegalPersonResponse.Local)
+        if (legalPerson.ResponseType is LegalPersonResponse.BackendDB || legalPerson.ResponseType is LegalPersonResponse.LocalDB)
         {
             if (edited)
-                return LegalPersonSelectionType.Edited;
+                return LegalPersonSelectionType.Updated;
 
-            return LegalPersonSelectionType.Existing;
+            return LegalPersonSelectionType.Normal;
         }
 
-        return LegalPersonSelectionType.Existing;
+        return LegalPersonSelectionType.Normal;
     }
 
     private void HideButton()

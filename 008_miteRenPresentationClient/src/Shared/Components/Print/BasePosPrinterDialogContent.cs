@@ -53,8 +53,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             // this interface.
             if (MobileHelper.IsMobile)
             {
-                Model.PrinterDriverId = PrinterDriver.Mopria;
-                Model.DeviceInterface = PosDeviceInterface.BuiltIn;
+                Model.PrinterDriverId = PrinterDriver.WINDOWS;
+                Model.DeviceInterface = PosDeviceInterface.internal_device;
                 Settings.LineCharCount = 32;
             }
 
@@ -129,14 +129,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             {
                 // Printer types marked Undefined are never offered. When the query returns no
                 // data, the previous list is kept.
-                PrinterTypes = response.Data.Where(item => item.Type != PrinterType.Undefined).ToList();
+                PrinterTypes = response.Data.Where(item => (PrinterType)item.Type != PrinterType.Undefined).ToList();
             }
 
             foreach (var printerType in PrinterTypes)
             {
                 // Adds the ESC/POS marker to the display names of Epson and Star models. Each call
                 // to this method appends it again to the same list objects.
-                if (printerType.Type is PrinterType.EpsonESCPOS or PrinterType.StarESCPOS)
+                if ((PrinterType)printerType.Type is PrinterType.EPSONESC or PrinterType.CUSTOMESC)
                 {
                     printerType.Name += " (" + this.Loc.GetPosHardwareESCPOS() + ")";
                 }
@@ -146,10 +146,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             {
                 Model.InterfaceValue = Model.DeviceInterface switch
                 {
-                    PosDeviceInterface.USB => Model.PrinterName,
-                    PosDeviceInterface.ComPort => Model.SerialPort,
+                    PosDeviceInterface.RawPrinter => Model.PrinterName,
+                    PosDeviceInterface.Serial => Model.SerialPort,
                     PosDeviceInterface.Network => $"{Model.IP}:{Model.Port}",
-                    PosDeviceInterface.BuiltIn => Model.PrinterName,
+                    PosDeviceInterface.internal_device => Model.PrinterName,
                     _ => Model.InterfaceValue
                 };
             }
@@ -163,8 +163,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             // keep the current list and text.
             switch (Model.DeviceInterface)
             {
-                case PosDeviceInterface.USB:
-                case PosDeviceInterface.BuiltIn:
+                case PosDeviceInterface.RawPrinter:
+                case PosDeviceInterface.internal_device:
                     {
                         InterfaceValueText = Loc.GetPrintDialogPrinterValidation();
 
@@ -207,7 +207,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
 
             // A driver is required for every device type except RollerblindStore.
             if (Model.DeviceType != PosDeviceType.RollerblindStore &&
-                Model.PrinterDriverId == PrinterDriver.Unknown)
+                Model.PrinterDriverId == PrinterDriver.NONE)
             {
                 ToastService.Error(Loc.GetPosHardwareDriverValidation(), conf => { conf.Duration = TimeSpan.Zero; });
                 return Task.FromResult(false);
@@ -262,11 +262,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
             // fields unchanged.
             switch (this.Model.DeviceInterface)
             {
-                case PosDeviceInterface.ComPort:
+                case PosDeviceInterface.Serial:
                     this.Model.SerialPort = this.Model.InterfaceValue;
                     break;
-                case PosDeviceInterface.USB:
-                case PosDeviceInterface.BuiltIn:
+                case PosDeviceInterface.RawPrinter:
+                case PosDeviceInterface.internal_device:
                     this.Model.PrinterName = this.Model.InterfaceValue;
                     break;
                 case PosDeviceInterface.Network:

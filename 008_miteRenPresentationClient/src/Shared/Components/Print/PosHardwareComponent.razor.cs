@@ -357,7 +357,7 @@ public class PosHardwareComponent : ComponentBase
 			builder.AddContent(14, ")");
 			builder.CloseElement();
 			break;
-		case PosDeviceInterface.WindowsPrinter:
+		case PosDeviceInterface.RawPrinter:
 			builder.OpenElement(20, "span");
 			builder.AddContent(21, Loc.GetPosHardwareWindows());
 			builder.AddContent(22, " ");
@@ -998,7 +998,7 @@ public class PosHardwareComponent : ComponentBase
 		case PosDeviceInterface.Serial:
 			device.SerialPort = device.InterfaceValue;
 			break;
-		case PosDeviceInterface.WindowsPrinter:
+		case PosDeviceInterface.RawPrinter:
 			device.PrinterName = device.InterfaceValue;
 			break;
 		case PosDeviceInterface.Network:
@@ -1017,7 +1017,7 @@ public class PosHardwareComponent : ComponentBase
 				device.IP = device.InterfaceValue;
 			}
 			break;
-		case PosDeviceInterface.PosTerminal:
+		case PosDeviceInterface.App:
 			device.PrinterName = device.InterfaceValue;
 			break;
 		default:

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Shared.Components.Controls;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Enums;
@@ -178,7 +179,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                             // Model.PrinterDriverId is read on every render. Picking a different
                             // driver in row 4 swaps these cells on the next render. Values entered
                             // in the hidden fields stay in Settings.
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(93, "div");
                                 __builder3.AddAttribute(94, "class", "switch-layout");
@@ -217,7 +218,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(121, "Row", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddComponentParameter(122, "Column", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddAttribute(123, "ChildContent", (RenderFragment)(__builder3 => {
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(124, "div");
                                 __builder3.AddAttribute(125, "class", "switch-layout");
@@ -256,7 +257,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(150, "Row", RuntimeHelpers.TypeCheck<int?>(4));
                         __builder2.AddComponentParameter(151, "Column", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddAttribute(152, "ChildContent", (RenderFragment)(__builder3 => {
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(153, "div");
                                 __builder3.AddAttribute(154, "class", "switch-layout");
@@ -279,7 +280,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     // Row 5 column 1 holds the instruction set only for Epson. For any other
                     // driver on receipt paper, it holds the left and right margins. For any other
                     // driver on other paper, row 5 stays empty.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(167);
                         __builder2.AddComponentParameter(168, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -327,7 +328,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
 
                     // This is the Epson-and-receipt case, which fills the row 5 column 3 cell left
                     // free by the branch above.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson && Settings.PrintType == PaperType.ROLLPAPER)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS && Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(207);
                         __builder2.AddComponentParameter(208, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -391,7 +392,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }
 
                     // The timeout field is shown only for Epson drivers.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(251);
                         __builder2.AddComponentParameter(252, "Row", RuntimeHelpers.TypeCheck<int?>(8));
