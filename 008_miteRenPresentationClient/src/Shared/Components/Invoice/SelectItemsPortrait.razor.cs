@@ -236,7 +236,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
                 return;
             }
 
-            HTilesModel.Initialize(ViewModel.CodeTableCacheService.TileSchema ?? new TileSchemas.TileSchemaDefinition());
+            HTilesModel.Initialize(ViewModel.CodeTableCacheService.TileSchema ?? new miteRen.Common.Models.TileSchemas.TileSchemaDefinition());
             SelectedTileItem = HTilesModel.SelectedItem;
             ResetStagedItems();
             RefreshInvoiceItems();
@@ -400,7 +400,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
             // The price and discount prompt appears only for goods, only when the setting asks for
             // it, and only on the quantity-up path. Scans pass false here.
             var selectionEntryShown = promptForSelectionEntry && ViewModel.PromptForItemSelectionDetails &&
-                item.VoucherType == VoucherType.Goods;
+                item.VoucherType == VoucherType.None;
 
             if (selectionEntryShown)
             {
@@ -416,7 +416,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
                     EnableLoyaltyCardPriceList = legalPerson?.LoyalityCardValid ?? false,
                     DiscountMode = ViewModel.DiscountMode,
                     PreferDiscountsFromCodeTable = commonParameters?.DiscountFromCodeTable == true &&
-                        commonParameters.LegalPersonDiscountMode != LegalPersonDiscountMode.InvoiceHeaderOnly
+                        commonParameters.LegalPersonDiscountMode != 2
                 }).FirstOrDefault();
 
                 // A returned price or discount overrides the code-table value only where the price
@@ -444,12 +444,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
                 // Description source. An unchanged value keeps the code-table source.
                 if (entry.Price != originalPrice)
                 {
-                    stagedItem.ItemPriceSource = (int)ItemPriceSource.Description;
+                    stagedItem.ItemPriceSource = (int)miteRen.Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
                 }
 
                 if (entry.Discount != originalDiscount)
                 {
-                    stagedItem.ItemDiscountSource = (int)ItemDiscountSource.Description;
+                    stagedItem.ItemDiscountSource = (int)miteRen.Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
                 }
 
                 RecalculateStagedItem(stagedItem);
@@ -476,21 +476,21 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
         /// </summary>
         private async Task<bool> EnterStagedItemDetails(ItemDto item, RegisterInvoiceItem stagedItem, bool priceAlreadyEntered = false)
         {
-            if (item.VoucherType != VoucherType.Goods)
+            if (item.VoucherType != VoucherType.None)
             {
                 return true;
             }
 
             var commonParameters = ViewModel.ParameterLoader.CommonParameters;
             var promptForSerial = (commonParameters?.SerialNumbersModule ?? false) &&
-                item.SerialNumberMode == SerialNumberMode.EnterIfDifferent;
+                item.SerialNumberMode == SerialNumberMode.Mandatory;
             // The price is asked for only when the staged price is zero, was not already entered
             // in the selection prompt, and the item is either not compound or compound items are
             // enabled.
             var promptForPrice = !priceAlreadyEntered &&
                 stagedItem.ItemPrice.GetValueOrDefault() == 0 &&
                 (item.CompoundAmount == 0 ||
-                    ViewModel.ParameterLoader.CompoundItemMode == CompoundItemMode.Enable);
+                    ViewModel.ParameterLoader.CompoundItemMode == 1);
             var promptForBatchNumber = (commonParameters?.EnableBatch ?? false) &&
                 (item.BatchNumberMode == BatchNumberMode.EnterAndSearch ||
                     item.BatchNumberMode == BatchNumberMode.SearchLowestDateExpiration);
@@ -522,7 +522,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
             if (promptForPrice)
             {
                 stagedItem.ItemPrice = details.Price;
-                stagedItem.ItemPriceSource = (int)ItemPriceSource.Description;
+                stagedItem.ItemPriceSource = (int)miteRen.Common.DTOs.Document.Invoice.ItemPriceSourceEnum.ManuallyEntered;
                 RecalculateStagedItem(stagedItem);
             }
 
@@ -1002,7 +1002,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
             stagedItem.Quantity = quantity;
             stagedItem.InvoiceId = ViewModel.Document?.Id;
             stagedItem.ItemPrice = price ?? 0;
-            stagedItem.ItemPriceSource = (int)ItemPriceSource.CodeTable;
+            stagedItem.ItemPriceSource = (int)miteRen.Common.DTOs.Document.Invoice.ItemPriceSourceEnum.FromPricelist;
             stagedItem.ItemDiscountSource = (int)item.ItemDiscountSource;
             stagedItem.DiscountPercent = item.DiscountPercent;
             stagedItem.VATRate = ViewModel.GetVatRate(item.VATRateId, null) ?? 0;

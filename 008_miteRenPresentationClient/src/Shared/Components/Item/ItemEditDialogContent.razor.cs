@@ -87,9 +87,9 @@ public partial class ItemEditDialogContent : DocumentItemBaseDialogContent<Regis
 
     private void RecalculateItem()
     {
-        // Values are rounded on every recalculation; compound item mode falls back to NotSupported
-        // when no loader is set.
-        DocumentCalculationService.CalculateDocumentItem(ItemToEdit, roundValue: true, compoundItemMode: ParameterLoader?.CompoundItemMode ?? CompoundItemMode.NotSupported);
+        // Calculated from the VAT-inclusive values; compound item mode falls back to 0 when no
+        // loader is set.
+        DocumentCalculationService.CalculateDocumentItem(ItemToEdit, true, ParameterLoader?.CompoundItemMode ?? 0);
     }
 
     public Task ResetToDefaultPrice()
