@@ -460,7 +460,7 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
     internal static class TypeInference
     {
         /// <summary>
-        /// The dropdown gets both ValueText and Value. OnChanged is an untyped
+        /// The dropdown gets both DefaultText and Value. OnChange is an untyped
         /// EventCallback&lt;object&gt; that runs next to the typed ValueChanged.
         /// </summary>
         public static void CreateSLabelDropdownList_0<TValues, TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, IEnumerable<TValues> __arg1, int __seq2, string __arg2, int __seq3, string __arg3, int __seq4, EventCallback<object> __arg4, int __seq5, string __arg5, int __seq6, TValue __arg6, int __seq7, EventCallback<TValue> __arg7)
@@ -468,24 +468,24 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
-        __builder.AddAttribute(__seq4, "OnChanged", __arg4);
-        __builder.AddAttribute(__seq5, "ValueText", __arg5);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
+        __builder.AddAttribute(__seq4, "OnChange", __arg4);
+        __builder.AddAttribute(__seq5, "DefaultText", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
         __builder.CloseComponent();
         }
         /// <summary>
-        /// Minimum, Maximum and Value share TValue, so the limits must be literals of the same type
+        /// Min, Max and Value share TValue, so the limits must be literals of the same type
         /// as the bound field. For example, 0 and Int32.MaxValue are used for an int field.
         /// </summary>
         public static void CreateSLabelNumericTextBox_1<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, TValue __arg1, int __seq2, TValue __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
@@ -498,9 +498,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "OnChanged", __arg2);
-        __builder.AddAttribute(__seq3, "TValueField", __arg3);
-        __builder.AddAttribute(__seq4, "TValueDisplay", __arg4);
+        __builder.AddAttribute(__seq2, "OnChange", __arg2);
+        __builder.AddAttribute(__seq3, "ValueField", __arg3);
+        __builder.AddAttribute(__seq4, "TextField", __arg4);
         __builder.AddAttribute(__seq5, "Enabled", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
@@ -526,8 +526,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_4<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -538,10 +538,10 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
-        __builder.AddAttribute(__seq4, "OnChanged", __arg4);
-        __builder.AddAttribute(__seq5, "ValueText", __arg5);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
+        __builder.AddAttribute(__seq4, "OnChange", __arg4);
+        __builder.AddAttribute(__seq5, "DefaultText", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
         __builder.CloseComponent();
@@ -557,8 +557,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_7<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -573,8 +573,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -590,8 +590,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_10<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -606,8 +606,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Data", __arg0);
         __builder.AddAttribute(__seq1, "Label", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -617,8 +617,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -626,8 +626,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_13<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -636,8 +636,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_14<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -647,8 +647,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
@@ -662,8 +662,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueDisplay", __arg2);
-        __builder.AddAttribute(__seq3, "TValueField", __arg3);
+        __builder.AddAttribute(__seq2, "TextField", __arg2);
+        __builder.AddAttribute(__seq3, "ValueField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -673,8 +673,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -691,8 +691,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
