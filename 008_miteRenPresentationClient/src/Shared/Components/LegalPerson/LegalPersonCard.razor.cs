@@ -387,7 +387,7 @@ public class LegalPersonCard : ComponentBase
         // passed as the selection type because no customer remains.
         if (legalPerson == null)
         {
-            await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.NewManual);
+            await InvoiceModel.UpdateInvoiceLegalPerson(null, LegalPersonSelectionType.Normal);
             if (InvoiceModel.ItemsContainer != null)
             {
                 InvoiceModel.ItemsContainer.OnLegalPersonChanged(null);
@@ -555,7 +555,7 @@ public class LegalPersonCard : ComponentBase
         return legalPerson?.ResponseType switch
         {
             LegalPersonResponse.VPI => LegalPersonSelectionType.New,
-            _ => LegalPersonSelectionType.NewManual
+            _ => LegalPersonSelectionType.Normal
         };
     }
 
