@@ -52,6 +52,11 @@ namespace Toolbelt.Blazor.HotKeys2
         public ModCode Modifiers { get; }
     }
 
+    /// <summary>Named by a using alias in the register page; no member of it is called.</summary>
+    public class KeyDownEventArgs : EventArgs
+    {
+    }
+
     /// <summary>Raises KeyDown for each key pressed in the page once a context exists.</summary>
     public class HotKeys
     {

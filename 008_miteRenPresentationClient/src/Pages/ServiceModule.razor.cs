@@ -564,7 +564,7 @@ namespace miteRen.Presentation.Client.Pages
             return await Task.FromResult(registerInvoice);
         }
 
-        public async Task SetDtoInvoiceReference(InvoiceDto referenceInvoice, InvoiceDto destInvoice, InvoiceVoidStatus destVoidStatus = InvoiceVoidStatus.Detected, RefInvoiceStorage storage = RefInvoiceStorage.ESIR, string? invoiceBookNumber = null)
+        public async Task SetDtoInvoiceReference(InvoiceDto referenceInvoice, InvoiceDto destInvoice, InvoiceVoidStatus destVoidStatus = InvoiceVoidStatus.Voiding, RefInvoiceStorage storage = RefInvoiceStorage.Device, string? invoiceBookNumber = null)
         {
             // set destination invoice reference invoice 
             destInvoice.VoidStatus = destVoidStatus;

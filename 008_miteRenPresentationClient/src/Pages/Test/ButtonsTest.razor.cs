@@ -11,7 +11,6 @@ using miteRen.Core.Application.Client.Features.Parameter.Queries;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Infrastructure.Client.Persistence.App;
 using Telerik.Blazor.Components;
-using Telerik.Blazor.Components.DropDownList;
 
 namespace miteRen.Presentation.Client.Pages.Test
 {
