@@ -1,10 +1,11 @@
 namespace miteRen.Device.Common.Enums
 {
     /// <summary>
-    /// Numbered from 1, so a default of 0 matches no interface.
+    /// Interfaces are numbered from 1; UNDEFINED (0) is the unset value.
     /// </summary>
     public enum PosDeviceInterface
     {
+        UNDEFINED = 0,
         Serial = 1,
         Network = 2,
         RawPrinter = 3,

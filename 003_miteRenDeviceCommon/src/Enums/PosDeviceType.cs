@@ -1,10 +1,11 @@
 namespace miteRen.Device.Common.Enums
 {
     /// <summary>
-    /// Numbered from 1, so an unset value of 0 names no device type.
+    /// Devices are numbered from 1; UNDEFINED (0) is the unset value.
     /// </summary>
     public enum PosDeviceType
     {
+        UNDEFINED = 0,
         Printer = 1,
         BarcodeReader = 2,
         POSDisplay = 3,

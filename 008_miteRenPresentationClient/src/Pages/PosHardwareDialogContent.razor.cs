@@ -132,18 +132,18 @@ namespace miteRen.Presentation.Client.Pages
             await RefreshDropDownData();
             // Changing the type or provider invalidates the chosen printer driver, so the driver
             // is reset.
-            Model.PrinterDriverId = PrinterDriver.UNDEFINED;
+            Model.PrinterDriverId = miteRen.Device.Common.PrinterDriver.NONE;
 
             if (DeviceInterfaces.Count() == 1)
             {
-                Model.DeviceInterface = DeviceInterfaces.First().Id ?? 0;
+                Model.DeviceInterface = (PosDeviceInterface)(DeviceInterfaces.First().Id ?? 0);
             }
 
             // Terminals are always forced to Ethernet, even after the single-interface auto-pick
             // above. The port defaults depend on the provider.
             if (Model.DeviceType == PosDeviceType.POSTerminal)
             {
-                Model.DeviceInterface = PosDeviceInterface.Ethernet;
+                Model.DeviceInterface = PosDeviceInterface.Network;
                 if (PosTerminalSettings.POSTerminalType == POSTerminal.Bankart.ToString())
                 {
                     Model.Port = 1500;
@@ -190,7 +190,7 @@ namespace miteRen.Presentation.Client.Pages
             // POSDevice is never offered as a choice. A terminal is offered only when terminals
             // are enabled and none already exists in ExistingHardware, which limits each setup to
             // one terminal.
-            foreach (var deviceType in types.Where(f => f.Key != PosDeviceType.POSDevice))
+            foreach (var deviceType in types.Where(f => f.Key != PosDeviceType.POSCommon))
             {
                 if (deviceType.Key == PosDeviceType.POSTerminal)
                 {
@@ -236,10 +236,10 @@ namespace miteRen.Presentation.Client.Pages
                     case PosDeviceInterface.Bluetooth:
                         Model.InterfaceValue = Model.PrinterName;
                         break;
-                    case PosDeviceInterface.USB:
+                    case PosDeviceInterface.Serial:
                         Model.InterfaceValue = Model.SerialPort;
                         break;
-                    case PosDeviceInterface.Ethernet:
+                    case PosDeviceInterface.Network:
 
                         Model.InterfaceValue = Model.DeviceType == PosDeviceType.POSTerminal && PosTerminalSettings.POSTerminalType == POSTerminal.SIXPayments.ToString() ? (Model.IP ?? "") : $"{Model.IP}:{Model.Port}";
 
@@ -272,7 +272,7 @@ namespace miteRen.Presentation.Client.Pages
                         }
 
                         break;
-                    case PosDeviceInterface.USB:
+                    case PosDeviceInterface.Serial:
                         InterfaceValueText = Loc.GetPosHardwareSelectSerialPort();
                         var serialPortQuery = new GetSerialPortsQuery()
                         {
@@ -287,7 +287,7 @@ namespace miteRen.Presentation.Client.Pages
                         break;
                 }
             }
-            else if (Platform.Id == PlatformId.Android && Model.DeviceInterface == PosDeviceInterface.USB)
+            else if (Platform.Id == PlatformId.Android && Model.DeviceInterface == PosDeviceInterface.Serial)
             {
                 // On Android the USB choice is filled from the serial port query, but with the
                 // Bluetooth prompt text.

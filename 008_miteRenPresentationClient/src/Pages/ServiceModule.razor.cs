@@ -39,6 +39,7 @@ using miteRen.Presentation.Client.Shared.Components;
 using miteRen.Presentation.Client.Shared.Components.ServiceModule;
 using miteRen.Presentation.Client.Shared.Components.Startup.DeviceRegistration;
 using System.Text.Json;
+using GetInvoicesQuery = miteRen.Core.Application.Client.Features.RPC.Invoices.Queries.GetInvoicesQuery;
 
 namespace miteRen.Presentation.Client.Pages
 {
@@ -211,9 +212,9 @@ namespace miteRen.Presentation.Client.Pages
 
                 foreach (var invoice in result.Data)
                 {
-                    // ignoreRequirements lets pending receipts be sent again even if they would
+                    // fiscalizeAll lets pending receipts be sent again even if they would
                     // fail the normal pre-sale checks.
-                    var res = await FiscalizationService.FiscalizeInvoice(invoice, false, ignoreRequirements: true);
+                    var res = await FiscalizationService.FiscalizeInvoice(invoice, false, fiscalizeAll: true);
 
                     if (res != null)
                     {
@@ -413,8 +414,8 @@ namespace miteRen.Presentation.Client.Pages
             }
 
             invoiceDto.Id = miteRen.Common.Utils.GuidHelper.GetUUID();
-            invoiceDto.DocumentStatus = DocumentStatus.None;
-            invoiceDto.SynchronizationStatus = SynchronizationStatus.Draft;
+            invoiceDto.DocumentStatus = DocumentStatus.Draft;
+            invoiceDto.SynchronizationStatus = SynchronizationStatus.Synchronized;
 
             // new invoice data
             invoiceDto.IssueDateTime = DateTime.Now;
@@ -521,13 +522,13 @@ namespace miteRen.Presentation.Client.Pages
 
                         // forceRecalc rebuilds values from the negated inputs. Without it the old
                         // positive totals would stay.
-                        InvoiceCalculationService.CalculateDocumentItem(newItem, forceRecalc: true, compoundMode: ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(newItem, calculateFromVAT: true, CompoundMode: ParameterLoader.CompoundItemMode);
                     }
                     else if(voidingInvoice)
                     {
                         newItem.Id = miteRen.Common.Utils.GuidHelper.GetUUID();
                         newItem.Quantity *= -1;
-                        InvoiceCalculationService.CalculateDocumentItem(newItem, forceRecalc: true, compoundMode: ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(newItem, calculateFromVAT: true, CompoundMode: ParameterLoader.CompoundItemMode);
                     }                    
 
                     registerInvoice.Items.Add(newItem);
@@ -710,7 +711,7 @@ namespace miteRen.Presentation.Client.Pages
 
             // ### USE = Izkoriščanje kuponov ###
             // only if an invoice is sold, but not with the "void status is not none" option on at the moment
-            else if (Invoice.Items.Any(w => w.VoucherType != VoucherType.None && w.Price < 0) && Invoice.VoidStatus == InvoiceVoidStatus.None)
+            else if (Invoice.Items.Any(w => w.VoucherType != VoucherType.None && w.Price < 0) && Invoice.VoidStatus == InvoiceVoidStatus.NotVoided)
             {
                 // pridobimo vse kupone ki so varčeri iz računa in iterracija nad vsakim
                 var vocuherItemsInInvoice = new List<InvoiceTaxDto>();
@@ -838,7 +839,7 @@ namespace miteRen.Presentation.Client.Pages
                 return;
             }
 
-            if (Invoice.VoidStatus == InvoiceVoidStatus.None)
+            if (Invoice.VoidStatus == InvoiceVoidStatus.NotVoided)
             {
                 // sell voucher positions
                 foreach (var item in Invoice.Items.Where(w => w.VoucherType != VoucherType.None && w.Price > 0 && w.Quantity > 0).ToList())
@@ -864,7 +865,7 @@ namespace miteRen.Presentation.Client.Pages
         public async Task UseVouchers(InvoiceDto Invoice)
         {
             // Vouchers are marked as used only on receipts that are not voids.
-            if (!Invoice.Items.Any(w => w.VoucherType != VoucherType.None && w.Price < 0) || Invoice.VoidStatus != InvoiceVoidStatus.None)
+            if (!Invoice.Items.Any(w => w.VoucherType != VoucherType.None && w.Price < 0) || Invoice.VoidStatus != InvoiceVoidStatus.NotVoided)
             {
                 await Task.CompletedTask;
                 return;

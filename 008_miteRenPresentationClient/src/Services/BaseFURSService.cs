@@ -17,6 +17,14 @@ public abstract class BaseFURSService : IFURSService
     protected readonly ICertificateProvider CertProvider;
     protected readonly IPosAppContext Context;
 
+    protected BaseFURSService(IJWTService jwt, ICertificateAliasProvider certAlias, ICertificateProvider certProvider, IPosAppContext context)
+    {
+        JWT = jwt;
+        CertAlias = certAlias;
+        CertProvider = certProvider;
+        Context = context;
+    }
+
     protected const string FURSTESTURL = "https://blagajne-test.fu.gov.si:9002/v1/cash_registers";
     protected const string FURSURL = "https://blagajne.fu.gov.si:9003/v1/cash_registers";
 

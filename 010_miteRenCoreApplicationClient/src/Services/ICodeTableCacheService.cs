@@ -49,5 +49,9 @@ public interface ICodeTableCacheService
     /// Fills every cached table; returns false when the load fails.
     /// </summary>
     Task<bool> LoadCodeTables();
+    /// <summary>
+    /// Reloads every cached table; false if any loader failed.
+    /// </summary>
+    Task<bool> RefreshAllAsync();
     Task<bool> RefreshTileSchema();
 }

@@ -1,6 +1,7 @@
 using MediatR;
 using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.PosAppContext.Commands;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Presentation.Client.Model;
 using miteRen.Presentation.Client.Shared.Components.Startup.DeviceList;
 using Microsoft.AspNetCore.Components;
@@ -25,12 +26,12 @@ public class RegisteredDeviceListPageTest : ComponentBase
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "regDevListPageContainer");
         builder.OpenComponent<RegisteredDeviceList>(3);
-        builder.AddComponentParameter(4, "OnDeviceSelected", EventCallback.Factory.Create<PosDeviceConfigurationItem>(this, DeviceSelected));
+        builder.AddComponentParameter(4, "OnDeviceSelected", EventCallback.Factory.Create<PosDeviceConfigurationItemDto>(this, DeviceSelected));
         builder.CloseComponent();
         builder.CloseElement();
     }
 
-    protected async Task DeviceSelected(PosDeviceConfigurationItem device)
+    protected async Task DeviceSelected(PosDeviceConfigurationItemDto device)
     {
         SetCurrentPosDeviceCommand command = new SetCurrentPosDeviceCommand()
         {

@@ -1121,6 +1121,20 @@ public class InvoiceService : IInvoiceService
     }
 
     /// <summary>
+    /// Every issued invoice still waiting for any kind of sync is sent whole by the next sync.
+    /// </summary>
+    public async Task<Result> ForceFullSyncForUnsynchronizedInvoices(CancellationToken cancellationToken = default)
+    {
+        await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        var invoices = await Issued(dbContext.Invoices)
+            .Where(i => i.SynchronizationStatus != null && i.SynchronizationStatus != SynchronizationStatus.Synchronized)
+            .ToListAsync(cancellationToken);
+        invoices.ForEach(i => i.SynchronizationStatus = SynchronizationStatus.FullSync);
+        await dbContext.SaveChangesAsync(cancellationToken);
+        return Result.Success();
+    }
+
+    /// <summary>
     /// Returns success with nothing to do when no invoice is waiting.
     /// </summary>
     public async Task<Result<bool>> TriggerSynchronization(SynchronizationInvoiceTriggerCommand command, CancellationToken cancellationToken = default)

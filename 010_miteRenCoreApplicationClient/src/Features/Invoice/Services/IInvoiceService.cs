@@ -205,6 +205,7 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Services
         Task<Result<InvoicePosTerminalLogDto>> SetPosTerminalLog(SetPOSTerminalLogCommand command, CancellationToken cancellationToken = default);
         Task<Result> RevertPaymentChange(RevertPaymentChangeCommand command, CancellationToken cancellationToken = default);
         Task<Result> MarkInvoiceForSynchronization(SetInvoiceForSynchronizationCommand command, CancellationToken cancellationToken = default);
+        Task<Result> ForceFullSyncForUnsynchronizedInvoices(CancellationToken cancellationToken = default);
         Task<bool> UpdateInvoiceDocument(UpdateInvoiceDocumentCommand command, CancellationToken cancellationToken = default);
         Task<bool> UpdateInvoiceFiscalChoice(UpdateInvoiceFiscalChoiceCommand command, CancellationToken cancellationToken = default);
         Task<InvoiceMonriPosTerminalLogDto?> GetInvoicePosTerminalLog(GetMonriPosTerminalLogQuery request, CancellationToken cancellationToken = default);
