@@ -8,5 +8,6 @@ public enum VATLiability
     NoData = 0,     // ne izpolnjujem podatka
     Yes = 1,        //  DA
     No = 2,         // NE
-    ExportOrEU = 3  //  izvoz ali promet EU
+    ExportOrEU = 3, //  izvoz ali promet EU
+    JavnaUstanova = 4 // javna ustanova
 }

@@ -206,10 +206,10 @@ public class ComponentsTest : ComponentBase
             AddToolBarButton<SPrimaryToolBarButton>(toolbar, "Test dialog", OnTestDialogClicked, (FontIcon)141);
             AddToolBarButton<SPrimaryToolBarButton>(toolbar, "Test dialog 2", OnTestDialog2Clicked, (FontIcon)163);
             AddToolBarButton<SWhiteToolBarButton>(toolbar, "MessageBox", OnTestDialog3Clicked, (FontIcon)163, SToolbarButtonBase.SToolBarItemOverflow.Overflow);
-            // With no handler these buttons are display-only. Overflow Always keeps them in the
-            // overflow menu.
-            AddToolBarButton<SWhiteToolBarButton>(toolbar, "Test Btn 4", null, (FontIcon)173, SToolbarButtonBase.SToolBarItemOverflow.Always);
-            AddToolBarButton<SPrimaryToolBarButton>(toolbar, "Remove", null, (FontIcon)138, SToolbarButtonBase.SToolBarItemOverflow.Always);
+            // With no handler these buttons are display-only. Overflow keeps them in the overflow
+            // menu.
+            AddToolBarButton<SWhiteToolBarButton>(toolbar, "Test Btn 4", null, (FontIcon)173, SToolbarButtonBase.SToolBarItemOverflow.Overflow);
+            AddToolBarButton<SPrimaryToolBarButton>(toolbar, "Remove", null, (FontIcon)138, SToolbarButtonBase.SToolBarItemOverflow.Overflow);
         }));
         builder.CloseComponent();
 
@@ -939,7 +939,7 @@ public class ComponentsTest : ComponentBase
     {
         await PosDialogs.GetInvoiceConnectDialog(new InvoiceConnectViewModel
         {
-            SaveLocation = InvoiceSaveLocation.PosDevice,
+            SaveLocation = (int)RefInvoiceStorage.Device,
             BusinessPremiseId = "Test",
             ElectronicDeviceId = "Test",
             InvoiceNumber = "1",
