@@ -69,14 +69,14 @@ public sealed class SqliteSupportSession : IAsyncDisposable
     }
 
     /// <summary>
-    /// Runs the statement in the database's transaction. A statement that changes no data and no
-    /// schema leaves no pending transaction behind.
+    /// Runs the statement in the database's (deferred) transaction, so a read takes no write lock.
+    /// A statement that changes no data and no schema leaves no pending transaction behind.
     /// </summary>
     public Task<SupportResult> RunSqlAsync(SupportDatabase database, string sql, CancellationToken cancellationToken) => Task.Run(() =>
     {
         var connection = Open(database);
         var wasPending = _pending.TryGetValue(database, out var transaction);
-        transaction ??= connection.BeginTransaction();
+        transaction ??= connection.BeginTransaction(deferred: true);
         _pending[database] = transaction;
         var before = ChangeMark(connection, transaction);
         try
