@@ -50,6 +50,10 @@ public interface ICodeTableCacheService
     /// Fills every cached table; returns false when the load fails.
     /// </summary>
     Task<bool> LoadCodeTables();
+    /// <summary>
+    /// Reloads every cached table; false if any loader failed.
+    /// </summary>
+    Task<bool> RefreshAllAsync();
     Task<bool> RefreshTileSchema();
     /// <summary>Starts loading the tables the register needs first; the task ends when they are loaded.</summary>
     Task WarmUpAsync();
