@@ -8,6 +8,9 @@ namespace miteRen.Common.Enumerations
         Slovenia,
         Croatia,
         BosniaHerzegovina,
-        Montenegro
+        Montenegro,
+        LT,
+        Italy,
+        Serbia
     }
 }

@@ -29,6 +29,7 @@ public interface ICodeTableCacheService
     Dictionary<string, PaymentMethodDto> PaymentMethodsDictionary { get; }
     List<CountryDto> Countries { get; }
     List<PriceSegmentDto> PriceSegments { get; }
+    List<LegalPersonDiscountGroupDto> LegalPersonDiscountGroups { get; }
     List<miteRen.Common.DTOs.Cashier.CashierDto> Cashiers { get; }
     Dictionary<string, miteRen.Common.DTOs.Cashier.CashierDto> CashiersMap { get; }
     List<TextDto> Texts { get; }
@@ -49,5 +50,11 @@ public interface ICodeTableCacheService
     /// Fills every cached table; returns false when the load fails.
     /// </summary>
     Task<bool> LoadCodeTables();
+    /// <summary>
+    /// Reloads every cached table; false if any loader failed.
+    /// </summary>
+    Task<bool> RefreshAllAsync();
     Task<bool> RefreshTileSchema();
+    /// <summary>Starts loading the tables the register needs first; the task ends when they are loaded.</summary>
+    Task WarmUpAsync();
 }

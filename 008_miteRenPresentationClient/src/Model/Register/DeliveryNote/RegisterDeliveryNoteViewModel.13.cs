@@ -10,6 +10,7 @@ using miteRen.Common.Enumerations;
 using miteRen.Common.Helpers;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Services;
+using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Commands;
 using miteRen.Core.Application.Client.Features.DeliveryNote.Queries;
 using miteRen.Core.Application.Client.Features.Document.Services;
@@ -74,6 +75,28 @@ public partial class RegisterDeliveryNoteViewModel :
         return true;
     }
 
+    /// <summary>
+    /// Loads a draft through SwitchDraft. When none is found a new delivery note is started, and
+    /// deleteExistingDraft tells whether the current draft is deleted first.
+    /// </summary>
+    public override Task<bool> InitializeFromDraftDocument(string documentId, bool lastDraft = false, bool changeState = true, bool clearLastIssued = false, bool emptyDraft = false)
+        => InitializeFromDraftDocument(documentId, lastDraft, changeState, clearLastIssued, emptyDraft, deleteExistingDraft: true);
+
+    public async Task<bool> InitializeFromDraftDocument(string documentId, bool lastDraft = false, bool changeState = true, bool clearLastIssued = false, bool emptyDraft = false, bool deleteExistingDraft = true)
+    {
+        if (!await SwitchDraft(documentId, lastDraft, emptyDraft, clearLastIssued))
+        {
+            await InitializeNewDocument(deleteExistingDraft, changeState: changeState);
+            return false;
+        }
+
+        if (changeState)
+            await GoToState(RegisterInvoiceState.ReadyToCreateDeliveryNote, true);
+
+        return true;
+    }
+
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_3 // other version, written against another model (item Cardinal, DocumentType.CreditNote: none exist); no caller uses it: the build takes RemoveItem from RegisterDeliveryNoteViewModel.3.cs
     /// <summary>
     /// Removes an item from the draft. Unless in technical correction, the server must confirm
     /// first; a failed or false result throws and leaves the draft unchanged.
@@ -157,4 +180,5 @@ public partial class RegisterDeliveryNoteViewModel :
                 .ConfigureAwait(false);
         
     }
+#endif
 }

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.Enumerations;
+using Platform = miteRen.Common.Enumerations.Platform;
 using miteRen.Common.Models;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Shared.Model.Card;
@@ -118,7 +119,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 builder2.CloseComponent();
                 // Input mode is only offered outside the browser platform; in the browser the card
                 // is not rendered and InputMode keeps whatever value it already has.
-                if (PlatformHelper.Platform != Platform.mojBrowser)
+                if (PlatformHelper.Platform != Platform.Browser)
                 {
                     builder2.OpenComponent<miteRen.Common.UI.Shared.Components.RadioButton.SRadioButtonLayout<miteRen.Common.Enumerations.PosInputMode>>(56);
                     builder2.AddComponentParameter(57, "Value", InputMode);
