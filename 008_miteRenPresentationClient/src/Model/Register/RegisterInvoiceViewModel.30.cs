@@ -74,7 +74,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
         }
     }
 
-    public async Task AddSelectedAdvanceRequest(AdvanceDto advance)
+    public async Task AddAdvanceItem(AdvanceDto advance)
     {
         var item = CodeTableCacheService.Items.FirstOrDefault(x => x.IsAdvanceServiceItem);
         if (item is not null)

@@ -176,7 +176,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
         if (ScreenLayoutService.Mode == ScreenMode.Portrait)
         {
-            await GoToState(RegisterPortraitState.Payment, data: data);
+            await GoToState(RegisterPortraitState.Payment, parameters: data);
         }
         else
         {
@@ -184,9 +184,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             // straight to Payment.
             if (RegisterStateViewModel.RegisterState == RegisterInvoiceState.ReadyToEdit) 
                 // Temporary sate where we display "Start new sale" option
-                await GoToState(RegisterInvoiceState.ReadonlyPassthrough, data: data);
+                await GoToState(RegisterInvoiceState.ReadonlyPassthrough, parameters: data);
             else
-                await GoToState(RegisterInvoiceState.Payment, data: data);
+                await GoToState(RegisterInvoiceState.Payment, parameters: data);
         }
     }
 

@@ -598,6 +598,11 @@ namespace miteRen.Presentation.Client.Model.Register
         /// </summary>
         public Task OnOkInvoice() => RegisterNavigationContainer?.RegisterNavigationReadyToEditState?.OnOkInvoice() ?? Task.CompletedTask;
 
+        /// <summary>
+        /// The issue button and the item-return flow finish the invoice by going to payment (Pay).
+        /// </summary>
+        public Task FinishInvoice(miteRen.Common.Enumerations.PaymentMethod? paymentMethod) => Pay(paymentMethod);
+
 
         public ParameterDto? LoginFocusModeParameter { get; private set; }
 
