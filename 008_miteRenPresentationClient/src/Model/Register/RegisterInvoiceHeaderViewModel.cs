@@ -62,6 +62,28 @@ namespace miteRen.Presentation.Client.Model.Register
         
         private RegisterInvoiceItem InvoiceItem { get; set; }
         public override RegisterInvoice Document { get; set; }
+
+        public RegisterInvoiceHeaderViewModel(ClientLocalizer Loc, RegisterInvoice invoice, RegisterInvoiceItem CompoundItem,
+            IFURSNumberStatusProvider fURSNumberStatusProvider, IPosAppContext posContext, ICommonParametersLoader parameterLoader)
+        {
+            this.Loc = Loc;
+            Document = invoice;
+            InvoiceItem = CompoundItem;
+            FURSNumberStatusProvider = fURSNumberStatusProvider;
+            PosAppContext = posContext;
+            ParameterLoaderService = parameterLoader;
+            Country = parameterLoader?.CommonParameters?.Country ?? Country.Slovenia;
+        }
+
+        /// <summary>
+        /// For a void or copy: the full-void flag decided by the caller drives the void header text.
+        /// </summary>
+        public RegisterInvoiceHeaderViewModel(ClientLocalizer Loc, RegisterInvoice invoice, bool? overrideIsFullVoid, RegisterInvoiceItem compoundItem,
+            IFURSNumberStatusProvider fursNumberStatus, IPosAppContext posContext, ICommonParametersLoader parameterLoader)
+            : this(Loc, invoice, compoundItem, fursNumberStatus, posContext, parameterLoader)
+        {
+            IsFullVoid = overrideIsFullVoid;
+        }
         
         public async override Task RefreshDocumentNumber()
         {
