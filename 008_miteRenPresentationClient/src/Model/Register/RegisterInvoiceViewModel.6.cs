@@ -124,7 +124,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     {
         // Items copied from a consignment note cannot have their discount changed here. The
         // cashier sees a message and nothing is updated.
-        if (item.ConnectedDocumentType == ItemCopyDocumentType.RegisterInvoiceConsignmentNote)
+        if (item.ConnectedDocumentType == ItemCopyDocumentType.ConsignmentNote)
         {
             await DialogService.ShowMessageBox(Loc.GetInvoicesConsignmentNote(), Loc.GetInvoicesChangeConsignmentNote());
             return;
