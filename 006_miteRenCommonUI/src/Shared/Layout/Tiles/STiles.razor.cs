@@ -44,6 +44,17 @@ namespace miteRen.Common.UI.Shared.Layout.Tiles
 
         [Parameter]
         public bool RenderFirstRowEagerly { get; set; } = true;
+
+        /// <summary>
+        /// Pixels between the tiles of a row, and below each row.
+        /// </summary>
+        [Parameter]
+        public int ColumnSpacing { get; set; }
+
+        [Parameter]
+        public int RowSpacing { get; set; }
+
+        private string RowStyle => $"column-gap: {ColumnSpacing}px; margin-bottom: {RowSpacing}px";
         private bool _rowsDirty = true;
         private List<List<TItem>> _rows = new();
         private List<List<TItem>> _virtualizedRows = new();
@@ -54,10 +65,10 @@ namespace miteRen.Common.UI.Shared.Layout.Tiles
         private string TileRowHeight => ItemSize.ToString(CultureInfo.InvariantCulture) + "px";
 
         /// <summary>
-        /// Each virtualized row is measured as the tile height plus 16px, e.g. 176 gives a RowSize
-        /// of 192.
+        /// Each virtualized row is measured as the tile height plus 16px and the row spacing, e.g.
+        /// 176 with no spacing gives a RowSize of 192.
         /// </summary>
-        private float RowSize => ItemSize + 16f;
+        private float RowSize => ItemSize + 16f + RowSpacing;
 
         /// <summary>
         /// Null when eager rendering is off or there are no items, so the template skips the

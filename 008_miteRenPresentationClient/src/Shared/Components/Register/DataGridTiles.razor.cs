@@ -315,17 +315,17 @@ public class DataGridTiles<T, TItem, H> : ComponentBase
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		builder.OpenComponent<STiles<RegisterDataGridGroupTileItem>>(0);
-		builder.AddComponentParameter(1, "Data", Model.ItemsToShow);
+		builder.AddComponentParameter(1, "Items", Model.ItemsToShow);
 		builder.AddComponentParameter(2, "Columns", Model.NumberOfColumns);
-		builder.AddComponentParameter(3, "RowHeight", 166f);
+		builder.AddComponentParameter(3, "ItemSize", 166f);
 		builder.AddComponentParameter(4, "ColumnSpacing", 5);
 		builder.AddComponentParameter(5, "RowSpacing", 10);
 		// Passing a version number lets the tile host notice a changed item list even when the
 		// same collection instance is reused.
-		builder.AddComponentParameter(6, "DataVersion", Model.ItemsToShowVersion);
+		builder.AddComponentParameter(6, "VersionToken", Model.ItemsToShowVersion);
 		// Shown while a row is still loading; it copies the text tile's layout so the grid does
 		// not jump when real tiles replace it.
-		builder.AddComponentParameter(7, "PlaceholderTemplate", (RenderFragment)RenderPlaceholderTile);
+		builder.AddComponentParameter(7, "Placeholder", (RenderFragment)RenderPlaceholderTile);
 		// The tile builder passed here receives a fresh sequence space, so each render method
 		// below can number its frames independently.
 		builder.AddComponentParameter(8, "ItemTemplate", (RenderFragment<RegisterDataGridGroupTileItem>)(item => tileBuilder => RenderTile(tileBuilder, item)));
