@@ -13,6 +13,8 @@ namespace miteRen.Common.Enumerations
         [Country(Country.Slovenia, Country.Croatia)] Lannezo,
         [Country(Country.Croatia)] Monri,
         All,
-        NFC_Card_Payment
+        NFC_Card_Payment,
+        Simulator,
+        System
     }
 }
