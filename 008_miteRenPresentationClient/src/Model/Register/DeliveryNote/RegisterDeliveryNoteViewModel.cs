@@ -475,13 +475,13 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             newItem.SerialNumber = serialNumberWithPrefix;
         }
 
-        if (CommonParameters.EnableBatch && newItem.BatchNumberMode != BatchNumberMode.None)
+        if (CommonParameters.EnableBatch && newItem.BatchNumberMode != BatchNumberMode.NoBatchNumber)
         {
             (bool result, string batchNumber) = await PosDialogService.GetBatchNumberDialog(newItem, newItem.BatchNumberMode);
 
             // When the batch dialog is cancelled, the item is dropped unless its mode allows
             // skipping. In that case the item keeps whatever batch number it was copied with.
-            if (!result && newItem.BatchNumberMode != BatchNumberMode.NoValidation)
+            if (!result && newItem.BatchNumberMode != BatchNumberMode.NoBatchNumberSkip)
             {
                 return;
             }
