@@ -29,7 +29,7 @@ public partial class RegisterInvoiceViewModel :
     /// document's customer differs, it is adopted first. Items not in the local cache are fetched
     /// and cached. Lines that need serial numbers prompt the cashier for them.
     /// </summary>
-    public async Task CopyDocumentItems(DocumentHead document)
+    public async Task CopyDocumentItems(ItemCopyDocumentDto document)
     {
         GetItemCopyDocumentItemsQuery query = new()
         {
@@ -122,7 +122,7 @@ public partial class RegisterInvoiceViewModel :
 
                 if (legalPersonSearch != null)
                 {
-                    legalPersonSearch.ResponseType = LegalPersonResponse.Local;
+                    legalPersonSearch.ResponseType = LegalPersonResponse.LocalDB;
                 }
                 else
                 {
@@ -173,7 +173,7 @@ public partial class RegisterInvoiceViewModel :
 
             foreach (InvoiceItemDto item in items)
             {
-                ItemDto? searchItem = CodeTableCacheService.Items.FirstOrDefault(x => x.Code == item.ItemCode);
+                ItemDto? searchItem = CodeTableCacheService.Items.FirstOrDefault(x => x.Id == item.ItemCode);
 
                 // Items missing from the code table cache are fetched and inserted locally, so
                 // later copies find them without a query.
@@ -220,7 +220,7 @@ public partial class RegisterInvoiceViewModel :
 
                     // Only modes above OptionalEntry require a serial number. One already on the
                     // source line is reused without asking.
-                    if (addItem.SerialNumberMode > SerialNumberMode.OptionalEntry && string.IsNullOrEmpty(addItem.SerialNumber))
+                    if (addItem.SerialNumberMode > SerialNumberMode.Optional && string.IsNullOrEmpty(addItem.SerialNumber))
                     {
                         var (result, ids) = await PosDialogService.GetSerialNumberDialog(addItem, CommonParameters.SerialNumberControl, null);
 
