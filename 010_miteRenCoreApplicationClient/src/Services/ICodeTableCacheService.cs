@@ -29,6 +29,7 @@ public interface ICodeTableCacheService
     Dictionary<string, PaymentMethodDto> PaymentMethodsDictionary { get; }
     List<CountryDto> Countries { get; }
     List<PriceSegmentDto> PriceSegments { get; }
+    List<LegalPersonDiscountGroupDto> LegalPersonDiscountGroups { get; }
     List<miteRen.Common.DTOs.Cashier.CashierDto> Cashiers { get; }
     Dictionary<string, miteRen.Common.DTOs.Cashier.CashierDto> CashiersMap { get; }
     List<TextDto> Texts { get; }
@@ -50,4 +51,6 @@ public interface ICodeTableCacheService
     /// </summary>
     Task<bool> LoadCodeTables();
     Task<bool> RefreshTileSchema();
+    /// <summary>Starts loading the tables the register needs first; the task ends when they are loaded.</summary>
+    Task WarmUpAsync();
 }

@@ -118,7 +118,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 		{
 			InvoiceVoidSalesBookConnectionModel data = (InvoiceVoidSalesBookConnectionModel)result.Data;
 			Document.VoidConnectionType = VoidConnectionType.SalesBook;
-			Document.RefInvoiceStorage = RefInvoiceStorage.Salesbook;
+			Document.RefInvoiceStorage = RefInvoiceStorage.InvoiceBook;
 			Document.RefSalesBookInvoiceNumber = data.InvoiceNumber;
 			Document.RefSalesBookSetNumber = data.SetNumber;
 			Document.RefSalesBookSerialNumber = data.SerialNumber;
@@ -143,7 +143,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 	private Task<bool> ShowNoConnectionDialog()
 	{
 		Document.VoidConnectionType = VoidConnectionType.Offline;
-		Document.VoidStatus = InvoiceVoidStatus.FullyVoided;
+		Document.VoidStatus = InvoiceVoidStatus.Voided;
 		return UpdateVoidRef(Document);
 	}
 
@@ -177,11 +177,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						}
 						else if (response.Response is TimException)
 						{
-							await SaveSIXPaymentsErrorLog(response.Request as string, response.Response as TimException, onPaymentsCancelledCallback);
+							await ProcessFinishedPosPaymentResultAsync(response.Response as TimException, response.Request as string, onPaymentsCancelledCallback);
 						}
 						break;
 					case POSTerminal.Lannezo:
-						await SaveLannezoTerminalLog(response.Request as string, response.Response as LannezoResponse, onPaymentsFinishedCallback, onPaymentsCancelledCallback);
+						await ProcessFinishedPosPaymentResultAsync(response.Response as LannezoResponse, response.Request as string, onPaymentsFinishedCallback, onPaymentsCancelledCallback);
 						break;
 					case POSTerminal.Monri:
 						await SaveMonriTerminalLog(response.Request as string, response.Response as Dratetia.ePay.Messages.ePayTrRsp, response.Success, onPaymentsFinishedCallback, onPaymentsCancelledCallback);

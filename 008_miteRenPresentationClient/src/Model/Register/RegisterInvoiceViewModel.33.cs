@@ -18,7 +18,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     /// is resolved against items and customers. Otherwise only a scanner event with a non-empty
     /// EANValue is resolved. Empty input does nothing.
     /// </summary>
-    public async Task OnScannerTouch(ScannerResult scannerResult, string ShortcutKeyValue)
+    public override async Task ExecuteScannerQuery(ScannerResult scannerResult, string ShortcutKeyValue)
     {
         if (RegisterStateViewModel.IsReadyToEdit)
         {
@@ -29,15 +29,15 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 var firstDocumentItem = GetFirstDocumentItem();
                 if (firstDocumentItem != null && RegisterStateViewModel.RegisterState != Core.Application.Client.Common.RegisterInvoiceState.StornoSelected)
                 {
-                    Logger.AddToLog("EAN scan", "Quantity " + scannerResult.Value, LogType.Information);
+                    Logger.AddToLog("EAN scan", "Quantity " + scannerResult.Value, LogType.Info);
                     // The scanned value prefills the quantity dialog; ShortcutKeyValue is never
                     // used here because Value is already known to be non-empty.
                     var ret = await PosDialogService.GetQuantityDialog(firstDocumentItem.Name, 0.0m, CommonParameters.QuantityNumberOfDecimals, !string.IsNullOrEmpty(scannerResult.Value) ? scannerResult.Value : ShortcutKeyValue ?? "", false);
 
-                    if (ret.result == true)
+                    if (ret.confirmed == true)
                         {
                         // A null quantity from a confirmed dialog is applied as zero.
-                        await SetQuantity(firstDocumentItem, ret.quantity ?? new decimal(0), true);
+                        await SetQuantity(firstDocumentItem, ret.value ?? new decimal(0), true);
                         // Short pause before the delayed items-changed handler so the quantity
                         // change is in place first.
                         await Task.Delay(50);
@@ -53,7 +53,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // Items and customers are looked up with the same code; the branches below act
                 // automatically only when exactly one kind matches exactly once.
                 var legalPersonSearchResultPage = await GetLegalPersonByCode(scannerResult.Value);
-                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Information);
+                Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Info);
                 // In this branch items are matched by supplier id, not by EAN as in the scanner
                 // branch.
                 var itemEanList = GetItemsBySupplierId(scannerResult.Value);
@@ -62,7 +62,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // Only codes present in the cached item table count; a code found by lookup but
                 // missing from the cache is treated as no item.
                 var filteredItems = CodeTableCacheService.Items
-                    .Where(x => itemCodes.Contains(x.Code))
+                    .Where(x => itemCodes.Contains(x.Id))
                     .ToList();
 
                 // One item and no customer: add it. itemEanList.FirstOrDefault() pairs with that
@@ -101,19 +101,19 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         else if (scannerResult.IsScanner && !string.IsNullOrEmpty(scannerResult.EANValue))
         {
-            Logger.AddToLog("EAN scan", "EAN " + scannerResult.EANValue, LogType.Information);
+            Logger.AddToLog("EAN scan", "EAN " + scannerResult.EANValue, LogType.Info);
             var itemEanList = await GetItemsByEAN(scannerResult.EANValue);
             
-            Logger.AddToLog("EAN scan", $"Items found: {itemEanList.Count}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Items found: {itemEanList.Count}", LogType.Info);
             
             var legalPersonSearchResultPage = await GetLegalPersonByCode(scannerResult.EANValue);
-            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Information);
+            Logger.AddToLog("EAN scan", $"Legal persons found: {legalPersonSearchResultPage.Count}", LogType.Info);
             var itemCodes = itemEanList.Select(s => s.ItemCode).ToArray();
 
             // Distinct removes repeated cache entries so one item found through several EAN rows
             // still counts as one.
             var filteredItems = CodeTableCacheService.Items
-                .Where(x => itemCodes.Contains(x.Code))
+                .Where(x => itemCodes.Contains(x.Id))
                 .Distinct()
                 .ToList();
 

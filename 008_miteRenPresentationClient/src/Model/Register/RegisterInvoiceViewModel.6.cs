@@ -136,9 +136,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // Both sides are rounded to two decimals before they are compared, so 12.004 and 12.0 both
         // count as the pricelist discount of 12.00 and the source stays Pricelist.
         if (item.PricelistItemDiscount.GetValueOrDefault().RoundTo2(MidpointRounding.AwayFromZero) == discount.RoundTo2(MidpointRounding.AwayFromZero))
-            item.ItemDiscountSource = DiscountSource.Pricelist;
+            item.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
         else
-            item.ItemDiscountSource = DiscountSource.Manual;
+            item.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
 
         InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
         if (RegisterStateViewModel.IsCompoundEdit && CompoundItem != null)
@@ -205,6 +205,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
     }
 
+#if INVOICE_VM_OTHER_MODEL // written against another item model (UnitPrice, PricelistItemPriceNoVat, BaseUnitPriceListPriceVatInCard, PriceSource, DiscountSource, MaxBGNInvoiceDiscount): none stands in this program; no callers
     public async Task SetDiscountAndPriceOnItem(RegisterInvoiceItem item, decimal price, decimal discount)
     {
         decimal oldDiscount = item.DiscountPercent ?? 0.0m;
@@ -288,6 +289,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             await UpdateDraftDocument(Document).ConfigureAwait(false);
         }
     }
+#endif
 
     /// <summary>
     /// Removes all invoice items connected to the given work order.

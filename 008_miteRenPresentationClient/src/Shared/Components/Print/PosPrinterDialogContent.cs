@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using miteRen.Common.Enumerations.Report;
 using miteRen.Common.UI.Helpers;
 using miteRen.Common.UI.Shared.Components.Controls;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Device.Common;
 using miteRen.Device.Common.Enums;
@@ -178,7 +179,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                             // Model.PrinterDriverId is read on every render. Picking a different
                             // driver in row 4 swaps these cells on the next render. Values entered
                             // in the hidden fields stay in Settings.
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(93, "div");
                                 __builder3.AddAttribute(94, "class", "switch-layout");
@@ -217,7 +218,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(121, "Row", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddComponentParameter(122, "Column", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddAttribute(123, "ChildContent", (RenderFragment)(__builder3 => {
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(124, "div");
                                 __builder3.AddAttribute(125, "class", "switch-layout");
@@ -256,7 +257,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         __builder2.AddComponentParameter(150, "Row", RuntimeHelpers.TypeCheck<int?>(4));
                         __builder2.AddComponentParameter(151, "Column", RuntimeHelpers.TypeCheck<int?>(3));
                         __builder2.AddAttribute(152, "ChildContent", (RenderFragment)(__builder3 => {
-                            if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                            if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                             {
                                 __builder3.OpenElement(153, "div");
                                 __builder3.AddAttribute(154, "class", "switch-layout");
@@ -279,7 +280,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     // Row 5 column 1 holds the instruction set only for Epson. For any other
                     // driver on receipt paper, it holds the left and right margins. For any other
                     // driver on other paper, row 5 stays empty.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(167);
                         __builder2.AddComponentParameter(168, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -327,7 +328,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
 
                     // This is the Epson-and-receipt case, which fills the row 5 column 3 cell left
                     // free by the branch above.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson && Settings.PrintType == PaperType.ROLLPAPER)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS && Settings.PrintType == PaperType.ROLLPAPER)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(207);
                         __builder2.AddComponentParameter(208, "Row", RuntimeHelpers.TypeCheck<int?>(5));
@@ -391,7 +392,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }
 
                     // The timeout field is shown only for Epson drivers.
-                    if (this.Model.PrinterDriverId == PrinterDriver.Epson)
+                    if (this.Model.PrinterDriverId == PrinterDriver.ESCPOS)
                     {
                         __builder2.OpenComponent<GridLayoutItem>(251);
                         __builder2.AddComponentParameter(252, "Row", RuntimeHelpers.TypeCheck<int?>(8));
@@ -459,7 +460,7 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
     internal static class TypeInference
     {
         /// <summary>
-        /// The dropdown gets both ValueText and Value. OnChanged is an untyped
+        /// The dropdown gets both DefaultText and Value. OnChange is an untyped
         /// EventCallback&lt;object&gt; that runs next to the typed ValueChanged.
         /// </summary>
         public static void CreateSLabelDropdownList_0<TValues, TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, IEnumerable<TValues> __arg1, int __seq2, string __arg2, int __seq3, string __arg3, int __seq4, EventCallback<object> __arg4, int __seq5, string __arg5, int __seq6, TValue __arg6, int __seq7, EventCallback<TValue> __arg7)
@@ -467,24 +468,24 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
-        __builder.AddAttribute(__seq4, "OnChanged", __arg4);
-        __builder.AddAttribute(__seq5, "ValueText", __arg5);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
+        __builder.AddAttribute(__seq4, "OnChange", __arg4);
+        __builder.AddAttribute(__seq5, "DefaultText", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
         __builder.CloseComponent();
         }
         /// <summary>
-        /// Minimum, Maximum and Value share TValue, so the limits must be literals of the same type
+        /// Min, Max and Value share TValue, so the limits must be literals of the same type
         /// as the bound field. For example, 0 and Int32.MaxValue are used for an int field.
         /// </summary>
         public static void CreateSLabelNumericTextBox_1<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, TValue __arg1, int __seq2, TValue __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
@@ -497,9 +498,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "OnChanged", __arg2);
-        __builder.AddAttribute(__seq3, "TValueField", __arg3);
-        __builder.AddAttribute(__seq4, "TValueDisplay", __arg4);
+        __builder.AddAttribute(__seq2, "OnChange", __arg2);
+        __builder.AddAttribute(__seq3, "ValueField", __arg3);
+        __builder.AddAttribute(__seq4, "TextField", __arg4);
         __builder.AddAttribute(__seq5, "Enabled", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
@@ -525,8 +526,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_4<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -537,10 +538,10 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
-        __builder.AddAttribute(__seq4, "OnChanged", __arg4);
-        __builder.AddAttribute(__seq5, "ValueText", __arg5);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
+        __builder.AddAttribute(__seq4, "OnChange", __arg4);
+        __builder.AddAttribute(__seq5, "DefaultText", __arg5);
         __builder.AddAttribute(__seq6, "Value", __arg6);
         __builder.AddAttribute(__seq7, "ValueChanged", __arg7);
         __builder.CloseComponent();
@@ -556,8 +557,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_7<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -572,8 +573,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -589,8 +590,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_10<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -605,8 +606,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Data", __arg0);
         __builder.AddAttribute(__seq1, "Label", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -616,8 +617,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -625,8 +626,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_13<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -635,8 +636,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSLabelNumericTextBox_14<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "Minimum", __arg0);
-        __builder.AddAttribute(__seq1, "Maximum", __arg1);
+        __builder.AddAttribute(__seq0, "Min", __arg0);
+        __builder.AddAttribute(__seq1, "Max", __arg1);
         __builder.AddAttribute(__seq2, "Label", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
@@ -646,8 +647,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
@@ -661,8 +662,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueDisplay", __arg2);
-        __builder.AddAttribute(__seq3, "TValueField", __arg3);
+        __builder.AddAttribute(__seq2, "TextField", __arg2);
+        __builder.AddAttribute(__seq3, "ValueField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -672,8 +673,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         __builder.OpenComponent<SLabelDropdownList<TValues, TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
         __builder.AddAttribute(__seq1, "Data", __arg1);
-        __builder.AddAttribute(__seq2, "TValueField", __arg2);
-        __builder.AddAttribute(__seq3, "TValueDisplay", __arg3);
+        __builder.AddAttribute(__seq2, "ValueField", __arg2);
+        __builder.AddAttribute(__seq3, "TextField", __arg3);
         __builder.AddAttribute(__seq4, "Value", __arg4);
         __builder.AddAttribute(__seq5, "ValueChanged", __arg5);
         __builder.CloseComponent();
@@ -690,8 +691,8 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         {
         __builder.OpenComponent<SLabelNumericTextBox<TValue>>(seq);
         __builder.AddAttribute(__seq0, "Label", __arg0);
-        __builder.AddAttribute(__seq1, "Minimum", __arg1);
-        __builder.AddAttribute(__seq2, "Maximum", __arg2);
+        __builder.AddAttribute(__seq1, "Min", __arg1);
+        __builder.AddAttribute(__seq2, "Max", __arg2);
         __builder.AddAttribute(__seq3, "Value", __arg3);
         __builder.AddAttribute(__seq4, "ValueChanged", __arg4);
         __builder.CloseComponent();
