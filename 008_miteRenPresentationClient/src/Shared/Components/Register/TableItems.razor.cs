@@ -105,7 +105,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             base.OnInitialized();
             // The model is built only once, here. A later change to PriceSegmentId or LegalPerson
             // does not reach it through this method.
-            GridItemsModel = new DataGridItemsViewModel<T, TItem, H>(PricelistService) { Mediator = Mediator };
+            GridItemsModel = new DataGridItemsViewModel<T, TItem, H>(AppContext.Context, Mediator, InventoryService, PricelistService, Loc, CommonLoc, this.Logger);
             // Price parameters are applied only during initialization. UpdatePriceParameters later
             // stores new values without passing them to GridItemsModel.
             GridItemsModel.SetPriceParameters(PriceSegmentId, this.LegalPerson);
