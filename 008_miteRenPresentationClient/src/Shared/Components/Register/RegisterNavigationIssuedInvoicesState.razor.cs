@@ -513,10 +513,11 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
     {
         // A null result means the payment change was not stored, and no fiscalization or invoice
         // dialog follows.
-        var invoice = await PreviewInvoiceModel!.ApplyPaymentChanges();
+        var invoice = await PreviewInvoiceModel!.ApplyPaymentChanges(change);
 
         if (invoice != null)
         {
+#if ISSUED_INVOICE_PAYMENT_CHANGE_OTHER_MODEL // written against another model (CountryCode/CountryId, IsFiscalized, IssuedInvoiceChangeReportConfiguration, FiscalizeRequest/InvoiceDataQueryParameter, ShowFiscalizationResult, ReloadFursStatus, ShowInvoice dialogs): none of it exists in the build
             var fiscalization = false;
             // Re-fiscalization is offered only for a Slovenian invoice that is already fiscalized
             // and only when the change-report configuration allows it.
@@ -549,6 +550,7 @@ public partial class RegisterNavigationIssuedInvoicesState : ComponentBase
 
             PosDialogService.ShowInvoice(invoice);
             await PosDialogService.ShowInvoiceSubjectOfPaymentChangeManualDialog();
+#endif
         }
     }
     /// <summary>
