@@ -485,12 +485,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
             var promptForSerial = (commonParameters?.SerialNumbersModule ?? false) &&
                 item.SerialNumberMode == SerialNumberMode.Mandatory;
             // The price is asked for only when the staged price is zero, was not already entered
-            // in the selection prompt, and the item is either not compound or compound items are
-            // enabled.
+            // in the selection prompt, and the item is either not compound or the compound item
+            // mode is 0 (the same rule as the register view model's price prompt).
             var promptForPrice = !priceAlreadyEntered &&
                 stagedItem.ItemPrice.GetValueOrDefault() == 0 &&
                 (item.CompoundAmount == 0 ||
-                    ViewModel.ParameterLoader.CompoundItemMode == 1);
+                    ViewModel.ParameterLoader.CompoundItemMode == 0);
             var promptForBatchNumber = (commonParameters?.EnableBatch ?? false) &&
                 (item.BatchNumberMode == BatchNumberMode.EnterAndSearch ||
                     item.BatchNumberMode == BatchNumberMode.SearchLowestDateExpiration);
