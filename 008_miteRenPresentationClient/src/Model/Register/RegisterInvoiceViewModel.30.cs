@@ -74,7 +74,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
         }
     }
 
-    public async Task AddAdvanceItem(AdvanceDto advance)
+    public async Task AddSelectedAdvanceRequest(AdvanceDto advance)
     {
         var item = CodeTableCacheService.Items.FirstOrDefault(x => x.IsAdvanceServiceItem);
         if (item is not null)
