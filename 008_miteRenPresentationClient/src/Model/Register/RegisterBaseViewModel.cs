@@ -139,6 +139,12 @@ namespace miteRen.Presentation.Client.Model.Register
         public TItem CompoundItem { get; protected set; }
 
         /// <summary>
+        /// True while a compound item is open for editing; the register header's toolbar overflow
+        /// carries it.
+        /// </summary>
+        public bool OpenCompoundEditModel => RegisterStateViewModel.IsCompoundEdit;
+
+        /// <summary>
         /// Event, that triggers everytime a document item is added, removed or changed
         /// </summary>
         public event EventHandler OnDocumentItemsChanged;
