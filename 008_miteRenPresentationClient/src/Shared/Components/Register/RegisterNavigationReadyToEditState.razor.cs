@@ -857,7 +857,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         protected async Task OnSelectAdvance(AdvanceDto selectedAdvance)
         {
-            await (InvoiceModel?.AddSelectedAdvanceRequest(selectedAdvance) ?? Task.CompletedTask);
+            await (InvoiceModel?.AddAdvanceItem(selectedAdvance) ?? Task.CompletedTask);
         }
 
         /// <summary>
