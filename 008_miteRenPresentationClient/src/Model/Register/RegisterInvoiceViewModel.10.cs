@@ -113,7 +113,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 continue;
             }
 
-            if (item.SubItems.Any() && CommonParameters.CompoundItemMode != (int)CompoundItemShowMode.ShowOnlyCompoundItems)
+            if (item.SubItems.Any() && CommonParameters.CompoundItemMode != (int)CompoundItemMode.ChildItemOnly)
             {
                 foreach (var subItem in item.SubItems)
                 {
@@ -292,11 +292,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // the draft save all run after every line is processed, so each sees the final prices.
         await AlertMargin(invoice);
 
-        if (CommonParameters.InventoryCheckOnItemAdded == (int)InventoryCheckOnItemAdded.ShowWarning)
+        if (CommonParameters.InventoryCheckOnItemAdded == (int)ItemInventoryCheck.Warn)
         {
             // This step can only set InventoryOk to false. It never resets it to true, and it
             // looks only at top-level lines.
-            if (allItems.Any(w => w.QuantityOk != QuantityCheckResult.Ok))
+            if (allItems.Any(w => w.QuantityOk != ItemInventoryCheck.None))
             {
                 InventoryOk = false;
             }

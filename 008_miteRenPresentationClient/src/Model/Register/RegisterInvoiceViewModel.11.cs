@@ -242,7 +242,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // Starts as Invoice and is updated by the dialog's OnConnectionTypeChanged callback. The
         // step options lambda below captures the variable, not its value, so it reads whatever
         // value the variable holds when the lambda runs.
-        var selectedConnectionType = VoidConnectionType.Invoice;
+        var selectedConnectionType = VoidConnectionType.Backend;
         var dialogState = new SDialogUIState(CommonLoc);
         dialogState.AddStep(options =>
         {
@@ -253,11 +253,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         });
         dialogState.AddStep(options =>
         {
-            options.Title = selectedConnectionType == VoidConnectionType.Change
+            options.Title = selectedConnectionType == VoidConnectionType.Cashier
                 ? Loc.GetInvoicesReasonInvoiceChange()
                 : Loc.GetDialogsInvoiceConnectTitle();
             options.HideDefaultFooterButtons = true;
-            options.FinalClass = selectedConnectionType == VoidConnectionType.Change
+            options.FinalClass = selectedConnectionType == VoidConnectionType.Cashier
                 ? "flexible-dialog-content-sections invoice-return-items-dialog-content"
                 : "invoice-return-items-dialog-content";
             options.FontWeight = 400;
@@ -282,7 +282,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
         switch (selectedConnectionType)
         {
-            case VoidConnectionType.Invoice:
+            case VoidConnectionType.Backend:
                 // The returned data must match the chosen connection type. Otherwise the method
                 // returns before any reference field is touched.
                 if (result.Data is InvoiceVoidConnectionModel manualConnection)
@@ -290,10 +290,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     // Clears every reference field first, so fields from an earlier connection of
                     // another kind do not stay on the invoice.
                     ClearReturnItemsConnection();
-                    Document.VoidConnectionType = VoidConnectionType.Invoice;
+                    Document.VoidConnectionType = VoidConnectionType.Backend;
                     // A manual invoice link is stored as BlackBooks, while a sales book link below
                     // is stored as SalesBook.
-                    Document.RefInvoiceStorage = RefInvoiceStorage.BlackBooks;
+                    Document.RefInvoiceStorage = RefInvoiceStorage.Device;
                     Document.RefInvoiceNumber = manualConnection.Number;
                     Document.RefInvoiceYear = manualConnection.SelectedYear;
                     Document.RefInvoiceBusinessPremiseId = manualConnection.BusinessPremise;
@@ -323,11 +323,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 }
                 break;
 
-            case VoidConnectionType.Change:
+            case VoidConnectionType.Cashier:
                 if (result.Data is IssuedInvoiceChangeModel issuedInvoiceChange)
                 {
                     ClearReturnItemsConnection();
-                    Document.VoidConnectionType = VoidConnectionType.Change;
+                    Document.VoidConnectionType = VoidConnectionType.Cashier;
                     // For a change, the reason is kept pending together with the invoice id. It is
                     // applied only after UpdateVoidRef succeeds.
                     PendingReturnItemsChange = (Document.Id, issuedInvoiceChange);
@@ -343,7 +343,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
 
         // The void status is set before UpdateVoidRef, so that call sees the invoice as opened.
-        Document.VoidStatus = InvoiceVoidStatus.Opened;
+        Document.VoidStatus = InvoiceVoidStatus.Voiding;
         // If the reference update fails, the pending change is dropped and the invoice is not
         // finished.
         if (!await UpdateVoidRef(Document))
@@ -354,10 +354,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
         // A change connection does not finish the invoice here. It only sets the item return
         // reason, and the pending change is kept only if that call succeeds.
-        if (selectedConnectionType == VoidConnectionType.Change)
+        if (selectedConnectionType == VoidConnectionType.Cashier)
         {
             if (PendingReturnItemsChange is { } issuedInvoiceChange &&
-                !await InvoiceService.SetItemReturnReason(Document, issuedInvoiceChange.Change.Reason))
+                !await InvoiceService.SetItemReturnReason(Document, issuedInvoiceChange.ChangeModel.Reason))
             {
                 PendingReturnItemsChange = null;
             }

@@ -81,8 +81,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 		if (result != null && result.Data != null && result.BtnId != null && result.BtnId.ButtonId == SDialogButtonId.Confirm)
 		{
 			InvoiceVoidConnectionModel data = (InvoiceVoidConnectionModel)result.Data;
-			Document.VoidConnectionType = VoidConnectionType.Connected;
-			Document.RefInvoiceStorage = RefInvoiceStorage.Server;
+			Document.VoidConnectionType = VoidConnectionType.Backend;
+			Document.RefInvoiceStorage = RefInvoiceStorage.Device;
 			Document.RefInvoiceNumber = data.Number;
 			Document.RefInvoiceYear = data.SelectedYear;
 			Document.RefInvoiceBusinessPremiseId = data.BusinessPremise;
@@ -142,7 +142,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 	/// </summary>
 	private Task<bool> ShowNoConnectionDialog()
 	{
-		Document.VoidConnectionType = VoidConnectionType.Offline;
+		Document.VoidConnectionType = VoidConnectionType.None;
 		Document.VoidStatus = InvoiceVoidStatus.Voided;
 		return UpdateVoidRef(Document);
 	}
@@ -164,7 +164,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 			{
 				switch (response.POSTerminal)
 				{
-					case POSTerminal.BankartPosTerminal:
+					case POSTerminal.Bankart:
 						await SaveBankartTerminalLog(response.Request as string, response.Response as POSTerminalResponse, onPaymentsFinishedCallback, onPaymentsCancelledCallback, onPrintingFailed);
 						break;
 					case POSTerminal.SIXPayments:
@@ -237,7 +237,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 					TransactionId = response.TransactionNumber,
 					ErrorId = response.LocalErrorId.ToString()!,
 					When = DateTime.Now,
-					PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.OK ? "PLACILO" : "STORNO",
+					PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
 					Slip = JsonSerializer.Serialize(response)
 				};
 
@@ -329,7 +329,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 				DateTime = response != null ? POSTerminalHelper.GetDateTime(response.TransactionDate, response.TransactionTime) : null,
 				InvoiceId = Document.Id,
 				When = DateTime.Now,
-				PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.OK ? "PLACILO" : "STORNO"
+				PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO"
 			};
 
 			invoicePosTerminalLogDto.Responses.Add("No response!");
@@ -360,7 +360,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 				TransactionId = response?.TransactionInformation.SixTrxRefNum ?? string.Empty,
 				ErrorId = string.Empty,
 				When = DateTime.Now,
-				PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.OK ? "PLACILO" : "STORNO",
+				PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
 				Slip = response?.PrintData.CardholderReceipt ?? string.Empty,
 				MerchantSlip = response?.PrintData.MerchantReceipt ?? string.Empty,
 				AutorizationCode = response?.TransactionInformation.AuthCode ?? string.Empty,

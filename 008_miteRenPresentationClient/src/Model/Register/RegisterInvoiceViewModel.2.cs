@@ -140,7 +140,7 @@ namespace miteRen.Presentation.Client.Model.Register
         {
             // An unparsable setting leaves SmallAdjustmentMode unchanged. A parsed integer is cast
             // without a range check.
-            if (int.TryParse(await PosParameterService.GetParameter(PosParameter.InvoiceSmallAdjustmentSetting).ConfigureAwait(false), out int smallAdjSetting))
+            if (int.TryParse(await PosParameterService.GetParameter("InvoiceSmallAdjustmentSetting").ConfigureAwait(false), out int smallAdjSetting))
                 SmallAdjustmentMode = (InvoiceSmallAdjustmentMode)smallAdjSetting;
             var posHardwareQuery = new GetHardwareListQuery { DeviceType = PosDeviceType.POSDisplay };
             var posHardwares = await Mediator.Send(posHardwareQuery).ConfigureAwait(false);
@@ -162,7 +162,7 @@ namespace miteRen.Presentation.Client.Model.Register
         public async Task<List<InvoiceItemDto>> GetSubItems(RegisterInvoiceItem item)
         {
             var resultSubItems = new List<InvoiceItemDto>();
-            if (item.Type.Equals(ItemType.CompositeItem))
+            if (item.Type.Equals("N"))
             {
                 // Only InvalidOperationException is turned into a message box, and the components
                 // collected so far are still returned. Any other exception propagates to the
@@ -312,7 +312,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 var regInvoice = new RegisterInvoice()
                 {
                     Id = GuidHelper.GetUUID(),
-                    SynchronizationStatus = SynchronizationStatus.Unsynced,
+                    SynchronizationStatus = SynchronizationStatus.FullSync,
                     WarehouseId = warehouse?.Code ?? string.Empty,
                     BusinessPremiseId = CurrentPosDevice.BusinessPremiseID ?? string.Empty,
                     ElectronicDeviceId = CurrentPosDevice.ElectronicDeviceID ?? string.Empty,
@@ -450,7 +450,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // SmallAdjustmentNew marks an article or service line with VAT rate SN that
                     // has no adjustment rate yet. This is a line added after the adjustment was
                     // last applied.
-                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == ItemType.Article || w.Type == ItemType.Service) && w.VATRateId == VatType.SN))
+                    if (Document.Items.Any(w => String.IsNullOrEmpty(w.SmallAdjustmentVATRateId) && (w.Type == "A" || w.Type == "S") && w.VATRateId == "S"))
                         SmallAdjustmentNew = true;
                     else
                         SmallAdjustmentNew = false;
@@ -476,7 +476,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // Any menu action other than logout hides the last finished document panel while it is
             // shown.
             if (menuItem is not null &&
-                menuItem.Id != RegisterMenuItemId.MenuItemLogout &&
+                menuItem.Id != miteRen.Presentation.Client.Services.RegisterMenuService.Logout &&
                 ShowLastFinishedDocumentPanel) //ce klicemo drug gumb (ce je prikazan zadnji racun je ta po default treh strankah) pocisti zadnji rcun
                 await ClearLastPrintedInvoice();
         }

@@ -163,7 +163,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task FullVoidInvoice()
     {
         // Returns quietly when the register state carries no invoice parameter.
-        if (InvoiceStateParameters?.TryGetValue(nameof(MenuRegisterParams.Invoice), out var allParam) != true) return;
+        if (InvoiceStateParameters?.TryGetValue("Invoice", out var allParam) != true) return;
         if (allParam is not InvoiceDto invoice) return;
         await FullVoidInvoice(invoice, null);
     }
@@ -297,7 +297,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         try
         {
             var outputType = await SelectInvoiceOutput();
-            if (outputType is InvoiceOutputType.NoOutput)
+            if (outputType is InvoiceOutputType.None)
             {
                 // Even with no output chosen, the void invoice still goes through
                 // ExecutePrintingVoidInvoice with false before syncing.
@@ -307,7 +307,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             }
             // E-mail is tried only for Pdf output. If sending fails, it falls back to printing
             // when a print container exists.
-            var success = outputType is InvoiceOutputType.Pdf && await TrySendIssuedInvoiceByEmail(invoice);
+            var success = outputType is InvoiceOutputType.PDF && await TrySendIssuedInvoiceByEmail(invoice);
             if (success)
             {
                 SyncInvoices();

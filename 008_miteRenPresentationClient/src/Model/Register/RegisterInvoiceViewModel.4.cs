@@ -87,11 +87,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // The reference points to the untouched copy, so the link uses the issued invoice's own
         // identity, not the new Id given by InitializeNewInvoiceHeader.
         SetDtoInvoiceReference(originalInvoice, Document!,
-                    InvoiceVoidStatus.Partial, RefInvoiceStorage.Short, reason: null);
+                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, reason: null);
 
         Document!.EOR = string.Empty;
         Document.ZOI = string.Empty;
-        Document.VATConfirmationStatus = FiscalizationState.NOT_TRIED;
+        Document.VATConfirmationStatus = FiscalizationState.FullFiscalization;
 
         // The reason dialog runs before OnVoidStarted; a null result means the user cancelled,
         // which leads to the branch that resets the document.
@@ -192,7 +192,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await InitializeNewInvoiceHeader(invoiceToVoid);
         InitializeFromDto(invoiceToVoid, true);
         SetDtoInvoiceReference(originalInvoice, Document!,
-                    InvoiceVoidStatus.Partial, RefInvoiceStorage.Short, reason: null);
+                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, reason: null);
 
         Document!.EOR = string.Empty;
         Document.ZOI = string.Empty;
@@ -297,7 +297,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // current year on this device and premises, separate from the one it was copied from.
         invoiceDto.Id = GuidHelper.GetUUID();
         invoiceDto.DocumentStatus = DocumentStatus.Draft;
-        invoiceDto.SynchronizationStatus = SynchronizationStatus.New;
+        invoiceDto.SynchronizationStatus = SynchronizationStatus.FullSync;
         invoiceDto.IssueDateTime = DateTime.Now;
         invoiceDto.Year = DateTime.Now.Year;
         invoiceDto.BusinessPremiseId = CurrentPosDevice.BusinessPremiseID;
@@ -309,7 +309,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         invoiceDto.FiscalizationSequence = 0;
         invoiceDto.ZOI = string.Empty;
         invoiceDto.EOR = string.Empty;
-        invoiceDto.VATConfirmationStatus = FiscalizationState.NOT_TRIED;
+        invoiceDto.VATConfirmationStatus = FiscalizationState.FullFiscalization;
     }
 
     private async Task RefreshPaymentInfoAndInvoiceHeader()

@@ -82,7 +82,7 @@ public partial class RegisterInvoiceViewModel
                 parameters.Add(
                     "MaxQuantity",
                     CommonParameters.SerialNumbersModule
-                    && (item.SerialNumberMode == SerialNumberMode.MultipleUse || !string.IsNullOrEmpty(item.SerialNumber))
+                    && (item.SerialNumberMode == SerialNumberMode.Mandatory || !string.IsNullOrEmpty(item.SerialNumber))
                         ? decimal.One
                         : MaxQuantity
                 );
@@ -190,7 +190,7 @@ public partial class RegisterInvoiceViewModel
         // combined details dialog.
         var serialNumberRequired =
             !isPortraitItemEntry
-            && copiedItem.SerialNumberMode > SerialNumberMode.OneUse
+            && copiedItem.SerialNumberMode > SerialNumberMode.Optional
             && string.IsNullOrEmpty(copiedItem.SerialNumber);
 
         if (serialNumberRequired)
@@ -314,7 +314,7 @@ public partial class RegisterInvoiceViewModel
         if (isPortraitItemEntry)
         {
             var requiresPortraitSerialNumber =
-                copiedItem.SerialNumberMode == SerialNumberMode.MultipleUse
+                copiedItem.SerialNumberMode == SerialNumberMode.Mandatory
                 && string.IsNullOrEmpty(copiedItem.SerialNumber);
 
             // Only batch modes strictly between None and Optional force the portrait prompt, so an

@@ -73,7 +73,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             var request = new UpdateInvoiceReferenceConnectionCommand
             {
                 Id = Document.Id,
-                RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Prerinted : RefInvoiceStorage.Bookbinding,
+                RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook,
                 RefInvoiceBookNumber = data.SaveLocation == 1 ? data.InvoiceNumber : null,
                 RefInvoiceBusinessPremiseId = data.BusinessPremiseId,
                 RefInvoiceElectroniceDeviceId = data.ElectronicDeviceId,
@@ -103,7 +103,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotUpdateInvoiceReference());
         }
 
-        Document.RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Prerinted : RefInvoiceStorage.Bookbinding;
+        Document.RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook;
         Document.RefInvoiceYear = refYear;
         Document.RefInvoiceNumber = refNumber;
         Document.RefInvoiceBookNumber = data.SaveLocation == 1 ? data.InvoiceNumber : null;

@@ -20,7 +20,7 @@ public partial class RegisterInvoiceViewModel :
 
         // Only Error mode without Apply is evaluated here; every other mode, or Apply set to true,
         // skips to applying the adjustment and saving the draft.
-        if (mode == InvoiceSmallAdjustmentMode.Error && Apply == false)
+        if (mode == InvoiceSmallAdjustmentMode.Prompt && Apply == false)
         {
             if (invoice.Items.Any(w => w.Type == "S"))
             {

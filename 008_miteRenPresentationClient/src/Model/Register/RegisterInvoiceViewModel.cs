@@ -517,7 +517,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
         public override RegisterInvoiceHeaderViewModel HeaderViewModel { get; set; }
 
-        private (string InvoiceNumer, IssuedInvoiceChangeModel Changes)? PendingReturnItemsChange { get; set; }
+        private (string InvoiceId, IssuedInvoiceChangeModel ChangeModel)? PendingReturnItemsChange { get; set; }
 
         public Dictionary<string, object> InvoiceStateParameters { get; set; }
 
