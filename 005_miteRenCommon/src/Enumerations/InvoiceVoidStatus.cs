@@ -7,6 +7,8 @@ namespace miteRen.Common.Enumerations
     {
         NotVoided = 0,
         Voided = 1,
-        Voiding = 2
+        Voiding = 2,
+        // Locked: paying it needs a supervisor's authorization.
+        OCLocked = 3
     }
 }

@@ -10,6 +10,8 @@ namespace miteRen.Common.Enumerations
         CustomerOrder = 2,
         DeliveryNote = 3,
         WorkOrder = 4,
-        ConsignmentNote = 5
+        ConsignmentNote = 5,
+        // An item copied from a voided (storno) document.
+        Stornirano = 6
     }
 }

@@ -121,6 +121,11 @@ namespace miteRen.Common.Models
 
         public int WeightedEANCodesMode { get; set; }
 
+        /// <summary>
+        /// Allows non-fiscal transactions, which makes the price segment editable on any invoice.
+        /// </summary>
+        public bool AreNonFiscalTransactions { get; set; }
+
 
         //Serial numbers control
         public bool SerialNumbersModule { get; set; }

@@ -94,7 +94,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                                     // The reference fields are all set before recalculation so the
                                     // summary and the stored void reference describe the same
                                     // document.
-                                    model.Document.RefInvoiceStorage = RefInvoiceStorage.Document;
+                                    model.Document.RefInvoiceStorage = RefInvoiceStorage.Device;
                                     model.Document.RefInvoiceNumber = data.Number;
                                     model.Document.RefInvoiceYear = data.SelectedYear;
                                     model.Document.RefInvoiceBusinessPremiseId = data.BusinessPremise;
@@ -137,7 +137,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                                 // The new document is initialized before the last printed invoice
                                 // is cleared, so the finished panel is never cleared over an empty
                                 // register.
-                                await model.InitializeNewDocument(true, null, true, start: true);
+                                await model.InitializeNewDocument(true, null, true, afterDelete: true);
                                 await model.ClearLastPrintedInvoice();
                             }
                             return;

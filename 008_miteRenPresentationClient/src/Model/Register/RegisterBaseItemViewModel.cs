@@ -117,7 +117,7 @@ namespace miteRen.Presentation.Client.Model.Register
         /// </summary>
         protected bool PreferDiscountsFromCodeTable =>
             (ParameterLoader?.CommonParameters?.DiscountFromCodeTable ?? false) &&
-            ParameterLoader.CommonParameters.LegalPersonDiscountMode != LegalPersonDiscountMode.OfferDiscount;
+            ParameterLoader.CommonParameters.LegalPersonDiscountMode != (int)LegalPersonDiscountMode.OfferDiscount;
 
         protected bool HasPreferredDiscountFromCodeTable(DiscountInfoForItemDto discountInfo)
         {
@@ -148,7 +148,7 @@ namespace miteRen.Presentation.Client.Model.Register
             List<ItemEANDto> EANResults = new List<ItemEANDto>();
 
             // Lengths below 2 skip weighted parsing, since the type prefix needs two characters.
-            if ((ParameterLoader.CommonParameters?.WeightedEANCodesMode ?? WeightedEANCodesMode.Disabled) != WeightedEANCodesMode.Disabled && EAN.Length > 1)
+            if ((ParameterLoader.CommonParameters?.WeightedEANCodesMode ?? (int)WeightedEANCodesMode.Disabled) != (int)WeightedEANCodesMode.Disabled && EAN.Length > 1)
             {
                 int EANType;
 
@@ -163,7 +163,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     string itemID = EAN.Substring(config.ItemIdStartIndex - 1, config.ItemIdLength);
 
-                    if ((ParameterLoader.CommonParameters?.WeightedEANCodesMode ?? WeightedEANCodesMode.Disabled) == WeightedEANCodesMode.IDFromConfigurationAndPLUCode)
+                    if ((ParameterLoader.CommonParameters?.WeightedEANCodesMode ?? (int)WeightedEANCodesMode.Disabled) == (int)WeightedEANCodesMode.IDFromConfigurationAndPLUCode)
                     {
                         // The PLU key is the code minus the quantity field and one more trailing
                         // character. With a total length of 13 and a quantity length of 5, this
@@ -178,7 +178,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
                     // Only one of Quantity or Value is set, depending on the code type. Any other
                     // type adds the item with neither.
-                    if (config.Type == EANCodeType.Weight)
+                    if (config.Type == EANCodeType.Bulk)
                     {
                         string quantitySubstring = EAN.Substring(config.QuantityStartIndex - 1, config.QuantityLength);
                         quantity = EANValueQuantityParser(quantitySubstring);

@@ -162,7 +162,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
 
         // The original item is recalculated first, then all invoice items.
-        InvoiceCalculationService.CalculateDocumentItem(item, ignoreMessage: true,
+        InvoiceCalculationService.CalculateDocumentItem(item, calculateFromVAT: true,
             ParameterLoader.CompoundItemMode);
         RecalculateAllInvoiceItems();
     }
@@ -434,7 +434,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     }, cancel =>
                     {
                         cancel.Class = "email-dialog-portrait-button";
-                    }, addCustomButton: false);
+                    });
                 });
             }
             else
@@ -446,7 +446,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     parameters.Add("Country", Country);
                 }, options =>
                 {
-                    options.AddConfirmCancelButton(addCustomButton: false);
+                    options.AddConfirmCancelButton();
                     options.MinWidth = "750px";
                     options.MaxWidth = "750px";
                     options.MinHeight = "565px";
@@ -462,7 +462,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             await using (AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope())
             {
 
-                EmailService? emailService = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<EmailService>(serviceScope.ServiceProvider);
+                miteRen.Presentation.Client.Services.EmailService? emailService = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<miteRen.Presentation.Client.Services.EmailService>(serviceScope.ServiceProvider);
            
                 // The callback asks the user to continue after OAuth authentication. A null answer
                 // counts as cancel.

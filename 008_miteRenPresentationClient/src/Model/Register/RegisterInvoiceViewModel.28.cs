@@ -29,6 +29,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 /// </summary>
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
+#if INVOICE_VM_OTHER_MODEL // written against another view model (fileManagerService and selectedPrinter fields, FlexibleDialogService.ShowConfirmCancelMessageBox with button actions): stand nowhere in this program; only the excluded HandlePostPrinting below calls it
     /// <summary>
     /// Saves the invoice as a PDF through the file manager. When confirmation is requested, nothing
     /// is saved unless the cashier explicitly confirms. Without confirmation the save happens
@@ -70,6 +71,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // extension.
         await fileManagerService.SavePdfAsync($"{invoice.GetFURSNumber(Country)}.pdf", () => PrintContainer != null ? PrintContainer.GetReportBytes(invoice, selectedPrinter) : Task.FromResult(Array.Empty<byte>()));
     }
+#endif
 
 #if INVOICE_VM_OTHER_MODEL // written against another model (PrintPdfBasedOnSetting, HandleInvoicePostPrinting(isPrinted)): none stands in this program; no callers
     /// <summary>

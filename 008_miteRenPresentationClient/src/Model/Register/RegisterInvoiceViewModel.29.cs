@@ -76,7 +76,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             {
                 // A repeated scan adds exactly one unit, regardless of any quantity argument.
                 existingItem.Quantity = existingItem.Quantity + 1;
-                InvoiceCalculationService.CalculateDocumentItem(existingItem, recalculateBasePrice: true, ParameterLoader.CompoundItemMode);
+                InvoiceCalculationService.CalculateDocumentItem(existingItem, calculateFromVAT: true, ParameterLoader.CompoundItemMode);
 
 
                 if (RegisterStateViewModel.IsTechnicalCorrection == false)
@@ -90,7 +90,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                         // Undo the increment and recalculate so the in-memory line matches what
                         // was last saved before the error surfaces.
                         existingItem.Quantity = existingItem.Quantity - 1;
-                        InvoiceCalculationService.CalculateDocumentItem(existingItem, recalculateBasePrice: true, ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(existingItem, calculateFromVAT: true, ParameterLoader.CompoundItemMode);
                         throw new UserFriendlyException(updateResult?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotUpdateInvoice());
                     }
                 }
@@ -106,7 +106,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             int itemPriceSource = 0;
             int itemDiscountSource = (int)item.ItemDiscountSource;
 
-            if (SmallAdjustmentMode == InvoiceSmallAdjustmentMode.OnId && SmallAdjustmentApplied)
+            if (SmallAdjustmentMode == InvoiceSmallAdjustmentMode.Automatic && SmallAdjustmentApplied)
             {
                 if (item.Type == "S" || item.Type == "A")
                 {
@@ -189,7 +189,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             newItem.ItemDiscountSource = itemDiscountSource;
 
             // Totals are computed before saving so the add command receives a fully priced line.
-            InvoiceCalculationService.CalculateDocumentItem(newItem, recalculateBasePrice: true, ParameterLoader.CompoundItemMode);
+            InvoiceCalculationService.CalculateDocumentItem(newItem, calculateFromVAT: true, ParameterLoader.CompoundItemMode);
             RegisterInvoiceItem itemToDisplay = newItem;
 
             var subItems = await GetSubItems(newItem);
@@ -197,7 +197,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
 
             // Special handling for compound mode
-            if (ParameterLoader.CompoundItemMode == InvoiceCompoundItemMode.OneCompoundForAllItems && CompoundItem is not null)
+            if (ParameterLoader.CompoundItemMode == CompoundItemMode.Standard && CompoundItem is not null)
             {
                 // With one compound for all items, a line added while a compound is active carries
                 // no price of its own; every amount is zeroed after calculation so the save holds
@@ -239,7 +239,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             else
             {
                 if (!MobileHelper.IsMobile)
-                    TaskHelper.ExecuteTask(async _ => { await DocumentGrid?.ScrollToItem(newItem); }, null, 100, false);
+                    TaskHelper.ExecuteTask(async _ => { OnScrollToItem?.Invoke(this, newItem); }, null, 100, false);
                 
                 // Adding item to invoice
                 UpdateDocumentItems(x => x.Add(newItem));
@@ -268,4 +268,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // The draft is stored last so it holds the final recalculated state of the invoice.
         await UpdateDraftDocument(document: Document).ConfigureAwait(false);
     }
+
+    /// <summary>
+    /// A document line matches an item by its item code, as the delivery note's same-item check
+    /// does.
+    /// </summary>
+    private static bool IsDocumentItemEqual(InvoiceItemDto documentItem, ItemDto item) => documentItem.ItemCode == item.Id;
 }

@@ -36,7 +36,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
             foreach (var VATRate in mergedVATRates)
             {
                 var connector = loyalityPointsVATItem?.VATItem
-                    .Where(v => v.VATRateDto == VATRate.VATRateId)
+                    .Where(v => v.VATId == VATRate.VATRateId)
                     .FirstOrDefault();
 
                 if (connector is not null)
@@ -74,9 +74,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
         }
     }
 
-    public async Task AddSelectedAdvanceRequest(AdvanceDto advance)
+    public async Task AddAdvanceItem(AdvanceDto advance)
     {
-        var item = CodeTableCacheService.Items.FirstOrDefault(x => x.IsAdvanceServiceItem);
+        var item = CodeTableCacheService.Items.FirstOrDefault(x => x.Type == "V");
         if (item is not null)
         {
             // Advances can only be deducted for a company buyer. They are refused on an advance
@@ -88,7 +88,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
                     await PosDialogService.GetSaleWarningMessage(Loc.GetLegalPersonsAdvancesWarningsSale());
                     return;
                 }
-                else if (Document.Items.Any(x => x.ServiceType == ServiceTypeMapper.AdvancePayment))
+                else if (Document.Items.Any(x => x.IsAdvance))
                 {
                     await PosDialogService.GetSaleWarningMessage(Loc.GetLegalPersonsAdvancesWarningsExists());
                     return;

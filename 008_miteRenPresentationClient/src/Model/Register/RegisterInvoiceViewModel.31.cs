@@ -175,11 +175,11 @@ namespace miteRen.Presentation.Client.Model.Register
 
             // A scale-sourced price overrides the pricelist price. It is applied after the
             // pricelist step so the lookup cannot overwrite it.
-            if (configuredItem?.ItemPriceSource == ItemPriceSourceEnum.Scale)
+            if (configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale)
                 itemToAdd.Price = configuredItem.ItemPrice;
 
             // Check for Document LegalPerson setting
-            if (CommonParameters.LegalPersonDiscountMode == DocumentItemPriceMode.InvoiceLevelDiscount &&
+            if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.ItemDiscount &&
                 Document.LegalPerson != null &&
                 Document.LegalPerson.Discount != decimal.Zero &&
                 !this.HasPreferredDiscountFromCodeTable(discount))
@@ -214,7 +214,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
             // A scale discount is applied last so it wins over every rule, pricelist and legal
             // person discount above.
-            if (configuredItem?.ItemDiscountSource == ItemPriceSourceEnum.Scale)
+            if (configuredItem?.ItemDiscountSource == (int)ItemPriceSourceEnum.Scale)
             {
                 itemToAdd.DiscountPercent = configuredItem.DiscountPercent;
                 itemToAdd.ItemDiscountSource = ItemPriceSourceEnum.Scale;
@@ -295,7 +295,7 @@ namespace miteRen.Presentation.Client.Model.Register
             await AddInvoiceItem(
                 itemToAdd,
                 selectionEntry?.Quantity ?? configuredItem?.Quantity ?? EAN?.Quantity,
-                configuredItem?.ItemPriceSource == ItemPriceSourceEnum.Scale
+                configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale
                     ? configuredItem.ItemPrice
                     : priceDiscountChangedBySelection
                         ? selectionEntry?.Price
@@ -303,12 +303,12 @@ namespace miteRen.Presentation.Client.Model.Register
                             ? portraitPriceForCompoundItem
                             : EAN?.Value,
                 forceDiscountSource: configuredItem is not null || shouldUsePortraitPriceDialog || selectionEntry is not null,
-                itemDiscountSource: selectionEntry is not null || configuredItem?.ItemPriceSource == ItemPriceSourceEnum.Scale
-                                    || configuredItem?.ItemDiscountSource == ItemPriceSourceEnum.Scale 
+                itemDiscountSource: selectionEntry is not null || configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale
+                                    || configuredItem?.ItemDiscountSource == (int)ItemPriceSourceEnum.Scale 
                                     || (configuredItem?.Quantity is not null && configuredItem.Quantity != 1)
                 );
 
-            RegisterNavigationContainer?.RegisterNavigationReadyToEditState?.InvoiceItemsRef?.ScrollToTop();
+            RegisterNavigationContainer?.RegisterNavigationReadyToEditState?.InvoiceItemsRef?.ScrollToStart();
         }
          /// <summary>
          /// Shows a single message listing items at or below the minimal margin. Each listed item
@@ -344,7 +344,7 @@ namespace miteRen.Presentation.Client.Model.Register
             }
 
             // The primary button starts disabled when the message box opens.
-            await DialogService.ShowMessageBox(Loc.GetItemsMarginErrorTitle(), new MarkupString(sb.ToString()), "OK", onPrimaryButtonStart: w => w.PrimaryButtonEnabled = false);
+            await DialogService.ShowMessageBox(Loc.GetItemsMarginErrorTitle(), new MarkupString(sb.ToString()), "OK", btnYesSetup: w => w.Enabled = false);
         }
     }
 }

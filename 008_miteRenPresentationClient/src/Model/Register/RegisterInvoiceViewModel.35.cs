@@ -102,7 +102,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 {
                     if (await DiscardDraftDocument(Document.Id, true, true))
                     {
-                        await InitializeNewDocument(selectWaiter: true, preekom: true);
+                        await InitializeNewDocument(afterDelete: true);
                     }
                     else
                     {

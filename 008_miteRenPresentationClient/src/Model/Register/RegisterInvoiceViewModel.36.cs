@@ -71,12 +71,11 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // callback runs and no terminal log is stored.
                 if (response.SaleToPOIResponse.PaymentResponse?.Response.Result.Equals("Success") ?? false)
                 {
-                    // This looks for a card method flagged as the terminal default whose CardIds
-                    // list contains the reply's CardId in string form. The first match wins.
+                    // This looks for a card method whose PosConnectionKeywords list holds the
+                    // reply's card brand, as the other terminals match cards. The first match wins.
                     var paymentMethod = CodeTableCacheService.PaymentMethods.FirstOrDefault(f =>
-                        f.IsCard &&
-                        f.IsDefaultTerminal &&
-                        f.CardIds.Contains(response.CardId.ToString())
+                        f.Type == PaymentMethodType.Card &&
+                        f.PosConnectionKeywords.Split(';').Contains(response.SaleToPOIResponse.PaymentResponse?.PaymentResult.ProprietaryTags.Brand ?? string.Empty)
                     );
 
                     if (paymentMethod is null)
@@ -218,7 +217,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             ReferenceId = string.Empty,
             TransactionId = string.Empty,
             ErrorId = response?.HResult.ToString() ?? string.Empty,
-            Error = response?.ErrorMessage ?? string.Empty,
+            Error = response?.Message ?? string.Empty,
             When = DateTime.Now,
             PaymentVoid = string.Empty,
             CashierId = LoginService.CurrentCashier?.Id ?? string.Empty,

@@ -70,7 +70,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     }
                     else
                     {
-                        _ = await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesInvoiceDiscardError(), okBtnText: "OK");
+                        _ = await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetInvoicesInvoiceDiscardError(), yesText: "OK");
                     }
                 }
             }
@@ -128,11 +128,11 @@ namespace miteRen.Presentation.Client.Model.Register
                             (Loc.GetInvoicesItemName(item.ItemCode, sb),
                             parameters =>
                             {
-                                parameters.Add(param => param.DocumentItem, item);
-                                parameters.Add(param => param.ItemPricePriceEditable, itemPriceEditable);
+                                parameters.Add("Item", item);
+                                parameters.Add("IsPriceEditable", itemPriceEditable);
                                 // The price segment can be edited on fiscal invoices, or on any
                                 // invoice when non-fiscal transactions are allowed.
-                                parameters.Add(param => param.PriceSegmentEditable, ((Document as RegisterInvoice)?.IsFiscal()).GetValueOrDefault() || CommonParameters.AreNonFiscalTransactions);
+                                parameters.Add("AllowItemPriceSelection", ((Document as RegisterInvoice)?.IsFiscalInvoice).GetValueOrDefault() || CommonParameters.AreNonFiscalTransactions);
                             },
                             d =>
                             {
@@ -166,6 +166,12 @@ namespace miteRen.Presentation.Client.Model.Register
                 }
             }
         }
+
+        /// <summary>
+        /// The price-segment callback for a restored line: as the delivery note's, it keeps the
+        /// item as it is.
+        /// </summary>
+        private RegisterInvoiceItem UpdatePriceSegment(RegisterInvoiceItem item) => item;
 
         /// <summary>
         /// Sends the edited values to the server and copies them onto the displayed item only when

@@ -9,6 +9,8 @@ namespace miteRen.Common.DTOs.Document.Invoice
         ManuallyEntered = 1,
         SmallAdjustment = 2,
         ComponentItems = 3,
-        LegalPerson = 4
+        LegalPerson = 4,
+        // Price or discount read from a scale.
+        Scale = 5
     }
 }
