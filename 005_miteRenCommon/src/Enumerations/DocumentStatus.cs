@@ -7,6 +7,8 @@ namespace miteRen.Common.Enumerations
     {
         AutomaticVoid = -1,
         Draft = 0,
-        Completed = 1
+        Completed = 1,
+        // A draft held by another operation, which an empty-draft start leaves alone.
+        Blocked = 2
     }
 }

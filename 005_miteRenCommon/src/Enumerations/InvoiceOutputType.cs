@@ -8,6 +8,8 @@ namespace miteRen.Common.Enumerations
         Print,
         Email,
         PDF,
-        Ask
+        Ask,
+        // No output chosen (the selection dialog was cancelled).
+        None
     }
 }

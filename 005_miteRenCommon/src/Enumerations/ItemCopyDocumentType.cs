@@ -12,6 +12,9 @@ namespace miteRen.Common.Enumerations
         WorkOrder = 4,
         ConsignmentNote = 5,
         // An item copied from a voided (storno) document.
-        Stornirano = 6
+        Stornirano = 6,
+        // Lines of a source document already partly or fully transferred to an invoice.
+        PartiallyTransferredToInvoice = 7,
+        TransferredToInvoice = 8
     }
 }

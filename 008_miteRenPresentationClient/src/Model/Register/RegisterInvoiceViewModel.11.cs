@@ -441,6 +441,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                                 voucher,
                                 null,
                                 null,
+                                null,
                                 false);
                         }
                     }),

@@ -62,8 +62,8 @@ namespace miteRen.Presentation.Client.Model.Register
                         subItem.Quantity = quantity;
                         item.Quantity = subItem.Quantity ?? 0;
 
-                        InvoiceCalculationService.CalculateDocumentItem(subItem, addLoyaltyDiscounts: true,
-                            calculateCompound: ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(subItem, calculateFromVAT: true,
+                            CompoundMode: ParameterLoader.CompoundItemMode);
                     }
                 }
                 else
@@ -71,7 +71,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     item.Quantity = quantity;
                 }
 
-                InvoiceCalculationService.CalculateDocumentItem(item, addLoyaltyDiscounts: true, calculateCompound: ParameterLoader.CompoundItemMode);
+                InvoiceCalculationService.CalculateDocumentItem(item, calculateFromVAT: true, CompoundMode: ParameterLoader.CompoundItemMode);
 
                 if (!RegisterStateViewModel.IsTechnicalCorrection)
                 {
@@ -86,7 +86,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     {
                         item.Quantity = oldQuantity;
 
-                        InvoiceCalculationService.CalculateDocumentItem(item, addLoyaltyDiscounts: true, calculateCompound: ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(item, calculateFromVAT: true, CompoundMode: ParameterLoader.CompoundItemMode);
 
                         throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotUpdateItemQuantitiy());
                     }
@@ -100,8 +100,8 @@ namespace miteRen.Presentation.Client.Model.Register
                     if (invoiceDocumentTmp is not null)
                     {
                         invoiceDocumentTmp.Quantity = item.Quantity;
-                        InvoiceCalculationService.CalculateDocumentItem(invoiceDocumentTmp, addLoyaltyDiscounts: true,
-                            calculateCompound: ParameterLoader.CompoundItemMode);
+                        InvoiceCalculationService.CalculateDocumentItem(invoiceDocumentTmp, calculateFromVAT: true,
+                            CompoundMode: ParameterLoader.CompoundItemMode);
                     }
                 }
 
@@ -162,6 +162,19 @@ namespace miteRen.Presentation.Client.Model.Register
         public override Task RemoveItem(RegisterInvoiceItem item) 
             => RemoveItem(item, null);
 
+        /// <summary>
+        /// Removes the line through HandleItemDelete; true when it has left the invoice. With
+        /// runAfterRemoval, afterRemoval runs once it has.
+        /// </summary>
+        private async Task<bool> RemoveItem(RegisterInvoiceItem item, bool runAfterRemoval, Func<Task> afterRemoval, Func<Task>? onRemovalConfirmed)
+        {
+            await HandleItemDelete(item, onRemovalConfirmed);
+            bool removed = !Document.Items.Any(x => x.Id == item.Id);
+            if (removed && runAfterRemoval)
+                await afterRemoval();
+            return removed;
+        }
+
         public override async Task RemoveItem(RegisterInvoiceItem item, Func<Task>? onRemovalConfirmed)
         {
             bool hasRemoved = await RemoveItem(item, true, () =>
@@ -203,7 +216,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
         public async Task ChangeInvoice(InvoiceDto invoice)
         {
-            InitializeFromDto(invoice, forceRecalculateAll: false);
+            InitializeFromDto(invoice, voidingInvoice: false);
 
             if (CodeTableCacheService.CashiersMap.TryGetValue(Document.CashierId, out CashierDto? name))
             {

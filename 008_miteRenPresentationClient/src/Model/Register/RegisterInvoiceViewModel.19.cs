@@ -234,7 +234,7 @@ public partial class RegisterInvoiceViewModel :
                         }
                     }
 
-                    await AddInvoiceItem(addItem, item.Quantity, item.BasePrice, false, item.Description, false, false);
+                    await AddInvoiceItem(addItem, item.Description, item.Quantity, item.BasePrice, false, false, false);
                 }
                 else
                 {

@@ -180,7 +180,7 @@ namespace miteRen.Presentation.Client.Model.Register
                             // The calculation runs before the numbering and before any zeroing. In
                             // mode 0, the zeroing then overwrites whatever amounts this step
                             // produced.
-                            InvoiceCalculationService.CalculateDocumentItem(subItem, isCompoundRules: true, ParameterLoader.CompoundItemMode);
+                            InvoiceCalculationService.CalculateDocumentItem(subItem, calculateFromVAT: true, ParameterLoader.CompoundItemMode);
                             subItem.ConsecutiveNr = consecutiveNumber++;
                             // A CompoundItemMode of 0 means the components are listed without
                             // prices. Every price, value and VAT field is zeroed after

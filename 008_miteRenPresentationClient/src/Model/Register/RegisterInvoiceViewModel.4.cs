@@ -460,4 +460,50 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 		return AddSelectedItemRequest(item, null, null, PromptForItemSelectionDetails);
 	}
 
+    // The void paths ExecuteVoidInvoice takes once the corrective invoice exists. Each books the
+    // issued invoice's payments reversed and issues the corrective invoice (Document).
+    private async Task<bool> OnPOSVoid(miteRen.Common.DTOs.Document.Invoice.InvoiceDto originalInvoice, RegisterInvoice newInvoice, IssuedInvoiceChangeModel change, bool isLastTransaction)
+    {
+        // A false result leaves the choice between a full and a partial void to the caller.
+        var posPayment = originalInvoice.Payments.FirstOrDefault(f => f.AutoPayments != AutoPaymentType.MANUAL);
+        if (posPayment is null || !TerminalService.SupportsVoid)
+            return false;
+
+        var voided = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        await TerminalService.VoidTransaction(newInvoice.Id, posPayment, isLastTransaction,
+            response => voided.TrySetResult(response.Success), () => voided.TrySetResult(false));
+        if (!await voided.Task)
+            return false;
+
+        // The card is refunded on the terminal; the manual payments go back in cash.
+        await IssueVoidInvoice(originalInvoice, change, manualToCash: true);
+        return true;
+    }
+
+    private Task OnFullVoid(miteRen.Common.DTOs.Document.Invoice.InvoiceDto originalInvoice, IssuedInvoiceChangeModel change)
+        => IssueVoidInvoice(originalInvoice, change, manualToCash: false);
+
+    private Task OnPartialVoid(miteRen.Common.DTOs.Document.Invoice.InvoiceDto originalInvoice, IssuedInvoiceChangeModel change)
+        => IssueVoidInvoice(originalInvoice, change, manualToCash: true);
+
+    private async Task IssueVoidInvoice(miteRen.Common.DTOs.Document.Invoice.InvoiceDto originalInvoice, IssuedInvoiceChangeModel change, bool manualToCash)
+    {
+        // Each payment is returned negated on its own method, or, for manual payments with
+        // manualToCash, on the cash method; payments on the same method are summed.
+        var cashId = CodeTableCacheService.PaymentMethods.Where(f => f.IsCash).Select(f => f.Id).FirstOrDefault() ?? string.Empty;
+        var payments = new Dictionary<PaymentMethodDto, miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto>();
+        foreach (var payment in originalInvoice.Payments)
+        {
+            var methodId = manualToCash && payment.AutoPayments == AutoPaymentType.MANUAL ? cashId : payment.PaymentMethod;
+            if (!CodeTableCacheService.PaymentMethodsDictionary.TryGetValue(methodId, out var method))
+                continue;
+            if (payments.TryGetValue(method, out var row))
+                row.Amount -= payment.Amount;
+            else
+                payments[method] = new miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto { Id = GuidHelper.GetUUID(), InvoiceId = Document.Id, PaymentMethod = methodId, PaymentMethodObj = method, Amount = -payment.Amount, AutoPayments = payment.AutoPayments };
+        }
+
+        await SaveInvoice(Document, change);
+        await FinishInvoiceAndPrint(payments);
+    }
 }

@@ -359,8 +359,8 @@ public partial class RegisterInvoiceViewModel
 
         await AddInvoiceItem(
             copiedItem,
-            quantity,
-            portraitPrice,
+            quantity: quantity,
+            value: portraitPrice,
             skipPricePrompt: portraitPricePrompted
         );
 
@@ -368,7 +368,7 @@ public partial class RegisterInvoiceViewModel
         // register.
         await UpdateDraftDocument(Document).ConfigureAwait(false);
 
-        RegisterNavigationContainer?.RegisterNavigationReadyToEditState.InvoiceItemsRef?.ScrollToTop();
+        RegisterNavigationContainer?.RegisterNavigationReadyToEditState.InvoiceItemsRef?.ScrollToStart();
     }
 
     public async Task OnInvoiceItemsChangedDelayed()
@@ -401,7 +401,7 @@ public partial class RegisterInvoiceViewModel
         // the customer changes.
         Document.LegalPerson = Document.ToLegalPersonDto();
         foreach (var item in Document.Items.Where(w => w.Type == "V").ToList())
-            await RemoveItem(item);
+            await RemoveItem((RegisterInvoiceItem)item);
 
         // A code-table discount preference suppresses the offer to apply the customer's discount.
         if (LegalPerson != null && LegalPerson.Discount != decimal.Zero && !PreferDiscountsFromCodeTable)
@@ -446,7 +446,7 @@ public partial class RegisterInvoiceViewModel
                 if (updateItemsDialogResult == true)
                     UpdateDiscountOnItems(decimal.Zero, true, false);
                 else
-                    UpdateDiscountSourceFromLegalPerson();
+                    UpdateDiscountSourceFromLegalPerson(ItemPriceSourceEnum.ManuallyEntered);
             }
             else if (CommonParameters.LegalPersonDiscountMode == 2)
             {

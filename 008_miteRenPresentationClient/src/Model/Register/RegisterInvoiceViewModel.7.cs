@@ -151,8 +151,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
                     // Marking price and discount as manual keeps the copied amounts during
                     // recalculation instead of re-deriving them from pricing rules.
-                    newInvoiceItem.ItemPriceSource = (int)Common.Models.Pricing.ItemPriceSource.Manually;
-                    newInvoiceItem.ItemDiscountSource = (int)Common.Models.Pricing.ItemDiscountSource.Manually;
+                    newInvoiceItem.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
+                    newInvoiceItem.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
 
                     InvoiceCalculationService.CalculateDocumentItem(newInvoiceItem, true, ParameterLoader.CompoundItemMode);
 
@@ -204,8 +204,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         {
             foreach (var item in invoiceToReturn.Items)
             {
-                item.ItemDiscountSource = (int)Common.Models.Pricing.ItemDiscountSource.Manually;
-                item.ItemPriceSource = (int)Common.Models.Pricing.ItemPriceSource.Manually;
+                item.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
+                item.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
             }
         }
 
@@ -405,10 +405,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             string message = s ?? ex?.Message ?? string.Empty;
             if (!string.IsNullOrEmpty(message))
             {
-                Logger.LogError($"Error while synchronizing invoices: {message}");
+                Logger.AddToLog("SyncInvoices", $"Error while synchronizing invoices: {message}", LogType.Error);
             }
 
-            this.MainThread(async () =>
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 if (SynchronizationWrapper.Repeat == true)
                 {
@@ -422,6 +422,16 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         TaskHelper.ExecuteTask<string>(SyncLocalInvoicesAsync, SynchronizationWrapper, 0);
 
         RegisterPortraitNavigationContainer?.OnStateChanged();
+    }
+
+    /// <summary>
+    /// Sends the local invoices waiting for sync. An empty result is success; otherwise the
+    /// error lines are returned for SyncInvoices to log.
+    /// </summary>
+    private async Task<string> SyncLocalInvoicesAsync(CancellationToken cancellationToken)
+    {
+        var result = await Mediator.Send(new SynchronizationInvoiceTriggerCommand(), cancellationToken);
+        return result is { Succeeded: true } ? string.Empty : result?.ErrorLines ?? "Synchronization failed";
     }
 
 

@@ -52,4 +52,5 @@ public interface IPosTerminalService
     string LastErrorMessage { get; }
     bool SimulatePOS { get; }
     bool SupportsVoid { get; }
+    PosTerminalVoidScope VoidScope { get; }
 }

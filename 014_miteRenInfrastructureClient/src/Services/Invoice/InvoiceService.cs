@@ -662,6 +662,21 @@ public class InvoiceService : IInvoiceService
     public Task<bool> UpdateInvoiceCloseCustomerOrderType(InvoiceDto Invoice) =>
         UpdateAsync(Invoice.Id, i => i.CloseCustomerOrder = Invoice.CloseCustomerOrder);
 
+    /// <summary>
+    /// The invoice's issue date follows the sales-book date, as the header sets it on the open
+    /// invoice.
+    /// </summary>
+    public async Task<Result> UpdateSalesBookConnection(string invoiceId, SalesBookDto salesBook) =>
+        await UpdateAsync(invoiceId, i =>
+        {
+            i.SalesBookInvoiceNumber = salesBook.InvoiceNumber;
+            i.SalesBookSerialNumber = salesBook.SerialNumber;
+            i.SalesBookInvoiceDate = salesBook.IssueDateTime;
+            i.IssueDateTime = salesBook.IssueDateTime;
+        })
+            ? Result.Success()
+            : Result.Failure($"Invoice {invoiceId} not found");
+
     public Task<bool> UpdateInvoiceDocument(UpdateInvoiceDocumentCommand command, CancellationToken cancellationToken = default) =>
         UpdateAsync(command.Id, i => i.Document = command.Document, cancellationToken);
 
@@ -1118,6 +1133,16 @@ public class InvoiceService : IInvoiceService
         invoices.ForEach(i => i.SynchronizationStatus = command.SynchronizationStatus);
         await dbContext.SaveChangesAsync(cancellationToken);
         return Result.Success();
+    }
+
+    /// <summary>
+    /// Issued invoices still waiting for any kind of sync, the ones ForceFullSyncForUnsynchronizedInvoices marks.
+    /// </summary>
+    public async Task<int> GetUnsynchronizedInvoiceCount(CancellationToken cancellationToken = default)
+    {
+        await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        return await Issued(dbContext.Invoices)
+            .CountAsync(i => i.SynchronizationStatus != null && i.SynchronizationStatus != SynchronizationStatus.Synchronized, cancellationToken);
     }
 
     /// <summary>

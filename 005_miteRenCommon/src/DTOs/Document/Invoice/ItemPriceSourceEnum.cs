@@ -11,6 +11,10 @@ namespace miteRen.Common.DTOs.Document.Invoice
         ComponentItems = 3,
         LegalPerson = 4,
         // Price or discount read from a scale.
-        Scale = 5
+        Scale = 5,
+        // The discount given on the incoming item itself.
+        InvoiceItem = 6,
+        // Price and discount copied from a source document.
+        Document = 7
     }
 }

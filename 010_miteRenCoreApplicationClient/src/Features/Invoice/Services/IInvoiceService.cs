@@ -206,6 +206,8 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Services
         Task<Result> RevertPaymentChange(RevertPaymentChangeCommand command, CancellationToken cancellationToken = default);
         Task<Result> MarkInvoiceForSynchronization(SetInvoiceForSynchronizationCommand command, CancellationToken cancellationToken = default);
         Task<Result> ForceFullSyncForUnsynchronizedInvoices(CancellationToken cancellationToken = default);
+        Task<int> GetUnsynchronizedInvoiceCount(CancellationToken cancellationToken = default);
+        Task<Result> UpdateSalesBookConnection(string invoiceId, SalesBookDto salesBook);
         Task<bool> UpdateInvoiceDocument(UpdateInvoiceDocumentCommand command, CancellationToken cancellationToken = default);
         Task<bool> UpdateInvoiceFiscalChoice(UpdateInvoiceFiscalChoiceCommand command, CancellationToken cancellationToken = default);
         Task<InvoiceMonriPosTerminalLogDto?> GetInvoicePosTerminalLog(GetMonriPosTerminalLogQuery request, CancellationToken cancellationToken = default);
