@@ -167,7 +167,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 result.BtnId?.IsSubmitButton() == true &&
                 result.Data is ItemCopyDocumentDto selectedDocument)
             {
-                await CopyItems(selectedDocument);
+                await CopyDocumentItems(selectedDocument);
             }
         }
         else
@@ -183,7 +183,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     // A double-click closes the dialog and copies at once. The submit path below
                     // then runs only if the dialog still returns a submit result with data.
                     dialog?.Close();
-                    await CopyItems(document);
+                    await CopyDocumentItems(document);
                 });
 
             dialog = DialogService.Show<ItemCopyDialogContent>(Loc.GetInvoicesInvoiceItemCopyDocumentTitle(), o =>
@@ -212,7 +212,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 result.Data is not null)
             {
                 var selectedDocument = (ItemCopyDocumentDto)result.Data;
-                await CopyItems(selectedDocument);
+                await CopyDocumentItems(selectedDocument);
             }
         }
 
@@ -397,7 +397,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         if (!Document.Items.Any(w => w.VoucherType != VoucherType.None && w.Price > 0m))
         {
             await PosDialogService.GetAddVoucherDialog<InvoiceItemDto>(
-                dialogViewModel: new DocumentVoucherAddModel<InvoiceItemDto>
+                ViewModel: new DocumentVoucherAddModel<InvoiceItemDto>
                 {
                     Item = item ?? new ItemDto(),
                     Items = Document.Items
@@ -405,8 +405,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                         .ToList(),
                     UsageMode = true
                 },
-                closeDialog: false,
-                callback: EventCallback.Factory.Create<List<ItemDto>>(
+                Close: false,
+                OnVoucherSelected: EventCallback.Factory.Create<List<ItemDto>>(
                     this,
                     async vouchers =>
                     {
@@ -445,7 +445,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                                 false);
                         }
                     }),
-                closeButton: false);
+                manualEntry: false);
         }
         else
         {

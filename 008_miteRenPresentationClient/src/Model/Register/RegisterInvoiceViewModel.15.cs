@@ -269,7 +269,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         if (selectedPaymentMethod == null)
                         {
                             selectedPaymentMethod = CodeTableCacheService.PaymentMethods
-                                .FirstOrDefault(f => f.Type == PaymentMethodType.CashExchange);
+                                .FirstOrDefault(f => f.Type == PaymentMethodType.Card);
                         }
 
                         // The authorized amount comes in minor units. For example, 1250 becomes
@@ -383,6 +383,7 @@ namespace miteRen.Presentation.Client.Model.Register
             return result;
         }
 
+#if INVOICE_VM_OTHER_MODEL // written against another model (SIKFiscalisation, MarketCode, GTracing/SpanParam, AddItem by group text, GroupConstants, InvoiceItemDto.UnitValue): none stands in this program; the callers' loyalty redemption is AddLoyaltyCardAsCashier (.30)
         public async Task AddLoyalityPointItems(decimal usingValue)
         {
             // Loyalty items are only handled when SIKFiscalisation accepts the market code;
@@ -417,6 +418,10 @@ namespace miteRen.Presentation.Client.Model.Register
             }
 
         }
+#else
+        public Task AddLoyalityPointItems(decimal usingValue) => AddLoyaltyCardAsCashier(usingValue);
+
+#endif
 
         private static List<VATRatesWithAmounts> MergeVATRatesWithAmounts(List<InvoiceItemDto> items, decimal usingValue)
         {

@@ -78,11 +78,11 @@ public partial class RegisterInvoiceViewModel :
                         UseVPI = false
                     };
 
-                    Result<IAsyncEnumerable<LegalPersonSearchDto>> result = await Mediator.Send(request);
+                    Result<List<LegalPersonSearchDto>> result = await Mediator.Send(request);
 
                     if (result is not null && result.Succeeded && result.Data is not null)
                     {
-                        legalPerson = await result.Data.FirstOrDefaultAsync();
+                        legalPerson = result.Data.FirstOrDefault();
                     }
                 }
                 else if (!string.IsNullOrEmpty(document.DocumentCustomerId))
@@ -103,11 +103,11 @@ public partial class RegisterInvoiceViewModel :
                         Name = document.DocumentCustomerName
                     };
 
-                    Result<IAsyncEnumerable<LegalPersonSearchDto>> result = await Mediator.Send(request);
+                    Result<List<LegalPersonSearchDto>> result = await Mediator.Send(request);
 
                     if (result is not null && result.Succeeded && result.Data is not null)
                     {
-                        legalPerson = await result.Data.FirstOrDefaultAsync();
+                        legalPerson = result.Data.FirstOrDefault();
                     }
                 }
 
@@ -131,7 +131,7 @@ public partial class RegisterInvoiceViewModel :
                         Address = document.DocumentCustomerAddress,
                         Name = document.DocumentCustomerName,
                         VatNumber = document.DocumentCustomerVAT,
-                        ResponseType = LegalPersonResponse.Waiting
+                        ResponseType = LegalPersonResponse.NotFound
                     };
 
                     legalPerson = legalPersonSearch;
@@ -158,7 +158,7 @@ public partial class RegisterInvoiceViewModel :
 
                         var personInvoice = Mapper.Map<LegalPersonInfoDto>(Document.LegalPerson);
 
-                        personInvoice.SelectionType = LegalPersonSelectionType.Document;
+                        personInvoice.SelectionType = LegalPersonSelectionType.Normal;
 
                         UpdateInvoiceLegalPersonCommand request = new()
                         {
@@ -179,12 +179,12 @@ public partial class RegisterInvoiceViewModel :
                 // later copies find them without a query.
                 if (searchItem == null)
                 {
-                    GetItemQuery query = new()
+                    GetItemQuery itemQuery = new()
                     {
                         ItemCode = item.ItemCode
                     };
 
-                    var searchResult = await Mediator.Send(query);
+                    var searchResult = await Mediator.Send(itemQuery);
 
                     if (searchResult is not null && searchResult.Succeeded && searchResult.Data is not null)
                     {

@@ -244,7 +244,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 bool? res = await DialogProxyService.ShowYesNoMessageBox(Loc.GetInvoicesConnectedDocumentNewInvoice(), new MarkupString(Loc.GetInvoicesConnectedDocumentNewInvoiceMessage(Document.GetFURSNumber(Country))));
                 if (res == true)
                 {
-                    await DiscardDraftDocument(Document.Id, skipDialog: true).ConfigureAwait(false);
+                    await DiscardDraftDocument(Document.Id).ConfigureAwait(false);
                 }
                 else
                 {
@@ -381,7 +381,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // the old draft still exists.
             if (deleteExistingDraft && Document is not null && !Document.Items.Any())
             {
-                await DiscardDraftDocument(Document.Id, changeState, skipDialog: true);
+                await DiscardDraftDocument(Document.Id, changeState);
                 if (ItemsContainer != null)
                     await ItemsContainer.RefreshDrafts();
                 return true;

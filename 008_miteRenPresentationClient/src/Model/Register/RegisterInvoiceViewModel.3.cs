@@ -216,7 +216,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             var response = await DialogProxyService.ShowYesNoMessageBox(
                                     Loc.GetInvoicesFullVoidTitle(),
                                     new MarkupString(Loc.GetInvoicesFullVoidPrompt(invoiceToVoid.GetFURSNumber(Country))),
-                                    options: (options) =>
+                                    dialogOptions: (options) =>
                                     {
                                         options.Width = "375px";
                                         options.MaxWidth = "375px";
@@ -241,7 +241,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                         voidFinished.TrySetResult(voided);
                         // Runs through the DB resilience policy. It is only started here and
                         // awaited after the try block.
+#if INVOICE_VM_OTHER_MODEL // written against another model (DbOperationHelper.DbResilience, CashDrawerDocuments operation sequences): none stands in this program
                         voidCancellationTask = DbOperationHelper.DbResilience.ExecuteAsync(async (cancel) => await CashDrawerDocuments.CancelOperationSequence(Invoice.Document.PosDocuments.RegisterInvoice.OperationsSequenceType, invoiceToVoid.Id!)).AsTask();
+#endif
                     }, onVoidStarted ?? (() => { }), onVoidOnPOS ?? (() => { }), () =>
                     {
                         voidFinishedCallbackStarted = true;
@@ -255,7 +257,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     {
                         voidFinishedCallbackStarted = true;
                         voidFinished.TrySetResult(voided);
+#if INVOICE_VM_OTHER_MODEL // written against another model (DbOperationHelper.DbResilience, CashDrawerDocuments operation sequences): none stands in this program
                         voidCancellationTask = DbOperationHelper.DbResilience.ExecuteAsync(async (cancel) => await CashDrawerDocuments.CancelOperationSequence(Invoice.Document.PosDocuments.RegisterInvoice.OperationsSequenceType, invoiceToVoid.Id!)).AsTask();
+#endif
                     }, onVoidStarted ?? (() => { }));
                 }
             }
@@ -289,6 +293,23 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             FullVoidInvoiceInProgress = false;
         }
     }
+
+    // Output of a delivered void invoice: printed only when asked for; a finished print syncs the
+    // invoices, a failed one tells the user, as the copy print does.
+    private async Task ExecutePrintingVoidInvoice(InvoiceDto invoice, bool print)
+    {
+        if (print && PrintContainer is not null)
+            await PrintContainer.Print(invoice, () => SetPrintAdditionalData(invoice), () => AdditionalVoid(invoice));
+    }
+
+    private Task SetPrintAdditionalData(InvoiceDto invoice)
+    {
+        SyncInvoices();
+        return Task.CompletedTask;
+    }
+
+    private Task AdditionalVoid(InvoiceDto invoice)
+        => DialogProxyService.ShowMessageBox(Loc.GetInvoicesPrintError(), Loc.GetInvoicesPrintErrorMessage());
 
     private async Task DeliverVoidInvoice(InvoiceDto invoice)
     {

@@ -87,7 +87,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // The reference points to the untouched copy, so the link uses the issued invoice's own
         // identity, not the new Id given by InitializeNewInvoiceHeader.
         SetDtoInvoiceReference(originalInvoice, Document!,
-                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, reason: null);
+                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, invoiceBookNumber: null);
 
         Document!.EOR = string.Empty;
         Document.ZOI = string.Empty;
@@ -192,7 +192,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await InitializeNewInvoiceHeader(invoiceToVoid);
         InitializeFromDto(invoiceToVoid, true);
         SetDtoInvoiceReference(originalInvoice, Document!,
-                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, reason: null);
+                    InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, invoiceBookNumber: null);
 
         Document!.EOR = string.Empty;
         Document.ZOI = string.Empty;

@@ -1097,6 +1097,13 @@ public class InvoiceService : IInvoiceService
         return await AddLog(db => db.InvoiceLannezoPosTerminalLogs.Add(log));
     }
 
+    public async Task<bool> AddInvoiceTerminalLog(InvoiceDto Invoice, InvoiceMonriPosTerminalLogDto Log)
+    {
+        var log = Mapper.Map<InvoiceMonriPosTerminalLog>(Log);
+        log.InvoiceId = Invoice.Id;
+        return await AddLog(db => db.InvoiceMonriPosTerminalLogs.Add(log));
+    }
+
     private async Task<bool> AddLog(Action<PosDbContext> add)
     {
         await using var dbContext = await DbFactory.CreateDbContextAsync();

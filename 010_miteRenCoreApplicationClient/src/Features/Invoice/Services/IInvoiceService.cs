@@ -175,6 +175,7 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Services
         Task<bool> AddInvoiceTerminalLog(InvoiceDto Invoice, InvoiceSIXPaymentsPosTerminalLogDto Log);
 
         Task<bool> AddInvoiceTerminalLog(InvoiceDto Invoice, InvoiceLannezoPosTerminalLogDto Log);
+        Task<bool> AddInvoiceTerminalLog(InvoiceDto Invoice, InvoiceMonriPosTerminalLogDto Log);
 
         /// <summary>
         /// Items may be null, so consumers must check each one. Unlike the other methods, the token
