@@ -1,0 +1,33 @@
+using System.Globalization;
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using Microsoft.Extensions.DependencyInjection;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Infrastructure.Client.Services;
+using miteRen.Presentation.Client.Extensions;
+
+namespace Presentation.Tests;
+
+public class LocalizationRegistrationTests
+{
+    [Fact]
+    public void LocalizersAnswerThroughTheProgramsRegistration()
+    {
+        // The localisation lines of MauiProgram.CreateMauiApp, and the culture manager that offers the languages.
+        var services = new ServiceCollection();
+        services.AddZenmerexLocalization();
+        services.AddDistributedMemoryCache();
+        services.AddSingleton<CommonLocalizer>();
+        services.AddSingleton<ClientLocalizer>();
+        services.AddSingleton(StartPathTests.Proxy<ICultureConfiguration>.Create(m =>
+            m.Name == nameof(ICultureConfiguration.GetCultureInfo) ? Task.FromResult(CultureInfo.GetCultureInfo("en-US")) : null));
+        services.AddScoped<ICultureManager, CultureManager>();
+        using var provider = services.BuildServiceProvider();
+
+        provider.GetRequiredService<ICultureManager>();
+        CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+
+        Assert.Equal("Cancel", provider.GetRequiredService<CommonLocalizer>().GetButtonsbtnCancel());
+        Assert.Equal("Quantity", provider.GetRequiredService<ClientLocalizer>().GetInvoicesQuantity());
+    }
+}
