@@ -8,6 +8,8 @@ namespace miteRen.Common.Enumerations
         Print,
         Email,
         PDF,
-        Ask
+        Ask,
+        // No output: the output selection was cancelled.
+        None
     }
 }

@@ -273,89 +273,58 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             {
                 SyncRunning = true;
 
-                // The document's payment method comes from the last key of payments. When payments
-                // is null, cash is used.
-                Document.PaymentMethod = (payments?.Keys.Last() ?? PaymentMethod.Cash).Code;
-
-                // States advance Initial, then Issued, then Finalized. An initial invoice is
-                // issued first, so the check below also finalizes it within this same call.
-                if (this.currentRegisterInvoiceStates is States.InitialState)
+                // The invoice is issued with the payment rows (ConfirmCurrentInvoice), then
+                // fiscalized and queued for sync, as the void flow does. An invoice that was not
+                // confirmed is neither fiscalized nor printed.
+                InvoiceDto? invoice = await ConfirmCurrentInvoice();
+                if (invoice == null)
                 {
-                    await GoToIssuedState(false);
+                    return false;
                 }
 
-                if (currentRegisterInvoiceStates is States.IssuedState)
+                var fiscalResult = await FiscalService.FiscalizeInvoice(invoice, FailFiscalization);
+                // The local codes are set only after the stored update reports success.
+                if (fiscalResult != null && await UpdateEOR(invoice.Id, fiscalResult.EOR, fiscalResult.ZOI))
                 {
-                    // This passes the first payment key, while the document's method above took
-                    // the last key. With a single payment both are the same.
-                    await GoToFinalizedState(stateChanged, paymentMethod: payments?.Keys.FirstOrDefault()?.Code ?? (PaymentMethod?)Document.PaymentMethod);
-
-                    await SaveInvoiceAndNotify();
-
+                    invoice.EOR = fiscalResult.EOR;
+                    invoice.ZOI = fiscalResult.ZOI;
                 }
 
-                PosFilePrint filePrint = new PosFilePrint(this.Logger, miteRen.Common.UI.Config.ApplicationMetadataHolder.MetadataService, fileManagerService, bluetoothPermissionsService);
+                SendInvoiceToServer();
+                await (stateChanged?.Invoke() ?? Task.CompletedTask);
+
                 SyncRunning = false;
 
-                RegisterInvoice invoice = Document;
-                
-                // E-mail replaces printing when the output type is Email, or when it is
-                // AskWhenSettling and the issue button has e-mail selected. Any other case goes to
-                // the print branch.
-                bool shouldSendEmailAutomatically = 
-                    invoice.OutputType == (int)InvoiceOutputType.Email ||
-                    (invoice.OutputType == (int)InvoiceOutputType.Ask && (IssueInvoiceButton?.IsSelectedInvoiceOutputEmail() ?? false));
+                // E-mail replaces printing when the register's output type is Email. Any other
+                // case goes to the print branch.
+                bool shouldSendEmailAutomatically = DefaultInvoiceOutput == InvoiceOutputType.Email;
                 
                 if (shouldSendEmailAutomatically)
                 {
-                    // The delivery address is mapped from the invoice head before sending, so the
-                    // e-mail carries the current address.
-                    invoice.DeliveryAddress = Mapper.Map<DeliveryAddressDto>((InvoiceHeadDeliveryAddress)invoice);
-                    var emailDialog = serviceScope.ServiceProvider.GetService<IDialogService>();
-                    emailDialog?.ShowLoader();
-                    var emailSent = await EmailService.SendInvoice(invoice, false, Country);
-                    emailDialog?.CloseLoader();
+                    var emailSent = await TrySendIssuedInvoiceByEmail(invoice);
                     
                     // A failed send only shows a message. The invoice is still treated as finished
                     // and the method still returns true.
                     if (!emailSent)
                     {
-                        DialogService.ShowMessageBox(Loc.GetInvoicesPrintError(), Loc.GetEmailNotSent());
+                        await DialogService.ShowMessageBox(Loc.GetInvoicesPrintError(), Loc.GetEmailErrorSending());
                     }
                 }
                 else
                 {
-                    // The force-print flag is read and reset at once, so it applies to one finish
-                    // only.
-                    bool forcePrintOverride = pendingForcePrint;
-                    pendingForcePrint = false;
-                    bool forceEmailOverride = pendingEmailEncrypted != null;
-                    
-                    if (forceEmailOverride)
+                    // Printing needs a print container; without one, nothing is printed.
+                    if (PrintContainer != null)
                     {
-                        Logger.AddToLog($"CRITICAL BUG: pendingEmailEncrypted is set but shouldSendEmailAutomatically was false in UI path! OutputType: {invoice.OutputType}", LogType.Error);
-                    }
-                    
-                    // Printing is skipped when OutputType equals 1, unless force-print was set. It
-                    // also needs a print container; without one, nothing is printed.
-                    if (!forceEmailOverride && (invoice.OutputType != 1 || forcePrintOverride) && PrintContainer != null)
-                    {
-                        Logger.AddToLog($"Printing invoice - OutputType: {invoice.OutputType}, ForcePrint: {forcePrintOverride}, ForceEmail: {forceEmailOverride}");
+                        Logger.AddToLog("Print", $"Printing invoice - OutputType: {DefaultInvoiceOutput}");
                         await PrintContainer.Print(invoice, null, null, selectedPrinter);
-                    }
-                    
-                    if (forceEmailOverride && invoice.OutputType == (int)InvoiceOutputType.Email)
-                    {
-                        Logger.AddToLog("CRITICAL: Preventing print because pendingEmailEncrypted is set and OutputType is Email.", LogType.Error);
                     }
                 }
 
                 SyncInvoices();
 
-                // IsFinalized is set before moving to idle, and FinalizeInvoice runs last.
-                this.IsFinalized = true;
-                await this.GoToIdleState();
-                FinalizeInvoice();
+                // The finished invoice is shown as the last one, and a new document starts.
+                SetLastPrintedInvoice(invoice, payments);
+                await InitializeNewDocument(true);
 
                 return true;
             }
@@ -370,7 +339,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     {
                         // The button text is refreshed only after SyncRunning has been cleared, so
                         // it reflects the finished state.
-                        await issueButton.RefreshButtonText();
+                        issueButton.RefreshButtonText();
                     }
 
                 }
@@ -531,10 +500,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // The print is marked as a copy, and invoices are synced only after a successful
                 // print.
                 await PrintContainer.Print(invoice,
-                    onPrinted: () => { SyncInvoices(); return Task.CompletedTask; },
-                    onError: () => DialogProxyService.ShowMessageBox(Loc.GetInvoicesPrintError(), Loc.GetInvoicesPrintErrorMessage()),
-                    printingReason: printingReason,
-                    forceCopy: true
+                    onPrintingFinished: () => { SyncInvoices(); return Task.CompletedTask; },
+                    onPrintingFailed: () => DialogProxyService.ShowMessageBox(Loc.GetInvoicesPrintError(), Loc.GetInvoicesPrintErrorMessage()),
+                    printReason: printingReason
                     );
             }
             catch (Exception e)
@@ -576,7 +544,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 return false;
             }
 
-            var selectedConnectionType = await SelectVoidConnectionType(showNoneOption);
+            var selectedConnectionType = await ShowDialogForVoidPosItemSelect(showNoneOption);
             
             // A cancelled selection returns false without opening any connection dialog.
             if (!selectedConnectionType.HasValue)

@@ -294,18 +294,15 @@ namespace miteRen.Presentation.Client.Model.Register
             // Add the item to the document
             await AddInvoiceItem(
                 itemToAdd,
-                selectionEntry?.Quantity ?? configuredItem?.Quantity ?? EAN?.Quantity,
-                configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale
+                quantity: selectionEntry?.Quantity ?? configuredItem?.Quantity ?? EAN?.Quantity,
+                value: configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale
                     ? configuredItem.ItemPrice
                     : priceDiscountChangedBySelection
                         ? selectionEntry?.Price
                         : shouldUsePortraitPriceDialog
                             ? portraitPriceForCompoundItem
                             : EAN?.Value,
-                forceDiscountSource: configuredItem is not null || shouldUsePortraitPriceDialog || selectionEntry is not null,
-                itemDiscountSource: selectionEntry is not null || configuredItem?.ItemPriceSource == (int)ItemPriceSourceEnum.Scale
-                                    || configuredItem?.ItemDiscountSource == (int)ItemPriceSourceEnum.Scale 
-                                    || (configuredItem?.Quantity is not null && configuredItem.Quantity != 1)
+                fromSelectionEntry: configuredItem is not null || shouldUsePortraitPriceDialog || selectionEntry is not null
                 );
 
             RegisterNavigationContainer?.RegisterNavigationReadyToEditState?.InvoiceItemsRef?.ScrollToStart();
