@@ -9,7 +9,7 @@ namespace miteRen.Common.Enumerations
         Email,
         PDF,
         Ask,
-        // No output: the output selection was cancelled.
+        // No output chosen (the selection dialog was cancelled).
         None
     }
 }
