@@ -1,4 +1,3 @@
-// Stand-in for the Windows host program (WinUI/Program.cs, App.xaml.cs), which can't build here.
-// It will call MauiProgram.CreateMauiApp() and serve the BlazorWebView to a browser once part 008 builds.
-Console.WriteLine("The program's start (008 MauiProgram) is not in the build yet; see README.md.");
-return 1;
+// Stand-in for the Windows host program (WinUI/Program.cs, App.xaml.cs), which can't build here:
+// it starts MauiProgram.CreateMauiApp() and serves the BlazorWebView to a browser (see Start.cs).
+return await ProgramHost.Start.RunAsync(args);
