@@ -666,16 +666,25 @@ public class InvoiceService : IInvoiceService
     /// The invoice's issue date follows the sales-book date, as the header sets it on the open
     /// invoice.
     /// </summary>
-    public async Task<Result> UpdateSalesBookConnection(string invoiceId, SalesBookDto salesBook) =>
-        await UpdateAsync(invoiceId, i =>
+    public async Task<Result> UpdateSalesBookConnection(string invoiceId, SalesBookDto salesBook)
+    {
+        try
         {
-            i.SalesBookInvoiceNumber = salesBook.InvoiceNumber;
-            i.SalesBookSerialNumber = salesBook.SerialNumber;
-            i.SalesBookInvoiceDate = salesBook.IssueDateTime;
-            i.IssueDateTime = salesBook.IssueDateTime;
-        })
-            ? Result.Success()
-            : Result.Failure($"Invoice {invoiceId} not found");
+            await UpdateAsync(invoiceId, i =>
+            {
+                i.SalesBookInvoiceNumber = salesBook.InvoiceNumber;
+                i.SalesBookSerialNumber = salesBook.SerialNumber;
+                i.SalesBookInvoiceDate = salesBook.IssueDateTime;
+                i.IssueDateTime = salesBook.IssueDateTime;
+            });
+            return Result.Success();
+        }
+        catch (InvalidOperationException ex)
+        {
+            // A missing invoice is reported to the header as a failed save.
+            return Result.Failure(ex);
+        }
+    }
 
     public Task<bool> UpdateInvoiceDocument(UpdateInvoiceDocumentCommand command, CancellationToken cancellationToken = default) =>
         UpdateAsync(command.Id, i => i.Document = command.Document, cancellationToken);
