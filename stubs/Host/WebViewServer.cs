@@ -25,12 +25,19 @@ static class WebViewServer
         // As on the device, the folder of HostPage (wwwroot/index.html) in the app is the content root.
         var appAssembly = view.RootComponents.First().ComponentType!.Assembly.GetName().Name;
         var files = new CompositeFileProvider(new SubpathFileProvider(webRoot, $"_content/{appAssembly}/"), webRoot);
-        var manager = new BrowserWebViewManager(services, baseUri, files, Path.GetFileName(view.HostPage ?? "index.html"));
-        foreach (var root in view.RootComponents)
+        // Each connected page gets its own manager, as each web view has one: what a closed page still sends
+        // while it is disposed goes to its own closed socket, not to the page that replaced it.
+        async Task<BrowserWebViewManager> NewManager()
         {
-            var parameters = root.Parameters is null ? ParameterView.Empty : ParameterView.FromDictionary(root.Parameters);
-            await manager.Dispatcher.InvokeAsync(() => manager.AddRootComponentAsync(root.ComponentType!, root.Selector!, parameters));
+            var manager = new BrowserWebViewManager(services, baseUri, files, Path.GetFileName(view.HostPage ?? "index.html"));
+            foreach (var root in view.RootComponents)
+            {
+                var parameters = root.Parameters is null ? ParameterView.Empty : ParameterView.FromDictionary(root.Parameters);
+                await manager.Dispatcher.InvokeAsync(() => manager.AddRootComponentAsync(root.ComponentType!, root.Selector!, parameters));
+            }
+            return manager;
         }
+        var fileServer = await NewManager();
 
         web.UseWebSockets();
         web.Map("/_host/ws", app => app.Run(async context =>
@@ -41,6 +48,7 @@ static class WebViewServer
                 return;
             }
             using var socket = await context.WebSockets.AcceptWebSocketAsync();
+            await using var manager = await NewManager();
             await manager.RunAsync(socket, context.RequestAborted);
         }));
         web.Map("/_host/bridge.js", app => app.Run(context =>
@@ -51,7 +59,7 @@ static class WebViewServer
         web.Run(async context =>
         {
             var url = new Uri(baseUri, context.Request.Path + context.Request.QueryString).ToString();
-            if (!manager.TryGetResponse(url, out var status, out var content, out var headers))
+            if (!fileServer.TryGetResponse(url, out var status, out var content, out var headers))
             {
                 context.Response.StatusCode = 404;
                 return;
