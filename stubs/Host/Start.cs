@@ -19,16 +19,7 @@ static class Start
             : int.TryParse(Environment.GetEnvironmentVariable("MITEREN_HOST_PORT"), out p) ? p : 5080;
         var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "miteRen.Host");
 
-        var ui = new UiThread();
-        Essentials.Install(dataDirectory, ui.IsCurrent, ui.Post);
-        DispatcherProvider.SetCurrent(new UiDispatcherProvider(ui));
-
-        var (app, window) = await ui.InvokeAsync(() =>
-        {
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var application = mauiApp.Services.GetRequiredService<IApplication>();
-            return (mauiApp, (Microsoft.Maui.Controls.Window)application.CreateWindow(null));
-        });
+        var (app, window) = await CreateWindowAsync(dataDirectory);
 
         var views = window.Page is null ? [] : window.Page.GetVisualTreeDescendants().OfType<BlazorWebView>().ToList();
         var servers = new List<WebApplication>();
@@ -41,6 +32,21 @@ static class Start
 
         await Task.WhenAll(servers.Select(s => s.WaitForShutdownAsync()));
         return 0;
+    }
+
+    /// <summary>The platform's part, then the program's own start and its window.</summary>
+    internal static Task<(MauiApp App, Microsoft.Maui.Controls.Window Window)> CreateWindowAsync(string dataDirectory)
+    {
+        var ui = new UiThread();
+        Essentials.Install(dataDirectory, ui.IsCurrent, ui.Post);
+        DispatcherProvider.SetCurrent(new UiDispatcherProvider(ui));
+
+        return ui.InvokeAsync(() =>
+        {
+            var mauiApp = MauiProgram.CreateMauiApp();
+            var application = mauiApp.Services.GetRequiredService<IApplication>();
+            return (mauiApp, (Microsoft.Maui.Controls.Window)application.CreateWindow(null));
+        });
     }
 
     /// <summary>The one thread that plays the platform's UI thread.</summary>
