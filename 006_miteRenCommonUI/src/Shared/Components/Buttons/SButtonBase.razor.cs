@@ -64,6 +64,16 @@ namespace miteRen.Common.UI.Shared.Components.Buttons
         [Parameter]
         public RenderFragment? ChildContent { get; set; }
 
+        /// <summary>
+        /// Text of the button where it stands as an entry of a toolbar's overflow menu; shown
+        /// when the button has no ChildContent.
+        /// </summary>
+        [Parameter]
+        public RenderFragment? ItemTemplate { get; set; }
+
+        [Parameter]
+        public DisplayType DisplayType { get; set; }
+
         [Parameter]
         public bool BoldFont { get; set; }
 
@@ -197,7 +207,7 @@ namespace miteRen.Common.UI.Shared.Components.Buttons
             __builder.AddComponentParameter(8, "Visible", !Hidden);
             __builder.AddAttribute(9, "ChildContent", (RenderFragment)(contentBuilder =>
             {
-                contentBuilder.AddContent(10, ChildContent);
+                contentBuilder.AddContent(10, ChildContent ?? ItemTemplate);
 
                 // On mobile only the child content is shown, never a shortcut hint.
                 if (miteRen.Common.UI.Helpers.MobileHelper.IsMobile)
