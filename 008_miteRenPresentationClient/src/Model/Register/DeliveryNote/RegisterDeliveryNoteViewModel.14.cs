@@ -102,20 +102,26 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                             dialog = DialogService.Show<DocumentItemExtendedDialogContent<RegisterDeliveryNoteItem, DeliveryNoteItemDto>>(Loc.GetInvoicesItemName(item.ItemCode, dialogTitle),
                                par =>
                                {
+#if DIALOG_TAKES_ITSELF // the dialog injects these services, reads CommonParameters through ParameterLoader, and the caller restores the item itself
                                    par.Add("CommonParameters", CommonParameters);
                                    par.Add("CodeTableCacheService", CodeTableCacheService);
+#endif
                                    par.Add("ParameterLoader", ParameterLoader);
                                    par.Add("Item", item);
+#if DIALOG_TAKES_ITSELF // the dialog injects these services, reads CommonParameters through ParameterLoader, and the caller restores the item itself
                                    par.Add("ItemReset", itemReset);
                                    par.Add("Loc", Loc);
                                    par.Add("Mediator", Mediator);
                                    par.Add("DialogService", DialogService);
                                    par.Add("EnumLoc", EnumLoc);
-                                   par.Add("PriceEditable", priceEditable);
+#endif
+                                   par.Add("IsPriceEditable", priceEditable);
 #if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("IsReduced", CommonParameters.AllowDiscountOnDailyReducedPrice);
 #endif
+#if DIALOG_TAKES_ITSELF // the dialog has no document parameter
                                    par.Add("DeliveryNote", Document);
+#endif
 #if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    // This throws if the item's tax rate id is missing from
                                    // TaxRateList, because the null-forgiving operator does not
@@ -159,20 +165,26 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                             dialog = DialogService.Show<DocumentItemDialogContent<RegisterDeliveryNoteItem, DeliveryNoteItemDto>>(Loc.GetInvoicesItemName(item.ItemCode, dialogTitle),
                                par =>
                                {
+#if DIALOG_TAKES_ITSELF // the dialog injects these services, reads CommonParameters through ParameterLoader, and the caller restores the item itself
                                    par.Add("CommonParameters", CommonParameters);
                                    par.Add("CodeTableCacheService", CodeTableCacheService);
+#endif
                                    par.Add("ParameterLoader", ParameterLoader);
                                    par.Add("Item", item);
+#if DIALOG_TAKES_ITSELF // the dialog injects these services, reads CommonParameters through ParameterLoader, and the caller restores the item itself
                                    par.Add("ItemReset", itemReset);
                                    par.Add("Loc", Loc);
                                    par.Add("Mediator", Mediator);
                                    par.Add("DialogService", DialogService);
                                    par.Add("EnumLoc", EnumLoc);
-                                   par.Add("PriceEditable", priceEditable);
+#endif
+                                   par.Add("IsPriceEditable", priceEditable);
 #if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("IsReduced", CommonParameters.AllowDiscountOnDailyReducedPrice);
 #endif
+#if DIALOG_TAKES_ITSELF // the dialog has no document parameter
                                    par.Add("DeliveryNote", Document);
+#endif
 #if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version's dialog parameters: the members they read exist nowhere
                                    par.Add("ReductionRate", TaxRateList.FirstOrDefault(tr => tr.Id == item.TaxRateId)!.Rate);
                                    par.Add("InventoryLot", item.InventoryItems?.FirstOrDefault());

@@ -182,7 +182,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
         // property, so the dropdown shows the new choice only if that handler updates it.
         __builder3.AddComponentParameter(5, "OnChange", EventCallback.Factory.Create<TransactionType>(this, async (TransactionType transactionType) => await OnTransactionTypeChanged(transactionType)));
         __builder3.AddComponentParameter(6, "Label", Loc.GetDeliveryNotesDeliveryNoteTransactionType());
-        __builder3.AddComponentParameter(7, "Disabled", IsReadOnly);
+        __builder3.AddComponentParameter(7, "ReadOnly", IsReadOnly);
         __builder3.CloseComponent();
     }
 

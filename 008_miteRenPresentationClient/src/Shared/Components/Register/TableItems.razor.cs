@@ -67,9 +67,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 mainBuilder.OpenComponent<DataGridItems<T, TItem, H>>(6);
                 mainBuilder.AddComponentParameter(7, "Model", GridItemsModel);
                 mainBuilder.AddComponentParameter(8, "OnItemClicked", EventCallback.Factory.Create<RegisterDataGridItem>(this, OnItemClicked));
+#if GRID_EDITS_ITEMS // the item grid has no in-place editing and no such parameters
                 mainBuilder.AddComponentParameter(9, "AllowQuantityEdit", ViewModel.AllowViewEditing);
                 mainBuilder.AddComponentParameter(10, "AllowPriceEdit", ViewModel.AllowViewEditing);
                 mainBuilder.AddComponentParameter(11, "AllowDiscountEdit", ViewModel.AllowViewEditing);
+#endif
                 mainBuilder.AddComponentParameter(12, "DisallowAdvance", DisallowAdvance);
                 mainBuilder.AddComponentParameter(13, "DisallowVoucher", DisallowVoucher);
                 // The captured reference stays null until the grid has rendered once, so

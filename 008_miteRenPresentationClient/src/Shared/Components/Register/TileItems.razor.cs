@@ -111,7 +111,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             {
                 mainBuilder.OpenComponent<DataGridTiles<T, TItem, H>>(21);
                 mainBuilder.AddComponentParameter(22, "Model", ViewModel.GridTilesModel);
-                mainBuilder.AddComponentParameter(23, "ShowName2", ViewModel.ParameterLoader.ShowName2OnTiles);
+                mainBuilder.AddComponentParameter(23, "DisplayName2", ViewModel.ParameterLoader.ShowName2OnTiles);
                 mainBuilder.AddComponentParameter(24, "OnItemClicked", EventCallback.Factory.Create<RegisterDataGridTileItem>(this, OnItemClicked));
                 mainBuilder.AddComponentParameter(25, "OnInventoryClicked", EventCallback.Factory.Create<RegisterDataGridTileItem>(this, OnInventoryClicked));
                 mainBuilder.AddComponentParameter(26, "OnGroupClicked", EventCallback.Factory.Create<string>(this, OnGroupClicked));
