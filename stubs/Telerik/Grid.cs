@@ -104,6 +104,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public IEnumerable<TItem>? Data { get; set; }
         [Parameter] public EventCallback<GridReadEventArgs> OnRead { get; set; }
         [Parameter] public RenderFragment? GridColumns { get; set; }
+        /// <summary>Columns written straight inside the grid, without a GridColumns tag.</summary>
+        [Parameter] public RenderFragment? ChildContent { get; set; }
         [Parameter] public RenderFragment? GridToolBarTemplate { get; set; }
         [Parameter] public RenderFragment? GridSettings { get; set; }
         [Parameter] public RenderFragment? NoDataTemplate { get; set; }
@@ -119,6 +121,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<IEnumerable<TItem>> OnRowSelected { get; set; }
         [Parameter] public EventCallback<IEnumerable<TItem>> SelectionChanged { get; set; }
         [Parameter] public EventCallback<int> OnPageChange { get; set; }
+        [Parameter] public EventCallback<int> OnPageChanged { get; set; }
+        [Parameter] public EventCallback<IEnumerable<TItem>> OnSelectionChange { get; set; }
         [Parameter] public bool ColumnMenu { get; set; }
         [Parameter] public EventCallback<GridRowClickEventArgs> OnRowClick { get; set; }
         [Parameter] public EventCallback<GridRowClickEventArgs> OnRowDoubleClick { get; set; }
@@ -230,6 +234,7 @@ namespace Telerik.Blazor.Components
             CurrentPage = page;
             await PageChanged.InvokeAsync(page);
             await OnPageChange.InvokeAsync(page);
+            await OnPageChanged.InvokeAsync(page);
             await ChangedAsync("Page");
         }
 
@@ -272,6 +277,7 @@ namespace Telerik.Blazor.Components
             await OnSelectedItemsChanged.InvokeAsync(selected);
             await OnRowSelected.InvokeAsync(selected);
             await SelectionChanged.InvokeAsync(selected);
+            await OnSelectionChange.InvokeAsync(selected);
             StateHasChanged();
         }
 
@@ -319,7 +325,7 @@ namespace Telerik.Blazor.Components
             }
             b.OpenElement(4, "div");
             b.AddAttribute(5, "style", "display:none");
-            b.AddContent(6, GridColumns);
+            b.AddContent(6, (RenderFragment)(c => { c.AddContent(0, GridColumns); c.AddContent(1, ChildContent); }));
             b.CloseElement();
 
             var columns = _columns.Where(c => c.Visible).ToList();

@@ -78,19 +78,19 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.OpenComponent<SDropDownList<CashierDto, string>>(33);
                     // Cashiers feeds the list with Id as value and Name as text; Data.CashierId
                     // must match an Id for the current choice to show.
-                    __builder4.AddComponentParameter(34, "Items", (object?)Cashiers);
-                    __builder4.AddComponentParameter(35, "TValueField", (object?)"Id");
-                    __builder4.AddComponentParameter(36, "TTextField", (object?)"Name");
+                    __builder4.AddComponentParameter(34, "Data", (object?)Cashiers);
+                    __builder4.AddComponentParameter(35, "ValueField", (object?)"Id");
+                    __builder4.AddComponentParameter(36, "TextField", (object?)"Name");
                     // CashierChanged runs alongside the two-way binding of Data.CashierId below;
                     // both fire on a change, and the switch rows read Data.CashierId on the next
                     // render.
-                    __builder4.AddComponentParameter(37, "OnChangeCallback", (object)Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, CashierChanged));
+                    __builder4.AddComponentParameter(37, "OnChange", (object)Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, CashierChanged));
                     __builder4.AddComponentParameter(38, "Label", (object?)Loc.GetRegisterReportCashier());
                     __builder4.AddComponentParameter(39, "Width", (object?)"100%");
                     __builder4.AddComponentParameter(40, "Value", (object?)Data.CashierId);
                     __builder4.AddComponentParameter(41, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.CashierId = __value, Data.CashierId));
                     __builder4.AddComponentParameter(42, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => Data.CashierId));
-                    __builder4.AddComponentParameter(43, "DropDownListPopupSettingsContent", (RenderFragment)(__builder5 =>
+                    __builder4.AddComponentParameter(43, "DropDownListSettings", (RenderFragment)(__builder5 =>
                     {
                         __builder5.OpenComponent<DropDownListPopupSettings>(44);
                         // A fixed 200px popup keeps a long cashier list scrollable inside the
@@ -110,11 +110,11 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     // Grouping by cashier only applies once a cashier is chosen, so the switch
                     // stays disabled while Data.CashierId is null or empty; a value set earlier is
                     // kept in Data and not reset here.
-                    __builder4.AddComponentParameter(53, "Disabled", (object?)string.IsNullOrEmpty(Data.CashierId));
+                    __builder4.AddComponentParameter(53, "Enabled", (object?)!string.IsNullOrEmpty(Data.CashierId));
                     __builder4.AddComponentParameter(54, "ReversedLabel", (object)false);
-                    __builder4.AddComponentParameter(55, "Checked", (object?)Data.GroupCashiers);
-                    __builder4.AddComponentParameter(56, "CheckedChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.GroupCashiers = __value, Data.GroupCashiers));
-                    __builder4.AddComponentParameter(57, "CheckedExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => Data.GroupCashiers));
+                    __builder4.AddComponentParameter(55, "Value", (object?)Data.GroupCashiers);
+                    __builder4.AddComponentParameter(56, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.GroupCashiers = __value, Data.GroupCashiers));
+                    __builder4.AddComponentParameter(57, "ValueExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => Data.GroupCashiers));
                     __builder4.CloseComponent();
                     __builder4.CloseElement();
                     __builder4.AddMarkupContent(58, "\r\n\r\n                ");
@@ -127,11 +127,11 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.OpenComponent<SSwitch<bool>>(64);
                     // Same rule as the grouping switch: with no cashier selected the switch cannot
                     // be toggled, but Data.ShowAllInvoices keeps whatever it held.
-                    __builder4.AddComponentParameter(65, "Disabled", (object?)string.IsNullOrEmpty(Data.CashierId));
+                    __builder4.AddComponentParameter(65, "Enabled", (object?)!string.IsNullOrEmpty(Data.CashierId));
                     __builder4.AddComponentParameter(66, "ReversedLabel", (object)false);
-                    __builder4.AddComponentParameter(67, "Checked", (object?)Data.ShowAllInvoices);
-                    __builder4.AddComponentParameter(68, "CheckedChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.ShowAllInvoices = __value, Data.ShowAllInvoices));
-                    __builder4.AddComponentParameter(69, "CheckedExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => Data.ShowAllInvoices));
+                    __builder4.AddComponentParameter(67, "Value", (object?)Data.ShowAllInvoices);
+                    __builder4.AddComponentParameter(68, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.ShowAllInvoices = __value, Data.ShowAllInvoices));
+                    __builder4.AddComponentParameter(69, "ValueExpression", (System.Linq.Expressions.Expression<Func<bool>>)(() => Data.ShowAllInvoices));
                     __builder4.CloseComponent();
                     __builder4.CloseElement();
                 }));
@@ -154,13 +154,13 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.OpenComponent<SDropDownList<PosHardwareDto, string>>(79);
                     // Printers binds Id as value and DeviceName as text, so Printer holds a device
                     // Id, not its display name.
-                    __builder4.AddComponentParameter(80, "Items", (object?)Printers);
-                    __builder4.AddComponentParameter(81, "TValueField", (object?)"Id");
-                    __builder4.AddComponentParameter(82, "TTextField", (object?)"DeviceName");
+                    __builder4.AddComponentParameter(80, "Data", (object?)Printers);
+                    __builder4.AddComponentParameter(81, "ValueField", (object?)"Id");
+                    __builder4.AddComponentParameter(82, "TextField", (object?)"DeviceName");
                     __builder4.AddComponentParameter(83, "Label", (object?)Loc.GetRegisterReportPrinter());
                     // With PDF output no printer is used, so the list is disabled; Printer keeps
                     // its last value rather than being cleared.
-                    __builder4.AddComponentParameter(84, "Disabled", (object?)(Output == PrintOutputType.PDF));
+                    __builder4.AddComponentParameter(84, "Enabled", (object?)(Output != PrintOutputType.PDF));
                     __builder4.AddComponentParameter(85, "Width", (object?)"100%");
                     __builder4.AddComponentParameter(86, "Value", (object?)Printer);
                     __builder4.AddComponentParameter(87, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Printer = __value, Printer));
@@ -168,7 +168,7 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.CloseComponent();
                     __builder4.AddMarkupContent(89, "\r\n\r\n                ");
                     __builder4.OpenComponent<SDropDownList<IdTextModel, PrintOutputType>>(90);
-                    __builder4.AddComponentParameter(91, "Items", (object?)Outputs);
+                    __builder4.AddComponentParameter(91, "Data", (object?)Outputs);
                     // Output is passed without a ValueExpression, so this list takes no part in
                     // form validation for the output field.
                     __builder4.AddComponentParameter(92, "Value", (object?)Output);
@@ -176,11 +176,11 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     // setter so the change passes through OnOutputChanged, which the printer
                     // list's Disabled flag depends on after the re-render.
                     __builder4.AddComponentParameter(93, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<PrintOutputType>(this, (Action<PrintOutputType>)(output => OnOutputChanged(output))));
-                    __builder4.AddComponentParameter(94, "TValueField", (object?)"Id");
-                    __builder4.AddComponentParameter(95, "TTextField", (object?)"Text");
+                    __builder4.AddComponentParameter(94, "ValueField", (object?)"Id");
+                    __builder4.AddComponentParameter(95, "TextField", (object?)"Text");
                     __builder4.AddComponentParameter(96, "Label", (object?)Loc.GetRegisterReportOutput());
                     __builder4.AddComponentParameter(97, "Width", (object?)"100%");
-                    __builder4.AddComponentParameter(98, "DropDownListPopupSettingsContent", (RenderFragment)(__builder5 =>
+                    __builder4.AddComponentParameter(98, "DropDownListSettings", (RenderFragment)(__builder5 =>
                     {
                         __builder5.OpenComponent<DropDownListPopupSettings>(99);
                         // The output list is short, so its popup sizes to its items.

@@ -1304,8 +1304,8 @@ public class RegisterFinishDialogContent : ComponentBase
         builder.AddAttribute(42, "class", "register-finish-switch-row");
         builder.AddContent(43, Loc.GetRegisterFinishGroupCashier());
         builder.OpenComponent<SSmallSwitch<bool>>(45);
-        builder.AddComponentParameter(46, "Disabled", string.IsNullOrEmpty(Data.CashierId));
-        builder.AddComponentParameter(47, "ShowLabel", false);
+        builder.AddComponentParameter(46, "Enabled", !string.IsNullOrEmpty(Data.CashierId));
+        builder.AddComponentParameter(47, "HasLabels", false);
         builder.AddComponentParameter(48, "Value", Data.GroupCashiers);
         builder.AddComponentParameter(49, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Data.GroupCashiers = value));
         builder.AddComponentParameter(50, "ValueExpression", (Expression<Func<bool>>)(() => Data.GroupCashiers));
@@ -1316,8 +1316,8 @@ public class RegisterFinishDialogContent : ComponentBase
         builder.AddAttribute(53, "class", "register-finish-switch-row");
         builder.AddContent(54, Loc.GetRegisterFinishShowAllInvoices());
         builder.OpenComponent<SSmallSwitch<bool>>(56);
-        builder.AddComponentParameter(57, "Disabled", string.IsNullOrEmpty(Data.CashierId));
-        builder.AddComponentParameter(58, "ShowLabel", false);
+        builder.AddComponentParameter(57, "Enabled", !string.IsNullOrEmpty(Data.CashierId));
+        builder.AddComponentParameter(58, "HasLabels", false);
         builder.AddComponentParameter(59, "Value", Data.ShowAllInvoices);
         builder.AddComponentParameter(60, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Data.ShowAllInvoices = value));
         builder.AddComponentParameter(61, "ValueExpression", (Expression<Func<bool>>)(() => Data.ShowAllInvoices));
