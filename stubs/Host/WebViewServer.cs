@@ -58,7 +58,8 @@ static class WebViewServer
         }));
         web.Run(async context =>
         {
-            var url = new Uri(baseUri, context.Request.Path + context.Request.QueryString).ToString();
+            // As the platform web views do, the query string is not part of the file looked up.
+            var url = new Uri(baseUri, context.Request.Path).ToString();
             if (!fileServer.TryGetResponse(url, out var status, out var content, out var headers))
             {
                 context.Response.StatusCode = 404;
