@@ -6,5 +6,7 @@ namespace miteRen.Common.UI.Services.Dialog.Model;
 /// </summary>
 public enum SDialogButtonId
 {
-    btnYes, btnNo, btnOk, btnCancel, btnConfirm, Ok, OK, Cancel, Confirm, ConfirmButton, Yes, No, Continue, COMPLETE, Action, Custom, CustomButton1, CustomButton2, FileUpload, Help, NoSynchronize, Other
+    btnYes, btnNo, btnOk, btnCancel, btnConfirm, Continue, COMPLETE, Action, Custom, CustomButton1, CustomButton2, FileUpload, Help, NoSynchronize, Other,
+    // The same buttons under the names other callers use.
+    Ok = btnOk, OK = btnOk, Cancel = btnCancel, Confirm = btnConfirm, ConfirmButton = btnConfirm, Yes = btnYes, No = btnNo
 }
