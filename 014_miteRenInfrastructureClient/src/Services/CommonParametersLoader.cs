@@ -32,6 +32,14 @@ namespace miteRen.Infrastructure.Client.Services
         private IPosDbContextFactory DbFactory { get; }
         public IServiceProvider ServiceProvider { get; set; }
 
+        public CommonParametersLoader(IPosAppContext appContext, IMediator mediator, IPosDbContextFactory dbFactory, IServiceProvider serviceProvider)
+        {
+            AppContext = appContext;
+            Mediator = mediator;
+            DbFactory = dbFactory;
+            ServiceProvider = serviceProvider;
+        }
+
         public bool ShowName2OnTiles { get; private set; }
         public bool AllowSynchronizationCancellation { get; private set; }
         public bool ShowPricelistChooser { get; private set; }
