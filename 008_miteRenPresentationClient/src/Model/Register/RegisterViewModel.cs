@@ -139,6 +139,23 @@ public class RegisterViewModel
 
 	public FlexibleDialogService FlexibleDialogService { get; init; }
 
+	public RegisterViewModel(IMapper mapper, ClientLocalizer loc, CommonLocalizer commonLoc, IParameterService parameterService,
+		IRegisterLoginService loginService, IServiceScopeFactory serviceScopeFactory, CustomerDisplayReceiptService customerDisplayReceiptService,
+		IPosAppContext posContext, IActionContainerProvider actionContainerProvider, ISDialogService dialogService, FlexibleDialogService flexibleDialogService)
+	{
+		Mapper = mapper;
+		Loc = loc;
+		CommonLoc = commonLoc;
+		ParameterService = parameterService;
+		LoginService = loginService;
+		ServiceScopeFactory = serviceScopeFactory;
+		CustomerDisplayReceiptService = customerDisplayReceiptService;
+		PosContext = posContext;
+		ActionContainerProvider = actionContainerProvider;
+		DialogService = dialogService;
+		FlexibleDialogService = flexibleDialogService;
+	}
+
 	public bool ShortcutAsText { get; set; }
 
 	public ParameterDto? ShowRegisterTextParameter { get; set; }
