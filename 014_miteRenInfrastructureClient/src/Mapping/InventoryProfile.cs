@@ -29,6 +29,10 @@ public class InventoryProfile : Profile
             .ForMember(m => m.Code, opt => opt.MapFrom(p => p.Code))
             .ForMember(m => m.Name, opt => opt.MapFrom(p => p.Name));
 
+        // The stored warehouse's Id is its code.
+        CreateMap<miteRen.Core.Domain.Client.Entities.Warehouse, WarehouseDto>()
+            .ForMember(m => m.Code, opt => opt.MapFrom(p => p.Id));
+
         // No explicit members, so every request field must share a query member name.
         CreateMap<GetInventoryWeightsQuery, ItemInventoryWeightsRequest>();
     }
