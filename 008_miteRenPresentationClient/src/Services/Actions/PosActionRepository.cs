@@ -781,6 +781,16 @@ public class PosActionRepository : IActionRepository
                     Key = Key.F8
                 }
             });
+
+        // The register's actions (RegisterActionContainer) that the entries above do not cover get an
+        // entry with no key bound, as __NewInvoice has.
+        foreach (var id in new[] { PosActionId.NewInvoice, PosActionId.FinishInvoice, PosActionId.DiscardInvoice, PosActionId.FocusItemSearch,
+            PosActionId.FocusLegalPerson, PosActionId.OpenDiscountDialog, PosActionId.RemoveLastItem, PosActionId.SetLastItemDiscount,
+            PosActionId.EditItemData, PosActionId.OpenRegister, PosActionId.PayPOS, PosActionId.AdminAccess, PosActionId.Fullscreen,
+            PosActionId.TechnicalCorrection, PosActionId.ChangeDocument, PosActionId.ViewEdit, PosActionId.ItemSetQuantity })
+        {
+            Actions.TryAdd(id, new PosAction { Id = id, Caption = "", Group = Loc.GetActionGroupRegister(), Shortcut = new Shortcut() });
+        }
     }
 
     #endregion
