@@ -2,6 +2,7 @@ using Bunit;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
+using miteRen.Presentation.Client.Shared.Components.LegalPerson;
 
 namespace Shared.Tests;
 

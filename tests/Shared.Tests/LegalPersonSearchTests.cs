@@ -1,0 +1,104 @@
+using System.Reflection;
+using AutoMapper;
+using Bunit;
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.DTOs;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
+using miteRen.Common.UI.Services.Dialog;
+using miteRen.Core.Application.Client.Features.LegalPersons.Queries;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Presentation.Client.Services.Dialog;
+using miteRen.Presentation.Client.Shared.Components.LegalPerson;
+
+namespace Shared.Tests;
+
+public class LegalPersonSearchTests
+{
+    private sealed class KeyClientLocalizer() : ClientLocalizer(null!)
+    {
+        public override string Get(string key, params object[] arguments) => key;
+    }
+
+    private sealed class KeyCommonLocalizer() : CommonLocalizer(null!)
+    {
+        public override string Get(string key, params object[] arguments) => key;
+    }
+
+    /// <summary>Answers each call with the handler's value, or the return type's empty value.</summary>
+    public class Fake : DispatchProxy
+    {
+        public Func<MethodInfo, object?[]?, object?>? Handler;
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            var answer = Handler?.Invoke(method!, args);
+            if (answer != null) return answer;
+            var type = method!.ReturnType;
+            if (type == typeof(Task)) return Task.CompletedTask;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+            {
+                var inner = type.GetGenericArguments()[0];
+                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner)
+                    .Invoke(null, [inner.IsValueType ? Activator.CreateInstance(inner) : null]);
+            }
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+
+    private static T Make<T>(Func<MethodInfo, object?[]?, object?>? handler = null) where T : class
+    {
+        var proxy = DispatchProxy.Create<T, Fake>();
+        ((Fake)(object)proxy).Handler = handler;
+        return proxy;
+    }
+
+    /// <summary>
+    /// A name search lists the partner; committing its text confirms it in the add dialog and
+    /// reports it with the selection type its source gives (temporary customer id 0 stored, 1
+    /// directory, 3 manual).
+    /// </summary>
+    [Theory]
+    [InlineData(LegalPersonResponse.BackendDB, LegalPersonSelectionType.Normal)]
+    [InlineData(LegalPersonResponse.VPI, LegalPersonSelectionType.New)]
+    [InlineData(LegalPersonResponse.Manual, LegalPersonSelectionType.NewManual)]
+    public void A_committed_search_result_is_selected_with_its_source_type(LegalPersonResponse source, LegalPersonSelectionType expected)
+    {
+        var found = new LegalPersonSearchDto { Id = "7", Name = "Acme", Address = "Main", PostCode = "1000", City = "Ljubljana", ResponseType = source };
+        var mediator = Make<IMediator>((m, a) => a?[0] is GetLegalPersonByNameQuery q && q.Name == "Acme"
+            ? Task.FromResult(Result<List<LegalPersonSearchDto>>.Success([found]))
+            : null);
+        var dialogs = Make<IPosDialogService>((m, a) => m.Name == nameof(IPosDialogService.GetLegalPersonAddDialog)
+            ? Task.FromResult<(bool, LegalPersonInfoDto?, bool)>((false, (LegalPersonInfoDto?)a![0], true))
+            : null);
+
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(new KeyCommonLocalizer());
+        ctx.Services.AddSingleton(mediator);
+        ctx.Services.AddSingleton(dialogs);
+        ctx.Services.AddSingleton(Make<ICodeTableCacheService>());
+        ctx.Services.AddSingleton(Make<ICommonParametersLoader>());
+        ctx.Services.AddSingleton(Make<ISDialogService>());
+        ctx.Services.AddSingleton(new MapperConfiguration(c => c.CreateMap<LegalPersonSearchDto, LegalPersonInfoDto>()).CreateMapper());
+
+        (LegalPersonInfoDto? person, LegalPersonSelectionType type)? selected = null;
+        var cut = ctx.Render<LegalPersonSearch>(p => p
+            .Add(c => c.OnSelect, ((LegalPersonInfoDto legalPerson, LegalPersonSelectionType selectionType) s) => selected = s));
+
+        var input = cut.Find("input");
+        input.Input("Acme");
+        var text = cut.Instance.Partners.Single().ToString();
+        cut.Find("input").Input(text);
+        cut.Find("input").Change(text);
+
+        Assert.NotNull(selected);
+        Assert.Equal("7", selected!.Value.person!.Id);
+        Assert.Equal(expected, selected.Value.type);
+    }
+}
