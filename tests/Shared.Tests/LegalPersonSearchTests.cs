@@ -19,43 +19,7 @@ namespace Shared.Tests;
 
 public class LegalPersonSearchTests
 {
-    private sealed class KeyClientLocalizer() : ClientLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
-    private sealed class KeyCommonLocalizer() : CommonLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
-    /// <summary>Answers each call with the handler's value, or the return type's empty value.</summary>
-    public class Fake : DispatchProxy
-    {
-        public Func<MethodInfo, object?[]?, object?>? Handler;
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            var answer = Handler?.Invoke(method!, args);
-            if (answer != null) return answer;
-            var type = method!.ReturnType;
-            if (type == typeof(Task)) return Task.CompletedTask;
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
-            {
-                var inner = type.GetGenericArguments()[0];
-                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner)
-                    .Invoke(null, [inner.IsValueType ? Activator.CreateInstance(inner) : null]);
-            }
-            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
-    }
-
-    private static T Make<T>(Func<MethodInfo, object?[]?, object?>? handler = null) where T : class
-    {
-        var proxy = DispatchProxy.Create<T, Fake>();
-        ((Fake)(object)proxy).Handler = handler;
-        return proxy;
-    }
+    private static T Make<T>(Func<MethodInfo, object?[]?, object?>? handler = null) where T : class => Fakes.Make<T>(handler);
 
     /// <summary>
     /// A name search lists the partner; committing its text confirms it in the add dialog and
@@ -78,8 +42,8 @@ public class LegalPersonSearchTests
 
         using var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
-        ctx.Services.AddSingleton<CommonLocalizer>(new KeyCommonLocalizer());
+        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(new Fakes.KeyCommonLocalizer());
         ctx.Services.AddSingleton(mediator);
         ctx.Services.AddSingleton(dialogs);
         ctx.Services.AddSingleton(Make<ICodeTableCacheService>());
