@@ -362,28 +362,36 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
 
                     if (UpdateItem && !RegisterStateViewModel.IsTechnicalCorrection)
                     {
-                        var command = new UpdateDeliveryNoteItemCommand()
-                        {
-                            DeliveryNoteItem = deliveryNoteItem
-                        };
-
-                        var result = await Mediator.Send(command);
-
-                        if (result == null || !result.Succeeded || result.Data == null)
-                        {
-                            OnDocumentItemChanged?.Invoke(deliveryNoteItem, this);
-                        }
-                        else
-                        {
-                            var dto = Document.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.Id));
-
-                            if (dto != null)
-                                dto.CopyPropertiesFrom(deliveryNoteItem);
-                        }
+                        await SaveChangedItem(deliveryNoteItem);
                     }
                   
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// Stores an item whose serial or batch number changed; on failure the item change is raised instead.
+    /// </summary>
+    private async Task SaveChangedItem(RegisterDeliveryNoteItem deliveryNoteItem)
+    {
+        var command = new UpdateDeliveryNoteItemCommand()
+        {
+            DeliveryNoteItem = deliveryNoteItem
+        };
+
+        var result = await Mediator.Send(command);
+
+        if (result == null || !result.Succeeded || result.Data == null)
+        {
+            OnDocumentItemChanged?.Invoke(deliveryNoteItem, this);
+        }
+        else
+        {
+            var dto = Document.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.Id));
+
+            if (dto != null)
+                dto.CopyPropertiesFrom(deliveryNoteItem);
         }
     }
 
@@ -401,24 +409,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
 
                 if (UpdateItem && !RegisterStateViewModel.IsTechnicalCorrection)
                 {
-                    var command = new UpdateDeliveryNoteItemCommand()
-                    {
-                        DeliveryNoteItem = deliveryNoteItem
-                    };
-
-                    var result = await Mediator.Send(command);
-
-                    if (result == null || !result.Succeeded || result.Data == null)
-                    {
-                        OnDocumentItemChanged?.Invoke(deliveryNoteItem, this);
-                    }
-                    else
-                    {
-                        var dto = Document.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.Id));
-
-                        if (dto != null)
-                            dto.CopyPropertiesFrom(deliveryNoteItem);
-                    }
+                    await SaveChangedItem(deliveryNoteItem);
                 }
             }
         }
