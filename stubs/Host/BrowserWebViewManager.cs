@@ -13,7 +13,7 @@ namespace ProgramHost;
 sealed class BrowserWebViewManager : WebViewManager
 {
     private readonly Uri _baseUri;
-    private Channel<string> _outgoing = Channel.CreateUnbounded<string>();
+    private readonly Channel<string> _outgoing = Channel.CreateUnbounded<string>();
 
     public BrowserWebViewManager(IServiceProvider services, Uri baseUri, IFileProvider files, string hostPage)
         : base(services, Microsoft.AspNetCore.Components.Dispatcher.CreateDefault(), baseUri, files, new JSComponentConfigurationStore(), hostPage)
@@ -28,10 +28,10 @@ sealed class BrowserWebViewManager : WebViewManager
     public bool TryGetResponse(string url, out int statusCode, out Stream content, out IDictionary<string, string> headers)
         => TryGetResponseContent(url, true, out statusCode, out _, out content, out headers);
 
-    /// <summary>Bridges one connected page until its socket closes; a reload connects a new one.</summary>
+    /// <summary>Bridges its one connected page until the socket closes; a reload gets a new manager.</summary>
     public async Task RunAsync(WebSocket socket, CancellationToken cancellationToken)
     {
-        var outgoing = _outgoing = Channel.CreateUnbounded<string>();
+        var outgoing = _outgoing;
         var sender = Task.Run(async () =>
         {
             await foreach (var message in outgoing.Reader.ReadAllAsync(cancellationToken))

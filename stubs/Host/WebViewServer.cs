@@ -37,7 +37,8 @@ static class WebViewServer
             }
             return manager;
         }
-        var fileServer = await NewManager();
+        // The files are served by a manager that no page attaches to.
+        var fileServer = new BrowserWebViewManager(services, baseUri, files, Path.GetFileName(view.HostPage ?? "index.html"));
 
         web.UseWebSockets();
         web.Map("/_host/ws", app => app.Run(async context =>
