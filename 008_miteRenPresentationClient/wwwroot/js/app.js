@@ -108,6 +108,17 @@
             const root = document.getElementById(containerId);
             bindIndicator(root ? root.querySelector(selector) : null, indicator);
         },
+        initHorizontal: (container, left, right) => {
+            if (!container || indicators.has(container)) return;
+            const update = () => {
+                if (left) left.style.visibility = container.scrollLeft > 0 ? 'visible' : 'hidden';
+                if (right) right.style.visibility = container.scrollLeft + container.clientWidth < container.scrollWidth - 1 ? 'visible' : 'hidden';
+            };
+            container.addEventListener('scroll', update);
+            window.addEventListener('resize', update);
+            indicators.set(container, update);
+            update();
+        },
         disposeHorizontal: container => {
             const update = indicators.get(container);
             if (!update) return;

@@ -983,6 +983,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 case RegisterInvoiceState.InvoiceFromDeliveryNote:
                 case RegisterInvoiceState.InterimCorrectiveInvoice:
                 case RegisterInvoiceState.InterimInvoiceItemsEdit:
+                case RegisterInvoiceState.ReadyToEditWithLastInvoiceInfo:
+                case RegisterInvoiceState.ReadyToEditCompound:
+                case RegisterInvoiceState.Login:
                     // Both view models are cascaded in every editing state, so the child can
                     // receive either one. The nested call restarts at 0 because it writes into its
                     // own child fragment.
@@ -1011,6 +1014,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 case RegisterInvoiceState.PaymentOptions:
                 case RegisterInvoiceState.InterimInvoice:
+                case RegisterInvoiceState.Payment:
+                case RegisterInvoiceState.RegisterInvoiceBusy:
                     AddCascadingValue(builder, 20, ViewModel.InvoiceViewModel, invoiceContent =>
                         AddCascadingValue(invoiceContent, 0, ViewModel.DeliveryNoteViewModel, content =>
                         {
@@ -1048,6 +1053,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 case RegisterInvoiceState.DeliveryNoteCustomerEdit:
                 case RegisterInvoiceState.CorrectiveDeliveryNote:
                 case RegisterInvoiceState.DeliveryNoteFromExisting:
+                case RegisterInvoiceState.ReadyToEditDeliveryNoteCompound:
+                case RegisterInvoiceState.ReadyToEditWithLastDeliveryNoteInfo:
+                case RegisterInvoiceState.ReadyToEdit_DeliveryNote:
+                case RegisterInvoiceState.ReadyToEditDelivery:
+                case RegisterInvoiceState.ReadyToCreateDeliveryNote:
+                case RegisterInvoiceState.RegisterNavigationReadyToEditDeliveryNoteState:
                     // In delivery note states the delivery note view model is the outer cascade.
                     // Invoice states nest them the other way round.
                     AddCascadingValue(builder, 50, ViewModel.DeliveryNoteViewModel, deliveryNoteContent =>
