@@ -4,13 +4,13 @@
     let registerInstance = null;
     let dotNetInstance = null;
 
-    // Instances that want to hear about clicks anywhere in the window (shortcut overlays, states).
+    // The register layout hears about clicks anywhere in the window (its shortcut overlay). The
+    // ready-to-edit state registers itself too, but has no method for script to call.
     window.SetRegisterInstance = instance => { registerInstance = instance; };
     window.SetDotNetInstance = instance => { dotNetInstance = instance; };
 
     window.addEventListener('click', () => {
         if (registerInstance) registerInstance.invokeMethodAsync('OnClickWindowEvent');
-        if (dotNetInstance) dotNetInstance.invokeMethodAsync('OnClickWindowEvent');
     });
 
     window.addEventListener('beforeunload', () => {

@@ -70,7 +70,7 @@ namespace miteRen.Infrastructure.Client.Services
 
         }
 
-        public int PriceNumberOfDecimals { get; private set; }
+        public int PriceNumberOfDecimals { get; private set; } = 2;
 
         public string FinishRegisterEmailAddress { get; set; }
 

@@ -44,7 +44,7 @@ public class DataGridItemsViewModel<T, TItem, H>(IPosAppContext posContext, IMed
   public RegisterBaseItemViewModel<T, TItem, H> ViewModel { get; private set; }
   public HTileItem LastHTileItem { get; set; }
   public TileSchemaDefinition LastTileSchema { get; set; }
-  public ObservableCollection<RegisterDataGridItem> ItemsToShow { get; set; }
+  public ObservableCollection<RegisterDataGridItem> ItemsToShow { get; set; } = [];
   public string SearchQuery { get; set; }
   public IMediator Mediator { get; set; } = mediator;
   public TelerikGrid<RegisterDataGridItem> Grid { get; set; }
