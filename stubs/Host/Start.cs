@@ -1,7 +1,7 @@
 // Part of the host stand-in: the host's start, as WinUI/Program.cs and App.xaml.cs do it on Windows.
 // It installs the platform parts (Essentials, a UI thread as MAUI's dispatcher), calls
 // MauiProgram.CreateMauiApp(), creates the window through the registered App and serves each
-// BlazorWebView of its page to a browser on 127.0.0.1.
+// BlazorWebView of its page to a browser on 127.0.0.1; windows the app opens later go through WindowHandler.
 using System.Collections.Concurrent;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Maui;
@@ -29,6 +29,13 @@ static class Start
             Console.WriteLine($"Open http://127.0.0.1:{port}/ in a browser.");
             port++;
         }
+        // As the platform does once the window is shown: its Created starts what the app runs beside it
+        // (the customer display), and the windows the app opens are served on the ports that follow.
+        await window.Dispatcher.DispatchAsync(() =>
+        {
+            ((Microsoft.Maui.Controls.Application)app.Services.GetRequiredService<IApplication>()).Handler = new WindowHandler(app.Services, port);
+            ((IWindow)window).Created();
+        });
 
         await Task.WhenAll(servers.Select(s => s.WaitForShutdownAsync()));
         return 0;

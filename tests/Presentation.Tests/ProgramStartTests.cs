@@ -6,6 +6,7 @@ using miteRen.Presentation.Client.Model.Register;
 
 namespace Presentation.Tests;
 
+[Collection(nameof(ProgramStartTests))]
 public class ProgramStartTests
 {
     [Fact]
