@@ -85,7 +85,7 @@ public partial class PosPrintService : IPosPrintService
             {
                 // A report without stored layout JSON gets a generated default invoice sized to
                 // the printer's line width.
-                var jsonData = report.Json ?? GetDefaultInvoiceReport(printerSettings?.LineCharCount ?? 42);
+                var jsonData = string.IsNullOrEmpty(report.Json) ? GetDefaultInvoiceReport(printerSettings?.LineCharCount ?? 42) : report.Json;
                 var model    = JsonSerializer.Deserialize<PosReportModel>(jsonData);
 
                 if (model is not null && printerDto is not null)
@@ -200,7 +200,7 @@ public partial class PosPrintService : IPosPrintService
                 report = (await GetReportModels(w => w.Id == reportId)).FirstOrDefault();
             }
 
-            var jsonData = report?.Json ?? GetDefaultInvoiceReport(printerSettings?.LineCharCount ?? 42);
+            var jsonData = string.IsNullOrEmpty(report?.Json) ? GetDefaultInvoiceReport(printerSettings?.LineCharCount ?? 42) : report.Json;
             var model    = JsonSerializer.Deserialize<PosReportModel>(jsonData);
 
             if (model is not null)

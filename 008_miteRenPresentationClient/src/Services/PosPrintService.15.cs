@@ -63,7 +63,7 @@ namespace miteRen.Presentation.Client.Services
                         // A report entity with no stored JSON falls back to the built-in invoice
                         // layout, sized by the printer's characters per line (42 when the settings
                         // are absent).
-                        var reportJson = reportEntity.Json ?? GetDefaultInvoiceReport(settings?.LineCharCount ?? 42);
+                        var reportJson = string.IsNullOrEmpty(reportEntity.Json) ? GetDefaultInvoiceReport(settings?.LineCharCount ?? 42) : reportEntity.Json;
 
                         var report = System.Text.Json.JsonSerializer.Deserialize<PosReportModel>(reportJson);
 

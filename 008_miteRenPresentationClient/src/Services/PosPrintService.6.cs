@@ -56,11 +56,11 @@ namespace miteRen.Presentation.Client.Services
                         if (addCopy && !string.IsNullOrEmpty(documentId))
                             await AddPrintCopy(documentId, documentType, $"{printReason}");
 
-                        await onPrintFinished.Invoke();
+                        await (onPrintFinished?.Invoke() ?? Task.CompletedTask);
                     }
                     catch
                     {
-                        await onPrintingFailed.Invoke();
+                        await (onPrintingFailed?.Invoke() ?? Task.CompletedTask);
                     }
                     finally
                     {

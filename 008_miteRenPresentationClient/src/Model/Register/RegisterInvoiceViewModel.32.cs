@@ -12,7 +12,6 @@ namespace miteRen.Presentation.Client.Model.Register
 {
     public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
     {
-#if INVOICE_VM_OTHER_MODEL // another version of the advance check (deductions matched by ExternalDocId, which InvoiceItemDto lacks); the build checks advances with CheckAdvancesBeforeSale (.12); no callers
         /// <summary>
         /// Validates every advance deduction on the invoice before it is finalised. Stops at the
         /// first failing line after showing its warning, so the user sees at most one message per
@@ -26,9 +25,9 @@ namespace miteRen.Presentation.Client.Model.Register
             foreach (var advance in pa)
             {
 
-                // A null legal person or a deduction whose ExternalDocId matches no advance both
+                // A null legal person or a deduction whose AdvanceId matches no advance both
                 // lead to the missing-advance warning.
-                var selectedAdvanceItem = Document.LegalPerson?.Advances.FirstOrDefault(x => advance.ExternalDocId == x.AdvanceId);
+                var selectedAdvanceItem = Document.LegalPerson?.Advances.FirstOrDefault(x => advance.AdvanceId == x.AdvanceId);
 
                 // Price is compared with Available; a price equal to Available passes.
                 if(selectedAdvanceItem is not null && advance.Price > selectedAdvanceItem.Available)
@@ -48,6 +47,5 @@ namespace miteRen.Presentation.Client.Model.Register
 
             return true;
         }
-#endif
     }
 }

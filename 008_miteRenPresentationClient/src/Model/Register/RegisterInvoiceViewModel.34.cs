@@ -127,7 +127,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await WaitForRecalculationBeforePaymentState();
 
         // Both checks start together, and payment goes ahead only when both return true.
-        var tasks = new[] { CheckVouchersBeforeSale(), CheckAdvancesBeforeSale() };
+        var tasks = new[] { CheckVouchersBeforeSale(), CheckAdvances() };
         await Task.WhenAll(tasks);
 
         // Both tasks have already finished, so awaiting them here only reads their results.

@@ -294,6 +294,8 @@ public class WindowsCertificateSelectionService : ICertificateSelectionService
                 response.ErrorMessage = validity.Message;
                 response.CertificateId = certificate.SerialNumber;
                 response.CertificateAlias = certificate.FriendlyName;
+                // The device's store certificate is handed on to the signing and fiscal services.
+                CertificateCacheService.SetCertificate(certificate, false);
             }
         }
         catch(Exception ex)

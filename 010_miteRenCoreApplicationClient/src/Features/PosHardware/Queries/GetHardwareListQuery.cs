@@ -39,10 +39,9 @@ namespace miteRen.Core.Application.Client.Features.PosHardware.Queries
                 using IServiceScope scope = ServiceScopeFactory.CreateScope();
                 var service = scope.ServiceProvider.GetRequiredService<IPosHardwareConfigurationService>();
                 var data = service.GetDeviceList(request, cancellationToken);
-                // data.Result blocks on the task while the scope is still open; a faulted task
-                // throws AggregateException, so the failure text is its message, not the inner
-                // one.
-                return await Result<IEnumerable<PosHardwareDto>>.SuccessAsync(data.Result);
+                // The list is awaited while the scope is still open; blocking on it here would hold
+                // the caller's thread that the list's own continuations may need.
+                return await Result<IEnumerable<PosHardwareDto>>.SuccessAsync(await data);
             }
             catch (System.Exception ex)
             {
