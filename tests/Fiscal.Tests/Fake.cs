@@ -32,7 +32,7 @@ static class Fakes
     public static ISignatureService Signature() => Fake<ISignatureService>.With(new()
     {
         ["SignWithCertificate"] = a => SignatureHelper.SignWithCertificate((X509Certificate2)a[0]!, (string)a[1]!),
-        ["SignZOIWithCertificate"] = a => SignatureHelper.SignWithCertificateDecoded((X509Certificate2)a[0]!, (string)a[1]!),
+        ["SignZOIWithCertificate"] = a => SignatureHelper.SignWithCertificateDecoded((X509Certificate2)a[0]!, (string)a[1]!, zoi: true),
         ["ParseWithCertificate"] = a => SignatureHelper.ParseWithCertificate((X509Certificate2)a[0]!, (string)a[1]!),
     });
 }

@@ -60,8 +60,9 @@ public class ZOIGenerator : IZOIGenerator
             return null!;
         }
 
-        // The code is the lowercase hex MD5 of the signature string, always 32 characters.
-        return ComputeMd5(signature);
+        // The sign service's ZOI variants already give the code: the lowercase hex MD5 of the
+        // signature, always 32 characters.
+        return signature;
     }
 
     private static string BuildZOIInput(ZOIGeneratorModel data)

@@ -1,0 +1,96 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.Json;
+using FiscalStandIn;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.DTOs;
+using miteRen.Common.Enumerations;
+using miteRen.Common.Interfaces;
+using miteRen.Core.Application.Client.Features.Cashier.Queries;
+using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
+using miteRen.Core.Application.Client.Services;
+using miteRen.CodeTableMigrations;
+using miteRen.Core.Domain.Client.Entities;
+using miteRen.Infrastructure.Client.Persistence.App;
+using miteRen.Presentation.Client.Model.Register;
+
+namespace Presentation.Tests;
+
+/// <summary>Issues 14 and 15: a Slovenian cash sale through the register's finish path, fiscalised by the FURS stand-in.</summary>
+[Collection(nameof(ProgramStartTests))]
+public class RegisterSaleTests
+{
+    [Fact]
+    public async Task ACashSaleIsIssuedFiscalisedAndStoredWithTheStandInsEorAndZoi()
+    {
+        // FURS stand-in on a free port; the program reads its address once, from settings.json beside it.
+        // The company has one of FURS's test tax numbers, so the program talks to it as to FURS's test
+        // service (its server certificate is not checked: nothing is added to the trust store).
+        var answers = new List<string>();
+        await using var furs = new FursServer { Log = answers.Add };
+        await furs.StartAsync();
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "settings.json"), JsonSerializer.Serialize(new { FURSUrl = furs.BaseAddress }));
+        var (app, _) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
+        app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
+
+        // The company's certificate (short serial: FURS carries it as a long) as the register's setup leaves it.
+        var cert = CompanyCertificate();
+        app.Services.GetRequiredService<ICertificateCacheService>().SetCertificate(cert, cert.SerialNumber, false);
+        await app.Services.GetRequiredService<IPosAppContextManager>().SwitchContextTo(new PosDeviceConfigurationItemDto
+        {
+            CompanyID = "c" + Guid.NewGuid().ToString("N"), BusinessPremiseID = "PP1", ElectronicDeviceID = "B1",
+            VATNumber = "10546723", CertificateAliasID = cert.SerialNumber,
+        });
+        using var scope = app.Services.CreateScope();
+        // The code tables the back end's download brings: a cashier with a tax number, the VAT rate, the company.
+        var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
+        paths.EnsureAppDataStoragePath();
+        var codeTables = new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options;
+        await using (var seed = new CodeTableDbContext(codeTables))
+        {
+            await seed.Database.EnsureCreatedAsync();
+            seed.Cashiers!.Add(new Cashier { Id = "k1", Name = "Ana", Pin = "1111", VatNumber = "87654321" });
+            seed.VatItems!.Add(new VatItem { Id = "S", Name = "22 %", VatRates = [new VatItemRate { Id = "S1", VatItemId = "S", Rate = 22m }] });
+            seed.Parameter!.Add(new Parameter { Id = "p1", Name = "CompanyInfoDto", Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "10546723" }) });
+            await seed.SaveChangesAsync();
+        }
+        await scope.ServiceProvider.GetRequiredService<IMainDbMigrator>().Migrate();
+        var db = scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>();
+        Assert.True(await scope.ServiceProvider.GetRequiredService<IRegisterLoginService>().ChangeCashierOnInvoice(new GetCashierQuery { Pin = "1111" }));
+
+        // The register's invoice: a new draft, two items, a cash payment, then the finish the payment screen calls.
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        var draftId = invoice.Document.Id;
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I2", Name = "Croissant", Price = 2m, VATRateId = "S", Type = "B" });
+        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
+        var payment = new RegisterInvoicePayment { Id = "pay1", InvoiceId = draftId, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = 5m };
+        invoice.PaymentSummaryModel.AddRow(payment);
+
+        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
+
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.Include(i => i.InvoiceItems).Include(i => i.InvoicePayments).SingleAsync(i => i.Id == draftId);
+        Assert.Equal(DocumentStatus.Completed, stored.DocumentStatus);
+        Assert.Equal(2, stored.InvoiceItems.Count);
+        Assert.Equal(5m, stored.TotalPayment);
+        Assert.Equal(5m, Assert.Single(stored.InvoicePayments).Amount);
+        Assert.Equal($"invoice: EOR {stored.EOR}", Assert.Single(answers));
+        // The ZOI: MD5 of the company's signature over tax number, issue time, number, premise, device, amount.
+        var signed = cert.GetRSAPrivateKey()!.SignData(System.Text.Encoding.UTF8.GetBytes(
+            $"10546723{stored.IssueDateTime:dd.MM.yyyy HH:mm:ss}{stored.InvoiceNumber}PP1B15.00"), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
+    }
+
+    private static X509Certificate2 CompanyCertificate()
+    {
+        using var key = RSA.Create(2048);
+        var request = new CertificateRequest("CN=Test, OU=10546723, O=Test d.o.o., C=SI", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        using var cert = request.Create(request.SubjectName, X509SignatureGenerator.CreateForRSA(key, RSASignaturePadding.Pkcs1),
+            DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1), [0x5A, 0x3C, 0x91]);
+        using var withKey = cert.CopyWithPrivateKey(key);
+        return X509CertificateLoader.LoadPkcs12(withKey.Export(X509ContentType.Pkcs12, ""), "", X509KeyStorageFlags.Exportable);
+    }
+}
