@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text;
 using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
@@ -54,25 +53,5 @@ public sealed class BankartServiceTests : IDisposable
         var answer = Assert.IsType<POSTerminalResponse>(result.Response);
         Assert.Equal("000000001250", answer.TransactionAmount1);
         lock (logs) Assert.Contains(logs, l => l.InvoiceId == "INV-1" && l.TransactionId == answer.TransactionNumber);
-    }
-
-    private sealed class KeyLocalizer() : ClientLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
-    /// <summary>An interface whose every call goes to one body.</summary>
-    public class Proxy<T> : DispatchProxy where T : class
-    {
-        private Func<object?[], object?> _body = null!;
-
-        public static T Create(Func<object?[], object?> body)
-        {
-            var proxy = Create<T, Proxy<T>>();
-            ((Proxy<T>)(object)proxy)._body = body;
-            return proxy;
-        }
-
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => _body(args ?? []);
     }
 }
