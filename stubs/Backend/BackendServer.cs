@@ -17,7 +17,7 @@ public static class BackendServer
         builder.WebHost.ConfigureKestrel(kestrel =>
             kestrel.Listen(IPAddress.Loopback, port, listen =>
             {
-                listen.Protocols = Microsoft.AspNetCore.Server.Kestrel.Core.HttpProtocols.Http2;
+                listen.Protocols = Microsoft.AspNetCore.Server.Kestrel.Core.HttpProtocols.Http1AndHttp2;
                 listen.UseHttps(certificate);
             }));
         builder.Services.AddGrpc();
@@ -46,6 +46,9 @@ public static class BackendServer
         app.MapGrpcService<Services.CustomerDisplayService>();
         app.MapGrpcService<Services.WarehouseService>();
         app.MapGrpcService<Services.TimeService>();
+        // The remote-access tool the RemoteAccessClient parameter points at: files in the data folder's remote-access/.
+        app.MapGet("/remote-access/{file}", (string file) =>
+            Results.File(Path.Combine(dataDirectory, "remote-access", Path.GetFileName(file)), "application/octet-stream"));
         // The client watches the overall health ("") to show whether the back end is reachable.
         app.Services.GetRequiredService<Grpc.HealthCheck.HealthServiceImpl>().SetStatus("", Grpc.Health.V1.HealthCheckResponse.Types.ServingStatus.Serving);
         app.MapGrpcService<Grpc.HealthCheck.HealthServiceImpl>();

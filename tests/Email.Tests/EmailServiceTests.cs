@@ -1,3 +1,4 @@
+using EmailAttachment = miteRen.Common.Models.Email.EmailAttachment;
 using System.Net;
 using System.Net.Sockets;
 using MimeKit;
