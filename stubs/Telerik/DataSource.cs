@@ -94,7 +94,7 @@ namespace Telerik.DataSource.Extensions
         public static DataSourceResult ToDataSourceResult(this IQueryable source, DataSourceRequest request)
             => ((IEnumerable)source).ToDataSourceResult(request);
 
-        public static int Count(this IQueryable source) => source.Cast<object>().Count();
+        public static int Count(this IQueryable source) => Queryable.Count(source.Cast<object>());
 
         private static bool Matches(object item, IFilterDescriptor filter)
         {
