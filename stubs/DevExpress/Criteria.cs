@@ -166,6 +166,7 @@ namespace DevExpress.Data.Filtering
                 case "startswith": return S(v[0]).StartsWith(S(v[1]), StringComparison.Ordinal);
                 case "endswith": return S(v[0]).EndsWith(S(v[1]), StringComparison.Ordinal);
                 case "tostr": return S(v[0]);
+                case "formatstring": return string.Format(System.Globalization.CultureInfo.CurrentCulture, S(v[0]), v.Skip(1).ToArray());
                 case "todecimal": return v[0] == null ? null : Convert.ToDecimal(v[0] is string str ? decimal.Parse(str, Inv) : v[0], Inv);
                 case "toint": return v[0] == null ? null : Convert.ToInt32(v[0], Inv);
                 case "todouble": return v[0] == null ? null : Convert.ToDouble(v[0], Inv);

@@ -70,7 +70,7 @@ namespace miteRen.Core.Application.Client.Common
         CreatingNewCompoundItem = 43,
         DELETED = 44,
         DELETED_DELIVERY = 45,
-        Default = 46,
+        Default = IssuedInvoices,
         DeliveryNote = ReadyToEditDeliveryNote,
         DeliveryNoteCustomerEdit = 48,
         DeliveryNoteEdit = 49,
