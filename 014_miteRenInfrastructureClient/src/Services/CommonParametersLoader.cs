@@ -70,6 +70,7 @@ namespace miteRen.Infrastructure.Client.Services
 
         }
 
+        // Two until the first load, as the calculation services that read it may calculate before then.
         public int PriceNumberOfDecimals { get; private set; } = 2;
 
         public string FinishRegisterEmailAddress { get; set; }

@@ -9,16 +9,14 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
     {
         private readonly ICommonParametersLoader ParameterLoader;
         /// <summary>
-        /// Prices round to PriceNumberOfDecimals, which the constructor overrides from the loaded
-        /// parameters. Values stay at two decimals unless a caller changes ValueNumberOfDecimals.
+        /// Prices round to the loaded parameters' PriceNumberOfDecimals, read at each calculation.
+        /// Values stay at two decimals unless a caller changes ValueNumberOfDecimals.
         /// </summary>
-        public int PriceNumberOfDecimals { get; set; } = 2;
+        public int PriceNumberOfDecimals => ParameterLoader.PriceNumberOfDecimals;
         public int ValueNumberOfDecimals { get; set; } = 2;
         public DeliveryNoteCalculationService(ICommonParametersLoader parameterLoader)
         {
             ParameterLoader = parameterLoader;
-
-            PriceNumberOfDecimals = ParameterLoader.PriceNumberOfDecimals;
         }
 
         public void CalculateDocumentItem(DeliveryNoteItemDto documentItem, bool calculateFromVAT, int CompoundMode = 0)

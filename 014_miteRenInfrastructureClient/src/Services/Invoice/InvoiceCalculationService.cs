@@ -16,14 +16,12 @@ namespace miteRen.Infrastructure.Client.Services.Invoice
     public class InvoiceCalculationService : IDocumentCalculationService<InvoiceItemDto>
     {
         private readonly ICommonParametersLoader ParameterLoader;
-        public int PriceNumberOfDecimals { get; set; } = 2;
+        public int PriceNumberOfDecimals => ParameterLoader.PriceNumberOfDecimals;
         public int ValueNumberOfDecimals { get; set; } = 2;
 
         public InvoiceCalculationService(ICommonParametersLoader parameterLoader)
         {
             ParameterLoader = parameterLoader;
-
-            PriceNumberOfDecimals = ParameterLoader.PriceNumberOfDecimals;
         }
 
         /// <summary>
