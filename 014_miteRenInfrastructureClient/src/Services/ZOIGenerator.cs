@@ -103,10 +103,5 @@ public class ZOIGenerator : IZOIGenerator
         return cert;
     }
 
-    private static string ComputeMd5(string input)
-    {
-        var hash = MD5.HashData(Encoding.UTF8.GetBytes(input));
-        return Convert.ToHexString(hash).ToLowerInvariant();
-    }
     private static readonly CultureInfo EnCulture = CultureInfo.GetCultureInfo(1033);
 }
