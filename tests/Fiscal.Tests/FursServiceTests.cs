@@ -1,3 +1,4 @@
+using miteRen.Device.Common.Services;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using miteRen.Common.DTOs;
@@ -36,7 +37,7 @@ public class FursServiceTests
             var alias = Fake<ICertificateAliasProvider>.With(new() { ["GetFURSCertificateAlias"] = _ => "company" });
             var cache = new CertificateCacheService();
             cache.SetCertificate(cert, "company", false);
-            var furs = new FURSService(new JWTService(Fakes.Signature(), alias, cache), alias, null!, context, null!,
+            var furs = new FURSService(new JWTService(new SignatureServiceWindows(), alias, cache), alias, null!, context, null!,
                 Fake<ICommonParametersLoader>.With(new() { ["LoadSettings"] = _ => Task.FromResult(new CommonParamModel()) }));
             var company = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "12345678" });
             var slovene = new SloveneFiscalizationService(context,
@@ -45,7 +46,7 @@ public class FursServiceTests
                 Fake<ICashierService>.With(new() { ["GetCashier"] = _ => Task.FromResult(new CashierDto { Name = "Ana", VatNumber = "87654321" }) }),
                 Fake<IVATRateProvider>.With([]),
                 Fake<IFURSLogService>.With(new() { ["AddFURSLog"] = _ => Task.FromResult(true) }),
-                new ZOIGenerator(Fakes.Signature(), alias, cache), alias,
+                new ZOIGenerator(new SignatureServiceWindows(), alias, cache), alias,
                 Fake<ILogger>.With(new() { ["AddToLog"] = _ => null }));
 
             var invoice = new InvoiceDto

@@ -1,3 +1,4 @@
+using miteRen.Device.Common.Services;
 using System.Net.Http.Json;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
@@ -32,7 +33,7 @@ public class FursTests
         invoice.AddTax(TaxType.VAT, 10m, 22m, 2.2m);
         var cache = new CertificateCacheService();
         cache.SetCertificate(cert, "company", false);
-        var zoi = new ZOIGenerator(Fakes.Signature(), Fake<ICertificateAliasProvider>.With([]), cache);
+        var zoi = new ZOIGenerator(new SignatureServiceWindows(), Fake<ICertificateAliasProvider>.With([]), cache);
         invoice.ProtectedId = zoi.GenerateZOIAsync(new ZOIGeneratorModel(issued, 7, "PP1", "B1", invoice.InvoiceAmount, invoice.TaxNumber.ToString())).Result;
         return new InvoiceRequestWrapper(request);
     }
@@ -45,7 +46,7 @@ public class FursTests
             IssuerName = signer.IssuerName.Name.Replace(", ", ","),
             Serial = long.Parse(signer.SerialNumber, System.Globalization.NumberStyles.HexNumber),
         };
-        var jwt = new JWTService(Fakes.Signature(), Fake<ICertificateAliasProvider>.With([]), new CertificateCacheService());
+        var jwt = new JWTService(new SignatureServiceWindows(), Fake<ICertificateAliasProvider>.With([]), new CertificateCacheService());
         var token = jwt.Token(header, payload, signer, FURSConverter.Settings).Token;
 
         using var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true };

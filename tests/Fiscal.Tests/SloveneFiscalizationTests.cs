@@ -1,3 +1,4 @@
+using miteRen.Device.Common.Services;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using AutoMapper;
@@ -49,13 +50,13 @@ public class SloveneFiscalizationTests
             var alias = Fake<ICertificateAliasProvider>.With(new() { ["GetFURSCertificateAlias"] = _ => "company" });
             var cache = new CertificateCacheService();
             cache.SetCertificate(cert, "company", false);
-            var furs = new FURSService(new JWTService(Fakes.Signature(), alias, cache), alias, null!, context, null!,
+            var furs = new FURSService(new JWTService(new SignatureServiceWindows(), alias, cache), alias, null!, context, null!,
                 Fake<ICommonParametersLoader>.With(new() { ["LoadSettings"] = _ => Task.FromResult(new CommonParamModel()) }));
             var service = new SloveneFiscalizationService(context,
                 Fake<IParameterService>.With(new() { ["GetParameterAsync"] = _ => Task.FromResult(new ParameterDto { Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "12345678" }) }) }),
                 furs,
                 Fake<ICashierService>.With(new() { ["GetCashier"] = _ => Task.FromResult(new CashierDto { VatNumber = "87654321" }) }),
-                null!, logService, new ZOIGenerator(Fakes.Signature(), alias, cache), alias,
+                null!, logService, new ZOIGenerator(new SignatureServiceWindows(), alias, cache), alias,
                 Fake<ILogger>.With(new() { ["AddToLog"] = _ => null }));
 
             var invoice = new InvoiceDto
