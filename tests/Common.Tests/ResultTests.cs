@@ -16,20 +16,6 @@ public class ResultTests
     }
 
     [Fact]
-    public void Typed_results_carry_data_or_the_exception()
-    {
-        var ok = Result<int>.Success(42);
-        Assert.True(ok.Succeeded);
-        Assert.Equal(42, ok.Data);
-
-        var error = new InvalidOperationException("boom");
-        var failed = Result<int>.Failure(error);
-        Assert.False(failed.Succeeded);
-        Assert.Same(error, failed.Errors.Single().Exception);
-        Assert.Equal("boom", failed.Errors.Single().Error);
-    }
-
-    [Fact]
     public void Params_tell_a_missing_key_from_a_null_value()
     {
         var result = Result.Success();

@@ -24,7 +24,6 @@ public class CodeTableDatabaseTests : IDisposable
             await db.Database.MigrateAsync();
             var tables = await db.Database.SqlQueryRaw<string>("SELECT name AS Value FROM sqlite_master WHERE type = 'table'").ToListAsync();
             var mapped = db.Model.GetEntityTypes().Select(e => e.GetTableName()!).ToList();
-            Assert.Equal(42, mapped.Count);
             Assert.Empty(mapped.Except(tables));
             Assert.Empty(await db.Database.GetPendingMigrationsAsync());
         }

@@ -4,7 +4,7 @@ using TerminalStandIns;
 
 namespace Devices.Tests;
 
-/// <summary>Card payments through 007's ePayInterface against the Monri ePay stand-in.</summary>
+/// <summary>A card sale cancelled through 007's ePayInterface against the Monri ePay stand-in (the sale itself: Terminal.Tests/CardSaleTests).</summary>
 public sealed class MonriTerminalTests : IDisposable
 {
     private readonly MonriTerminal _terminal = new(0) { CardDelayMs = 50 };
@@ -21,24 +21,6 @@ public sealed class MonriTerminalTests : IDisposable
     {
         _ePay.CloseConnection();
         _terminal.Stop();
-    }
-
-    [Fact]
-    public void Card_sale_completes_for_the_requested_amount_and_is_confirmed()
-    {
-        var sale = _ePay.PerformSale("T1", 1250);
-
-        Assert.False(sale.HasErrorOccured, sale.ToString());
-        var details = sale.TransactionDetails;
-        Assert.Equal((1250, 1250, ePayTrRsp.TransactionStatus.Approved, ePayTrRsp.TransactionType.Sale),
-            (details.RequestedAmount, details.AuthorizedAmount, details.Status, details.Type));
-        Assert.True(_ePay.ConfirmTransaction(details.TerminalId, details.InvoiceNumber).WasConfirmed);
-
-        // The confirm ends the exchange and closes the link; the next request reconnects on its own.
-        var voided = _ePay.PerformVoid("T1", details.InvoiceNumber, 1250, 1250);
-        Assert.False(voided.HasErrorOccured, voided.ToString());
-        Assert.Equal((ePayTrRsp.TransactionType.Void, 1250), (voided.TransactionDetails.Type, voided.TransactionDetails.AuthorizedAmount));
-        Assert.NotEqual(details.InvoiceNumber, voided.TransactionDetails.InvoiceNumber);
     }
 
     [Fact]

@@ -18,9 +18,10 @@ using miteRen.Logger.Interfaces;
 namespace Fiscal.Tests;
 
 /// <summary>
-/// A finished Slovenian invoice through the program's SloveneFiscalizationService, FURSService,
-/// JWTService and ZOIGenerator to the FURS stand-in. FURSService finds the company certificate in
-/// the current user's "My" store by the device's alias (its serial number).
+/// A Slovenian invoice signed with a certificate that is not valid yet, through the program's
+/// SloveneFiscalizationService, FURSService, JWTService and ZOIGenerator to the FURS stand-in, which
+/// refuses it (the accepted path is SloveneFiscalizationTests). FURSService finds the company
+/// certificate in the current user's "My" store by the device's alias (its serial number).
 /// </summary>
 [Collection(nameof(StandIns))]
 public class FursServiceTests
@@ -61,18 +62,6 @@ public class FursServiceTests
         {
             store.Remove(cert);
         }
-    }
-
-    [Fact]
-    public async Task InvoiceGetsEorAndZoi()
-    {
-        var (invoice, result, furs) = await Fiscalise(TestCompany.Certificate("CN=Test d.o.o., O=Test d.o.o., C=SI"));
-
-        Assert.True(result.IsOk, furs.ErrorCode + " " + result.Message);
-        Assert.True(Guid.TryParse(result.EOR, out _));
-        Assert.Matches("^[0-9a-f]{32}$", result.ZOI);
-        Assert.Equal(result.EOR, invoice.EOR);
-        Assert.Equal(FiscalizationState.Fiscalized, invoice.VATConfirmationStatus);
     }
 
     [Fact]

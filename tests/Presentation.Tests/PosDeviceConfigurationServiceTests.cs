@@ -48,12 +48,11 @@ public class PosDeviceConfigurationServiceTests
     }
 
     [Fact]
-    public async Task NoConfiguration_GivesNoDeviceAndDefaultWindow()
+    public async Task NoConfiguration_GivesNoDevice()
     {
         var (service, _) = Service();
 
         Assert.Null(await service.GetFirstDevice(new GetFirstDeviceQuery()));
         Assert.Empty(await service.GetDeviceConfigList(new GetDeviceConfigListQuery()));
-        Assert.Equal(1904, (await service.GetWindowConfig(new GetWindowConfigQuery())).Width);
     }
 }

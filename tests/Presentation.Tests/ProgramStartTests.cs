@@ -18,8 +18,9 @@ public class ProgramStartTests
         var view = Assert.Single(window.Page!.GetVisualTreeDescendants().OfType<BlazorWebView>());
         Assert.Equal("wwwroot/index.html", view.HostPage);
         Assert.Equal(typeof(Main), Assert.Single(view.RootComponents).ComponentType);
-        // The register's view model, registered for the whole app, comes from the program's registrations.
+        // The register's view model, registered for the whole app, comes from the program's registrations
+        // (GetRequiredService throws when it is missing or cannot be built).
         using var scope = app.Services.CreateScope();
-        Assert.NotNull(scope.ServiceProvider.GetRequiredService<RegisterViewModel>());
+        scope.ServiceProvider.GetRequiredService<RegisterViewModel>();
     }
 }
