@@ -31,7 +31,7 @@ public class SloveneFiscalizationTests
     public async Task FinishedInvoiceGetsEorAndZoiAndIsStoredWithThem()
     {
         var root = Path.Combine(Path.GetTempPath(), "fiscal-" + Guid.NewGuid().ToString("N"));
-        var paths = new Paths(root);
+        var paths = new TempPaths(root);
         paths.EnsureAppDataStoragePath();
         var db = new PosDbContextFactory(new DbContextOptionsBuilder<PosDbContext>()
             .UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false").Options, paths);
@@ -97,15 +97,5 @@ public class SloveneFiscalizationTests
             store.Remove(cert);
             try { Directory.Delete(root, true); } catch (IOException) { }
         }
-    }
-
-    sealed class Paths(string root) : PosAppDataStoragePathProviderBase
-    {
-        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
-        public override string GetAppDataStoragePath() => root;
-        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
-        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
-        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
-        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
     }
 }

@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using miteRen.Infrastructure.Client.Persistence.App;
-using miteRen.Infrastructure.Client.Services;
 
 namespace Infrastructure.Tests;
 
@@ -27,15 +26,5 @@ public sealed class TestDatabase : IDisposable
     public void Dispose()
     {
         try { Directory.Delete(Paths.GetAppDataStoragePath(), true); } catch (IOException) { }
-    }
-
-    public sealed class TempPaths(string root) : PosAppDataStoragePathProviderBase
-    {
-        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
-        public override string GetAppDataStoragePath() => root;
-        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
-        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
-        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
-        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
     }
 }

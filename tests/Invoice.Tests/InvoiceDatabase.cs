@@ -49,14 +49,4 @@ public sealed class InvoiceDatabase : IAsyncLifetime
 
         public static ICommonParametersLoader Create() => DispatchProxy.Create<ICommonParametersLoader, Parameters>();
     }
-
-    private sealed class TempPaths(string root) : PosAppDataStoragePathProviderBase
-    {
-        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
-        public override string GetAppDataStoragePath() => root;
-        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
-        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
-        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
-        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
-    }
 }

@@ -17,20 +17,10 @@ public sealed class ResyncTests : IDisposable
 {
     private readonly string _root = Directory.CreateTempSubdirectory("resync").FullName;
 
-    private sealed class Paths(string root) : PosAppDataStoragePathProviderBase
-    {
-        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
-        public override string GetAppDataStoragePath() => root;
-        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
-        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
-        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
-        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
-    }
-
     [Fact]
     public async Task Only_issued_invoices_owed_a_sync_are_marked_for_full_sync()
     {
-        var paths = new Paths(_root);
+        var paths = new TempPaths(_root);
         IPosDbContextFactory factory = new PosDbContextFactory(new DbContextOptionsBuilder<PosDbContext>()
             .UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false", m => m.MigrationsAssembly(typeof(PosDbContext).Assembly.FullName))
             .Options, paths);

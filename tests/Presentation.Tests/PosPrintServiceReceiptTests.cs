@@ -90,16 +90,6 @@ public class PosPrintServiceReceiptTests
         Assert.Contains("Testni kupec", text);
     }
 
-    private sealed class TempPaths(string root) : PosAppDataStoragePathProviderBase
-    {
-        public override void EnsureAppDataStoragePath() => Directory.CreateDirectory(root);
-        public override string GetAppDataStoragePath() => root;
-        public override string GetCodeTableDbFilePath() => Path.Combine(root, "codetable.db");
-        public override string GetNewCodeTableDbFilePath() => Path.Combine(root, "codetable.new.db");
-        public override string GetOldCodeTableDbFilePath() => Path.Combine(root, "codetable.old.db");
-        public override string GetMainDBFilePath() => Path.Combine(root, "main.db");
-    }
-
     /// <summary>Test helper: an interface whose members return empty values (0, false, null, completed tasks).</summary>
     private class Fake : DispatchProxy
     {

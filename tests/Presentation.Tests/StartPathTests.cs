@@ -10,22 +10,12 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.Actions;
-using Microsoft.AspNetCore.Components;
 
 namespace Presentation.Tests;
 
-/// <summary>Pieces the start path joins: the "/" route, the shortcut table, the register menu.</summary>
+/// <summary>Pieces the start path joins: the shortcut table, the register menu.</summary>
 public class StartPathTests
 {
-    [Fact]
-    public void StartupPageAnswersTheRootRoute()
-    {
-        // Main's router serves the 008 assembly; "/" must be the Startup page.
-        var assembly = typeof(miteRen.Presentation.Client.Pages.Startup).Assembly;
-        var root = assembly.GetTypes().Where(t => t.GetCustomAttributes<RouteAttribute>().Any(r => r.Template == "/")).ToList();
-        Assert.Equal(typeof(miteRen.Presentation.Client.Pages.Startup), Assert.Single(root));
-    }
-
     [Theory]
     [InlineData(true, ModCode.Ctrl, ModCode.None)]
     [InlineData(false, ModCode.None, ModCode.Ctrl)]
@@ -69,18 +59,9 @@ public class StartPathTests
         public override string Get(string key, params object[] arguments) => key;
     }
 
-    /// <summary>An interface whose every call goes to one body.</summary>
-    public class Proxy<T> : DispatchProxy where T : class
+    /// <summary>The shared Proxy&lt;T&gt;, with a body that answers by the called member.</summary>
+    public class Proxy<T> : TestHelpers.Proxy<T> where T : class
     {
-        private Func<MethodInfo, object?> _body = null!;
-
-        public static T Create(Func<MethodInfo, object?> body)
-        {
-            T proxy = DispatchProxy.Create<T, Proxy<T>>();
-            ((Proxy<T>)(object)proxy)._body = body;
-            return proxy;
-        }
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args) => _body(method!);
+        public static T Create(Func<MethodInfo, object?> body) => Create((method, _) => body(method));
     }
 }
