@@ -38,7 +38,7 @@ public class CustomerDisplayWindowTests
 
         // The register's invoice model with two lines, joined to the display as RegisterViewModel does.
         // Parameters are given here: the program's loader reads them from its database.
-        var parameters = StartPathTests.Proxy<ICommonParametersLoader>.Create(m => m.Name == "get_CommonParameters" ? new CommonParamModel() : null);
+        var parameters = Proxy<ICommonParametersLoader>.Create((m, _) => m.Name == "get_CommonParameters" ? new CommonParamModel() : null);
         using var scope = app.Services.CreateScope();
         var services = new WithParameters(scope.ServiceProvider, parameters);
         var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(services);

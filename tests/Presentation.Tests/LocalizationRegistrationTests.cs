@@ -19,7 +19,7 @@ public class LocalizationRegistrationTests
         services.AddDistributedMemoryCache();
         services.AddSingleton<CommonLocalizer>();
         services.AddSingleton<ClientLocalizer>();
-        services.AddSingleton(StartPathTests.Proxy<ICultureConfiguration>.Create(m =>
+        services.AddSingleton(Proxy<ICultureConfiguration>.Create((m, _) =>
             m.Name == nameof(ICultureConfiguration.GetCultureInfo) ? Task.FromResult(CultureInfo.GetCultureInfo("en-US")) : null));
         services.AddScoped<ICultureManager, CultureManager>();
         using var provider = services.BuildServiceProvider();

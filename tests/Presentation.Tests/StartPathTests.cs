@@ -1,4 +1,3 @@
-using System.Reflection;
 using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.DTOs;
@@ -21,7 +20,7 @@ public class StartPathTests
     [InlineData(false, ModCode.None, ModCode.Ctrl)]
     public async Task BareF10GoesToThePaymentTheTillHasHardwareFor(bool hasTerminal, ModCode cash, ModCode card)
     {
-        var terminal = Proxy<IPosTerminalService>.Create(m => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
+        var terminal = Proxy<IPosTerminalService>.Create((m, _) => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
         var repository = new PosActionRepository(new KeyLocalizer(), terminal);
 
         await repository.InitializeAsync();
@@ -37,7 +36,7 @@ public class StartPathTests
     [InlineData("REG-1", true)]
     public void PortraitMenuOffersCashManagementOnlyForABoundRegister(string? registerId, bool offered)
     {
-        var parameters = Proxy<ICommonParametersLoader>.Create(m => m.Name switch
+        var parameters = Proxy<ICommonParametersLoader>.Create((m, _) => m.Name switch
         {
             "get_CommonParameters" => new CommonParamModel(),
             "get_Register" => registerId is null ? null : new RegisterInfoDto { RegisterId = registerId },
@@ -57,11 +56,5 @@ public class StartPathTests
     private sealed class ClientKeyLocalizer() : ClientLocalizer(null!)
     {
         public override string Get(string key, params object[] arguments) => key;
-    }
-
-    /// <summary>The shared Proxy&lt;T&gt;, with a body that answers by the called member.</summary>
-    public class Proxy<T> : TestHelpers.Proxy<T> where T : class
-    {
-        public static T Create(Func<MethodInfo, object?> body) => Create((method, _) => body(method));
     }
 }
