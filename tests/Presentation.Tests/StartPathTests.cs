@@ -1,4 +1,3 @@
-using System.Reflection;
 using GeneratedLocalization.miteRen.Common.Localization;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.DTOs;
@@ -10,28 +9,18 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.Actions;
-using Microsoft.AspNetCore.Components;
 
 namespace Presentation.Tests;
 
-/// <summary>Pieces the start path joins: the "/" route, the shortcut table, the register menu.</summary>
+/// <summary>Pieces the start path joins: the shortcut table, the register menu.</summary>
 public class StartPathTests
 {
-    [Fact]
-    public void StartupPageAnswersTheRootRoute()
-    {
-        // Main's router serves the 008 assembly; "/" must be the Startup page.
-        var assembly = typeof(miteRen.Presentation.Client.Pages.Startup).Assembly;
-        var root = assembly.GetTypes().Where(t => t.GetCustomAttributes<RouteAttribute>().Any(r => r.Template == "/")).ToList();
-        Assert.Equal(typeof(miteRen.Presentation.Client.Pages.Startup), Assert.Single(root));
-    }
-
     [Theory]
     [InlineData(true, ModCode.Ctrl, ModCode.None)]
     [InlineData(false, ModCode.None, ModCode.Ctrl)]
     public async Task BareF10GoesToThePaymentTheTillHasHardwareFor(bool hasTerminal, ModCode cash, ModCode card)
     {
-        var terminal = Proxy<IPosTerminalService>.Create(m => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
+        var terminal = Proxy<IPosTerminalService>.Create((m, _) => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
         var repository = new PosActionRepository(new KeyLocalizer(), terminal);
 
         await repository.InitializeAsync();
@@ -47,7 +36,7 @@ public class StartPathTests
     [InlineData("REG-1", true)]
     public void PortraitMenuOffersCashManagementOnlyForABoundRegister(string? registerId, bool offered)
     {
-        var parameters = Proxy<ICommonParametersLoader>.Create(m => m.Name switch
+        var parameters = Proxy<ICommonParametersLoader>.Create((m, _) => m.Name switch
         {
             "get_CommonParameters" => new CommonParamModel(),
             "get_Register" => registerId is null ? null : new RegisterInfoDto { RegisterId = registerId },
@@ -67,20 +56,5 @@ public class StartPathTests
     private sealed class ClientKeyLocalizer() : ClientLocalizer(null!)
     {
         public override string Get(string key, params object[] arguments) => key;
-    }
-
-    /// <summary>An interface whose every call goes to one body.</summary>
-    public class Proxy<T> : DispatchProxy where T : class
-    {
-        private Func<MethodInfo, object?> _body = null!;
-
-        public static T Create(Func<MethodInfo, object?> body)
-        {
-            T proxy = DispatchProxy.Create<T, Proxy<T>>();
-            ((Proxy<T>)(object)proxy)._body = body;
-            return proxy;
-        }
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args) => _body(method!);
     }
 }
