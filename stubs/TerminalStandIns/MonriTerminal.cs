@@ -4,6 +4,7 @@
 // number, the confirm/reject (030) of a transaction, the state check (040) and the cancel (001) of the
 // transaction in progress.
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Net.Sockets;
 using System.Text;
 
@@ -110,7 +111,7 @@ public sealed class MonriTerminal : TcpTerminal
         f[5] = "EUR"; f[6] = "************" + Random.Shared.Next(1000, 10000); f[7] = invoice.ToString();
         f[8] = now.AddYears(3).ToString("yyMM"); f[9] = Random.Shared.Next(100000, 1000000).ToString();
         f[10] = "00"; f[11] = "APPROVED"; f[12] = "1"; f[13] = type;
-        f[15] = now.ToString("yy/MM/dd"); f[16] = now.ToString("HH:mm:ss");
+        f[15] = now.ToString("yy/MM/dd", CultureInfo.InvariantCulture); f[16] = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
         f[18] = "MASTERCARD"; f[19] = "1"; f[22] = "1"; f[24] = invoice.ToString("D6"); f[25] = "STANDIN-MID";
         f[26] = "Stand-in merchant"; f[29] = "0"; f[35] = "2"; f[45] = "1"; f[53] = "0"; f[56] = "0"; f[57] = "0";
         f[67] = "Stand-in acquirer"; f[68] = "1"; f[71] = Guid.NewGuid().ToString("N")[..12];

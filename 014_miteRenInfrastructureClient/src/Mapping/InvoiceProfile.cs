@@ -101,6 +101,7 @@ public class InvoiceProfile : Profile
            .ReverseMap();
         CreateMap<InvoiceMonriPosTerminalLogDto, InvoiceMonriPosTerminalLog>()
           .ReverseMap();
+        CreateMap<Dratetia.ePay.Messages.ePayTrRsp, InvoiceMonriPosTerminalLogDto>();
 
 
         // Converts a Monri log into the generic terminal response used for slips. TerminalId fills
