@@ -4,6 +4,7 @@
 // reversal (cancel) of an earlier transaction by that ID, and a reconciliation with the totals so far.
 // When a user name and password are set, requests without them get 401.
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -124,7 +125,7 @@ public sealed class LannezoTerminal
                 ["ProprietaryTags"] = new JsonObject
                 {
                     ["Aid"] = "A0000000041010", ["ApplicationName"] = "MASTERCARD", ["AuthorizationCode"] = authorization,
-                    ["Brand"] = "MASTERCARD", ["CardPresentationMethod"] = "Contactless", ["ReceiptDate"] = now.ToString("yyyy-MM-dd HH:mm:ss"),
+                    ["Brand"] = "MASTERCARD", ["CardPresentationMethod"] = "Contactless", ["ReceiptDate"] = now.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK", CultureInfo.InvariantCulture),
                     ["SequenceNumber"] = _transactions.Count.ToString("D6"), ["TerminalId"] = "STANDIN1",
                     ["SignatureRequired"] = false, ["PrintReceipt"] = false
                 }
