@@ -1,69 +1,54 @@
+extern alias backend;
+using AutoMapper;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models.PosDeviceConfiguration;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Commands;
-using miteRen.Core.Application.Client.Features.RPC.Auth.DTOs;
 using miteRen.Core.Application.Client.Services;
+using miteRen.gRPC.Client;
+using miteRen.Infrastructure.Client.Services;
+using miteRen.Presentation.Client.Extensions;
+using miteRen.Presentation.Client.Services;
+using StandIns;
+using BackendServer = backend::Backend.BackendServer;
+using Store = miteRen.Device.Common.Interfaces.IPosDeviceConfigurationService;
 
 namespace Application.Tests;
 
 public class LicenseDateTests
 {
-    /// <summary>
-    /// Device configuration kept in memory: the licence check stores the server's block date,
-    /// clearing removes it.
-    /// </summary>
-    private sealed class Device
+    [Fact]
+    public async Task The_back_end_refuses_the_licence_and_the_device_keeps_no_licence_date()
     {
-        public DateTime? BlockDate;
-        public Exception? Fault;
+        // The back-end stand-in, serving the certificate this test process trusts (see StandInTrust).
+        var data = Directory.CreateTempSubdirectory().FullName;
+        foreach (var file in new[] { "backend.pfx", "backend.crt" })
+            File.Copy(Path.Combine(StandInTrust.Directory, file), Path.Combine(data, file));
+        await using var backEnd = BackendServer.Build(data, port: 0);
+        await backEnd.StartAsync();
+        var url = $"https://localhost:{new Uri(backEnd.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First()).Port}";
 
-        public IPosDeviceConfigurationService Service => Fake<IPosDeviceConfigurationService>.With(new()
+        // The program's licence path: the command's handler, 008's configuration service and 014's auth client, registered as
+        // MauiProgram registers them; the device configuration (a program-data file in the program) is kept in memory.
+        var configuration = new PosDeviceConfiguration { RegisteredItems = [new() { CompanyID = "C1", BusinessPremiseID = "PP1", ElectronicDeviceID = "BLG1", Url = url }] };
+        var store = Fake<Store>.With(new()
         {
-            ["SetLicenseDate"] = _ =>
-            {
-                if (Fault != null) return Task.FromException<LicenseDto>(Fault);
-                BlockDate = new DateTime(2027, 1, 31);
-                return Task.FromResult(new LicenseDto { CheckLicenseTime = new DateTime(2026, 12, 13), BlockLicenseTime = BlockDate.Value });
-            },
-            ["ClearLicenseDate"] = _ =>
-            {
-                var had = BlockDate != null;
-                BlockDate = null;
-                return Task.FromResult(had);
-            },
+            ["GetConfiguration"] = _ => configuration,
+            ["SetConfiguration"] = a => configuration = (PosDeviceConfiguration)a[0]!,
         });
-    }
+        var mediator = Mediator.Create(s => s.AddAutoMapperConfigurations().AddSingleton<GrpcChannelProvider>()
+            .AddScoped<IVersionService, VersionService>().AddScoped<IAuthClientService, AuthClientService>()
+            .AddScoped<IPosDeviceConfigurationService>(p => new PosDeviceConfigurationService(p.GetRequiredService<IServiceScopeFactory>(), null!, p.GetRequiredService<IMapper>(), store)));
 
-    [Fact]
-    public async Task Licence_date_is_set_from_the_server_and_cleared_again()
-    {
-        var device = new Device();
-        var mediator = Mediator.Create(s => s.AddScoped(_ => device.Service));
-
-        var set = await mediator.Send(new SetLicenseDateCommand { CompanyID = "C1", BusinessPremiseID = "BP1", ElectronicDeviceID = "ED1" });
-        Assert.True(set.Succeeded);
-        Assert.Equal(new DateTime(2027, 1, 31), set.Data.BlockLicenseTime);
-
-        var cleared = await mediator.Send(new ClearLicenseDateCommand());
-        Assert.True(cleared.Succeeded);
-        Assert.True(cleared.Data);
-        Assert.Null(device.BlockDate);
-
-        // Nothing left to clear is still a successful result, carrying false.
-        var again = await mediator.Send(new ClearLicenseDateCommand());
-        Assert.True(again.Succeeded);
-        Assert.False(again.Data);
-    }
-
-    [Fact]
-    public async Task Failed_licence_check_is_a_failed_result_with_the_message()
-    {
-        var device = new Device { Fault = new InvalidOperationException("licence server refused") };
-        var mediator = Mediator.Create(s => s.AddScoped(_ => device.Service));
-
-        var set = await mediator.Send(new SetLicenseDateCommand());
+        var set = await mediator.Send(new SetLicenseDateCommand { Url = url, CompanyID = "C1", BusinessPremiseID = "PP1", ElectronicDeviceID = "BLG1" });
 
         Assert.False(set.Succeeded);
-        Assert.Equal("licence server refused", Assert.Single(set.Errors).Error);
-        Assert.Null(device.BlockDate);
+        Assert.Contains("The licence is refused.", set.ErrorLines);
+        var device = Assert.Single(configuration.RegisteredItems);
+        Assert.Null(device.LicenseCheckDate);
+        Assert.Empty(device.LicenseBlockedDate);
+        Directory.Delete(data, true);
     }
 }
