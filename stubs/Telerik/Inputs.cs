@@ -35,6 +35,8 @@ namespace Telerik.Blazor.Components
         [Parameter] public string? Size { get; set; }
 
         protected ElementReference Element;
+        // What the user typed, shown while the field has focus; the formatted value comes back on change/blur.
+        private string? _typed;
 
         public Task FocusAsync() => Element.FocusAsync().AsTask();
 
@@ -54,16 +56,18 @@ namespace Telerik.Blazor.Components
             b.OpenElement(0, element);
             Attrs(b, cls, StyleOf("width", Width));
             if (element == "input") b.AddAttribute(5, "type", InputType);
-            b.AddAttribute(6, "value", Shown);
+            b.AddAttribute(6, "value", _typed != null && EqualityComparer<T>.Default.Equals(Parse(_typed)!, Value!) ? _typed : Shown);
             b.AddAttribute(7, "placeholder", Placeholder);
             b.AddAttribute(8, "title", Title);
             b.AddAttribute(9, "disabled", !Enabled);
             b.AddAttribute(10, "readonly", ReadOnly);
             b.AddAttribute(11, "autocomplete", AutoComplete);
             b.AddAttribute(12, "inputmode", InputMode);
-            b.AddAttribute(13, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(Parse(e.Value?.ToString()))));
-            b.AddAttribute(14, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e => await OnChange.InvokeAsync(Value)));
-            b.AddAttribute(15, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
+            b.AddAttribute(13, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(Parse(_typed = e.Value?.ToString()))));
+            // As @bind does: the page's text is taken as rendered, so a render of text typed earlier does not overwrite it.
+            b.SetUpdatesAttributeName("value");
+            b.AddAttribute(14, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e => { _typed = null; await OnChange.InvokeAsync(Value); }));
+            b.AddAttribute(15, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => { _typed = null; return OnBlur.InvokeAsync(e); }));
             b.AddElementReferenceCapture(16, e => Element = e);
             b.CloseElement();
         }
@@ -92,8 +96,11 @@ namespace Telerik.Blazor.Components
 
     public class TelerikNumericTextBox<T> : TelerikInputBase<T>
     {
-        [Parameter] public T? Min { get; set; }
-        [Parameter] public T? Max { get; set; }
+        // Only bounds the caller passes clamp the value.
+        private bool _hasMin, _hasMax;
+        private T? _min, _max;
+        [Parameter] public T? Min { get => _min; set { _min = value; _hasMin = true; } }
+        [Parameter] public T? Max { get => _max; set { _max = value; _hasMax = true; } }
         [Parameter] public T? Step { get; set; }
         [Parameter] public string? Format { get; set; }
         [Parameter] public int? Decimals { get; set; }
@@ -104,8 +111,8 @@ namespace Telerik.Blazor.Components
             var v = Conv.To<T>(text);
             if (v is IComparable c)
             {
-                if (Min != null && c.CompareTo(Min) < 0) v = Min;
-                if (Max != null && c.CompareTo(Max) > 0) v = Max;
+                if (_hasMin && Min != null && c.CompareTo(Min) < 0) v = Min;
+                if (_hasMax && Max != null && c.CompareTo(Max) > 0) v = Max;
             }
             return v;
         }
@@ -313,7 +320,7 @@ namespace Telerik.Blazor.Components
         public int Total { get; set; }
     }
 
-    /// <summary>Text input with a suggestion list from Data or OnRead, filtered by the typed text.</summary>
+    /// <summary>Text input with a suggestion list from Data or OnRead, filtered by the typed text when Filterable.</summary>
     public class TelerikAutoComplete<TItem> : TelerikInputBase<string>
     {
         [Parameter] public IEnumerable<TItem>? Data { get; set; }
@@ -328,7 +335,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public RenderFragment? HeaderTemplate { get; set; }
         [Parameter] public RenderFragment? FooterTemplate { get; set; }
         [Parameter] public RenderFragment? AutoCompleteSettings { get; set; }
-        private List<TItem> _suggestions = new();
+        private List<TItem> _read = new();
         private bool _open;
 
         protected override string? Parse(string? text) => text;
@@ -338,26 +345,32 @@ namespace Telerik.Blazor.Components
 
         public void Close() { _open = false; InvokeAsync(StateHasChanged); }
 
-        private string? TextOf(TItem item) => item is string s ? s : Conv.Text(Conv.Field(item, ValueField ?? "Value"));
+        // The ValueField, "Value" where the item has one, else the item's own text.
+        private string? TextOf(TItem item) => item is string s ? s
+            : ValueField == null && typeof(TItem).GetProperty("Value") == null ? item?.ToString() : Conv.Text(Conv.Field(item, ValueField ?? "Value"));
+
+        private DataSourceRequest Request(string? text)
+        {
+            var request = new DataSourceRequest { Page = 1, PageSize = PageSize };
+            if (Filterable && !string.IsNullOrEmpty(text))
+                request.Filters.Add(new FilterDescriptor(typeof(TItem) == typeof(string) ? "" : ValueField ?? "Value",
+                    Enum.Parse<FilterOperator>(FilterOperator.ToString()), text));
+            return request;
+        }
 
         private async Task Suggest(string? text)
         {
             await SetValue(text);
             _open = (text?.Length ?? 0) >= MinLength;
-            if (!_open) return;
-            var request = new DataSourceRequest { Page = 1, PageSize = PageSize };
-            if (!string.IsNullOrEmpty(text))
-                request.Filters.Add(new FilterDescriptor(typeof(TItem) == typeof(string) ? "" : ValueField ?? "Value",
-                    Enum.Parse<FilterOperator>(FilterOperator.ToString()), text));
-            if (OnRead.HasDelegate)
-            {
-                var args = new AutoCompleteReadEventArgs { Request = request };
-                await OnRead.InvokeAsync(args);
-                _suggestions = args.Data?.Cast<TItem>().ToList() ?? new();
-            }
-            else
-                _suggestions = (Data ?? Enumerable.Empty<TItem>()).ToDataSourceResult(request).Data.Cast<TItem>().ToList();
+            if (!_open || !OnRead.HasDelegate) return;
+            var args = new AutoCompleteReadEventArgs { Request = Request(text) };
+            await OnRead.InvokeAsync(args);
+            _read = args.Data?.Cast<TItem>().ToList() ?? new();
         }
+
+        // Without OnRead the list is the current Data, which the caller may fill after the keystroke.
+        private List<TItem> Suggestions => OnRead.HasDelegate ? _read
+            : (Data ?? Enumerable.Empty<TItem>()).ToDataSourceResult(Request(Value)).Data.Cast<TItem>().ToList();
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
@@ -371,16 +384,21 @@ namespace Telerik.Blazor.Components
             b.AddAttribute(7, "readonly", ReadOnly);
             b.AddAttribute(8, "disabled", !Enabled);
             b.AddAttribute(9, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Suggest(e.Value?.ToString())));
+            b.SetUpdatesAttributeName("value");
             b.AddAttribute(10, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, () => OnChange.InvokeAsync(Value)));
+            b.AddAttribute(22, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, () => _open = false));
             b.AddElementReferenceCapture(11, e => Element = e);
             b.CloseElement();
-            if (_open && _suggestions.Count > 0)
+            var suggestions = _open ? Suggestions : new();
+            if (suggestions.Count > 0)
             {
                 b.OpenElement(12, "ul");
                 b.AddAttribute(13, "class", "k-list-ul k-popup");
                 b.AddAttribute(14, "style", "position:absolute;left:0;right:0;z-index:100;");
+                // A pick keeps the focus in the input, so its blur does not close the list first.
+                b.AddEventPreventDefaultAttribute(23, "onmousedown", true);
                 b.AddContent(20, HeaderTemplate);
-                foreach (var item in _suggestions)
+                foreach (var item in suggestions)
                 {
                     b.OpenElement(15, "li");
                     b.AddAttribute(16, "class", "k-list-item");
