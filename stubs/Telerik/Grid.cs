@@ -99,6 +99,41 @@ namespace Telerik.Blazor.Components
         Task Search(string? text);
     }
 
+    /// <summary>What the grid and the tree list draw alike: the no-records row and a row of cells.</summary>
+    internal static class GridRows
+    {
+        public static void NoRecords(RenderTreeBuilder b, int columns, RenderFragment? template)
+        {
+            b.OpenElement(0, "tr");
+            b.AddAttribute(1, "class", "k-grid-norecords");
+            b.OpenElement(2, "td");
+            b.AddAttribute(3, "colspan", Math.Max(columns, 1));
+            if (template != null) b.AddContent(4, template); else b.AddContent(5, "No records available.");
+            b.CloseElement();
+            b.CloseElement();
+        }
+
+        /// <summary>The row's tr (class, height, the caller's events), then one td a column; cellStart begins a cell.</summary>
+        public static void Row(RenderTreeBuilder b, object? key, object item, List<IGridColumn> columns, string cls, decimal? rowHeight,
+            Action<RenderTreeBuilder> events, Action<RenderTreeBuilder, int>? cellStart = null)
+        {
+            b.OpenElement(6, "tr");
+            b.SetKey(key);
+            b.AddAttribute(7, "class", cls);
+            if (rowHeight != null) b.AddAttribute(8, "style", $"height:{rowHeight}px");
+            events(b);
+            for (var i = 0; i < columns.Count; i++)
+            {
+                b.OpenElement(10, "td");
+                b.AddAttribute(11, "class", "k-table-td");
+                cellStart?.Invoke(b, i);
+                columns[i].RenderCell(b, item);
+                b.CloseElement();
+            }
+            b.CloseElement();
+        }
+    }
+
     public class TelerikGrid<TItem> : TelerikComponentBase, IGridOwner
     {
         [Parameter] public IEnumerable<TItem>? Data { get; set; }
@@ -353,13 +388,9 @@ namespace Telerik.Blazor.Components
             b.OpenElement(16, "tbody");
             if (_view.Count == 0)
             {
-                b.OpenElement(17, "tr");
-                b.AddAttribute(18, "class", "k-grid-norecords");
-                b.OpenElement(19, "td");
-                b.AddAttribute(20, "colspan", Math.Max(columns.Count, 1));
-                if (NoDataTemplate != null) b.AddContent(21, NoDataTemplate); else b.AddContent(22, "No records available.");
-                b.CloseElement();
-                b.CloseElement();
+                b.OpenRegion(17);
+                GridRows.NoRecords(b, columns.Count, NoDataTemplate);
+                b.CloseRegion();
             }
             if (_groups.Count == 0)
                 foreach (var item in _view) Row(b, item, columns);
@@ -390,25 +421,18 @@ namespace Telerik.Blazor.Components
         {
             var render = new GridRowRenderEventArgs { Item = item };
             OnRowRender?.Invoke(render);
-            b.OpenElement(23, "tr");
-            b.SetKey(item);
-            b.AddAttribute(24, "class", $"k-master-row k-table-row {(IsSelected(item!) ? "k-selected" : "")} {render.Class}".Trim());
-            if (RowHeight != null) b.AddAttribute(25, "style", $"height:{RowHeight}px");
-            b.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async e =>
+            b.OpenRegion(23);
+            GridRows.Row(b, item, item!, columns, $"k-master-row k-table-row {(IsSelected(item!) ? "k-selected" : "")} {render.Class}".Trim(), RowHeight, r =>
             {
-                await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
-                if (SelectionMode != GridSelectionMode.None && !_columns.OfType<GridCheckboxColumn>().Any(c => c.CheckBoxOnlySelection))
-                    await ToggleSelection(item!);
-            }));
-            b.AddAttribute(27, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => OnRowDoubleClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
-            foreach (var col in columns)
-            {
-                b.OpenElement(28, "td");
-                b.AddAttribute(29, "class", "k-table-td");
-                col.RenderCell(b, item!);
-                b.CloseElement();
-            }
-            b.CloseElement();
+                r.AddAttribute(0, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async e =>
+                {
+                    await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
+                    if (SelectionMode != GridSelectionMode.None && !_columns.OfType<GridCheckboxColumn>().Any(c => c.CheckBoxOnlySelection))
+                        await ToggleSelection(item!);
+                }));
+                r.AddAttribute(1, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => OnRowDoubleClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
+            });
+            b.CloseRegion();
         }
 
         private void Pager(RenderTreeBuilder b)
@@ -497,9 +521,11 @@ namespace Telerik.Blazor.Components
 
         public override void RenderCell(RenderTreeBuilder b, object item)
         {
-            b.OpenComponent<CascadingValue<GridCommandContext>>(0);
-            b.AddComponentParameter(1, "Value", new GridCommandContext(item));
-            b.AddComponentParameter(2, "ChildContent", ChildContent?.Invoke(item));
+            // A click on a command button does not raise the row's click.
+            b.AddEventStopPropagationAttribute(0, "onclick", true);
+            b.OpenComponent<CascadingValue<GridCommandContext>>(1);
+            b.AddComponentParameter(2, "Value", new GridCommandContext(item));
+            b.AddComponentParameter(3, "ChildContent", ChildContent?.Invoke(item));
             b.CloseComponent();
         }
     }

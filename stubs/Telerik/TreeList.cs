@@ -86,12 +86,9 @@ namespace Telerik.Blazor.Components
             foreach (var item in Data ?? Enumerable.Empty<TItem>()) { any = true; Row(b, item!, 0, columns); }
             if (!any)
             {
-                b.OpenElement(11, "tr");
-                b.OpenElement(12, "td");
-                b.AddAttribute(13, "colspan", Math.Max(columns.Count, 1));
-                if (NoDataTemplate != null) b.AddContent(14, NoDataTemplate); else b.AddContent(15, "No records available.");
-                b.CloseElement();
-                b.CloseElement();
+                b.OpenRegion(11);
+                GridRows.NoRecords(b, columns.Count, NoDataTemplate);
+                b.CloseRegion();
             }
             b.CloseElement();
             b.CloseElement();
@@ -101,30 +98,23 @@ namespace Telerik.Blazor.Components
         {
             var children = (Conv.Field(item, ItemsField) as IEnumerable)?.Cast<object>().ToList();
             var hasChildren = !string.IsNullOrEmpty(ItemsField) && children?.Count > 0;
-            b.OpenElement(20, "tr");
-            b.AddAttribute(21, "class", IsSelected(item) ? "k-table-row k-selected" : "k-table-row");
-            if (RowHeight != null) b.AddAttribute(22, "style", $"height:{RowHeight}px");
-            b.AddAttribute(23, "onclick", EventCallback.Factory.Create(this, () => ToggleSelection(item)));
-            for (var i = 0; i < columns.Count; i++)
-            {
-                b.OpenElement(24, "td");
-                if (i == 0)
+            b.OpenRegion(20);
+            GridRows.Row(b, null, item, columns, IsSelected(item) ? "k-table-row k-selected" : "k-table-row", RowHeight,
+                e => e.AddAttribute(0, "onclick", EventCallback.Factory.Create(this, () => ToggleSelection(item))), (c, i) =>
                 {
-                    b.AddAttribute(25, "style", $"padding-left:{level * 1.5}em");
+                    if (i != 0) return;
+                    c.AddAttribute(0, "style", $"padding-left:{level * 1.5}em");
                     if (hasChildren)
                     {
-                        b.OpenElement(26, "span");
-                        b.AddAttribute(27, "class", "k-treelist-toggle");
-                        b.AddAttribute(28, "onclick", EventCallback.Factory.Create(this, () => { if (!_expanded.Remove(item)) _expanded.Add(item); }));
-                        b.AddAttribute(29, "onclick:stopPropagation", true);
-                        b.AddContent(30, _expanded.Contains(item) ? "▾ " : "▸ ");
-                        b.CloseElement();
+                        c.OpenElement(1, "span");
+                        c.AddAttribute(2, "class", "k-treelist-toggle");
+                        c.AddAttribute(3, "onclick", EventCallback.Factory.Create(this, () => { if (!_expanded.Remove(item)) _expanded.Add(item); }));
+                        c.AddAttribute(4, "onclick:stopPropagation", true);
+                        c.AddContent(5, _expanded.Contains(item) ? "▾ " : "▸ ");
+                        c.CloseElement();
                     }
-                }
-                columns[i].RenderCell(b, item);
-                b.CloseElement();
-            }
-            b.CloseElement();
+                });
+            b.CloseRegion();
             if (hasChildren && _expanded.Contains(item))
                 foreach (var child in children!) Row(b, child, level + 1, columns);
         }
