@@ -51,8 +51,3 @@ namespace Telerik.Blazor.Components.Common.Icon
         }
     }
 }
-
-namespace Telerik.Blazor.Components
-{
-    public class TelerikFontIcon : Common.Icon.TelerikIcon { }
-}
