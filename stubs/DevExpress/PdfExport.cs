@@ -24,6 +24,8 @@ namespace DevExpress.XtraReports.UI
             return gfx.MeasureString(text, ToXFont(font));
         }
 
+        public static double LineHeightPoints(DXFont font) => ToXFont(font).GetHeight();
+
         private static XFont ToXFont(DXFont font) =>
             new(font.Name, Math.Max(font.Size, 1), (font.Bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
 
@@ -110,24 +112,45 @@ namespace DevExpress.XtraReports.UI
                 gfx.DrawImage(img, rect);
                 return;
             }
+            if (item.Control is XRBarCode { Symbology: DevExpress.XtraPrinting.BarCode.QRCodeGenerator qr })
+            {
+                DrawQrCode(gfx, rect, item.Text, qr.ErrorCorrectionLevel);
+                return;
+            }
             var font = ToXFont(item.Font);
             var lines = item.Text.Replace("\r", "").Split('\n');
             double lineH = font.GetHeight();
+            // The lines sit as one block at the top, middle or bottom of the control, each aligned left, centre or right.
+            var (format, vertical) = Format(item.Align);
+            double top = rect.Y + (rect.Height - lines.Length * lineH) * vertical;
             for (int i = 0; i < lines.Length; i++)
-                gfx.DrawString(lines[i], font, XBrushes.Black, new XRect(rect.X, rect.Y + i * lineH, rect.Width, Math.Max(rect.Height, lineH)), Format(item.Align));
+                gfx.DrawString(lines[i], font, XBrushes.Black, new XRect(rect.X, top + i * lineH, rect.Width, lineH), format);
         }
 
-        private static XStringFormat Format(TextAlignment a) => a switch
+        /// <summary>The QR code's modules as black squares, the code centred in the control.</summary>
+        private static void DrawQrCode(XGraphics gfx, XRect rect, string text, DevExpress.XtraPrinting.BarCode.QRCodeErrorCorrectionLevel level)
         {
-            TextAlignment.TopCenter => XStringFormats.TopCenter,
-            TextAlignment.TopRight => XStringFormats.TopRight,
-            TextAlignment.MiddleLeft => XStringFormats.CenterLeft,
-            TextAlignment.MiddleCenter => XStringFormats.Center,
-            TextAlignment.MiddleRight => XStringFormats.CenterRight,
-            TextAlignment.BottomLeft => XStringFormats.BottomLeft,
-            TextAlignment.BottomCenter => XStringFormats.BottomCenter,
-            TextAlignment.BottomRight => XStringFormats.BottomRight,
-            _ => XStringFormats.TopLeft
+            using var generator = new QRCoder.QRCodeGenerator();
+            using var data = generator.CreateQrCode(text, Enum.Parse<QRCoder.QRCodeGenerator.ECCLevel>(level.ToString()));
+            var modules = data.ModuleMatrix;
+            double size = Math.Min(rect.Width, rect.Height), cell = size / modules.Count;
+            double left = rect.X + (rect.Width - size) / 2, top = rect.Y + (rect.Height - size) / 2;
+            for (int y = 0; y < modules.Count; y++)
+                for (int x = 0; x < modules[y].Count; x++)
+                    if (modules[y][x]) gfx.DrawRectangle(XBrushes.Black, left + x * cell, top + y * cell, cell, cell);
+        }
+
+        private static (XStringFormat, double) Format(TextAlignment a) => a switch
+        {
+            TextAlignment.TopCenter => (XStringFormats.TopCenter, 0),
+            TextAlignment.TopRight => (XStringFormats.TopRight, 0),
+            TextAlignment.MiddleLeft => (XStringFormats.TopLeft, 0.5),
+            TextAlignment.MiddleCenter => (XStringFormats.TopCenter, 0.5),
+            TextAlignment.MiddleRight => (XStringFormats.TopRight, 0.5),
+            TextAlignment.BottomLeft => (XStringFormats.TopLeft, 1),
+            TextAlignment.BottomCenter => (XStringFormats.TopCenter, 1),
+            TextAlignment.BottomRight => (XStringFormats.TopRight, 1),
+            _ => (XStringFormats.TopLeft, 0)
         };
     }
 

@@ -6,6 +6,7 @@
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text.RegularExpressions;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Helpers;
 using DevExpress.Drawing;
@@ -213,10 +214,7 @@ namespace DevExpress.XtraReports.UI
     {
         public bool PrintAtBottom { get; set; }
     }
-    public class PageHeaderBand : Band { }
     public class PageFooterBand : Band { }
-    public class TopMarginBand : Band { }
-    public class BottomMarginBand : Band { }
     public class SubBand : Band { }
     public class GroupHeaderBand : Band
     {
@@ -300,11 +298,11 @@ namespace DevExpress.XtraReports.UI
     internal sealed class ReportLayout
     {
         public List<LaidItem> Items { get; } = [];
-        private float _y;
+        private float _y, _perInch;
 
         public static ReportLayout Build(XtraReport report)
         {
-            var layout = new ReportLayout();
+            var layout = new ReportLayout { _perInch = report.UnitsPerInch };
             var rows = Rows(Navigate(report.DataSource, report.DataMember));
             if (rows.Count == 0) rows.Add(null);
             foreach (var b in report.Bands.OfType<ReportHeaderBand>()) layout.Band(b, rows[0], "");
@@ -344,17 +342,33 @@ namespace DevExpress.XtraReports.UI
         private void Band(Band band, object? row, string member)
         {
             if (!band.Visible) return;
-            float bottom = band.HeightF;
-            foreach (var c in band.Controls) bottom = Math.Max(bottom, Control(c, row, 0, _y));
+            float bottom = Math.Max(band.HeightF, Controls(band.Controls, row, 0, _y));
             _y += bottom;
             foreach (var sub in band.SubBands) Band(sub, row, member);
+        }
+
+        /// <summary>Adds the controls of a band or panel; one that grew moves the ones below it down. Returns the bottom reached.</summary>
+        private float Controls(IEnumerable<XRControl> controls, object? row, float dx, float y)
+        {
+            float bottom = 0;
+            var laid = new List<(float Top, float Bottom, float Down)>();
+            foreach (var c in controls.OrderBy(c => c.TopF))
+            {
+                float down = laid.Where(l => l.Top < c.TopF && l.Bottom <= c.TopF).Select(l => l.Down).DefaultIfEmpty(0).Max();
+                float reached = Control(c, row, dx, y + down);
+                laid.Add((c.TopF, c.TopF + c.HeightF, down + Math.Max(0, reached - c.TopF - c.HeightF)));
+                bottom = Math.Max(bottom, down + reached);
+            }
+            return bottom;
         }
 
         /// <summary>Adds the control and its children; returns the bottom it reached relative to its band.</summary>
         private float Control(XRControl c, object? row, float dx, float bandY)
         {
             if (!c.Visible) return 0;
-            var text = c.Text ?? "";
+            // A [Field] in the text is that field's value in the row (mail merge).
+            var text = Regex.Replace(c.Text ?? "", @"\[([^\[\]]+)\]", m => row != null && TypeDescriptor.GetProperties(row).Find(m.Groups[1].Value, false) is { } p
+                ? Convert.ToString(p.GetValue(row)) ?? "" : m.Value);
             foreach (var eb in c.ExpressionBindings)
             {
                 var value = Evaluate(eb.Expression, row);
@@ -365,10 +379,43 @@ namespace DevExpress.XtraReports.UI
             if (c is XRBarCode) image = null;
             float x = dx + c.LeftF;
             float top = c.TopF, bottom = c.TopF + c.HeightF;
-            if (c is XRPanel) foreach (var child in c.Controls) bottom = Math.Max(bottom, c.TopF + Control(child, row, x, bandY + c.TopF));
+            if (c is XRPanel) bottom = Math.Max(bottom, c.TopF + Controls(c.Controls, row, x, bandY + c.TopF));
             else if (!string.IsNullOrEmpty(text) || image != null || c is XRLine)
-                Items.Add(new LaidItem(x, bandY + top, c.WidthF, c.HeightF, text, c.Font, c.TextAlignment, c, image));
+            {
+                // WordWrap breaks the text at the control's width; CanGrow makes the control as tall as its lines.
+                if (image == null && c is not (XRLine or XRBarCode))
+                {
+                    if (c.WordWrap && c.WidthF > 0) text = Wrap(text, c.Font, c.WidthF / _perInch * 72f);
+                    if (c.CanGrow) bottom = Math.Max(bottom, top + text.Split('\n').Length * (float)ReportPdfWriter.LineHeightPoints(c.Font) * _perInch / 72f);
+                }
+                Items.Add(new LaidItem(x, bandY + top, c.WidthF, bottom - top, text, c.Font, c.TextAlignment, c, image));
+            }
             return bottom;
+        }
+
+        /// <summary>Breaks each line of the text at spaces (inside a word where one word is too wide) to fit the width in points.</summary>
+        private static string Wrap(string text, DXFont font, float width)
+        {
+            bool Fits(string s) => ReportPdfWriter.MeasurePoints(s, font).Width <= width + 0.5;
+            var lines = new List<string>();
+            foreach (var paragraph in text.Replace("\r", "").Split('\n'))
+            {
+                var line = "";
+                foreach (var word in paragraph.Split(' '))
+                {
+                    if (line.Length > 0 && !Fits(line + " " + word)) { lines.Add(line); line = word; }
+                    else line = line.Length > 0 ? line + " " + word : word;
+                    while (line.Length > 1 && !Fits(line))
+                    {
+                        int n = line.Length - 1;
+                        while (n > 1 && !Fits(line[..n])) n--;
+                        lines.Add(line[..n]);
+                        line = line[n..];
+                    }
+                }
+                lines.Add(line);
+            }
+            return string.Join("\n", lines);
         }
 
         private static object? Evaluate(string expression, object? row)
