@@ -34,6 +34,7 @@ static class Start
         await window.Dispatcher.DispatchAsync(() =>
         {
             ((Microsoft.Maui.Controls.Application)app.Services.GetRequiredService<IApplication>()).Handler = new WindowHandler(app.Services, port);
+            window.Handler = new PlatformWindowHandler(app.Services);
             ((IWindow)window).Created();
         });
 

@@ -2,6 +2,7 @@
 // close further windows (Application.OpenWindow / CloseWindow; plain net10.0 MAUI has no handler and drops
 // the request). As the WinUI handler does, it creates the requested window through the app, raises its
 // Created and Destroying, and shows it: each BlazorWebView of its page is served on the next free port.
+// Each window the host creates gets a handler of its own (PlatformWindowHandler), as the platform gives it.
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Maui;
 using MauiWindow = Microsoft.Maui.Controls.Window;
@@ -32,6 +33,7 @@ sealed class WindowHandler(IServiceProvider services, int firstPort) : IElementH
 
     private void Open(MauiWindow window)
     {
+        window.Handler = new PlatformWindowHandler(services);
         ((IWindow)window).Created();
         var views = window.Page is null ? [] : window.Page.GetVisualTreeDescendants().OfType<BlazorWebView>().ToList();
         _shown[window] = Task.WhenAll(views.Select(async view =>
@@ -59,4 +61,18 @@ sealed class WindowHandler(IServiceProvider services, int firstPort) : IElementH
             Console.WriteLine($"{window.Title}: http://127.0.0.1:{port}/ closed.");
         }
     }
+}
+
+/// <summary>A window's handler. Its platform window is a browser tab, which the process does not hold.</summary>
+sealed class PlatformWindowHandler(IServiceProvider services) : IElementHandler
+{
+    public object? PlatformView => null;
+    public IElement? VirtualView { get; private set; }
+    public IMauiContext? MauiContext { get; private set; } = new MauiContext(services);
+
+    public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+    public void SetVirtualView(IElement view) => VirtualView = view;
+    public void UpdateValue(string property) { }
+    public void Invoke(string command, object? args = null) { }
+    public void DisconnectHandler() => VirtualView = null;
 }

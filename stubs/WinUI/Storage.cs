@@ -7,13 +7,14 @@ namespace Windows.Storage.Pickers
 
     internal static class PickerLocations
     {
+        // The library folders always exist on Windows; here they are named even where not made yet (the picker makes them).
         public static string PathOf(PickerLocationId id) => id switch
         {
-            PickerLocationId.Desktop => Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory),
+            PickerLocationId.Desktop => Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.DoNotVerify),
             PickerLocationId.Downloads => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"),
-            PickerLocationId.PicturesLibrary => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures),
+            PickerLocationId.PicturesLibrary => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.DoNotVerify),
             PickerLocationId.ComputerFolder => Path.GetPathRoot(Environment.CurrentDirectory)!,
-            _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+            _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify),
         };
     }
 
