@@ -1,6 +1,7 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
 using miteRen.Core.Application.Client.Features.Batch.Queries;
+using miteRen.Core.Application.Client.Features.SerialNumber.Queries;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.gRPC.Protos;
 
@@ -19,6 +20,10 @@ namespace miteRen.Infrastructure.Client.Mapping
             // query, so both steps must stay in step.
             CreateMap<GetRemoteBatchNumbersQuery, BatchNumbersRequest>()
                 .ForMember(m => m.ItemCode, opt => opt.MapFrom(p => p.ItemCode));
+
+            // The serial-number lookup takes the same two steps.
+            CreateMap<GetSerialNumbersQuery, GetRemoteSerialNumbersQuery>();
+            CreateMap<GetRemoteSerialNumbersQuery, SerialNumbersRequest>();
         }
     }
 }
