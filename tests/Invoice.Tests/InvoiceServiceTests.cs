@@ -3,6 +3,8 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
 using miteRen.Common.Utils;
+using miteRen.CodeTableMigrations;
+using miteRen.Core.Domain.Client.Entities;
 using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Infrastructure.Client.Services.Invoice;
@@ -85,13 +87,28 @@ public class InvoiceServiceTests : IClassFixture<InvoiceDatabase>
 
         var draft = await service.GetDraftInvoice(new GetDraftInvoiceQuery { Id = id });
         var line = Assert.Single(draft.Items);
-        var components = await service.GetComponentItems(new GetInvoiceComponentItemsQuery { Item = line }).ToListAsync();
-        Assert.Equal([1, 2], components.Select(c => c.ConsecutiveNr));
-        Assert.Equal(2, line.SubItems.Count);
+        Assert.Equal([1, 2], line.SubItems.Select(c => c.ConsecutiveNr));
 
         Assert.True(await service.RemoveInvoiceItem(new RemoveInvoiceItemCommand { InvoiceItemDto = line }));
         await using var context = db.Factory.CreateDbContext();
         Assert.False(await context.InvoiceItems.AnyAsync(i => i.CompoundId == line.Id || i.Id == line.Id));
+    }
+
+    [Fact]
+    public async Task ComponentItems_OfANewCompoundLine_ComeFromTheCodeTables()
+    {
+        var codeTables = new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={db.Factory.PathProvider.GetCodeTableDbFilePath()};Pooling=false").Options;
+        await using (var seed = new CodeTableDbContext(codeTables))
+        {
+            await seed.Database.EnsureCreatedAsync();
+            seed.Items!.AddRange(new Item { Id = "MENU", Name = "Menu" }, new Item { Id = "SOUP", Name = "Soup" });
+            seed.ComponentItems!.Add(new ComponentItem { CompoundId = "MENU", ComponentId = "SOUP", Amount = 2 });
+            await seed.SaveChangesAsync();
+        }
+
+        var line = new InvoiceItemDto { Id = GuidHelper.GetUUID(), ItemCode = "MENU", Quantity = 3 };
+        var component = Assert.Single(await service.GetComponentItems(new GetInvoiceComponentItemsQuery { Item = line }).ToListAsync());
+        Assert.Equal(("SOUP", "Soup", 6m), (component.ItemCode, component.Name, component.Quantity));
     }
 
     [Fact]

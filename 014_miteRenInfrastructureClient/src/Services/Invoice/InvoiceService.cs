@@ -294,16 +294,22 @@ public class InvoiceService : IInvoiceService
         return ToDtos(invoices);
     }
 
+    /// <summary>
+    /// One new line per component that the code tables give the compound item (by its item code, as
+    /// the delivery-note twin reads them), its quantity the compound line's times the component's.
+    /// </summary>
     public async IAsyncEnumerable<InvoiceItemDto> GetComponentItems(GetInvoiceComponentItemsQuery query, [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-        var components = await dbContext.InvoiceItems.AsNoTracking()
-            .Where(i => i.CompoundId == query.Item.Id)
-            .OrderBy(i => i.ConsecutiveNr)
+        var components = await dbContext.ComponentItems.AsNoTracking()
+            .Where(c => c.CompoundId == query.Item.ItemCode)
+            .Join(dbContext.Items.AsNoTracking(), c => c.ComponentId, i => i.Id, (c, i) => new { c.Amount, Item = i })
             .ToListAsync(cancellationToken);
         foreach (var component in components)
         {
-            yield return Mapper.Map<InvoiceItemDto>(component);
+            var line = Mapper.Map<InvoiceItemDto>(Mapper.Map<ItemDto>(component.Item));
+            line.Quantity = query.Item.Quantity * component.Amount;
+            yield return line;
         }
     }
 
