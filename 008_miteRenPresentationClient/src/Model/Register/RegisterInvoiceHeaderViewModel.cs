@@ -255,6 +255,11 @@ namespace miteRen.Presentation.Client.Model.Register
 
         public void SetMenuItemsEnabled()
         {
+            // New starts a document in the states where its action may (NewInvoiceAction); the
+            // header adds the payment lock.
+            IsBtnNewInvoiceEnabled = RegisterStateViewModel.RegisterState != RegisterInvoiceState.NEWRECEIPT
+                && !RegisterStateViewModel.IsTechnicalCorrection;
+
             switch (RegisterStateViewModel.RegisterState)
             {
                 case RegisterInvoiceState.InvoiceInProgress:
