@@ -15,7 +15,7 @@ public class MigrateMainDatabaseCommand : IRequest<Result>;
 /// Handles <see cref="MigrateMainDatabaseCommand"/> by ensuring the storage path exists and executing the database migration.
 /// </summary>
 /// <remarks>
-/// It uses the injected storage path provider and migrator, executes the migration logic, and returns a result indicating success or failure.
+/// It uses the injected storage path provider and a migrator resolved per call, executes the migration logic, and returns a result indicating success or failure.
 /// </remarks>
 public class MigrateMainDatabaseCommandHandler : IRequestHandler<MigrateMainDatabaseCommand, Result>
 {
@@ -23,13 +23,13 @@ public class MigrateMainDatabaseCommandHandler : IRequestHandler<MigrateMainData
     /// Initializes a new instance of <see cref="MigrateMainDatabaseCommandHandler"/>.
     /// </summary>
     /// <param name="storagePathProvider">Provider for POS application data storage paths.</param>
-    /// <param name="mainDbMigrator">Migrator for main database.</param>
+    /// <param name="serviceScopeFactory">Gives each migration a scope of its own for the main database migrator.</param>
     public MigrateMainDatabaseCommandHandler(
         IPosAppDataStoragePathProvider storagePathProvider,
-        IMainDbMigrator mainDbMigrator)
+        IServiceScopeFactory serviceScopeFactory)
     {
         StoragePathProvider = storagePathProvider;
-        MainDbMigrator = mainDbMigrator;
+        ServiceScopeFactory = serviceScopeFactory;
     }
 
     /// <summary>
@@ -38,9 +38,10 @@ public class MigrateMainDatabaseCommandHandler : IRequestHandler<MigrateMainData
     public IPosAppDataStoragePathProvider StoragePathProvider { get; }
 
     /// <summary>
-    /// Gets the main database migrator.
+    /// The main database migrator is resolved from a new scope at each call, so it opens the database
+    /// of the company that is current then (its connection string is fixed per scope).
     /// </summary>
-    public IMainDbMigrator MainDbMigrator { get; }
+    public IServiceScopeFactory ServiceScopeFactory { get; }
 
     /// <summary>
     /// Handles the execution of <see cref="MigrateMainDatabaseCommand"/>.
@@ -66,10 +67,12 @@ public class MigrateMainDatabaseCommandHandler : IRequestHandler<MigrateMainData
             // lives under it.
             StoragePathProvider.EnsureAppDataStoragePath();
 
-            // If no migrator is injected, the migration is skipped and the handler still reports
+            // If no migrator is registered, the migration is skipped and the handler still reports
             // success once the path is ensured.
-            if (MainDbMigrator != null)
-                await MainDbMigrator.Migrate(cancellationToken);
+            using var scope = ServiceScopeFactory.CreateScope();
+            var mainDbMigrator = scope.ServiceProvider.GetService<IMainDbMigrator>();
+            if (mainDbMigrator != null)
+                await mainDbMigrator.Migrate(cancellationToken);
 
             return await Result.SuccessAsync();
         }
