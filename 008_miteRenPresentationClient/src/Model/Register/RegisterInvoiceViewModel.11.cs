@@ -40,7 +40,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     MeasurementUnit = item.MeasurementUnit,
                     VATRateId = item.VATRateId
                 },
-            Items = Document.Items.Where(w => w.Id != item.Id).ToList()
+            Items = Document.Items.Where(w => w.Id != item?.Id).ToList()
         };
 
         await PosDialogService.GetAddVoucherDialog<InvoiceItemDto>(dialogViewModel,  false, EventCallback.Factory.Create<List<ItemDto>>(this, async vouchers =>
