@@ -28,7 +28,7 @@ public class LocalizationTests
         Assert.Equal("Cancel", loc.GetButtonsbtnCancel());
         var missing = typeof(CommonLocalizer).GetMethods()
             .Where(m => m.Name.StartsWith("Get") && m.Name != "Get" && m.GetParameters().Length == 1)
-            .Select(m => (string)m.Invoke(loc, [Array.Empty<object>()])!)
+            .Select(m => (string)m.Invoke(loc, [new object[] { 1, 2, 3 }])!)
             .Where(text => text.StartsWith("Common."));
         Assert.Empty(missing);
     }
