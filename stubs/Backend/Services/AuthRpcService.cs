@@ -38,11 +38,10 @@ public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
 
     public override Task<AuthLoginResponse> Login(AuthLoginRequest request, ServerCallContext context)
     {
-        var device = RegisteredDevice(request.ClientID, request.CompanyID, request.BusinessPremiseID, request.ElectronicDeviceID);
-        if (device == null)
+        var registration = RegistrationOf(request.ClientID, request.CompanyID, request.BusinessPremiseID, request.ElectronicDeviceID);
+        if (registration == null)
             return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = false, Message = PremiseNotFound } });
-        var key = store.Read(d => d.Registrations.First(r => r.ClientID == request.ClientID).ApiKey);
-        return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = true }, APIKey = key });
+        return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = true }, APIKey = registration.ApiKey });
     }
 
     public override Task<GetCompatibilityResponse> GetCompatibility(GetCompatibilityRequest request, ServerCallContext context)
@@ -68,16 +67,24 @@ public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
 
     private void Register(string clientId, SeedDevice device) => store.Change(d =>
     {
-        d.Registrations.RemoveAll(r => r.ClientID == clientId);
+        // A client holds one registration per device (a program may register devices of several companies).
+        d.Registrations.RemoveAll(r => r.ClientID == clientId && r.ServerID == device.ServerID);
         d.Registrations.Add(new Registration { ClientID = clientId, ServerID = device.ServerID, ApiKey = Guid.NewGuid().ToString("N") });
         return true;
     });
 
     private SeedDevice? RegisteredDevice(string clientId, string companyId, string businessPremiseId, string electronicDeviceId)
     {
-        var serverId = store.Read(d => d.Registrations.FirstOrDefault(r => r.ClientID == clientId)?.ServerID);
-        return store.Seed.Devices.FirstOrDefault(d => d.ServerID == serverId && d.CompanyID == companyId
-            && d.BusinessPremiseID == businessPremiseId && d.ElectronicDeviceID == electronicDeviceId);
+        var serverId = RegistrationOf(clientId, companyId, businessPremiseId, electronicDeviceId)?.ServerID;
+        return store.Seed.Devices.FirstOrDefault(d => d.ServerID == serverId);
+    }
+
+    /// <summary>The client's registration of the seed device with that company, premise and device.</summary>
+    private Registration? RegistrationOf(string clientId, string companyId, string businessPremiseId, string electronicDeviceId)
+    {
+        var serverIds = store.Seed.Devices.Where(d => d.CompanyID == companyId && d.BusinessPremiseID == businessPremiseId
+            && d.ElectronicDeviceID == electronicDeviceId).Select(d => d.ServerID).ToList();
+        return store.Read(d => d.Registrations.FirstOrDefault(r => r.ClientID == clientId && serverIds.Contains(r.ServerID)));
     }
 
     private static RegisterDeviceResponse Failed(string message)
