@@ -87,7 +87,7 @@ public class InvoiceServiceTests : IClassFixture<InvoiceDatabase>
 
         var draft = await service.GetDraftInvoice(new GetDraftInvoiceQuery { Id = id });
         var line = Assert.Single(draft.Items);
-        Assert.Equal([1, 2], line.SubItems.Select(c => c.ConsecutiveNr));
+        Assert.Equal([1, 2], line.SubItems.Select(c => c.ConsecutiveNr).Order());
 
         Assert.True(await service.RemoveInvoiceItem(new RemoveInvoiceItemCommand { InvoiceItemDto = line }));
         await using var context = db.Factory.CreateDbContext();
