@@ -169,7 +169,7 @@ namespace miteRen.Core.Application.Client.Common
         ReadyToEditDelivery = 142,
         ReadyToEditDeliveryNoteAddItems = 143,
         ReadyToEditDraft = 144,
-        ReadyToEditInvoice = 145,
+        ReadyToEditInvoice = IssuedInvoices,
         ReadyToEdit_DeliveryNote = 146,
         RegisterDefaultState = ReadyToEditCompound,
         RegisterInvoiceBusy = 148,

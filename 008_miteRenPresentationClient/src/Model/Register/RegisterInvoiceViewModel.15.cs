@@ -508,6 +508,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 else if (documentState == RegisterInvoiceState.AddInvoiceStart
                     || documentState == RegisterInvoiceState.EditInvoiceDisplayTotal
                     || documentState == RegisterInvoiceState.EditInvoiceStart
+                    || documentState == RegisterInvoiceState.ReadyToEditInvoice
                     || documentState == RegisterInvoiceState.Undefined)
                 {
                     // In these states only lines that already are RegisterInvoiceItem are shown,
