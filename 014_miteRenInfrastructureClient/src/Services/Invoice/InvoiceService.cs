@@ -219,7 +219,9 @@ public class InvoiceService : IInvoiceService
     }
 
     /// <summary>
-    /// The search text matches the customer's name or tax number, or the invoice number.
+    /// The search text matches the customer's name or tax number, or the invoice number; a text
+    /// "premise-device-number[-year]" (as the list shows it) matches that invoice, as the register's
+    /// cashier search reads it.
     /// </summary>
     public async Task<InvoiceListModel> GetPagedInvoices(GetPagedInvoicesQuery query, CancellationToken cancellationToken = default)
     {
@@ -228,7 +230,16 @@ public class InvoiceService : IInvoiceService
         if (!string.IsNullOrWhiteSpace(query.SearchQuery))
         {
             var search = query.SearchQuery.Trim();
-            invoices = invoices.Where(i => i.CustomerName.Contains(search) || i.CustomerVAT.Contains(search) || i.InvoiceNumber.ToString() == search);
+            var parts = search.Split('-');
+            if (parts.Length is 3 or 4 && int.TryParse(parts[2], out var number))
+            {
+                int? year = parts.Length == 4 && int.TryParse(parts[3], out var y) ? y : null;
+                invoices = invoices.Where(i => i.BusinessPremiseId == parts[0] && i.ElectronicDeviceId == parts[1] && i.InvoiceNumber == number && (year == null || i.Year == year));
+            }
+            else
+            {
+                invoices = invoices.Where(i => i.CustomerName.Contains(search) || i.CustomerVAT.Contains(search) || i.InvoiceNumber.ToString() == search);
+            }
         }
 
         var total = await invoices.CountAsync(cancellationToken);
