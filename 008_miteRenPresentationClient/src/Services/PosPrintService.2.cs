@@ -332,9 +332,9 @@ namespace miteRen.Presentation.Client.Services
         public PosReportModel GetModel(miteRen.Core.Domain.Client.Entities.PosReport report)
         {
             // Json holds the serialized model; the lines are unpacked separately by
-            // DeserializeLines. If the JSON deserializes to null, an empty model is returned
-            // instead of null.
-            var model = System.Text.Json.JsonSerializer.Deserialize<PosReportModel>(report.Json);
+            // DeserializeLines. A report without layout JSON gets the default invoice layout. If
+            // the JSON deserializes to null, an empty model is returned instead of null.
+            var model = System.Text.Json.JsonSerializer.Deserialize<PosReportModel>(string.IsNullOrEmpty(report.Json) ? GetDefaultInvoiceReport(42) : report.Json);
             if (model != null)
             {
                 model.DeserializeLines();
