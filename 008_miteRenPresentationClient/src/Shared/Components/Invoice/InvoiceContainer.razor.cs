@@ -361,10 +361,10 @@ public partial class InvoiceContainer : ComponentBase
                     opt.EnterConfirms = true;
                     opt.Width = "500px";
                 }).Result;
-                if (dialogResult.BtnId != null && dialogResult.BtnId.ButtonId == SDialogButtonId.OK)
+                if (dialogResult.BtnId != null && dialogResult.BtnId.ButtonId == SDialogButtonId.Yes)
                 {
                     // The print reason is empty, and the A4 confirm dialog's data is passed as the
-                    // printerId argument. Only an explicit OK prints.
+                    // printerId argument. Only an explicit Yes prints.
                     await PrintInvoice(onPrintingFinished, onPrintingFailed, "", dialogResult.Data?.ToString() ?? string.Empty);
                 }
             }
