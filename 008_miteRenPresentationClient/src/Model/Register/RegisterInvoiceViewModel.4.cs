@@ -500,10 +500,22 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             if (payments.TryGetValue(method, out var row))
                 row.Amount -= payment.Amount;
             else
-                payments[method] = new miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto { Id = GuidHelper.GetUUID(), InvoiceId = Document.Id, PaymentMethod = methodId, PaymentMethodObj = method, Amount = -payment.Amount, AutoPayments = payment.AutoPayments };
+                payments[method] = new RegisterInvoicePayment { Id = GuidHelper.GetUUID(), InvoiceId = Document.Id, PaymentMethod = methodId, PaymentMethodObj = method, Amount = -payment.Amount, AutoPayments = payment.AutoPayments };
         }
 
+        // The storno carries them before it is saved (the change and its reason are stored per
+        // payment) and in the payment summary the finish issues it with.
+        foreach (RegisterInvoicePayment row in payments.Values)
+        {
+            Document.Payments.Add(row);
+            PaymentSummaryModel.AddRow(row);
+        }
         await SaveInvoice(Document, change);
-        await FinishInvoiceAndPrint(payments);
+        // Once the storno is issued, the original reads voided.
+        if (await FinishInvoiceAndPrint(payments))
+        {
+            originalInvoice.VoidStatus = InvoiceVoidStatus.Voided;
+            await InvoiceService.UpdateInvoiceRef(originalInvoice);
+        }
     }
 }
