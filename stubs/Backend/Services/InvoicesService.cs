@@ -62,6 +62,51 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     }
 
     /// <summary>
+    /// Documents to copy lines from, of the asked type, among the documents this back end stores:
+    /// its delivery notes for DeliveryNote (3), its invoices for ProformaInvoice (1), none for the
+    /// other types; of the customer when one is given, newest first.
+    /// </summary>
+    public override async Task GetItemCopyDocuments(GetItemCopyDocumentsRequest request, IServerStreamWriter<ItemCopyDocument> responseStream, ServerCallContext context)
+    {
+        foreach (var document in CopyDocuments(request.DocumentType)
+            .Where(c => !request.HasLegalPersonId || request.LegalPersonId == "" || Text(c.Document, "CustomerId") == request.LegalPersonId)
+            .OrderByDescending(c => Date(c.Document, c.DateField)))
+            await responseStream.WriteAsync(new ItemCopyDocument { SerializedDocument = new JsonObject
+            {
+                ["DocumentType"] = request.DocumentType,
+                ["DocumentYear"] = Int(document.Document, "Year"),
+                ["DocumentDate"] = Date(document.Document, document.DateField),
+                ["DocumentNumber"] = Int(document.Document, document.NumberField).ToString(),
+                ["DocumentCustomerName"] = Text(document.Document, "CustomerName"),
+                ["DocumentCustomerAddress"] = Text(document.Document, "CustomerAddress"),
+                ["DocumentCustomerVAT"] = Text(document.Document, "CustomerVAT"),
+                ["DocumentCustomerId"] = Text(document.Document, "CustomerId"),
+                ["DocumentValue"] = document.Document["TotalPayment"]?.DeepClone() ?? 0,
+            }.ToJsonString() });
+    }
+
+    /// <summary>
+    /// The lines of the stored document the request names by type, number and year.
+    /// </summary>
+    public override async Task GetItemCopyDocumentItems(GetItemCopyDocumentItemsRequest request, IServerStreamWriter<ItemCopyDocumentItem> responseStream, ServerCallContext context)
+    {
+        var asked = Json.Parse(request.Document);
+        var document = CopyDocuments(Int(asked, "DocumentType")).FirstOrDefault(c =>
+            Int(c.Document, c.NumberField).ToString() == Text(asked, "DocumentNumber") && Int(c.Document, "Year") == Int(asked, "DocumentYear"));
+        if (document.Document == null)
+            throw new RpcException(new Grpc.Core.Status(StatusCode.NotFound, "Document not found."));
+        foreach (var item in (document.Document["Items"] as JsonArray ?? []).OfType<JsonObject>())
+            await responseStream.WriteAsync(new ItemCopyDocumentItem { SerializedDocumentItem = item.ToJsonString() });
+    }
+
+    private List<(JsonObject Document, string NumberField, string DateField)> CopyDocuments(int documentType) => documentType switch
+    {
+        1 => store.Read(d => d.Invoices.Select(i => (Json.Parse(i), "InvoiceNumber", "IssueDateTime")).ToList()),
+        3 => store.Read(d => d.DeliveryNotes.Select(n => (Json.Parse(n), "DeliveryNoteNumber", "DeliveryNoteDate")).ToList()),
+        _ => [],
+    };
+
+    /// <summary>
     /// Invoices of the asking premise and device (or of all, with ReturnOtherRegisters), issued in the
     /// date range and matching the number or search text, newest first.
     /// </summary>
