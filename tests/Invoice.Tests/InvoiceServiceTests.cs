@@ -174,4 +174,17 @@ public class InvoiceServiceTests : IClassFixture<InvoiceDatabase>
         Assert.False(await service.IsFullVoid(Return(1)));
         Assert.Null(await service.IsFullVoid(new InvoiceDto { Items = original.Items }));
     }
+
+    [Fact]
+    public async Task PagedSearch_FindsAnInvoiceByTheNumberTheListShows()
+    {
+        var first = await NewDraft("SRCH", Line(1m, 1, 22, "S"));
+        var second = await NewDraft("SRCH", Line(2m, 1, 22, "S"));
+        await service.FinishInvoice(new FinishInvoiceCommand { Id = first });
+        await service.FinishInvoice(new FinishInvoiceCommand { Id = second });
+
+        var found = await service.GetPagedInvoices(new GetPagedInvoicesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "SRCH", SearchQuery = "P1-SRCH-2" });
+
+        Assert.Equal(second, Assert.Single(found.InvoicesEnumerable).Id);
+    }
 }

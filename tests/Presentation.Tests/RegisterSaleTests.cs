@@ -7,6 +7,11 @@ using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
+using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Services.Dialog.Model;
+using miteRen.Core.Application.Client.Common;
+using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Cashier.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Services;
@@ -17,24 +22,93 @@ using miteRen.Presentation.Client.Model.Register;
 
 namespace Presentation.Tests;
 
+/// <summary>The FURS stand-in the register tests fiscalise through; the program reads its address once per process.</summary>
+public sealed class FursFixture : IAsyncLifetime
+{
+    public List<string> Answers { get; } = [];
+    private readonly FursServer furs = new();
+
+    public async Task InitializeAsync()
+    {
+        // The company has one of FURS's test tax numbers, so the program talks to it as to FURS's test
+        // service (its server certificate is not checked: nothing is added to the trust store).
+        furs.Log = Answers.Add;
+        await furs.StartAsync();
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "settings.json"), JsonSerializer.Serialize(new { FURSUrl = furs.BaseAddress }));
+    }
+
+    public Task DisposeAsync() => furs.DisposeAsync().AsTask();
+}
+
 /// <summary>Issues 14 and 15: a Slovenian cash sale through the register's finish path, fiscalised by the FURS stand-in.</summary>
 [Collection(nameof(ProgramStartTests))]
-public class RegisterSaleTests
+public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
 {
     [Fact]
     public async Task ACashSaleIsIssuedFiscalisedAndStoredWithTheStandInsEorAndZoi()
     {
-        // FURS stand-in on a free port; the program reads its address once, from settings.json beside it.
-        // The company has one of FURS's test tax numbers, so the program talks to it as to FURS's test
-        // service (its server certificate is not checked: nothing is added to the trust store).
-        var answers = new List<string>();
-        await using var furs = new FursServer { Log = answers.Add };
-        await furs.StartAsync();
-        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "settings.json"), JsonSerializer.Serialize(new { FURSUrl = furs.BaseAddress }));
+        var (scope, db, cert) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var draftId = await Sell(invoice);
+
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.Include(i => i.InvoiceItems).Include(i => i.InvoicePayments).SingleAsync(i => i.Id == draftId);
+        Assert.Equal(DocumentStatus.Completed, stored.DocumentStatus);
+        Assert.Equal(2, stored.InvoiceItems.Count);
+        Assert.Equal(5m, stored.TotalPayment);
+        Assert.Equal(5m, Assert.Single(stored.InvoicePayments).Amount);
+        Assert.Equal($"invoice: EOR {stored.EOR}", Assert.Single(furs.Answers));
+        // The ZOI: MD5 of the company's signature over tax number, issue time, number, premise, device, amount.
+        var signed = cert.GetRSAPrivateKey()!.SignData(System.Text.Encoding.UTF8.GetBytes(
+            $"10546723{stored.IssueDateTime:dd.MM.yyyy HH:mm:ss}{stored.InvoiceNumber}PP1B15.00"), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
+    }
+
+    /// <summary>Issue 24: the issued-invoices screen's preview of a sale is in the state its tabs show in, and lists its lines.</summary>
+    [Fact]
+    public async Task AnIssuedInvoiceOpensInThePreviewWithItsLines()
+    {
+        var (scope, _, _) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+        var issued = await invoice.InvoiceService.GetInvoice(new GetInvoiceQuery { Id = id });
+
+        var preview = invoice.GetPreviewViewModel();
+        await preview.ChangeInvoice(issued);
+
+        Assert.Equal(RegisterInvoiceState.ReadyToEditInvoice, RegisterStateViewModel.RegisterState);
+        Assert.Equal(["Espresso", "Croissant"], preview.GetDocumentItems().Select(i => i.Name).Order().Reverse());
+    }
+
+    /// <summary>Issue 24: a full void through the register stores the storno with the returned payment and the
+    /// cashier's reason, and the original reads voided.</summary>
+    [Fact]
+    public async Task AVoidStoresTheStornoWithItsPaymentAndReason_AndTheOriginalReadsVoided()
+    {
+        var (scope, db, _) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+        // The cashier gives the reason in the change-reason dialog and confirms.
+        scope.ServiceProvider.GetRequiredService<ISDialogService>().OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(
+            new IssuedInvoiceChangeModel { Name = "Ana", Reason = "Wrong table", Tag = "S" }, new SDialogButton { ButtonId = SDialogButtonId.btnConfirm }));
+
+        await invoice.ExecuteVoidInvoice(id, null!, null!, _ => { }, () => { }, () => { }, () => { });
+
+        await using var check = await db.CreateDbContextAsync();
+        var storno = await check.Invoices.Include(i => i.InvoicePayments).Include(i => i.InvoicePaymentChanges)
+            .SingleAsync(i => i.RefInvoiceNumber == "1" && i.DocumentStatus == DocumentStatus.Completed);
+        Assert.Equal(-5m, Assert.Single(storno.InvoicePayments).Amount);
+        Assert.Equal("Wrong table", Assert.Single(storno.InvoicePaymentChanges).Reason);
+        Assert.Equal(InvoiceVoidStatus.Voided, (await check.Invoices.SingleAsync(i => i.Id == id)).VoidStatus);
+    }
+
+    /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
+    /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
+    /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in.</summary>
+    private static async Task<(IServiceScope, IPosDbContextFactory, X509Certificate2)> StartRegister()
+    {
         var (app, _) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
         app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
-
-        // The company's certificate (short serial: FURS carries it as a long) as the register's setup leaves it.
         var cert = CompanyCertificate();
         app.Services.GetRequiredService<ICertificateCacheService>().SetCertificate(cert, cert.SerialNumber, false);
         await app.Services.GetRequiredService<IPosAppContextManager>().SwitchContextTo(new PosDeviceConfigurationItemDto
@@ -42,8 +116,7 @@ public class RegisterSaleTests
             CompanyID = "c" + Guid.NewGuid().ToString("N"), BusinessPremiseID = "PP1", ElectronicDeviceID = "B1",
             VATNumber = "10546723", CertificateAliasID = cert.SerialNumber,
         });
-        using var scope = app.Services.CreateScope();
-        // The code tables the back end's download brings: a cashier with a tax number, the VAT rate, the company.
+        var scope = app.Services.CreateScope();
         var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
         paths.EnsureAppDataStoragePath();
         var codeTables = new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options;
@@ -52,15 +125,21 @@ public class RegisterSaleTests
             await seed.Database.EnsureCreatedAsync();
             seed.Cashiers!.Add(new Cashier { Id = "k1", Name = "Ana", Pin = "1111", VatNumber = "87654321" });
             seed.VatItems!.Add(new VatItem { Id = "S", Name = "22 %", VatRates = [new VatItemRate { Id = "S1", VatItemId = "S", Rate = 22m }] });
+            seed.PaymentCards!.Add(new PaymentCards { Id = "G", Name = "Cash", PaymentCardID = "G", IsCash = true });
             seed.Parameter!.Add(new Parameter { Id = "p1", Name = "CompanyInfoDto", Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "10546723" }) });
             await seed.SaveChangesAsync();
         }
         await scope.ServiceProvider.GetRequiredService<IMainDbMigrator>().Migrate();
-        var db = scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>();
+        // The page's app context makes the culture manager, which gives the localizers their languages.
+        scope.ServiceProvider.GetRequiredService<ICultureManager>();
         Assert.True(await scope.ServiceProvider.GetRequiredService<IRegisterLoginService>().ChangeCashierOnInvoice(new GetCashierQuery { Pin = "1111" }));
+        return (scope, scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>(), cert);
+    }
 
-        // The register's invoice: a new draft, two items, a cash payment, then the finish the payment screen calls.
-        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+    /// <summary>The register's invoice: a new draft, two items, a cash payment, then the finish the payment screen calls.</summary>
+    private async Task<string> Sell(RegisterInvoiceViewModel invoice)
+    {
+        furs.Answers.Clear();
         await invoice.InitializeNewDocument(false);
         var draftId = invoice.Document.Id;
         await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
@@ -68,20 +147,8 @@ public class RegisterSaleTests
         var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
         var payment = new RegisterInvoicePayment { Id = "pay1", InvoiceId = draftId, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = 5m };
         invoice.PaymentSummaryModel.AddRow(payment);
-
         Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
-
-        await using var check = await db.CreateDbContextAsync();
-        var stored = await check.Invoices.Include(i => i.InvoiceItems).Include(i => i.InvoicePayments).SingleAsync(i => i.Id == draftId);
-        Assert.Equal(DocumentStatus.Completed, stored.DocumentStatus);
-        Assert.Equal(2, stored.InvoiceItems.Count);
-        Assert.Equal(5m, stored.TotalPayment);
-        Assert.Equal(5m, Assert.Single(stored.InvoicePayments).Amount);
-        Assert.Equal($"invoice: EOR {stored.EOR}", Assert.Single(answers));
-        // The ZOI: MD5 of the company's signature over tax number, issue time, number, premise, device, amount.
-        var signed = cert.GetRSAPrivateKey()!.SignData(System.Text.Encoding.UTF8.GetBytes(
-            $"10546723{stored.IssueDateTime:dd.MM.yyyy HH:mm:ss}{stored.InvoiceNumber}PP1B15.00"), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-        Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
+        return draftId;
     }
 
     private static X509Certificate2 CompanyCertificate()
