@@ -226,8 +226,9 @@ public class SDialogInstance : ComponentBase, IDisposable
 
     /// <summary>
     /// The order here matters. The pre-action runs first, then the content data is read, then
-    /// validation runs (submit only), then the custom action, then the close. A failed validation
-    /// returns before the custom action and the close.
+    /// validation runs (not for Cancel), then the custom action, then the close. A failed validation
+    /// returns before the custom action and the close. A button that is neither a submit nor a
+    /// Cancel button (a further way to save) closes as cancelled with its data and button.
     /// </summary>
     public async Task DialogButtonClicked(SDialogButton btnId)
     {
@@ -253,8 +254,10 @@ public class SDialogInstance : ComponentBase, IDisposable
                 result = await provider.GetComponentData();
             }
 
-            //Validate component only if DialogButtonType is OK
-            if (btnId.IsSubmitButton())
+            bool otherButton = !btnId.IsSubmitButton() && !btnId.IsCancelButton() && btnId.PreventSubmit != true;
+
+            //Validate component for a submit button and for the other closing buttons
+            if (btnId.IsSubmitButton() || otherButton)
             {
                 if (dialogRef.DialogContentInstance is IComponentDataValidator validator)
                 {
@@ -275,9 +278,9 @@ public class SDialogInstance : ComponentBase, IDisposable
             if (!btnId.PreventClose)
             {
                 // WindowVisible is cleared here directly, not through VisibleChangedHandler, so a
-                // button close is reported as Ok rather than Cancel.
+                // button close is reported with its button rather than as a plain Cancel.
                 WindowVisible = false;
-                Close(SDialogResult.Ok(result, btnId));
+                Close(otherButton ? new SDialogResult(result, result?.GetType(), true, btnId) : SDialogResult.Ok(result, btnId));
             }
         }
     }
