@@ -168,7 +168,7 @@ namespace miteRen.Core.Application.Client.Common
         ReadyToCreateNew = 141,
         ReadyToEditDelivery = 142,
         ReadyToEditDeliveryNoteAddItems = 143,
-        ReadyToEditDraft = 144,
+        ReadyToEditDraft = ReadyToEditDeliveryNote,
         ReadyToEditInvoice = 145,
         ReadyToEdit_DeliveryNote = 146,
         RegisterDefaultState = ReadyToEditCompound,

@@ -388,7 +388,7 @@ public sealed class CustomerDisplayReceiptService
         {
             CustomerDisplayDocumentType.Invoice when _invoiceViewModel?.Document.Items.Count > 0
                 => CreateSnapshot(_invoiceViewModel.Document, _invoiceViewModel.Currency, CustomerDisplayReceiptState.Active),
-            CustomerDisplayDocumentType.DeliveryNote when _deliveryNoteViewModel?.Document.Items.Count > 0
+            CustomerDisplayDocumentType.DeliveryNote when _deliveryNoteViewModel?.Document?.Items.Count > 0
                 => CreateSnapshot(_deliveryNoteViewModel.Document, _deliveryNoteViewModel.Currency, CustomerDisplayReceiptState.Active),
             _ => null
         };

@@ -152,6 +152,8 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                 deliveryNote.Clerk ??= string.Empty;
                 deliveryNote.CostCenter ??= string.Empty;
                 deliveryNote.CostUnit ??= string.Empty;
+                deliveryNote.DeliveryNoteBackendNumber ??= string.Empty;
+                deliveryNote.DeliveryNoteText ??= string.Empty;
 
                 // Price segment and discount group always come from the parameters, replacing any
                 // values from the command. The source is Parameter when a default exists and

@@ -233,10 +233,7 @@ namespace miteRen.Common.DTOs.Document.DeliveryNote
         /// </summary>
         public string DocumentNumber => $"{BusinessPremiseId}-{ElectronicDeviceId}-{DeliveryNoteNumber}";
 
-        /// <summary>
-        /// Has no initializer; every total below throws while this list is null.
-        /// </summary>
-        public List<DeliveryNoteItemDto> Items { get; set; }
+        public List<DeliveryNoteItemDto> Items { get; set; } = new List<DeliveryNoteItemDto>();
 
         public decimal ValueFromItems => Items.Sum(s => s.Value) ?? 0;
 

@@ -90,7 +90,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     /// Edits to that list do not reach the document.
     /// </summary>
     public override List<RegisterDeliveryNoteItem> DocumentItemList =>
-        Mapper.Map<List<DeliveryNoteItemDto>, List<RegisterDeliveryNoteItem>>(Document.Items);
+        Mapper.Map<List<DeliveryNoteItemDto>, List<RegisterDeliveryNoteItem>>(Document?.Items);
 
 
     public string? SelectedAccountingBookGroup { get; set; }
@@ -98,20 +98,20 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     /// Only voucher lines with a positive price make this a voucher document.
     /// </summary>
     public bool IsVoucherDocument =>
-        Document.Items.Any(w => w.VoucherType != VoucherType.None && w.Price > decimal.Zero);
+        Document?.Items.Any(w => w.VoucherType != VoucherType.None && w.Price > decimal.Zero) == true;
 
     /// <summary>
     /// A note counts as an advance document when any line with a positive price uses a code-table
     /// entry of type "V".
     /// </summary>
     public bool IsAdvanceDocument =>
-        Document.Items.Any(w =>
+        Document?.Items.Any(w =>
             CodeTableCacheService.Items
                 .Where(c => c.Type == "V")
                 .Select(s => s.Id)
                 .Contains(w.ItemCode)
             && w.Price > decimal.Zero
-        );
+        ) == true;
 
     private readonly TaskResultWrapper RecalculateWrapper = new TaskResultWrapper(true);
 

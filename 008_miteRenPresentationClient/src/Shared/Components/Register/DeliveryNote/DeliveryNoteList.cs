@@ -36,7 +36,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             builder.AddComponentParameter(2, "Pageable", true);
             builder.AddComponentParameter(3, "SelectionMode", GridSelectionMode.Single);
             builder.AddComponentParameter(4, "SelectedItems", DeliveryNotesListModel.SelectedItems);
-            builder.AddComponentParameter(5, "Height", 50m);
+            builder.AddComponentParameter(5, "RowHeight", 50m);
             builder.AddComponentParameter(6, "Width", "100%");
             builder.AddComponentParameter(7, "ShowColumnMenu", true);
             builder.AddComponentParameter(8, "Reorderable", Reorderable);
