@@ -43,6 +43,8 @@ public sealed class Seed
     public List<JsonElement> Vouchers { get; set; } = [];
     public List<JsonElement> LoyalityCards { get; set; } = [];
     public List<JsonElement> BusinessDirectory { get; set; } = [];
+    /// <summary>Customers' advances, each an AdvanceItem message with the customer's CustomerId.</summary>
+    public List<JsonElement> Advances { get; set; } = [];
 
     /// <summary>Reads seed entries written with the message's field names into that message.</summary>
     public static List<T> Messages<T>(List<JsonElement> entries) where T : Google.Protobuf.IMessage, new()

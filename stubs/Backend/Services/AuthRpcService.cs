@@ -41,7 +41,7 @@ public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
         var device = RegisteredDevice(request.ClientID, request.CompanyID, request.BusinessPremiseID, request.ElectronicDeviceID);
         if (device == null)
             return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = false, Message = PremiseNotFound } });
-        var key = store.Read(d => d.Registrations.First(r => r.ClientID == request.ClientID).ApiKey);
+        var key = store.Read(d => d.Registrations.First(r => r.ClientID == request.ClientID && r.ServerID == device.ServerID).ApiKey);
         return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = true }, APIKey = key });
     }
 
@@ -68,15 +68,15 @@ public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
 
     private void Register(string clientId, SeedDevice device) => store.Change(d =>
     {
-        d.Registrations.RemoveAll(r => r.ClientID == clientId);
+        d.Registrations.RemoveAll(r => r.ClientID == clientId && r.ServerID == device.ServerID);
         d.Registrations.Add(new Registration { ClientID = clientId, ServerID = device.ServerID, ApiKey = Guid.NewGuid().ToString("N") });
         return true;
     });
 
     private SeedDevice? RegisteredDevice(string clientId, string companyId, string businessPremiseId, string electronicDeviceId)
     {
-        var serverId = store.Read(d => d.Registrations.FirstOrDefault(r => r.ClientID == clientId)?.ServerID);
-        return store.Seed.Devices.FirstOrDefault(d => d.ServerID == serverId && d.CompanyID == companyId
+        var serverIds = store.Read(d => d.Registrations.Where(r => r.ClientID == clientId).Select(r => r.ServerID).ToList());
+        return store.Seed.Devices.FirstOrDefault(d => serverIds.Contains(d.ServerID) && d.CompanyID == companyId
             && d.BusinessPremiseID == businessPremiseId && d.ElectronicDeviceID == electronicDeviceId);
     }
 

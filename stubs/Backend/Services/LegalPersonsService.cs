@@ -1,8 +1,11 @@
 // Stand-in for the back end's customer register (LegalPersonsRpc): searches the seed's customers by
-// VAT number, name or code; the stand-in holds no advance payments.
+// VAT number, name or code; answers a customer's advances from the seed and the advance invoices the
+// client sent, less what later invoices used of them.
+using System.Text.Json.Nodes;
 using Google.Protobuf;
 using Grpc.Core;
 using miteRen.gRPC.Protos;
+using static Backend.Json;
 
 namespace Backend.Services;
 
@@ -32,8 +35,40 @@ public sealed class LegalPersonsService(Store store) : LegalPersonsRpc.LegalPers
             .Parse<LegalPersonsItem>(JsonFormatter.Default.Format(customer)));
     }
 
-    public override Task GetAdvances(LegalPersonAdvanceRequest request, IServerStreamWriter<AdvanceItem> responseStream, ServerCallContext context)
-        => Task.CompletedTask;
+    /// <summary>
+    /// The seed's advances of the customer and the advance lines (item type "V" without an AdvanceId) of the
+    /// invoices issued to it (retail advances, numbered by the invoice); lines that carry an AdvanceId use
+    /// that advance.
+    /// </summary>
+    public override async Task GetAdvances(LegalPersonAdvanceRequest request, IServerStreamWriter<AdvanceItem> responseStream, ServerCallContext context)
+    {
+        var advances = Seed.Messages<AdvanceItem>(store.Seed.Advances
+            .Where(a => a.TryGetProperty("CustomerId", out var id) && id.GetString() == request.Id).ToList());
+        var lines = store.Read(d => d.Invoices.Select(Parse).ToList())
+            .SelectMany(i => (i["Items"] as JsonArray ?? []).OfType<JsonObject>().Select(line => (Invoice: i, Line: line)))
+            .Where(l => Text(l.Line, "Type") == "V").ToList();
+        foreach (var (invoice, line) in lines.Where(l => Text(l.Invoice, "CustomerId") == request.Id && Text(l.Line, "AdvanceId") == ""))
+            advances.Add(new AdvanceItem
+            {
+                AdvanceId = Text(line, "Id"),
+                ItemCode = Text(line, "ItemCode"),
+                InternalNumber = Text(invoice, "InternalInvoiceNumber"),
+                Year = Int(invoice, "Year"),
+                Date = Google.Protobuf.WellKnownTypes.Timestamp.FromDateTime(Date(invoice, "IssueDateTime").ToUniversalTime()),
+                Recieved = Value(line),
+                Available = Value(line),
+            });
+        foreach (var (_, line) in lines.Where(l => Text(l.Line, "AdvanceId") != ""))
+            if (advances.FirstOrDefault(a => a.AdvanceId == Text(line, "AdvanceId")) is { } used)
+            {
+                used.Used -= Value(line);
+                used.Available += Value(line);
+            }
+        foreach (var advance in advances)
+            await responseStream.WriteAsync(advance);
+    }
+
+    private static double Value(JsonObject line) => line["Value"] is JsonValue v && v.TryGetValue<double>(out var value) ? value : 0;
 
     public override Task<AdvanceValidationResponse> GetAdvanceValidation(AdvanceValidationRequest request, ServerCallContext context)
     {
