@@ -597,7 +597,7 @@ namespace Telerik.Blazor.Components
             b.AddAttribute(1, "type", "checkbox");
             b.AddAttribute(2, "class", "k-checkbox");
             b.AddAttribute(3, "checked", Grid?.IsSelected(item) == true);
-            b.AddAttribute(4, "onclick:stopPropagation", true);
+            b.AddEventStopPropagationAttribute(4, "onclick", true);
             b.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Grid!.ToggleSelection(item, e.Value is true)));
             b.CloseElement();
         }

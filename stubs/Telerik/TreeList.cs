@@ -3,6 +3,7 @@
 using System.Collections;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace Telerik.Blazor.Components
 {
@@ -109,7 +110,7 @@ namespace Telerik.Blazor.Components
                         c.OpenElement(1, "span");
                         c.AddAttribute(2, "class", "k-treelist-toggle");
                         c.AddAttribute(3, "onclick", EventCallback.Factory.Create(this, () => { if (!_expanded.Remove(item)) _expanded.Add(item); }));
-                        c.AddAttribute(4, "onclick:stopPropagation", true);
+                        c.AddEventStopPropagationAttribute(4, "onclick", true);
                         c.AddContent(5, _expanded.Contains(item) ? "▾ " : "▸ ");
                         c.CloseElement();
                     }
