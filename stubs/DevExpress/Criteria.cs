@@ -57,6 +57,7 @@ namespace DevExpress.Data.Filtering
 
     internal static class Node
     {
+        internal const string TopLevelRows = "\0rows";
         internal sealed class Const(object? value) : CriteriaOperator { internal override object? Eval(Func<string, object?> f) => value; }
         internal sealed class Field(string path) : CriteriaOperator { internal override object? Eval(Func<string, object?> f) => f(path); }
         internal sealed class Unary(string op, CriteriaOperator a) : CriteriaOperator
@@ -97,7 +98,10 @@ namespace DevExpress.Data.Filtering
                         if (Ops.Truth(args[i].Eval(f))) return args[i + 1].Eval(f);
                     return i < args.Count ? args[i].Eval(f) : null;
                 }
-                var v = args.Select(a => a.Eval(f)).ToArray();
+                // A top-level aggregate (Sum([X]) with no collection before it) runs over the rows the evaluator was handed.
+                var v = name.ToLowerInvariant() is "sum" or "count" or "max" or "min" && f(TopLevelRows) is IEnumerable<Func<string, object?>> rows
+                    ? [rows.Select(r => args.Count > 0 ? args[0].Eval(r) : null).ToList()]
+                    : args.Select(a => a.Eval(f)).ToArray();
                 var custom = GetCustomFunction(name);
                 if (custom != null) return custom.Evaluate(v!);
                 return Ops.Function(name, v);
@@ -326,7 +330,11 @@ namespace DevExpress.Data.Filtering.Helpers
 
         public ExpressionEvaluator(PropertyDescriptorCollection properties, string criteria) : this(properties, CriteriaOperator.Parse(criteria)) { }
 
-        public object? Evaluate(object? theObject) => _criteria.Eval(path => Resolve(theObject, path));
+        public object? Evaluate(object? theObject) => Evaluate(theObject, null);
+
+        /// <summary>Evaluates against the object; top-level aggregates run over the rows (a footer's group) where given.</summary>
+        internal object? Evaluate(object? theObject, IEnumerable<object?>? rows) => _criteria.Eval(path => path == Node.TopLevelRows
+            ? rows?.Select(r => (Func<string, object?>)(p => Resolve(r, p))) : Resolve(theObject, path));
 
         private object? Resolve(object? obj, string path)
         {

@@ -293,12 +293,13 @@ namespace DevExpress.XtraReports.UI
     /// <summary>
     /// Lays the report out: report header, detail (once per data row, with its detail reports for the
     /// rows of their DataMember), group footers, report footer, page footer. Each expression binding
-    /// for Text is evaluated against the current row.
+    /// for Text is evaluated against the current row; in a footer, aggregates run over the footer's rows.
     /// </summary>
     internal sealed class ReportLayout
     {
         public List<LaidItem> Items { get; } = [];
         private float _y, _perInch;
+        private List<object?>? _group;
 
         public static ReportLayout Build(XtraReport report)
         {
@@ -312,8 +313,8 @@ namespace DevExpress.XtraReports.UI
                 foreach (var d in report.Bands.OfType<DetailReportBand>().OrderBy(d => d.Level)) layout.Detail(d, row, report.DataMember ?? "");
             }
             foreach (var b in report.Bands.OfType<GroupHeaderBand>()) layout.Band(b, rows[0], "");
-            foreach (var b in report.Bands.OfType<GroupFooterBand>()) layout.Band(b, rows[^1], "");
-            foreach (var b in report.Bands.OfType<ReportFooterBand>()) layout.Band(b, rows[^1], "");
+            foreach (var b in report.Bands.OfType<GroupFooterBand>()) layout.Footer(b, rows, "");
+            foreach (var b in report.Bands.OfType<ReportFooterBand>()) layout.Footer(b, rows, "");
             foreach (var b in report.Bands.OfType<PageFooterBand>()) layout.Band(b, rows[^1], "");
             return layout;
         }
@@ -335,9 +336,12 @@ namespace DevExpress.XtraReports.UI
                 foreach (var b in d.Bands.OfType<DetailBand>()) Band(b, row, member);
                 foreach (var n in d.Bands.OfType<DetailReportBand>().OrderBy(n => n.Level)) Detail(n, row, member);
             }
-            foreach (var b in d.Bands.OfType<GroupFooterBand>()) Band(b, rows[^1], member);
-            foreach (var b in d.Bands.OfType<ReportFooterBand>()) Band(b, rows[^1], member);
+            foreach (var b in d.Bands.OfType<GroupFooterBand>()) Footer(b, rows, member);
+            foreach (var b in d.Bands.OfType<ReportFooterBand>()) Footer(b, rows, member);
         }
+
+        /// <summary>A footer band: its fields take the last row, its aggregates (Sum([X])) run over all its rows.</summary>
+        private void Footer(Band band, List<object?> rows, string member) { _group = rows; Band(band, rows[^1], member); _group = null; }
 
         private void Band(Band band, object? row, string member)
         {
@@ -418,12 +422,12 @@ namespace DevExpress.XtraReports.UI
             return string.Join("\n", lines);
         }
 
-        private static object? Evaluate(string expression, object? row)
+        private object? Evaluate(string expression, object? row)
         {
             try
             {
                 var props = row != null ? TypeDescriptor.GetProperties(row) : new PropertyDescriptorCollection([]);
-                return new ExpressionEvaluator(props, CriteriaOperator.Parse(expression)).Evaluate(row);
+                return new ExpressionEvaluator(props, CriteriaOperator.Parse(expression)).Evaluate(row, _group);
             }
             catch (Exception)
             {
