@@ -508,15 +508,15 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         }
         /// <summary>
         /// The switch gets the current value, a change callback, and an expression pointing at the
-        /// bound member. The BindValue expression has to point at the same member that
-        /// TValueChanged writes.
+        /// bound member. The ValueExpression has to point at the same member that
+        /// ValueChanged writes.
         /// </summary>
         public static void CreateSSmallSwitch_3<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, EventCallback<TValue> __arg1, int __seq2, Expression<Func<TValue>> __arg2)
         {
         __builder.OpenComponent<SSmallSwitch<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "TValue", __arg0);
-        __builder.AddAttribute(__seq1, "TValueChanged", __arg1);
-        __builder.AddAttribute(__seq2, "BindValue", __arg2);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ValueChanged", __arg1);
+        __builder.AddAttribute(__seq2, "ValueExpression", __arg2);
         __builder.CloseComponent();
         }
         /// <summary>
@@ -549,9 +549,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSSmallSwitch_6<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, EventCallback<TValue> __arg1, int __seq2, Expression<Func<TValue>> __arg2)
         {
         __builder.OpenComponent<SSmallSwitch<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "TValue", __arg0);
-        __builder.AddAttribute(__seq1, "TValueChanged", __arg1);
-        __builder.AddAttribute(__seq2, "BindValue", __arg2);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ValueChanged", __arg1);
+        __builder.AddAttribute(__seq2, "ValueExpression", __arg2);
         __builder.CloseComponent();
         }
         public static void CreateSLabelNumericTextBox_7<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
@@ -582,9 +582,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSSmallSwitch_9<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, EventCallback<TValue> __arg1, int __seq2, Expression<Func<TValue>> __arg2)
         {
         __builder.OpenComponent<SSmallSwitch<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "TValue", __arg0);
-        __builder.AddAttribute(__seq1, "TValueChanged", __arg1);
-        __builder.AddAttribute(__seq2, "BindValue", __arg2);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ValueChanged", __arg1);
+        __builder.AddAttribute(__seq2, "ValueExpression", __arg2);
         __builder.CloseComponent();
         }
         public static void CreateSLabelNumericTextBox_10<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, TValue __arg1, int __seq2, string __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
@@ -682,9 +682,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSSmallSwitch_18<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, EventCallback<TValue> __arg1, int __seq2, Expression<Func<TValue>> __arg2)
         {
         __builder.OpenComponent<SSmallSwitch<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "TValue", __arg0);
-        __builder.AddAttribute(__seq1, "TValueChanged", __arg1);
-        __builder.AddAttribute(__seq2, "BindValue", __arg2);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ValueChanged", __arg1);
+        __builder.AddAttribute(__seq2, "ValueExpression", __arg2);
         __builder.CloseComponent();
         }
         public static void CreateSLabelNumericTextBox_19<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, TValue __arg1, int __seq2, TValue __arg2, int __seq3, TValue __arg3, int __seq4, EventCallback<TValue> __arg4)
@@ -704,9 +704,9 @@ namespace __Blazor.miteRen.Presentation.Client.Shared.Components.Print.PosPrinte
         public static void CreateSSmallSwitch_20<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, EventCallback<TValue> __arg1, int __seq2, Expression<Func<TValue>> __arg2)
         {
         __builder.OpenComponent<SSmallSwitch<TValue>>(seq);
-        __builder.AddAttribute(__seq0, "TValue", __arg0);
-        __builder.AddAttribute(__seq1, "TValueChanged", __arg1);
-        __builder.AddAttribute(__seq2, "BindValue", __arg2);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ValueChanged", __arg1);
+        __builder.AddAttribute(__seq2, "ValueExpression", __arg2);
         __builder.CloseComponent();
         }
     }
