@@ -21,15 +21,18 @@ public class CustomerDisplayWindowTests
     [Fact]
     public async Task TheOpenedCustomerDisplayIsServedAndShowsTheCurrentInvoicesLines()
     {
-        var (app, window) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
+        // The README's preference: the customer display on the main monitor, set before the program starts.
+        var data = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(data, "preferences.json"), """{"":{"CustomerDisplayMonitorId":"0","CustomerDisplayMonitorName":"1920×1080"}}""");
+        var (app, window) = await ProgramHost.Start.CreateWindowAsync(data);
         // The program logs every first-chance exception to its log database; the tries below are not its own.
         app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
         var port = FreePort();
-        var windows = app.Services.GetRequiredService<CustomerDisplayWindowManager>();
+        // As the host does once the window is shown: its Created starts the coordinator, which opens the display.
         await window.Dispatcher.DispatchAsync(() =>
         {
             MauiApplication.Current!.Handler = new ProgramHost.WindowHandler(app.Services, port);
-            windows.Open("Customer display");
+            ((IWindow)window).Created();
         });
         using var http = new HttpClient();
         // The page's channel to the window (the files come from the app's static web assets, which only the
@@ -53,7 +56,7 @@ public class CustomerDisplayWindowTests
         Assert.Contains("Espresso", html);
         Assert.Contains("Croissant", html);
 
-        await window.Dispatcher.DispatchAsync(windows.Close);
+        await window.Dispatcher.DispatchAsync(app.Services.GetRequiredService<CustomerDisplayCoordinator>().Stop);
         await Until(async () => await Assert.ThrowsAsync<HttpRequestException>(() => http.GetStringAsync($"http://127.0.0.1:{port}/_host/bridge.js")));
         Assert.Single(MauiApplication.Current.Windows);
     }

@@ -13,7 +13,7 @@ public class LocalizationRegistrationTests
     [Fact]
     public void LocalizersAnswerThroughTheProgramsRegistration()
     {
-        // The localisation lines of MauiProgram.CreateMauiApp, and the culture manager that offers the languages.
+        // The localisation lines of MauiProgram.CreateMauiApp (which set the languages on offer), and the culture manager.
         var services = new ServiceCollection();
         services.AddZenmerexLocalization();
         services.AddDistributedMemoryCache();

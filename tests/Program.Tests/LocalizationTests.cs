@@ -15,7 +15,7 @@ public class LocalizationTests
 
     public LocalizationTests()
     {
-        // The offered languages, as CultureManager sets them at start; no de-DE file ships.
+        // The offered languages, as the localisation registration sets them at start; no de-DE file ships.
         CultureRepository.Languages = [CultureInfo.GetCultureInfo("en-US"), CultureInfo.GetCultureInfo("de-DE")];
         Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
     }

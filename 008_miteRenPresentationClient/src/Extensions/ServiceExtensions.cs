@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Reflection;
+using miteRen.Common.Enumerations.Report;
 using miteRen.Common.Interfaces.Logger;
 using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.Localization.Shared.Services;
@@ -63,6 +65,10 @@ public static class ServiceExtensions
 		services.TryAddTransient(typeof(IZenmerexStringLocalizer<>), typeof(JsonStringLocalizer<>));
 
 		services.AddTelerikLocalization();
+
+		// The languages on offer are those the code maps to a culture id. They are set with the
+		// registration, since texts are looked up before the first page opens (window titles).
+		CultureRepository.Languages = Enum.GetValues<Language>().Select(l => CultureInfo.GetCultureInfo(miteRen.Common.Extensions.CountryExtensions.GetCultureId(l))).ToList();
 
 		return services;
 	}

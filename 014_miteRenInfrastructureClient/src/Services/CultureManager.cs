@@ -1,9 +1,6 @@
 using miteRen.Core.Application.Client.Features.CultureConfiguration.Commands;
 using miteRen.Core.Application.Client.Features.CultureConfiguration.Queries;
 using miteRen.Core.Application.Client.Services;
-using miteRen.Common.Enumerations.Report;
-using miteRen.Common.Extensions;
-using miteRen.Common.Localization.Shared.Services;
 using System.Globalization;
 using System.Threading;
 
@@ -22,8 +19,6 @@ namespace miteRen.Infrastructure.Client.Services
         public CultureManager(ICultureConfiguration cultureConfiguration)
         {
             CultureConfiguration = cultureConfiguration;
-            // The languages on offer are those the code maps to a culture id.
-            CultureRepository.Languages = Enum.GetValues<Language>().Select(l => CultureInfo.GetCultureInfo(l.GetCultureId())).ToList();
             CurrentCulture = CultureConfiguration.GetCultureInfo(new GetCultureQuery(), CancellationToken.None).GetAwaiter().GetResult();
             // The formats are applied to a clone, so the instance returned by the configuration is
             // never changed. A read-only culture would throw on assignment.
