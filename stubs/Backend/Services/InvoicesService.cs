@@ -30,6 +30,14 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 
     public override Task<SetInvoiceResponse> SetTechicalCorrection(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
 
+    /// <summary>The looked-up invoices whose stored copy has an empty EOR or ZOI.</summary>
+    public override async Task GetMissingFiscalizationInvoices(GetMissingFiscalizationInvoicesRequest request, IServerStreamWriter<InvoiceFiscalizationLookup> responseStream, ServerCallContext context)
+    {
+        var stored = store.Read(d => d.Invoices.Select(Json.Parse).ToList());
+        foreach (var lookup in request.Invoices.Where(l => stored.Any(i => Text(i, "Id") == l.Id && (Text(i, "EOR") == "" || Text(i, "ZOI") == ""))))
+            await responseStream.WriteAsync(lookup);
+    }
+
     public override Task GetInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
 
     public override Task SearchInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
