@@ -1,8 +1,10 @@
 // Stand-in for the back end's code-table download (CodeTable): builds a code-table database with the
 // client's own schema (011 CodeTableDbContext and its migrations), fills it from the seed file's
-// CodeTable rows and streams the file in chunks; a download can be cancelled by its transaction id.
+// CodeTable rows and then the parameters and tile schemas the devices saved (same Id replaces), and
+// streams the file in chunks; a download can be cancelled by its transaction id.
 using System.Collections.Concurrent;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Google.Protobuf;
 using Grpc.Core;
 using Microsoft.EntityFrameworkCore;
@@ -26,7 +28,7 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
             byte[] database;
             try
             {
-                database = Build(store.Seed.CodeTable);
+                database = Build(Rows(store.DeviceOf(context)));
             }
             catch (Exception e)
             {
@@ -52,6 +54,38 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
         var running = Downloads.TryGetValue(request.TransactionId, out var download);
         download?.Cancel();
         return Task.FromResult(new CancelTransactionResponse { Success = running });
+    }
+
+    /// <summary>
+    /// The seed's rows, then the parameters and tile schemas saved for the asking device's company (the
+    /// parameters of every premise and device or of its own, as RefreshParameters hands them).
+    /// </summary>
+    private JsonElement Rows(SeedDevice? device)
+    {
+        var rows = JsonNode.Parse(store.Seed.CodeTable.ValueKind == JsonValueKind.Object ? store.Seed.CodeTable.GetRawText() : "{}")!.AsObject();
+        var (parameters, schemas) = store.Read(d => (d.Parameters.Select(ParameterMessage.Parser.ParseJson).ToList(),
+            d.TileSchemas.Select(TileSchemaRequest.Parser.ParseJson).ToList()));
+        Put(rows, "Parameter", parameters
+            .Where(p => device != null && p.BackendCompanyId == device.CompanyID
+                && (p.BuisnessPremiseId.Length == 0 || p.BuisnessPremiseId == device.BusinessPremiseID)
+                && (p.ElectronicDeviceId.Length == 0 || p.ElectronicDeviceId == device.ElectronicDeviceID))
+            .Select(p => JsonSerializer.SerializeToNode(new { p.Id, p.Name, p.Value, CompanyId = p.BackendCompanyId, p.ElectronicDeviceId, p.BuisnessPremiseId, p.UserId, p.ViewMode })!));
+        Put(rows, "TileSchema", schemas.Where(s => s.CompanyId == device?.CompanyID)
+            .Select(s => JsonSerializer.SerializeToNode(new { s.Id, s.Name, s.Schema, s.Active })!));
+        return JsonSerializer.SerializeToElement(rows);
+    }
+
+    /// <summary>Adds the saved rows to the set, each in place of the row with the same Id.</summary>
+    private static void Put(JsonObject rows, string set, IEnumerable<JsonNode> saved)
+    {
+        if (rows[set] is not JsonArray list)
+            rows[set] = list = [];
+        foreach (var row in saved)
+        {
+            foreach (var same in list.Where(r => (string?)r?["Id"] == (string?)row["Id"]).ToList())
+                list.Remove(same);
+            list.Add(row);
+        }
     }
 
     /// <summary>Creates the code-table database in a temporary file and returns its bytes.</summary>
