@@ -49,6 +49,9 @@ public static class BackendServer
         // The remote-access tool the RemoteAccessClient parameter points at: files in the data folder's remote-access/.
         app.MapGet("/remote-access/{file}", (string file) =>
             Results.File(Path.Combine(dataDirectory, "remote-access", Path.GetFileName(file)), "application/octet-stream"));
+        // The public client installer (the client's DownloadUrl + miteRen<channel>.exe): files in the data folder's installer/.
+        app.MapGet("/datoteke/{file}", (string file) =>
+            Results.File(Path.Combine(dataDirectory, "installer", Path.GetFileName(file)), "application/octet-stream"));
         // The client watches the overall health ("") to show whether the back end is reachable.
         app.Services.GetRequiredService<Grpc.HealthCheck.HealthServiceImpl>().SetStatus("", Grpc.Health.V1.HealthCheckResponse.Types.ServingStatus.Serving);
         app.MapGrpcService<Grpc.HealthCheck.HealthServiceImpl>();

@@ -150,7 +150,7 @@ public class UpdaterService : BaseRpcClient<VersionRpc.VersionRpcClient>, IUpdat
             .FirstOrDefaultAsync(cancellationToken) ?? string.Empty;
 
         var destinationPath = Path.Combine(Path.GetTempPath(), "miteRen.exe");
-        var downloadUrl = DownloadUrl + "miteRen" + channel + ".exe";
+        var downloadUrl = Helpers.FiscalAddressSettings.Download(DownloadUrl) + "miteRen" + channel + ".exe";
 
         try
         {

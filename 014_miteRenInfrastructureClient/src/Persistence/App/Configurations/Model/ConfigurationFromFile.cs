@@ -13,5 +13,10 @@ namespace miteRen.Infrastructure.Client.Persistence.App.Configurations.Model
         /// </summary>
         public string FURSUrl { get; set; } = "";
         public string CISUrl { get; set; } = "";
+
+        /// <summary>
+        /// Address the public client installer is downloaded from; empty keeps the built-in one.
+        /// </summary>
+        public string DownloadUrl { get; set; } = "";
     }
 }
