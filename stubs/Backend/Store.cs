@@ -43,6 +43,19 @@ public sealed class Seed
     public List<JsonElement> Vouchers { get; set; } = [];
     public List<JsonElement> LoyalityCards { get; set; } = [];
     public List<JsonElement> BusinessDirectory { get; set; } = [];
+    /// <summary>The oldest client version ("year.month.day.sequence") the back end works with.</summary>
+    public string MinimumClientVersion { get; set; } = "";
+
+    /// <summary>Whether a client version ("year.month.day.sequence") is not older than MinimumClientVersion.</summary>
+    public bool Compatible(string clientVersion)
+    {
+        static IEnumerable<int> Parts(string version)
+        {
+            var parts = version.Split('.');
+            return Enumerable.Range(0, 4).Select(i => i < parts.Length && int.TryParse(parts[i], out var n) ? n : 0);
+        }
+        return Parts(clientVersion).Zip(Parts(MinimumClientVersion)).Select(p => p.First.CompareTo(p.Second)).FirstOrDefault(c => c != 0) >= 0;
+    }
 
     /// <summary>Reads seed entries written with the message's field names into that message.</summary>
     public static List<T> Messages<T>(List<JsonElement> entries) where T : Google.Protobuf.IMessage, new()

@@ -45,8 +45,9 @@ public sealed class AuthRpcService(Store store) : AuthRpc.AuthRpcBase
         return Task.FromResult(new AuthLoginResponse { Status = new ProtoStatus { Success = true }, APIKey = key });
     }
 
+    /// <summary>Compatible when the version the client sends with every call is not older than the seed's minimum.</summary>
     public override Task<GetCompatibilityResponse> GetCompatibility(GetCompatibilityRequest request, ServerCallContext context)
-        => Task.FromResult(new GetCompatibilityResponse { Compatible = true });
+        => Task.FromResult(new GetCompatibilityResponse { Compatible = store.Seed.Compatible(context.RequestHeaders.GetValue("clientversion") ?? "") });
 
     public override Task<SetClientVersionResponse> SetClientVersion(SetClientVersionRequest request, ServerCallContext context)
     {

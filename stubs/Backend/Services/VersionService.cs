@@ -1,7 +1,8 @@
 // Stand-in for the back end's update service (VersionRpc): the latest client is the installer kept in
 // the data folder's installer/ (miteRen.exe, with its version as "year month day sequence" in
-// installer/version). Every client version is compatible; an update exists when that installer is
-// newer than the caller. Without an installer the caller's version counts as the latest.
+// installer/version). A client is compatible when it is not older than the seed's MinimumClientVersion;
+// an update exists when that installer is newer than the caller. Without an installer the caller's
+// version counts as the latest.
 using Grpc.Core;
 using Google.Protobuf;
 using miteRen.gRPC.Protos;
@@ -22,7 +23,7 @@ public sealed class VersionService(Store store) : VersionRpc.VersionRpcBase
         var newer = latest.Zip(client).Select(p => p.First.CompareTo(p.Second)).FirstOrDefault(c => c != 0) > 0;
         return Task.FromResult(new VersionCompatibilityResponse
         {
-            Compatible = true,
+            Compatible = store.Seed.Compatible(string.Join('.', client)),
             UpdateExists = newer,
             Year = latest[0],
             Month = latest[1],
