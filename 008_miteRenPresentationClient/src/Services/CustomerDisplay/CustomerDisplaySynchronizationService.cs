@@ -52,6 +52,8 @@ public sealed class CustomerDisplaySynchronizationService(IServiceProvider servi
             if (!File.Exists(Path.Combine(root, ManifestFileName)))
             {
                 var package = Path.Combine(companyFolder, $"{info.Data.Revision}.zip");
+                // File.Delete throws when the folder is missing, as it is before the company's first package.
+                Directory.CreateDirectory(companyFolder);
                 File.Delete(package);
                 var download = await mediator.Send(new DownloadCustomerDisplayPackageCommand { DestinationPath = package, Revision = info.Data.Revision }, cancellationToken);
                 if (!download.Succeeded)
