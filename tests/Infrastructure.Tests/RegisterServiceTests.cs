@@ -8,10 +8,12 @@ using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Register;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Shared.Interfaces;
+using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.Register.Commands;
 using miteRen.Core.Application.Client.Features.Register.Queries;
+using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Core.Domain.Client.Entities.Invoice;
@@ -45,7 +47,28 @@ public class RegisterServiceTests
         }
     }
 
-    private static async Task<RegisterService> NewService(TestDatabase db)
+    /// <summary>The back end answers the device's register, R1 (code K1); everything else as offline.</summary>
+    public class Online : Offline
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => args![0] is GetRegisterInfoQuery
+            ? Result<RegisterInfoDto?>.SuccessAsync(new RegisterInfoDto { RegisterId = "R1", RegisterCode = "K1" })
+            : base.Invoke(targetMethod, args);
+    }
+
+    /// <summary>The parameters loader of a device that has not got its register yet; it keeps the one it is given.</summary>
+    public class NoRegisterYet : Empty
+    {
+        private object? register;
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => targetMethod!.Name switch
+        {
+            "get_Register" => register,
+            "set_Register" => register = args![0],
+            _ => base.Invoke(targetMethod, args)
+        };
+    }
+
+    private static async Task<RegisterService> NewService(TestDatabase db, IMediator? mediator = null, ICommonParametersLoader? loader = null)
     {
         await new MainDbMigrator(db.Factory).Migrate();
         var codeTables = new CodeTableDbContextFactory(new DbContextOptionsBuilder<CodeTableDbContext>()
@@ -76,11 +99,11 @@ public class RegisterServiceTests
             posDb.Invoices.Add(invoice);
             await posDb.SaveChangesAsync();
         }
-        var mapper = new MapperConfiguration(c => c.AddProfile<RegisterProfile>()).CreateMapper();
+        var mapper = new MapperConfiguration(c => c.AddMaps(typeof(RegisterProfile).Assembly)).CreateMapper();
         return new RegisterService(db.Factory, mapper, Empty.Create<IPosAppContext>(), codeTables,
-            DispatchProxy.Create<IMediator, Offline>(), Empty.Create<IPosParameterService>(), Empty.Create<ICompanyInfoProvider>(),
+            mediator ?? DispatchProxy.Create<IMediator, Offline>(), Empty.Create<IPosParameterService>(), Empty.Create<ICompanyInfoProvider>(),
             Empty.Create<IPosReportProvider>(), new ClientLocalizer(Empty.Create<IZenmerexStringLocalizer<ClientLocalizationLoader>>()),
-            Empty.Create<IZenmerexStringLocalizerFactory>(), DispatchProxy.Create<ICommonParametersLoader, Loader>(),
+            Empty.Create<IZenmerexStringLocalizerFactory>(), loader ?? DispatchProxy.Create<ICommonParametersLoader, Loader>(),
             Empty.Create<ICodeTableCacheService>());
 
     }
@@ -100,6 +123,23 @@ public class RegisterServiceTests
         Assert.Equal(80m, balance.BookedBalance);
         Assert.Equal(50m, balance.UnBookedBalance);
         Assert.Equal(130m, balance.Balance);
+    }
+
+    [Fact]
+    public async Task AfterTheRegisterSyncTheClosingBooksTheDaysCashIntoTheRegister()
+    {
+        using var db = new TestDatabase();
+        var loader = DispatchProxy.Create<ICommonParametersLoader, NoRegisterYet>();
+        var service = await NewService(db, DispatchProxy.Create<IMediator, Online>(), loader);
+
+        await service.TriggerSynchronization(new SynchronizationRegisterTriggerCommand());
+        Assert.Equal("R1", loader.Register?.RegisterId);
+        var invoices = await service.GetRegisterInvoiceData(new GetRegisterCashFlowDataQuery { RegisterId = "R1", RegisterCode = "K1" });
+        Assert.True((await service.BookRegisterEntry(invoices)).Item1);
+
+        await using var check = db.Factory.CreateDbContext();
+        Assert.Equal(50m, Assert.Single(check.RegisterEntry).Inflow);
+        Assert.Equal(150m, (await service.GetRegisterBalance(new GetRegisterBalanceQuery())).BookedBalance);
     }
 
     [Fact]

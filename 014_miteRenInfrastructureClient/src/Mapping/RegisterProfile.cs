@@ -10,6 +10,7 @@ namespace miteRen.Infrastructure.Client.Mapping
         {
             CreateMap<RegisterEntryDto, RegisterEntry>()
                 .ReverseMap();
+            CreateMap<RegisterExpenseType, RegisterExpenseTypeDto>();
         }
     }
 }

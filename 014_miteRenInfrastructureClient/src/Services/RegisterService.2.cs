@@ -280,6 +280,7 @@ public partial class RegisterService : IRegisterService
         return true;
     }
 
+#if REPEAT_BUILT_FROM_RegisterService_3 // other version, written against another model (RegisterEntry.Description, Register.Inflow): the build books through SynchronizationRegister in RegisterService.3.cs
     public async Task<(bool, List<string>)> BookRegisterEntry(List<RegisterInvoiceDto> Invoices, CancellationToken cancellationToken = default)
     {
         await using var dbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
@@ -404,6 +405,7 @@ public partial class RegisterService : IRegisterService
         return (true, logArray);
 
     }
+#endif
 
 #if REPEAT_BUILT_FROM_RegisterService_4 // repeat: the build takes this member from RegisterService.4.cs
     public async Task<(bool, string)> BookRegisterEntry(List<GiftCardSaleDto> GiftCards, CancellationToken cancellationToken = default)
@@ -471,11 +473,13 @@ public partial class RegisterService : IRegisterService
     }
 
     /// <summary>
-    /// Sends the register entries not yet synced to the server and marks those it sends back as
-    /// synced, taking the number the server gave them.
+    /// Refreshes the device's register from the server, then sends the register entries not yet
+    /// synced and marks those it sends back as synced, taking the number the server gave them.
     /// </summary>
     private async Task<bool> CallRegisters(CancellationToken cancellationToken = default)
     {
+        await RefreshRegister(cancellationToken);
+
         await using var dbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
 
         var unsynced = await dbContext.RegisterEntry.Where(w => !w.IsSynced).ToListAsync(cancellationToken);

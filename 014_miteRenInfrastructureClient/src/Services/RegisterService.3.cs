@@ -19,6 +19,9 @@ namespace miteRen.Infrastructure.Client.Services;
 
 public partial class RegisterService : IRegisterService
 {
+    public Task<(bool, List<string>)> BookRegisterEntry(List<RegisterInvoiceDto> Invoices, CancellationToken cancellationToken = default)
+        => SynchronizationRegister(Invoices, cancellationToken);
+
     public async Task<(bool, List<string>)> SynchronizationRegister(List<RegisterInvoiceDto> Invoices, CancellationToken cancellationToken = default)
     {
         List<string>? numbers = [];
@@ -131,8 +134,8 @@ public partial class RegisterService : IRegisterService
                     InternalInvoiceNumber = group.Key.Item6,
                     InvoiceYear = group.Key.Item7,
                     InvoiceNumber = group.Key.Item5,
-                    BusinessPremiseId = group.Key.Item8.BusinessPremiseId,
-                    ElectronicDeviceId = group.Key.Item8.ElectronicDeviceId
+                    BusinessPremiseId = group.Key.Item8.BusinessPremiseId ?? String.Empty,
+                    ElectronicDeviceId = group.Key.Item8.ElectronicDeviceId ?? String.Empty
                 };
 
                 posDbContext.RegisterEntry!.Add(Mapper.Map<Core.Domain.Client.Entities.RegisterEntry>(registerEntry));

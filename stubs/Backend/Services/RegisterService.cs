@@ -43,7 +43,7 @@ public sealed class RegisterService(Store store) : Register.RegisterBase
         {
             foreach (var entry in request.Entries.Select(e => Parse(e.SerializedEntry)))
             {
-                if (string.IsNullOrEmpty(Text(entry, "Number")))
+                if (!int.TryParse(Text(entry, "Number"), out _))
                     entry["Number"] = (d.RegisterEntries.Select(Parse)
                         .Where(e => Text(e, "RegisterId") == Text(entry, "RegisterId") && Int(e, "Year") == Int(entry, "Year"))
                         .Select(Number).DefaultIfEmpty(0).Max() + 1).ToString();
