@@ -77,7 +77,7 @@ namespace DevExpress.XtraReports.UI
 
         public string Name { get; set; } = "";
 
-        /// <summary>Setting the parent puts the control into the parent's Controls (a band into its Bands).</summary>
+        /// <summary>Setting the parent puts the control into the parent's Controls (a band into its Bands, a sub-band into its SubBands).</summary>
         public XRControl? Parent
         {
             get => _parent;
@@ -87,6 +87,7 @@ namespace DevExpress.XtraReports.UI
                 if (value == null) { Reparent(null); return; }
                 if (this is Band band && value is XtraReport r) r.Bands.Add(band);
                 else if (this is Band b2 && value is DetailReportBand d) d.Bands.Add(b2);
+                else if (this is SubBand sub && value is Band owner) owner.SubBands.Add(sub);
                 else value.Controls.Add(this);
             }
         }

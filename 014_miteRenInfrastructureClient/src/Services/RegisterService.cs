@@ -388,11 +388,12 @@ public partial class RegisterService(
                 && (string.IsNullOrEmpty(query.Filter.CashierId) || e.CashierId == query.Filter.CashierId))
             .OrderBy(e => e.IssueDateTime).ToListAsync(cancellationToken);
         var paymentNames = await posDb.PaymentCards.ToDictionaryAsync(p => p.Id, p => p.Name, cancellationToken);
+        var cashierNames = await posDb.Cashiers.ToDictionaryAsync(c => c.Id, c => c.Name, cancellationToken);
 
         var registerData = new RegisterReportDataListDto { ShowAllInvoices = query.Filter.ShowAllInvoices };
         foreach (var cashierInvoices in invoices.GroupBy(g => query.Filter.GroupCashiers ? string.Empty : g.CashierId))
         {
-            var fiscal = new RegisterReportDataDto { DateFrom = query.Filter.DateFrom, DateTo = query.Filter.DateTo, CashierId = cashierInvoices.Key, Cashier = cashierInvoices.Key };
+            var fiscal = new RegisterReportDataDto { DateFrom = query.Filter.DateFrom, DateTo = query.Filter.DateTo, CashierId = cashierInvoices.Key, Cashier = cashierNames.GetValueOrDefault(cashierInvoices.Key) ?? cashierInvoices.Key };
             foreach (var day in cashierInvoices.GroupBy(g => g.IssueDateTime!.Value.Date))
             {
                 var dayData = new RegisterReportDayDataDto { DateString = day.Key.ToString("dd.MM.yyyy") };
@@ -449,6 +450,7 @@ public partial class RegisterService(
                 DateString = s.First().DateString,
                 VATRateID = s.Key,
                 Rate = s.First().Rate,
+                RateString = $"{s.First().Rate}%",
                 ValueWithoutVAT = s.Sum(o => o.ValueWithoutVAT),
                 ValueWithVAT = s.Sum(o => o.ValueWithVAT),
                 VAT = s.Sum(o => o.VAT),
