@@ -1,7 +1,9 @@
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
+using Email.Tests;
 using FiscalStandIn;
+using MediatR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
@@ -14,6 +16,8 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Cashier.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
+using miteRen.Core.Application.Client.Features.PosHardware.Queries;
+using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
@@ -102,22 +106,49 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(InvoiceVoidStatus.Voided, (await check.Invoices.SingleAsync(i => i.Id == id)).VoidStatus);
     }
 
+    /// <summary>Issue 26: a voucher on the invoice is sold at the back end once the finish has issued the invoice.</summary>
+    [Fact]
+    public async Task AVoucherOnAFinishedInvoiceIsSoldAtTheBackEnd()
+    {
+        await using var backEnd = await ServedBackEnd.StartWith("voucher-test", []);
+        var (scope, _, _) = await StartRegister($"https://localhost:{backEnd.Port}");
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        await invoice.AddInvoiceItem(new ItemDto { Id = "V50", Name = "Bon", Price = 50m, VATRateId = "S", Type = "B", VoucherType = VoucherType.SinglePurpose, SerialNumber = "B-0001" });
+        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
+        var payment = new RegisterInvoicePayment { Id = "pay1", InvoiceId = invoice.Document.Id, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = 50m };
+        invoice.PaymentSummaryModel.AddRow(payment);
+        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
+
+        // The sale goes out without being awaited; the seed's voucher V50 B-0001 reads sold within a few seconds.
+        VoucherDto? voucher = null;
+        for (var i = 0; i < 50 && voucher?.SaleDateTime == null; i++, await Task.Delay(200))
+            voucher = (await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new GetVoucherSerialQuery { ItemCode = "V50", Serial = "B-0001" })).Data;
+        Assert.NotNull(voucher?.SaleDateTime);
+    }
+
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
     /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
-    /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in.</summary>
-    private static async Task<(IServiceScope, IPosDbContextFactory, X509Certificate2)> StartRegister()
+    /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in. With a back
+    /// end, the device is the seed's DEMO-1 (company C1, from a fresh folder), registered there.</summary>
+    private static async Task<(IServiceScope, IPosDbContextFactory, X509Certificate2)> StartRegister(string? backEnd = null)
     {
         var (app, _) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
         app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
         var cert = CompanyCertificate();
         app.Services.GetRequiredService<ICertificateCacheService>().SetCertificate(cert, cert.SerialNumber, false);
+        if (backEnd != null)
+            Assert.True((await app.Services.GetRequiredService<IMediator>().Send(new RegisterDeviceCommand
+                { Url = backEnd, ServerID = "DEMO-1", ClientID = await app.Services.GetRequiredService<IPosAppContext>().GetClientId() })).Succeeded);
         await app.Services.GetRequiredService<IPosAppContextManager>().SwitchContextTo(new PosDeviceConfigurationItemDto
         {
-            CompanyID = "c" + Guid.NewGuid().ToString("N"), BusinessPremiseID = "PP1", ElectronicDeviceID = "B1",
-            VATNumber = "10546723", CertificateAliasID = cert.SerialNumber,
+            CompanyID = backEnd == null ? "c" + Guid.NewGuid().ToString("N") : "C1", BusinessPremiseID = "PP1", ElectronicDeviceID = backEnd == null ? "B1" : "BLG1",
+            VATNumber = "10546723", CertificateAliasID = cert.SerialNumber, Url = backEnd,
         });
         var scope = app.Services.CreateScope();
         var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
+        if (backEnd != null && Directory.Exists(Path.GetDirectoryName(paths.GetCodeTableDbFilePath())))
+            Directory.Delete(Path.GetDirectoryName(paths.GetCodeTableDbFilePath())!, true);
         paths.EnsureAppDataStoragePath();
         var codeTables = new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options;
         await using (var seed = new CodeTableDbContext(codeTables))

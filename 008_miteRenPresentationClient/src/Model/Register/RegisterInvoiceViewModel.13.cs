@@ -282,6 +282,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     return false;
                 }
 
+                await ProcessVouchers();
                 var fiscalResult = await FiscalService.FiscalizeInvoice(invoice, FailFiscalization);
                 // The local codes are set only after the stored update reports success.
                 if (fiscalResult != null && await UpdateEOR(invoice.Id, fiscalResult.EOR, fiscalResult.ZOI))
