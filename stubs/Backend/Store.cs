@@ -36,11 +36,12 @@ public sealed class Seed
     /// <summary>Customers, each in the shape of the LegalPersonsSearchItem message.</summary>
     public List<JsonElement> LegalPersons { get; set; } = [];
     /// <summary>Stock (InventoryResponse), batch and serial numbers, vouchers, loyalty cards and business
-    /// directory entries, each in the shape of its message.</summary>
+    /// directory entries, each in the shape of its message; gift cards issued (GiftCardDto JSON).</summary>
     public List<JsonElement> Inventory { get; set; } = [];
     public List<JsonElement> Batches { get; set; } = [];
     public List<JsonElement> SerialNumbers { get; set; } = [];
     public List<JsonElement> Vouchers { get; set; } = [];
+    public List<JsonElement> GiftCards { get; set; } = [];
     public List<JsonElement> LoyalityCards { get; set; } = [];
     public List<JsonElement> BusinessDirectory { get; set; } = [];
     /// <summary>Customers' advances, each an AdvanceItem message with the customer's CustomerId.</summary>
@@ -89,9 +90,9 @@ public sealed class StoreData
     /// <summary>Parameters (ParameterMessage JSON) and tile schemas (TileSchemaRequest JSON) the devices saved.</summary>
     public List<string> Parameters { get; set; } = [];
     public List<string> TileSchemas { get; set; } = [];
-    /// <summary>Vouchers (Voucher JSON, first taken from the seed) and the gift cards sold (GiftCardDto JSON).</summary>
+    /// <summary>Vouchers (Voucher JSON) and gift cards (GiftCardDto JSON), both first taken from the seed.</summary>
     public List<string>? Vouchers { get; set; }
-    public List<string> GiftCards { get; set; } = [];
+    public List<string>? GiftCards { get; set; }
 }
 
 public sealed class Store
@@ -115,6 +116,7 @@ public sealed class Store
             ? JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile)) ?? new StoreData()
             : new StoreData();
         data.Vouchers ??= Seed.Vouchers.Select(v => v.GetRawText()).ToList();
+        data.GiftCards ??= Seed.GiftCards.Select(c => c.GetRawText()).ToList();
     }
 
     /// <summary>Runs a change under the store's lock and writes the file afterwards.</summary>

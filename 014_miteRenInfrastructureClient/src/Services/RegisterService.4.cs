@@ -128,6 +128,8 @@ public partial class RegisterService : IRegisterService
             BookingType = miteRen.Common.Enumerations.RegisterEntryBookingType.GiftCard,
             OriginalDate = DateTime.Now,
             IsSynced = false,
+            LegalPersonId = "0",
+            LegalPersonName = string.Empty,
             LedgerAccount = parameterDto?.LedgerAccount ?? string.Empty
         };
 

@@ -1,5 +1,5 @@
-// Stand-in for the back end's gift cards (GiftCards) and loyalty cards (LoyalityCardRpc): keeps the
-// gift cards the devices sell and answers loyalty cards from the seed.
+// Stand-in for the back end's gift cards (GiftCards) and loyalty cards (LoyalityCardRpc): a gift card
+// is issued in the seed and loaded with the amount a device sells it for; loyalty cards come from the seed.
 using Grpc.Core;
 using miteRen.gRPC.Protos;
 using miteRen.gRPC.Protos.GiftCards;
@@ -13,21 +13,25 @@ public sealed class GiftCardsService(Store store) : GiftCards.GiftCardsBase
     /// <summary>The card with the number (its Id), or every card of the customer when no number is given.</summary>
     public override async Task GetGiftCard(GiftCardRequest request, IServerStreamWriter<GiftCardResponse> responseStream, ServerCallContext context)
     {
-        var cards = store.Read(d => d.GiftCards.ToList()).Where(c => request.CardNumber.Length > 0
+        var cards = store.Read(d => d.GiftCards!.ToList()).Where(c => request.CardNumber.Length > 0
             ? Text(Parse(c), "Id") == request.CardNumber
             : Text(Parse(c), "CustomerId") == request.LegalPersonId);
         foreach (var card in cards)
             await responseStream.WriteAsync(new GiftCardResponse { SerializedGiftCard = card });
     }
 
+    /// <summary>Loads an issued card with the amount it is sold for; a card not issued is refused.</summary>
     public override Task<SellGiftCardResponse> SellGiftCard(SellGiftCardRequest request, ServerCallContext context)
     {
-        var card = Parse(request.SerializedGiftCard);
-        var sold = Text(card, "Id").Length > 0 && store.Change(d =>
+        var sale = Parse(request.SerializedGiftCard);
+        var sold = store.Change(d =>
         {
-            if (d.GiftCards.Any(c => Text(Parse(c), "Id") == Text(card, "Id")))
+            var index = d.GiftCards!.FindIndex(c => Text(Parse(c), "Id") == Text(sale, "Id"));
+            if (index < 0)
                 return false;
-            d.GiftCards.Add(card.ToJsonString());
+            var card = Parse(d.GiftCards[index]);
+            card["CurrentAmount"] = ((decimal?)card["CurrentAmount"] ?? 0) + ((decimal?)sale["PurchaseAmount"] ?? 0);
+            d.GiftCards[index] = card.ToJsonString();
             return true;
         });
         return Task.FromResult(new SellGiftCardResponse { Success = sold });

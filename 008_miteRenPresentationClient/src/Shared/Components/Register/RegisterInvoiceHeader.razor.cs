@@ -395,7 +395,9 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
 
     Task SelectGiftCard()
     {
-        return OnSelectGiftCard.InvokeAsync();
+        // Only the payment options hand a handler in (a gift card as payment); on the sale screen,
+        // where the button shows, it sells one.
+        return OnSelectGiftCard.HasDelegate ? OnSelectGiftCard.InvokeAsync() : OpenGiftCards();
     }
 
     async Task ConnectFromSalesBook()
