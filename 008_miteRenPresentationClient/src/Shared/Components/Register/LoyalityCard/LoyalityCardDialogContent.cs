@@ -180,7 +180,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.LoyalityCard
         #pragma warning restore 1998
 
         [Parameter]
-        public miteRen.Common.DTOs.LoyalityCardDto LoyalityCard { get; set; }
+        public miteRen.Common.DTOs.LoyalityCardDto LoyalityCard { get; set; } = new();
 
         [Parameter]
         public bool ViewOnlyMode { get; set; }
