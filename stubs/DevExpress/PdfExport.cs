@@ -117,6 +117,11 @@ namespace DevExpress.XtraReports.UI
                 DrawQrCode(gfx, rect, item.Text, qr.ErrorCorrectionLevel);
                 return;
             }
+            if (item.Control is XRBarCode { Symbology: DevExpress.XtraPrinting.BarCode.Code128Generator })
+            {
+                DrawCode128(gfx, rect, item.Text);
+                return;
+            }
             var font = ToXFont(item.Font);
             var lines = item.Text.Replace("\r", "").Split('\n');
             double lineH = font.GetHeight();
@@ -138,6 +143,16 @@ namespace DevExpress.XtraReports.UI
             for (int y = 0; y < modules.Count; y++)
                 for (int x = 0; x < modules[y].Count; x++)
                     if (modules[y][x]) gfx.DrawRectangle(XBrushes.Black, left + x * cell, top + y * cell, cell, cell);
+        }
+
+        /// <summary>The Code 128 bars (ZXing.Net's encoder) across the control's width.</summary>
+        private static void DrawCode128(XGraphics gfx, XRect rect, string text)
+        {
+            if (text.Length == 0) return;
+            var bars = new ZXing.OneD.Code128Writer().encode(text);
+            double width = rect.Width / bars.Length;
+            for (int x = 0; x < bars.Length; x++)
+                if (bars[x]) gfx.DrawRectangle(XBrushes.Black, rect.X + x * width, rect.Y, width, rect.Height);
         }
 
         private static (XStringFormat, double) Format(TextAlignment a) => a switch
