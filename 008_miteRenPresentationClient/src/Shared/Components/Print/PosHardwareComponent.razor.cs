@@ -799,10 +799,16 @@ public class PosHardwareComponent : ComponentBase
 
 		if (dialogResult.BtnId?.ButtonId == SDialogButtonId.Confirm)
 		{
-			// Displays and terminals need a settings JSON; if the dialog left it empty, default
-			// display settings are serialized for both types.
+			// Printers, displays and terminals need a settings JSON; if the dialog left it empty,
+			// a printer gets default printer settings (as the printer dialog stores them), and
+			// default display settings are serialized for both other types.
 			if(string.IsNullOrEmpty(itemToAdd.Settings))
 			{
+				if(itemToAdd.DeviceType == PosDeviceType.Printer)
+				{
+					itemToAdd.Settings = JsonSerializer.Serialize(new PosHardwarePrinterSettings());
+				}
+
 				if(itemToAdd.DeviceType == PosDeviceType.POSDisplay)
 				{
 					itemToAdd.Settings = JsonSerializer.Serialize(new PosHardwareDisplaySettings());

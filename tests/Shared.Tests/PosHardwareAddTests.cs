@@ -1,0 +1,86 @@
+using System.Text.Json;
+using Bunit;
+using GeneratedLocalization.miteRen.Common.Localization;
+using GeneratedLocalization.miteRen.Infrastructure.Client;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Localization;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Interfaces.Actions;
+using miteRen.Common.Localization.Services;
+using miteRen.Common.Localization.Shared.Interfaces;
+using miteRen.Common.Models;
+using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Shared.Components.Dialog;
+using miteRen.Core.Application.Client.Features.PosHardware.Commands;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Core.Application.Client.Features.PosHardware.Queries;
+using miteRen.Core.Application.Client.Services;
+using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Device.Common.Model;
+using miteRen.Presentation.Client.Services;
+using miteRen.Presentation.Client.Services.Dialog;
+using miteRen.Presentation.Client.Shared.Components.Print;
+
+namespace Shared.Tests;
+
+public class PosHardwareAddTests
+{
+    /// <summary>
+    /// A network printer added through Add (the setup wizard's way) is stored with printer settings
+    /// the print paths can read.
+    /// </summary>
+    [Fact]
+    public async Task A_printer_added_through_Add_is_stored_with_printer_settings()
+    {
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        var commonLoc = new Fakes.KeyCommonLocalizer();
+        var actions = Fakes.Make<IActionContainerProvider>();
+        var hotKeys = Fakes.Make<IHotKeyContext>();
+        var added = new TaskCompletionSource<PosHardwareDto>();
+        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(commonLoc);
+        ctx.Services.AddSingleton<ISDialogService>(new SDialogService(commonLoc, actions, hotKeys));
+        ctx.Services.AddSingleton(Fakes.Make<IMediator>((m, a) => a?[0] switch
+        {
+            AddPosHardwareCommand c => Task.FromResult(Result<bool>.Success(added.TrySetResult(c.HardwareToAdd))),
+            GetHardwarePrinterTypeListQuery => Task.FromResult(Result<IEnumerable<PosHardwarePrinterTypeDto>>.Success([])),
+            _ => null,
+        }));
+        ctx.Services.AddSingleton(Fakes.Make<ICommonParametersLoader>());
+        ctx.Services.AddSingleton(Fakes.Make<IPosTerminalService>());
+        ctx.Services.AddSingleton(Fakes.Make<IPosDisplayService>());
+        ctx.Services.AddSingleton(Fakes.Make<IPosPrintService>());
+        ctx.Services.AddSingleton(Fakes.Make<IBluetoothPermissionsService>((m, a) => Task.FromResult(true)));
+        ctx.Services.AddSingleton(Fakes.Make<IPlatformInfo>());
+        ctx.Services.AddSingleton(Fakes.Make<IToastService>());
+        ctx.Services.AddSingleton(Fakes.Make<IDialogProxyService>());
+        ctx.Services.AddSingleton(actions);
+        ctx.Services.AddSingleton(hotKeys);
+        ctx.Services.AddSingleton(new EnumLocalizer(Fakes.Make<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
+            (m, a) => m.Name == "get_Item" ? new LocalizedString((string)a![0]!, (string)a[0]!, false) : null)));
+        var provider = ctx.Render<SDialogProvider>();
+        var screen = ctx.Render<PosHardwareComponent>();
+
+        _ = screen.InvokeAsync(() => screen.Instance.ShowAddHardwareDialog(new()));
+        provider.WaitForAssertion(() => Assert.Contains("Enums.PosDeviceType.Printer", provider.Markup));
+        provider.Find(".k-window input[type=text]").Input("Receipts");
+        Choose(provider, 0, "Enums.PosDeviceType.Printer");
+        provider.WaitForAssertion(() => Assert.Contains(">Network<", provider.Markup));
+        Choose(provider, 1, "Network");
+        provider.WaitForAssertion(() => Assert.Equal(2, provider.FindAll(".k-window input[type=text]").Count));
+        provider.FindAll(".k-window input[type=text]")[1].Input("127.0.0.1");
+        provider.FindAll("button").First(b => b.TextContent.Contains("ConfirmF9")).Click();
+        var printer = await added.Task.WaitAsync(TimeSpan.FromSeconds(5));
+
+        Assert.Equal("127.0.0.1", printer.IP);
+        Assert.Equal(48, JsonSerializer.Deserialize<PosHardwarePrinterSettings>(printer.Settings)!.LineCharCount);
+    }
+
+    private static void Choose(IRenderedComponent<SDialogProvider> provider, int select, string text)
+    {
+        var options = provider.FindAll(".k-window select")[select].QuerySelectorAll("option").ToList();
+        provider.FindAll(".k-window select")[select].Change(options.First(o => o.TextContent == text).GetAttribute("value"));
+    }
+}
