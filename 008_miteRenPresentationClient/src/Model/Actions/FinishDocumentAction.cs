@@ -111,6 +111,7 @@ namespace miteRen.Presentation.Client.Model.Actions
 
                                     // Persist void reference
                                     model.Document.LegalPerson = model.Document.ToLegalPersonDto();
+                                    model.Document.VoidStatus = InvoiceVoidStatus.Voiding;
                                     await model.UpdateVoidRef(model.Document);
 
                                     await model.GoToState(RegisterInvoiceState.PaymentCustomized);

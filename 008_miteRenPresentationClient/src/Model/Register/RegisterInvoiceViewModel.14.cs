@@ -95,6 +95,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 			PaymentSummaryModel!.Price = PaymentMethodsModel!.Price;
 			Document.LegalPerson = Document.ToLegalPersonDto();
 
+			Document.VoidStatus = InvoiceVoidStatus.Voiding;
 			await UpdateVoidRef(Document);
 
 			return true;
@@ -128,6 +129,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 			PaymentSummaryModel!.Price = PaymentMethodsModel!.Price;
 			Document.LegalPerson = Document.ToLegalPersonDto();
 
+			Document.VoidStatus = InvoiceVoidStatus.Voiding;
 			await UpdateVoidRef(Document);
 
 			return true;
