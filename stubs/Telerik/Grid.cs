@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for Blazor grid (not served): a table with columns, paging, sorting, search,
-// selection, command buttons, state and OnRead.
+// selection, command buttons, state and OnRead; an observable Data (INotifyCollectionChanged) redraws it when it changes.
 using System.Collections;
+using System.Collections.Specialized;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -134,7 +135,7 @@ namespace Telerik.Blazor.Components
         }
     }
 
-    public class TelerikGrid<TItem> : TelerikComponentBase, IGridOwner
+    public class TelerikGrid<TItem> : TelerikComponentBase, IGridOwner, IDisposable
     {
         [Parameter] public IEnumerable<TItem>? Data { get; set; }
         [Parameter] public EventCallback<GridReadEventArgs> OnRead { get; set; }
@@ -183,6 +184,8 @@ namespace Telerik.Blazor.Components
         private readonly List<GroupDescriptor> _groups = new();
         private IFilterDescriptor? _search;
         private bool _initialized, _columnsChanged, _read;
+        /// <summary>Data that tells of its changes (an ObservableCollection): the grid redraws when it changes.</summary>
+        private INotifyCollectionChanged? _observed;
 
         /// <summary>The page shown (1-based) and the total row count of the last read.</summary>
         public int CurrentPage { get; set; } = 1;
@@ -200,6 +203,20 @@ namespace Telerik.Blazor.Components
             }
             else if (Page != CurrentPage && Page > 0 && PageChanged.HasDelegate) CurrentPage = Page;
             if (!OnRead.HasDelegate || !_read) { _read = true; await ReadAsync(); }
+            if (!ReferenceEquals(_observed, Data))
+            {
+                Dispose();
+                _observed = OnRead.HasDelegate ? null : Data as INotifyCollectionChanged;
+                if (_observed != null) _observed.CollectionChanged += DataChanged;
+            }
+        }
+
+        private void DataChanged(object? sender, NotifyCollectionChangedEventArgs e) => Rebind();
+
+        public void Dispose()
+        {
+            if (_observed != null) _observed.CollectionChanged -= DataChanged;
+            _observed = null;
         }
 
         private void Apply(GridState<TItem>? state)
