@@ -17,7 +17,7 @@ using Telerik.FontIcons;
 
 namespace miteRen.Presentation.Client.Shared.Components.Invoice
 {
-    public partial class DocumentCardList
+    public partial class DocumentCardList : IDisposable
     {
         [Inject] private IMapper Mapper { get; set; }
         [Inject] private ClientLocalizer Loc { get; set; }
@@ -80,6 +80,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
         protected override void OnInitialized()
         {
             base.OnInitialized();
+            // A new document (the header's New parks the current one) rebuilds the cards from the drafts.
+            if (InvoiceViewModel != null) InvoiceViewModel.OnNewDocumentInitialized += NewDocumentInitialized;
+            if (DeliveryNoteViewModel != null) DeliveryNoteViewModel.OnNewDocumentInitialized += NewDocumentInitialized;
             // The returned task is not awaited, so OnInitialized finishes while the fetch is still
             // pending. The spinner state and the finished list reach the screen through the
             // InvokeAsync(StateHasChanged) in ReloadData's finally block.
@@ -237,6 +240,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
         private Task OnFooterActionClicked(CardActionResponseModel<DocumentHeadDto> response)
         {
             return FooterActionClicked.InvokeAsync(response);
+        }
+
+        private void NewDocumentInitialized(object? sender, EventArgs e) => _ = OnNewDocumentInitialized(sender!, e);
+
+        public void Dispose()
+        {
+            if (InvoiceViewModel != null) InvoiceViewModel.OnNewDocumentInitialized -= NewDocumentInitialized;
+            if (DeliveryNoteViewModel != null) DeliveryNoteViewModel.OnNewDocumentInitialized -= NewDocumentInitialized;
         }
 
         private async Task OnNewDocumentInitialized(object sender, EventArgs e)
