@@ -422,7 +422,8 @@ public class InvoiceService : IInvoiceService
 
     /// <summary>
     /// Stores the invoice as given; a new invoice without a status is a draft. Components are
-    /// stored below their compound line only.
+    /// stored below their compound line only. An invoice already stored (the empty draft the
+    /// register reuses for a new document) is left as it is: false, nothing new stored.
     /// </summary>
     public async Task<bool> NewInvoice(NewInvoiceCommand command, CancellationToken cancellationToken = default)
     {
@@ -434,6 +435,8 @@ public class InvoiceService : IInvoiceService
         }
 
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
+        if (await dbContext.Invoices.AnyAsync(i => i.Id == invoice.Id, cancellationToken))
+            return false;
         dbContext.Invoices.Add(invoice);
         return await dbContext.SaveChangesAsync(cancellationToken) > 0;
     }
