@@ -189,7 +189,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             { nameof(Item), Item }
         };
 
-        return GoToState(miteRen.Core.Application.Client.Common.RegisterInvoiceState.IssuedCompound, true, parameters);
+        return GoToState(miteRen.Core.Application.Client.Common.RegisterInvoiceState.IssuedInvoicesCompound, true, parameters);
     }
 
     public async Task RefreshRegisterState(RegisterInvoiceItem Item)

@@ -489,6 +489,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 // Compound editing shows the compound's sub-items instead of the document lines.
                 // Sub-items that are not RegisterInvoiceItem are mapped into new instances.
                 if ((documentState == RegisterInvoiceState.AddInvoiceCompoundItem
+                    || documentState == RegisterInvoiceState.IssuedInvoicesCompound
                     || RegisterStateViewModel.IsCompoundEdit)
                     && CompoundItem != null)
                 {
@@ -656,6 +657,7 @@ namespace miteRen.Presentation.Client.Model.Register
             // This uses the same compound condition as GetDocumentItems, so the positions line up
             // with the list built there.
             var documentItems = (RegisterStateViewModel.RegisterState == RegisterInvoiceState.AddInvoiceCompoundItem
+                || RegisterStateViewModel.RegisterState == RegisterInvoiceState.IssuedInvoicesCompound
                 || RegisterStateViewModel.IsCompoundEdit)
                 && CompoundItem != null
                 ? CompoundItem.SubItems

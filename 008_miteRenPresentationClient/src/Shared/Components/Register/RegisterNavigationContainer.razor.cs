@@ -1001,6 +1001,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 case RegisterInvoiceState.IssuedInvoices:
                 case RegisterInvoiceState.IssuedInvoiceDetails:
+                case RegisterInvoiceState.IssuedInvoicesCompound:
                     AddCascadingValue(builder, 10, ViewModel.InvoiceViewModel, invoiceContent =>
                         AddCascadingValue(invoiceContent, 0, ViewModel.DeliveryNoteViewModel, content =>
                         {
