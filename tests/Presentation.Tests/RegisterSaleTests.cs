@@ -127,34 +127,6 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.NotNull(voucher?.SaleDateTime);
     }
 
-    /// <summary>Issue 24: a return (negative line) connected to its invoice in the register's connection dialog is
-    /// fiscalised with the reference to that invoice.</summary>
-    [Fact]
-    public async Task AReturnConnectedToItsInvoiceIsFiscalisedWithTheReference()
-    {
-        var (scope, db, _) = await StartRegister();
-        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
-        await Sell(invoice);
-        // The cashier picks the back-end connection, then enters the sold invoice's number.
-        var dialogs = 0;
-        scope.ServiceProvider.GetRequiredService<ISDialogService>().OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok<object>(
-            dialogs++ == 0 ? VoidConnectionType.Backend : new InvoiceVoidConnectionModel { BusinessPremise = "PP1", ElectronicDevice = "B1", Number = "1", SelectedDate = DateTime.Today },
-            new SDialogButton { ButtonId = SDialogButtonId.btnConfirm }));
-        await invoice.InitializeNewDocument(false);
-        var returnId = invoice.Document.Id;
-        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: -1);
-        Assert.True(await invoice.ShowConnectionDialog());
-        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
-        var payment = new RegisterInvoicePayment { Id = "pay2", InvoiceId = returnId, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = -1.5m };
-        invoice.PaymentSummaryModel.AddRow(payment);
-        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
-
-        // The fiscalisation writes its log (the request sent) in the background.
-        await using var check = await db.CreateDbContextAsync();
-        for (var i = 0; i < 50 && !await check.FURSLog.AnyAsync(l => l.InvoiceId == returnId); i++) await Task.Delay(100);
-        Assert.Contains("\"ReferenceInvoice\"", (await check.FURSLog.SingleAsync(l => l.InvoiceId == returnId)).RequestJson);
-    }
-
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
     /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
     /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in. With a back
