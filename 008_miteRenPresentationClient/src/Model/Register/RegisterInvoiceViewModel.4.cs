@@ -361,14 +361,16 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 				CompoundMode = CommonParameters.CompoundItemMode,
 			});
 
-			if (result == null || !result.Succeeded || result.Data == null)
+			// A finish that succeeds without an invoice (the invoice was already issued, e.g. by a
+			// second Enter while the first finish prints) comes back as null: not confirmed.
+			if (result == null || !result.Succeeded)
             {
                 // Any failure, including this one, is caught below and wrapped again, so the
                 // caller sees only the outer message.
                 throw new Common.UserFriendlyException(result?.ErrorLines ?? Loc.GetExceptionErrorSavingInvoice(), result?.ErrorLines ?? string.Empty);
             }
             Document.Payments = payments;
-            result.Data.PosTerminalMerchantSlip = Document.PosTerminalMerchantSlip;
+            result.Data?.PosTerminalMerchantSlip = Document.PosTerminalMerchantSlip;
             await (RegisterHeader?.Refresh() ?? Task.CompletedTask);
 
             await UpdateDraftDocument(Document).ConfigureAwait(false);
