@@ -323,9 +323,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
                 SyncInvoices();
 
-                // The finished invoice is shown as the last one, and a new document starts.
+                // The finished invoice is shown as the last one, and a new document starts. The
+                // invoice is issued, so its connected documents are not offered for discarding.
                 SetLastPrintedInvoice(invoice, payments);
-                await InitializeNewDocument(true);
+                await InitializeNewDocument(true, checkConnectedDocuments: false);
 
                 return true;
             }
