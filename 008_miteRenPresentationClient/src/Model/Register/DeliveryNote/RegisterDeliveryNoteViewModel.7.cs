@@ -413,7 +413,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     public async Task GoToIssuedCompoundState(RegisterDeliveryNoteItem Item)
     {
         var data = new Dictionary<string, dynamic?> { { "Item", Item } };
-        await GoToState(RegisterInvoiceState.IssuedCompound, true, data);
+        await GoToState(RegisterInvoiceState.IssuedDeliveryNotesCompound, true, data);
     }
 
     /// <summary>

@@ -1058,7 +1058,6 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 case RegisterInvoiceState.ReadyToEditWithLastDeliveryNoteInfo:
                 case RegisterInvoiceState.ReadyToEdit_DeliveryNote:
                 case RegisterInvoiceState.ReadyToEditDelivery:
-                case RegisterInvoiceState.ReadyToCreateDeliveryNote:
                 case RegisterInvoiceState.RegisterNavigationReadyToEditDeliveryNoteState:
                     // In delivery note states the delivery note view model is the outer cascade.
                     // Invoice states nest them the other way round.
@@ -1074,6 +1073,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 case RegisterInvoiceState.IssuedDeliveryNotes:
                 case RegisterInvoiceState.IssuedDeliveryNoteDetails:
+                case RegisterInvoiceState.IssuedDeliveryNotesCompound:
                     AddCascadingValue(builder, 60, ViewModel.DeliveryNoteViewModel, deliveryNoteContent =>
                         AddCascadingValue(deliveryNoteContent, 0, ViewModel.InvoiceViewModel, content =>
                         {
