@@ -338,6 +338,9 @@ namespace miteRen.Presentation.Client.Model.Register
 
             InvoicePaymentLocked = false;
             await RefreshPaymentInfoAndInvoiceHeader();
+            // The new header's menu flags (the New button among them) are set as RefreshRegisterState
+            // sets them after its header refresh.
+            HeaderViewModel.SetMenuItemsEnabled();
             if (changeState)
             {
                 // LogoutAfterIssuing steers the register into LOGGING_OUT instead of
