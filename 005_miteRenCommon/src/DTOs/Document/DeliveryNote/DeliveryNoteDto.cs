@@ -201,10 +201,7 @@ namespace miteRen.Common.DTOs.Document.DeliveryNote
 
         public DeliveryNoteSuggestionSource InvoiceBookSource { get; set; }
 
-        /// <summary>
-        /// Has no initializer; HasAdvances and TotalAdvances throw while this list is null.
-        /// </summary>
-        public List<AdvanceDto> Advances { get; set; }
+        public List<AdvanceDto> Advances { get; set; } = new List<AdvanceDto>();
 
         public bool HasAdvances => Advances.Count > 0;
 
