@@ -156,7 +156,8 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
             }
         }
         else if (RegisterStateViewModel.RegisterState == RegisterInvoiceState.DocumentFinish
-            || RegisterStateViewModel.RegisterState == RegisterInvoiceState.TechOperation)
+            || RegisterStateViewModel.RegisterState == RegisterInvoiceState.TechOperation
+            || RegisterStateViewModel.RegisterState == RegisterInvoiceState.Start)
         {
             foreach (var item in Document?.Items ?? new List<DeliveryNoteItemDto>()!)
             {

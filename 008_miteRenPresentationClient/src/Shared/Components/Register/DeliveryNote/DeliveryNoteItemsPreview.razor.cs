@@ -24,6 +24,7 @@ public partial class DeliveryNoteItemsPreview : ItemsPreview<RegisterDeliveryNot
         base.OnInitialized();
         if (DeliveryNoteModel != null)
             DeliveryNoteModel.OnDocumentItemChanged += DeliveryNoteModel_OnDocumentItemChanged;
+        RefreshDocumentItems();
     }
 
     private void DeliveryNoteModel_OnDocumentItemChanged(object? sender, RegisterBaseViewModel<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel> e)
