@@ -240,14 +240,14 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         deliveryNote.CustomerVATLiability = updatedDeliveryNote.CustomerVATLiability;
         deliveryNote.CustomerTypeId = updatedDeliveryNote.CustomerTypeId;
         deliveryNote.DeliveryNoteDate = updatedDeliveryNote.DeliveryNoteDate;
-        deliveryNote.DeliveryNoteText = updatedDeliveryNote.DeliveryNoteText;
+        deliveryNote.DeliveryNoteText = updatedDeliveryNote.DeliveryNoteText ?? string.Empty;
         // Zero or a negative number means no number has been assigned yet, so an existing note
         // number is never cleared.
         if (updatedDeliveryNote.DeliveryNoteNumber > 0)
         {
             deliveryNote.DeliveryNoteNumber = updatedDeliveryNote.DeliveryNoteNumber;
         }
-        deliveryNote.DeliveryNoteBackendNumber = updatedDeliveryNote.DeliveryNoteBackendNumber;
+        deliveryNote.DeliveryNoteBackendNumber = updatedDeliveryNote.DeliveryNoteBackendNumber ?? string.Empty;
         // Null incoming text is stored as an empty string, and the same holds for the recipient
         // fields below.
         deliveryNote.DraftName = updatedDeliveryNote.DraftName ?? string.Empty;
@@ -288,9 +288,9 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         deliveryNote.ConsignmentWarehouseSource = updatedDeliveryNote.ConsignmentWarehouseSource;
         deliveryNote.OrderBookId = updatedDeliveryNote.OrderBookId;
         deliveryNote.Consignation = updatedDeliveryNote.Consignation;
-        deliveryNote.PriceSegmentId = updatedDeliveryNote.PriceSegmentId;
+        deliveryNote.PriceSegmentId = updatedDeliveryNote.PriceSegmentId ?? string.Empty;
         deliveryNote.PriceSegmentSource = updatedDeliveryNote.PriceSegmentSource;
-        deliveryNote.DiscountGroup = updatedDeliveryNote.DiscountGroup;
+        deliveryNote.DiscountGroup = updatedDeliveryNote.DiscountGroup ?? string.Empty;
         deliveryNote.DiscountGroupSource = updatedDeliveryNote.DiscountGroupSource;
         deliveryNote.InvoiceBookId = updatedDeliveryNote.InvoiceBookId;
         deliveryNote.InvoiceBookSource = updatedDeliveryNote.InvoiceBookSource;
