@@ -159,8 +159,8 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                     var confirmed = await DialogService.ShowConfirmCancelMessageBox(
                         title: Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
                         markupMessage: new MarkupString($"{Loc.GetDeliveryNotesDeliveryNoteTransactionTypeNotAllowed()}<br />{
-                            Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Untaxed)?.Name,
-                            TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Taxed)?.Name)}"));
+                            Loc.GetDeliveryNotesDeliveryNoteChangeTransactionTypeAllItems(TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Taxed)?.Name,
+                            TransactionTypeList.FirstOrDefault(x => x.Id == TransactionType.Untaxed)?.Name)}"));
                     if (confirmed == true)
                     {
                         Document.TransactionType = TransactionType.Untaxed;
