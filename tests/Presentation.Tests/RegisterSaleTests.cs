@@ -106,6 +106,29 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(InvoiceVoidStatus.Voided, (await check.Invoices.SingleAsync(i => i.Id == id)).VoidStatus);
     }
 
+    /// <summary>Issue 34: a partial void (Prepare on one selected line) is stored with its line negated under a new id,
+    /// and issued with the reference to the original.</summary>
+    [Fact]
+    public async Task APartialVoidIsIssuedWithItsLineNegatedAndTheReference()
+    {
+        var (scope, db, _) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+        var espresso = (await invoice.InvoiceService.GetInvoice(new GetInvoiceQuery { Id = id })).Items.Single(i => i.Name == "Espresso");
+
+        Assert.True(await invoice.InitializeVoidInvoice(id, [espresso.Id], null));
+        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
+        var payment = new RegisterInvoicePayment { Id = "pay2", InvoiceId = invoice.Document.Id, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = -3m };
+        invoice.PaymentSummaryModel.AddRow(payment);
+        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
+
+        await using var check = await db.CreateDbContextAsync();
+        var storno = await check.Invoices.Include(i => i.InvoiceItems).SingleAsync(i => i.RefInvoiceNumber == "1");
+        Assert.Equal((DocumentStatus.Completed, -3m), (storno.DocumentStatus, storno.TotalPayment));
+        Assert.Equal(-2m, Assert.Single(storno.InvoiceItems).Quantity);
+        Assert.Equal($"invoice: EOR {storno.EOR}", furs.Answers.Last());
+    }
+
     /// <summary>Issue 26: a voucher on the invoice is sold at the back end once the finish has issued the invoice.</summary>
     [Fact]
     public async Task AVoucherOnAFinishedInvoiceIsSoldAtTheBackEnd()

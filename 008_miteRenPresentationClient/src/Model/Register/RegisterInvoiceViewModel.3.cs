@@ -74,7 +74,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             result.Data.Items = result.Data.Items.Where(f => partialInvoiceItems.Contains(f.Id)).ToList();
         }
         await InitializeNewInvoiceHeader(result.Data);
-        InitializeFromDto(result.Data);
+        InitializeFromDto(result.Data, true);
         SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device, null);
         // Set to false for a partial void and left null for a full void.
         Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
@@ -126,7 +126,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             invoiceToVoid.Items = invoiceToVoid.Items.Where(f => partialInvoiceItems.Contains(f.Id)).ToList();
         }
         await InitializeNewInvoiceHeader(invoiceToVoid);
-        InitializeFromDto(invoiceToVoid);
+        InitializeFromDto(invoiceToVoid, true);
         SetDtoInvoiceReference(originalInvoice, Document, InvoiceVoidStatus.Voiding, RefInvoiceStorage.Device);
         Document!.IsFullVoidOverride = partialInvoiceItems is not null && partialInvoiceItems.Any() ? false : null;
         var newInvoiceCommand = new NewInvoiceCommand { Invoice = Document };
