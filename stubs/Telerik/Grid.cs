@@ -444,8 +444,12 @@ namespace Telerik.Blazor.Components
                 r.AddAttribute(0, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async e =>
                 {
                     await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
+                    // A click makes the row the selection; Ctrl+click adds or removes it.
                     if (SelectionMode != GridSelectionMode.None && !_columns.OfType<GridCheckboxColumn>().Any(c => c.CheckBoxOnlySelection))
-                        await ToggleSelection(item!);
+                    {
+                        if (!e.CtrlKey && !e.MetaKey) SelectedItems = new List<TItem>();
+                        await ToggleSelection(item!, e.CtrlKey || e.MetaKey ? null : true);
+                    }
                 }));
                 r.AddAttribute(1, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => OnRowDoubleClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
             });
