@@ -1,9 +1,9 @@
 // Stand-in for a Bankart card terminal (TCP): frames are STX, ISO-8859-2 text, ETX, then an LRC byte
 // (XOR of the text and ETX); the register's frames start with one extra STX. Fields are separated by
 // FS. Each valid frame is acknowledged with ACK (an invalid LRC with NAK). A sale (01), refund (05)
-// or void (10, 11) is answered with a hold message ("20", card prompt), then an answer ("10") for the
-// requested amount with a new transaction number; the cancel request ("23") during the card prompt
-// ends the transaction with an error message ("22").
+// or void (10, 11) is answered with a hold message ("20", card prompt, repeated every 3 s while the
+// card is awaited), then an answer ("10") for the requested amount with a new transaction number; the
+// cancel request ("23") during the card prompt ends the transaction with an error message ("22").
 using System.Collections.Concurrent;
 using System.Net.Sockets;
 using System.Text;
@@ -25,6 +25,9 @@ public sealed class BankartTerminal : TcpTerminal
     private int _lastTransaction = Random.Shared.Next(100000, 900000);
 
     public BankartTerminal(int port = 2000) : base(port) { }
+
+    /// <summary>Milliseconds between the repeats of the card prompt.</summary>
+    public int HoldRepeatMs { get; set; } = 3000;
 
     protected override async Task Session(NetworkStream stream, CancellationToken token)
     {
@@ -74,9 +77,17 @@ public sealed class BankartTerminal : TcpTerminal
         var type = head.Substring(10, 2);
         var originalNumber = head.Length > 15 ? head[15..] : "";
         var frame = Frame($"20{terminal}00VSTAVI/POTEGNI KARTICO");
-        sent(frame);
-        await Send(stream, write, frame);
-        try { await Task.Delay(CardDelayMs, cancel); }
+        try
+        {
+            // The prompt is sent again every HoldRepeatMs while the card is awaited, as the register's own
+            // terminal simulation (BankartTestResponse prompts) repeats it.
+            for (var waited = 0; waited == 0 || waited < CardDelayMs; waited += HoldRepeatMs)
+            {
+                sent(frame);
+                await Send(stream, write, frame);
+                await Task.Delay(Math.Max(0, Math.Min(HoldRepeatMs, CardDelayMs - waited)), cancel);
+            }
+        }
         catch (OperationCanceledException)
         {
             frame = Frame($"22{terminal}00PREKINJENO");

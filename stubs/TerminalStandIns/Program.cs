@@ -1,5 +1,5 @@
 // Stand-ins for the payment terminals, on 127.0.0.1:
-//   dotnet run --project stubs/TerminalStandIns -- bankart [port]                 (TCP, port 2000 unless given)
+//   dotnet run --project stubs/TerminalStandIns -- bankart [port] [card delay ms]  (TCP, port 2000 unless given)
 //   dotnet run --project stubs/TerminalStandIns -- monri [port]                   (TCP, port 6666 unless given)
 //   dotnet run --project stubs/TerminalStandIns -- lannezo [port] [user] [password] (HTTP, port 8080 unless given)
 // Stops on Enter, Ctrl+C or SIGTERM.
@@ -12,7 +12,7 @@ Action stop;
 int port;
 switch (kind)
 {
-    case "bankart": { var t = new BankartTerminal(Port(2000)); await t.StartAsync(); (stop, port) = (t.Stop, t.Port); break; }
+    case "bankart": { var t = new BankartTerminal(Port(2000)); if (args.Length > 2) t.CardDelayMs = int.Parse(args[2]); await t.StartAsync(); (stop, port) = (t.Stop, t.Port); break; }
     case "monri": { var t = new MonriTerminal(Port(6666)); await t.StartAsync(); (stop, port) = (t.Stop, t.Port); break; }
     case "lannezo":
         {
