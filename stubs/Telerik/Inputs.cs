@@ -257,7 +257,8 @@ namespace Telerik.Blazor.Components
                 await OnChange.InvokeAsync(Value);
             }));
             b.AddElementReferenceCapture(7, e => Element = e);
-            if (DefaultText != null || Placeholder != null)
+            // A value that no item has shows the default text, or nothing (not the first item, as a bare select would).
+            if (DefaultText != null || Placeholder != null || !items.Any(i => EqualityComparer<TValue>.Default.Equals(ValueOf(i)!, Value!)))
             {
                 b.OpenElement(8, "option");
                 b.AddAttribute(9, "value", "-1");
