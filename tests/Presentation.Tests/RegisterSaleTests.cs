@@ -85,13 +85,16 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
     }
 
     /// <summary>Issue 24: a full void through the register stores the storno with the returned payment and the
-    /// cashier's reason, and the original reads voided.</summary>
+    /// cashier's reason (only its own change, not the original's earlier payment change), and the original reads voided.</summary>
     [Fact]
     public async Task AVoidStoresTheStornoWithItsPaymentAndReason_AndTheOriginalReadsVoided()
     {
         var (scope, db, _) = await StartRegister();
         var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
         var id = await Sell(invoice);
+        // Its payment was changed before (Payments tab, Save): the storno does not take that change over.
+        Assert.True(await invoice.InvoiceService.UpdateInvoicePayments(await invoice.InvoiceService.GetInvoice(new GetInvoiceQuery { Id = id }),
+            new IssuedInvoiceChangeModel { Name = "Ana", Reason = "Paid later", Tag = "O" }));
         // The cashier gives the reason in the change-reason dialog and confirms.
         scope.ServiceProvider.GetRequiredService<ISDialogService>().OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(
             new IssuedInvoiceChangeModel { Name = "Ana", Reason = "Wrong table", Tag = "S" }, new SDialogButton { ButtonId = SDialogButtonId.btnConfirm }));

@@ -429,6 +429,9 @@ public class InvoiceService : IInvoiceService
     {
         var invoice = Mapper.Map<InvoiceEntity>(command.Invoice);
         invoice.DocumentStatus ??= DocumentStatus.Draft;
+        // A new invoice has no payment changes of its own (ChangePayments records them); those a
+        // storno copies from the invoice it voids stay with that invoice.
+        invoice.InvoicePaymentChanges.Clear();
         foreach (var item in invoice.InvoiceItems)
         {
             PrepareLine(item);
