@@ -255,6 +255,7 @@ namespace Telerik.Blazor.Components
             {
                 b.OpenElement(5, "div");
                 b.AddAttribute(6, "class", "k-overlay");
+                b.AddAttribute(7, "style", "position:fixed;top:0;left:0;width:100%;height:100%;z-index:10000;background:#000;opacity:.3;");
                 b.AddAttribute(7, "onclick", EventCallback.Factory.Create(this, ToggleAsync));
                 b.CloseElement();
                 b.OpenElement(8, "div");

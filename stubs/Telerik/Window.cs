@@ -15,7 +15,9 @@ namespace Telerik.Blazor.Components
             {
                 b.OpenElement(0, "div");
                 b.AddAttribute(1, "class", "k-overlay");
-                if (overlayClick != null) b.AddAttribute(2, "onclick", EventCallback.Factory.Create(receiver!, overlayClick));
+                // The theme's overlay covers the page behind a modal window (no theme CSS is served here).
+                b.AddAttribute(2, "style", "position:fixed;top:0;left:0;width:100%;height:100%;z-index:10001;background:#000;opacity:.3;");
+                if (overlayClick != null) b.AddAttribute(3, "onclick", EventCallback.Factory.Create(receiver!, overlayClick));
                 b.CloseElement();
             }
             b.OpenElement(3, "div");
