@@ -253,11 +253,7 @@ namespace Telerik.Blazor.Components
             Attrs(b, "k-drawer-container", "position:relative;");
             if (Expanded)
             {
-                b.OpenElement(5, "div");
-                b.AddAttribute(6, "class", "k-overlay");
-                b.AddAttribute(7, "style", "position:fixed;top:0;left:0;width:100%;height:100%;z-index:10000;background:#000;opacity:.3;");
-                b.AddAttribute(7, "onclick", EventCallback.Factory.Create(this, ToggleAsync));
-                b.CloseElement();
+                WindowMarkup.Overlay(b, 5, 10000, EventCallback.Factory.Create(this, ToggleAsync));
                 b.OpenElement(8, "div");
                 b.AddAttribute(9, "class", "k-drawer telerik-blazor k-drawer-start");
                 b.AddAttribute(10, "style", "position:fixed;top:0;bottom:0;left:0;z-index:10001;" + StyleOf("width", Width));

@@ -7,19 +7,24 @@ namespace Telerik.Blazor.Components
 {
     internal static class WindowMarkup
     {
+        /// <summary>The theme's overlay: it covers the page behind a modal window or an open drawer (no theme CSS is served here).</summary>
+        public static void Overlay(RenderTreeBuilder b, int sequence, int zIndex, EventCallback? onclick)
+        {
+            b.OpenRegion(sequence);
+            b.OpenElement(0, "div");
+            b.AddAttribute(1, "class", "k-overlay");
+            b.AddAttribute(2, "style", $"position:fixed;top:0;left:0;width:100%;height:100%;z-index:{zIndex};background:#000;opacity:.3;");
+            if (onclick != null) b.AddAttribute(3, "onclick", onclick.Value);
+            b.CloseElement();
+            b.CloseRegion();
+        }
+
         /// <summary>Overlay plus a window div with title bar, content and optional footer.</summary>
         public static void Modal(RenderTreeBuilder b, string cls, object? title, RenderFragment content, RenderFragment? footer,
             RenderFragment? actions = null, string? style = null, string? id = null, bool overlay = true, Action? overlayClick = null, object? receiver = null)
         {
             if (overlay)
-            {
-                b.OpenElement(0, "div");
-                b.AddAttribute(1, "class", "k-overlay");
-                // The theme's overlay covers the page behind a modal window (no theme CSS is served here).
-                b.AddAttribute(2, "style", "position:fixed;top:0;left:0;width:100%;height:100%;z-index:10001;background:#000;opacity:.3;");
-                if (overlayClick != null) b.AddAttribute(3, "onclick", EventCallback.Factory.Create(receiver!, overlayClick));
-                b.CloseElement();
-            }
+                Overlay(b, 0, 10001, overlayClick != null ? EventCallback.Factory.Create(receiver!, overlayClick) : null);
             b.OpenElement(3, "div");
             b.AddAttribute(4, "class", "telerik-blazor k-window " + cls);
             b.AddAttribute(5, "role", "dialog");

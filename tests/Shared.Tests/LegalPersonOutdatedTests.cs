@@ -8,16 +8,10 @@ namespace Shared.Tests;
 
 public class LegalPersonOutdatedTests
 {
-    /// <summary>Texts come back as their keys.</summary>
-    private sealed class KeyLocalizer() : ClientLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
     private static IRenderedComponent<LegalPersonOutdated> Render(LegalPersonInfoDto selected, BusinessDirectoryDto directory)
     {
         var ctx = new BunitContext();
-        ctx.Services.AddSingleton<ClientLocalizer>(new KeyLocalizer());
+        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
         return ctx.Render<LegalPersonOutdated>(p => p
             .Add(c => c.SelectedPartner, selected)
             .Add(c => c.VPIPartner, directory));
