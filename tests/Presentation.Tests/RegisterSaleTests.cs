@@ -84,6 +84,22 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(["Espresso", "Croissant"], preview.GetDocumentItems().Select(i => i.Name).Order().Reverse());
     }
 
+    /// <summary>Issue 37: Cash takes the invoice to the payment screen, whose item grid lists its lines with their values.</summary>
+    [Fact]
+    public async Task ThePaymentScreenListsTheInvoicesLines()
+    {
+        var (scope, _, _) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I2", Name = "Croissant", Price = 2m, VATRateId = "S", Type = "B" });
+
+        await invoice.FinishInvoice(PaymentMethod.Cash);
+
+        Assert.Contains(RegisterStateViewModel.RegisterState, new[] { RegisterInvoiceState.PaymentOptions, RegisterInvoiceState.Payment });
+        Assert.Equal([("Espresso", 3m), ("Croissant", 2m)], invoice.GetDocumentItems().Select(i => (i.Name, i.Value ?? 0)));
+    }
+
     /// <summary>Issue 24: a full void through the register stores the storno with the returned payment and the
     /// cashier's reason (only its own change, not the original's earlier payment change), and the original reads voided.</summary>
     [Fact]

@@ -510,6 +510,8 @@ namespace miteRen.Presentation.Client.Model.Register
                     || documentState == RegisterInvoiceState.EditInvoiceDisplayTotal
                     || documentState == RegisterInvoiceState.EditInvoiceStart
                     || documentState == RegisterInvoiceState.ReadyToEditInvoice
+                    || documentState == RegisterInvoiceState.PaymentOptions || documentState == RegisterInvoiceState.InterimInvoice
+                    || documentState == RegisterInvoiceState.Payment || documentState == RegisterInvoiceState.RegisterInvoiceBusy
                     || documentState == RegisterInvoiceState.Undefined)
                 {
                     // In these states only lines that already are RegisterInvoiceItem are shown,
