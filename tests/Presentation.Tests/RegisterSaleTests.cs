@@ -153,6 +153,56 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.NotNull(voucher?.SaleDateTime);
     }
 
+    /// <summary>Issue 35: in the default compound mode (CompoundItemMode unset) a compound item's line, the finish panel,
+    /// the stored and fiscalised invoice and the preview give one amount, the compound's own price.</summary>
+    [Fact]
+    public async Task ACompoundLineGivesOneAmountFromTheSaleToThePreview()
+    {
+        var (scope, db, cert) = await StartRegister();
+        // The seed's compound item: Meni 3001 (20,00) of Kava ×2 and Vino ×1, priced by the company's regular price list.
+        var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
+        await using (var seed = new CodeTableDbContext(new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options))
+        {
+            seed.Items!.AddRange(new Item { Id = "1001", Type = "A", Name = "Kava", MeasurementUnit = "kos", VATRateId = "S", Price = 1.8m },
+                new Item { Id = "1003", Type = "A", Name = "Vino", MeasurementUnit = "kos", VATRateId = "S", Price = 25m },
+                new Item { Id = "3001", Type = "N", Name = "Meni", MeasurementUnit = "kos", VATRateId = "S", Price = 20m, CompoundAmount = 1m });
+            seed.ComponentItems!.AddRange(new ComponentItem { CompoundId = "3001", ComponentId = "1001", Amount = 2m },
+                new ComponentItem { CompoundId = "3001", ComponentId = "1003", Amount = 1m });
+            seed.PriceList!.Add(new PriceList { Id = "MPC", Name = "MPC" });
+            seed.PriceListItem!.AddRange(new PriceListItem { Id = "MPC-1001", PriceListId = "MPC", ItemCode = "1001", SellingPrice = 1.8m },
+                new PriceListItem { Id = "MPC-1003", PriceListId = "MPC", ItemCode = "1003", SellingPrice = 25m },
+                new PriceListItem { Id = "MPC-3001", PriceListId = "MPC", ItemCode = "3001", SellingPrice = 20m });
+            seed.Parameter!.Add(new Parameter { Id = "p2", Name = "CompanyInfoDto", CompanyId = scope.ServiceProvider.GetRequiredService<IPosAppContext>().CurrentPosDevice!.CompanyID,
+                Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "10546723", RegularPriceList = "MPC" }) });
+            await seed.SaveChangesAsync();
+        }
+        // As the register's start loads the price lists; then the tile, and Cash, which waits for the recalculation.
+        await scope.ServiceProvider.GetRequiredService<IPricelistService>().ReloadData();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        var draftId = invoice.Document.Id;
+        await invoice.AddInvoiceItem(new ItemDto { Id = "3001", Name = "Meni", MeasurementUnit = "kos", Price = 20m, VATRateId = "S", Type = "N", CompoundAmount = 1m });
+        await invoice.WaitForRecalculationBeforePaymentState();
+        Assert.Equal((20m, 20m), (Assert.Single(invoice.Document.Items).Value, invoice.GetInvoiceSummary()));
+
+        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
+        var payment = new RegisterInvoicePayment { Id = "pay1", InvoiceId = draftId, PaymentMethod = cash.Id, PaymentMethodObj = cash, Amount = 30m };
+        invoice.PaymentSummaryModel.AddRow(payment);
+        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [cash] = payment }));
+        Assert.Equal((20m, 10m), (invoice.LastFinishedDocument!.TotalPayment, invoice.LastFinishedDocument.ReturnAmount));
+
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.Include(i => i.InvoiceItems).SingleAsync(i => i.Id == draftId);
+        Assert.Equal((20m, 20m), (stored.TotalPayment, stored.InvoiceItems.Single(i => i.Name == "Meni").Value));
+        var signed = cert.GetRSAPrivateKey()!.SignData(System.Text.Encoding.UTF8.GetBytes(
+            $"10546723{stored.IssueDateTime:dd.MM.yyyy HH:mm:ss}{stored.InvoiceNumber}PP1B120.00"), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
+
+        var preview = invoice.GetPreviewViewModel();
+        await preview.ChangeInvoice(await invoice.InvoiceService.GetInvoice(new GetInvoiceQuery { Id = draftId }));
+        Assert.Equal((20m, 20m), (preview.Document.TotalPayment, preview.GetDocumentItems().Single(i => i.Name == "Meni").Value));
+    }
+
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
     /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
     /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in. With a back

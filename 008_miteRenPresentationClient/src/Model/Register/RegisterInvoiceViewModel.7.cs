@@ -87,7 +87,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
                 // A compound item's amounts are the sums of its sub-items whenever compound mode
                 // is on. This replaces whatever amounts were mapped onto the parent line.
-                if (newInvoiceItem.SubItems.Any() && CommonParameters.CompoundItemMode != CompoundItemMode.CompoundItemOff)
+                if (newInvoiceItem.SubItems.Any() && CommonParameters.CompoundItemMode != CompoundItemMode.Standard)
                 {
                     newInvoiceItem.ItemPrice = newInvoiceItem.SubItems.Sum(s => s.ItemPrice);
 
