@@ -46,6 +46,8 @@ public sealed class Seed
     public List<JsonElement> BusinessDirectory { get; set; } = [];
     /// <summary>Customers' advances, each an AdvanceItem message with the customer's CustomerId.</summary>
     public List<JsonElement> Advances { get; set; } = [];
+    /// <summary>Proforma invoices to copy lines from, each in the InvoiceDto shape with its Items.</summary>
+    public List<JsonElement> ProformaInvoices { get; set; } = [];
     /// <summary>The oldest client version ("year.month.day.sequence") the back end works with.</summary>
     public string MinimumClientVersion { get; set; } = "";
 

@@ -1,7 +1,7 @@
 // Stand-in for the back end's code-table download (CodeTable): builds a code-table database with the
 // client's own schema (011 CodeTableDbContext and its migrations), fills it from the seed file's
-// CodeTable rows and then the parameters and tile schemas the devices saved (same Id replaces), and
-// streams the file in chunks; a download can be cancelled by its transaction id.
+// CodeTable rows and then the parameters (but the terminal licence flags) and tile schemas the devices
+// saved (same Id replaces), and streams the file in chunks; a download can be cancelled by its transaction id.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -18,6 +18,7 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
 {
     private const int ChunkSize = 64 * 1024;
     private static readonly ConcurrentDictionary<string, CancellationTokenSource> Downloads = new();
+    private static readonly string[] LicenceFlags = ["PosTerminalEnabled", "BankartEnabled", "SIXPaymentsEnabled", "LannezoEnabled", "MonriEnabled"];
 
     public override async Task GetFile(GetFileRequest request, IServerStreamWriter<GetFileResponse> responseStream, ServerCallContext context)
     {
@@ -58,7 +59,8 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
 
     /// <summary>
     /// The seed's rows, then the parameters and tile schemas saved for the asking device's company (the
-    /// parameters of every premise and device or of its own, as RefreshParameters hands them).
+    /// parameters of every premise and device or of its own, as RefreshParameters hands them); a saved
+    /// terminal licence flag is not handed back, as the licence is not the device's to give.
     /// </summary>
     private JsonElement Rows(SeedDevice? device)
     {
@@ -68,7 +70,8 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
         Put(rows, "Parameter", parameters
             .Where(p => device != null && p.BackendCompanyId == device.CompanyID
                 && (p.BuisnessPremiseId.Length == 0 || p.BuisnessPremiseId == device.BusinessPremiseID)
-                && (p.ElectronicDeviceId.Length == 0 || p.ElectronicDeviceId == device.ElectronicDeviceID))
+                && (p.ElectronicDeviceId.Length == 0 || p.ElectronicDeviceId == device.ElectronicDeviceID)
+                && !LicenceFlags.Contains(p.Name))
             .Select(p => JsonSerializer.SerializeToNode(new { p.Id, p.Name, p.Value, CompanyId = p.BackendCompanyId, p.ElectronicDeviceId, p.BuisnessPremiseId, p.UserId, p.ViewMode })!));
         Put(rows, "TileSchema", schemas.Where(s => s.CompanyId == device?.CompanyID)
             .Select(s => JsonSerializer.SerializeToNode(new { s.Id, s.Name, s.Schema, s.Active })!));

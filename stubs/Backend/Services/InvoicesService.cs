@@ -1,6 +1,7 @@
 // Stand-in for the back end's invoice store (Invoices): keeps the invoices the client sends, gives
-// them numbers when asked, applies the client's later updates (void, fiscalization, register,
-// payments, print copies, corrections) and lists them back.
+// them numbers when asked, marks the delivery notes their lines were copied from invoiced, applies
+// the client's later updates (void, fiscalization, register, payments, print copies, corrections)
+// and lists them back; offers the seed's proforma invoices and the open delivery notes to copy from.
 using System.Text.Json.Nodes;
 using Grpc.Core;
 using static Backend.Json;
@@ -70,9 +71,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     }
 
     /// <summary>
-    /// Documents to copy lines from, of the asked type, among the documents this back end stores:
-    /// its delivery notes for DeliveryNote (3), its invoices for ProformaInvoice (1), none for the
-    /// other types; of the customer when one is given, newest first.
+    /// Documents to copy lines from, of the asked type: the stored delivery notes not yet invoiced for
+    /// DeliveryNote (3), the seed's proforma invoices for ProformaInvoice (1), none for the other
+    /// types; of the customer when one is given, newest first.
     /// </summary>
     public override async Task GetItemCopyDocuments(GetItemCopyDocumentsRequest request, IServerStreamWriter<ItemCopyDocument> responseStream, ServerCallContext context)
     {
@@ -109,8 +110,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 
     private List<(JsonObject Document, string NumberField, string DateField)> CopyDocuments(int documentType) => documentType switch
     {
-        1 => store.Read(d => d.Invoices.Select(i => (Json.Parse(i), "InvoiceNumber", "IssueDateTime")).ToList()),
-        3 => store.Read(d => d.DeliveryNotes.Select(n => (Json.Parse(n), "DeliveryNoteNumber", "DeliveryNoteDate")).ToList()),
+        1 => store.Seed.ProformaInvoices.Select(p => (Json.Parse(p.GetRawText()), "InvoiceNumber", "IssueDateTime")).ToList(),
+        3 => store.Read(d => d.DeliveryNotes.Select(n => (Json.Parse(n), "DeliveryNoteNumber", "DeliveryNoteDate"))
+            .Where(n => n.Item1["Invoiced"] is not JsonValue v || !v.TryGetValue<bool>(out var invoiced) || !invoiced).ToList()),
         _ => [],
     };
 
@@ -165,7 +167,8 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 
     /// <summary>
     /// Replaces an invoice with the same Id or adds it; a new number is the next one of its year,
-    /// premise and device.
+    /// premise and device. The delivery notes its lines were copied from (type 3, number, year) are
+    /// marked invoiced.
     /// </summary>
     private static string Save(StoreData data, JsonObject invoice, bool requestNumber)
     {
@@ -180,6 +183,14 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
             invoice["InvoiceNumber"] = next;
             invoice["InternalInvoiceNumber"] = next.ToString();
         }
+        foreach (var line in (invoice["Items"] as JsonArray ?? []).OfType<JsonObject>().Where(l => Int(l, "ConnectedDocumentType") == 3))
+            for (var i = 0; i < data.DeliveryNotes.Count; i++)
+                if (Json.Parse(data.DeliveryNotes[i]) is var note && Int(note, "DeliveryNoteNumber").ToString() == Text(line, "ConnectedDocumentNumber")
+                    && Int(note, "Year") == Int(line, "ConnectedDocumentYear"))
+                {
+                    note["Invoiced"] = true;
+                    data.DeliveryNotes[i] = note.ToJsonString();
+                }
         return Json.Put(data.Invoices, invoice);
     }
 }

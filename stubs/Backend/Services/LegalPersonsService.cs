@@ -1,6 +1,7 @@
-// Stand-in for the back end's customer register (LegalPersonsRpc): searches the seed's customers by
-// VAT number, name or code; answers a customer's advances from the seed and the advance invoices the
-// client sent, less what later invoices used of them.
+// Stand-in for the back end's customer register (LegalPersonsRpc): searches the seed's customers and
+// those the client sent on invoices and delivery notes to keep (SaveToCodeTable) by VAT number, name
+// or code; answers a customer's advances from the seed and the advance invoices the client sent, less
+// what later invoices used of them.
 using System.Text.Json.Nodes;
 using Google.Protobuf;
 using Grpc.Core;
@@ -11,7 +12,36 @@ namespace Backend.Services;
 
 public sealed class LegalPersonsService(Store store) : LegalPersonsRpc.LegalPersonsRpcBase
 {
-    private List<LegalPersonsSearchItem> Customers => Seed.Messages<LegalPersonsSearchItem>(store.Seed.LegalPersons);
+    private List<LegalPersonsSearchItem> Customers
+    {
+        get
+        {
+            var customers = Seed.Messages<LegalPersonsSearchItem>(store.Seed.LegalPersons);
+            // The customer of each stored document marked SaveToCodeTable, the latest copy of each id
+            // the seed does not hold.
+            var documents = store.Read(d => d.Invoices.Concat(d.DeliveryNotes).Select(Parse).ToList())
+                .Where(doc => doc["SaveToCodeTable"] is JsonValue save && save.TryGetValue<bool>(out var keep) && keep && Text(doc, "CustomerId") != "");
+            foreach (var doc in documents.Reverse().DistinctBy(doc => Text(doc, "CustomerId")).Where(doc => customers.All(c => c.Id != Text(doc, "CustomerId"))))
+                customers.Add(new LegalPersonsSearchItem
+                {
+                    Id = Text(doc, "CustomerId"),
+                    Name = Text(doc, "CustomerName"),
+                    Address = Text(doc, "CustomerAddress"),
+                    StreetNumber = Text(doc, "CustomerStreetNumber"),
+                    PostCode = Text(doc, "CustomerPost"),
+                    City = Text(doc, "CustomerCity"),
+                    CountryCode = Text(doc, "CustomerCountry"),
+                    VatNumber = Text(doc, "CustomerVAT"),
+                    RegistrationNumber = Text(doc, "CustomerRegistrationNumber"),
+                    VATLiability = Int(doc, "CustomerVATLiability") == 1,
+                    IBANNumber = Text(doc, "CustomerIBANNumber"),
+                    PhoneNumber = Text(doc, "CustomerPhoneNumber"),
+                    GSM = Text(doc, "CustomerGSM"),
+                    EMail = Text(doc, "CustomerEMail"),
+                });
+            return customers;
+        }
+    }
 
     public override async Task SearchLegalPersonsByVAT(LegalPersonsVATRequest request, IServerStreamWriter<LegalPersonsSearchItem> responseStream, ServerCallContext context)
     {
