@@ -82,19 +82,27 @@ public sealed class RemoteServicesTests : IAsyncLifetime
     [Fact]
     public async Task Invoice_set_through_InvoiceRemoteService_comes_back_from_GetInvoice()
     {
+        // The stand-in takes invoices only from a device signed in with its key.
+        var auth = new AuthClientService(services.GetRequiredService<IMapper>(), new GrpcChannelProvider(), services, new VersionService());
+        var device = await auth.RegisterDevice(new RegisterDeviceCommand { Url = url, ServerID = "DEMO-1", ClientID = "client-1" });
+        var login = await auth.Login(new GetLoginQuery { Url = url, ClientID = "client-1", CompanyID = device.CompanyID, BusinessPremiseID = device.BusinessPremiseID, ElectronicDeviceID = device.ElectronicDeviceID });
         var invoices = new InvoiceRemoteService(services.GetRequiredService<IMapper>(), new GrpcChannelProvider(), new VersionService(), null!, null!);
         var invoice = new InvoiceDto { Year = 2026, BusinessPremiseId = "PP1", ElectronicDeviceId = "BLG1" };
 
-        var saved = await invoices.SetInvoices(new SetInvoicesCommand { Url = url, Invoices = [invoice], RequestInvoiceNumber = true }).SingleAsync();
+        var set = new SetInvoicesCommand { Url = url, Invoices = [invoice], RequestInvoiceNumber = true };
+        set.AddBearerAuthorizationHeader(login.APIKey);
+        var saved = await invoices.SetInvoices(set).SingleAsync();
 
-        var found = await invoices.GetInvoice(new GetInvoiceQuery
+        var get = new GetInvoiceQuery
         {
             Url = url,
             Year = 2026,
             BusinessPremiseId = "PP1",
             ElectronicDeviceId = "BLG1",
             InternalInvoiceNumber = saved.InternalInvoiceNumber,
-        });
+        };
+        get.AddBearerAuthorizationHeader(login.APIKey);
+        var found = await invoices.GetInvoice(get);
         Assert.NotNull(found);
         Assert.Equal("1", found.InternalInvoiceNumber);
         Assert.Equal(1, found.InvoiceNumber);

@@ -1,14 +1,15 @@
 using System.Reflection;
 using AutoMapper;
 using Grpc.Core;
+using MediatR;
 using Invoice.Tests;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
+using miteRen.Common.Models;
 using miteRen.Common.Utils;
 using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
-using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Infrastructure.Client.Services.Invoice;
 
@@ -19,17 +20,18 @@ public class SyncEorZoiTests : IClassFixture<InvoiceDatabase>
     private readonly InvoiceDatabase db;
     public SyncEorZoiTests(InvoiceDatabase db) => this.db = db;
 
-    /// <summary>Back end that holds the given ids without fiscal data and records what it is sent.</summary>
+    /// <summary>Back end that holds the given ids without fiscal data and records what it is sent, reached
+    /// through the mediator as the requests' handlers reach it.</summary>
     public class Backend : DispatchProxy
     {
         public Func<IEnumerable<string>> Missing = () => [];
         public List<InvoiceUpdateFiscalizationDto> Sent = [];
 
-        protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
+        protected override object? Invoke(MethodInfo? method, object?[]? args) => args![0] switch
         {
-            nameof(IInvoiceRemoteService.GetMissingFiscalizationInvoices) => Lookup((GetMissingFiscalizationInvoicesQuery)args![0]!),
-            nameof(IInvoiceRemoteService.SetFiscalizationInvoices) => Store((SetFiscalizationInvoicesCommand)args![0]!),
-            _ => throw new NotSupportedException(method.Name),
+            GetMissingFiscalizationInvoicesQuery query => Result<IAsyncEnumerable<InvoiceFiscalizationLookupDto>>.SuccessAsync(Lookup(query)),
+            SetFiscalizationInvoicesCommand command => Result<IAsyncEnumerable<InvoiceUpdateFiscalizationDto>>.SuccessAsync(Store(command)),
+            _ => throw new NotSupportedException(method!.Name),
         };
 
         private async IAsyncEnumerable<InvoiceFiscalizationLookupDto> Lookup(GetMissingFiscalizationInvoicesQuery query)
@@ -46,7 +48,7 @@ public class SyncEorZoiTests : IClassFixture<InvoiceDatabase>
 
     private (InvoiceService, Backend) ServiceWith(Func<IEnumerable<string>> missing)
     {
-        var remote = DispatchProxy.Create<IInvoiceRemoteService, Backend>();
+        var remote = DispatchProxy.Create<IMediator, Backend>();
         var backend = (Backend)(object)remote;
         backend.Missing = missing;
         var mapper = new MapperConfiguration(cfg => cfg.AddMaps(typeof(InvoiceService).Assembly)).CreateMapper();

@@ -13,6 +13,7 @@ using miteRen.Common.Models;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Common;
+using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Cashier.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
@@ -23,6 +24,7 @@ using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Presentation.Client.Model.Register;
+using RemoteInvoiceQuery = miteRen.Core.Application.Client.Features.RPC.Invoices.Queries.GetInvoiceQuery;
 
 namespace Presentation.Tests;
 
@@ -151,6 +153,29 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         for (var i = 0; i < 50 && voucher?.SaleDateTime == null; i++, await Task.Delay(200))
             voucher = (await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new GetVoucherSerialQuery { ItemCode = "V50", Serial = "B-0001" })).Data;
         Assert.NotNull(voucher?.SaleDateTime);
+    }
+
+    /// <summary>Issue 32: the invoice sync reaches the back end the device registered at, with the device's key (the
+    /// stand-in refuses invoice calls without one), and the back end then holds the invoice.</summary>
+    [Fact]
+    public async Task AnIssuedInvoiceIsSyncedToTheRegisteredBackEndWithTheDevicesKey()
+    {
+        await using var backEnd = await ServedBackEnd.StartWith("invoice-sync-test", []);
+        var (scope, db, _) = await StartRegister($"https://localhost:{backEnd.Port}");
+        var id = await Sell(ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider));
+
+        var mediator = scope.ServiceProvider.GetRequiredService<IMediator>();
+        Assert.True((await mediator.Send(new SynchronizationInvoiceTriggerCommand())).Succeeded);
+
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.SingleAsync(i => i.Id == id);
+        Assert.Equal(SynchronizationStatus.Synchronized, stored.SynchronizationStatus);
+        var remote = await mediator.Send(new RemoteInvoiceQuery
+        {
+            Year = stored.Year ?? 0, BusinessPremiseId = stored.BusinessPremiseId, ElectronicDeviceId = stored.ElectronicDeviceId,
+            InternalInvoiceNumber = stored.InternalInvoiceNumber,
+        });
+        Assert.Equal(id, remote.Data?.Id);
     }
 
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a

@@ -1,6 +1,7 @@
 // Stand-in for the back end's invoice store (Invoices): keeps the invoices the client sends, gives
 // them numbers when asked, applies the client's later updates (void, fiscalization, register,
-// payments, print copies, corrections) and lists them back.
+// payments, print copies, corrections) and lists them back; only for a device signed in with its
+// key (the device comes from the key, as in RegisterService), a call without one is refused.
 using System.Text.Json.Nodes;
 using Grpc.Core;
 using static Backend.Json;
@@ -12,38 +13,41 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 {
     public override Task<SetInvoiceResponse> SetInvoices(SetInvoicesRequest request, ServerCallContext context)
     {
+        Device(context);
         var saved = store.Change(d => request.Invoice.Select(i => Save(d, Json.Parse(i.SerializedInvoice), request.RequestInvoiceNumber)).ToList());
         var response = new SetInvoiceResponse { Success = true };
         response.Invoices.AddRange(saved.Select(json => new Invoice { SerializedInvoice = json }));
         return Task.FromResult(response);
     }
 
-    public override Task<SetInvoiceResponse> SetVoidInvoices(SetVoidInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetVoidInvoices(SetVoidInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
-    public override Task<SetInvoiceResponse> SetFiscalizationInvoices(SetFiscalizationInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetFiscalizationInvoices(SetFiscalizationInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
-    public override Task<SetInvoiceResponse> SetRegisterInvoices(SetRegisterInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetRegisterInvoices(SetRegisterInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
-    public override Task<SetInvoiceResponse> SetPaymentInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetPaymentInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
-    public override Task<SetInvoiceResponse> SetPrintCopyInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetPrintCopyInvoices(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
-    public override Task<SetInvoiceResponse> SetTechicalCorrection(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice);
+    public override Task<SetInvoiceResponse> SetTechicalCorrection(SetInvoicesRequest request, ServerCallContext context) => Update(request.Invoice, context);
 
     /// <summary>The looked-up invoices whose stored copy has an empty EOR or ZOI.</summary>
     public override async Task GetMissingFiscalizationInvoices(GetMissingFiscalizationInvoicesRequest request, IServerStreamWriter<InvoiceFiscalizationLookup> responseStream, ServerCallContext context)
     {
+        Device(context);
         var stored = store.Read(d => d.Invoices.Select(Json.Parse).ToList());
         foreach (var lookup in request.Invoices.Where(l => stored.Any(i => Text(i, "Id") == l.Id && (Text(i, "EOR") == "" || Text(i, "ZOI") == ""))))
             await responseStream.WriteAsync(lookup);
     }
 
-    public override Task GetInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+    public override Task GetInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream, context);
 
-    public override Task SearchInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream);
+    public override Task SearchInvoices(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context) => List(request, responseStream, context);
 
     public override async Task GetInvoicesInfo(GetInvoicesInfoRequest request, IServerStreamWriter<InvoiceInfo> responseStream, ServerCallContext context)
     {
+        Device(context);
         var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
         foreach (var invoice in store.Read(d => d.Invoices.Select(Json.Parse).ToList()).Where(i => Date(i, "IssueDateTime") >= from))
             await responseStream.WriteAsync(new InvoiceInfo
@@ -56,6 +60,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
 
     public override Task<Invoice> GetInvoice(GetFullInvoiceRequest request, ServerCallContext context)
     {
+        Device(context);
         var json = store.Read(d => d.Invoices.FirstOrDefault(i =>
         {
             var invoice = Json.Parse(i);
@@ -76,6 +81,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     /// </summary>
     public override async Task GetItemCopyDocuments(GetItemCopyDocumentsRequest request, IServerStreamWriter<ItemCopyDocument> responseStream, ServerCallContext context)
     {
+        Device(context);
         foreach (var document in CopyDocuments(request.DocumentType)
             .Where(c => !request.HasLegalPersonId || request.LegalPersonId == "" || Text(c.Document, "CustomerId") == request.LegalPersonId)
             .OrderByDescending(c => Date(c.Document, c.DateField)))
@@ -98,6 +104,7 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     /// </summary>
     public override async Task GetItemCopyDocumentItems(GetItemCopyDocumentItemsRequest request, IServerStreamWriter<ItemCopyDocumentItem> responseStream, ServerCallContext context)
     {
+        Device(context);
         var asked = Json.Parse(request.Document);
         var document = CopyDocuments(Int(asked, "DocumentType")).FirstOrDefault(c =>
             Int(c.Document, c.NumberField).ToString() == Text(asked, "DocumentNumber") && Int(c.Document, "Year") == Int(asked, "DocumentYear"));
@@ -118,8 +125,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     /// Invoices of the asking premise and device (or of all, with ReturnOtherRegisters), issued in the
     /// date range and matching the number or search text, newest first.
     /// </summary>
-    private async Task List(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream)
+    private async Task List(GetInvoiceRequest request, IServerStreamWriter<Invoice> responseStream, ServerCallContext context)
     {
+        Device(context);
         var from = request.DateFrom?.ToDateTime() ?? DateTime.MinValue;
         var to = request.DateTo?.ToDateTime() ?? DateTime.MaxValue;
         var found = store.Read(d => d.Invoices.Select(Json.Parse).ToList())
@@ -143,8 +151,9 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
     /// Writes each update's fields into the stored invoice it names (InvoiceId, else Id) and answers
     /// with the updates it could apply.
     /// </summary>
-    private Task<SetInvoiceResponse> Update(IEnumerable<Invoice> updates)
+    private Task<SetInvoiceResponse> Update(IEnumerable<Invoice> updates, ServerCallContext context)
     {
+        Device(context);
         var response = new SetInvoiceResponse { Success = true };
         store.Change(d =>
         {
@@ -162,6 +171,10 @@ public sealed class InvoicesService(Store store) : Invoices.InvoicesBase
         });
         return Task.FromResult(response);
     }
+
+    /// <summary>The device whose key the call carries; a call without one is refused.</summary>
+    private SeedDevice Device(ServerCallContext context) =>
+        store.DeviceOf(context) ?? throw new RpcException(new Grpc.Core.Status(StatusCode.Unauthenticated, "The device is not signed in."));
 
     /// <summary>
     /// Replaces an invoice with the same Id or adds it; a new number is the next one of its year,

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using AutoMapper;
+using MediatR;
 using Microsoft.EntityFrameworkCore;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
@@ -32,18 +33,18 @@ public class InvoiceService : IInvoiceService
     public IPosDbContextFactory DbFactory { get; }
     public IMapper Mapper { get; }
     public IDocumentCalculationService<InvoiceItemDto> CalculationService { get; }
-    public IInvoiceRemoteService RemoteService { get; }
+    public IMediator Mediator { get; }
 
     public InvoiceService(
         IPosDbContextFactory dbFactory,
         IMapper mapper,
         IDocumentCalculationService<InvoiceItemDto> calculationService,
-        IInvoiceRemoteService remoteService)
+        IMediator mediator)
     {
         DbFactory = dbFactory;
         Mapper = mapper;
         CalculationService = calculationService;
-        RemoteService = remoteService;
+        Mediator = mediator;
     }
 
     #region Reading
@@ -915,7 +916,7 @@ public class InvoiceService : IInvoiceService
             return invoice;
         }
 
-        var result = await RemoteService.SetLoyalityPoints(new SetLoyalityPointsCommand { Invoice = invoice }, cancellationToken);
+        var result = await Mediator.Send(new SetLoyalityPointsCommand { Invoice = invoice }, cancellationToken);
         invoice.HasLoyalityCalculationSucceeded = result.Succeeded && result.Data != null;
         invoice.LoyalityPointsUnsynchronized = !invoice.HasLoyalityCalculationSucceeded;
         if (invoice.HasLoyalityCalculationSucceeded)
@@ -1224,12 +1225,12 @@ public class InvoiceService : IInvoiceService
             {
                 var sent = invoice.SynchronizationStatus switch
                 {
-                    SynchronizationStatus.FullSync => await Count(RemoteService.SetInvoices(new SetInvoicesCommand { Invoices = [invoice] }, cancellationToken)),
-                    SynchronizationStatus.VoidSync => await Count(RemoteService.SetVoidInvoices(new SetVoidInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdateVoidDto>(invoice)] }, cancellationToken)),
-                    SynchronizationStatus.FiscalizationSync => await Count(RemoteService.SetFiscalizationInvoices(new SetFiscalizationInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdateFiscalizationDto>(invoice)] }, cancellationToken)),
-                    SynchronizationStatus.PaymentSync => await Count(RemoteService.SetPaymentInvoices(new SetPaymentInvoicesCommand { Invoices = [invoice] }, cancellationToken)),
-                    SynchronizationStatus.PrintCopySync => await Count(RemoteService.SetPrintCopyInvoices(new SetPrintCopyInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdatePrintCopyDto>(invoice)] }, cancellationToken)),
-                    SynchronizationStatus.TechnicalCorrection => await Count(RemoteService.SetTechnicalCorrection(new SetTechnicalCorrectionCommand { Invoices = [invoice] }, cancellationToken)),
+                    SynchronizationStatus.FullSync => await Count(Mediator.Send(new SetInvoicesCommand { Invoices = [invoice] }, cancellationToken)),
+                    SynchronizationStatus.VoidSync => await Count(Mediator.Send(new SetVoidInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdateVoidDto>(invoice)] }, cancellationToken)),
+                    SynchronizationStatus.FiscalizationSync => await Count(Mediator.Send(new SetFiscalizationInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdateFiscalizationDto>(invoice)] }, cancellationToken)),
+                    SynchronizationStatus.PaymentSync => await Count(Mediator.Send(new SetPaymentInvoicesCommand { Invoices = [invoice] }, cancellationToken)),
+                    SynchronizationStatus.PrintCopySync => await Count(Mediator.Send(new SetPrintCopyInvoicesCommand { Invoices = [Mapper.Map<InvoiceUpdatePrintCopyDto>(invoice)] }, cancellationToken)),
+                    SynchronizationStatus.TechnicalCorrection => await Count(Mediator.Send(new SetTechnicalCorrectionCommand { Invoices = [invoice] }, cancellationToken)),
                     _ => 0,
                 };
                 if (sent > 0)
@@ -1245,10 +1246,10 @@ public class InvoiceService : IInvoiceService
         }
     }
 
-    private static async Task<int> Count<T>(IAsyncEnumerable<T> answers)
+    private static async Task<int> Count<T>(Task<Result<IAsyncEnumerable<T>>> sending)
     {
         int count = 0;
-        await foreach (var _ in answers)
+        await foreach (var _ in (await sending).Data)
         {
             count++;
         }
@@ -1280,7 +1281,7 @@ public class InvoiceService : IInvoiceService
                 }).ToList()
             };
             var missing = new List<InvoiceFiscalizationLookupDto>();
-            await foreach (var lookup in RemoteService.GetMissingFiscalizationInvoices(query, cancellationToken))
+            await foreach (var lookup in (await Mediator.Send(query, cancellationToken)).Data)
             {
                 missing.Add(lookup);
             }
@@ -1296,7 +1297,7 @@ public class InvoiceService : IInvoiceService
                 try
                 {
                     var fiscal = Mapper.Map<InvoiceUpdateFiscalizationDto>(Mapper.Map<InvoiceDto>(invoice));
-                    var sent = await Count(RemoteService.SetFiscalizationInvoices(new SetFiscalizationInvoicesCommand { Invoices = [fiscal] }, cancellationToken));
+                    var sent = await Count(Mediator.Send(new SetFiscalizationInvoicesCommand { Invoices = [fiscal] }, cancellationToken));
                     if (sent > 0) result.RepairedCount++; else result.FailedCount++;
                 }
                 catch (Exception e)
@@ -1328,7 +1329,7 @@ public class InvoiceService : IInvoiceService
         try
         {
             await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-            await foreach (var remote in RemoteService.GetInvoices(new RemoteInvoicesQuery(), cancellationToken))
+            await foreach (var remote in (await Mediator.Send(new RemoteInvoicesQuery(), cancellationToken)).Data)
             {
                 if (await dbContext.Invoices.AnyAsync(i => i.Id == remote.Id, cancellationToken))
                 {
@@ -1351,8 +1352,9 @@ public class InvoiceService : IInvoiceService
         }
     }
 
-    public IAsyncEnumerable<InvoiceDto> GetRemoteInvoices(GetRemoteInvoicesQuery request, CancellationToken cancellationToken = default) =>
-        RemoteService.GetInvoices(new RemoteInvoicesQuery
+    public async IAsyncEnumerable<InvoiceDto> GetRemoteInvoices(GetRemoteInvoicesQuery request, [EnumeratorCancellation] CancellationToken cancellationToken = default)
+    {
+        var result = await Mediator.Send(new RemoteInvoicesQuery
         {
             DateFrom = request.DateFrom,
             DateTo = request.DateTo,
@@ -1360,6 +1362,11 @@ public class InvoiceService : IInvoiceService
             ReturnOtherRegisters = request.ReturnOtherRegisters,
             SearchQuery = request.SeachQuery,
         }, cancellationToken);
+        await foreach (var invoice in result.Data)
+        {
+            yield return invoice;
+        }
+    }
 
     public async IAsyncEnumerable<InvoiceDto?> SearchRemoteInvoices(GetRemoteInvoicesQuery request, [EnumeratorCancellation] CancellationToken cancellationToken)
     {
@@ -1371,7 +1378,7 @@ public class InvoiceService : IInvoiceService
             ReturnOtherRegisters = request.ReturnOtherRegisters,
             SearchQuery = request.SeachQuery,
         };
-        await foreach (var invoice in RemoteService.SearchInvoices(search, cancellationToken))
+        await foreach (var invoice in (await Mediator.Send(search, cancellationToken)).Data)
         {
             yield return invoice;
         }
