@@ -1,5 +1,6 @@
 using AutoMapper;
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Register;
 using miteRen.Core.Domain.Client.Entities;
 
 namespace miteRen.Infrastructure.Client.Mapping
@@ -10,6 +11,7 @@ namespace miteRen.Infrastructure.Client.Mapping
         {
             CreateMap<RegisterEntryDto, RegisterEntry>()
                 .ReverseMap();
+            CreateMap<RegisterEntry, RegisterEntryReportDto>();
             CreateMap<RegisterExpenseType, RegisterExpenseTypeDto>();
         }
     }
