@@ -5,6 +5,7 @@ using MediatR;
 using Microsoft.EntityFrameworkCore;
 using miteRen.CodeTableMigrations;
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.DTOs.Register;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Localization.Shared.Interfaces;
@@ -13,7 +14,9 @@ using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Core.Application.Client.Features.Register.Commands;
 using miteRen.Core.Application.Client.Features.Register.Queries;
+using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Register.Queries;
+using miteRen.Core.Application.Client.Features.RPC.RegisterEntries.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Core.Domain.Client.Entities.Invoice;
@@ -53,6 +56,22 @@ public class RegisterServiceTests
         protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => args![0] is GetRegisterInfoQuery
             ? Result<RegisterInfoDto?>.SuccessAsync(new RegisterInfoDto { RegisterId = "R1", RegisterCode = "K1" })
             : base.Invoke(targetMethod, args);
+    }
+
+    /// <summary>The back end numbers the register entries it is sent (1, 2, …), as the back end does, and takes the
+    /// invoices booked on them; everything else as Online.</summary>
+    public class Numbering : Online
+    {
+        public List<InvoiceUpdateRegisterDto> Invoices = [];
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => args![0] switch
+        {
+            SetRegisterEntriesCommand command => Result<IAsyncEnumerable<RegisterEntryDto>>.SuccessAsync(
+                command.Entries.Select((e, i) => { e.Number = (i + 1).ToString(); return e; }).ToAsyncEnumerable()),
+            SetRegisterInvoicesCommand command => Result<IAsyncEnumerable<InvoiceUpdateRegisterDto>>.SuccessAsync(
+                command.Invoices.Select(i => { Invoices.Add(i); return i; }).ToAsyncEnumerable()),
+            _ => base.Invoke(targetMethod, args)
+        };
     }
 
     /// <summary>The parameters loader of a device that has not got its register yet; it keeps the one it is given.</summary>
@@ -140,6 +159,26 @@ public class RegisterServiceTests
         await using var check = db.Factory.CreateDbContext();
         Assert.Equal(50m, Assert.Single(check.RegisterEntry).Inflow);
         Assert.Equal(150m, (await service.GetRegisterBalance(new GetRegisterBalanceQuery())).BookedBalance);
+    }
+
+    /// <summary>Issue 32: the booked invoice takes its entry's number once the back end has numbered the entry, and
+    /// is sent to the back end with it.</summary>
+    [Fact]
+    public async Task ABookedInvoiceTakesItsEntrysNumberAndGoesToTheBackEnd()
+    {
+        using var db = new TestDatabase();
+        var backEnd = DispatchProxy.Create<IMediator, Numbering>();
+        var service = await NewService(db, backEnd, DispatchProxy.Create<ICommonParametersLoader, NoRegisterYet>());
+
+        await service.TriggerSynchronization(new SynchronizationRegisterTriggerCommand());
+        var invoices = await service.GetRegisterInvoiceData(new GetRegisterCashFlowDataQuery { RegisterId = "R1", RegisterCode = "K1" });
+        Assert.True((await service.BookRegisterEntry(invoices)).Item1);
+
+        await using var check = db.Factory.CreateDbContext();
+        var invoice = await check.Invoices.SingleAsync();
+        Assert.Equal(("1", false), (invoice.RegisterNumber, invoice.RegisterSyncRequired));
+        var sent = Assert.Single(((Numbering)(object)backEnd).Invoices);
+        Assert.Equal((invoice.Id, "1", "R1"), (sent.InvoiceId, sent.RegisterNumber, sent.RegisterId));
     }
 
     [Fact]

@@ -474,7 +474,8 @@ public partial class RegisterService : IRegisterService
 
     /// <summary>
     /// Refreshes the device's register from the server, then sends the register entries not yet
-    /// synced and marks those it sends back as synced, taking the number the server gave them.
+    /// synced and marks those it sends back as synced, taking the number the server gave them; the
+    /// invoices booked on those entries take the entry's number and are sent to the server.
     /// </summary>
     private async Task<bool> CallRegisters(CancellationToken cancellationToken = default)
     {
@@ -501,7 +502,13 @@ public partial class RegisterService : IRegisterService
             }
         }
 
+        var entryNumbers = unsynced.Where(w => w.IsSynced).ToDictionary(d => d.Id, d => d.Number);
+        var booked = await dbContext.Invoices.Where(w => w.RegisterSyncRequired && entryNumbers.Keys.Contains(w.RegisterTempNumber)).ToListAsync(cancellationToken);
+        booked.ForEach(f => f.RegisterNumber = entryNumbers[f.RegisterTempNumber]);
+
         await dbContext.SaveChangesAsync(cancellationToken);
+        if (booked.Count > 0)
+            await RegisterInvoiceSync(Mapper.Map<List<InvoiceDto>>(booked), cancellationToken);
         return true;
     }
 
