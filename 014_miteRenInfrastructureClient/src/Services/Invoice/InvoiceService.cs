@@ -1146,9 +1146,18 @@ public class InvoiceService : IInvoiceService
 
     public async Task<Result<InvoicePosTerminalLogDto>> SetPosTerminalLog(SetPOSTerminalLogCommand command, CancellationToken cancellationToken = default)
     {
-        var log = Mapper.Map<InvoicePosTerminalLog>(command.Log);
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-        dbContext.InvoicePosTerminalLogs.Add(log);
+        // A log saved again (the terminal's later responses and its result) updates its row.
+        var log = await dbContext.InvoicePosTerminalLogs.FirstOrDefaultAsync(l => l.Id == command.Log.Id, cancellationToken);
+        if (log != null)
+        {
+            Mapper.Map(command.Log, log);
+        }
+        else
+        {
+            log = Mapper.Map<InvoicePosTerminalLog>(command.Log);
+            dbContext.InvoicePosTerminalLogs.Add(log);
+        }
         if (await dbContext.SaveChangesAsync(cancellationToken) == 0)
         {
             return Result<InvoicePosTerminalLogDto>.Failure("No rows were affected");
