@@ -16,11 +16,17 @@ using miteRen.Core.Application.Client.Common;
 using miteRen.Core.Application.Client.Features.Invoice.Queries;
 using miteRen.Core.Application.Client.Features.Cashier.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
+using miteRen.Core.Application.Client.Features.PosHardware.Commands;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
+using miteRen.Core.Application.Client.Features.RPC.CodeTable.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
 using miteRen.Core.Application.Client.Services;
 using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
+using miteRen.Device.Common.Enums;
+using miteRen.Device.Common.Model;
+using miteRen.Common.Enumerations.Report;
 using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Presentation.Client.Model.Register;
 
@@ -151,6 +157,45 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         for (var i = 0; i < 50 && voucher?.SaleDateTime == null; i++, await Task.Delay(200))
             voucher = (await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new GetVoucherSerialQuery { ItemCode = "V50", Serial = "B-0001" })).Data;
         Assert.NotNull(voucher?.SaleDateTime);
+    }
+
+    /// <summary>Issue 33: an issued invoice's copy on an A4 printer is laid out with the A4 invoice report of the code
+    /// tables the back end brings (the seed's) and spooled as an A4 PDF with its lines and EOR.</summary>
+    [Fact]
+    public async Task AnInvoiceCopyOnAnA4PrinterIsSpooledAsAnA4Pdf()
+    {
+        await using var backEnd = await ServedBackEnd.StartWith("a4-test", []);
+        var (scope, db, _) = await StartRegister($"https://localhost:{backEnd.Port}");
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+        var mediator = scope.ServiceProvider.GetRequiredService<IMediator>();
+        Assert.True((await mediator.Send(new SyncCodeTableCommand(Guid.NewGuid().ToString()))).Succeeded);
+        // An A4 printer as the printer dialog adds it (the report engine's driver).
+        Assert.True((await mediator.Send(new AddPosHardwareCommand { HardwareToAdd = new PosHardwareDto
+        {
+            Id = "a4", DeviceName = "A4", DeviceType = PosDeviceType.Printer, DeviceInterface = PosDeviceInterface.Network, PrinterDriverId = miteRen.Device.Common.PrinterDriver.WINDOWS,
+            Settings = JsonSerializer.Serialize(new PosHardwarePrinterSettings { PrintType = PaperType.A4 }),
+        } })).Data);
+        var spool = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("PRINT_SPOOL_DIR", spool);
+        try
+        {
+            var printed = new TaskCompletionSource<bool>();
+            await scope.ServiceProvider.GetRequiredService<IPosPrintService>().PrintInvoice(await invoice.InvoiceService.GetInvoice(new GetInvoiceQuery { Id = id }),
+                () => Task.FromResult(printed.TrySetResult(true)), () => Task.FromResult(printed.TrySetResult(false)), printerId: "a4", waitForPrint: true);
+            Assert.True(await printed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PRINT_SPOOL_DIR", null);
+        }
+
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(spool, "*.pdf").Single());
+        var page = pdf.GetPage(1);
+        Assert.Equal(UglyToad.PdfPig.Content.PageSize.A4, page.Size);
+        Assert.Contains("Espresso", page.Text);
+        await using var check = await db.CreateDbContextAsync();
+        Assert.Contains((await check.Invoices.SingleAsync(i => i.Id == id)).EOR!, page.Text);
     }
 
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
