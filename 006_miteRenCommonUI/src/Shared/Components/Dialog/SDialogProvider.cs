@@ -67,7 +67,9 @@ public class SDialogProvider : ComponentBase, IDisposable
             {
                 foreach (var dialog in _dialogs)
                 {
-                    content.AddContent(7, dialog.RenderFragment);
+                    // Rendered in place, not as a region of its own, so the dialogs are siblings and each keeps its
+                    // instance by the key its fragment gives it (its id) when an earlier one closes.
+                    dialog.RenderFragment(content);
                 }
             }));
             options.CloseComponent();
