@@ -2,8 +2,10 @@
 using System.Collections;
 using System.Globalization;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.RenderTree;
 using Microsoft.AspNetCore.Components.Web;
 using Telerik.Blazor.Components.Editor;
 using Telerik.DataSource;
@@ -267,13 +269,30 @@ namespace Telerik.Blazor.Components
             }
             for (var i = 0; i < items.Count; i++)
             {
+                var selected = EqualityComparer<TValue>.Default.Equals(ValueOf(items[i])!, Value!);
+                // As Telerik shows them: the selected item through the value template, each other through the item
+                // template, else its text. An option holds text only, so a template gives its text content.
+                var template = selected && ValueTemplate != null ? ValueTemplate : ItemTemplate;
                 b.OpenElement(11, "option");
                 b.AddAttribute(12, "value", i.ToString(CultureInfo.InvariantCulture));
-                b.AddAttribute(13, "selected", EqualityComparer<TValue>.Default.Equals(ValueOf(items[i])!, Value!));
-                b.AddContent(14, TextOf(items[i]));
+                b.AddAttribute(13, "selected", selected);
+                b.AddContent(14, template != null ? TextContent(template(items[i])) : TextOf(items[i]));
                 b.CloseElement();
             }
             b.CloseElement();
+        }
+
+        private static string TextContent(RenderFragment fragment)
+        {
+            using var builder = new RenderTreeBuilder();
+            fragment(builder);
+            var frames = builder.GetFrames();
+            return string.Concat(frames.Array.Take(frames.Count).Select(f => f.FrameType switch
+            {
+                RenderTreeFrameType.Text => f.TextContent,
+                RenderTreeFrameType.Markup => Regex.Replace(f.MarkupContent, "<[^>]*>", ""),
+                _ => null
+            }));
         }
     }
 
