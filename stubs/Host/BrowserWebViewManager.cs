@@ -28,8 +28,9 @@ sealed class BrowserWebViewManager : WebViewManager
     public bool TryGetResponse(string url, out int statusCode, out Stream content, out IDictionary<string, string> headers)
         => TryGetResponseContent(url, true, out statusCode, out _, out content, out headers);
 
-    /// <summary>Bridges its one connected page until the socket closes; a reload gets a new manager.</summary>
-    public async Task RunAsync(WebSocket socket, CancellationToken cancellationToken)
+    /// <summary>Bridges its one connected page until the socket closes; a reload gets a new manager. The page's
+    /// focus (bridge.js) goes to focusChanged.</summary>
+    public async Task RunAsync(WebSocket socket, Action<bool> focusChanged, CancellationToken cancellationToken)
     {
         var outgoing = _outgoing;
         var sender = Task.Run(async () =>
@@ -50,7 +51,10 @@ sealed class BrowserWebViewManager : WebViewManager
                 continue;
             var message = text.ToString();
             text.Clear();
-            await Dispatcher.InvokeAsync(() => MessageReceived(_baseUri, message));
+            if (message.StartsWith("__host:focus:"))
+                focusChanged(message == "__host:focus:true");
+            else
+                await Dispatcher.InvokeAsync(() => MessageReceived(_baseUri, message));
         }
         outgoing.Writer.TryComplete();
         await sender.ContinueWith(_ => { });

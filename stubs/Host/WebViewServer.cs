@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebView;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.Maui;
 
 namespace ProgramHost;
 
@@ -50,7 +51,15 @@ static class WebViewServer
             }
             using var socket = await context.WebSockets.AcceptWebSocketAsync();
             await using var manager = await NewManager();
-            await manager.RunAsync(socket, context.RequestAborted);
+            // As WinUI raises them when the window gets and loses the focus: the page's tab is the window here,
+            // and a closed page has no focus.
+            void Focus(bool focused) => view.Window?.Dispatcher.Dispatch(() =>
+            {
+                if (view.Window.IsActivated != focused)
+                    if (focused) ((IWindow)view.Window).Activated(); else ((IWindow)view.Window).Deactivated();
+            });
+            try { await manager.RunAsync(socket, Focus, context.RequestAborted); }
+            finally { Focus(false); }
         }));
         web.Map("/_host/bridge.js", app => app.Run(context =>
         {
