@@ -329,6 +329,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                             result = BankartTestResponse.PosTerminalTestPartialApprovedResponseMaestroPayment;
                         }
                     }
+                    result = BankartTestResponse.ForAmount(result, paymentAmount);
 
 
 

@@ -5,7 +5,8 @@ namespace miteRen.Infrastructure.Client.Services.PosTerminal;
 /// <summary>
 /// Terminal replies for the simulated payment (ExecutePaymentRequestNoPOS, no terminal attached):
 /// the acknowledgement of the request, the card and PIN prompts ("20") and answer frames ("10") in
-/// the field layout that POSTerminalHelper.ParseResponse reads.
+/// the field layout that POSTerminalHelper.ParseResponse reads. An answer carries the requested amount
+/// (ForAmount).
 /// </summary>
 internal static class BankartTestResponse
 {
@@ -28,7 +29,6 @@ internal static class BankartTestResponse
     {
         var fields = Enumerable.Repeat(string.Empty, 57).ToArray();
         fields[0] = "10" + "01" + "00" + "0001" + "01" + "00" + "000123" + "0001" + DateTime.Now.ToString("ddMMyy") + DateTime.Now.ToString("HHmmss");
-        fields[1] = "000000001000";
         fields[3] = "2";
         fields[4] = "978";
         fields[5] = "C";
@@ -42,6 +42,14 @@ internal static class BankartTestResponse
         fields[28] = responseCode;
         fields[29] = "0";
         fields[35] = pinFlag;
+        return string.Join(ControlCharacters.FS, fields);
+    }
+
+    /// <summary>The reply with the amount (field 1) of an answer set to the requested one; prompts have no fields.</summary>
+    public static string ForAmount(string reply, decimal amount)
+    {
+        var fields = reply.Split(ControlCharacters.FS);
+        if (fields.Length > 1) fields[1] = POSTerminalHelper.GetTransactionAmount(amount);
         return string.Join(ControlCharacters.FS, fields);
     }
 }
