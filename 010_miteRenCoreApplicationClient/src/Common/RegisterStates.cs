@@ -132,7 +132,6 @@ namespace miteRen.Core.Application.Client.Common
         InvoicePortrait = 105,
         Issue = ReadyToEdit,
         Issued = 107,
-        IssuedCompound = 108,
         IssuedDeliveryNoteDetails = 109,
         IssuedInvoiceDetails = 110,
         LOGGING_OUT = LogoutLastInvoiceInfo,
