@@ -9,21 +9,12 @@ using MauiWindow = Microsoft.Maui.Controls.Window;
 
 namespace ProgramHost;
 
-sealed class WindowHandler(IServiceProvider services, int firstPort) : IElementHandler
+sealed class WindowHandler(IServiceProvider services, int firstPort) : PlatformWindowHandler(services)
 {
     private readonly Dictionary<MauiWindow, Task<(WebApplication Web, int Port)[]>> _shown = new();
     private readonly HashSet<int> _ports = new();
 
-    public object? PlatformView => null;
-    public IElement? VirtualView { get; private set; }
-    public IMauiContext? MauiContext { get; private set; } = new MauiContext(services);
-
-    public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
-    public void SetVirtualView(IElement view) => VirtualView = view;
-    public void UpdateValue(string property) { }
-    public void DisconnectHandler() => VirtualView = null;
-
-    public void Invoke(string command, object? args = null)
+    public override void Invoke(string command, object? args = null)
     {
         if (command == nameof(IApplication.OpenWindow) && args is Microsoft.Maui.Handlers.OpenWindowRequest request)
             Open((MauiWindow)((IApplication)VirtualView!).CreateWindow(new ActivationState(MauiContext!, request.State!)));
@@ -63,8 +54,9 @@ sealed class WindowHandler(IServiceProvider services, int firstPort) : IElementH
     }
 }
 
-/// <summary>A window's handler. Its platform window is a browser tab, which the process does not hold.</summary>
-sealed class PlatformWindowHandler(IServiceProvider services) : IElementHandler
+/// <summary>A window's handler (and the base of the application's). Its platform window is a browser tab, which the
+/// process does not hold.</summary>
+class PlatformWindowHandler(IServiceProvider services) : IElementHandler
 {
     public object? PlatformView => null;
     public IElement? VirtualView { get; private set; }
@@ -73,6 +65,6 @@ sealed class PlatformWindowHandler(IServiceProvider services) : IElementHandler
     public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
     public void SetVirtualView(IElement view) => VirtualView = view;
     public void UpdateValue(string property) { }
-    public void Invoke(string command, object? args = null) { }
+    public virtual void Invoke(string command, object? args = null) { }
     public void DisconnectHandler() => VirtualView = null;
 }
