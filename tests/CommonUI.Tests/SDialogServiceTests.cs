@@ -1,4 +1,3 @@
-using System.Reflection;
 using Bunit;
 using GeneratedLocalization.miteRen.Common.Localization;
 using Microsoft.Extensions.DependencyInjection;
@@ -13,18 +12,6 @@ namespace CommonUI.Tests;
 
 public class SDialogServiceTests
 {
-    private sealed class KeyLocalizer() : CommonLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
-    /// <summary>Does nothing and returns defaults: no hotkey containers in these tests.</summary>
-    public class Inert : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-            => method!.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-    }
-
     private sealed class MessageContainers(IActionContainer message) : IActionContainerProvider
     {
         public IActionContainer GetActionContainer(PosActionGroupId Id) => Id == PosActionGroupId.Message ? message : null!;
@@ -35,8 +22,8 @@ public class SDialogServiceTests
     {
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        var loc = new KeyLocalizer();
-        var hotKeys = DispatchProxy.Create<IHotKeyContext, Inert>();
+        var loc = new KeyCommonLocalizer();
+        var hotKeys = Empty.Of<IHotKeyContext>();
         var service = new SDialogService(loc, containers, hotKeys);
         ctx.Services.AddSingleton<CommonLocalizer>(loc);
         ctx.Services.AddSingleton(hotKeys);
@@ -63,7 +50,7 @@ public class SDialogServiceTests
     [Fact]
     public async Task Message_box_opens_and_returns_the_pressed_button()
     {
-        var (ctx, service, provider) = Host(DispatchProxy.Create<IActionContainerProvider, Inert>());
+        var (ctx, service, provider) = Host(Empty.Of<IActionContainerProvider>());
         using var _ = ctx;
 
         var answer = service.ShowMessageBox("Title", "Delete the draft?", yesText: "Yes", noText: "No");

@@ -1,4 +1,3 @@
-using System.Reflection;
 using AutoMapper;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using MediatR;
@@ -21,40 +20,6 @@ namespace Infrastructure.Tests;
 
 public class DeliveryNoteServiceTests
 {
-    /// <summary>
-    /// Answers every call with an empty value: empty lists and objects, completed tasks with no
-    /// result; the current device is premise "P1", device "D1".
-    /// </summary>
-    public class Empty : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
-        {
-            if (targetMethod!.Name == "get_CurrentPosDevice")
-            {
-                return new PosDeviceConfigurationItemDto { BusinessPremiseID = "P1", ElectronicDeviceID = "D1" };
-            }
-            return EmptyOf(targetMethod.ReturnType);
-        }
-
-        private static object? EmptyOf(Type type)
-        {
-            if (type == typeof(void)) return null;
-            if (type == typeof(Task)) return Task.CompletedTask;
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
-            {
-                var inner = type.GetGenericArguments()[0];
-                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner)
-                    .Invoke(null, [inner.IsValueType ? Activator.CreateInstance(inner) : null]);
-            }
-            if (type.IsValueType) return Activator.CreateInstance(type);
-            if (type != typeof(string) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-                return Activator.CreateInstance(type);
-            return null;
-        }
-
-        public static T Create<T>() where T : class => DispatchProxy.Create<T, Empty>();
-    }
-
     private static async Task<IDeliveryNoteService> NewService(TestDatabase db)
     {
         var options = new DbContextOptionsBuilder<CodeTableDbContext>()
@@ -65,10 +30,12 @@ public class DeliveryNoteServiceTests
         }
         await new MainDbMigrator(db.Factory).Migrate();
         var mapper = new MapperConfiguration(c => c.AddProfile<DeliveryNoteProfile>()).CreateMapper();
-        var loc = new ClientLocalizer(Empty.Create<IZenmerexStringLocalizer<ClientLocalizationLoader>>());
-        return new DeliveryNoteService(db.Factory, loc, mapper, Empty.Create<IRegisterLoginService>(), null!,
-            Empty.Create<IPosAppContext>(), Empty.Create<IMediator>(), Empty.Create<ICodeTableCacheService>(),
-            Empty.Create<ICommonParametersLoader>());
+        var loc = new ClientLocalizer(Empty.Of<IZenmerexStringLocalizer<ClientLocalizationLoader>>());
+        // The current device is premise "P1", device "D1".
+        var device = new PosDeviceConfigurationItemDto { BusinessPremiseID = "P1", ElectronicDeviceID = "D1" };
+        return new DeliveryNoteService(db.Factory, loc, mapper, Empty.Of<IRegisterLoginService>(), null!,
+            Empty.Of<IPosAppContext>((m, _) => m.Name == "get_CurrentPosDevice" ? device : null), Empty.Of<IMediator>(),
+            Empty.Of<ICodeTableCacheService>(newObjects: true), Empty.Of<ICommonParametersLoader>(newObjects: true));
     }
 
     private static async Task<DeliveryNoteDto> IssueOne(IDeliveryNoteService service, string itemCode)

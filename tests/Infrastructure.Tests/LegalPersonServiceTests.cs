@@ -40,7 +40,7 @@ public class LegalPersonServiceTests
 
         var mapper = new MapperConfiguration(c => c.AddProfile<LegalPersonsProfile>()).CreateMapper();
         var service = new LegalPersonService(db.Factory, mapper, DispatchProxy.Create<IMediator, Offline>(),
-            DeliveryNoteServiceTests.Empty.Create<ILogger>());
+            Empty.Of<ILogger>());
 
         var found = new List<miteRen.Common.DTOs.LegalPersonSearchDto>();
         await foreach (var person in service.GetLegalPersonByVAT(new GetLegalPersonByVATQuery { VAT = "SI12345678" }))

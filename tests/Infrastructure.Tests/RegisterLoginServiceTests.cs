@@ -26,7 +26,7 @@ public class RegisterLoginServiceTests
     public async Task CashierLogsInOnlyWhileTheRegisterWaitsForOne_AndLogsOutOnce()
     {
         var service = new RegisterLoginService(DispatchProxy.Create<IMediator, CashierFound>(),
-            DeliveryNoteServiceTests.Empty.Create<IPosAppContext>(), DeliveryNoteServiceTests.Empty.Create<IVersionService>(), null!, null!);
+            Empty.Of<IPosAppContext>(), Empty.Of<IVersionService>(), null!, null!);
         RegisterLoginService.GlobalLogout();
         Assert.False(service.Logout());
 

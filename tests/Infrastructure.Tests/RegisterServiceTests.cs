@@ -20,7 +20,6 @@ using miteRen.Core.Domain.Client.Entities.Invoice;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Infrastructure.Client.Mapping;
 using miteRen.Infrastructure.Client.Services;
-using Empty = Infrastructure.Tests.DeliveryNoteServiceTests.Empty;
 
 namespace Infrastructure.Tests;
 
@@ -100,11 +99,11 @@ public class RegisterServiceTests
             await posDb.SaveChangesAsync();
         }
         var mapper = new MapperConfiguration(c => c.AddMaps(typeof(RegisterProfile).Assembly)).CreateMapper();
-        return new RegisterService(db.Factory, mapper, Empty.Create<IPosAppContext>(), codeTables,
-            mediator ?? DispatchProxy.Create<IMediator, Offline>(), Empty.Create<IPosParameterService>(), Empty.Create<ICompanyInfoProvider>(),
-            Empty.Create<IPosReportProvider>(), new ClientLocalizer(Empty.Create<IZenmerexStringLocalizer<ClientLocalizationLoader>>()),
-            Empty.Create<IZenmerexStringLocalizerFactory>(), loader ?? DispatchProxy.Create<ICommonParametersLoader, Loader>(),
-            Empty.Create<ICodeTableCacheService>());
+        return new RegisterService(db.Factory, mapper, Empty.Of<IPosAppContext>(newObjects: true), codeTables,
+            mediator ?? DispatchProxy.Create<IMediator, Offline>(), Empty.Of<IPosParameterService>(), Empty.Of<ICompanyInfoProvider>(),
+            Empty.Of<IPosReportProvider>(), new ClientLocalizer(Empty.Of<IZenmerexStringLocalizer<ClientLocalizationLoader>>()),
+            Empty.Of<IZenmerexStringLocalizerFactory>(), loader ?? DispatchProxy.Create<ICommonParametersLoader, Loader>(),
+            Empty.Of<ICodeTableCacheService>());
 
     }
 

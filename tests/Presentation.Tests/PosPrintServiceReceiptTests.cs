@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using AutoMapper;
@@ -50,10 +49,10 @@ public class PosPrintServiceReceiptTests
 
         var mapper = new MapperConfiguration(c => c.AddMaps(typeof(PosPrintService).Assembly)).CreateMapper();
         var service = new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, factory,
-            null!, Fake.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
-            Fake.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
-            Fake.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
-            Fake.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
+            null!, Empty.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
+            Empty.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
+            Empty.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
+            Empty.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
             new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))),
             null!, null!, null!, null!, null!);
 
@@ -88,24 +87,5 @@ public class PosPrintServiceReceiptTests
         var text = Encoding.Latin1.GetString(bytes);
         Assert.Contains("001-001-1", text);
         Assert.Contains("Testni kupec", text);
-    }
-
-    /// <summary>Test helper: an interface whose members return empty values (0, false, null, completed tasks).</summary>
-    private class Fake : DispatchProxy
-    {
-        public static T Of<T>() where T : class => Create<T, Fake>();
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            var type = method!.ReturnType;
-            if (type == typeof(Task)) return Task.CompletedTask;
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
-            {
-                var inner = type.GetGenericArguments()[0];
-                var value = inner.IsValueType ? Activator.CreateInstance(inner) : null;
-                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(inner).Invoke(null, [value]);
-            }
-            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
     }
 }

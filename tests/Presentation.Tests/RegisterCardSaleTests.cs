@@ -2,15 +2,9 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Interfaces;
-using miteRen.Core.Application.Client.Features.Cashier.Queries;
-using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
-using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.PosTerminal;
-using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Enums;
-using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Presentation.Client.Model.Register;
 using TerminalStandIns;
 
@@ -25,27 +19,12 @@ public class RegisterCardSaleTests
     {
         var terminal = new MonriTerminal(0) { CardDelayMs = 200 };
         await terminal.StartAsync();
-        var (app, _) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
-        app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
-        await app.Services.GetRequiredService<IPosAppContextManager>().SwitchContextTo(new PosDeviceConfigurationItemDto
+        // The code tables also hold the card method and the parameter that enables Monri.
+        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false, codeTableRows: seed =>
         {
-            CompanyID = "c" + Guid.NewGuid().ToString("N"), BusinessPremiseID = "PP1", ElectronicDeviceID = "B1",
-        });
-        using var scope = app.Services.CreateScope();
-        // The code tables: a cashier, the VAT rate, the card method, and the parameter that enables Monri.
-        var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
-        paths.EnsureAppDataStoragePath();
-        await using (var seed = new CodeTableDbContext(new DbContextOptionsBuilder<CodeTableDbContext>().UseSqlite($"Data Source={paths.GetCodeTableDbFilePath()};Pooling=false").Options))
-        {
-            await seed.Database.EnsureCreatedAsync();
-            seed.Cashiers!.Add(new Cashier { Id = "k1", Name = "Ana", Pin = "1111", VatNumber = "87654321" });
-            seed.VatItems!.Add(new VatItem { Id = "S", Name = "22 %", VatRates = [new VatItemRate { Id = "S1", VatItemId = "S", Rate = 22m }] });
             seed.PaymentCards!.Add(new PaymentCards { Id = "K", Name = "Kartica", Type = miteRen.Common.Enumerations.PaymentMethodType.Card, PosConnectionKeywords = "VISA;MASTERCARD;MAESTRO" });
-            seed.Parameter!.Add(new Parameter { Id = "p1", Name = "MonriEnabled", Value = "true" });
-            await seed.SaveChangesAsync();
-        }
-        await scope.ServiceProvider.GetRequiredService<IMainDbMigrator>().Migrate();
-        var db = scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>();
+            seed.Parameter!.Add(new Parameter { Id = "p2", Name = "MonriEnabled", Value = "true" });
+        });
         await using (var hardware = await db.CreateDbContextAsync())
         {
             hardware.PosHardware.Add(new PosHardware
@@ -55,10 +34,7 @@ public class RegisterCardSaleTests
             });
             await hardware.SaveChangesAsync();
         }
-        Assert.True(await scope.ServiceProvider.GetRequiredService<IRegisterLoginService>().ChangeCashierOnInvoice(new GetCashierQuery { Pin = "1111" }));
-        // As the page's AppContextProvider (the culture manager offers the languages) and the register's start do,
-        // then the payment screen's terminal payment and finish.
-        scope.ServiceProvider.GetRequiredService<ICultureManager>();
+        // As the register's start does, then the payment screen's terminal payment and finish.
         await scope.ServiceProvider.GetRequiredService<IPosTerminalService>().SetPOSTerminal();
         var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
         await invoice.InitializeNewDocument(false);

@@ -156,20 +156,24 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
     /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
     /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in. With a back
-    /// end, the device is the seed's DEMO-1 (company C1, from a fresh folder), registered there.</summary>
-    private static async Task<(IServiceScope, IPosDbContextFactory, X509Certificate2)> StartRegister(string? backEnd = null)
+    /// end, the device is the seed's DEMO-1 (company C1, from a fresh folder), registered there. Without the
+    /// certificate the device has no tax number and the code tables no company (nothing is fiscalised); codeTableRows
+    /// adds rows of the test's own.</summary>
+    internal static async Task<(IServiceScope, IPosDbContextFactory, X509Certificate2)> StartRegister(string? backEnd = null,
+        bool certificate = true, Action<CodeTableDbContext>? codeTableRows = null)
     {
         var (app, _) = await ProgramHost.Start.CreateWindowAsync(Directory.CreateTempSubdirectory().FullName);
         app.Services.GetRequiredService<miteRen.Logger.Interfaces.ILogger>().UnsubscribeHandlers();
         var cert = CompanyCertificate();
-        app.Services.GetRequiredService<ICertificateCacheService>().SetCertificate(cert, cert.SerialNumber, false);
+        if (certificate)
+            app.Services.GetRequiredService<ICertificateCacheService>().SetCertificate(cert, cert.SerialNumber, false);
         if (backEnd != null)
             Assert.True((await app.Services.GetRequiredService<IMediator>().Send(new RegisterDeviceCommand
                 { Url = backEnd, ServerID = "DEMO-1", ClientID = await app.Services.GetRequiredService<IPosAppContext>().GetClientId() })).Succeeded);
         await app.Services.GetRequiredService<IPosAppContextManager>().SwitchContextTo(new PosDeviceConfigurationItemDto
         {
             CompanyID = backEnd == null ? "c" + Guid.NewGuid().ToString("N") : "C1", BusinessPremiseID = "PP1", ElectronicDeviceID = backEnd == null ? "B1" : "BLG1",
-            VATNumber = "10546723", CertificateAliasID = cert.SerialNumber, Url = backEnd,
+            VATNumber = certificate ? "10546723" : null, CertificateAliasID = certificate ? cert.SerialNumber : null, Url = backEnd,
         });
         var scope = app.Services.CreateScope();
         var paths = scope.ServiceProvider.GetRequiredService<IPosAppDataStoragePathProvider>();
@@ -183,11 +187,14 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
             seed.Cashiers!.Add(new Cashier { Id = "k1", Name = "Ana", Pin = "1111", VatNumber = "87654321" });
             seed.VatItems!.Add(new VatItem { Id = "S", Name = "22 %", VatRates = [new VatItemRate { Id = "S1", VatItemId = "S", Rate = 22m }] });
             seed.PaymentCards!.Add(new PaymentCards { Id = "G", Name = "Cash", PaymentCardID = "G", IsCash = true });
-            seed.Parameter!.Add(new Parameter { Id = "p1", Name = "CompanyInfoDto", Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "10546723" }) });
+            if (certificate)
+                seed.Parameter!.Add(new Parameter { Id = "p1", Name = "CompanyInfoDto", Value = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "10546723" }) });
+            codeTableRows?.Invoke(seed);
             await seed.SaveChangesAsync();
         }
         await scope.ServiceProvider.GetRequiredService<IMainDbMigrator>().Migrate();
-        // The page's app context makes the culture manager, which gives the localizers their languages.
+        // As the page's app context: the culture manager makes the sl-SI number and date formats the default of the
+        // threads started later.
         scope.ServiceProvider.GetRequiredService<ICultureManager>();
         Assert.True(await scope.ServiceProvider.GetRequiredService<IRegisterLoginService>().ChangeCashierOnInvoice(new GetCashierQuery { Pin = "1111" }));
         return (scope, scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>(), cert);

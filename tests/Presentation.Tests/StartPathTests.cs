@@ -1,5 +1,3 @@
-using GeneratedLocalization.miteRen.Common.Localization;
-using GeneratedLocalization.miteRen.Infrastructure.Client;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Enumerations.Shortcut;
@@ -21,7 +19,7 @@ public class StartPathTests
     public async Task BareF10GoesToThePaymentTheTillHasHardwareFor(bool hasTerminal, ModCode cash, ModCode card)
     {
         var terminal = Proxy<IPosTerminalService>.Create((m, _) => m.Name == nameof(IPosTerminalService.HasPosTerminal) ? Task.FromResult(hasTerminal) : null);
-        var repository = new PosActionRepository(new KeyLocalizer(), terminal);
+        var repository = new PosActionRepository(new KeyCommonLocalizer(), terminal);
 
         await repository.InitializeAsync();
 
@@ -42,19 +40,9 @@ public class StartPathTests
             "get_Register" => registerId is null ? null : new RegisterInfoDto { RegisterId = registerId },
             _ => null
         });
-        var items = new RegisterMenuService(new ClientKeyLocalizer(), parameters).GetPortraitMenuItems();
+        var items = new RegisterMenuService(new KeyClientLocalizer(), parameters).GetPortraitMenuItems();
 
         Assert.Equal(offered, items.Any(i => i.PortraitState == RegisterPortraitState.RegisterCashManagement));
         Assert.Contains(items, i => i.PortraitState == RegisterPortraitState.IssuedInvoicesList);
-    }
-
-    private sealed class KeyLocalizer() : CommonLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
-    }
-
-    private sealed class ClientKeyLocalizer() : ClientLocalizer(null!)
-    {
-        public override string Get(string key, params object[] arguments) => key;
     }
 }

@@ -28,12 +28,12 @@ public class LegalPersonAddDialogTests
     {
         using var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        var loc = new Fakes.KeyClientLocalizer();
-        var commonLoc = new Fakes.KeyCommonLocalizer();
-        var dialogs = new SDialogService(commonLoc, Fakes.Make<IActionContainerProvider>(), Fakes.Make<IHotKeyContext>());
-        var mediator = Fakes.Make<IMediator>();
+        var loc = new KeyClientLocalizer();
+        var commonLoc = new KeyCommonLocalizer();
+        var dialogs = new SDialogService(commonLoc, Empty.Of<IActionContainerProvider>(), Empty.Of<IHotKeyContext>());
+        var mediator = Empty.Of<IMediator>();
         var mapper = new MapperConfiguration(c => c.CreateMap<LegalPersonInfoDto, LegalPersonInfoDto>()).CreateMapper();
-        var parameters = Fakes.Make<ICommonParametersLoader>((m, a) => m.Name == "get_CommonParameters"
+        var parameters = Empty.Of<ICommonParametersLoader>((m, a) => m.Name == "get_CommonParameters"
             ? new CommonParamModel { LegalPersonNameLength = 100, LegalPersonPhoneNumberLength = 30, LegalPersonEmailLength = 100 }
             : null);
         ctx.Services.AddSingleton<ClientLocalizer>(loc);
@@ -42,17 +42,17 @@ public class LegalPersonAddDialogTests
         ctx.Services.AddSingleton(mediator);
         ctx.Services.AddSingleton(mapper);
         ctx.Services.AddSingleton(parameters);
-        ctx.Services.AddSingleton(Fakes.Make<IActionContainerProvider>());
-        ctx.Services.AddSingleton(Fakes.Make<IHotKeyContext>());
-        ctx.Services.AddSingleton(Fakes.Make<IPosDialogService>());
-        ctx.Services.AddSingleton(Fakes.Make<miteRen.Logger.Interfaces.ILogger>());
-        ctx.Services.AddSingleton(Fakes.Make<ICodeTableCacheService>((m, a) => m.Name switch
+        ctx.Services.AddSingleton(Empty.Of<IActionContainerProvider>());
+        ctx.Services.AddSingleton(Empty.Of<IHotKeyContext>());
+        ctx.Services.AddSingleton(Empty.Of<IPosDialogService>());
+        ctx.Services.AddSingleton(Empty.Of<miteRen.Logger.Interfaces.ILogger>());
+        ctx.Services.AddSingleton(Empty.Of<ICodeTableCacheService>((m, a) => m.Name switch
         {
             "get_Countries" => new List<CountryDto>(),
             "get_LegalPersonTypes" => new List<LegalPersonTypeDto>(),
             _ => null,
         }));
-        ctx.Services.AddSingleton(new EnumLocalizer(Fakes.Make<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
+        ctx.Services.AddSingleton(new EnumLocalizer(Empty.Of<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
             (m, a) => m.Name == "get_Item" ? new LocalizedString((string)a![0]!, "", true) : null)));
         var provider = ctx.Render<SDialogProvider>();
         var service = new PosDialogService(dialogs, null!, null!, null!, loc, commonLoc, null!, mediator, mapper, parameters, null!, null!);

@@ -11,7 +11,7 @@ public class LegalPersonOutdatedTests
     private static IRenderedComponent<LegalPersonOutdated> Render(LegalPersonInfoDto selected, BusinessDirectoryDto directory)
     {
         var ctx = new BunitContext();
-        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
         return ctx.Render<LegalPersonOutdated>(p => p
             .Add(c => c.SelectedPartner, selected)
             .Add(c => c.VPIPartner, directory));

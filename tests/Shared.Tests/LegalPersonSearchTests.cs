@@ -1,4 +1,3 @@
-using System.Reflection;
 using AutoMapper;
 using Bunit;
 using GeneratedLocalization.miteRen.Common.Localization;
@@ -19,8 +18,6 @@ namespace Shared.Tests;
 
 public class LegalPersonSearchTests
 {
-    private static T Make<T>(Func<MethodInfo, object?[]?, object?>? handler = null) where T : class => Fakes.Make<T>(handler);
-
     /// <summary>
     /// A name search lists the partner; committing its text confirms it in the add dialog and
     /// reports it with the selection type its source gives (temporary customer id 0 stored, 1
@@ -33,22 +30,22 @@ public class LegalPersonSearchTests
     public void A_committed_search_result_is_selected_with_its_source_type(LegalPersonResponse source, LegalPersonSelectionType expected)
     {
         var found = new LegalPersonSearchDto { Id = "7", Name = "Acme", Address = "Main", PostCode = "1000", City = "Ljubljana", ResponseType = source };
-        var mediator = Make<IMediator>((m, a) => a?[0] is GetLegalPersonByNameQuery q && q.Name == "Acme"
+        var mediator = Empty.Of<IMediator>((m, a) => a?[0] is GetLegalPersonByNameQuery q && q.Name == "Acme"
             ? Task.FromResult(Result<List<LegalPersonSearchDto>>.Success([found]))
             : null);
-        var dialogs = Make<IPosDialogService>((m, a) => m.Name == nameof(IPosDialogService.GetLegalPersonAddDialog)
+        var dialogs = Empty.Of<IPosDialogService>((m, a) => m.Name == nameof(IPosDialogService.GetLegalPersonAddDialog)
             ? Task.FromResult<(bool, LegalPersonInfoDto?, bool)>((false, (LegalPersonInfoDto?)a![0], true))
             : null);
 
         using var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
-        ctx.Services.AddSingleton<CommonLocalizer>(new Fakes.KeyCommonLocalizer());
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(new KeyCommonLocalizer());
         ctx.Services.AddSingleton(mediator);
         ctx.Services.AddSingleton(dialogs);
-        ctx.Services.AddSingleton(Make<ICodeTableCacheService>());
-        ctx.Services.AddSingleton(Make<ICommonParametersLoader>());
-        ctx.Services.AddSingleton(Make<ISDialogService>());
+        ctx.Services.AddSingleton(Empty.Of<ICodeTableCacheService>());
+        ctx.Services.AddSingleton(Empty.Of<ICommonParametersLoader>());
+        ctx.Services.AddSingleton(Empty.Of<ISDialogService>());
         ctx.Services.AddSingleton(new MapperConfiguration(c => c.CreateMap<LegalPersonSearchDto, LegalPersonInfoDto>()).CreateMapper());
 
         (LegalPersonInfoDto? person, LegalPersonSelectionType type)? selected = null;

@@ -35,30 +35,30 @@ public class PosHardwareAddTests
     {
         using var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        var commonLoc = new Fakes.KeyCommonLocalizer();
-        var actions = Fakes.Make<IActionContainerProvider>();
-        var hotKeys = Fakes.Make<IHotKeyContext>();
+        var commonLoc = new KeyCommonLocalizer();
+        var actions = Empty.Of<IActionContainerProvider>();
+        var hotKeys = Empty.Of<IHotKeyContext>();
         var added = new TaskCompletionSource<PosHardwareDto>();
-        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
         ctx.Services.AddSingleton<CommonLocalizer>(commonLoc);
         ctx.Services.AddSingleton<ISDialogService>(new SDialogService(commonLoc, actions, hotKeys));
-        ctx.Services.AddSingleton(Fakes.Make<IMediator>((m, a) => a?[0] switch
+        ctx.Services.AddSingleton(Empty.Of<IMediator>((m, a) => a?[0] switch
         {
             AddPosHardwareCommand c => Task.FromResult(Result<bool>.Success(added.TrySetResult(c.HardwareToAdd))),
             GetHardwarePrinterTypeListQuery => Task.FromResult(Result<IEnumerable<PosHardwarePrinterTypeDto>>.Success([])),
             _ => null,
         }));
-        ctx.Services.AddSingleton(Fakes.Make<ICommonParametersLoader>());
-        ctx.Services.AddSingleton(Fakes.Make<IPosTerminalService>());
-        ctx.Services.AddSingleton(Fakes.Make<IPosDisplayService>());
-        ctx.Services.AddSingleton(Fakes.Make<IPosPrintService>());
-        ctx.Services.AddSingleton(Fakes.Make<IBluetoothPermissionsService>((m, a) => Task.FromResult(true)));
-        ctx.Services.AddSingleton(Fakes.Make<IPlatformInfo>());
-        ctx.Services.AddSingleton(Fakes.Make<IToastService>());
-        ctx.Services.AddSingleton(Fakes.Make<IDialogProxyService>());
+        ctx.Services.AddSingleton(Empty.Of<ICommonParametersLoader>());
+        ctx.Services.AddSingleton(Empty.Of<IPosTerminalService>());
+        ctx.Services.AddSingleton(Empty.Of<IPosDisplayService>());
+        ctx.Services.AddSingleton(Empty.Of<IPosPrintService>());
+        ctx.Services.AddSingleton(Empty.Of<IBluetoothPermissionsService>((m, a) => Task.FromResult(true)));
+        ctx.Services.AddSingleton(Empty.Of<IPlatformInfo>());
+        ctx.Services.AddSingleton(Empty.Of<IToastService>());
+        ctx.Services.AddSingleton(Empty.Of<IDialogProxyService>());
         ctx.Services.AddSingleton(actions);
         ctx.Services.AddSingleton(hotKeys);
-        ctx.Services.AddSingleton(new EnumLocalizer(Fakes.Make<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
+        ctx.Services.AddSingleton(new EnumLocalizer(Empty.Of<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
             (m, a) => m.Name == "get_Item" ? new LocalizedString((string)a![0]!, (string)a[0]!, false) : null)));
         var provider = ctx.Render<SDialogProvider>();
         var screen = ctx.Render<PosHardwareComponent>();

@@ -33,16 +33,16 @@ public class PosPrinterDialogContentTests
 
         using var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddSingleton<ClientLocalizer>(new Fakes.KeyClientLocalizer());
-        ctx.Services.AddSingleton<CommonLocalizer>(new Fakes.KeyCommonLocalizer());
-        ctx.Services.AddSingleton(Fakes.Make<IMediator>((m, a) => a?[0] is GetHardwarePrinterTypeListQuery
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(new KeyCommonLocalizer());
+        ctx.Services.AddSingleton(Empty.Of<IMediator>((m, a) => a?[0] is GetHardwarePrinterTypeListQuery
             ? Task.FromResult(Result<IEnumerable<PosHardwarePrinterTypeDto>>.Success(types))
             : null));
-        ctx.Services.AddSingleton(Fakes.Make<IPosPrintService>((m, a) => m.Name == nameof(IPosPrintService.GetDefaultSettings)
+        ctx.Services.AddSingleton(Empty.Of<IPosPrintService>((m, a) => m.Name == nameof(IPosPrintService.GetDefaultSettings)
             ? Task.FromResult(new PrintSettingsDto())
             : null));
-        ctx.Services.AddSingleton(Fakes.Make<IPlatformInfo>());
-        ctx.Services.AddSingleton(Fakes.Make<IToastService>());
+        ctx.Services.AddSingleton(Empty.Of<IPlatformInfo>());
+        ctx.Services.AddSingleton(Empty.Of<IToastService>());
 
         var model = new PosHardwareDto(PosDeviceType.Printer) { PrinterDriverId = PrinterDriver.ESCPOS };
         var cut = ctx.Render<PosPrinterDialogContent>(p => p.Add(c => c.Model, model).Add(c => c.isInserting, true));

@@ -1,6 +1,5 @@
 using System.Text;
 using GeneratedLocalization.miteRen.Common.Localization;
-using GeneratedLocalization.miteRen.Infrastructure.Client;
 using MediatR;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document.Invoice;
@@ -37,7 +36,7 @@ public sealed class BankartServiceTests : IDisposable
     {
         var logs = new List<InvoicePosTerminalLogDto>();
         var hardware = new PosHardwareDto { TypeId = POSTerminal.Bankart.ToString(), IP = "127.0.0.1", Port = _terminal.Port, DeviceName = "Bankart", Id = "1", Settings = "{}" };
-        var service = new BankartPosTerminalService(new NetworkPosTerminal(new CommonLocalizer(null!)), new KeyLocalizer(),
+        var service = new BankartPosTerminalService(new NetworkPosTerminal(new CommonLocalizer(null!)), new KeyClientLocalizer(),
             Proxy<ILogger>.Create(_ => null), Proxy<IMediator>.Create(a =>
             {
                 var log = ((SetPOSTerminalLogCommand)a[0]!).Log;

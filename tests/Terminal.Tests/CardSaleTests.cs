@@ -31,7 +31,7 @@ public sealed class CardSaleTests
         try
         {
             var hardware = new PosHardwareDto { TypeId = POSTerminal.Monri.ToString(), IP = "127.0.0.1", Port = terminal.Port, Settings = """{"TerminalId":"T1"}""" };
-            var service = new MonriPosTerminalService(Logger, new KeyLocalizer(), Proxy<IMediator>.Create(_ => null));
+            var service = new MonriPosTerminalService(Logger, new KeyClientLocalizer(), Proxy<IMediator>.Create(_ => null));
 
             var result = await Sale(a => service.BeginTransaction(hardware, 12.50m, a));
 
@@ -54,7 +54,7 @@ public sealed class CardSaleTests
         try
         {
             var hardware = new PosHardwareDto { TypeId = POSTerminal.Lannezo.ToString(), IP = "127.0.0.1", Port = port, Settings = """{"Username":"pos","Password":"secret"}""" };
-            var service = new LannezoPosTerminalService(Proxy<IHttpClientFactory>.Create(_ => new HttpClient()), new KeyLocalizer(), Proxy<IAppService>.Create(_ => null));
+            var service = new LannezoPosTerminalService(Proxy<IHttpClientFactory>.Create(_ => new HttpClient()), new KeyClientLocalizer(), Proxy<IAppService>.Create(_ => null));
 
             var result = await Sale(a => service.BeginTransaction(hardware, 12.50m, a));
 
@@ -73,7 +73,7 @@ public sealed class CardSaleTests
         var print = Proxy<IPosPrintService>.Create(a => a.Length == 1 && a[0] is string
             ? Task.FromResult(new PrintSettingsDto())
             : Task.FromResult<List<PosReport>?>([]));
-        var service = new SIXPaymentsPosTerminalService(new KeyLocalizer(), Proxy<IMediator>.Create(_ => null), print, Logger);
+        var service = new SIXPaymentsPosTerminalService(new KeyClientLocalizer(), Proxy<IMediator>.Create(_ => null), print, Logger);
 
         await service.InitializeTerminal(hardware);
         for (var i = 0; i < 100 && !service.PosTerminalConnected(); i++) await Task.Delay(50);
