@@ -8,7 +8,6 @@ using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
-using miteRen.Core.Application.Client.Features.SerialNumber.Queries;
 using miteRen.gRPC.Client;
 using miteRen.Infrastructure.Client.Services;
 using miteRen.Infrastructure.Client.Services.Invoice;
@@ -98,18 +97,5 @@ public sealed class RemoteServicesTests : IAsyncLifetime
         Assert.NotNull(found);
         Assert.Equal("1", found.InternalInvoiceNumber);
         Assert.Equal(1, found.InvoiceNumber);
-    }
-
-    [Fact]
-    public async Task Serial_numbers_of_an_item_come_from_RemoteSerialNumberService()
-    {
-        // The remote query made from the sale screen's query as SerialNumberService makes it.
-        var mapper = services.GetRequiredService<IMapper>();
-        var query = mapper.Map<GetRemoteSerialNumbersQuery>(new GetSerialNumbersQuery { ItemCode = "1002" });
-        query.Url = url;
-
-        var serials = await new RemoteSerialNumberService(mapper, new GrpcChannelProvider(), new VersionService()).GetSerialNumbers(query, default).ToListAsync();
-
-        Assert.Equal(["SN-0001", "SN-0002"], serials.Select(s => s.Value));
     }
 }

@@ -18,6 +18,8 @@ using miteRen.Core.Application.Client.Features.Cashier.Queries;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
 using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
+using miteRen.Core.Application.Client.Features.SerialNumber.Queries;
+using miteRen.Core.Application.Client.Features.SerialNumber.Services;
 using miteRen.Core.Application.Client.Services;
 using miteRen.CodeTableMigrations;
 using miteRen.Core.Domain.Client.Entities;
@@ -151,6 +153,19 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         for (var i = 0; i < 50 && voucher?.SaleDateTime == null; i++, await Task.Delay(200))
             voucher = (await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new GetVoucherSerialQuery { ItemCode = "V50", Serial = "B-0001" })).Data;
         Assert.NotNull(voucher?.SaleDateTime);
+    }
+
+    /// <summary>The serial numbers the sale screen offers for an item come from the back end through the program's
+    /// SerialNumberService.</summary>
+    [Fact]
+    public async Task AnItemsSerialNumbersComeFromTheBackEnd()
+    {
+        await using var backEnd = await ServedBackEnd.StartWith("serial-test", []);
+        var (scope, _, _) = await StartRegister($"https://localhost:{backEnd.Port}");
+
+        var serials = await scope.ServiceProvider.GetRequiredService<ISerialNumberService>().GetSerialNumbers(new GetSerialNumbersQuery { ItemCode = "1002" }, default);
+
+        Assert.Equal(["SN-0001", "SN-0002"], serials.Select(s => s.Value));
     }
 
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a

@@ -75,7 +75,7 @@ public class PosHardwareAddTests
         var printer = await added.Task.WaitAsync(TimeSpan.FromSeconds(5));
 
         Assert.Equal("127.0.0.1", printer.IP);
-        Assert.Equal(48, JsonSerializer.Deserialize<PosHardwarePrinterSettings>(printer.Settings)!.LineCharCount);
+        Assert.Equal(JsonSerializer.Serialize(new PosHardwarePrinterSettings()), printer.Settings);
     }
 
     private static void Choose(IRenderedComponent<SDialogProvider> provider, int select, string text)
