@@ -1,7 +1,8 @@
 // Stand-in for the back end's code-table download (CodeTable): builds a code-table database with the
 // client's own schema (011 CodeTableDbContext and its migrations), fills it from the seed file's
-// CodeTable rows and then the parameters (but the terminal licence flags) and tile schemas the devices
-// saved (same Id replaces), and streams the file in chunks; a download can be cancelled by its transaction id.
+// CodeTable rows (of its Parameter rows, the asking device's company's only) and then the parameters
+// (but the terminal licence flags) and tile schemas the devices saved (same Id replaces), and streams
+// the file in chunks; a download can be cancelled by its transaction id.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -58,13 +59,17 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
     }
 
     /// <summary>
-    /// The seed's rows, then the parameters and tile schemas saved for the asking device's company (the
-    /// parameters of every premise and device or of its own, as RefreshParameters hands them); a saved
-    /// terminal licence flag is not handed back, as the licence is not the device's to give.
+    /// The seed's rows (its Parameter rows of the asking device's company only), then the parameters and
+    /// tile schemas saved for that company (the parameters of every premise and device or of its own, as
+    /// RefreshParameters hands them); a saved terminal licence flag is not handed back, as the licence is
+    /// not the device's to give.
     /// </summary>
     private JsonElement Rows(SeedDevice? device)
     {
         var rows = JsonNode.Parse(store.Seed.CodeTable.ValueKind == JsonValueKind.Object ? store.Seed.CodeTable.GetRawText() : "{}")!.AsObject();
+        if (rows["Parameter"] is JsonArray seedParameters)
+            foreach (var other in seedParameters.Where(r => (string?)r?["CompanyId"] != device?.CompanyID).ToList())
+                seedParameters.Remove(other);
         var (parameters, schemas) = store.Read(d => (d.Parameters.Select(ParameterMessage.Parser.ParseJson).ToList(),
             d.TileSchemas.Select(TileSchemaRequest.Parser.ParseJson).ToList()));
         Put(rows, "Parameter", parameters
