@@ -39,7 +39,7 @@ namespace DevExpress.XtraReports.UI
             float perInch = report.UnitsPerInch;
             double Pt(float v) => v / perInch * 72.0;
             bool roll = report.RollPaper || report.PaperKind == DXPaperKind.Custom;
-            var (wMm, hMm) = report.PaperKind switch { DXPaperKind.Letter => (215.9, 279.4), DXPaperKind.A5 => (148.0, 210.0), _ => (210.0, 297.0) };
+            var (wMm, hMm) = report.PaperMillimeters;
             double pageW = roll && report.PageWidth > 0 ? Pt(report.PageWidth) : XUnit.FromMillimeter(wMm).Point;
             double pageH = XUnit.FromMillimeter(hMm).Point;
             if (report.Landscape && !roll) (pageW, pageH) = (pageH, pageW);

@@ -263,8 +263,40 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         var id = await Sell(invoice);
         var mediator = scope.ServiceProvider.GetRequiredService<IMediator>();
         Assert.True((await mediator.Send(new SyncCodeTableCommand(Guid.NewGuid().ToString()))).Succeeded);
-        // An A4 printer as the printer dialog adds it (the report engine's driver).
-        Assert.True((await mediator.Send(new AddPosHardwareCommand { HardwareToAdd = new PosHardwareDto
+
+        var page = await PrintOnA4(scope, invoice, id);
+        Assert.Equal(UglyToad.PdfPig.Content.PageSize.A4, page.Size);
+        Assert.Contains("Espresso", page.Text);
+        await using var check = await db.CreateDbContextAsync();
+        Assert.Contains((await check.Invoices.SingleAsync(i => i.Id == id)).EOR!, page.Text);
+    }
+
+    /// <summary>Issue 40: an invoice sold by a cashier of the back end's code tables (the seed's, PIN 1111), on A4 in
+    /// its report's language (Slovenian), holds its title with the invoice's number and the cashier.</summary>
+    [Fact]
+    public async Task AnInvoicesA4PdfHoldsItsTitleWithTheNumberAndTheCashier()
+    {
+        await using var backEnd = await ServedBackEnd.StartWith("a4-title-test", []);
+        var (scope, db, _) = await StartRegister($"https://localhost:{backEnd.Port}");
+        Assert.True((await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new SyncCodeTableCommand(Guid.NewGuid().ToString()))).Succeeded);
+        var login = new GetCashierQuery();
+        login.SetPinComputeHash("1111");
+        Assert.True(await scope.ServiceProvider.GetRequiredService<IRegisterLoginService>().ChangeCashierOnInvoice(login));
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+
+        var page = await PrintOnA4(scope, invoice, id);
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.SingleAsync(i => i.Id == id);
+        Assert.Contains($"Račun {stored.BusinessPremiseId}-{stored.ElectronicDeviceId}-{stored.InvoiceNumber}", page.Text);
+        Assert.Contains("Blagajnik: Blagajnik Ena", page.Text);
+    }
+
+    /// <summary>The invoice printed through the program's print service on an A4 printer added as the printer dialog
+    /// adds it (the report engine's driver); the spooled PDF's first page.</summary>
+    private static async Task<UglyToad.PdfPig.Content.Page> PrintOnA4(IServiceScope scope, RegisterInvoiceViewModel invoice, string id)
+    {
+        Assert.True((await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new AddPosHardwareCommand { HardwareToAdd = new PosHardwareDto
         {
             Id = "a4", DeviceName = "A4", DeviceType = PosDeviceType.Printer, DeviceInterface = PosDeviceInterface.Network, PrinterDriverId = miteRen.Device.Common.PrinterDriver.WINDOWS,
             Settings = JsonSerializer.Serialize(new PosHardwarePrinterSettings { PrintType = PaperType.A4 }),
@@ -284,11 +316,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         }
 
         using var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(spool, "*.pdf").Single());
-        var page = pdf.GetPage(1);
-        Assert.Equal(UglyToad.PdfPig.Content.PageSize.A4, page.Size);
-        Assert.Contains("Espresso", page.Text);
-        await using var check = await db.CreateDbContextAsync();
-        Assert.Contains((await check.Invoices.SingleAsync(i => i.Id == id)).EOR!, page.Text);
+        return pdf.GetPage(1);
     }
 
     /// <summary>The serial numbers the sale screen offers for an item come from the back end through the program's

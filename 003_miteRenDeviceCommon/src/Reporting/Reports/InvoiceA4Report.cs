@@ -210,7 +210,7 @@ namespace miteRen.Device.Common.Reporting.Reports
 
             // The payment method text appends the value in parentheses only when it is not empty.
             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem2Detail, Localizer.GetReportInvoicePaymentMethod("#331# + Iif(#333# != '', '(' + #333# + ')','')"), PageWidth,
-                null, Font, isExpression: true);
+                null, Font, isExpression: true, isDetail: true);
             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(reportItem2Detail, "#332#", PageWidth,
                 l =>
             {
@@ -218,7 +218,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                 l.WidthF = CharWidth * 14;
                 l.TextAlignment = TextAlignment.MiddleRight;
                 l.HeightF = CharHeight;
-            }, Font, isExpression: true);
+            }, Font, isExpression: true, isDetail: true);
 
             reportItem2Detail.HeightF = CharHeight;
 
