@@ -248,9 +248,9 @@ namespace DevExpress.XtraReports.UI
         public bool Landscape { get; set; }
         private int _pageWidth, _pageHeight;
         /// <summary>As set; not set, the paper kind's width in the report's unit (landscape swaps the sides). Roll and custom paper answer only what was set.</summary>
-        public int PageWidth { get => _pageWidth > 0 || RollPaper || PaperKind == DXPaperKind.Custom ? _pageWidth : PaperSize(Landscape ? 1 : 0); set => _pageWidth = value; }
+        public int PageWidth { get => _pageWidth > 0 || RollPaper || PaperKind == DXPaperKind.Custom ? _pageWidth : PaperSize.Width; set => _pageWidth = value; }
         /// <summary>As set; not set, the paper kind's height in the report's unit, like PageWidth.</summary>
-        public int PageHeight { get => _pageHeight > 0 || RollPaper || PaperKind == DXPaperKind.Custom ? _pageHeight : PaperSize(Landscape ? 0 : 1); set => _pageHeight = value; }
+        public int PageHeight { get => _pageHeight > 0 || RollPaper || PaperKind == DXPaperKind.Custom ? _pageHeight : PaperSize.Height; set => _pageHeight = value; }
         public DXMargins Margins { get; set; } = new(100, 100, 100, 100);
         public List<Parameters.Parameter> Parameters { get; } = [];
         public bool RequestParameters { get; set; }
@@ -293,7 +293,16 @@ namespace DevExpress.XtraReports.UI
         /// <summary>The paper kind's portrait width and height in millimetres.</summary>
         internal (double W, double H) PaperMillimeters => PaperKind switch { DXPaperKind.Letter => (215.9, 279.4), DXPaperKind.A5 => (148.0, 210.0), _ => (210.0, 297.0) };
 
-        private int PaperSize(int side) => (int)Math.Round((side == 0 ? PaperMillimeters.W : PaperMillimeters.H) / 25.4 * UnitsPerInch);
+        /// <summary>The paper kind's width and height in the report's unit, as the page lies.</summary>
+        private (int Width, int Height) PaperSize
+        {
+            get
+            {
+                int Units(double millimeters) => (int)Math.Round(millimeters / 25.4 * UnitsPerInch);
+                var (w, h) = PaperMillimeters;
+                return Landscape ? (Units(h), Units(w)) : (Units(w), Units(h));
+            }
+        }
     }
 
     /// <summary>One drawn item in report units, relative to the page's printable area.</summary>

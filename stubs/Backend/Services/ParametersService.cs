@@ -34,10 +34,16 @@ public sealed class ParametersService(Store store) : ParametersRpc.ParametersRpc
         };
         store.Change(d =>
         {
-            d.Parameters.RemoveAll(p => ParameterMessage.Parser.ParseJson(p).Id == id);
-            d.Parameters.Add(JsonFormatter.Default.Format(parameter));
+            Put(d, parameter);
             return true;
         });
         return Task.FromResult(new ParameterResponse { Status = true });
+    }
+
+    /// <summary>Replaces the stored parameter with the same Id, or adds it.</summary>
+    internal static void Put(StoreData data, ParameterMessage parameter)
+    {
+        data.Parameters.RemoveAll(p => ParameterMessage.Parser.ParseJson(p).Id == parameter.Id);
+        data.Parameters.Add(JsonFormatter.Default.Format(parameter));
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the back end's warehouse list (Warehouse): lists the seed's warehouses and keeps the
 // one each device switches to, also as the device's WarehouseCode and WarehouseName parameters.
 using System.Text.Json;
-using Google.Protobuf;
 using Grpc.Core;
 using miteRen.gRPC.Protos;
 
@@ -41,18 +40,15 @@ public sealed class WarehouseService(Store store) : Warehouse.WarehouseBase
     /// </summary>
     private void SaveDeviceParameter(StoreData data, SeedDevice device, string name, string value)
     {
-        static string? Text(JsonElement row, string property) => row.TryGetProperty(property, out var v) ? v.GetString() : null;
-        var id = (store.Seed.CodeTable.ValueKind == JsonValueKind.Object && store.Seed.CodeTable.TryGetProperty("Parameter", out var rows)
-                ? rows.EnumerateArray().Where(r => Text(r, "Name") == name && Text(r, "CompanyId") == device.CompanyID
-                    && Text(r, "BuisnessPremiseId") == device.BusinessPremiseID && Text(r, "ElectronicDeviceId") == device.ElectronicDeviceID)
-                    .Select(r => Text(r, "Id")).FirstOrDefault()
-                : null) ?? $"{device.ServerID}-{name}";
-        data.Parameters.RemoveAll(p => ParameterMessage.Parser.ParseJson(p).Id == id);
-        data.Parameters.Add(JsonFormatter.Default.Format(new ParameterMessage
+        var seedRow = (store.Seed.CodeTable.ValueKind == JsonValueKind.Object && store.Seed.CodeTable.TryGetProperty("Parameter", out var rows) ? rows.EnumerateArray() : [])
+            .Select(r => Json.Parse(r.GetRawText()))
+            .FirstOrDefault(r => Json.Text(r, "Name") == name && Json.Text(r, "CompanyId") == device.CompanyID
+                && Json.Text(r, "BuisnessPremiseId") == device.BusinessPremiseID && Json.Text(r, "ElectronicDeviceId") == device.ElectronicDeviceID);
+        ParametersService.Put(data, new ParameterMessage
         {
-            Id = id, Name = name, Value = value, BackendCompanyId = device.CompanyID,
-            BuisnessPremiseId = device.BusinessPremiseID, ElectronicDeviceId = device.ElectronicDeviceID,
-        }));
+            Id = seedRow != null ? Json.Text(seedRow, "Id") : $"{device.ServerID}-{name}", Name = name, Value = value,
+            BackendCompanyId = device.CompanyID, BuisnessPremiseId = device.BusinessPremiseID, ElectronicDeviceId = device.ElectronicDeviceID,
+        });
     }
 
     public override Task<WarehouseUseResponse> UsesWarehouses(WarehouseUseRequest request, ServerCallContext context)
