@@ -346,6 +346,8 @@ namespace DevExpress.XtraReports.UI
                 : prefix.Length == 0 && parentRow != null && member.Length > 0 ? Navigate(parentRow, member)
                 : Navigate(d.DataSource, member);
             var rows = Rows(source);
+            // With no data source at all (its own nor the report's), a detail report prints its detail once (DetailCountOnEmptyDataSource 1).
+            if (rows.Count == 0 && d.DataSource == null && parentRow == null) rows.Add(null);
             if (rows.Count == 0) return;
             foreach (var b in d.Bands.OfType<GroupHeaderBand>()) Band(b, rows[0], member);
             foreach (var b in d.Bands.OfType<ReportHeaderBand>()) Band(b, rows[0], member);

@@ -55,16 +55,16 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                
         }else if (posTerminal is POSTerminal.Lannezo or POSTerminal.SIXPayments)
         {
-            // Lannezo and SIX slips arrive as plain text separated by CRLF and are printed one label per
+            // Lannezo and SIX slips arrive as plain text, their lines joined with Environment.NewLine, and are printed one label per
             // line, with no parsing.
             float height = 0;
-            foreach (var row in data.PosTerminalSlip.Split("\r\n"))
+            foreach (var row in data.PosTerminalSlip.Split(Environment.NewLine))
             {
                 ReportHelper.AddLabel<ReportBaseData<ReportBaseItem>, ReportBaseItem>(detail, row, PageWidth,
                     (s) =>
                     {
                         s.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
             }
            
@@ -94,7 +94,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = detail.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
             }
         }
@@ -126,7 +126,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                 }
                 else
                 {
@@ -137,7 +137,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                 }
                 height += CharHeight;
                 if (response.CardDataSource == "C")
@@ -175,7 +175,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"{invoiceDto.Company.BranchOfficePostalCode} {invoiceDto.Company.BranchOfficeCity}", PageWidth,
                         (l) =>
@@ -184,7 +184,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
                 else
@@ -196,7 +196,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"{invoiceDto.Company.PostalCode} {invoiceDto.Company.City}", PageWidth,
                         (l) =>
@@ -205,7 +205,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.WidthF = (CharCount - 15) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"TID:{response.TIDNumber}", PageWidth,
@@ -214,7 +214,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"MID:{response.MIDNumber}", PageWidth,
                     (l) =>
                     {
@@ -223,7 +223,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 20 * CharWidth;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                
                 if (!string.IsNullOrEmpty(response.CardNumber))
@@ -241,7 +241,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
 
@@ -256,14 +256,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"TVR:{response.EMVTVR}", PageWidth,
                         (l) =>
                         {
                             l.LeftF = 20 * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"APN:{response.CompanyName} ", PageWidth,
                         (l) =>
@@ -271,14 +271,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"CVMR:{response.EMVCVMR} ", PageWidth,
                         (l) =>
                         {
                             l.LeftF = 20 * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"TC:{response.EMVTC} ", PageWidth,
                         (l) =>
@@ -286,7 +286,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
                  
@@ -298,14 +298,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{Localizer.GetReportInvoiceRecepitId()} {response.TransactionNumber}", PageWidth,
                     (l) =>
                     {
                         l.LeftF = 20 * CharWidth;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                 // TransactionDate is expected to have at least six characters and is printed as
                 // dot-separated pairs, so "120325" becomes "12.03.25". TransactionTime needs at
@@ -316,14 +316,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, $"{Localizer.GetReportInvoiceHour()}: {response.TransactionTime.Substring(0,2)}:{response.TransactionTime.Substring(2, 2)}", PageWidth,
                     (l) =>
                     {
                         l.LeftF = 20 * CharWidth;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{Localizer.GetReportInvoiceCode()}: {response.FullResponseCode}", PageWidth,
                     (l) =>
@@ -331,14 +331,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"AVT.: {response.AuthorizationCode}", PageWidth,
                     (l) =>
                     {
                         l.LeftF = 20 * CharWidth;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                 // Transaction flags "01" and "02" are shown as approved, and any other value,
                 // including null, is shown as rejected.
@@ -348,7 +348,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 20 * CharWidth;
                         l.Font = band.Font;
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                 // The amount is formatted with the current culture's "n2" pattern and always
                 // labelled EUR, whatever the transaction currency is.
@@ -359,14 +359,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                         l.LeftF = 0;
                         l.Font = new DXFont(band.Font, DXFontStyle.Bold);
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{amount}", PageWidth,
                     (l) =>
                     {
                         l.LeftF = 20 * CharWidth;
                         l.Font = new DXFont(band.Font, DXFontStyle.Bold);
                         l.TopF = height;
-                    });
+                    }, isExpression: false);
                 height += CharHeight;
                 ReportHelper.AddEmptyRow(panel, CharHeight,height);
                 height  += CharHeight;
@@ -381,7 +381,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
                 // Three blank rows are added inside the panel before the next copy starts. With
@@ -449,7 +449,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = (CharCount - 20) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     if (!string.IsNullOrEmpty(posTerminalResponse.CardNumber))
                     {
@@ -463,7 +463,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                                 l.LeftF = 0;
                                 l.Font = band.Font;
                                 l.TopF = height;
-                            });
+                            }, isExpression: false);
                     }
                     var amount = POSTerminalHelper.GetTransactionAmount(posTerminalResponse.TransactionAmount1).ToString("n2") +" EUR";
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{amount}", PageWidth,
@@ -475,7 +475,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = (CharCount - amount.Length) * CharWidth;
                             l.Font = new DXFont(band.Font, DXFontStyle.Bold);
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                     // The date line is skipped when TransactionDate is empty. When it is printed,
                     // TransactionTime must still have at least four characters or Substring
@@ -488,7 +488,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                                 l.LeftF = 0;
                                 l.Font = band.Font;
                                 l.TopF = height;
-                            });
+                            }, isExpression: false);
                         height += CharHeight;
                     }
 
@@ -502,7 +502,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                                 l.LeftF = 0;
                                 l.Font = band.Font;
                                 l.TopF = height;
-                            });
+                            }, isExpression: false);
                     }
                     else
                     {
@@ -512,7 +512,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                                 l.LeftF = 0;
                                 l.Font = band.Font;
                                 l.TopF = height;
-                            });    
+                            }, isExpression: false);    
                     }
                     height += CharHeight;
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{Localizer.GetReportInvoiceCode()}: {posTerminalResponse.FullResponseCode}    AVT:{posTerminalResponse.AuthorizationCode}", PageWidth,
@@ -521,14 +521,14 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{(new[]{"01","02"}.Contains(posTerminalResponse.TransactionFlag) ?Localizer.GetReportInvoiceApproved():Localizer.GetReportInvoiceRejected())}", PageWidth,
                         (l) =>
                         {
                             l.LeftF = (CharCount - 10) * CharWidth;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight*2;
                     ReportHelper.AddEmptyRow(panel, CharHeight,height);
                     panel.HeightF = height;
@@ -554,7 +554,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                             l.LeftF = 0;
                             l.Font = band.Font;
                             l.TopF = height;
-                        });
+                        }, isExpression: false);
                     height += CharHeight;
                 }
                 ReportHelper.AddEmptyRow(panel, CharHeight, height);
