@@ -97,7 +97,7 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
         var top = 0f;
         // Net total and VAT are split out only for customers who pay no VAT; otherwise only the
         // gross total line prints, starting at top 0.
-        if (data.Customer.VATLiability == VATLiability.No)
+        if (data.Customer?.VATLiability == VATLiability.No)
         {
             paymentHeaderDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>(Localizer.GetReportInvoiceTotalWithoutVAT(),
                 PageWidth, l => { l.TopF = top; });
@@ -160,14 +160,14 @@ public class GiftCardReport : BaseReport<ReportGiftCardData, ReportGiftCardItem,
         // Paper of 32 characters or fewer gets the short caption so it fits beside the
         // 14-character amount column.
         paymentDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>(
-            CharCount <= 32 ? Localizer.GetReportInvoicePaymentMethodShort(paymentMethodText) : Localizer.GetReportInvoicePaymentMethod(paymentMethodText), PageWidth, null);
+            CharCount <= 32 ? Localizer.GetReportInvoicePaymentMethodShort(paymentMethodText) : Localizer.GetReportInvoicePaymentMethod(paymentMethodText), PageWidth, null, isDetail: true);
         paymentDetail.AddLabel<ReportGiftCardData, ReportGiftCardItem>("#332#", PageWidth, l =>
         {
             l.LeftF = CharWidth * (CharCount - 14);
             l.WidthF = CharWidth * 14;
             l.TextAlignment = TextAlignment.MiddleRight;
             l.HeightF = CharHeight;
-        });
+        }, isDetail: true);
         paymentDetail.HeightF = CharHeight;
         paymentReport.Level = 9;
 
