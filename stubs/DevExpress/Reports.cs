@@ -424,11 +424,11 @@ namespace DevExpress.XtraReports.UI
             var lines = new List<string>();
             foreach (var paragraph in text.Replace("\r", "").Split('\n'))
             {
-                var line = "";
+                string? line = null;
                 foreach (var word in paragraph.Split(' '))
                 {
-                    if (line.Length > 0 && !Fits(line + " " + word)) { lines.Add(line); line = word; }
-                    else line = line.Length > 0 ? line + " " + word : word;
+                    if (line?.Length > 0 && !Fits(line + " " + word)) { lines.Add(line); line = word; }
+                    else line = line != null ? line + " " + word : word;
                     while (line.Length > 1 && !Fits(line))
                     {
                         int n = line.Length - 1;
@@ -437,7 +437,7 @@ namespace DevExpress.XtraReports.UI
                         line = line[n..];
                     }
                 }
-                lines.Add(line);
+                lines.Add(line!);
             }
             return string.Join("\n", lines);
         }
