@@ -177,8 +177,13 @@ namespace DevExpress.XtraReports.UI
     {
         private static readonly string[] Dirs = ["/usr/share/fonts", "/usr/local/share/fonts", Environment.GetFolderPath(Environment.SpecialFolder.Fonts)];
 
-        public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic) =>
-            new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}");
+        // A bold style of a font added to DXFontRepository (one face) is drawn from its bytes with bold simulated.
+        public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic)
+        {
+            lock (DXFontRepository.Instance.Added)
+                return new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}",
+                    bold && DXFontRepository.Instance.Added.TryGetValue(familyName, out var bytes) && IsFont(bytes), false);
+        }
 
         private static bool IsFont(byte[] b) =>
             b.Length > 12 && ((b[0] == 0 && b[1] == 1 && b[2] == 0 && b[3] == 0) || (b[0] == 't' && b[1] == 'r' && b[2] == 'u' && b[3] == 'e'));
