@@ -17,7 +17,7 @@ static class Start
         // The port: first argument, else the setting MITEREN_HOST_PORT, else 5080.
         var port = args.Length > 0 && int.TryParse(args[0], out var p) ? p
             : int.TryParse(Environment.GetEnvironmentVariable("MITEREN_HOST_PORT"), out p) ? p : 5080;
-        var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "miteRen.Host");
+        var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "miteRen.Host");
 
         var (app, window) = await CreateWindowAsync(dataDirectory);
 
