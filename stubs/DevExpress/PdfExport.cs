@@ -178,11 +178,14 @@ namespace DevExpress.XtraReports.UI
         private static readonly string[] Dirs = ["/usr/share/fonts", "/usr/local/share/fonts", Environment.GetFolderPath(Environment.SpecialFolder.Fonts)];
 
         // A bold style of a font added to DXFontRepository (one face) is drawn from its bytes with bold simulated.
-        public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic)
+        public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic) =>
+            new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}", bold && Added(familyName) != null, false);
+
+        // The bytes of a font added to DXFontRepository under the family name, if they are a TrueType font.
+        private static byte[]? Added(string family)
         {
             lock (DXFontRepository.Instance.Added)
-                return new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}",
-                    bold && DXFontRepository.Instance.Added.TryGetValue(familyName, out var bytes) && IsFont(bytes), false);
+                return DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes) ? bytes : null;
         }
 
         private static bool IsFont(byte[] b) =>
@@ -191,8 +194,7 @@ namespace DevExpress.XtraReports.UI
         public byte[]? GetFont(string faceName)
         {
             var family = faceName.Split('|')[0];
-            lock (DXFontRepository.Instance.Added)
-                if (DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes)) return bytes;
+            if (Added(family) is { } bytes) return bytes;
             var bold = faceName.EndsWith("B") || faceName.EndsWith("BI");
             var candidates = Dirs.Where(d => !string.IsNullOrEmpty(d) && Directory.Exists(d))
                 .SelectMany(d => Directory.EnumerateFiles(d, "*.ttf", SearchOption.AllDirectories)).ToList();
