@@ -18,10 +18,12 @@ namespace DevExpress.XtraReports.UI
             if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new ReportFontResolver();
         }
 
+        // A bold simulated from a font's one face (ReportFontResolver) is measured with the regular face's widths, as a monospace bold has them; it is still drawn bold.
         public static XSize MeasurePoints(string text, DXFont font)
         {
             var gfx = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
-            return gfx.MeasureString(text, ToXFont(font));
+            var simulatedBold = font.Bold && ReportFontResolver.Added(font.Name) != null;
+            return gfx.MeasureString(text, simulatedBold ? new XFont(font.Name, Math.Max(font.Size, 1), font.Italic ? XFontStyleEx.Italic : 0) : ToXFont(font));
         }
 
         public static double LineHeightPoints(DXFont font) => ToXFont(font).GetHeight();
@@ -182,7 +184,7 @@ namespace DevExpress.XtraReports.UI
             new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}", bold && Added(familyName) != null, false);
 
         // The bytes of a font added to DXFontRepository under the family name, if they are a TrueType font.
-        private static byte[]? Added(string family)
+        internal static byte[]? Added(string family)
         {
             lock (DXFontRepository.Instance.Added)
                 return DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes) ? bytes : null;

@@ -110,7 +110,7 @@ public sealed class MonriTerminal : TcpTerminal
         f[0] = "010"; f[1] = terminal; f[2] = amount.ToString(); f[3] = amount.ToString();
         f[5] = "EUR"; f[6] = "************" + Random.Shared.Next(1000, 10000); f[7] = invoice.ToString();
         f[8] = now.AddYears(3).ToString("yyMM"); f[9] = Random.Shared.Next(100000, 1000000).ToString();
-        f[10] = "00"; f[11] = "APPROVED"; f[12] = "1"; f[13] = type;
+        f[10] = "0"; f[11] = "APPROVED"; f[12] = "1"; f[13] = type;
         f[15] = now.ToString("yy/MM/dd", CultureInfo.InvariantCulture); f[16] = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
         f[18] = "MASTERCARD"; f[19] = "1"; f[22] = "1"; f[24] = invoice.ToString("D6"); f[25] = "STANDIN-MID";
         f[26] = "Stand-in merchant"; f[29] = "0"; f[35] = "2"; f[45] = "1"; f[53] = "0"; f[56] = "0"; f[57] = "0";
