@@ -135,6 +135,26 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(InvoiceVoidStatus.Voided, (await check.Invoices.SingleAsync(i => i.Id == id)).VoidStatus);
     }
 
+    /// <summary>Issue 48: "here" on the finished panel (the ready-to-edit state's OnVoidInvoiceClicked: a new document, the
+    /// finished invoice queried, the panel cleared, New) opens the issued invoices, the screen that lists the queried invoice
+    /// and ticks its lines for the void, not an empty invoice.</summary>
+    [Fact]
+    public async Task TheFinishedPanelsVoidOpensTheIssuedInvoicesWithTheFinishedInvoice()
+    {
+        var (scope, _, _) = await StartRegister();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        var id = await Sell(invoice);
+
+        Task initializeTask = invoice.InitializeNewDocument();
+        invoice.SetInvoiceToQuery(invoice.LastFinishedDocument);
+        await invoice.ClearLastPrintedInvoice();
+        await initializeTask;
+        await invoice.GoToState(RegisterInvoiceState.New, parameters: new Dictionary<string, object> { ["SelectAllInvoiceItems"] = true });
+
+        Assert.Equal(RegisterInvoiceState.IssuedInvoices, RegisterStateViewModel.RegisterState);
+        Assert.Equal(id, Assert.Single((await invoice.GetInvoicesPaged("", 20, 0, invoice.InvoiceToQuery)).InvoicesEnumerable!).Id);
+    }
+
     /// <summary>Issue 34: a partial void (Prepare on one selected line) is stored with its line negated under a new id,
     /// and issued with the reference to the original.</summary>
     [Fact]

@@ -143,7 +143,7 @@ namespace miteRen.Core.Application.Client.Common
         Logout = 117,
         ManualPayment = 118,
         NEWRECEIPT = 119,
-        New = ReadyToEdit,
+        New = IssuedInvoices,
         NoInvoiceItems = 121,
         NotLoggedIn = 122,
         PayAndPost = 123,
