@@ -22,14 +22,15 @@ namespace DevExpress.XtraReports.UI
         public static XSize MeasurePoints(string text, DXFont font)
         {
             var gfx = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
-            var simulatedBold = font.Bold && ReportFontResolver.Added(font.Name) != null;
-            return gfx.MeasureString(text, simulatedBold ? new XFont(font.Name, Math.Max(font.Size, 1), font.Italic ? XFontStyleEx.Italic : 0) : ToXFont(font));
+            return gfx.MeasureString(text, ToXFont(font, font.Bold && !ReportFontResolver.SimulatesBold(font.Name, font.Bold)));
         }
 
         public static double LineHeightPoints(DXFont font) => ToXFont(font).GetHeight();
 
-        private static XFont ToXFont(DXFont font) =>
-            new(font.Name, Math.Max(font.Size, 1), (font.Bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
+        private static XFont ToXFont(DXFont font) => ToXFont(font, font.Bold);
+
+        private static XFont ToXFont(DXFont font, bool bold) =>
+            new(font.Name, Math.Max(font.Size, 1), (bold ? XFontStyleEx.Bold : 0) | (font.Italic ? XFontStyleEx.Italic : 0));
 
         /// <summary>
         /// Splits the laid-out report into pages. Roll paper is one page as long as its content;
@@ -181,10 +182,12 @@ namespace DevExpress.XtraReports.UI
 
         // A bold style of a font added to DXFontRepository (one face) is drawn from its bytes with bold simulated.
         public FontResolverInfo? ResolveTypeface(string familyName, bool bold, bool italic) =>
-            new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}", bold && Added(familyName) != null, false);
+            new($"{familyName}|{(bold ? "B" : "")}{(italic ? "I" : "")}", SimulatesBold(familyName, bold), false);
+
+        internal static bool SimulatesBold(string family, bool bold) => bold && Added(family) != null;
 
         // The bytes of a font added to DXFontRepository under the family name, if they are a TrueType font.
-        internal static byte[]? Added(string family)
+        private static byte[]? Added(string family)
         {
             lock (DXFontRepository.Instance.Added)
                 return DXFontRepository.Instance.Added.TryGetValue(family, out var bytes) && IsFont(bytes) ? bytes : null;
