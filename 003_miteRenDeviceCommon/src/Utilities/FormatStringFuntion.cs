@@ -5,7 +5,7 @@ using System;
 
 /// <summary>
 /// Expression function FormatString(mask, value) formats numbers and dates with sl-SI culture and
-/// passes strings through.
+/// passes strings and bools through.
 /// </summary>
 public sealed class FormatStringFuntion : ICustomFunctionOperatorBrowsable, ICustomFunctionOperatorFormattable
 {
@@ -31,6 +31,7 @@ public sealed class FormatStringFuntion : ICustomFunctionOperatorBrowsable, ICus
         typeof(float),
         typeof(DateTime),
         typeof(string),
+        typeof(bool),
     };
 
     /// <summary>
@@ -89,9 +90,9 @@ public sealed class FormatStringFuntion : ICustomFunctionOperatorBrowsable, ICus
             result = ((DateTime)operands[1]).ToString(mask, System.Globalization.CultureInfo.CreateSpecificCulture("sl-SI"));
         }
 
-        if (inputData == typeof(string))
+        if (inputData == typeof(string) || inputData == typeof(bool))
         {
-            // Strings ignore the mask and are returned as they are.
+            // Strings ignore the mask and are returned as they are; bools as "True" or "False".
             result = operands[1].ToString() ?? string.Empty;
         }
 
