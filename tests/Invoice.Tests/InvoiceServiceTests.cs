@@ -204,4 +204,18 @@ public class InvoiceServiceTests : IClassFixture<InvoiceDatabase>
 
         Assert.Equal(second, Assert.Single(found.InvoicesEnumerable).Id);
     }
+
+    [Fact]
+    public async Task UnfiscalizedQuery_WithYearAndNumberZero_ListsTheUnfiscalizedInvoiceOfTheDevice()
+    {
+        var fiscalized = await NewDraft("UNF", Line(1m, 1, 22, "S"));
+        var unfiscalized = await NewDraft("UNF", Line(2m, 1, 22, "S"));
+        await service.FinishInvoice(new FinishInvoiceCommand { Id = fiscalized, Payments = [Cash(1m)] });
+        await service.FinishInvoice(new FinishInvoiceCommand { Id = unfiscalized, Payments = [Cash(2m)] });
+        Assert.True(await service.UpdateInvoiceEOR(new UpdateInvoiceEORCommand { Id = fiscalized, EOR = "eor-1", ZOI = "zoi-1", RequiresSync = true }));
+
+        var found = await service.GetPagedInvoices(new GetPagedInvoicesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "UNF", Year = 0, InvoiceNumber = 0, Unfiscalized = true });
+
+        Assert.Equal(unfiscalized, Assert.Single(found.InvoicesEnumerable).Id);
+    }
 }

@@ -196,8 +196,8 @@ public class InvoiceService : IInvoiceService
     private static IQueryable<InvoiceEntity> IssuedOf(PosDbContext dbContext, string premiseId, string deviceId, int? year, int? number, bool unfiscalized, bool unsynchronized)
     {
         var invoices = Issued(OfDevice(WithDetails(dbContext), premiseId, deviceId))
-            .Where(i => year == null || i.Year == year)
-            .Where(i => number == null || i.InvoiceNumber == number);
+            .Where(i => year == null || year == 0 || i.Year == year)
+            .Where(i => number == null || number == 0 || i.InvoiceNumber == number);
         if (unfiscalized)
         {
             invoices = Unfiscalized(invoices);
