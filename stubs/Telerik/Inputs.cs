@@ -35,6 +35,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public string? AutoComplete { get; set; }
         [Parameter] public string? InputMode { get; set; }
         [Parameter] public string? Size { get; set; }
+        [Parameter] public string? Label { get; set; }
 
         protected ElementReference Element;
         // What the user typed, shown while the field has focus; the formatted value comes back on change/blur.
@@ -55,6 +56,14 @@ namespace Telerik.Blazor.Components
 
         protected void Input(RenderTreeBuilder b, string cls, string element = "input")
         {
+            // Telerik's Label floats over the input; here its text stands above the input, both in one label element.
+            if (Label != null)
+            {
+                b.OpenElement(17, "label");
+                b.AddAttribute(18, "class", "k-floating-label-container");
+                b.AddAttribute(19, "style", "display:inline-flex;flex-direction:column;" + StyleOf("width", Width));
+                b.AddContent(20, Label);
+            }
             b.OpenElement(0, element);
             Attrs(b, cls, StyleOf("width", Width));
             if (element == "input") b.AddAttribute(5, "type", InputType);
@@ -72,6 +81,7 @@ namespace Telerik.Blazor.Components
             b.AddAttribute(15, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => { _typed = null; return OnBlur.InvokeAsync(e); }));
             b.AddElementReferenceCapture(16, e => Element = e);
             b.CloseElement();
+            if (Label != null) b.CloseElement();
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder b) => Input(b, "k-input k-textbox");
