@@ -93,9 +93,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                         }
                     }
 
-                    // Setting the text here does not call OnDocumentChanged, so no update command
-                    // is sent for the inserted snippets.
                     ViewModel.Document.DeliveryNoteText = sb.ToString();
+                    await OnDocumentChanged();
                 }
             }
         }
