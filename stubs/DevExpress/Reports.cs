@@ -393,6 +393,9 @@ namespace DevExpress.XtraReports.UI
             // A [Field] in the text is that field's value in the row (mail merge).
             var text = Regex.Replace(c.Text ?? "", @"\[([^\[\]]+)\]", m => row != null && TypeDescriptor.GetProperties(row).Find(m.Groups[1].Value, false) is { } p
                 ? Convert.ToString(p.GetValue(row)) ?? "" : m.Value);
+            // A rich text shows the text of its HTML, a line for each paragraph or line break.
+            if (c is XRRichText rich)
+                text = System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(rich.Html, @"</p>|<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", "")).Trim();
             foreach (var eb in c.ExpressionBindings)
             {
                 var value = Evaluate(eb.Expression, row);
