@@ -1,8 +1,11 @@
+using AutoMapper;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.Extensions.DependencyInjection;
 using miteRen.CodeTableMigrations;
+using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Infrastructure.Client.Services;
 
@@ -67,5 +70,12 @@ public class PosDatabaseTests
         var text = await context.Texts.SingleAsync(t => t.Id == "T1");
 
         Assert.Equal("Thank you", text.Content);
+
+        // Synchronized texts load through TextService with the maps as 008 ServiceExtensions.AddAutoMapperConfigurations
+        // registers the client infrastructure's.
+        await using var services = new ServiceCollection().AddAutoMapper(cfg => cfg.AddMaps("miteRen.Infrastructure.Client")).BuildServiceProvider();
+        var texts = new TextService(db.Factory, services.GetRequiredService<IMapper>()).GetItems(new GetTextsQuery()).ToList();
+        var textDto = Assert.Single(texts);
+        Assert.Equal(("T1", "Footer", "Thank you"), (textDto.Id, textDto.Title, textDto.Content));
     }
 }
