@@ -52,6 +52,9 @@ public sealed class FursFixture : IAsyncLifetime
     }
 
     public Task DisposeAsync() => furs.DisposeAsync().AsTask();
+
+    /// <summary>Stops the stand-in, so a send is refused, until the returned task's restart on the same port.</summary>
+    public async Task<Func<Task>> Stop() { var port = furs.Port; await furs.Stop(); return () => furs.StartAsync(port); }
 }
 
 /// <summary>Issues 14 and 15: a Slovenian cash sale through the register's finish path, fiscalised by the FURS stand-in.</summary>
@@ -76,6 +79,24 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         var signed = cert.GetRSAPrivateKey()!.SignData(System.Text.Encoding.UTF8.GetBytes(
             $"10546723{stored.IssueDateTime:dd.MM.yyyy HH:mm:ss}{stored.InvoiceNumber}PP1B15.00"), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
+    }
+
+    /// <summary>Issue 56: a send after a refused one (the stand-in stopped) succeeds and leaves no error on the
+    /// register's FURS service, which the FURS log copies into each row.</summary>
+    [Fact]
+    public async Task ASuccessfulSendAfterARefusedOneLeavesNoError()
+    {
+        var (scope, _, _) = await StartRegister();
+        var fursService = scope.ServiceProvider.GetRequiredService<IFURSService>();
+        var restart = await furs.Stop();
+        await Sell(ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider));
+        Assert.NotEmpty(fursService.Message);
+        await restart();
+
+        await Sell(ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider));
+
+        Assert.StartsWith("invoice: EOR", furs.Answers.Last());
+        Assert.Equal(("", ""), (fursService.ErrorCode, fursService.Message));
     }
 
     /// <summary>Issue 24: the issued-invoices screen's preview of a sale is in the state its tabs show in, and lists its lines.</summary>

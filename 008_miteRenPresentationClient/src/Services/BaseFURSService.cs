@@ -156,6 +156,10 @@ public abstract class BaseFURSService : IFURSService
     {
         var vResp = new InvResp();
 
+        // Cleared first so a successful send never reports an earlier failure.
+        ErrorCode = "";
+        Message = "";
+
         // Both the request and the device must name an alias, and they must match, otherwise the
         // invoice would be signed with a certificate other than the one it declares; these cases
         // throw instead of filling ErrorCode.
@@ -195,7 +199,7 @@ public abstract class BaseFURSService : IFURSService
             if (jwt is null)
             {
                 // This return is a fresh object, so ProtectedId is lost and ErrorCode and Message
-                // keep their previous values.
+                // stay empty.
                 return new InvResp { Success = false, UniqueInvoiceId = string.Empty };
             }
 
