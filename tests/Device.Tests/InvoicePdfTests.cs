@@ -50,4 +50,29 @@ public class InvoicePdfTests
         Assert.Equal(name.BoundingBox.Bottom, value.BoundingBox.Bottom, 1);
         Assert.True(value.BoundingBox.Left > name.BoundingBox.Right);
     }
+
+    [Fact]
+    public async Task A4_invoice_header_shows_the_vat_id_of_a_vat_liable_buyer()
+    {
+        var data = new ReportInvoiceData
+        {
+            InvoiceNumber = 18,
+            Year = 2026,
+            CustomerId = "K1",
+            Customer = new ReportCustomer { Id = "K1", Name = "Novak d.o.o.", VAT = "87654321", VATLiability = VATLiability.Yes },
+        };
+        data.Items.Add(new ReportInvoiceItem { Name = "Kava", Quantity = 1, Price = 1.60m, Value = 1.60m, BaseValue = 1.60m });
+
+        FormatStringFuntion.Register();
+        var factory = new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
+        using var report = new InvoiceA4Report(new PosReportProvider(), factory, new PosReportModel(), data, Country.Slovenia);
+        using var ms = new MemoryStream();
+        await report.CreateDocumentAsync();
+        await report.ExportToPdfAsync(ms);
+
+        using var pdf = PdfDocument.Open(ms.ToArray());
+        var text = string.Join("\n", pdf.GetPages().Select(p => p.Text));
+        Assert.Contains("SI87654321", text);
+        Assert.DoesNotContain("Davčna", text);
+    }
 }

@@ -127,7 +127,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
     public override bool PrintTime => true;
 
     //invoice generic
-    [ReportItemFieldMetadata(CategoryId = "000", CodeId = "206", LabelLocalizerField = "ReportItemLabels.IsFiscalInvoice", DescriptionLocalizerField = "ReportItemDesctriptions.IsFiscalInvoice")]
+    [ReportItemFieldMetadata(CategoryId = "000", CodeId = "030", LabelLocalizerField = "ReportItemLabels.IsFiscalInvoice", DescriptionLocalizerField = "ReportItemDesctriptions.IsFiscalInvoice")]
     public bool IsFiscalInvoice { get; set; }
 
     public string Id { get; set; } = string.Empty;
