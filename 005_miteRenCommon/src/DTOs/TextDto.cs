@@ -1,4 +1,5 @@
 using miteRen.Common.Attributes.CodeTableSearch;
+using miteRen.Common.Enumerations;
 
 namespace miteRen.Common.DTOs;
 
@@ -11,6 +12,6 @@ public class TextDto
     public string Id { get; set; } = string.Empty;
     [GridColumn(Name = "Text.Title")]
     public string Title { get; set; } = string.Empty;
-    [GridColumn(Name = "Text.Content")]
+    [GridColumn(Name = "Text.Content", Format = Format.RTF)]
     public string Content { get; set; } = string.Empty;
 }
