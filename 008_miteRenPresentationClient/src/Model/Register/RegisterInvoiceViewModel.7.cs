@@ -396,8 +396,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             return;
         }
 
-        // The handler is replaced on every start. The rerun check happens on the main thread, so
-        // Repeat is read and reset there.
+        // The handler is replaced on every start. The result goes to SyncInvoices(string) on the
+        // main thread, which refreshes the count and the screen and reads and resets Repeat there.
         SynchronizationWrapper.OnFinished = (s, ex) =>
         {
             // Either a returned message or an exception message is logged as an error. An empty
@@ -408,14 +408,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 Logger.AddToLog("SyncInvoices", $"Error while synchronizing invoices: {message}", LogType.Error);
             }
 
-            MainThread.BeginInvokeOnMainThread(async () =>
-            {
-                if (SynchronizationWrapper.Repeat == true)
-                {
-                    SynchronizationWrapper.Repeat = false;
-                    SyncInvoices();
-                }
-            });
+            MainThread.BeginInvokeOnMainThread(() => SyncInvoices(message));
         };
 
 

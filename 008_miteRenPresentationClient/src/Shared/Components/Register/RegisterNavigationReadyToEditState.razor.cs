@@ -1082,7 +1082,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
             if (choice == SDialogButtonId.Confirm)
             {
-                InvoiceModel.SendInvoiceToServer();
+                InvoiceModel.SyncInvoices();
             }
             else if (choice == SDialogButtonId.Cancel)
             {
