@@ -1,14 +1,8 @@
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
-using Microsoft.Extensions.Options;
 using miteRen.Common.Enumerations;
-using miteRen.Common.Localization.Shared.Services;
 using miteRen.Device.Common.Model.Reporting;
 using miteRen.Device.Common.Reporting;
 using miteRen.Device.Common.Reporting.Reports;
-using miteRen.Device.Common.Utilities;
 using miteRen.Device.Windows;
-using UglyToad.PdfPig;
 
 namespace Device.Tests;
 
@@ -26,15 +20,8 @@ public class DeliveryNoteA4Tests
         };
         data.Items.Add(new ReportDeliveryNoteItem { Name = "Kava", Quantity = 1, Price = 1.60m, Value = 1.60m, BaseValue = 1.60m });
 
-        // a receipt printed before registers FormatString, which every #code# field is wrapped in
-        FormatStringFuntion.Register();
-        var factory = new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
-        using var report = new DeliveryNoteA4Report(new PosReportProvider(), factory, Country.Slovenia, new PosReportModel(), data);
-        using var ms = new MemoryStream();
-        await report.CreateDocumentAsync();
-        await report.ExportToPdfAsync(ms);
-
-        using var pdf = PdfDocument.Open(ms.ToArray());
+        // ExportPdf registers FormatString first, as a receipt printed before does
+        using var pdf = await InvoicePdfTests.ExportPdf(factory => new DeliveryNoteA4Report(new PosReportProvider(), factory, Country.Slovenia, new PosReportModel(), data));
         var text = string.Join("\n", pdf.GetPages().Select(p => p.Text));
         Assert.Contains("SI87654321", text);
         Assert.DoesNotContain("Davčna", text);

@@ -9,12 +9,25 @@ using miteRen.Device.Common.Reporting;
 using miteRen.Device.Common.Reporting.Reports;
 using miteRen.Device.Common.Utilities;
 using miteRen.Device.Windows;
+using DevExpress.XtraReports.UI;
 using UglyToad.PdfPig;
 
 namespace Device.Tests;
 
 public class InvoicePdfTests
 {
+    /// <summary>Lays out a report and exports it as the program's PDF export does, after a receipt has registered
+    /// FormatString (which every #code# field is wrapped in), and opens the PDF.</summary>
+    internal static async Task<PdfDocument> ExportPdf(Func<JsonStringLocalizerFactory, XtraReport> create)
+    {
+        FormatStringFuntion.Register();
+        using var report = create(new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))));
+        using var ms = new MemoryStream();
+        await report.CreateDocumentAsync();
+        await report.ExportToPdfAsync(ms);
+        return PdfDocument.Open(ms.ToArray());
+    }
+
     [Fact]
     public async Task Invoice_report_exports_a_pdf_holding_its_item_lines()
     {
@@ -28,14 +41,7 @@ public class InvoicePdfTests
         data.Items.Add(new ReportInvoiceItem { Name = "Espresso", Quantity = 2, Price = 1.60m, Value = 3.20m, BaseValue = 3.20m });
         data.Items.Add(new ReportInvoiceItem { Name = "Rogljic", Quantity = 1, Price = 2.50m, Value = 2.50m, BaseValue = 2.50m });
 
-        FormatStringFuntion.Register();
-        var factory = new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
-        using var report = new InvoiceReport(new PosReportProvider(), factory, model, data, Country.Slovenia);
-        using var ms = new MemoryStream();
-        await report.CreateDocumentAsync();
-        await report.ExportToPdfAsync(ms);
-
-        using var pdf = PdfDocument.Open(ms.ToArray());
+        using var pdf = await ExportPdf(factory => new InvoiceReport(new PosReportProvider(), factory, model, data, Country.Slovenia));
         var text = string.Join("\n", pdf.GetPages().Select(p => p.Text));
         Assert.Contains("Espresso", text);
         Assert.Contains("3,20", text);
@@ -63,14 +69,7 @@ public class InvoicePdfTests
         };
         data.Items.Add(new ReportInvoiceItem { Name = "Kava", Quantity = 1, Price = 1.60m, Value = 1.60m, BaseValue = 1.60m });
 
-        FormatStringFuntion.Register();
-        var factory = new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
-        using var report = new InvoiceA4Report(new PosReportProvider(), factory, new PosReportModel(), data, Country.Slovenia);
-        using var ms = new MemoryStream();
-        await report.CreateDocumentAsync();
-        await report.ExportToPdfAsync(ms);
-
-        using var pdf = PdfDocument.Open(ms.ToArray());
+        using var pdf = await ExportPdf(factory => new InvoiceA4Report(new PosReportProvider(), factory, new PosReportModel(), data, Country.Slovenia));
         var text = string.Join("\n", pdf.GetPages().Select(p => p.Text));
         Assert.Contains("SI87654321", text);
         Assert.DoesNotContain("Davčna", text);
