@@ -1,6 +1,8 @@
 // Stand-in for the back end's item data (Items, ItemInventory, BatchNumbersRpc, SerialNumbersRpc):
-// answers from the seed's code-table items and its stock, batch and serial number lists.
+// answers from the seed's code-table items and its stock, batch and serial number lists (less the serial
+// numbers the stored invoices hold sold).
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Grpc.Core;
 using miteRen.gRPC.Protos;
 
@@ -80,9 +82,23 @@ public sealed class BatchNumbersService(Store store) : BatchNumbersRpc.BatchNumb
 
 public sealed class SerialNumbersService(Store store) : SerialNumbersRpc.SerialNumbersRpcBase
 {
+    /// <summary>The seed's serial numbers of the item, less those sold: the ones the stored invoices carry with a net
+    /// quantity above 0 (a sale +1, its storno or return -1), counted as the client's offline lookup counts them.</summary>
     public override async Task GetSerialNumbers(SerialNumbersRequest request, IServerStreamWriter<SerialNumberResponse> responseStream, ServerCallContext context)
     {
-        foreach (var serial in Seed.Messages<SerialNumberResponse>(store.Seed.SerialNumbers).Where(s => s.ItemCode == request.ItemCode))
+        var sold = Sold();
+        foreach (var serial in Seed.Messages<SerialNumberResponse>(store.Seed.SerialNumbers).Where(s => s.ItemCode == request.ItemCode && !sold.Contains(s.Value)))
             await responseStream.WriteAsync(serial);
     }
+
+    /// <summary>Serial numbers whose lines' quantities sum above 0 over the stored invoices of every synchronization
+    /// status but Ansent (11); matched case-sensitively.</summary>
+    private HashSet<string> Sold() => store.Read(d => d.Invoices.Select(Json.Parse).ToList())
+        .Where(i => Json.Int(i, "SynchronizationStatus") != 11)
+        .SelectMany(i => (i["Items"] as JsonArray ?? []).OfType<JsonObject>())
+        .Where(line => Json.Text(line, "SerialNumber") != "")
+        .GroupBy(line => Json.Text(line, "SerialNumber"), StringComparer.Ordinal)
+        .Where(g => g.Sum(line => line["Quantity"] is JsonValue v && v.TryGetValue<decimal>(out var quantity) ? quantity : 0) > 0)
+        .Select(g => g.Key)
+        .ToHashSet(StringComparer.Ordinal);
 }
