@@ -12,6 +12,8 @@ public static class Json
 
     public static int Int(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<int>(out var n) ? n : 0;
 
+    public static decimal Decimal(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<decimal>(out var d) ? d : 0;
+
     public static DateTime Date(JsonObject o, string name) => o[name] is JsonValue v && v.TryGetValue<DateTime>(out var t) ? t : DateTime.MinValue;
 
     /// <summary>

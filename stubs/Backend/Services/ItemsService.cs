@@ -98,7 +98,7 @@ public sealed class SerialNumbersService(Store store) : SerialNumbersRpc.SerialN
         .SelectMany(i => (i["Items"] as JsonArray ?? []).OfType<JsonObject>())
         .Where(line => Json.Text(line, "SerialNumber") != "")
         .GroupBy(line => Json.Text(line, "SerialNumber"), StringComparer.Ordinal)
-        .Where(g => g.Sum(line => line["Quantity"] is JsonValue v && v.TryGetValue<decimal>(out var quantity) ? quantity : 0) > 0)
+        .Where(g => g.Sum(line => Json.Decimal(line, "Quantity")) > 0)
         .Select(g => g.Key)
         .ToHashSet(StringComparer.Ordinal);
 }
