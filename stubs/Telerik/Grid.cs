@@ -151,7 +151,7 @@ namespace Telerik.Blazor.Components
         [Parameter] public EventCallback<int> PageChanged { get; set; }
         [Parameter] public bool Sortable { get; set; }
         [Parameter] public GridSelectionMode SelectionMode { get; set; }
-        [Parameter] public IEnumerable<TItem>? SelectedItems { get; set; }
+        [Parameter] public IEnumerable<TItem>? SelectedItems { get; set; } = new List<TItem>();
         [Parameter] public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
         [Parameter] public EventCallback<IEnumerable<TItem>> OnSelectedItemsChanged { get; set; }
         [Parameter] public EventCallback<IEnumerable<TItem>> OnRowSelected { get; set; }
