@@ -1,8 +1,9 @@
 // Stand-in for the back end's code-table download (CodeTable): builds a code-table database with the
 // client's own schema (011 CodeTableDbContext and its migrations), fills it from the seed file's
 // CodeTable rows (of its Parameter rows, the asking device's company's only) and then the parameters
-// (but the terminal licence flags) and tile schemas the devices saved (same Id replaces), and streams
-// the file in chunks; a download can be cancelled by its transaction id.
+// (but the terminal licence flags) and tile schemas the devices saved and the customers the customer
+// register answers (same Id replaces), and streams the file in chunks; a download can be cancelled by
+// its transaction id.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -61,8 +62,9 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
     /// <summary>
     /// The seed's rows (its Parameter rows of the asking device's company only), then the parameters and
     /// tile schemas saved for that company (the parameters of every premise and device or of its own, as
-    /// RefreshParameters hands them); a saved terminal licence flag is not handed back, as the licence is
-    /// not the device's to give.
+    /// RefreshParameters hands them), and the customers of the customer register (LegalPersonsService:
+    /// the seed's and those kept from documents); a saved terminal licence flag is not handed back, as
+    /// the licence is not the device's to give.
     /// </summary>
     private JsonElement Rows(SeedDevice? device)
     {
@@ -80,6 +82,10 @@ public sealed class CodeTableService(Store store) : CodeTable.CodeTableBase
             .Select(p => JsonSerializer.SerializeToNode(new { p.Id, p.Name, p.Value, CompanyId = p.BackendCompanyId, p.ElectronicDeviceId, p.BuisnessPremiseId, p.UserId, p.ViewMode })!));
         Put(rows, "TileSchema", schemas.Where(s => s.CompanyId == device?.CompanyID)
             .Select(s => JsonSerializer.SerializeToNode(new { s.Id, s.Name, s.Schema, s.Active })!));
+        Put(rows, "LegalPersons", new LegalPersonsService(store).Customers
+            .Select(c => JsonSerializer.SerializeToNode(new { c.Id, c.Name, c.Address, c.StreetNumber, c.PostCode, c.City, c.CountryCode,
+                c.VatNumber, c.RegistrationNumber, c.IdentificationNumber, c.IBANNumber, c.PhoneNumber, c.GSM, c.EMail,
+                VATLiability = c.VATLiability ? 1 : 2, c.Discount, c.LoyalityCardNumber, c.LoyalityCardValid })!));
         return JsonSerializer.SerializeToElement(rows);
     }
 

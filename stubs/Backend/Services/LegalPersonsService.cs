@@ -12,7 +12,7 @@ namespace Backend.Services;
 
 public sealed class LegalPersonsService(Store store) : LegalPersonsRpc.LegalPersonsRpcBase
 {
-    private List<LegalPersonsSearchItem> Customers
+    internal List<LegalPersonsSearchItem> Customers
     {
         get
         {
