@@ -1,5 +1,7 @@
 // Stand-in for the back end's gift cards (GiftCards) and loyalty cards (LoyalityCardRpc): a gift card
-// is issued in the seed and loaded with the amount a device sells it for; loyalty cards come from the seed.
+// is issued in the seed and loaded with the amount a device sells it for, keeping the customer it is sold
+// to (the card's LegalPerson, as the client reads it); loyalty cards come from the seed.
+using System.Text.Json.Nodes;
 using Grpc.Core;
 using miteRen.gRPC.Protos;
 using miteRen.gRPC.Protos.GiftCards;
@@ -15,7 +17,7 @@ public sealed class GiftCardsService(Store store) : GiftCards.GiftCardsBase
     {
         var cards = store.Read(d => d.GiftCards!.ToList()).Where(c => request.CardNumber.Length > 0
             ? Text(Parse(c), "Id") == request.CardNumber
-            : Text(Parse(c), "CustomerId") == request.LegalPersonId);
+            : (Parse(c)["LegalPerson"] is JsonObject customer ? Text(customer, "Id") : "") == request.LegalPersonId);
         foreach (var card in cards)
             await responseStream.WriteAsync(new GiftCardResponse { SerializedGiftCard = card });
     }
@@ -31,6 +33,8 @@ public sealed class GiftCardsService(Store store) : GiftCards.GiftCardsBase
                 return false;
             var card = Parse(d.GiftCards[index]);
             card["CurrentAmount"] = ((decimal?)card["CurrentAmount"] ?? 0) + ((decimal?)sale["PurchaseAmount"] ?? 0);
+            if (sale["LegalPerson"] is JsonObject customer)
+                card["LegalPerson"] = customer.DeepClone();
             d.GiftCards[index] = card.ToJsonString();
             return true;
         });
