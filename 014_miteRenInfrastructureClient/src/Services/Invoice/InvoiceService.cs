@@ -655,6 +655,10 @@ public class InvoiceService : IInvoiceService
             i.RefInvoiceYear = Invoice.RefInvoiceYear;
             i.RefInvoiceBookNumber = Invoice.RefInvoiceBookNumber ?? string.Empty;
             i.RefInvoiceIssueDateTime = Invoice.RefInvoiceIssueDateTime;
+            i.RefSalesBookInvoiceNumber = Invoice.RefSalesBookInvoiceNumber ?? string.Empty;
+            i.RefSalesBookSetNumber = Invoice.RefSalesBookSetNumber ?? string.Empty;
+            i.RefSalesBookSerialNumber = Invoice.RefSalesBookSerialNumber ?? string.Empty;
+            i.RefSalesBookInvoiceDate = Invoice.RefSalesBookInvoiceDate;
         });
 
     /// <summary>
