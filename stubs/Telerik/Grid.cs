@@ -94,6 +94,7 @@ namespace Telerik.Blazor.Components
     {
         void AddColumn(IGridColumn column);
         void RemoveColumn(IGridColumn column);
+        void ColumnChanged();
         bool IsSelected(object item);
         Task ToggleSelection(object item, bool? selected = null);
         Task ToggleAll(bool selected);
@@ -301,6 +302,7 @@ namespace Telerik.Blazor.Components
 
         void IGridOwner.AddColumn(IGridColumn column) { _columns.Add(column); _columnsChanged = true; }
         void IGridOwner.RemoveColumn(IGridColumn column) { _columns.Remove(column); _columnsChanged = true; InvokeAsync(StateHasChanged); }
+        void IGridOwner.ColumnChanged() => InvokeAsync(StateHasChanged);
 
         public bool IsSelected(object item) => SelectedItems?.Contains((TItem)item) == true;
 
@@ -503,7 +505,16 @@ namespace Telerik.Blazor.Components
         [Parameter] public bool VisibleInColumnChooser { get; set; } = true;
         [Parameter] public RenderFragment? HeaderTemplate { get; set; }
 
-        protected override void OnInitialized() => Grid?.AddColumn(this);
+        private string? _title;
+
+        protected override void OnInitialized() { _title = Title; Grid?.AddColumn(this); }
+
+        /// <summary>The grid draws the header before its columns take new parameters, so a changed title redraws it.</summary>
+        protected override void OnParametersSet()
+        {
+            if (_title != Title) { _title = Title; Grid?.ColumnChanged(); }
+        }
+
         public void Dispose() => Grid?.RemoveColumn(this);
         protected override void BuildRenderTree(RenderTreeBuilder b) { }
 

@@ -29,6 +29,7 @@ namespace Telerik.Blazor.Components
 
         void IGridOwner.AddColumn(IGridColumn column) { _columns.Add(column); _columnsChanged = true; }
         void IGridOwner.RemoveColumn(IGridColumn column) { _columns.Remove(column); InvokeAsync(StateHasChanged); }
+        void IGridOwner.ColumnChanged() => InvokeAsync(StateHasChanged);
         public bool IsSelected(object item) => SelectedItems?.Contains((TItem)item) == true;
         Task IGridOwner.ToggleAll(bool selected) => Task.CompletedTask;
         Task IGridOwner.Search(string? text) => Task.CompletedTask;

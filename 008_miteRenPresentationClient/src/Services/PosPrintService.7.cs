@@ -361,6 +361,7 @@ public partial class PosPrintService : IPosPrintService
                 // The drawer uses its own printer type id, so its commands can differ from those
                 // used for receipts.
                 var drwEmitter = EmitterProvider.GetCommandEmitter(drawerType, Settings);
+                Printer.Clear();
                 Printer.Write(drwEmitter.CashDrawerOpenPin2(120, 240));
                 await Printer.Print("predal");
             }

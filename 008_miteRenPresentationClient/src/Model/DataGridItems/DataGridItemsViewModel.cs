@@ -40,7 +40,7 @@ public class DataGridItemsViewModel<T, TItem, H>(IPosAppContext posContext, IMed
   private readonly CommonLocalizer CommonLoc = commonLoc;
   private readonly ILogger Logger = logger;
   public int RowHeight { get; set; }
-  public int PageSize { get; set; }
+  public int PageSize { get; set; } = 20;
   public RegisterBaseItemViewModel<T, TItem, H> ViewModel { get; private set; }
   public HTileItem LastHTileItem { get; set; }
   public TileSchemaDefinition LastTileSchema { get; set; }

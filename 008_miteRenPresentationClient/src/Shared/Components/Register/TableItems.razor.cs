@@ -131,7 +131,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 GridItemsModel.Initialize(ViewModel, tileitem, DisallowAdvance, DisallowVoucher);
                 // Grid comes from GridItemsModel. Rebind requeries the grid with the tile and
                 // search query just set.
-                GridItemsModel.Grid.Rebind();
+                GridItemsModel.Grid?.Rebind();
             }
         }
 
