@@ -1,7 +1,7 @@
 namespace miteRen.Device.Common.Emitters.BaseCommandValues
 {
     /// <summary>
-    /// These are prefix bytes. ESC, 0x1B, is the same value as Ops.StandardMode.
+    /// These are prefix bytes.
     /// </summary>
     public static class Cmd
     {

@@ -7,9 +7,9 @@ namespace miteRen.Device.Common.Emitters.BaseCommandValues
         public static readonly byte PaperCut = 0x56;                            // 'V'
         public static readonly byte CashDrawerPulse = 0x70;                     // 'p'
         /// <summary>
-        /// This is the same byte as Cmd.ESC, 0x1B, but the fields are separate, so changing one
+        /// This is the 'S' byte that follows Cmd.ESC; the fields are separate, so changing one
         /// leaves the other.
         /// </summary>
-        public static readonly byte StandardMode = 0x1B;                        // ESC
+        public static readonly byte StandardMode = 0x53;                        // 'S'
     }
 }
