@@ -82,6 +82,14 @@ public class ReceiptTests
     }
 
     [Fact]
+    public void Custom_printer_without_style_keys_sets_the_requested_styles()
+    {
+        var emitter = new CommandEmitterProvider().GetCommandEmitter(new PosPrinterType { Type = PrinterType.CUSTOM }, Settings);
+
+        Assert.Equal("\x1B!\x08\x1B!\x88\x1B!\x80", Text([.. emitter.SetStyles(PrintStyle.Bold), .. emitter.SetStyles(PrintStyle.Underline), .. emitter.SetStyles(PrintStyle.Bold, false)]));
+    }
+
+    [Fact]
     public void Text_goes_out_in_code_page_852_or_without_diacritics()
     {
         var emitter = Epson();

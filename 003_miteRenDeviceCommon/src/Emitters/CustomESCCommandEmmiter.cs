@@ -517,11 +517,11 @@ namespace miteRen.Device.Common.Emitters
             }
 
             // This is the fallback for every style and for any missing set or cancel key. It emits
-            // style mode with 0, whatever the style and set values are.
+            // style mode with every style set so far, as the base keeps them.
             _commandDictionary.TryGetValue("StyleMode", out var cmd_data2);
             byteList.AddRange(GetESC());
             byteList.AddRange(cmd_data2?.GetValue() ?? [Chars.StyleMode]);
-            byteList.AddRange([0]); // no style
+            byteList.Add(base.SetStyles(style, set)[^1]); // the base's style byte
             return [.. byteList];
         }
         #region Alignment
