@@ -21,6 +21,7 @@ public class ReportDataList<T> : List<T>, ITypedList
     /// </summary>
     readonly PropertyDescriptorCollection _collection = new([]);
     readonly Dictionary<string, bool> _createdMap = [];
+    readonly HashSet<Type> _visitingTypes = [];
 
     public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
     {
@@ -34,9 +35,9 @@ public class ReportDataList<T> : List<T>, ITypedList
             {
                 var itemType = lastType.GetGenericArguments()[0];
 
-                // The cache key is the accessor name. A repeated name returns the collection
-                // without adding anything.
-                if (!_createdMap.TryAdd(last.Name, true))
+                // The cache key is the accessor name and item type. A repeated key returns the
+                // collection without adding anything.
+                if (!_createdMap.TryAdd(last.Name + "|" + itemType.FullName, true))
                 {
                     return _collection;
                 }
@@ -58,6 +59,7 @@ public class ReportDataList<T> : List<T>, ITypedList
     {
         // Top-level calls pass an empty path, so top-level properties get no prefix.
         var parentPath = string.IsNullOrEmpty(parentComplexPath) ? "" : parentComplexPath + ".";
+        _visitingTypes.Add(itemType);
 
         foreach (var prop in TypeDescriptor.GetProperties(itemType))
         {
@@ -79,10 +81,11 @@ public class ReportDataList<T> : List<T>, ITypedList
                 }
                 // Recursion happens only into subclasses of ReportItemBase. Other complex types
                 // stay single properties.
-                if (propDesc.PropertyType.IsSubclassOf(typeof(ReportItemBase)))
+                if (propDesc.PropertyType.IsSubclassOf(typeof(ReportItemBase)) && !_visitingTypes.Contains(propDesc.PropertyType))
                     CollectPropertyDescriptors(propDesc.PropertyType, parentPath + propDesc.Name);
             }
         }
+        _visitingTypes.Remove(itemType);
     }
 
     /// <summary>
