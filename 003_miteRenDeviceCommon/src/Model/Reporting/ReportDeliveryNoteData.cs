@@ -413,15 +413,18 @@ namespace miteRen.Device.Common.Model.Reporting
         public string EAN { get; set; } = string.Empty;
 
         /// <summary>
-        /// The lookup is done on ReportInvoiceItem's properties, not on this type's own. A name
-        /// that is not found makes the getter return the item itself and makes the setter do
-        /// nothing. A property that is found but comes from an unrelated declaring type throws on
-        /// GetValue or SetValue.
+        /// The lookup is done on this item's runtime type. A name that is not found makes the
+        /// getter return the item itself and makes the setter do nothing. A property that is found
+        /// but has no getter or setter throws on GetValue or SetValue.
         /// </summary>
         public object this[string propertyName]
         {
-            get => typeof(ReportInvoiceItem).GetProperty(propertyName)?.GetValue(this, null) ?? this;
-            set => typeof(ReportInvoiceItem).GetProperty(propertyName)?.SetValue(this, value, null);
+            get
+            {
+                var property = GetType().GetProperty(propertyName);
+                return property == null ? this : property.GetValue(this, null);
+            }
+            set => GetType().GetProperty(propertyName)?.SetValue(this, value, null);
         }
 
 
