@@ -178,7 +178,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
     /// <summary>
     /// Finds the largest monospace size at which a run of charCount dashes still fits in width. It
     /// grows from 1 pt in 0.1 pt steps, so a 48-char line that first overflows at 9.3 pt returns
-    /// about 9.1 pt, because bestFont lags one step behind the measurement. If anything throws, it
+    /// 9.2 pt, the last size that was measured to fit. If anything throws, it
     /// retries once, then falls back to the first installed font. A charCount of 0 or less gives an
     /// empty string, whose width never exceeds width, so the loop would not end.
     /// </summary>
@@ -193,10 +193,10 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
             while (currentWidth <= width)
             {
                 bestFont = testFont;
-                currentWidth = MeasureTextWidth(text, testFont, width);
-                // The size grows after the measurement, so the loop exits one step after the first
-                // size that overflows.
+                // The size grows before the measurement, so bestFont always holds the last size
+                // that fit.
                 testFont = new DXFont(testFont.Name, testFont.Size + 0.1f, DXFontStyle.Bold);
+                currentWidth = MeasureTextWidth(text, testFont, width);
             }
             return new DXFont(bestFont.Name, bestFont.Size, BoldText ? DXFontStyle.Bold : DXFontStyle.Regular);
         }
@@ -217,8 +217,8 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
                 while (currentWidth <= width)
                 {
                     bestFont = testFont;
-                    currentWidth = MeasureTextWidth(text, testFont, width);
                     testFont = new DXFont(testFont.Name, testFont.Size + 0.1f, DXFontStyle.Bold);
+                    currentWidth = MeasureTextWidth(text, testFont, width);
                 }
                 return new DXFont(bestFont.Name, bestFont.Size, BoldText ? DXFontStyle.Bold : DXFontStyle.Regular);
             }
@@ -443,7 +443,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
     /// <summary>
     /// Reverse-charge VAT table. It uses the same Levels 5 to 8 as BuildTaxes and BuildReturnFee,
     /// so the print order between them when more than one is built is decided by DevExpress. The
-    /// columns start at fixed offsets (20 characters, then width + 10) rather than following the
+    /// columns start at fixed offsets (10 characters, then width + 10) rather than following the
     /// VAT column.
     /// </summary>
     public virtual void BuildReverseTaxes()
@@ -470,7 +470,7 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         }, Font, true, true);
         ReportHelper.AddLabel<TData, TItem>(reverseTaxDetailRepeatHeaderDetailBand, shortLegacy ? Localizer.GetReportCommonPriceWithVATShort() : Localizer.GetReportCommonPriceWithVAT(), PageWidth, l =>
         {
-            l.LeftF = 20 * CharWidth;
+            l.LeftF = 10 * CharWidth;
             l.WidthF = (width - 5) * CharWidth;
             l.TextAlignment = TextAlignment.MiddleRight;
             l.HeightF = CharHeight;
@@ -520,14 +520,14 @@ public abstract class BaseReport<T, TItem, TData> : XtraReport where T : ReportB
         {
             l.LeftF = 0;
             // This 30-char item label overlaps the first amount column, which starts at character
-            // 20.
+            // 10.
             l.WidthF = 30 * CharWidth;
             l.TextAlignment = TextAlignment.MiddleLeft;
             l.HeightF = CharHeight;
         }, Font, true, true);
         ReportHelper.AddLabel<TData, TItem>(reverseTaxDetailBand, "#312#", PageWidth, l =>
         {
-            l.LeftF = 20 * CharWidth;
+            l.LeftF = 10 * CharWidth;
             l.WidthF = (width - 5) * CharWidth;
             l.TextAlignment = TextAlignment.MiddleRight;
             l.HeightF = CharHeight;
