@@ -425,7 +425,7 @@ namespace miteRen.Device.Common.Reporting
                 header.AddLine(DashedLine, charCount, charWidth, charHeight, PageWidth, height);
                 height += charHeight;
 
-                footer.AddLine(DashedLine, charCount, charWidth, charHeight, PageWidth, height);
+                footer.AddLine(DashedLine, charCount, charWidth, charHeight, PageWidth, 0);
                 footer.HeightF = charHeight;
             }
 
