@@ -104,9 +104,9 @@ namespace miteRen.Device.Common.Reporting
                 }
             }
 
-            // The returned bottom position is not added to height. HeightF therefore covers only
-            // the rows and description, and the data panel can extend below the band's set height.
-            AddHeaderData(data, height);
+            // The returned bottom position becomes the new height, so HeightF covers the rows,
+            // the description and the data panel.
+            height = AddHeaderData(data, height);
 
             HeightF = height;
         }
@@ -251,7 +251,7 @@ namespace miteRen.Device.Common.Reporting
 
         /// <summary>
         /// The return value is topF plus the panel height, so it is the bottom edge of this block.
-        /// Left/right widths only differ when HeaderDataWidth is set.
+        /// The left width only narrows when HeaderDataWidth is set.
         /// </summary>
         public float AddHeaderData(ReportBaseData<TItem> data, float topF = 0)
         {
@@ -261,7 +261,7 @@ namespace miteRen.Device.Common.Reporting
             // right start of 260, a left width of 260 and a right width of 240.
             float rightPosition = calcWidth * 0.52f;
             float calcLeftWidth = hasCustomWidth ? rightPosition : PageWidth;
-            float calcRightWidth = hasCustomWidth ? calcWidth - rightPosition : PageWidth;
+            float calcRightWidth = calcWidth - rightPosition;
 
             var panel = ReportHelper.AddPanel(this, PageWidth, topF);
 
