@@ -58,6 +58,16 @@ public class InvoicePdfTests
     }
 
     [Fact]
+    public async Task Invoice_with_a_card_slip_holding_only_the_last_four_digits_is_built()
+    {
+        var model = new PosReportModel { ReportName = "Invoice", ReportLineCharCount = 40, ReportWidthInMM = 80 };
+        var data = new ReportInvoiceData { InvoiceNumber = 19, Year = 2026, PosTerminalSlip = "[{\"LocalPrint\":true,\"CompanyName\":\"VISA\",\"CardNumber\":\"1234\"}]" };
+
+        using var pdf = await ExportPdf(factory => new InvoiceReport(new PosReportProvider(), factory, model, data, Country.Slovenia));
+        Assert.Contains("19", pdf.GetPage(1).Text);
+    }
+
+    [Fact]
     public async Task A4_invoice_header_shows_the_vat_id_of_a_vat_liable_buyer()
     {
         var data = new ReportInvoiceData

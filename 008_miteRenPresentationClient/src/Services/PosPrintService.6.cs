@@ -221,10 +221,9 @@ namespace miteRen.Presentation.Client.Services
                         if (!string.IsNullOrEmpty(response.CardNumber))
                         {
                             // This masks everything except the last four digits, e.g.
-                            // "1234567890123456" becomes "xxxxxxxxxxxx3456". Replace swaps every
-                            // occurrence of the prefix text. A number shorter than four characters
-                            // throws.
-                            string cardnumber = response.CardNumber.Replace(response.CardNumber.Substring(0, response.CardNumber.Length - 4), "x".PadLeft(response.CardNumber.Length - 4, 'x'));
+                            // "1234567890123456" becomes "xxxxxxxxxxxx3456". A number shorter than
+                            // four characters throws.
+                            string cardnumber = new string('x', response.CardNumber.Length - 4) + response.CardNumber.Substring(response.CardNumber.Length - 4);
                             amount1str = response.CompanyName + ": " + cardnumber;
 
                             bytes.AddRange(Emitter.Print(amount1str, null, Settings.DiacriticSupport));
@@ -421,7 +420,7 @@ namespace miteRen.Presentation.Client.Services
 
                             if (!string.IsNullOrEmpty(slip.CardNumber))
                             {
-                                string cardnumber = slip.CardNumber.Replace(slip.CardNumber.Substring(0, slip.CardNumber.Length - 4), "x".PadLeft(slip.CardNumber.Length - 4, 'x'));
+                                string cardnumber = new string('x', slip.CardNumber.Length - 4) + slip.CardNumber.Substring(slip.CardNumber.Length - 4);
                                 bytes.AddRange(Emitter.PrintLine(slip.CompanyName + ": " + cardnumber, false, 1, 1, null, Settings.DiacriticSupport));
                             }
 

@@ -410,7 +410,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                             // All but the last four characters become 'x' of the same length. For
                             // example, a 16-character number prints as 12 x's followed by its last
                             // 4 characters. Masking assumes at least 4 characters.
-                            var cardNumber = posContainer.CardNumber!.Replace(posContainer.CardNumber.Substring(0, posContainer.CardNumber.Length - 4), "x".PadLeft(posContainer.CardNumber.Length - 4, 'x'));
+                            var cardNumber = new string('x', posContainer.CardNumber!.Length - 4) + posContainer.CardNumber.Substring(posContainer.CardNumber.Length - 4);
                             ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, posContainer.CompanyName + ": " + cardNumber, PageWidth,
                             (l) =>
                             {

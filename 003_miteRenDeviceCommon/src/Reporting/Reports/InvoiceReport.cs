@@ -400,7 +400,7 @@ namespace miteRen.Device.Common.Reporting.Reports
                                 // Every character except the last four is replaced with 'x'. For
                                 // example, "1234567812345678" becomes "xxxxxxxxxxxx5678". Numbers
                                 // with fewer than four characters throw.
-                                var maskCardNumber = resp.CardNumber.Replace(resp.CardNumber.Substring(0, resp.CardNumber.Length - 4), "x".PadLeft(resp.CardNumber.Length - 4, 'x'));
+                                var maskCardNumber = new string('x', resp.CardNumber.Length - 4) + resp.CardNumber.Substring(resp.CardNumber.Length - 4);
 
                                 ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel, resp.CompanyName + ": " + maskCardNumber, pageWidth, (l) =>
                                 {

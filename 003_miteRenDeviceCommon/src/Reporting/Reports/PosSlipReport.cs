@@ -230,11 +230,8 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                 {
                    // Masks all but the last four digits by replacing the leading substring with
                    // the same number of x characters. For example "1234567812345678" becomes
-                   // "xxxxxxxxxxxx5678". A card number shorter than four characters makes
-                   // Substring throw. Replace also swaps every other occurrence of that leading
-                   // substring, not just the first one.
-                   var number = response.CardNumber.Replace(response.CardNumber.Substring(0, response.CardNumber.Length -4),
-                       "x".PadLeft(response.CardNumber.Length -4, 'x'));
+                   // "xxxxxxxxxxxx5678". A card number shorter than four characters throws.
+                   var number = new string('x', response.CardNumber.Length - 4) + response.CardNumber.Substring(response.CardNumber.Length - 4);
                     ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{response.CompanyName}: {number}", PageWidth,
                         (l) =>
                         {
@@ -455,8 +452,7 @@ public class PosSlipReport : BaseReport<ReportInvoiceData,ReportInvoiceItem, Rep
                     {
                         // Same masking as on the issuer copy: only the last four digits stay
                         // readable, and a card number of fewer than four characters throws.
-                        var number = posTerminalResponse.CardNumber.Replace(posTerminalResponse.CardNumber.Substring(0, posTerminalResponse.CardNumber.Length -4),
-                            "x".PadLeft(posTerminalResponse.CardNumber.Length -4, 'x'));
+                        var number = new string('x', posTerminalResponse.CardNumber.Length - 4) + posTerminalResponse.CardNumber.Substring(posTerminalResponse.CardNumber.Length - 4);
                         ReportHelper.AddLabel<ReportInvoiceData, ReportInvoiceItem>(panel,$"{posTerminalResponse.CompanyName}: {number}", PageWidth,
                             (l) =>
                             {
