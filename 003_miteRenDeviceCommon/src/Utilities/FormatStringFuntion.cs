@@ -122,7 +122,7 @@ public sealed class FormatStringFuntion : ICustomFunctionOperatorBrowsable, ICus
     {
         if (!IsValidOperandCount(operands.Length)) return false;
 
-        if (operands[0].GetType() != typeof(string)) return false;
+        if (operands[0] == null || operands[0].GetType() != typeof(string)) return false;
 
         if (operands[1] == null) return false;
 
