@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Model;
@@ -38,6 +39,15 @@ public class TerminalFramingTests
         Assert.Equal(PosResponseValid.IncorrectLRC, POSTerminalHelper.ValidateResponse(frame[..^1] + "X").Item1);
         Assert.Equal(PosResponseValid.NAK, POSTerminalHelper.ValidateResponse("\x15").Item1);
         Assert.Equal([frame, "\x15", frame], POSTerminalHelper.ExtractFrames("garbage" + frame + "\x15" + frame + "\x02" + "10").ToArray());
+    }
+
+    [Fact]
+    public void Answer_amount_is_read_in_cents_under_a_culture_with_a_decimal_point()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        try { Assert.Equal(12.50m, POSTerminalHelper.GetTransactionAmount("000000001250")); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

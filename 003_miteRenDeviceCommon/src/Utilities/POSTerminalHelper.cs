@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -254,12 +255,19 @@ public static class POSTerminalHelper
         var result = string.Empty;
         if (string.IsNullOrEmpty(response)) return string.Empty;
 
-        if (response[response.Length - 1] == ControlCharacters.NAK)
+        if (response[response.Length - 1] == ControlCharacters.NAK &&
+            (response.Length < 2 || response[response.Length - 2] != ControlCharacters.ETX))
             return ControlCharacters.NAK.ToString();
 
         if (response.Contains(ControlCharacters.STX) && response.Contains(ControlCharacters.ETX))
         {
             var startingIndex = response.LastIndexOf(ControlCharacters.STX);
+            if (startingIndex == response.Length - 1 && startingIndex > 0 &&
+                response[startingIndex - 1] == ControlCharacters.ETX)
+            {
+                var previousIndex = response.LastIndexOf(ControlCharacters.STX, startingIndex - 1);
+                if (previousIndex >= 0) startingIndex = previousIndex;
+            }
             var etxIndex = response.IndexOf(ControlCharacters.ETX, startingIndex);
             if (etxIndex > startingIndex && response.Length > etxIndex + 1)
                 try
@@ -347,15 +355,15 @@ public static class POSTerminalHelper
         posResponse.InputData = responseSplit[22];
         posResponse.EMVData = responseSplit[23];
         // The EMV values are read as the hex string that follows each tag-and-length marker. When
-        // a marker is missing, IndexOf returns -1 and the read starts at offset 3.
+        // a marker is missing or its value is cut short, the field is left empty.
         if (!string.IsNullOrEmpty(posResponse.EMVData))
         {
-            posResponse.EMVAID = posResponse.EMVData.Substring(posResponse.EMVData.IndexOf("8407") + 4, 14);
+            posResponse.EMVAID = GetEmvValue(posResponse.EMVData, "8407", 14);
             
-            posResponse.EMVTVR = posResponse.EMVData.Substring(posResponse.EMVData.IndexOf("9505") + 4, 10);
-            posResponse.EMVCVMR = posResponse.EMVData.Substring(posResponse.EMVData.IndexOf("9F34") + 4, 6);
+            posResponse.EMVTVR = GetEmvValue(posResponse.EMVData, "9505", 10);
+            posResponse.EMVCVMR = GetEmvValue(posResponse.EMVData, "9F3403", 6);
             
-            posResponse.EMVTC = posResponse.EMVData.Substring(posResponse.EMVData.IndexOf("2608") + 4, 16);
+            posResponse.EMVTC = GetEmvValue(posResponse.EMVData, "2608", 16);
         }
         posResponse.SignatureLinePrintFlag = responseSplit[24];
         if (!string.IsNullOrEmpty(responseSplit[25]))
@@ -403,6 +411,13 @@ public static class POSTerminalHelper
         return posResponse;
     }
 
+    private static string GetEmvValue(string emvData, string marker, int length)
+    {
+        var index = emvData.IndexOf(marker, StringComparison.Ordinal);
+        if (index < 0 || index + marker.Length + length > emvData.Length) return string.Empty;
+        return emvData.Substring(index + marker.Length, length);
+    }
+
     public static string GetTransactionAmount(decimal transactionAmount, int length = 12)
     {
         // Turns 12.50 into "1250" padded to "000000001250". The fixed "0.00" format keeps exactly
@@ -415,9 +430,9 @@ public static class POSTerminalHelper
         decimal amount = 0.0m;
         try
         {
-            // Inserts a comma before the last two digits, so "000000001250" becomes 12.50 under a
-            // culture that uses a comma as decimal separator. Input that cannot be parsed gives 0.
-            amount = Convert.ToDecimal(transactionAmount.PadLeft(12, '0').Insert(10, ","));
+            // Inserts a decimal point before the last two digits, so "000000001250" becomes 12.50
+            // in any culture. Input that cannot be parsed gives 0.
+            amount = Convert.ToDecimal(transactionAmount.PadLeft(12, '0').Insert(10, "."), CultureInfo.InvariantCulture);
         }
         catch
         {
