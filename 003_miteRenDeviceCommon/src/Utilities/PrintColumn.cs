@@ -85,7 +85,7 @@ public class PrintColumn
         {
             if (txt.Length > lenCol)
             {
-                if (txt.Length > 1) txt = txt.Substring(2, lenCol - 4).PadLeft((int) lenCol - 2, '.').PadRight((int) lenCol, '.');
+                if (txt.Length > 1) txt = txt.Substring(2, Math.Max(lenCol - 4, 0)).PadLeft(Math.Max(lenCol - 2, 0), '.').PadRight((int) lenCol, '.');
             }
             else if (txt.Length < lenCol)
             {
@@ -98,7 +98,7 @@ public class PrintColumn
         if (Settings.Alignment == Emitters.Align.Right)
         {
             if (txt.Length > lenCol)
-                txt = txt.Substring(3, lenCol - 3).PadLeft((int) lenCol, '.');
+                txt = txt.Substring(Math.Min(3, txt.Length), Math.Max(lenCol - 3, 0)).PadLeft((int) lenCol, '.');
             else if (txt.Length < lenCol) txt = txt.PadLeft((int) lenCol, ' ');
         }
 
