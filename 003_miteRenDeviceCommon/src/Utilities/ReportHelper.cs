@@ -882,7 +882,7 @@ namespace miteRen.Device.Common.Utilities
             {
                 var f = ReportFieldsReflectionHelper.GetFieldByCode(field.OutputKeyCode.ToString(), typeof(T), null);
                 var prop = f != null ? typeof(T).GetProperty(f.Metadata.FieldNamePath) : null;
-                if (prop != null)
+                if (prop != null && data != null)
                 {
                     return prop.GetValue(data)?.ToString() ?? string.Empty;
                 }
