@@ -148,7 +148,7 @@ namespace miteRen.Device.Common.Utilities
                             currentRow = Cols[iCol].Text.Substring(start, Math.Min(length, Cols[iCol].Text.Length - start >
                                0 ? Cols[iCol].Text.Length - start : 0)).Trim();
                         }
-                        if (string.IsNullOrEmpty(currentRow))
+                        if (string.IsNullOrEmpty(currentRow) && Cols[iCol].ColumnExpression.Length > start)
                         {
                             currentRow = Cols[iCol].ColumnExpression.Substring(start, Math.Min(length, Cols[iCol].ColumnExpression.Length - start)).Trim();
                         }
@@ -418,8 +418,8 @@ namespace miteRen.Device.Common.Utilities
         }
 
         /// <summary>
-        /// Gift card item variant. Copies of non-expression columns keep an empty Text, so they
-        /// print their ColumnExpression literally.
+        /// Gift card item variant. Copies of non-expression columns keep the Text of the original
+        /// column.
         /// </summary>
         public void WriteItemLines(ReportGiftCardItem item, bool enableDiacritic = true)
         {
@@ -443,6 +443,10 @@ namespace miteRen.Device.Common.Utilities
                         ).Evaluate(item);
 
                     col.Text = $"{evaluatorValue}";
+                }
+                else
+                {
+                    col.Text = c.Text;
                 }
                 cols.Add(col);
             }
