@@ -38,18 +38,19 @@ public class BaseRpcClient<T> where T : ClientBase<T>
     {
         // Channel is static, so preparing a client for another address switches the channel seen
         // by every instance of this T.
-        Channel = ChannelProvider.GetChannel(query.Url);
+        var channel = ChannelProvider.GetChannel(query.Url);
+        Channel = channel;
 
         CallInvoker invoker;
         if (VersionService != null)
         {
             // The interceptor reads the query's headers, so a client is bound to the query it was
             // prepared for.
-            invoker = Channel.Intercept(new MetadataInterceptor(query, VersionService));
+            invoker = channel.Intercept(new MetadataInterceptor(query, VersionService));
         }
         else
         {
-            invoker = Channel.Intercept(new MetadataInterceptor(query));
+            invoker = channel.Intercept(new MetadataInterceptor(query));
         }
         // Relies on T having a public constructor that takes a CallInvoker, as generated gRPC
         // clients do.
@@ -60,13 +61,14 @@ public class BaseRpcClient<T> where T : ClientBase<T>
 
     public T PrepareClient(string url)
     {
-        Channel = ChannelProvider.GetChannel(url);
+        var channel = ChannelProvider.GetChannel(url);
+        Channel = channel;
 
         CallInvoker invoker;
 
         // This overload adds no interceptor, so calls carry no sign-in, language, version or
         // cashier headers.
-        invoker = Channel.CreateCallInvoker();
+        invoker = channel.CreateCallInvoker();
         Client = (T)Activator.CreateInstance(typeof(T), invoker);
 
         return Client;
