@@ -186,7 +186,7 @@ public class InvoiceDto : DocumentHeadDto
 
     public override string ToString()
     {
-        return $"{GetFURSNumber}-{Year}";
+        return $"{InvoiceNumber}-{Year}";
     }
 
     public string ToString(Country country)
