@@ -129,11 +129,19 @@ namespace miteRen.Common.DTOs
             return false;
         }
         /// <summary>
-        /// Delegates to the base hash, which does not follow the field-based Equals above.
+        /// Hashes the same trimmed and joined fields that Equals above compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(
+                Name?.Trim(),
+                (Address + " " + StreetNumber).Trim(),
+                (PostCode + " " + City).Trim(),
+                VatNumber?.Trim(),
+                VATLiability,
+                EMail?.Trim(),
+                PhoneNumber?.Trim(),
+                GSM?.Trim());
         }
     }
 }
