@@ -68,7 +68,7 @@ namespace miteRen.Common.Extensions
                 return expr2;
 
             var invokedExpr = Expression.Invoke(expr2, expr1.Parameters.Cast<Expression>());
-            return Expression.Lambda<Func<T, bool>>(Expression.And(expr1.Body, invokedExpr), expr1.Parameters);
+            return Expression.Lambda<Func<T, bool>>(Expression.AndAlso(expr1.Body, invokedExpr), expr1.Parameters);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace miteRen.Common.Extensions
                         {
                             // Only reference types and Nullable<T> can be null here. Reference
                             // types other than string are left null.
-                            if (prop.PropertyType.IsGenericType)
+                            if (Nullable.GetUnderlyingType(prop.PropertyType) != null)
                             {
                                 if (prop.PropertyType.GenericTypeArguments[0] == typeof(char))
                                 {
