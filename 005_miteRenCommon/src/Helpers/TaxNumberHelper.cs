@@ -40,13 +40,13 @@ namespace miteRen.Common.Helpers
                 sum += (number[i] - '0') * weights[i];
             }
 
-            // A remainder of 1 gives mod 10, which maps to -1 and can never match a digit, so such
+            // A remainder of 0 gives mod 11, which maps to -1 and can never match a digit, so such
             // numbers are always rejected.
             var mod = 11 - (sum % 11);
             var checkDigit = mod switch
             {
-                11 => 0,
-                10 => -1,
+                11 => -1,
+                10 => 0,
                 _ => mod
             };
 
