@@ -90,6 +90,15 @@ public class ReceiptTests
     }
 
     [Fact]
+    public void Qr_data_pads_a_zoi_with_leading_zeros_to_39_digits()
+    {
+        var data = ReportHelper.GetQRCodeData("004fe2b1a4c2d6e8f0a1b2c3d4e5f607", "12345678", new DateTime(2026, 1, 2, 3, 4, 5));
+
+        Assert.StartsWith("000414789350770529788074600476040361479" + "12345678" + "260102030405", data);
+        Assert.Equal(60, data.Length);
+    }
+
+    [Fact]
     public void Text_goes_out_in_code_page_852_or_without_diacritics()
     {
         var emitter = Epson();

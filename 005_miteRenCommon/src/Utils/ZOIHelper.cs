@@ -129,11 +129,10 @@ namespace miteRen.Common.Utils
             try
             {
                 var decimalGuid = GuidToDecimalString(new Guid(zoi));
-                // Pads a single leading zero only; a shorter result still comes out below 39
-                // digits.
+                // Pads leading zeros until the result has 39 digits.
                 if (decimalGuid.Length != 39)
                 {
-                    decimalGuid = "0" + decimalGuid; //ok, not perfect fix, but leading 0 was deleted somewhere
+                    decimalGuid = decimalGuid.PadLeft(39, '0'); //leading 0s were deleted somewhere
                 }
                 return decimalGuid;
             }
