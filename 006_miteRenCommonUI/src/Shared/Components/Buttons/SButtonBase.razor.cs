@@ -169,7 +169,7 @@ namespace miteRen.Common.UI.Shared.Components.Buttons
             return TelerikButton?.FocusAsync() ?? Task.CompletedTask;
         }
 
-        private Task OnClickInternal()
+        private Task OnClickInternal(MouseEventArgs args)
         {
             // With a delay, the button is disabled for DebounceDelay milliseconds after a click;
             // zero or a negative value never locks.
@@ -190,7 +190,7 @@ namespace miteRen.Common.UI.Shared.Components.Buttons
             
             // The handler is invoked while the lock is already set, so a second click during it is
             // ignored.
-            return OnClick.InvokeAsync();
+            return OnClick.InvokeAsync(args);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
