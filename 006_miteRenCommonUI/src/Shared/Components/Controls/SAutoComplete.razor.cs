@@ -161,6 +161,8 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             {
                 if (DisplayText != null)
                     itemBuilder.AddContent(16, DisplayText(context));
+                else
+                    itemBuilder.AddContent(16, typeof(T).GetProperty(ValueField)?.GetValue(context)?.ToString() ?? string.Empty);
             }));
             builder.AddComponentReferenceCapture(17, component => TelerikAutoComplete = (TelerikAutoComplete<T>)component);
             builder.CloseComponent();
@@ -312,13 +314,14 @@ namespace miteRen.Common.UI.Shared.Components.Controls
 
         public Task Clear()
         {
+            var oldValue = SelectedValue;
             SelectedValue = default;
             // Value is reset locally only; ValueChanged is not raised, so a bound parent keeps its
             // own value.
             Value = string.Empty;
             DisplayValue = string.Empty;
 
-            return InvokeAsync(StateHasChanged);
+            return TriggerSelectedValueChanged(oldValue);
         }
     }
 }
