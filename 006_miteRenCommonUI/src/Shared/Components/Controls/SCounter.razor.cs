@@ -105,7 +105,7 @@ public class SCounter : ComponentBase
     {
         base.OnInitialized();
 
-        // The lower limit is enforced only at start-up; with the default of 1 an initial 0 becomes
+        // The lower limit is also enforced at start-up; with the default of 1 an initial 0 becomes
         // 1.
         CounterValue = Math.Max(CounterValue, MinValue);
     }
@@ -126,9 +126,9 @@ public class SCounter : ComponentBase
     {
         if (!Enabled) return;
         
-        // Decrease stops at 0, not at MinValue, so the value can go below MinValue; the change
+        // Decrease stops at MinValue; the change
         // event fires even when nothing changed.
-        if (CounterValue > 0) CounterValue--;
+        if (CounterValue > MinValue) CounterValue--;
 
         await CounterValueChanged.InvokeAsync(CounterValue);
     }
