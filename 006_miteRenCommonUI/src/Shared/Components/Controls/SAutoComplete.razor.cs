@@ -115,6 +115,9 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         public bool ReadOnly { get; set; }
 
         [Parameter]
+        public bool Enabled { get; set; } = true;
+
+        [Parameter]
         public bool Filterable { get; set; }
 
         private TelerikAutoComplete<T>? TelerikAutoComplete { get; set; }
@@ -139,7 +142,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // The search button appears only when a handler is bound and the control is editable.
-            var showSearch = OnSearchClicked.HasDelegate && !ReadOnly;
+            var showSearch = OnSearchClicked.HasDelegate && !ReadOnly && Enabled;
 
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "s-autocomplete-container " + (showSearch ? "s-autocomplete-with-search" : string.Empty));
@@ -149,6 +152,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             builder.AddComponentParameter(4, "Value", DisplayValue);
             builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValueChanged));
             builder.AddComponentParameter(6, "ReadOnly", ReadOnly);
+            builder.AddComponentParameter(24, "Enabled", Enabled);
             builder.AddComponentParameter(7, "Id", Id);
             builder.AddComponentParameter(8, "Width", Width);
             builder.AddComponentParameter(9, "OnRead", EventCallback.Factory.Create<AutoCompleteReadEventArgs>(this, OnReadInternal));

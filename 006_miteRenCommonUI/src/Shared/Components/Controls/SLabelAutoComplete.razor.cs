@@ -161,9 +161,10 @@ public class SLabelAutoComplete<T> : ComponentBase
         builder.AddComponentParameter(27, "Value", Value);
         builder.AddComponentParameter(28, "Placeholder", Placeholder);
         builder.AddComponentParameter(29, "ButtonClass", ButtonClass);
+        builder.AddComponentParameter(30, "Enabled", Enabled);
         // The capture runs when the inner component is attached, so the reference stays null
         // during the first render pass.
-        builder.AddComponentReferenceCapture(30, component => SAutoComplete = (SAutoComplete<T>)component);
+        builder.AddComponentReferenceCapture(31, component => SAutoComplete = (SAutoComplete<T>)component);
         builder.CloseComponent();
 
         builder.CloseElement();
