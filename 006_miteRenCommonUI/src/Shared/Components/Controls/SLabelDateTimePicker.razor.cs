@@ -80,6 +80,8 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             // Every key press is reported as a field click with null mouse arguments, so
             // FieldClick handlers must accept a null first item.
             await FieldClick.InvokeAsync((null, this));
+            if (args.Key == "Enter" || args.Code == "NumpadEnter")
+                await OnEnterKeyDown.InvokeAsync(args);
         }
 
         public Task Focus()
