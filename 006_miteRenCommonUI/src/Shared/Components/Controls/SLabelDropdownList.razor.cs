@@ -114,6 +114,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         {
             builder.OpenElement(0, "p");
             builder.AddAttribute(1, "class", "label-input " + Class);
+            builder.AddAttribute(39, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => FieldClick.InvokeAsync((args, (ComponentBase)this))));
 
             builder.OpenElement(2, "div");
             builder.AddAttribute(3, "class", "input-label-container");
