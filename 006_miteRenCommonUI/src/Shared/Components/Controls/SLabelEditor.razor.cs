@@ -84,7 +84,8 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             builder.AddComponentParameter(14, "Width", Width);
             builder.AddComponentParameter(15, "DebounceDelay", DebounceDelay);
             builder.AddComponentParameter(16, "TextSelector", TextSelector);
-            builder.AddComponentReferenceCapture(17, component => Editor = (SEditor)component);
+            builder.AddComponentParameter(17, "ValueChanged", ValueChanged);
+            builder.AddComponentReferenceCapture(18, component => Editor = (SEditor)component);
             builder.CloseComponent();
 
             builder.CloseElement();
