@@ -69,6 +69,7 @@ namespace miteRen.Common.UI.Shared.Components.Dialog
             foreach (FlexibleDialogFrame frame in DialogFrames)
             {
                 builder.OpenElement(4, "div");
+                builder.SetKey(frame);
                 builder.AddAttribute(5, "class", GetContainerClass(frame));
                 builder.AddAttribute(6, "style", GetContainerStyle(frame));
                 // Stops clicks inside a dialog from bubbling up to the backdrop handler, which
