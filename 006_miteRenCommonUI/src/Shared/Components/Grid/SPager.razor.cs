@@ -59,9 +59,9 @@ namespace miteRen.Common.UI.Shared.Components.Grid
             builder.AddAttribute(17, "class", "k-pager-numbers");
             builder.AddAttribute(18, "data-adaptive", "true");
 
-            // Draws at most ten numbers for the current set and stops once the page before the
-            // candidate passes LastPage.
-            for (int i = 1; CurrentPageSet * 10 + i - 1 <= LastPage && i <= 10; i++)
+            // Draws at most ten numbers for the current set and stops once the candidate passes
+            // LastPage.
+            for (int i = 1; CurrentPageSet * 10 + i <= LastPage && i <= 10; i++)
             {
                 bool selected = CurrentPage == CurrentPageSet * 10 + i;
                 int page = CurrentPageSet * 10 + i;
@@ -92,7 +92,7 @@ namespace miteRen.Common.UI.Shared.Components.Grid
                 builder.CloseComponent();
 
                 // The trailing "..." appears only after a full set of ten when more pages remain.
-                if (i == 10 && CurrentPageSet * 10 + i - 1 != LastPage)
+                if (i == 10 && CurrentPageSet * 10 + i != LastPage)
                 {
                     builder.OpenComponent<SButtonBase>(31);
                     builder.AddComponentParameter(32, "Title", Loc.GetCommonTextMorePages());
@@ -170,9 +170,9 @@ namespace miteRen.Common.UI.Shared.Components.Grid
 
         private int LastPage 
         {
-            // Total / PageSize is integer division done before the decimal cast, so this rounds
-            // down (25 / 10 gives 2), and a PageSize of 0 throws.
-            get { return (int) Math.Ceiling((decimal)(Total / PageSize)); }
+            // Decimal division keeps the remainder so a partial page counts (25 / 10 gives 3),
+            // and a PageSize of 0 throws.
+            get { return (int) Math.Ceiling((decimal)Total / PageSize); }
         }
 
         #endregion Computed properties 
