@@ -64,13 +64,22 @@ namespace miteRen.Common.UI.Shared.Components
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            // When Value is bound it replaces ViewModel, but only once at initialization; a later
-            // Value change does not reach ViewModel.
+            // When Value is bound it replaces ViewModel; later Value changes are applied in
+            // OnParametersSet.
             if (this.Value != null)
             {
                 this.ViewModel = this.Value;
             }
 
+        }
+
+        protected override void OnParametersSet()
+        {
+            base.OnParametersSet();
+            if (this.Value != null)
+            {
+                this.ViewModel = this.Value;
+            }
         }
 
         #endregion Methods

@@ -67,13 +67,13 @@ public partial class GroupTiles : ComponentBase
     public EventCallback<GroupTileItem> OnEditClick { get; set; }
 
 
-    protected override async Task OnInitializedAsync()
+    protected override async Task OnParametersSetAsync()
     {
-        await base.OnInitializedAsync();
+        await base.OnParametersSetAsync();
 
 
-        // A bound Value takes precedence over a directly passed ViewModel. This happens only once,
-        // on initialisation, so later Value changes do not replace ViewModel.
+        // A bound Value takes precedence over a directly passed ViewModel, and a later Value
+        // change replaces ViewModel too.
         if (Value != null)
         {
             ViewModel = Value;
