@@ -177,9 +177,9 @@ public partial class GroupTiles : ComponentBase
 
     public async Task OnTileButtonClicked(MouseEventArgs args, GroupTileItem item)
     {
-        // Wait blocks until the selection and its OnSelectionChanged callback have finished, so
+        // Awaiting lets the selection and its OnSelectionChanged callback finish first, so
         // OnGroupTileItemClicked always sees the new SelectedItem.
-        SelectItem(item).Wait();
+        await SelectItem(item);
         await this.OnGroupTileItemClicked.InvokeAsync(item);
     }
 
@@ -210,7 +210,7 @@ public partial class GroupTiles : ComponentBase
         // An empty list leaves the selection unchanged.
         if (this.ViewModel.Items.Any())
         {
-            this.SelectItem(this.ViewModel.Items.FirstOrDefault()).Wait();
+            await this.SelectItem(this.ViewModel.Items.FirstOrDefault());
         }
         await Task.CompletedTask;
     }
