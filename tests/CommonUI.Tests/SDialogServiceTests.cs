@@ -61,4 +61,33 @@ public class SDialogServiceTests
         Assert.False(await answer.WaitAsync(TimeSpan.FromSeconds(5)));
         provider.WaitForAssertion(() => Assert.DoesNotContain("Delete the draft?", provider.Markup));
     }
+
+    [Fact]
+    public async Task Key_pad_keeps_the_minus_pressed_before_the_first_digit()
+    {
+        var (ctx, service, provider) = Host(Empty.Of<IActionContainerProvider>());
+        using var _ = ctx;
+
+        var answer = service.ShowKeyPad("Amount", null, numberOfDecimals: 0);
+        provider.WaitForAssertion(() => provider.Find("button.btnPlusMinus"));
+        provider.Find("button.btnPlusMinus").PointerDown();
+        provider.FindAll("button").First(b => b.TextContent.Trim() == "5").PointerDown();
+        provider.Find("button.numBtnStyleGreen").PointerDown();
+
+        Assert.Equal("-5", (await answer.WaitAsync(TimeSpan.FromSeconds(5)))?.ValueAsText);
+    }
+
+    [Fact]
+    public async Task Key_pad_takes_the_decimal_point_from_the_main_keyboard_row()
+    {
+        var (ctx, service, provider) = Host(Empty.Of<IActionContainerProvider>());
+        using var _ = ctx;
+
+        var answer = service.ShowKeyPad("Amount", null, parametersSetup: p => p.Add("KeyboardEnabled", true));
+        provider.WaitForAssertion(() => provider.Find("button.numBtnStyleGreen"));
+        foreach (var code in new[] { "Digit1", "Digit2", "Period", "Digit5", "Enter" })
+            provider.Find("button.numBtnStyleGreen").KeyDown(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Code = code });
+
+        Assert.Equal("12,5", (await answer.WaitAsync(TimeSpan.FromSeconds(5)))?.ValueAsText);
+    }
 }

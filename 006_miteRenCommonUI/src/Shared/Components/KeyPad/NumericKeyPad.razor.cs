@@ -516,7 +516,10 @@ namespace miteRen.Common.UI.Shared.Components.KeyPad
                 // On an empty entry the sign is placed first, so the digits typed next follow it.
                 // For example, pressing the sign toggle then "5" gives "-5".
                 if (string.IsNullOrEmpty(Value))
+                {
                     Value = "-";
+                    firstInput = false;
+                }
                 else
                 {
                     // Both the ASCII hyphen and the Unicode minus sign are treated as a leading
@@ -589,6 +592,8 @@ namespace miteRen.Common.UI.Shared.Components.KeyPad
                     Value += validatedValue;
                 }
             }
+
+            await ValueChanged.InvokeAsync(Value);
         }
 
         private string ValidateInput(string input)
@@ -643,7 +648,7 @@ namespace miteRen.Common.UI.Shared.Components.KeyPad
             if (args.Code == "Backspace" || args.Code == "Delete")            
                 await OnButtonClicked("backspace");            
             else
-            if (NumberOfDecimals > 0 && (args.Code == "," || args.Code == "." || args.Code == "NumpadDecimal"))                   
+            if (NumberOfDecimals > 0 && (args.Code == "Comma" || args.Code == "Period" || args.Code == "NumpadDecimal"))                   
                 await OnButtonClicked(",");
             else
             if (validKeys.Contains(args.Code))
