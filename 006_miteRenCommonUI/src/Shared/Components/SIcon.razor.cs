@@ -40,6 +40,11 @@ public partial class SIcon : ComponentBase
         {
             // src changed before the fetch completed — safe to ignore
         }
+        catch (HttpRequestException)
+        {
+            // icon could not be loaded — render nothing
+            _svgContent = null;
+        }
     }
 
     /// <summary>
