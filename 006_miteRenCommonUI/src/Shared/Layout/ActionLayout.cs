@@ -27,6 +27,8 @@ public class ActionLayout : ComponentBase
     [Parameter]
     public string Class { get; set; } = string.Empty;
 
+    private readonly string _instanceClass = $"ActionModule-{System.Guid.NewGuid():N}";
+
     /// <summary>
     /// Repeats ButtonWidth ColumnCount times, e.g. 3 and "33%" give "33% 33% 33%"; zero or negative
     /// yields an empty track list.
@@ -48,16 +50,16 @@ public class ActionLayout : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "div");
-        builder.AddAttribute(1, "class", $"ActionModule {Class}");
+        builder.AddAttribute(1, "class", $"ActionModule {_instanceClass} {Class}");
         builder.AddContent(2, ChildContent);
         builder.CloseElement();
 
-        // The rule targets the shared ActionModule class, so several instances on one page
-        // override each other's grid settings.
+        // The rule targets a class unique to this instance, so several instances on one page
+        // keep their own grid settings.
         builder.OpenElement(3, "style");
         builder.AddContent(4, $$"""
 
-                .ActionModule {
+                .{{_instanceClass}} {
                     display: grid;
                     grid-template-columns: {{GridColumns}};
                     grid-row-gap: {{GridRowGap}};
