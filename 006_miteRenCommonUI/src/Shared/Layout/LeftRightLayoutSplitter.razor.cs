@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.Utils;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Telerik.Blazor.Components;
@@ -51,10 +52,10 @@ public partial class LeftRightLayoutSplitter
             // An empty width would fail to parse, so it falls back to an even split.
             if (string.IsNullOrEmpty(LeftWidth))
                 LeftWidth = "50%";
-            // LeftWidth arrives as CSS such as "40%" or "33.5%"; the dot becomes a comma and the
-            // percent sign is dropped before parsing. That parse uses the current culture, so a
-            // comma-decimal culture is assumed.
-            LockedWidth = Convert.ToDecimal(LeftWidth.Replace('.', ',').Replace("%", ""));
+            // LeftWidth arrives as CSS such as "40%" or "33.5%"; any comma becomes a dot and the
+            // percent sign is dropped before parsing. That parse uses the invariant culture, so
+            // the current culture does not matter.
+            LockedWidth = Convert.ToDecimal(LeftWidth.Replace(',', '.').Replace("%", ""), CultureInfo.InvariantCulture);
 
         }
     }
