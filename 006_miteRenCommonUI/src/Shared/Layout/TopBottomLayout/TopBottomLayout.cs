@@ -86,12 +86,12 @@ public class TopBottomLayout : ComponentBase
 
         builder.CloseElement();
 
-        // Sticky: top flexes and scrolls, bottom keeps its natural height. Otherwise both get the
-        // same TopBottomPercent (e.g. 50 gives 50% each) unless custom heights apply.
+        // Sticky: top flexes and scrolls, bottom keeps its natural height. Otherwise top gets
+        // TopBottomPercent and bottom the remainder (e.g. 50 gives 50% each) unless custom heights apply.
         var topStyle = BottomSticky ? "flex: 1 1 auto; overflow-y: auto;" : $"height: {(UseCustomUnits ? TopHeight : $"{TopBottomPercent}%")};";
-        // With custom units off, bottom reuses TopBottomPercent, so 70 yields 70% and 70%,
-        // overflowing the container.
-        var bottomStyle = BottomSticky ? "flex-shrink: 0; width: 100%;" : $"height: {(UseCustomUnits ? BottomHeight : $"{TopBottomPercent}%")}; width: 100%;";
+        // With custom units off, bottom takes the remainder of TopBottomPercent, so 70 yields 70% and 30%,
+        // filling the container.
+        var bottomStyle = BottomSticky ? "flex-shrink: 0; width: 100%;" : $"height: {(UseCustomUnits ? BottomHeight : $"{100 - TopBottomPercent}%")}; width: 100%;";
 
         builder.OpenElement(12, "style");
         builder.AddContent(13, $$"""
