@@ -52,11 +52,11 @@ public class CancelAction : PosAction
     /// <inheritdoc />
     public override async Task<bool> Execute(object context)
     {
-        // Calls the base hooks rather than the overrides above.
-        var result = await base.OnBeforeExecute(context);
+        // Calls the overrides above.
+        var result = await this.OnBeforeExecute(context);
         if (result)
         {
-            await base.OnExecute(context);
+            await this.OnExecute(context);
         }
 
         return result;
