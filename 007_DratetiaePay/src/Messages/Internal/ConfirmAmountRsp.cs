@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Dratetia.ePay.Messages.Internal
@@ -15,12 +16,12 @@ namespace Dratetia.ePay.Messages.Internal
         public string AcquirerTid { get; set; }
 
         /// <summary>
-        /// Throws when CustomData is null. Amount uses the current culture's decimal separator, for
-        /// example "12,50" under de-DE.
+        /// Throws when CustomData is null. Amount uses the invariant culture's decimal separator, for
+        /// example "12.50".
         /// </summary>
         public string Encode()
         {
-            return $"{TerminalName}|070|{Amount}|{(CancelTransaction ? 1 : 0)}|{string.Join(",", CustomData.Select(kpv => kpv.Key + ":" + kpv.Value).ToArray())}|{AcquirerTid}";
+            return $"{TerminalName}|070|{Amount.ToString(CultureInfo.InvariantCulture)}|{(CancelTransaction ? 1 : 0)}|{string.Join(",", CustomData.Select(kpv => kpv.Key + ":" + kpv.Value).ToArray())}|{AcquirerTid}";
         }
     }
 }
