@@ -757,7 +757,7 @@ namespace Dratetia.ePay.Messages
         DCC.ExchangeMarginPercent = d;
       }
       else if (msgParts.Length <= 78
-        && DCC != null)
+        && DCC != null && AuthorizedAmount != 0)
       {
         DCC.ExchangeMarginPercent = (DCC.ExchangeMargin / AuthorizedAmount) * 100M;
       }
