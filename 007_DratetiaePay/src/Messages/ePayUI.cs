@@ -58,7 +58,7 @@ namespace Dratetia.ePay.Messages
       sb.Append("{");
       if (this.Text != null)
       {
-        sb.AppendFormat("\"txt\":\"{0}\",", this.Text);
+        sb.AppendFormat("\"txt\":\"{0}\",", TextField.EscapeJson(this.Text));
       }
       if (Font != null)
       {
@@ -92,6 +92,21 @@ namespace Dratetia.ePay.Messages
 
     public bool? Inverse { get; set; }
 
+    internal static String EscapeJson(String value)
+    {
+      StringBuilder sb = new StringBuilder();
+      foreach (char c in value)
+      {
+        if (c == '"' || c == '\\')
+          sb.Append('\\').Append(c);
+        else if (c < ' ')
+          sb.AppendFormat("\\u{0:x4}", (int) c);
+        else
+          sb.Append(c);
+      }
+      return sb.ToString();
+    }
+
     public String ToJson()
     {
       StringBuilder sb = new StringBuilder();
@@ -99,7 +114,7 @@ namespace Dratetia.ePay.Messages
       sb.Append("{");
       if (this.Text != null)
       {
-        sb.AppendFormat("\"txt\":\"{0}\",", this.Text);
+        sb.AppendFormat("\"txt\":\"{0}\",", EscapeJson(this.Text));
       }
       if (Font != null)
       {
@@ -141,7 +156,7 @@ namespace Dratetia.ePay.Messages
       sb.AppendFormat("\"button\":{0},", (Int32) this.Button);
       if (this.ButtonText != null)
       {
-        sb.AppendFormat("\"txt\":\"{0}\",", this.ButtonText);
+        sb.AppendFormat("\"txt\":\"{0}\",", TextField.EscapeJson(this.ButtonText));
       }
 
       // "noAdd" is written only when AttachOnly is true, so false and unset look the same on the
@@ -187,7 +202,7 @@ namespace Dratetia.ePay.Messages
       sb.Append("{");
       sb.AppendFormat("\"id\":{0},", this.FieldId);
       // Value is always emitted, and a null Value becomes an empty string.
-      sb.AppendFormat("\"txt\":\"{0}\",", this.Value);
+      sb.AppendFormat("\"txt\":\"{0}\",", TextField.EscapeJson(this.Value ?? ""));
 
       if (sb[sb.Length - 1] == ',')
       {
@@ -216,7 +231,7 @@ namespace Dratetia.ePay.Messages
 
       sb.Append("{");
       // Text is always emitted. A null text formats as an empty string between the quotes.
-      sb.AppendFormat("\"txt\":\"{0}\",", this.Text);
+      sb.AppendFormat("\"txt\":\"{0}\",", TextField.EscapeJson(this.Text ?? ""));
       if (this.Selectable.HasValue)
       {
         sb.AppendFormat("\"selectable\":{0},", this.Selectable.Value ? "true" : "false");
