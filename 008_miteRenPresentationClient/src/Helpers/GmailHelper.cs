@@ -16,6 +16,7 @@ public static class GmailHelper
         });
         using var ms = new MemoryStream();
         message.WriteTo(ms);
+        ms.Position = 0;
         var response = await service.Users.Messages.Send(null, credential.UserId, ms, "message/rfc822").UploadAsync();
 
         if (response.Status == Google.Apis.Upload.UploadStatus.Failed)
