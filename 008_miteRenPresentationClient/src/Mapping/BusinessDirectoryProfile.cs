@@ -39,10 +39,10 @@ namespace miteRen.Presentation.Client.Mapping
             CreateMap<BusinessDirectoryItem, BusinessDirectoryDto>()
                 .ForMember(m => m.Taxpayer, opt => opt.MapFrom(p => string.IsNullOrEmpty(p.Taxpayer) ? string.Empty : p.Taxpayer))
                 .ForMember(m => m.DateBlockFirst, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-                .ForMember(m => m.DateBlockAll, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-                .ForMember(m => m.DateBlockLast, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-                .ForMember(m => m.DateBlockLastAll, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-                .ForMember(m => m.DateClosed, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()));
+                .ForMember(m => m.DateBlockAll, opt => opt.MapFrom(p => p.DateBlockAll.ToDateTime()))
+                .ForMember(m => m.DateBlockLast, opt => opt.MapFrom(p => p.DateBlockLast.ToDateTime()))
+                .ForMember(m => m.DateBlockLastAll, opt => opt.MapFrom(p => p.DateBlockLastAll.ToDateTime()))
+                .ForMember(m => m.DateClosed, opt => opt.MapFrom(p => p.DateClosed.ToDateTime()));
 
             // Nested accounts and contacts in a directory item need their own maps so that
             // collections of them can be converted element by element.
