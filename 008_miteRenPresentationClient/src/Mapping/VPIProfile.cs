@@ -20,10 +20,10 @@ internal class VPIProfile : Profile
         CreateMap<VpiItem, VPIDto>()
             .ForMember(m => m.Taxpayer, opt => opt.MapFrom(p => !string.IsNullOrEmpty(p.Taxpayer) ? p.Taxpayer : string.Empty))
             .ForMember(m => m.DateBlockFirst, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-            .ForMember(m => m.DateBlockAll, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-            .ForMember(m => m.DateBlockLast, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-            .ForMember(m => m.DateBlockLastAll, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()))
-            .ForMember(m => m.DateClosed, opt => opt.MapFrom(p => p.DateBlockFirst.ToDateTime()));
+            .ForMember(m => m.DateBlockAll, opt => opt.MapFrom(p => p.DateBlockAll.ToDateTime()))
+            .ForMember(m => m.DateBlockLast, opt => opt.MapFrom(p => p.DateBlockLast.ToDateTime()))
+            .ForMember(m => m.DateBlockLastAll, opt => opt.MapFrom(p => p.DateBlockLastAll.ToDateTime()))
+            .ForMember(m => m.DateClosed, opt => opt.MapFrom(p => p.DateClosed.ToDateTime()));
 
         // Same-named types in the proto and DTO namespaces need full qualification here.
         CreateMap<gRPC.Protos.VPITransactionAccount, Common.DTOs.VPITransactionAccount>();
