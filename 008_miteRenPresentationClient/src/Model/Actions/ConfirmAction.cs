@@ -83,7 +83,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                         {
                             await deliveryNoteViewModel.GoToState(Core.Application.Client.Common.RegisterInvoiceState.ReadyToEdit);
                         }
-                        else if (deliveryNoteViewModel.ShowLastFinishedDocumentPanel || State == Core.Application.Client.Common.RegisterInvoiceState.ReadyToCreateNew)
+                        else if (deliveryNoteViewModel.ShowLastFinishedDocumentPanel || State == Core.Application.Client.Common.RegisterInvoiceState.DeliveryNoteFinished)
                         {
                             // With no last-finished info present, nothing happens and the action
                             // completes.
