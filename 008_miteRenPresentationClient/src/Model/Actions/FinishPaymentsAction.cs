@@ -19,9 +19,9 @@ namespace miteRen.Presentation.Client.Model.Actions
 
         public override Task<bool> OnBeforeExecute(object? context)
         {
-            // Direct cast: a context that is not a RegisterInvoiceViewModel throws here instead of
-            // returning false.
-            var model = (RegisterInvoiceViewModel)context;
+            // Safe cast: a context that is not a RegisterInvoiceViewModel yields null and
+            // returns false.
+            var model = context as RegisterInvoiceViewModel;
 
             if (model != null)
             {
