@@ -138,7 +138,10 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 SyncDeliveryNotes(afterSync);
             }
 
-            await afterSync();
+            if (afterSync != null)
+            {
+                await afterSync();
+            }
 
             // The rerender flag must be set before Refresh, or the ready-to-edit view may skip
             // redrawing.
