@@ -143,7 +143,7 @@ public partial class RegisterDeliveryNoteViewModel :
 
             this.RegisterNavigationContainer
                 ?.RegisterNavigationReadyToEditDeliveryNoteState
-                .ShouldRerender = true;
+                ?.ShouldRerender = true;
 
 
             var refreshHeaderTask = this.RegisterHeader?.Refresh() ?? Task.CompletedTask;
