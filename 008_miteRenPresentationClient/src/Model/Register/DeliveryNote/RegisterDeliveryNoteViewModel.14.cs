@@ -255,6 +255,14 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                                 DeliveryNoteItem = item
                             };
                             var result1 = await Mediator.Send(command);
+                            if (result1 is null || !result1.Succeeded)
+                            {
+                                if (itemReset != null)
+                                {
+                                    item.CopyPropertiesFrom(itemReset);
+                                }
+                                throw new Common.UserFriendlyException(result1?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotUpdateDeliveryNoteItemValues());
+                            }
                             // The recalculation of all lines runs in the background and is not
                             // awaited. EditItem can return before note totals are current.
                             TaskHelper.ExecuteTask(RecalculateAllDeliveryNoteItems, RecalculateWrapper, 0, false);
