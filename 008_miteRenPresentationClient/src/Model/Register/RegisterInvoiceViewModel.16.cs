@@ -105,6 +105,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
     InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
 
+    var subItemQuantities = item.SubItems.Select(s => s.Quantity).ToList();
+
     foreach (var subItem in item.SubItems)
     {
       // The ratio is taken against the quantity before the change, so sub-items keep their
@@ -129,11 +131,28 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
       if (result is not { Succeeded: true } || !result.Data)
       {
-        // Only the parent quantity is rolled back on a failed save; sub-items scaled above keep
-        // their new quantities.
+        // A failed save rolls back the parent quantity, the sub-items scaled above and the
+        // compound sub-item.
         item.Quantity -= delta;
 
         InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
+
+        foreach (var (restoredSubItem, quantity) in item.SubItems.Zip(subItemQuantities))
+        {
+          restoredSubItem.Quantity = quantity;
+          InvoiceCalculationService.CalculateDocumentItem(restoredSubItem, true, ParameterLoader.CompoundItemMode);
+        }
+
+        if (RegisterStateViewModel.IsCompoundEdit && CompoundItem != null)
+        {
+          var compoundSubItem = CompoundItem.SubItems.FirstOrDefault(f => f.Id.Equals(item.Id));
+
+          if (compoundSubItem != null)
+          {
+            compoundSubItem.Quantity = item.Quantity;
+            InvoiceCalculationService.CalculateDocumentItem(compoundSubItem, true, ParameterLoader.CompoundItemMode);
+          }
+        }
         
         // A null result gives empty error lines rather than a null reference here.
         throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotChangeItemQuantitiy());

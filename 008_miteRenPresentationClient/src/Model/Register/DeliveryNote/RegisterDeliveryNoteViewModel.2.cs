@@ -239,6 +239,8 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
                 //Change item total price
                 DeliveryNoteCalculationService.CalculateDocumentItem(item, Document.CalculateFromVAT,ParameterLoader.CompoundItemMode);
 
+                var subItemQuantities = item.SubItems.Select(s => s.Quantity).ToList();
+
                 foreach (var subItem in item.SubItems)
                 {
                     //Calculate subitems quantities when changing item quantity
@@ -263,6 +265,23 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<
                         item.Quantity = (item.Quantity) - delta;
                         //Change item total price
                         DeliveryNoteCalculationService.CalculateDocumentItem(item, Document.CalculateFromVAT, ParameterLoader.CompoundItemMode);
+
+                        foreach (var (restoredSubItem, quantity) in item.SubItems.Zip(subItemQuantities))
+                        {
+                            restoredSubItem.Quantity = quantity;
+                            DeliveryNoteCalculationService.CalculateDocumentItem(restoredSubItem, Document.CalculateFromVAT, ParameterLoader.CompoundItemMode);
+                        }
+
+                        if (RegisterStateViewModel.IsCompoundEdit && CompoundItem != null)
+                        {
+                            var compoundSubItem = CompoundItem.SubItems.FirstOrDefault(f => f.Id.Equals(item.Id));
+
+                            if (compoundSubItem != null)
+                            {
+                                compoundSubItem.Quantity = item.Quantity;
+                                DeliveryNoteCalculationService.CalculateDocumentItem(compoundSubItem, Document.CalculateFromVAT, ParameterLoader.CompoundItemMode);
+                            }
+                        }
 
                         throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotChangeItemQuantitiy());
                     }
