@@ -353,9 +353,8 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 if (subItem != null)
                 {
                     typeof(RegisterDeliveryNoteItem).GetProperty(FieldName)?.SetValue(subItem, discount);
-                    // The sub-item's DiscountPercent is also set to the same value, whichever
-                    // field was edited.
-                    subItem.DiscountPercent = discount;
+                    // The sub-item's DiscountPercent is also set when that is the field edited.
+                    if (FieldName.Equals("DiscountPercent")) subItem.DiscountPercent = discount;
                     DeliveryNoteCalculationService.CalculateDocumentItem(subItem, Document.CalculateFromVAT, ParameterLoader.CompoundItemMode);
                 }
             }
@@ -464,7 +463,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
                 // Quantity is applied first, so the price and discount steps below work on the
                 // recalculated item.
-                if (item.Quantity != newValue.Quantity && (PosSecurityService.HasRight("RegArticleQtyChange", true) ||
+                if (item.Quantity != newValue.Quantity && (PosSecurityService == null || PosSecurityService.HasRight("RegArticleQtyChange", true) ||
                                                             CommonParameters.QuantityChange))
                 {
                     await SetQuantity(item, newValue.Quantity);
@@ -473,15 +472,15 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 // A custom-price item with no automatic discount base gets the price entered
                 // directly as a price without VAT.
                 if ((item.ItemPriceType == PriceTypeEnum.Custom
-                     && item.DiscountAutoCalcPriceWithVat.Equals(0))
-                    && PosSecurityService.HasRight("RegArticlePriceChange", true))
+                     && item.DiscountAutoCalcPriceWithVat == 0)
+                    && (PosSecurityService == null || PosSecurityService.HasRight("RegArticlePriceChange", true)))
                 {
                     Document.ApplyCustomPrice(item, Document.CalculateFromVAT, ItemPriceElementMode.WithoutVat,
                         newValue.CustomPrice, DeliveryNoteCalculationService, null, !CommonParameters.AllowArticleDiscountChange);
                 }
                 else if ((item.ItemPriceType == PriceTypeEnum.Custom
                           && item.DiscountAutoCalcPriceWithVat > 0)
-                         && PosSecurityService.HasRight("RegArticlePriceChangeDiscount", true))
+                         && (PosSecurityService == null || PosSecurityService.HasRight("RegArticlePriceChangeDiscount", true)))
                 {
                     // When there is a base price, the price entered becomes a discount percent:
                     // 100 minus the price as a percent of that base. For a base of 80 and a price
