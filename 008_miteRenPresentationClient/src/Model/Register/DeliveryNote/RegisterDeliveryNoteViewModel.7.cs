@@ -533,7 +533,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                     }
 
                     // A shop id of "0" or empty means no shop, so the shop field is left as it is.
-                    if (ShopAutoComplete != null && Document.Shop != null && !(Document.Shop.Id.Equals("0")) && !string.IsNullOrEmpty(Document.Shop.Id))
+                    if (ShopAutoComplete != null && Document.Shop != null && !string.IsNullOrEmpty(Document.Shop.Id) && !(Document.Shop.Id.Equals("0")))
                     {
                         await ShopAutoComplete.SetByObject(Document.Shop);
                     }
@@ -563,6 +563,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             else
             {
                 // Error saving
+                await ReleaseDeliveryNoteEditingLock();
                 await DialogService.ShowMessageBox(
                     CommonLoc.GetCommonTextError(),
                     new MarkupString(Loc.GetExceptionErrorSavingDeliveryNote() + " <br /> " + newInvoice?.ErrorLines));
