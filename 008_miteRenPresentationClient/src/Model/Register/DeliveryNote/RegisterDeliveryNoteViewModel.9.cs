@@ -316,7 +316,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 								return;
 							}
 
-							itemData.SubItems = null;
+							if (itemData != null) { itemData.SubItems = null; }
 							DialogService.Popups.CloseByResult(ButtonResult.Ok);
 
 						}
@@ -344,11 +344,11 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 					// On confirm the main item is added to the document. Everything after the
 					// first element becomes its sub-items. A non-list result passes null sub-items
 					// and leaves SubItems untouched.
-					subitems = r as List<DeliveryNoteItemDto>;
+					subitems = (r as List<DeliveryNoteItemDto>)?.Skip(1).ToList();
 
 					if (subitems != null)
 					{
-						itemIT.SubItems = subitems.Skip(1).ToList();
+						itemIT.SubItems = subitems;
 					}
 
 					await AddItemToDocument(itemIT, subitems, cancellationToken: cancellationToken);
