@@ -54,6 +54,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     private DeliveryNoteEditingLock? ActiveDeliveryNoteEditingLock;
     private CancellationTokenSource? DeliveryNoteEditingLockResendCancellation;
     private Task? DeliveryNoteEditingLockResendTask;
+    private Task? UnsynchronizedDeliveryNotesLoadTask;
 
     public SAutoComplete<ShopDto>? ShopAutoComplete { get; set; }
 
@@ -330,18 +331,25 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     {
         get
         {
-            if (UnsynchronizedDeliveryNotes == null)
+            if (UnsynchronizedDeliveryNotes == null && (UnsynchronizedDeliveryNotesLoadTask == null || UnsynchronizedDeliveryNotesLoadTask.IsCompleted))
             {
-                // The count is fetched once, synchronously, by blocking on the task, and then
-                // cached. The query runs again only after UnsynchronizedDeliveryNotes is reset to
-                // null. A count of zero or less gives an empty caption.
-                UnsynchronizedDeliveryNotes = GetUnsynchronizedDeliveryNotesCount().Result;
+                // The count is fetched once in the background and then cached. Until it arrives
+                // the caption is empty; on arrival the ready-to-edit view is redrawn. The query runs
+                // again only after UnsynchronizedDeliveryNotes is reset to null. A count of zero or
+                // less gives an empty caption.
+                UnsynchronizedDeliveryNotesLoadTask = LoadUnsynchronizedDeliveryNotesCount();
             }
 
             return UnsynchronizedDeliveryNotes > 0
                 ? Loc.GetDeliveryNotesUnsynchronized(UnsynchronizedDeliveryNotes!)
                 : String.Empty;
         }
+    }
+
+    private async Task LoadUnsynchronizedDeliveryNotesCount()
+    {
+        UnsynchronizedDeliveryNotes = await GetUnsynchronizedDeliveryNotesCount();
+        await (RegisterNavigationContainer?.RegisterNavigationReadyToEditDeliveryNoteState?.Refresh() ?? Task.CompletedTask);
     }
 
     public RegisterLastDeliveryNoteFinishedInfo? RegisterLastDeliveryNoteFinishedInfo { get; set; }
