@@ -201,9 +201,9 @@ namespace miteRen.Presentation.Client.Model.Register
             }
 
             // Exact search of item by ID and barcode
-            if (CodeTableCacheService.Items.Where(w => w.Id.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) || w.Barcode.ToUpperInvariant().Equals(EAN.ToUpperInvariant())).Any())
+            if (CodeTableCacheService.Items.Where(w => w.Id.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) || w.Barcode?.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) == true).Any())
             {
-                EANResults.AddRange(CodeTableCacheService.Items.Where(w => w.Id.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) || w.Barcode.ToUpperInvariant().Equals(EAN.ToUpperInvariant())).Select(s => new ItemEANDto
+                EANResults.AddRange(CodeTableCacheService.Items.Where(w => w.Id.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) || w.Barcode?.ToUpperInvariant().Equals(EAN.ToUpperInvariant()) == true).Select(s => new ItemEANDto
                 {
                     ItemCode = s.Id,
                     EAN = s.Barcode
@@ -217,7 +217,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 string pattern = "^0*" + Regex.Escape(EAN) + "$";
 
                 EANResults.AddRange(CodeTableCacheService.Items
-                    .Where(f => Regex.IsMatch(f.Id, pattern) || Regex.IsMatch(f.Barcode, pattern))
+                    .Where(f => Regex.IsMatch(f.Id, pattern) || (f.Barcode != null && Regex.IsMatch(f.Barcode, pattern)))
                     .Select(s => new ItemEANDto
                     {
                         ItemCode = s.Id,
