@@ -393,6 +393,7 @@ namespace miteRen.Presentation.Client.Model.Register
             else if (!string.IsNullOrEmpty(vatOrReg))
                 countryCode = vatOrReg.Remove(2, vatOrReg.Length - 2);
 
+            Document.CustomerCountry = data?.CountryCode ?? "";
             // The country is looked up by abbreviation only when the document has none or holds
             // "0".
             if (string.IsNullOrEmpty(Document.CustomerCountry) ||
@@ -415,7 +416,6 @@ namespace miteRen.Presentation.Client.Model.Register
                 }
             }
 
-            Document.CustomerCountry = data?.CountryCode ?? "";
             Document.CustomerRegistrationNumber = data?.RegistrationNumber ?? "";
             Document.CustomerVAT = data?.VatNumber ?? "";
             Document.CustomerVATLiability = data?.VATLiability ?? default;
@@ -690,7 +690,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 if (item.Quantity > iq && item.Quantity > 0)
                 {
                     // Each failing item adds one message fragment followed by "<br />".
-                    sb.Append(Loc.GetInvoicesInvoiceInventoryItemInventory("(" + item.Item + ")" + item.Name, item.Quantity.Value.ToString($"n{CommonParameters.QuantityNumberOfDecimals}"), iq.ToString($"n{CommonParameters.QuantityNumberOfDecimals}")));
+                    sb.Append(Loc.GetInvoicesInvoiceInventoryItemInventory(System.Net.WebUtility.HtmlEncode("(" + item.Item + ")" + item.Name), item.Quantity.Value.ToString($"n{CommonParameters.QuantityNumberOfDecimals}"), iq.ToString($"n{CommonParameters.QuantityNumberOfDecimals}")));
                     sb.Append("<br />");
                     res = false;
                 }
@@ -996,16 +996,17 @@ namespace miteRen.Presentation.Client.Model.Register
                     });
                     opt.AddCancelButton(s =>
                     {
-                        s.Name = "btnSelf";
+                        s.Name = "btnDevice";
                         s.ButtonId = SDialogButtonId.Other;
                         s.Text = Loc.GetAdminPanelServiceModuleActionsViewEditModeSelf();
                     });
 
                 }).Result;
 
-                // The company button saves the view with scope 0, and a "btnDevice" name would
-                // save it with scope 1. A failed save returns false and keeps the app running.
-                if (isSelfResult != null && isSelfResult.HasConfirmed)
+                // The company button saves the view with scope 0 and the device button with
+                // scope 1. Both are further footer buttons, which close the dialog as cancelled
+                // with their button. A failed save returns false and keeps the app running.
+                if (isSelfResult?.BtnId?.ButtonId == SDialogButtonId.Other)
                 {
                     // Waits 500 ms after the dialog closes before saving.
                     await Task.Delay(500);
