@@ -211,6 +211,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 	{
 		if (response != null)
 		{
+			// After an exception, unless a callback already ran, the built payment is handed
+			// over, or else the cancel callback is invoked.
+			RegisterInvoicePayment? pendingPayment = null;
+			bool callbackInvoked = false;
 			try
 			{
 				PosHardwarePosTerminalSettings? settings = await TerminalService.GetSettings();
@@ -250,7 +254,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 					// The terminal's card name is matched, trimmed and without regard to case,
 					// against each method's semicolon-separated keywords. For example, "VISA "
 					// matches the keywords "Visa;Maestro".
-					PaymentMethodDto? paymentMethod = CodeTableCacheService.PaymentMethods.FirstOrDefault((f) => f.PosConnectionKeywords.ToUpper().Split(';').Contains(response.CompanyName.Trim().ToUpper()));
+					PaymentMethodDto? paymentMethod = CodeTableCacheService.PaymentMethods.FirstOrDefault((f) => f.PosConnectionKeywords.ToUpper().Split(';').Contains(response.CompanyName?.Trim().ToUpper()));
 
 					// If no keyword matches, the configured default card is used. If that is also
 					// missing, a placeholder method with Id "-1" named "POS" is recorded, and
@@ -261,7 +265,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						paymentMethod = CodeTableCacheService.PaymentMethods.FirstOrDefault((f) => f.Id == (defaultCard ?? string.Empty));
 					}
 
-					RegisterInvoicePayment payment = new()
+					RegisterInvoicePayment payment = pendingPayment = new()
 					{
 						Id = GuidHelper.GetUUID(),
 						Amount = POSTerminalHelper.GetTransactionAmount(response.TransactionAmount1),
@@ -290,6 +294,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						Document.TerminalSlip = JsonSerializer.Serialize(new List<POSTerminalResponse>() { response });
 					}
 
+					callbackInvoked = true;
 					onPaymentsFinishedCallback.Invoke(payment);
 					// The payment is locked after a terminal payment succeeds, so the payment
 					// options are refreshed to reflect that state.
@@ -314,12 +319,24 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						await PrintService.PrintPosSlip(invoice, onPrintingFailed, false);
 					}
 
+					callbackInvoked = true;
 					onPaymentsCancelledCallback.Invoke();
 				}
 			}
 			catch (Exception ex)
 			{
 				await DialogService.ShowMessageBox(string.Empty, ex.Message);
+				if (!callbackInvoked)
+				{
+					if (pendingPayment != null)
+					{
+						onPaymentsFinishedCallback.Invoke(pendingPayment);
+					}
+					else
+					{
+						onPaymentsCancelledCallback.Invoke();
+					}
+				}
 			}
 		}
 		else
