@@ -133,7 +133,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     // PosConnectionKeywords contain the card name (case-sensitive), then the
                     // configured default card, then the first CashExchange method.
                     PaymentMethodDto selectedPaymentMethod = CodeTableCacheService.PaymentMethods
-                        .FirstOrDefault(f => f.PosConnectionKeywords.Split(';').Contains(paymentLog.CardName.Trim())) ??
+                        .FirstOrDefault(f => f.PosConnectionKeywords.Split(';').Contains(paymentLog.CardName?.Trim())) ??
                         CodeTableCacheService.PaymentMethods.FirstOrDefault(f => f.Id == ParameterLoader.CommonParameters?.PosTerminalDefaultCard) ??
                         CodeTableCacheService.PaymentMethods.FirstOrDefault(f => f.Type == PaymentMethodType.CashExchange);
 
@@ -244,8 +244,10 @@ namespace miteRen.Presentation.Client.Model.Register
         {
             if (response != null)
             {
-                // Any exception in here is shown in a message box, and then neither callback is
-                // invoked.
+                // Any exception in here is shown in a message box; then, unless a callback already
+                // ran, the built payment is handed over, or else the cancel callback is invoked.
+                RegisterInvoicePayment? pendingPayment = null;
+                bool callbackInvoked = false;
                 try
                 {
                     TerminalService.LastMessage = Loc.GetPosHardwarePosTerminalProcessing();
@@ -256,7 +258,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         // Here the keyword match ignores case, unlike the Lannezo path; the same
                         // fallback order follows.
                         PaymentMethodDto? selectedPaymentMethod = CodeTableCacheService.PaymentMethods
-                        .FirstOrDefault(f => f.PosConnectionKeywords.ToUpper().Split(';').Contains(response.CardName.Trim().ToUpper()));
+                        .FirstOrDefault(f => f.PosConnectionKeywords.ToUpper().Split(';').Contains(response.CardName?.Trim().ToUpper()));
 
                         if (selectedPaymentMethod == null)
                         {
@@ -276,7 +278,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         // 12.50.
                         decimal paymentOfCardAmount = response.AuthorizedAmount / 100m;
 
-                        RegisterInvoicePayment payment = new RegisterInvoicePayment
+                        RegisterInvoicePayment payment = pendingPayment = new RegisterInvoicePayment
                         {
                             Id = GuidHelper.GetUUID(),
                             Amount = paymentOfCardAmount,
@@ -349,6 +351,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         Document.MonriPosTerminalLogs.Add(paymentLog);
 
                         await InvoiceService.AddInvoiceTerminalLog(Document, paymentLog);
+                        callbackInvoked = true;
                         onPaymentsFinishedCallback.Invoke(payment);
 
                         InvoicePaymentLocked = true;
@@ -356,11 +359,23 @@ namespace miteRen.Presentation.Client.Model.Register
                     }
                     else
                     {
+                        callbackInvoked = true;
                         onPaymentsCancelledCallback.Invoke();
                     }
                 }catch (Exception ex)
                 {
                     await DialogService.ShowMessageBox(string.Empty, ex.Message);
+                    if (!callbackInvoked)
+                    {
+                        if (pendingPayment != null)
+                        {
+                            onPaymentsFinishedCallback.Invoke(pendingPayment);
+                        }
+                        else
+                        {
+                            onPaymentsCancelledCallback.Invoke();
+                        }
+                    }
                 }
             }
             else
