@@ -372,11 +372,12 @@ namespace miteRen.Presentation.Client.Model.Register
 
                         if (itemParagon is not null)
                         {
-                            if (decimal.TryParse(response["COLUMN"], out decimal quant))
+                            // Without a COLUMN the default quantity stays.
+                            if (decimal.TryParse(response.GetValueOrDefault("COLUMN"), out decimal quant))
                             {
                                 quantity = quant;
                             }
-                            else break;
+                            else if (response.ContainsKey("COLUMN")) break;
                         }
                         else break;
                     }
