@@ -65,6 +65,7 @@ public partial class RegisterInvoiceViewModel :
                 "OperationFailedInvoiceAlreadyVoided" : "OperationFailedInvoiceCancelled";
 
             await this.DialogProxyService.ShowError(Loc.GetGlobalError(errorMessageKey), Loc.GetGlobalTitle("OperationFailed"));
+            await this.ClearReferenceBlocked();
             return false;
         }
 
@@ -194,6 +195,7 @@ public partial class RegisterInvoiceViewModel :
 
         }
         else {
+            await this.ClearReferenceBlocked();
             if(getPOSTransactionResponse.hasSpecificError) {
                 var error = getPOSTransactionResponse.specificError!;
                 await this.RemotePost(new ClientErrorLog {
@@ -247,8 +249,9 @@ public partial class RegisterInvoiceViewModel :
 
                         OnVoidCancelled?.Invoke();
                     });
+                };
                     
-                    // This handler is registered only after a failure and removes itself on the
+                    // This handler is registered with the operation and removes itself on the
                     // first Void flag. If the terminal sent no associated transactions, it adds a
                     // single retail transaction rebuilt from the configuration response, so the
                     // void still carries the original RRN, STAN, PAN and timestamps. The handler
@@ -288,7 +291,6 @@ public partial class RegisterInvoiceViewModel :
                     };
 
                     operation.OnOpticalReaderFlagReceived += onTerminalFlagReceived;
-                };
 
                 operation.OnFinished += async data => {
                     // The payment methods are copied from the voucher's issued invoice only for an
