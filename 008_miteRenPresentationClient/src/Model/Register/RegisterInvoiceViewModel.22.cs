@@ -24,6 +24,8 @@ public partial class RegisterInvoiceViewModel
             return;
         }
         SyncRunning = true;
+        try
+        {
         if (!await CheckVouchersBeforeSale())
         {
             // Each early exit clears the flag, because otherwise later voids would be blocked.
@@ -70,6 +72,13 @@ public partial class RegisterInvoiceViewModel
 
         SyncRunning = false;
         OnVoidFinished(invoice);
+        }
+        catch
+        {
+            SyncRunning = false;
+            OnVoidFinished(null);
+            throw;
+        }
     }
 
     /// <summary>
@@ -108,7 +117,7 @@ public partial class RegisterInvoiceViewModel
         {
             // A true result returns each payment to its original method. A false or null result
             // falls through to a single cash refund.
-            bool? returnToCash = await DialogProxyService.ShowYesNoMessageBox(Loc.GetInvoicesPayments(), Loc.GetInvoicesInvoiceVoidSelectPaymentMethod(), (b) => returnToCash = true, (b) => OnVoidFinished(null));
+            bool? returnToCash = await DialogProxyService.ShowYesNoMessageBox(Loc.GetInvoicesPayments(), Loc.GetInvoicesInvoiceVoidSelectPaymentMethod(), (b) => returnToCash = true, (b) => returnToCash = false);
             if (returnToCash.GetValueOrDefault())
             {
                 foreach (var inv in invoice.Payments)
