@@ -184,12 +184,15 @@ public partial class RegisterInvoiceViewModel
                         };
                     }
 
-                    _envService.PayCenterService.PosTansactionLogCreate(newTransactionMatrix);
+                    if (POSTerminalResponse.ResultCode == PosTerminalResultCode.Successful)
+                    {
+                        _envService.PayCenterService.PosTansactionLogCreate(newTransactionMatrix);
+                    }
 
                     // The terminal goes back to idle before the task completes, so the caller does
                     // not resume while the terminal is still busy.
                     await _envService.TerminalService.SetPosIdle();
-                    completionSource.SetResult(true);
+                    completionSource.SetResult(POSTerminalResponse.ResultCode == PosTerminalResultCode.Successful);
                 }
                 else
                 {
@@ -368,8 +371,8 @@ public partial class RegisterInvoiceViewModel
 
             };
 
-            // With no terminal payment nothing is sent to the terminal, and the final await
-            // depends on the response handler ever being called.
+            // With no terminal payment nothing is sent to the terminal, and the void result is
+            // false.
             if (posPayment is not null)
             {
                 var task = TerminalService.VoidTransaction(
@@ -383,6 +386,10 @@ public partial class RegisterInvoiceViewModel
                 // This only awaits sending the request. The void result arrives later through
                 // voidResponseAction and completionSource.
                 await task;
+            }
+            else
+            {
+                completionSource.SetResult(false);
             }
 
             return await completionSource.Task;
