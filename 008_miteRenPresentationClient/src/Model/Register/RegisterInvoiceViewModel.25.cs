@@ -187,6 +187,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     prevItem.TotalAmount = prevItem.Quantity.GetValueOrDefault() * prevItem.Price.GetValueOrDefault();
 
                     newItem = null;
+                    break;
                 }
 
                 await RecalculateAllInvoiceItems(true);
