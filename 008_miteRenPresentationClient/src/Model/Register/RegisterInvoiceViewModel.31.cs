@@ -65,9 +65,6 @@ namespace miteRen.Presentation.Client.Model.Register
 
                     return;
                 }
-
-                // set IsAdvanceDocument
-                HeaderViewModel.IsAdvanceDocument = true;
             }
 
             if (itemToAdd.Id == CommonParameters.WholesaleAdvanceItemCode)
@@ -290,6 +287,10 @@ namespace miteRen.Presentation.Client.Model.Register
                     }
                 }
             }
+
+            // set IsAdvanceDocument
+            if (itemToAdd.Type == "V")
+                HeaderViewModel.IsAdvanceDocument = true;
 
             // Add the item to the document
             await AddInvoiceItem(
