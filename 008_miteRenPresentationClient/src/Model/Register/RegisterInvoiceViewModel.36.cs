@@ -28,19 +28,24 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         Action<RegisterInvoicePayment?> onPaymentsFinishedCallback,
         Action onPaymentsCancelledCallback)
     {
+        // After an exception, unless a callback already ran, the built payment is handed over,
+        // or else the cancel callback is invoked.
+        var paymentResolved = false;
+        RegisterInvoicePayment? pendingPayment = null;
         try
         {
             if (response is not null)
             {
                 TerminalService.LastMessage = Loc.GetPosHardwarePosTerminalProcessing();
 
-                // ParseExact throws when ReceiptDate is missing, because the empty-string fallback
-                // never matches the format. The catch block then shows the message, and neither
-                // callback runs, so nothing is logged or paid.
-                var responseDate = DateTimeOffset.ParseExact(
+                // When ReceiptDate is missing or does not match the format, the date falls back
+                // to DateTimeOffset.MinValue.
+                DateTimeOffset.TryParseExact(
                     response.SaleToPOIResponse.PaymentResponse?.PaymentResult.ProprietaryTags.ReceiptDate ?? string.Empty,
                     "yyyy-MM-dd'T'HH:mm:ss.fffK",
-                    CultureInfo.InvariantCulture
+                    CultureInfo.InvariantCulture,
+                    DateTimeStyles.None,
+                    out var responseDate
                 );
 
 
@@ -90,7 +95,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     // Without any matching method, the payment gets a placeholder method object
                     // with Id "-1" named "POS". PaymentMethod itself is then "0", so the two ids
                     // differ.
-                    RegisterInvoicePayment? payment = new RegisterInvoicePayment
+                    RegisterInvoicePayment? payment = pendingPayment = new RegisterInvoicePayment
                     {
                         Id = GuidHelper.GetUUID(),
                         Amount = response.SaleToPOIResponse.PaymentResponse?.PaymentResult.AmountsResp.AuthorizedAmount ?? 0,
@@ -134,7 +139,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                             };
                         }
 
-                        terminalSlip?.Add(string.Join(Environment.NewLine, response.SaleToPOIResponse.PaymentResponse?.PaymentReceipt ?? []));
+                        terminalSlip?.Add(string.Join(Environment.NewLine, response.SaleToPOIResponse.PaymentResponse?.PaymentReceipt.FirstOrDefault(f => f.DocumentQualifier.Equals("CustomerReceipt"))?.OutputContent.OutputText.Select(s => s.Text).ToList() ?? []));
 
                         Document.TerminalSlip = JsonSerializer.Serialize(terminalSlip);
                     }
@@ -156,6 +161,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
                     // The payment is handed to the caller before payments are locked and the
                     // payment options view is refreshed.
+                    paymentResolved = true;
                     onPaymentsFinishedCallback(payment);
                     InvoicePaymentLocked = true;
                     // A null navigation container skips the refresh rather than throwing.
@@ -163,6 +169,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 }
                 else
                 {
+                    paymentResolved = true;
                     onPaymentsCancelledCallback();
                 }
             }
@@ -180,12 +187,24 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     PaymentVoid = Document.VoidStatus == InvoiceVoidStatus.NotVoided ? "PLACILO" : "STORNO",
                 };
 
+                paymentResolved = true;
                 onPaymentsCancelledCallback();
             }
         }
         catch (Exception exception)
         {
             await DialogService.ShowMessageBox(string.Empty, exception.Message);
+            if (!paymentResolved)
+            {
+                if (pendingPayment != null)
+                {
+                    onPaymentsFinishedCallback(pendingPayment);
+                }
+                else
+                {
+                    onPaymentsCancelledCallback();
+                }
+            }
         }
     }
 
