@@ -98,9 +98,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         var change = await PosDialogService.GetChangeReasonDialog("S", true);
 
         OnVoidStarted.Invoke();
-        // In Slovenia the payment change on the issued invoice is reverted whether or not the user
-        // later cancels the reason dialog.
-        if (Country == Country.Slovenia)
+        // In Slovenia the payment change on the issued invoice is reverted only when the user
+        // gave a change reason.
+        if (Country == Country.Slovenia && change != null)
         {
             var result = await Mediator.Send(new RevertPaymentChangeCommand { InvoiceId = originalInvoice.Id });
         }
@@ -238,55 +238,63 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
         SyncRunning = true;
 
-        // Vouchers are checked before the reason dialog, so a failed check never asks for a
-        // reason.
-        if (!await CheckVouchersBeforeSale())
+        try
         {
-            SyncRunning = false;
-            OnVoidFinished.Invoke(null);
-            return;
-        }
-
-        var change = await PosDialogService.GetChangeReasonDialog("S", true);
-
-        if (change != null)
-        {
-            await SaveInvoice(Document!, change);
-        } else
-        {
-            SyncRunning = false;
-            await InitializeNewDocument(true);
-            OnVoidFinished.Invoke(null);
-            return;
-        }
-
-        // A null result means the invoice was not confirmed, so it is not fiscalized or sent.
-        var invoice = await ConfirmCurrentInvoice();
-
-        if (invoice == null)
-        {
-            SyncRunning = false;
-            OnVoidFinished.Invoke(null);
-            return;
-        }
-
-        // The EOR and ZOI are copied to the returned invoice only if they were stored; a
-        // fiscalization failure still lets the invoice be sent and the flow finish.
-        var fiscalRes = await FiscalService.FiscalizeInvoice(invoice, FailFiscalization, false);
-        if (fiscalRes != null)
-        {
-            var eorRes = await UpdateEOR(invoice.Id!, fiscalRes.EOR!, fiscalRes.ZOI!,false);
-            if (eorRes == true)
+            // Vouchers are checked before the reason dialog, so a failed check never asks for a
+            // reason.
+            if (!await CheckVouchersBeforeSale())
             {
-                invoice.EOR = fiscalRes.EOR;
-                invoice.ZOI = fiscalRes.ZOI;
+                SyncRunning = false;
+                OnVoidFinished.Invoke(null);
+                return;
             }
+
+            var change = await PosDialogService.GetChangeReasonDialog("S", true);
+
+            if (change != null)
+            {
+                await SaveInvoice(Document!, change);
+            } else
+            {
+                SyncRunning = false;
+                await InitializeNewDocument(true);
+                OnVoidFinished.Invoke(null);
+                return;
+            }
+
+            // A null result means the invoice was not confirmed, so it is not fiscalized or sent.
+            var invoice = await ConfirmCurrentInvoice();
+
+            if (invoice == null)
+            {
+                SyncRunning = false;
+                OnVoidFinished.Invoke(null);
+                return;
+            }
+
+            // The EOR and ZOI are copied to the returned invoice only if they were stored; a
+            // fiscalization failure still lets the invoice be sent and the flow finish.
+            var fiscalRes = await FiscalService.FiscalizeInvoice(invoice, FailFiscalization, false);
+            if (fiscalRes != null)
+            {
+                var eorRes = await UpdateEOR(invoice.Id!, fiscalRes.EOR!, fiscalRes.ZOI!,false);
+                if (eorRes == true)
+                {
+                    invoice.EOR = fiscalRes.EOR;
+                    invoice.ZOI = fiscalRes.ZOI;
+                }
+            }
+            SendInvoiceToServer();
+            await RefreshUnsynchronizedInvoicesAsync();
+            await InitializeNewDocument(true);
+            SyncRunning = false;
+            OnVoidFinished.Invoke(invoice);
         }
-        SendInvoiceToServer();
-        await RefreshUnsynchronizedInvoicesAsync();
-        await InitializeNewDocument(true);
-        SyncRunning = false;
-        OnVoidFinished.Invoke(invoice);
+        catch
+        {
+            SyncRunning = false;
+            throw;
+        }
     }
 
     private async Task InitializeNewInvoiceHeader(miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoiceDto)
