@@ -455,7 +455,7 @@ public partial class RegisterInvoiceViewModel
                 {
                     var updateHeadDialogResult = await DialogService.ShowYesNoMessageBox(
                                                         Loc.GetDialogsInvoiceDiscountTitle(),
-                                                        Loc.GetLegalPersonsApplyDiscountHead()
+                                                        Loc.GetLegalPersonsRemoveDiscount()
                                                     );
 
                     if (updateHeadDialogResult == true)
