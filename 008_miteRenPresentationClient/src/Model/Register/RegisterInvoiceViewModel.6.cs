@@ -102,6 +102,13 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             if (result is not { Succeeded: true, Data: true })
                 throw new UserFriendlyException(result?.ErrorLines ?? string.Empty, Loc.GetExceptionCannotUpdateInvoiceReference());
         }
+        else
+        {
+            if (data.SaveLocation == 0 && int.TryParse(data.InvoiceNumber, out var refInvNum))
+                refNumber = refInvNum.ToString();
+            if (data.IssueDate.HasValue)
+                refYear = data.IssueDate.Value.Year;
+        }
 
         Document.RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook;
         Document.RefInvoiceYear = refYear;
@@ -209,7 +216,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
     public async Task SetDiscountAndPriceOnItem(RegisterInvoiceItem item, decimal price, decimal discount)
     {
         decimal oldDiscount = item.DiscountPercent ?? 0.0m;
-        decimal oldPrice = item.UnitPriceNoVat ?? 0.0m;
+        var oldPrice = item.UnitPrice;
 
         // The source is worked out against the old PricelistItemDiscount, before that field is
         // overwritten with the new discount on the next line.
@@ -265,7 +272,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             {
                 // The rollback restores DiscountPercent and UnitPrice only. The price sources,
                 // PricelistItemPriceNoVat and PricelistItemDiscount keep their new values.
-                // oldPrice was read from UnitPriceNoVat, so it is a net value.
+                // oldPrice was read from UnitPrice, so it is a gross value.
                 item.DiscountPercent = oldDiscount;
                 item.UnitPrice = oldPrice;
                 InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
@@ -501,7 +508,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // search.
                 string[] searchParams = searchQuery.Split("-");
                 if (!string.IsNullOrEmpty(searchQuery) && searchParams.Length != 4 && searchParams.Length != 3) // Customer search 
-                    result.Data = [.. result.Data.Where(f => f.CustomerName.ToUpper().Contains(searchQuery) || f.InvoiceNumber.GetValueOrDefault().ToString().Contains(searchQuery))];
+                    result.Data = [.. result.Data.Where(f => (f.CustomerName?.ToUpper().Contains(searchQuery.ToUpper()) ?? false) || f.InvoiceNumber.GetValueOrDefault().ToString().Contains(searchQuery))];
 
                 // When the third part is not an integer, neither filter applies and the unfiltered
                 // result is returned.
