@@ -160,10 +160,10 @@ namespace miteRen.Presentation.Client.Model.Register
 
                     var discounts = PricelistService.GetDiscount(
                         new GetDiscountQuery() { Items = Items, LegalPersonId = Document.LegalPerson?.Id, DiscountMode = DiscountMode });
-                    // ToDictionary throws if two found discounts share an ItemCode. This can
-                    // happen when the same item appears on several lines, because Distinct
+                    // Found discounts are grouped by ItemCode, keeping the first one. Two can share
+                    // a code when the same item appears on several lines, because Distinct
                     // compares ItemInfo instances rather than codes.
-                    discountMap = discounts.Where(w => w.DiscountFound).ToDictionary(w => w.ItemCode);
+                    discountMap = discounts.Where(w => w.DiscountFound).GroupBy(w => w.ItemCode).ToDictionary(g => g.Key, g => g.First());
                 }
 
                 foreach (InvoiceItemDto item in Document.Items)
@@ -324,6 +324,7 @@ namespace miteRen.Presentation.Client.Model.Register
                     item.ItemPrice = item.SmallAdjustmentItemPrice;
                     item.ItemPriceSource = item.SmallAdjustmentItemPriceSource;
                     item.VATRateId = item.SmallAdjustmentVATRateId;
+                    item.SmallAdjustmentVATRateId = null;
                     item.VATRate = GetVatRate(item.VATRateId, DateTime.Now);
                     InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
                     if (!RegisterStateViewModel.IsTechnicalCorrection)
