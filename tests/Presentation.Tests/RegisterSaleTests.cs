@@ -373,6 +373,20 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(["SN-0001", "SN-0002"], serials.Select(s => s.Value));
     }
 
+    /// <summary>Issue 68: the payment rows of one method merge into one payment, a row without an amount counting as 0
+    /// (the sum was lost).</summary>
+    [Fact]
+    public void PaymentRowsOfOneMethodMergeWithARowWithoutAmountAsZero()
+    {
+        var cash = new PaymentMethodDto { Id = "G", Name = "Cash", IsCash = true };
+        RegisterInvoicePayment[] rows = [new() { Id = "p1", PaymentMethod = "G", PaymentMethodObj = cash, Amount = 5m }, new() { Id = "p2", PaymentMethod = "G", PaymentMethodObj = cash }];
+        var summary = new RegisterInvoiceSummaryViewModel();
+        summary.SetRows(rows);
+
+        Assert.Equal(5m, Assert.Single(new RegisterPaymentMethodsViewModel { Rows = [.. rows] }.CreatePaymentsDictionary()).Value.Amount);
+        Assert.Equal(5m, Assert.Single(summary.CreatePaymentsDictionary()).Value.Amount);
+    }
+
     /// <summary>The program as the register runs it: the company's certificate (short serial: FURS carries it as a
     /// long) as the register's setup leaves it, a device, the code tables the back end's download brings (a cashier
     /// with a tax number, the VAT rate, the company), the migrated database and the cashier signed in. With a back

@@ -104,7 +104,7 @@ public class RegisterInvoiceSummaryViewModel
              // first row's DTO, so its Id and other fields stay from that row.
              if (list.TryGetValue(pm, out var existing))
                 {
-                    existing.Amount = existing.Amount + item.Amount;
+                    existing.Amount = (existing.Amount ?? 0m) + (item.Amount ?? 0m);
                 }
                 else
                 {

@@ -50,7 +50,7 @@ public class RegisterPaymentMethodsViewModel
             Id = GuidHelper.GetUUID(),
             Amount = s.Amount,
             InvoiceId = s.InvoiceId,
-            PaymentMethod = s.PaymentMethodObj?.Id ?? string.Empty,
+            PaymentMethod = s.PaymentMethodObj?.Id ?? s.PaymentMethod ?? string.Empty,
             PaymentMethodObj = s.PaymentMethodObj,
             AutoPayments = s.AutoPayments,
             RefferenceId = s.RefferenceId,
@@ -72,7 +72,7 @@ public class RegisterPaymentMethodsViewModel
             {
                 // The first row's DTO for a method is mutated to hold the running sum, e.g. rows
                 // of 10 and 5 leave one entry of 15.
-                existingPayment.Amount = existingPayment.Amount + invoicePayment.Amount;
+                existingPayment.Amount = (existingPayment.Amount ?? 0m) + (invoicePayment.Amount ?? 0m);
             }
             else
             {
