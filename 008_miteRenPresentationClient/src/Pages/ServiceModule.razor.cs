@@ -289,11 +289,16 @@ namespace miteRen.Presentation.Client.Pages
 
                 var loaderDialog = DialogService.ShowLoader();
 
-                var invoiceToVoid = (InvoiceDto)res.Data;
+                try
+                {
+                    var invoiceToVoid = (InvoiceDto)res.Data;
 
-                await ExecuteVoidInvoice(invoiceToVoid);
-
-                loaderDialog.Close();
+                    await ExecuteVoidInvoice(invoiceToVoid);
+                }
+                finally
+                {
+                    loaderDialog.Close();
+                }
             }
             await Task.CompletedTask;
         }
@@ -349,6 +354,7 @@ namespace miteRen.Presentation.Client.Pages
                         // convert invoice payment to register invoice payment and add to DTO
                         payment.Amount *= multiplier;
                         var registerInvoicePayment = Mapper.Map<RegisterInvoicePayment>(payment);
+                        registerInvoicePayment.InvoiceId = Invoice.Id;
 
                         // An unknown payment method leaves PaymentMethodObj null rather than
                         // throwing.
