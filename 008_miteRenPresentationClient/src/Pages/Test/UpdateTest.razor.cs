@@ -97,15 +97,20 @@ public class UpdateTest : ComponentBase
                 });
             });
 
-            // The installer is only opened after the download has completed.
-            await UpdaterService.DownloadLastVersion("https://localhost:7215", "miteRen-latest.exe");
-            UpdaterService.OpenInstaller("miteRen.exe");
-
-            // Null when the dialog service returned no reference; in that case there is nothing to
-            // close.
-            if (dialog != null)
+            try
             {
-                await InvokeAsync(dialog.Close);
+                // The installer is only opened after the download has completed.
+                await UpdaterService.DownloadLastVersion("https://localhost:7215", "miteRen-latest.exe");
+                UpdaterService.OpenInstaller("miteRen.exe");
+            }
+            finally
+            {
+                // Null when the dialog service returned no reference; in that case there is nothing to
+                // close.
+                if (dialog != null)
+                {
+                    await InvokeAsync(dialog.Close);
+                }
             }
         }, null, 0, false);
 
