@@ -26,6 +26,7 @@ public class VPITest : ComponentBase
     [Inject]
     private IMediator Mediator { get; set; }
     private List<BusinessDirectoryDto> partners = new List<BusinessDirectoryDto>();
+    private string searchError = string.Empty;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -137,6 +138,14 @@ public class VPITest : ComponentBase
                 builder.CloseElement();
             }
         }
+
+        if (!string.IsNullOrEmpty(searchError))
+        {
+            builder.OpenElement(57, "div");
+            builder.AddAttribute(58, "class", "alert alert-danger");
+            builder.AddContent(59, searchError);
+            builder.CloseElement();
+        }
     }
 
     /// <summary>
@@ -145,27 +154,43 @@ public class VPITest : ComponentBase
     /// </summary>
     private async void SearchTaxNumber()
     {
-        var query = new GetBusinessDirectoryTaxQuery()
+        try
         {
-            TaxNumbers = taxNumber.Split(";").ToList()
-        };
+            var query = new GetBusinessDirectoryTaxQuery()
+            {
+                TaxNumbers = taxNumber.Split(";").ToList()
+            };
 
-        Result<List<BusinessDirectoryDto>> result = await Mediator.Send(query);
-        // A null Data becomes an empty list, which clears the previous results.
-        partners = (result.Data ?? new List<BusinessDirectoryDto>());
+            Result<List<BusinessDirectoryDto>> result = await Mediator.Send(query);
+            // A null Data becomes an empty list, which clears the previous results.
+            partners = (result.Data ?? new List<BusinessDirectoryDto>());
+            searchError = string.Empty;
+        }
+        catch (Exception ex)
+        {
+            searchError = "Search failed: " + ex.Message;
+        }
         // The re-render happens after an await inside async void, so it is marshalled through
         // InvokeAsync instead of relying on the event callback.
         await InvokeAsync(StateHasChanged);
     }
     private async void SearchTransactionAccount()
     {
-        GetBusinessDirectoryAccQuery query = new GetBusinessDirectoryAccQuery()
+        try
         {
-            Account = transactionAccount
-        };
+            GetBusinessDirectoryAccQuery query = new GetBusinessDirectoryAccQuery()
+            {
+                Account = transactionAccount
+            };
 
-        Result<List<BusinessDirectoryDto>> result = await Mediator.Send(query);
-        partners = (result.Data ?? new List<BusinessDirectoryDto>());
+            Result<List<BusinessDirectoryDto>> result = await Mediator.Send(query);
+            partners = (result.Data ?? new List<BusinessDirectoryDto>());
+            searchError = string.Empty;
+        }
+        catch (Exception ex)
+        {
+            searchError = "Search failed: " + ex.Message;
+        }
         await InvokeAsync(StateHasChanged);
     }
 }
