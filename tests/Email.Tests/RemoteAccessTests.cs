@@ -22,6 +22,21 @@ public sealed class RemoteAccessTests
         Assert.Equal(tool, File.ReadAllBytes(Path.GetTempPath() + "RemoteSupportTest.exe"));
     }
 
+    [Fact]
+    public async Task A_shorter_tool_replaces_a_longer_one_left_from_before()
+    {
+        var tool = new byte[70_000];
+        new Random(4).NextBytes(tool);
+        File.WriteAllBytes(Path.GetTempPath() + "RemoteSupportOld.exe", new byte[100_000]);
+        await using var backEnd = await ServedBackEnd.StartWith(Path.Combine("remote-access", "RemoteSupportOld.exe"), tool);
+        var parameters = new CommonParamModel { RemoteAccessClient = $"https://localhost:{backEnd.Port}/remote-access/RemoteSupportOld.exe" };
+
+        var result = await new RemoteAccessClientServiceWindows(null!, Loader.With(parameters)).DownloadRemoteAccessClient();
+
+        Assert.True(result.Succeeded, result.ErrorLines);
+        Assert.Equal(tool, File.ReadAllBytes(Path.GetTempPath() + "RemoteSupportOld.exe"));
+    }
+
     /// <summary>A parameters loader that answers CommonParameters and nothing else.</summary>
     public class Loader : DispatchProxy
     {

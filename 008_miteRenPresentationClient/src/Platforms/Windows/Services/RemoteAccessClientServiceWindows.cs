@@ -36,7 +36,7 @@ namespace miteRen.Presentation.Client.Platforms.Windows.Services
                 await using Stream s = await client.GetStreamAsync(url);
 
                 await using FileStream fs = new(Path.GetTempPath() + url.Split('/').Last(),
-                    FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+                    FileMode.Create, FileAccess.Write, FileShare.None);
 
                 s.CopyTo(fs);
 
