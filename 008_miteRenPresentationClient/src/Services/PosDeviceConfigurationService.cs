@@ -550,11 +550,11 @@ namespace miteRen.Presentation.Client.Services
         }
         #endregion WINDOW CONFIGURATION
 
-        public Task<bool> SetClientVersion(SetClientVersionCommand command, CancellationToken cancellationToken = default)
+        public async Task<bool> SetClientVersion(SetClientVersionCommand command, CancellationToken cancellationToken = default)
         {
-            using var scope = ServiceScopeFactory.CreateScope();
+            await using var scope = ServiceScopeFactory.CreateAsyncScope();
             var authClientService = scope.ServiceProvider.GetRequiredService<IAuthClientService>();
-            return authClientService.SetClientVersion(command, cancellationToken);
+            return await authClientService.SetClientVersion(command, cancellationToken);
         }
 
         public async Task<ItemCopyDocumentType?> GetItemCopyDocumentType(GetItemCopyDocumentTypeQuery query, CancellationToken cancellationToken = default)
