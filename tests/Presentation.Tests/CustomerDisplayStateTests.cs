@@ -1,4 +1,16 @@
+using System.Text;
+using System.Text.Json;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Options;
 using miteRen.Common.DTOs.CustomerDisplay;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Localization.Shared.Services;
+using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
+using miteRen.Device.Common.Enums;
+using miteRen.Device.Common.Interfaces;
+using miteRen.Device.Common.Model;
+using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.CustomerDisplay;
 
 namespace Presentation.Tests;
@@ -35,5 +47,19 @@ public class CustomerDisplayStateTests
         Assert.False(state.Enabled);
         Assert.Equal("C1", state.CompanyId);
         Assert.Equal(2, changes);
+    }
+
+    [Fact]
+    public async Task Pole_display_without_a_clock_command_shows_its_text_padded_to_the_line()
+    {
+        var sent = new List<byte>();
+        var display = Empty.Of<IEscPosDisplay>((m, a) => { if (m.Name == "Write" && a![0] is byte[] b) sent.AddRange(b); return null; });
+        var service = new PosDisplayService(display, null!,
+            new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))), Empty.Of<ICommonParametersLoader>());
+        var settings = new PosHardwareDisplaySettings { SetTimeCommand = "", DefaultText1 = "Hvala" };
+
+        Assert.True(await service.InitializeDisplay(new PosHardwareDto { DeviceType = PosDeviceType.POSDisplay, Settings = JsonSerializer.Serialize(settings) }));
+
+        Assert.EndsWith("\x0C" + "Hvala".PadRight(20), Encoding.Latin1.GetString(sent.ToArray()));
     }
 }

@@ -209,7 +209,7 @@ public class PosDisplayService : IPosDisplayService, IDisposable
             bool setTime = false;
             // The clock command only goes in when no second line text exists. The hour and minute
             // are appended as raw byte values after the configured command bytes.
-            if (string.IsNullOrEmpty(Settings?.DefaultText2) && string.IsNullOrEmpty(Line2String) && SetTimeCommand is not null)
+            if (string.IsNullOrEmpty(Settings?.DefaultText2) && string.IsNullOrEmpty(Line2String) && SetTimeCommand is { Length: > 0 })
             {
                 Util.AddRange(posActions, SetTimeCommand, new byte[] { (byte)DateTime.Now.Hour, (byte)DateTime.Now.Minute });
                 setTime = true;
