@@ -78,7 +78,7 @@ public class PosHardwareCacheService(
 
 		var devices = new List<PosHardwareDto>();
 
-		if (hardware.Count > 0)
+		if (hardware.Count == 0)
 		{
 			await EnsureAppPosTerminalsConfigured(devices, context);
 		}
