@@ -434,9 +434,9 @@ namespace miteRen.Presentation.Client.Services
         }
         public async Task<bool> UpdateDeviceSettings(UpdateHardwareSettingsCommand command, CancellationToken cancellationToken = default)
         {
-            // The stored row is mapped into a new PosHardware instance, and Modified is set on it
-            // below, so every column is written from that copy. Find is the synchronous lookup.
-            var Hardware = Mapper.Map<PosHardware>(Context.PosHardware.Find(command.SettingsToUpdate.DeviceId));
+            // The tracked stored row is changed in place, and Modified is set on it below, so
+            // every column is written from it. Find is the synchronous lookup.
+            var Hardware = Context.PosHardware.Find(command.SettingsToUpdate.DeviceId);
 
             if (Hardware is null || IsReadOnly(Hardware))
             {
@@ -527,7 +527,9 @@ namespace miteRen.Presentation.Client.Services
             // This goes through the printer branch of GetDeviceList, so it reads the cached
             // printers.
             var printers = await GetDeviceList(new GetHardwareListQuery { DeviceType = PosDeviceType.Printer }, cancellationToken).ConfigureAwait(false);
-            var settingList = printers.Select(f => System.Text.Json.JsonSerializer.Deserialize<PosHardwarePrinterSettings>(f.Settings)).ToList();
+            var settingList = printers.Select(f => string.IsNullOrEmpty(f.Settings)
+                ? new PosHardwarePrinterSettings()
+                : System.Text.Json.JsonSerializer.Deserialize<PosHardwarePrinterSettings>(f.Settings)).ToList();
             // A printer whose Settings deserializes to null counts as supporting a cash drawer.
             // With no printers at all the result is false.
             return settingList.Any(f => f == null || f.CashDrawerSupport);
