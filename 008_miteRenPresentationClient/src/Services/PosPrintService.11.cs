@@ -46,9 +46,9 @@ public partial class PosPrintService : IPosPrintService
             }
 
             var priceNumberOfDecimalsParam = await ParameterService.GetParameterAsync(new GetParameterQuery { Name = "InvoicePrintPriceNumberOfDecimalsVAT" });
-            // The parameter is read as a bool, so only "True"/"False" text counts; a missing or
+            // The parameter is read as a number and only the value 1 sets the flag; a missing or
             // unparsable value leaves the flag false.
-            bool.TryParse(priceNumberOfDecimalsParam?.Value ?? "False", out bool isNaturalPersonInvoice);
+            bool isNaturalPersonInvoice = int.TryParse(priceNumberOfDecimalsParam?.Value, out int priceNumberOfDecimals) && priceNumberOfDecimals == 1;
 
             foreach (var rDataItem in rData.Items)
             {

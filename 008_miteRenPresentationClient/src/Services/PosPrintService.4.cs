@@ -53,9 +53,9 @@ namespace miteRen.Presentation.Client.Services
 
                     var rData = Mapper.Map<ReportDeliveryNoteData>(data);
 
-                    // A missing parameter falls back to "False", and a value that does not parse
-                    // as a boolean also leaves VATLiable4Decimals false.
-                    bool.TryParse((await ParameterService.GetParameterAsync(new Core.Application.Client.Features.Parameter.Queries.GetParameterQuery { Name = "InvoicePrintPriceNumberOfDecimalsVAT" }))?.Value ?? "False", out bool VATLiable4Decimals);
+                    // The parameter is read as a number and only the value 1 sets
+                    // VATLiable4Decimals; a missing or unparsable value leaves it false.
+                    bool VATLiable4Decimals = int.TryParse((await ParameterService.GetParameterAsync(new Core.Application.Client.Features.Parameter.Queries.GetParameterQuery { Name = "InvoicePrintPriceNumberOfDecimalsVAT" }))?.Value, out int priceNumberOfDecimals) && priceNumberOfDecimals == 1;
                     foreach (ReportDeliveryNoteItem item in rData.Items)
                     {
                         // Every item gets the same two flags, taken from the delivery note's
