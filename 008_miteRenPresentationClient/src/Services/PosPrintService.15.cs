@@ -155,7 +155,7 @@ namespace miteRen.Presentation.Client.Services
                 // callback.
                 if (reportEntity != null)
                 {
-                    var report = System.Text.Json.JsonSerializer.Deserialize<PosReportModel>(reportEntity.Json);
+                    var report = System.Text.Json.JsonSerializer.Deserialize<PosReportModel>(string.IsNullOrEmpty(reportEntity.Json) ? GetDefaultInvoiceReport(settings?.LineCharCount ?? 42) : reportEntity.Json);
 
                     if (report is not null && hardware is not null)
                     {
