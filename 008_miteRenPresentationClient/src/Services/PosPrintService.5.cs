@@ -69,19 +69,19 @@ namespace miteRen.Presentation.Client.Services
                             {
                                 // The line is split into eight equal units, and each table uses
                                 // 3+2+1+2 or 2+2+2+2 of them. At 48 characters a unit is 6, so the
-                                // columns are 18, 12, 6 and 12 wide. Integer division drops any
-                                // remainder: at 42 characters a unit is 5 and rows fill only 40.
+                                // columns are 18, 12, 6 and 12 wide. Integer division leaves a
+                                // remainder, which the last column takes so rows fill the line.
                                 int charA = model.ReportLineCharCount / 8;
 
                                 // Rows are written with Print, not PrintLine, so no line break is
-                                // added here. Each row is padded to exactly eight units so that
+                                // added here. Each row is padded to the full line width so that
                                 // the next row starts on a new printer line. PadRight never
                                 // truncates, so a value longer than its column shifts the rest of
                                 // the row.
                                 byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishDayInvoicesNumber().PadRight(charA * 3), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(charA), useDiacritics: Settings.DiacriticSupport));
-                                byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
+                                byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - charA * 6), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(printHelper.CharLine('-'));
 
                                 foreach (RegisterReportInvoiceDto invoices in days.Invoices)
@@ -93,7 +93,7 @@ namespace miteRen.Presentation.Client.Services
                                     byteResult.AddRange(Emitter.Print(invoices.FURSNumber.PadRight(charA * 3), useDiacritics: Settings.DiacriticSupport));
                                     byteResult.AddRange(Emitter.Print((invoices.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
                                     byteResult.AddRange(Emitter.Print((invoices.VAT ?? 0).ToString("0.00").PadRight(charA), useDiacritics: Settings.DiacriticSupport));
-                                    byteResult.AddRange(Emitter.Print((invoices.ValueWithVAT ?? 0).ToString("0.00").PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
+                                    byteResult.AddRange(Emitter.Print((invoices.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charA * 6), useDiacritics: Settings.DiacriticSupport));
                                 }
 
                                 byteResult.AddRange(printHelper.CharLine('-'));
@@ -103,7 +103,7 @@ namespace miteRen.Presentation.Client.Services
                                 // always matches the rows above it.
                                 byteResult.AddRange(Emitter.Print(days.Invoices.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print(days.Invoices.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(charA), useDiacritics: Settings.DiacriticSupport));
-                                byteResult.AddRange(Emitter.Print(days.Invoices.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(charA * 2), useDiacritics: Settings.DiacriticSupport));
+                                byteResult.AddRange(Emitter.Print(days.Invoices.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charA * 6), useDiacritics: Settings.DiacriticSupport));
 
                                 // Three empty lines separate sections, and the same spacing is
                                 // used after every table.
@@ -124,7 +124,7 @@ namespace miteRen.Presentation.Client.Services
                             byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishDayVATSummaryVATRate().PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - charB * 6), useDiacritics: Settings.DiacriticSupport));
 
                             byteResult.AddRange(printHelper.CharLine('-'));
 
@@ -135,7 +135,7 @@ namespace miteRen.Presentation.Client.Services
                                 byteResult.AddRange(Emitter.Print((day.RateString ?? "").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print((day.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print((day.VAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
-                                byteResult.AddRange(Emitter.Print((day.ValueWithVAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
+                                byteResult.AddRange(Emitter.Print((day.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charB * 6), useDiacritics: Settings.DiacriticSupport));
                             }
                             byteResult.AddRange(printHelper.CharLine('-'));
                             // The blank first cell keeps the totals aligned under the value
@@ -143,7 +143,7 @@ namespace miteRen.Presentation.Client.Services
                             byteResult.AddRange(Emitter.Print("".PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(days.VATSummary.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(days.VATSummary.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print(days.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(charB * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(days.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charB * 6), useDiacritics: Settings.DiacriticSupport));
 
                             #endregion
 
@@ -163,18 +163,18 @@ namespace miteRen.Presentation.Client.Services
                             {
                                 byteResult.AddRange(Emitter.Print(day.PaymentName.PadRight(charC * 3), useDiacritics: Settings.DiacriticSupport));
                                 byteResult.AddRange(Emitter.Print((day.Amount ?? 0).ToString("0.00").PadRight(charC * 3), useDiacritics: Settings.DiacriticSupport));
-                                byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(charC * 2), useDiacritics: Settings.DiacriticSupport));
+                                byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(model.ReportLineCharCount - charC * 6), useDiacritics: Settings.DiacriticSupport));
                             }
 
                             byteResult.AddRange(printHelper.CharLine('-'));
                             byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonTotal().PadRight(charC * 3), useDiacritics: Settings.DiacriticSupport));
                             // This total is the sum of the listed Amounts, with nulls counted as
                             // zero. The empty padding fills the percent column so the row still
-                            // spans eight units.
+                            // spans the full line.
                             byteResult.AddRange(Emitter.Print(days.PaymentSummary.Sum(s => s.Amount ?? 0).ToString("0.00").PadRight(charC * 3), useDiacritics: Settings.DiacriticSupport));
                             // Padding the unused percent column completes the row width so the
                             // blank lines that follow start cleanly.
-                            byteResult.AddRange(Emitter.Print(("").PadRight(charC * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(("").PadRight(model.ReportLineCharCount - charC * 6), useDiacritics: Settings.DiacriticSupport));
 
                             byteResult.AddRange(Emitter.PrintLine("", false));
                             byteResult.AddRange(Emitter.PrintLine("", false));
@@ -195,7 +195,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishDayVATSummaryVATRate().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(printHelper.CharLine('-'));
 
@@ -204,13 +204,13 @@ namespace miteRen.Presentation.Client.Services
                             byteResult.AddRange(Emitter.Print((fiscalTotal.RateString ?? "").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print((fiscalTotal.VAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
                         }
                         byteResult.AddRange(printHelper.CharLine('-'));
                         byteResult.AddRange(Emitter.Print("".PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
                         byteResult.AddRange(Emitter.PrintLine("", false));
@@ -225,13 +225,13 @@ namespace miteRen.Presentation.Client.Services
 
                             byteResult.AddRange(Emitter.Print(day.PaymentName.PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print((day.Amount ?? 0).ToString("0.00").PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(calcFlag * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(model.ReportLineCharCount - calcFlag * 6), useDiacritics: Settings.DiacriticSupport));
                         }
 
                         byteResult.AddRange(printHelper.CharLine('-'));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonTotal().PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(fiscal.PaymentSummary.Sum(s => s.Amount ?? 0).ToString("0.00").PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(("").PadRight(calcFlag * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(("").PadRight(model.ReportLineCharCount - calcFlag * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
                         byteResult.AddRange(Emitter.PrintLine("", false));
@@ -253,7 +253,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishRecievedAdvancesBuyer().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishRecievedAdvancesAdvanceNumber().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishRecievedAdvancesItem().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishRecievedAdvancesRecieved().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishRecievedAdvancesRecieved().PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(printHelper.CharLine('-'));
 
@@ -265,7 +265,7 @@ namespace miteRen.Presentation.Client.Services
                             // The advance number is printed as InternalNumber.Year.
                             byteResult.AddRange(Emitter.Print($"{advance.InternalNumber}.{advance.Year}".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(advance.ItemName.PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((advance.Recieved ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((advance.Recieved ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
                         }
 
                         byteResult.AddRange(printHelper.CharLine('-'));
@@ -275,7 +275,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.RecievedAdvances.Sum(s => s.Recieved ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.RecievedAdvances.Sum(s => s.Recieved ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
@@ -291,7 +291,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishUtilizedAdvancesBuyer().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishUtilizedAdvancesAdvanceNumber().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishUtilizedAdvancesItem().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishUtilizedAdvancesUsed().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishUtilizedAdvancesUsed().PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(printHelper.CharLine('-'));
 
@@ -300,7 +300,7 @@ namespace miteRen.Presentation.Client.Services
                             byteResult.AddRange(Emitter.Print($"({advance.CustomerId}) {advance.CustomerName}".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print($"{advance.InternalNumber}.{advance.Year}".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print(advance.ItemName.PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((advance.Used ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((advance.Used ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
                         }
 
                         byteResult.AddRange(printHelper.CharLine('-'));
@@ -310,7 +310,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print($"".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.UsedAdvances.Sum(s => s.Used ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.UsedAdvances.Sum(s => s.Used ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
@@ -327,7 +327,7 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishAdvanceVATSummaryVATRate().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(printHelper.CharLine('-'));
 
@@ -336,13 +336,13 @@ namespace miteRen.Presentation.Client.Services
                             byteResult.AddRange(Emitter.Print((advancesVAT.RateString ?? "").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print((advancesVAT.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                             byteResult.AddRange(Emitter.Print((advancesVAT.VAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((advancesVAT.ValueWithVAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((advancesVAT.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
                         }
                         byteResult.AddRange(printHelper.CharLine('-'));
                         byteResult.AddRange(Emitter.Print("".PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(data.AdvanceSummary.AdvanceVATSummary.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(Emitter.Print(data.AdvanceSummary.AdvanceVATSummary.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.AdvanceVATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(charNumber * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(data.AdvanceSummary.AdvanceVATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumber * 6), useDiacritics: Settings.DiacriticSupport));
 
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
