@@ -88,4 +88,26 @@ public class PosPrintServiceReceiptTests
         Assert.Contains("001-001-1", text);
         Assert.Contains("Testni kupec", text);
     }
+
+    [Fact]
+    public async Task A_receipt_that_fails_while_it_is_built_does_not_hold_up_the_next_one()
+    {
+        var paths = new TempPaths(Path.Combine(Path.GetTempPath(), "prt-" + Guid.NewGuid().ToString("N")));
+        paths.EnsureAppDataStoragePath();
+        // No database is in place yet, so the receipt's cashier can't be read and each receipt fails while it is built.
+        var options = new DbContextOptionsBuilder<PosDbContext>().UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false").Options;
+        var mapper = new MapperConfiguration(c => c.AddMaps(typeof(PosPrintService).Assembly)).CreateMapper();
+        var service = new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, new PosDbContextFactory(options, paths),
+            null!, Empty.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
+            Empty.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
+            Empty.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
+            Empty.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
+            new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))),
+            null!, null!, null!, null!, null!);
+        Assert.True(service.SetPrinter(new PosHardwareDto { DeviceInterface = miteRen.Device.Common.Enums.PosDeviceInterface.Network, IP = "127.0.0.1", Port = 9, Settings = "{}" }));
+
+        for (var i = 0; i < 2; i++)
+            await Assert.ThrowsAsync<miteRen.Common.UserFriendlyException>(() => service.PrintESCReport(new PosReportModel { ReportLineCharCount = 48 },
+                service.GetDefaultData(), () => Task.CompletedTask, () => Task.CompletedTask, addCopy: false, waitForPrint: true).WaitAsync(TimeSpan.FromSeconds(10)));
+    }
 }

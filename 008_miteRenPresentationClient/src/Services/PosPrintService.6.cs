@@ -22,6 +22,7 @@ namespace miteRen.Presentation.Client.Services
     {
         private async Task BasePrintESCReport(Func<Task<byte[]>> reportGenerator, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string? documentId = null, bool addCopy = false, string? printReason = null, bool waitForPrint = false, DocumentType documentType = default)
         {
+            bool semaphoreHeld = false;
             try
             {
                 if (Emitter == null || Printer == null) return;
@@ -33,6 +34,7 @@ namespace miteRen.Presentation.Client.Services
                 // generation start before the wait, so they overlap with a previous job still
                 // printing.
                 await _printSemaphore.WaitAsync();
+                semaphoreHeld = true;
                 byte[] reportBytes = await reportTask;
 
                 bool connected = await connectTask;
@@ -44,6 +46,7 @@ namespace miteRen.Presentation.Client.Services
                 // The job runs in the background so the caller can return before the printer
                 // finishes. Exceptions inside it never reach the outer catch; they surface only
                 // through onPrintingFailed.
+                semaphoreHeld = false;
                 Task printTask = Task.Run(async () =>
                 {
                     try
@@ -78,6 +81,7 @@ namespace miteRen.Presentation.Client.Services
             {
                 // Only failures before the background task starts reach this catch, such as report
                 // generation or Connect throwing.
+                if (semaphoreHeld) _printSemaphore.Release();
                 throw new UserFriendlyException(ex.Message, "Printing error");
             }
 
@@ -304,6 +308,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
@@ -353,6 +358,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
@@ -385,6 +391,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
