@@ -202,10 +202,11 @@ public partial class PosPrintService : IPosPrintService
                     XtraReport rr = new();
                     var customReport = (InvoiceRegularReport)report;
                     // A non-empty reportId loads that stored layout on a worker thread. The layout
-                    // is loaded into rr, while printing below uses report.
+                    // is loaded into rr, which then becomes the report printed below.
                     if (!string.IsNullOrEmpty(reportId))
                     {
                         rr = await Task.Run(() => { return new LayoutReport(reportId); });
+                        report = rr;
 
                         customReport = (InvoiceRegularReport)rr;
 
@@ -458,6 +459,7 @@ public partial class PosPrintService : IPosPrintService
                     if (!string.IsNullOrEmpty(reportId))
                     {
                         rr = await Task.Run(() => { return new LayoutReport(reportId); });
+                        report = rr;
 
                         customReport = (InvoiceRegularReport)rr;
 
