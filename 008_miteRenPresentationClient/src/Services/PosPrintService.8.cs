@@ -300,8 +300,8 @@ public partial class PosPrintService : IPosPrintService
             // With 42 characters, the number column starts at 0 and is (42 / 4) × 3 = 30 wide,
             // using integer division.
             line.AddColumn("#103#", 0, ((printerSettings?.LineCharCount ?? 42) / 4) * 3, Align.Left, "", s => { s.Caption = "Št. darilne kartice"; s.isExpression = true; });
-            // With 42 characters, the value column starts at 42 / 4 = 10 and is right-aligned.
-            line.AddColumn("#106#", (printerSettings?.LineCharCount ?? 42) / 4, printerSettings?.LineCharCount ?? 10, Align.Right, "", s => { s.Caption = "Vrednost"; s.isExpression = true; });
+            // With 42 characters, the value column starts at 30, fills the remaining 12 and is right-aligned.
+            line.AddColumn("#106#", ((printerSettings?.LineCharCount ?? 42) / 4) * 3, (printerSettings?.LineCharCount ?? 42) - ((printerSettings?.LineCharCount ?? 42) / 4) * 3, Align.Right, "", s => { s.Caption = "Vrednost"; s.isExpression = true; });
 
             model.ItemLines.Add(line);         
 
