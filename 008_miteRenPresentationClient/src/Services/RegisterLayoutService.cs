@@ -32,6 +32,7 @@ namespace miteRen.Presentation.Client.Services
         /// here, so later reads skip storage.
         /// </summary>
         private static readonly Dictionary<string, StatePresetViewModel> _cache = new();
+        private static readonly object _cacheLock = new();
         /// <summary>
         /// One pending completion source per cache key. LoadSettings waits on it briefly, and any
         /// writer that fills the same key completes it, handing over the state without a storage
@@ -55,6 +56,18 @@ namespace miteRen.Presentation.Client.Services
         {
             if (cacheKey != null && _pending.TryRemove(cacheKey, out var tcs))
                 tcs.TrySetResult(state);
+        }
+
+        private static bool TryGetCached(string key, out StatePresetViewModel value)
+        {
+            lock (_cacheLock)
+                return _cache.TryGetValue(key, out value!);
+        }
+
+        private static void SetCached(string key, StatePresetViewModel value)
+        {
+            lock (_cacheLock)
+                _cache[key] = value;
         }
 
         public string SelectingPaymentOptionsLeftSideWidth
@@ -242,6 +255,17 @@ namespace miteRen.Presentation.Client.Services
                 if (string.IsNullOrEmpty(currentPosCompanyID) || string.IsNullOrEmpty(currentLoggedUserId))
                     return null;
 
+                if (StateParameter == null)
+                {
+                    var stored = await Mediator.Send(new GetParameterQuery
+                    {
+                        Name = "PresetViewState",
+                        UserId = currentLoggedUserId
+                    }, cancellationToken);
+                    if (stored?.Succeeded == true && stored.Data != null)
+                        StateParameter = stored.Data;
+                }
+
                 // Keeps the same parameter Id while company and cashier are unchanged, so repeated
                 // saves hit one record. A different company or cashier gets a fresh Id and record.
                 if (StateParameter == null || StateParameter.BackendCompanyId != currentPosCompanyID || StateParameter.UserId != currentLoggedUserId)
@@ -272,7 +296,7 @@ namespace miteRen.Presentation.Client.Services
                 {
                     // The cache is written only after the save command reports success.
                     var cacheKey = $"{currentPosDevice.CompanyID}_{currentUser.Id}";
-                    _cache[cacheKey] = StatePresetView ?? new StatePresetViewModel();
+                    SetCached(cacheKey, StatePresetView ?? new StatePresetViewModel());
                     SignalPending(cacheKey, StatePresetView ?? new StatePresetViewModel());
                 }
 
@@ -359,7 +383,7 @@ namespace miteRen.Presentation.Client.Services
                 if (currentPosDevice != null && currentUser != null)
                 {
                     var cacheKey = $"{currentPosDevice.CompanyID}_{currentUser.Id}";
-                    _cache[cacheKey] = StatePresetView;
+                    SetCached(cacheKey, StatePresetView);
                     SignalPending(cacheKey, StatePresetView);
                 }
             }
@@ -378,7 +402,7 @@ namespace miteRen.Presentation.Client.Services
                 : null;
 
             // Fast path: already loaded in memory
-            if (cacheKey != null && _cache.TryGetValue(cacheKey, out var cached))
+            if (cacheKey != null && TryGetCached(cacheKey, out var cached))
             {
                 StatePresetView = cached;
                 PresetViewSettingsState = StatePresetView.PresetViewMode == Common.Enumerations.PresetViewMode.Simple
@@ -443,7 +467,7 @@ namespace miteRen.Presentation.Client.Services
                     // non-null.
                     if (cacheKey != null)
                     {
-                        _cache[cacheKey] = StatePresetView;
+                        SetCached(cacheKey, StatePresetView);
                         SignalPending(cacheKey, StatePresetView);
                     }
                 }
@@ -455,8 +479,8 @@ namespace miteRen.Presentation.Client.Services
                         Name = "DefaultCompanyView"
                     }).ConfigureAwait(false);
 
-                    // The company default always selects SimpleSettings as the active settings,
-                    // whatever PresetViewMode it holds.
+                    // The company default selects the active settings from the PresetViewMode it
+                    // holds.
                     if (defaultParam?.Succeeded == true && defaultParam?.Data != null)
                     {
                         if (string.IsNullOrEmpty(defaultParam?.Data.Value))
@@ -468,14 +492,16 @@ namespace miteRen.Presentation.Client.Services
                         {
                             var defaultValue = defaultParam.Data.Value.ToString();
                             StatePresetView = JsonSerializer.Deserialize<StatePresetViewModel>(defaultValue, JsonSerializerOptions) ?? new StatePresetViewModel();
-                            PresetViewSettingsState = StatePresetView.SimpleSettings;
+                            PresetViewSettingsState = StatePresetView.PresetViewMode == Common.Enumerations.PresetViewMode.Simple
+                                ? StatePresetView.SimpleSettings
+                                : StatePresetView.ExtendedSettings;
                         }
                     }
                     else
                     {
                         // No user or company preset exists, so a new default model is stored for
-                        // this user. The send is not awaited, so loading goes on without waiting
-                        // for the store. It serializes with default options, so null values are
+                        // this user. The send is awaited, and a stored record is kept for later
+                        // saves. It serializes with default options, so null values are
                         // written too.
                         StatePresetView = new StatePresetViewModel();
                         PresetViewSettingsState = StatePresetView.SimpleSettings;
@@ -494,12 +520,13 @@ namespace miteRen.Presentation.Client.Services
                                 },
                                 SaveRemotely = true
                             };
-                            Mediator.Send(ps).ConfigureAwait(false);
+                            if (await Mediator.Send(ps).ConfigureAwait(false))
+                                StateParameter = ps.Parameter;
                         }
                     }
                     if (cacheKey != null)
                     {
-                        _cache[cacheKey] = StatePresetView;
+                        SetCached(cacheKey, StatePresetView);
                         SignalPending(cacheKey, StatePresetView);
                     }
                 }
@@ -536,7 +563,7 @@ namespace miteRen.Presentation.Client.Services
 
                     var value = !string.IsNullOrEmpty(param.Value) ? param.Value : "{}";
                     var state = JsonSerializer.Deserialize<StatePresetViewModel>(value, JsonSerializerOptions) ?? new StatePresetViewModel();
-                    _cache[key] = state;
+                    SetCached(key, state);
                     SignalPending(key, state);
                 }
             }
