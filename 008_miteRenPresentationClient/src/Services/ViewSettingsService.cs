@@ -204,10 +204,9 @@ public class ViewSettingsService : IViewSettingsService
                 param = await dbContext.Parameter.Where(f => f.Name.Equals("PresetViewState") && f.CompanyId.Equals(posDevice.CompanyID)).FirstOrDefaultAsync();
                 if (param != null)
                 {
-                    // Preset is serialized again here, while GetPresetView puts the stored text
-                    // straight into Preset. If Preset already holds JSON, a read followed by a
-                    // write stores it wrapped in another layer of JSON.
-                    param.Value = JsonSerializer.Serialize(PresetView.Preset);
+                    // GetPresetView puts the stored text straight into Preset, so it is stored as
+                    // it is.
+                    param.Value = PresetView.Preset;
                 }
                 else
                 {
@@ -218,7 +217,7 @@ public class ViewSettingsService : IViewSettingsService
                         CompanyId = posDevice.CompanyID,
                         ElectronicDeviceId = posDevice.ElectronicDeviceID,
                         Name = "PresetViewState",
-                        Value = JsonSerializer.Serialize(PresetView.Preset),
+                        Value = PresetView.Preset,
                     };
                     await dbContext.Parameter.AddAsync(param);
                 }
