@@ -177,10 +177,11 @@ public class SCodeTableSearch<TEntity, TDto> : ComponentBase where TEntity : cla
     public async Task SetValueByKey(string key)
     {
         // The typed key is kept even when the search finds nothing or several matches, and in
-        // those cases Value is left unchanged. ValueChanged is not raised.
+        // those cases Value is left unchanged. ValueChanged is not raised. Without an EntityKeyField
+        // the key is searched on KeyField, which then names the entity property as well.
         KeyValue = key;
         var foundDtos = new List<TDto>();
-        await foreach (var dto in CodeTableSearchService.SearchCodeTable<TEntity, TDto>(key, KeyField))
+        await foreach (var dto in CodeTableSearchService.SearchCodeTable<TEntity, TDto>(key, !string.IsNullOrEmpty(EntityKeyField) ? EntityKeyField : KeyField))
         {
             foundDtos.Add(dto);
         }
