@@ -310,15 +310,22 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
 
                     if (document is RegisterInvoice i)
                     {
-                        // Only the title is recomputed. Buttons, summary and total keep the values
-                        // from when the card was created, although the template re-reads the items
-                        // on each render.
+                        // The title, summary and total are recomputed. Buttons keep the values
+                        // from when the card was created.
                         researchItem.HeaderTitle = InvoiceViewModel.GetCardTitle(i);
                     }
                     else if (document is RegisterDeliveryNote d)
                     {
                         researchItem.HeaderTitle = DeliveryNoteViewModel.GetCardTitle(d);
                     }
+
+                    var docItems = GetItems(document);
+                    researchItem.Summary = new CardListSummary
+                    {
+                        Count = docItems.Count,
+                        Text = Loc.GetInvoicesTotal(),
+                        Total = docItems.Sum(s => s.Value ?? 0),
+                    };
                 }
                 else
                 {
