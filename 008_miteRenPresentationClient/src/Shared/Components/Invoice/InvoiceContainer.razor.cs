@@ -147,7 +147,7 @@ public partial class InvoiceContainer : ComponentBase
     {
         if (selectedInvoice != null)
         {
-            return OnVoidInvoice.InvokeAsync(SelectedInvoice);
+            return OnVoidInvoice.InvokeAsync(selectedInvoice);
         }
         return Task.CompletedTask;
     }
