@@ -74,14 +74,14 @@ public partial class RemoteInvoicesDialogContent : ComponentBase, IComponentData
                     InvoiceData.Add(invoice);
                 }
             }
-            catch (NoInternetAccessException e)
+            catch (Exception e)
             {
                 Error = true;
                 ErrorMessage = e.Message;
             }
         }
 
-        // Rebind runs on every path, including an empty query or a connectivity error, so the grid
+        // Rebind runs on every path, including an empty query or a failed request, so the grid
         // never keeps rows from an earlier search after InvoiceData is cleared.
         InvoiceGrid.Rebind();
         dialog.Close();
