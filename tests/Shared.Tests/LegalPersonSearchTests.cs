@@ -12,6 +12,7 @@ using miteRen.Common.UI.Services.Dialog;
 using miteRen.Core.Application.Client.Features.LegalPersons.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Presentation.Client.Services.Dialog;
+using Microsoft.AspNetCore.Components.Web;
 using miteRen.Presentation.Client.Shared.Components.LegalPerson;
 
 namespace Shared.Tests;
@@ -61,5 +62,27 @@ public class LegalPersonSearchTests
         Assert.NotNull(selected);
         Assert.Equal("7", selected!.Value.person!.Id);
         Assert.Equal(expected, selected.Value.type);
+    }
+
+    /// <summary>
+    /// With an exhausted advance and one with money both selected, the one with money is handed on.
+    /// </summary>
+    [Fact]
+    public async Task The_selected_advance_with_money_left_is_handed_on()
+    {
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
+        ctx.Services.AddSingleton<CommonLocalizer>(new KeyCommonLocalizer());
+        ctx.Services.AddSingleton(Empty.Of<IMediator>());
+        ctx.Services.AddSingleton(Empty.Of<ISDialogService>());
+        ctx.Services.AddSingleton(Empty.Of<IMapper>());
+        var person = new LegalPersonDto { Advances = [new() { InternalNumber = "1", Year = 2024, Available = 0 }, new() { InternalNumber = "2", Year = 2024, Available = 50 }] };
+        var cut = ctx.Render<LegalPersonAdvances>(p => p.Add(c => c.LegalPerson, person));
+
+        cut.FindAll("tbody tr")[1].Click(new MouseEventArgs { CtrlKey = true });
+
+        var advance = (AdvanceDto)await cut.Instance.GetComponentData();
+        Assert.Equal("2", advance.InternalNumber);
     }
 }

@@ -89,6 +89,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
                 // Preselects the first row only when nothing is selected yet, so a cashier's
                 // choice survives later parameter updates.
+                Advances = Advances.Select(a => AdvanceList.FirstOrDefault(f => f.InternalNumber.Equals(a.InternalNumber) && f.Year == a.Year) ?? a).ToList();
                 if (!Advances.Any() && AdvanceList.Any())
                 {
                     Advances.Add(AdvanceList.First());
@@ -97,11 +98,11 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
         }
 
         /// <summary>
-        /// Only the first selected advance is handed on, even when several rows are selected.
+        /// Only one selected advance is handed on: the first with money left, else the first selected.
         /// </summary>
         public async Task<object> GetComponentData()
         {
-            return await Task.FromResult(Advances.FirstOrDefault());
+            return await Task.FromResult(Advances.FirstOrDefault(w => w.Available > 0) ?? Advances.FirstOrDefault());
         }
 
         public async Task<bool> IsValid()
