@@ -592,7 +592,7 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
         private async Task OpenPartnerAsync(LegalPersonInfoDto partner)
         {
             // Invalidate any in-flight searches so they do not overwrite the selected partner later.
-            SearchVersion++;
+            Int32 openVersion = ++SearchVersion;
             // An empty query switches the render from results to the editable form.
             SearchQuery = String.Empty;
             Partners = new List<LegalPersonInfoDto>();
@@ -604,7 +604,14 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
             await InvokeAsync(StateHasChanged);
 
             // Then refresh the partner asynchronously to ensure the latest actual data is shown.
-            EditablePartner = await LoadActualPartnerAsync(partner);
+            var actualPartner = await LoadActualPartnerAsync(partner);
+
+            if (openVersion != SearchVersion)
+            {
+                return;
+            }
+
+            EditablePartner = actualPartner;
             PreparePartnerForForm();
         }
 
