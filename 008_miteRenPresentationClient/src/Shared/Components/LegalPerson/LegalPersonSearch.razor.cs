@@ -132,7 +132,7 @@ public partial class LegalPersonSearch : ComponentBase
         {
             // While a partner is selected, typed text is ignored; only clearing the field (null or
             // empty value) releases the selection.
-            if (HasSelectedLegalPerson && value != null)
+            if (HasSelectedLegalPerson && !string.IsNullOrEmpty(value))
                 return;
 
             if (HasSelectedLegalPerson && string.IsNullOrEmpty(value))
@@ -356,8 +356,9 @@ public partial class LegalPersonSearch : ComponentBase
                                 $"{SelectedPartner?.Address.ToUpperInvariant()}, {SelectedPartner?.PostCode.ToUpperInvariant()} {SelectedPartner?.City.ToUpperInvariant()}";
                         }
 
-                        // The directory address is compared as "ADDRESS, POSTCODE", while the
-                        // stored one is built as "ADDRESS [NUMBER], POSTCODE CITY".
+                        // The directory keeps the number in Address and the city in PostalCode
+                        // ("1000 CITY"), so "ADDRESS, POSTALCODE" has the same form as the stored
+                        // "ADDRESS [NUMBER], POSTCODE CITY".
                         string otherAddress = $"{VPIPartner.Address?.ToUpperInvariant()}, {VPIPartner.PostalCode?.ToUpperInvariant()}";
                         bool addressCheck = !fullAddress.Equals(otherAddress);
 
