@@ -820,11 +820,10 @@ public class PosHardwareComponent : ComponentBase
                 }
             }
 
-            // Saving and setting up the terminal run in the background behind a loader. The task
-            // is not awaited, so its errors are not seen here, and the loader is closed on the UI
-            // thread in every case.
+            // Saving and setting up the terminal run on the UI thread behind a loader, and the
+            // loader is closed in every case.
             var loaderDialog = DialogService.ShowLoader();
-			_= Task.Run(async () =>
+			await InvokeAsync(async () =>
 			{
 				try
 				{
