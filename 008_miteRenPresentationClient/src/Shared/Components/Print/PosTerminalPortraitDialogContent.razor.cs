@@ -58,9 +58,9 @@ public partial class PosTerminalPortraitDialogContent : IComponentDataProvider, 
             ApplyTerminalDefaults();
         }
 
-        // Editing shows the stored IP and port in one field. Inserting keeps whatever
-        // InterfaceValue was passed in.
-        if (!isInserting)
+        // Editing shows the stored IP and port in one field. Inserting, or an app terminal, keeps
+        // whatever InterfaceValue was passed in.
+        if (!isInserting && !IsAppTerminal)
         {
             Model.InterfaceValue = FormatAddress();
         }
