@@ -77,7 +77,9 @@ public partial class BatchNumberDialogContent : ComponentBase, IComponentDataPro
         GetBatchNumbersQuery query = new() { ItemCode = Item.Id };
         var data = await Mediator.Send(query);
         BatchNumbers = data;
-        ValidBatchNumbers = BatchNumbers;
+        ValidBatchNumbers = BatchNumbers
+            .Where(f => f.Value.ToUpper().Contains(Search.ToUpper()))
+            .ToList();
         SelectedBatchNumberDto = ValidBatchNumbers.Where(f => f.Value.Equals(SelectedBatchNumber)).ToList();
         args.Data = ValidBatchNumbers;
         args.Total = ValidBatchNumbers.Count;
@@ -97,7 +99,7 @@ public partial class BatchNumberDialogContent : ComponentBase, IComponentDataPro
                 Valid = false;
             else if (BatchNumberMode == BatchNumberMode.Default)
             {
-                var selectedBatchNumber = ValidBatchNumbers.FirstOrDefault(f => f.Value.Equals(SelectedBatchNumber));
+                var selectedBatchNumber = BatchNumbers.FirstOrDefault(f => f.Value.Equals(SelectedBatchNumber));
                 if (selectedBatchNumber is null || selectedBatchNumber.Amount <= 0)
                     Valid = false;
             }
@@ -120,7 +122,6 @@ public partial class BatchNumberDialogContent : ComponentBase, IComponentDataPro
         Search = query;
         ValidBatchNumbers = BatchNumbers
             .Where(f =>
-                f.Value.Equals(SelectedBatchNumber) &&
                 f.Value.ToUpper().Contains(Search.ToUpper()))
             .ToList();
 
