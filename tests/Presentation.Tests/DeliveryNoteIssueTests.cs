@@ -1,8 +1,12 @@
+using System.Reflection;
+using MediatR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
+using miteRen.Presentation.Client.Services.Dialog;
+using miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
 
 namespace Presentation.Tests;
 
@@ -27,5 +31,24 @@ public class DeliveryNoteIssueTests
         Assert.Equal(DocumentStatus.Completed, stored.DocumentStatus);
         Assert.Equal(1, stored.DeliveryNoteNumber);
         Assert.Equal("L2026-12", Assert.Single(await check.DeliveryNoteItems.Where(i => i.DeliveryNoteId == draftId).ToListAsync()).BatchNumber);
+    }
+
+    /// <summary>Issue 68: a cost unit picked through the analytics tab's search dialog is stored on the draft.</summary>
+    [Fact]
+    public async Task ACostUnitPickedThroughTheSearchDialogIsStored()
+    {
+        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false);
+        var note = ActivatorUtilities.CreateInstance<RegisterDeliveryNoteViewModel>(scope.ServiceProvider);
+        await note.InitializeNewDocument(false);
+        // The tab as the renderer gives it its services; the search dialog answers with cost unit "CU1".
+        var analytics = new DeliveryNoteAnalytics { ViewModel = note };
+        var inject = (string name, object value) => typeof(DeliveryNoteAnalytics).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(analytics, value);
+        inject("Mediator", scope.ServiceProvider.GetRequiredService<IMediator>());
+        inject("PosDialogService", Empty.Of<IPosDialogService>((m, _) => m.Name == nameof(IPosDialogService.GetCodeTableDialog)
+            ? Task.FromResult<(bool, CostUnitDto?)>((true, new CostUnitDto { Id = "CU1" })) : null));
+        await (Task)typeof(DeliveryNoteAnalytics).GetMethod("OnCostUnitSearch", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(analytics, null)!;
+
+        await using var check = await db.CreateDbContextAsync();
+        Assert.Equal("CU1", (await check.DeliveryNotes.SingleAsync(d => d.Id == note.Document.Id)).CostUnit);
     }
 }

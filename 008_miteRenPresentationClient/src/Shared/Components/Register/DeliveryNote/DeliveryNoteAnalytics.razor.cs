@@ -386,6 +386,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                     await CostUnitAutoComplete.SetById(costUnit.Id);
                 }
             }
+            
+            await OnDocumentChanged();
         }
     }
 
@@ -434,6 +436,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                     await AnalyticAutoComplete.SetById(analytic.Id);
                 }
             }
+            
+            await OnDocumentChanged();
         }
     }
 
