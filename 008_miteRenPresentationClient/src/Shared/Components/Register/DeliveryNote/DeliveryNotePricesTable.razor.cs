@@ -108,15 +108,17 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 // entry only when the query returned at least one price list.
                 PriceSegments.Add(new PriceListDto() { Id = "0", Name = Loc.GetInvoicesDefaultPriceSegment() });
 
+                SelectedPriceSegment = PriceSegment ?? string.Empty;
+
                 if (priceListOptionsResult.Data != null)
                 {
                     foreach (var f in priceListOptionsResult.Data)
                     {
                         PriceSegments.Add(f);
 
-                        // Only the first returned price list becomes the initial selection, and
-                        // the parent is notified once for it; the default "0" entry is never
-                        // auto-selected.
+                        // A stored price segment is kept as the selection; otherwise only the
+                        // first returned price list becomes the initial selection, and the parent
+                        // is notified once for it; the default "0" entry is never auto-selected.
                         if (SelectedPriceSegment == string.Empty)
                         {
                             SelectedPriceSegment = f.Id;
