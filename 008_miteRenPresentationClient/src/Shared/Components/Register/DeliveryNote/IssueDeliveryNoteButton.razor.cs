@@ -120,6 +120,8 @@ public class IssueDeliveryNoteButton : ComponentBase
                 // Set after the loader opens so that a second click during the awaits below fails
                 // the IsClicked check and falls into the message branch instead of running twice.
                 IsClicked = true;
+                try
+                {
 
                 // Only a temporary document is finished here; any other status, including
                 // Finished, goes to the save path. This matches the button text chosen in
@@ -239,11 +241,15 @@ public class IssueDeliveryNoteButton : ComponentBase
                     });
                 }
 
-                // Reached only when the work inside InvokeAsync ran to its end or returned from
-                // within that delegate. A return inside the delegate exits only the delegate, so
-                // the loader still closes here.
-                loaderDialog.Close();
-                IsClicked = false;
+                }
+                finally
+                {
+                    // Runs whether the work inside InvokeAsync ran to its end, returned from
+                    // within that delegate or threw. A return inside the delegate exits only the
+                    // delegate, so the loader still closes here.
+                    loaderDialog.Close();
+                    IsClicked = false;
+                }
             }
             else
             {
