@@ -417,7 +417,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 await (Model.RegisterNavigationContainer?.Rerender() ?? Task.CompletedTask);
             }
 
-            var draftName = Model.Document.DraftName;
+            var draftName = Model?.Document?.DraftName;
 
             if (Model != null)
             {

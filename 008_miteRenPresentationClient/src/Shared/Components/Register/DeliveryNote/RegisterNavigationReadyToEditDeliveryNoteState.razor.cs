@@ -328,7 +328,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     {
         // The name is asked for only when the document has none and the view model requires one. A
         // cancelled dialog passes on whatever the dialog returns.
-        var draftName = DeliveryNoteViewModel.Document.DraftName;
+        var draftName = DeliveryNoteViewModel.Document?.DraftName;
 
         if (string.IsNullOrEmpty(draftName) && DeliveryNoteViewModel.AskDraftName)
         {
