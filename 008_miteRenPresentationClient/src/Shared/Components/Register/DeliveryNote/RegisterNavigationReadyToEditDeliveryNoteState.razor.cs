@@ -361,6 +361,7 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
             await DeliveryNoteViewModel.ShopAutoComplete.Clear();
         }
 
+        ShouldRerender = true;
         await InvokeAsync(StateHasChanged);
     }
 
