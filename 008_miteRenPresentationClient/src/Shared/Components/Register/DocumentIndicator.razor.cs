@@ -26,10 +26,10 @@ public class DocumentIndicator : ComponentBase
     }
 
     /// <summary>
-    /// The colour is worked out once, at initialisation, so later changes to DocumentType or Voided
-    /// do not recolour the strip.
+    /// The colour is worked out each time parameters are set, so later changes to DocumentType or Voided
+    /// recolour the strip.
     /// </summary>
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
         if (Voided)
         {
@@ -39,6 +39,7 @@ public class DocumentIndicator : ComponentBase
 
         // Types other than Invoice and CreditNote keep an empty colour, which gives the style
         // "background-color: " with no value.
+        BannerColor = "";
         switch (DocumentType)
         {
             case DocumentType.Invoice:
