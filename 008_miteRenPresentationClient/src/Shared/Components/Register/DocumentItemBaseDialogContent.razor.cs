@@ -231,9 +231,9 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 		ItemToEdit = OnPriceSegmentChanged?.Invoke(ItemToEdit) ?? throw new InvalidOperationException("Failed to update price segment");
 		if (ItemToEdit is TCalculation calcItem)
 		{
-			// This recalculation always passes true for the VAT flag, unlike OnQuantityChanged,
-			// which passes PriceCalculationWithVAT.
-			CalculationService.CalculateDocumentItem(calcItem, true, ParameterLoader?.CommonParameters?.CompoundItemMode ?? 0);
+			// This recalculation passes PriceCalculationWithVAT for the VAT flag, like
+			// OnQuantityChanged.
+			CalculationService.CalculateDocumentItem(calcItem, PriceCalculationWithVAT, ParameterLoader?.CommonParameters?.CompoundItemMode ?? 0);
 		}
 
 		// The short delay yields before the re-render so bound inputs pick up the reset values.
@@ -301,9 +301,9 @@ public partial class DocumentItemBaseDialogContent<TItem, TCalculation> : BaseCo
 	protected virtual Task OnVATRateChanged(string Id)
 	{
 		ItemToEdit.VATRateId = Id;
-		// The item takes the rate with the latest StartDate, even if that date is still in the
-		// future. An unknown Id sets VATRate to null.
-		ItemToEdit.VATRate = VATRates.FirstOrDefault(f => f.Id.Equals(Id))?.VatRates.OrderByDescending(f => f.StartDate).FirstOrDefault()?.Rate;
+		// The item takes the rate with the latest StartDate that is not in the future. An unknown
+		// Id sets VATRate to null.
+		ItemToEdit.VATRate = VATRates.FirstOrDefault(f => f.Id.Equals(Id))?.VatRates.Where(f => f.StartDate == null || f.StartDate <= DateTime.Now).OrderByDescending(f => f.StartDate).FirstOrDefault()?.Rate;
 
 		return Task.CompletedTask;
 	}
