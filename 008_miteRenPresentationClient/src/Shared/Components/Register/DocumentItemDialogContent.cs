@@ -127,8 +127,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     // with respect to that flag, exactly one of the two prices can be edited at a
                     // time. Keep these conditions in step, or both fields become editable, or
                     // neither.
-                    content.AddComponentParameter(50, "InputEnabled", !PriceCalculationWithVAT);
-                    content.AddComponentParameter(51, "KeyPadIsVisible", !PriceCalculationWithVAT);
+                    content.AddComponentParameter(50, "InputEnabled", IsPriceEditable && WorkOrderAllow && !PriceCalculationWithVAT);
+                    content.AddComponentParameter(51, "KeyPadIsVisible", IsPriceEditable && WorkOrderAllow && !PriceCalculationWithVAT);
                     // Falls back to 2 decimals when ParameterLoader or its setting is absent. The
                     // quantity field does the same through CommonParameters.
                     content.AddComponentParameter(52, "NumberOfDecimals", ParameterLoader?.PriceNumberOfDecimals ?? 2);
@@ -149,9 +149,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     content.AddComponentParameter(60, "Label", Loc.GetItemsPrice());
                     content.AddComponentParameter(61, "Value", ItemToEdit.BasePrice);
                     content.AddComponentParameter(62, "ValueChanged", EventCallback.Factory.Create<decimal?>(this, OnPriceChanged));
-                    // The gross price also needs IsPriceEditable and WorkOrderAllow, which the net
-                    // price does not check. A net price can stay editable where the gross one
-                    // would be locked.
+                    // Like the net price, the gross price also needs IsPriceEditable and
+                    // WorkOrderAllow.
                     content.AddComponentParameter(63, "InputEnabled", IsPriceEditable && WorkOrderAllow && PriceCalculationWithVAT);
                     content.AddComponentParameter(64, "KeyPadIsVisible", IsPriceEditable && WorkOrderAllow && PriceCalculationWithVAT);
                     content.AddComponentParameter(65, "NumberOfDecimals", ParameterLoader?.PriceNumberOfDecimals ?? 2);

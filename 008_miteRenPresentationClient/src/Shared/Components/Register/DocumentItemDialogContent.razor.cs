@@ -82,10 +82,10 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
             content.AddComponentParameter(52, "Value", ItemToEdit.BasePriceWithoutVAT);
             content.AddComponentParameter(53, "ValueChanged", EventCallback.Factory.Create<decimal?>(this, OnPriceWithoutVATChanged));
             // Only one of the two prices can be edited at a time. When PriceCalculationWithVAT is
-            // false, the price without VAT is editable. Otherwise the price with VAT is editable,
-            // and only if it is also editable for the line and work orders allow it.
-            content.AddComponentParameter(54, "InputEnabled", !PriceCalculationWithVAT);
-            content.AddComponentParameter(55, "KeyPadIsVisible", !PriceCalculationWithVAT);
+            // false, the price without VAT is editable. Otherwise the price with VAT is editable.
+            // Either is editable only if the price is editable for the line and work orders allow it.
+            content.AddComponentParameter(54, "InputEnabled", IsPriceEditable && WorkOrderAllow && !PriceCalculationWithVAT);
+            content.AddComponentParameter(55, "KeyPadIsVisible", IsPriceEditable && WorkOrderAllow && !PriceCalculationWithVAT);
             content.AddComponentParameter(56, "NumberOfDecimals", ParameterLoader?.PriceNumberOfDecimals ?? 2);
             content.AddComponentParameter(57, "OnValueHasChanged", EventCallback.Factory.Create<decimal?>(this, OnValuesWithoutVATChanged));
             content.AddComponentParameter(58, "ReadOnly", IsReadOnly);
