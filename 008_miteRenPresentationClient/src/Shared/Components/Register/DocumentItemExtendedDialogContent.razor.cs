@@ -302,9 +302,9 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
         builder.AddComponentParameter(127, "LabelClass", "delivery-note-item-label");
         builder.AddComponentParameter(128, "Label", Loc.GetDeliveryNotesDeliveryNoteExtendedItemInfoPrice());
         // Only one price field is editable at a time. The non-VAT price is enabled when VAT-based
-        // calculation is off, and the VAT price when it is on. Both are also passed as enabled
-        // when IsReadOnly is set.
-        builder.AddComponentParameter(129, "InputEnabled", IsReadOnly || !PriceCalculationWithVAT);
+        // calculation is off, and the VAT price when it is on. Both are disabled when IsReadOnly
+        // is set.
+        builder.AddComponentParameter(129, "InputEnabled", !IsReadOnly && !PriceCalculationWithVAT);
         builder.CloseComponent();
 
         builder.OpenComponent<SLabelNumericKeyPadInput>(131);
@@ -313,7 +313,7 @@ public class DocumentItemExtendedDialogContent<TItem, TCalculation> : DocumentIt
         builder.AddComponentParameter(134, "Class", "delivery-note-item-textbox delivery-note-item-textbox-right");
         builder.AddComponentParameter(135, "LabelClass", "delivery-note-item-label");
         builder.AddComponentParameter(136, "Label", Loc.GetDeliveryNotesDeliveryNoteExtendedItemInfoPriceVAT());
-        builder.AddComponentParameter(137, "InputEnabled", IsReadOnly || PriceCalculationWithVAT);
+        builder.AddComponentParameter(137, "InputEnabled", !IsReadOnly && PriceCalculationWithVAT);
         builder.CloseComponent();
         builder.CloseElement();
 
