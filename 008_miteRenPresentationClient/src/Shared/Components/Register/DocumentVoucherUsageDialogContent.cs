@@ -660,14 +660,15 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         }
 
         /// <summary>
-        /// This handler is for the Enter key. It searches and then confirms even if the search
-        /// found nothing, so the receiver gets whatever state Item is in.
+        /// This handler is for the Enter key. It searches and, unless the search already
+        /// confirmed a voucher, then confirms even if the search found nothing, so the receiver
+        /// gets whatever state Item is in.
         /// </summary>
         private async Task OnManualValueConfirmed()
         {
             await OnManualValueConfirmed(SearchBoxManual?.Value);
 
-            if (this.Item is null)
+            if (this.Item is null || Serial is not null)
             {
                 return;
             }
@@ -733,6 +734,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     Serial = response.Data;
 
                     this.Item.Id = response.Data.ItemCode;
+                }
+                else
+                {
+                    Serial = null;
+                    this.Item.Type = "B";
+                    this.Item.Price = 0;
+                    this.Item.Name = "";
+                    this.Item.VATRateId = "";
                 }
 
                 if (string.IsNullOrEmpty(this.Item.Id) && Serial is not null)
@@ -861,9 +870,31 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     }
                 }
 
-                // This is set only when the try completes. If an exception is thrown,
-                // SearchRunning stays true and OnValueConfirmed keeps polling.
+                // This is set when the try completes or a connection failure is caught. If any
+                // other exception is thrown, SearchRunning stays true and OnValueConfirmed keeps
+                // polling.
                 SearchRunning = false;
+            }
+            catch (NoInternetAccessException)
+            {
+                SearchRunning = false;
+
+                DialogService.ShowMessageBox(Common.GetCommonTextDataValidation(),
+                       Loc.GetExceptionAdminConnectionErrror(),
+                       Common.GetButtonsbtnOk(),
+                       null,
+                       null,
+                       b =>
+                       {
+                           b.ButtonType = SDialogButtonType.Ok;
+                       },
+                       null,
+                       null,
+                       null,
+                       o =>
+                       {
+                           o.EnterConfirms = true;
+                       });
             }
             finally
             {
