@@ -213,9 +213,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.Finish
                 return Task.FromResult(false);
             }
 
-            // A null amount compares false and passes this check. Only values of zero or below
-            // fail.
-            if (Entry.Expense <= 0)
+            // A missing amount fails this check, as do values of zero or below.
+            if (!Entry.Expense.HasValue || Entry.Expense <= 0)
             {
                 return Task.FromResult(false);
             }
