@@ -455,7 +455,7 @@ public class RegisterFinishEntryGridDialogContent : ComponentBase
             new GroupDescriptor()
             {
                 Member = "Date",
-                MemberType = typeof(string),
+                MemberType = typeof(DateTime?),
                 SortDirection = Telerik.DataSource.ListSortDirection.Descending
             }
         ];
