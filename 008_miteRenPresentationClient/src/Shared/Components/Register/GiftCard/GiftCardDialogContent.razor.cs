@@ -158,6 +158,7 @@ public partial class GiftCardDialogContent : IComponentDataProvider, IComponentD
                         GiftCard = Mapper.Map<GiftCardSaleDto>(selectedGiftCard);
                         GiftCard.CashierId = LoginService.CurrentCashier.Id;
                         GiftCard.CashierName = LoginService.CurrentCashier.Name;
+                        GiftCard.BusinessPremise = PosContext.CurrentPosDevice.BusinessPremiseID;
                         Error = !GiftCard.IsValid;
                     }
                 }
@@ -166,6 +167,7 @@ public partial class GiftCardDialogContent : IComponentDataProvider, IComponentD
                     GiftCard = Mapper.Map<GiftCardSaleDto>(result.FirstOrDefault());
                     GiftCard.CashierId = LoginService.CurrentCashier.Id;
                     GiftCard.CashierName = LoginService.CurrentCashier.Name;
+                    GiftCard.BusinessPremise = PosContext.CurrentPosDevice.BusinessPremiseID;
                     Error = !GiftCard.IsValid;
                 }
                 else
