@@ -133,8 +133,9 @@ public partial class GiftCardSaleDialogContent : ComponentBase
         Func<Task> onPrintingFinishedCallback = () => Task.CompletedTask;
 
         // Set before any await so the next render swaps the payment panel for the printing
-        // message; it is never reset, even when the sale or booking fails.
+        // message; it is reset only when the sale fails, not when the booking fails.
         IsSold = true;
+        var existingPayments = GiftCard.Payments.ToList();
         // Zero-amount entries are dropped, so a method offered but left at 0 never becomes a gift
         // card payment.
         foreach (var payment in payments.Where(f => f.Value.Amount != 0.0m))
@@ -154,7 +155,7 @@ public partial class GiftCardSaleDialogContent : ComponentBase
 
         var response = await Mediator.Send(command);
         // Only a response that succeeded and carries true in Data leads to booking and printing;
-        // any other outcome leaves the dialog on the printing message.
+        // any other outcome returns the dialog to the payment panel.
         if (response != null && response.Succeeded && response.Data)
         {
 
@@ -176,6 +177,16 @@ public partial class GiftCardSaleDialogContent : ComponentBase
             // PrintContainer is rendered outside the IsSold branch, so its reference survives the
             // switch to the printing view.
             await (PrintContainer?.PrintGiftCardRecepit(GiftCard, onPrintingFinishedCallback, onPrintingFailedCallback, false) ?? Task.CompletedTask);
+        }
+        else
+        {
+            foreach (var addedPayment in GiftCard.Payments.Except(existingPayments).ToList())
+            {
+                GiftCard.Payments.Remove(addedPayment);
+            }
+            IsSold = false;
+            await InvokeAsync(StateHasChanged);
+            await PrintDialogService.ShowMessageBox(Loc.GetGiftCardsSaleDialogTitle(), Loc.GetGiftCardsDialogError());
         }
     }
 
