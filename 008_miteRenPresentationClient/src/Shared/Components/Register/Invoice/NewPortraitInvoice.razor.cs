@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
@@ -19,6 +20,8 @@ public class NewPortraitInvoice : ComponentBase
     [Inject] private ILogger Logger { get; set; } = null!;
     [CascadingParameter] public RegisterInvoiceViewModel ViewModel { get; set; } = null!;
     [Inject] private ClientLocalizer Loc { get; set; } = null!;
+
+    private bool _refiscalizationFailed;
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
@@ -113,9 +116,12 @@ public class NewPortraitInvoice : ComponentBase
                 if (!ViewModel.IsInitialized)
                 {
                     await RunRefiskalization();
-                    // The flag is set only when the resend returns. If the unregistered refresh
+                    // The flag is set only when the resend succeeds. If the unregistered refresh
                     // throws first, the resend is tried again on the next opening.
-                    ViewModel.IsInitialized = true;
+                    if (!_refiscalizationFailed)
+                    {
+                        ViewModel.IsInitialized = true;
+                    }
                 }
 
                 await refreshUnsyncTask;
@@ -180,10 +186,11 @@ public class NewPortraitInvoice : ComponentBase
 
     /// <summary>
     /// Resends unregistered invoices, then syncs when at least one succeeded. All exceptions are
-    /// swallowed, so a failure here never stops the opening flow or the background refresh.
+    /// logged and swallowed, so a failure here never stops the opening flow or the background refresh.
     /// </summary>
     public async Task RunRefiskalization()
     {
+        _refiscalizationFailed = false;
         try
         {
             int countInvoices = await ViewModel.GetUnfiscalizedInvoiceCount();
@@ -209,6 +216,10 @@ public class NewPortraitInvoice : ComponentBase
                 _ = InvokeAsync(StateHasChanged);
             }
         }
-        catch { }
+        catch (Exception ex)
+        {
+            _refiscalizationFailed = true;
+            Logger.AddToLog("Refiscalization", ex.ToString(), Common.Enumerations.LogType.Error);
+        }
     }
 }
