@@ -160,7 +160,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             await base.OnParametersSetAsync();
 
             // A null model that differs from the remembered one still triggers a reload, and that
-            // reload dereferences the model.
+            // reload only clears the list.
             if (!object.ReferenceEquals(LastInvoiceModel, InvoiceModel))
             {
                 LastInvoiceModel = InvoiceModel;
@@ -168,14 +168,26 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             }
         }
 
+        private int _loadVersion;
+
         /// <summary>
         /// The list is cleared before the await, so the grid may briefly render it empty. Null
         /// entries from the model are skipped.
         /// </summary>
         protected async Task RefreshInvoicePrintCopies()
         {
+            var version = ++_loadVersion;
             Logs.Clear();
+            if (InvoiceModel == null)
+            {
+                return;
+            }
+
             var logs = await InvoiceModel.GetFURSLogs();
+            if (version != _loadVersion)
+            {
+                return;
+            }
 
             foreach (var log in logs)
             {
