@@ -51,8 +51,20 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // parameter pass.
             if (LastInvoiceModel != InvoiceModel)
             {
+                if (LastInvoiceModel != null)
+                {
+                    LastInvoiceModel.OnDocumentItemChanged -= RegisterInvoiceViewModel_OnInvoiceItemsChanged;
+                    LastInvoiceModel.StateChangedAction -= RegisterInvoiceViewModel_InvoiceStateChangedAction;
+                }
+
                 LastInvoiceModel = InvoiceModel;
-                RefreshDocumentItems();
+
+                if (InvoiceModel != null)
+                {
+                    InvoiceModel.OnDocumentItemChanged -= RegisterInvoiceViewModel_OnInvoiceItemsChanged;
+                    InvoiceModel.OnDocumentItemChanged += RegisterInvoiceViewModel_OnInvoiceItemsChanged;
+                    RefreshDocumentItems();
+                }
             }
         }
 
