@@ -76,6 +76,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     // the cache is empty. Items are then recalculated so their prices follow the
                     // segment just chosen.
                     SelectedPriceSegment = PriceSegments.FirstOrDefault()?.Id ?? "0";
+                    InvoiceModel.Document.PriceSegmentId = SelectedPriceSegment;
                     InvoiceModel.RecalculateAllInvoiceItems();
                 }
 
