@@ -99,7 +99,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 // as a PIN. Both are hashed by the query.
                 if (!string.IsNullOrEmpty(loginValue) && loginValue.Length > 6)
                 {
-                    query.SetRfidComputeHash(loginValue.Replace("RFID", "") ?? "");
+                    query.SetRfidComputeHash(loginValue.Replace("RFID", "", StringComparison.OrdinalIgnoreCase) ?? "");
                 }
                 else
                 {
