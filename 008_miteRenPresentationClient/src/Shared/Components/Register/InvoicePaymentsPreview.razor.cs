@@ -49,9 +49,9 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
         builder.AddComponentParameter(1, "Class", "invoicePayments");
         builder.AddComponentParameter(2, "RowHeight", 50m);
         builder.AddComponentParameter(3, "Data", Payments);
-        // Selection mode is None, so SelectedItemsChanged may never fire from user clicks even
-        // when the checkbox column is shown.
-        builder.AddComponentParameter(4, "SelectionMode", GridSelectionMode.None);
+        // Single selection is enabled only when payments selection is allowed, so the checkbox
+        // column can raise SelectedItemsChanged.
+        builder.AddComponentParameter(4, "SelectionMode", AllowPaymentsSelection ? GridSelectionMode.Single : GridSelectionMode.None);
         // Always passes one item, which is null until a row is selected.
         builder.AddComponentParameter(5, "SelectedItems", new List<RegisterInvoicePayment> { SelectedPayment });
         builder.AddComponentParameter(6, "SelectedItemsChanged",
@@ -511,8 +511,10 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
                             {
                                 // Merging into an existing line only changes its Amount:
                                 // OnPaymentAdded is not raised and Payments is not changed, so the
-                                // parent learns of it only through the shared object.
+                                // parent is told through OnPaymentsChanged.
                                 existingPayment.Amount = existingPayment.Amount + payment.Amount;
+
+                                await OnPaymentsChanged.InvokeAsync();
                             }
                             else 
                             {
