@@ -56,6 +56,16 @@ public partial class InvoicePosTerminalLogPreview : ComponentBase
         }
     }
 
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
+        if (!ReferenceEquals(LastInvoiceModel, InvoiceModel))
+        {
+            LastInvoiceModel = InvoiceModel;
+            RefreshInvoicePosTerminalLogs();
+        }
+    }
+
     #endregion Lifecycle Methods
 
     #region Helper Methods
