@@ -210,12 +210,12 @@ public partial class InvoiceReturnBackendConnectionDialogContentPortrait : Compo
     }
 
     /// <summary>
-    /// Italy shows the same three parts in reverse order; other countries get no format hint.
+    /// Slovenia and Italy show the order the number is read in, which is the order GetFURSNumber
+    /// builds for them; other countries get no format hint.
     /// </summary>
     private string GetFormat() => Country switch
     {
-        Country.Slovenia => $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}",
-        Country.Italy => $"{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidBusinessPremise()}",
+        Country.Slovenia or Country.Italy => $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}",
         _ => string.Empty
     };
 
