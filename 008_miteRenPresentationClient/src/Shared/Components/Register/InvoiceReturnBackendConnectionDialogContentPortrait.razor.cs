@@ -205,8 +205,8 @@ public partial class InvoiceReturnBackendConnectionDialogContentPortrait : Compo
     private int? GetYearFromNumber()
     {
         var parts = Number.Split('-');
-        // A non-numeric or absent fourth segment yields null, meaning no year filter.
-        return parts.Length >= 4 && int.TryParse(parts[3], out var year) ? year : null;
+        // A non-numeric, absent or out-of-range fourth segment yields null, meaning no year filter.
+        return parts.Length >= 4 && int.TryParse(parts[3], out var year) && year >= DateTime.MinValue.Year && year <= DateTime.MaxValue.Year ? year : null;
     }
 
     /// <summary>

@@ -188,11 +188,12 @@ public partial class InvoiceVoidConnectDialogContent : ComponentBase, IComponent
 
                 if (parts.Length >= 4)
                 {
-                    // A year segment that does not parse leaves year at 0, and SelectedYear is
-                    // still set; DateTime then throws for year 0.
-                    int.TryParse(parts[3], out int year);
-
-                    SelectedYear = year;
+                    // A year segment that does not parse or lies outside the DateTime range leaves
+                    // SelectedYear unset, so the search is not narrowed by year.
+                    if (int.TryParse(parts[3], out int year) && year >= DateTime.MinValue.Year && year <= DateTime.MaxValue.Year)
+                    {
+                        SelectedYear = year;
+                    }
                 }
 
                 var query = new GetInvoicesQuery()
@@ -283,17 +284,14 @@ public partial class InvoiceVoidConnectDialogContent : ComponentBase, IComponent
     }
 
     /// <summary>
-    /// The label order differs by country; any other country gets an empty format hint.
+    /// The hint shows the order the number is read in, which is the order GetFURSNumber builds
+    /// for these countries; any other country gets an empty format hint.
     /// </summary>
     private string GetFormat()
     {
-        if (Country == Country.Slovenia)
+        if (Country == Country.Slovenia || Country == Country.BosniaHerzegovina)
         {
             return $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()} - {Loc.GetInvoicesInvoiceVoidElectronicDevice()} - {Loc.GetInvoicesInvoiceVoidInvoiceNumber()}";
-        }
-        else if (Country == Country.BosniaHerzegovina)
-        {
-            return $"{Loc.GetInvoicesInvoiceVoidInvoiceNumber()} - {Loc.GetInvoicesInvoiceVoidElectronicDevice()} - {Loc.GetInvoicesInvoiceVoidBusinessPremise()}";
         }
 
         return string.Empty;
