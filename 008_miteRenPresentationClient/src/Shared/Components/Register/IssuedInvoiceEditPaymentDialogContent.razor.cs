@@ -90,7 +90,7 @@ public partial class IssuedInvoiceEditPaymentDialogContent : ComponentBase, ICom
         // When editing, only the amount is checked, not the payment method.
         if (ItemToEdit != null)
         {
-            var state = Value != 0;
+            var state = Value.GetValueOrDefault() != 0;
             ErrorMessage = string.Empty;
             if (!state)
             {
@@ -101,13 +101,13 @@ public partial class IssuedInvoiceEditPaymentDialogContent : ComponentBase, ICom
         }
         else
         {
-            var state = !string.IsNullOrEmpty(SelectedPaymentMethod) && Value != 0;
+            var state = !string.IsNullOrEmpty(SelectedPaymentMethod) && Value.GetValueOrDefault() != 0;
             ErrorMessage = string.Empty;
             if (string.IsNullOrEmpty(SelectedPaymentMethod))
             {
                 ErrorMessage += Loc.GetInvoicesPaymentMethodNotSelected();
             }
-            if (Value == 0)
+            if (Value.GetValueOrDefault() == 0)
             {
                 // The messages are joined with a line break tag because the markup renders
                 // ErrorMessage as raw HTML.
