@@ -91,15 +91,15 @@ public class ItemDiscountDialogContent : ComponentBase, IComponentDataProvider
         {
             case nameof(Model.PriceWithDiscount):
                 Model.Discount = (Model.Price != null && Model.PriceWithDiscount != null) ? Model.Price.Value - Model.PriceWithDiscount.Value : null;
-                // Nullable decimal division gives null if either side is null. A non-null Price of
-                // 0 with a non-null Discount throws DivideByZeroException.
-                Model.DiscountInPercentage = Model.Discount / Model.Price;
+                // Nullable decimal division gives null if either side is null. A Price of 0 leaves
+                // the percentage null.
+                Model.DiscountInPercentage = Model.Price != 0 ? Model.Discount / Model.Price : null;
                 break;
             case nameof(Model.Discount):
                 // Only MinValue bounds the amount input, so a Discount larger than Price gives a
                 // negative reduced price and a percentage above 1.
                 Model.PriceWithDiscount = (Model.Price != null && Model.Discount != null) ? Model.Price.Value - Model.Discount.Value : null;
-                Model.DiscountInPercentage = Model.Discount / Model.Price;
+                Model.DiscountInPercentage = Model.Price != 0 ? Model.Discount / Model.Price : null;
                 break;
             case nameof(Model.DiscountInPercentage):
                 Model.Discount = (Model.Price != null && Model.DiscountInPercentage != null) ? Model.Price.Value * Model.DiscountInPercentage.Value : null;
