@@ -505,7 +505,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
                 // PIN hash, and a 10-character card read goes to the RFID hash.
                 if (!string.IsNullOrEmpty(loginValue) && loginValue.Length > 6)
                 {
-                    queryItem.SetRfidComputeHash(loginValue.Replace("RFID", "") ?? "");
+                    queryItem.SetRfidComputeHash(loginValue.Replace("rfid", "") ?? "");
                 }
                 else
                 {
@@ -1020,7 +1020,7 @@ public class BaseRegisterLayout : AppContextBase, IAsyncDisposable
 
         }).Result;
 
-        if (result != null && result.HasConfirmed)
+        if (result != null && result.HasConfirmed && result.Data is bool authorized && authorized)
         {
             // open devtools
             var page = global::Microsoft.Maui.Controls.Application.Current?.Windows[0].Page;
