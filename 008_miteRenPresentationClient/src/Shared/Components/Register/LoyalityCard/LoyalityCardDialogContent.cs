@@ -261,14 +261,14 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.LoyalityCard
                 ErrorMessage = string.Empty;
 
                 // The typed number is stored before the lookup. If the lookup fails or finds
-                // nothing, the dialog keeps the previous card data under the new number.
+                // nothing, the card data is cleared and only the new number is kept.
                 this.LoyalityCard.CardNumber = cardNumber;
                 Core.Application.Client.Features.LoyalityCards.Queries.GetLoyalityCardQuery Query = new() { CardId = cardNumber};
 
                 var result = await Mediator.Send(Query);
 
                 // The card is replaced only when a result exists, it succeeded and it carries
-                // data. Otherwise nothing else changes and no error is shown.
+                // data. Otherwise the card is reset to an empty one holding the typed number.
                 if (result != null && result.Succeeded && result.Data != null)
                 {
                     // This replaces the whole card object, so the fields below render the new
@@ -278,6 +278,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.LoyalityCard
                     // The buyer search is refilled from the new card's CustomerId. It is skipped
                     // if the search has not been rendered, for example while Error is true.
                     await (LegalPersonSearch?.SetValueByKey(this.LoyalityCard.CustomerId) ?? Task.CompletedTask);
+                }
+                else
+                {
+                    this.LoyalityCard = new() { CardNumber = cardNumber };
                 }
             }
             catch (Core.Domain.Client.Exceptions.NoInternetAccessException noInternetEx)
