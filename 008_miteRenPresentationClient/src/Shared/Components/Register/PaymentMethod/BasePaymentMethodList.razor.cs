@@ -336,9 +336,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.PaymentMethod
                             var currentIndex = PaymentFields.Keys.ToList().IndexOf(paymentMethod);
                             if (currentIndex == PaymentFields.Keys.Count - 1)
                             {
-                                // Keypad fields check only MaxValue <= 0, unlike the text-box
-                                // branch, which also handles refunds.
-                                if (MaxValue <= 0)
+                                // Keypad fields check the balance from the side of the price,
+                                // as the text-box branch does, so refunds are handled too.
+                                if (StartValue < 0 ? MaxValue >= 0 : MaxValue <= 0)
                                 {
                                     BlockInput = true;
                                     await BlockInputChanged.InvokeAsync(BlockInput);
