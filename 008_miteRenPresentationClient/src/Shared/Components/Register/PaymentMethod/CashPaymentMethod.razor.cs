@@ -37,8 +37,8 @@ public class CashPaymentMethod : BasePaymentMethodField
 
             // A positive price needs a non-negative amount and a refund needs a non-positive one.
             // For example, price 10 with -5 entered is reset to MaxValue. Zero passes either way.
-            if ((ViewModel.Price > 0 && DecimalValue < 0)
-                || (ViewModel.Price < 0 && DecimalValue > 0))
+            if ((ViewModel.Price > 0 && (value.ValueAsDecimal ?? 0) < 0)
+                || (ViewModel.Price < 0 && (value.ValueAsDecimal ?? 0) > 0))
             {
                 // The keypad shows the string Value, so the reset is written there as text.
                 Value = MaxValue.ToString();
@@ -145,9 +145,9 @@ public class CashPaymentMethod : BasePaymentMethodField
             __builder.AddMarkupContent(28, "\r\n        ");
             __builder.OpenComponent<SPrimaryButton>(29);
             __builder.AddComponentParameter(30, "Class", (string)("PinButton"));
-            // The arrow button confirms without the sign check or the BlockInput guard that Enter
+            // The arrow button confirms through the same sign check and BlockInput guard that Enter
             // goes through.
-            __builder.AddComponentParameter(31, "OnClick", (EventCallback<MouseEventArgs>)(EventCallback.Factory.Create<MouseEventArgs>(this, async () => await OnValueConfirmed.InvokeAsync(DecimalValue))));
+            __builder.AddComponentParameter(31, "OnClick", (EventCallback<MouseEventArgs>)(EventCallback.Factory.Create<MouseEventArgs>(this, async () => await KeyHandler(new KeyboardEventArgs { Key = "Enter" }))));
             __builder.AddAttribute(32, "ChildContent", ((RenderFragment)((__builder2) => {
                 __builder2.AddMarkupContent(33, "<img src=\"/_content/miteRen.Common.UI/images/white-arrow-right.svg\">");
             }
