@@ -121,13 +121,13 @@ public class IssuedInvoiceAddPaymentDialogContentPortrait : ComponentBase, IComp
     public Task<object> GetComponentData()
     {
         // Until the amount editor has rendered there is no reference, so the data is null.
-        return PaymentContent?.GetComponentData() ?? Task.FromResult<object>(null);
+        return ViewModel.Step == 0 ? Task.FromResult<object>(null) : PaymentContent?.GetComponentData() ?? Task.FromResult<object>(null);
     }
 
     public Task<bool> IsValid()
     {
         // With no editor rendered yet, the dialog reports invalid. This keeps it from being
         // confirmed on the method-selection step.
-        return PaymentContent?.IsValid() ?? Task.FromResult(false);
+        return ViewModel.Step == 0 ? Task.FromResult(false) : PaymentContent?.IsValid() ?? Task.FromResult(false);
     }
 }
