@@ -503,9 +503,9 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
                         {
                             RegisterInvoicePayment payment = (RegisterInvoicePayment)result.Data;
 
-                            // check if line of same payment method already exists. If it exists, just increase amount
+                            // check if a non-terminal line of same payment method already exists. If it exists, just increase amount
                             RegisterInvoicePayment existingPayment =
-                                Payments.Where(f => f.PaymentMethod.Equals(payment.PaymentMethod)).FirstOrDefault();
+                                Payments.Where(f => f.AutoPayments == 0 && f.PaymentMethod.Equals(payment.PaymentMethod)).FirstOrDefault();
 
                             if (existingPayment is not null)
                             {

@@ -429,9 +429,9 @@ public class IssuedInvoicePaymentChangePortrait : ComponentBase
             return;
 
         // Payment methods are matched by exact ordinal string, so adding a method that is already
-        // listed adds to that row instead of creating a second one. For example, 10 more on an
-        // existing 20 row gives a single row of 30.
-        RegisterInvoicePayment existingPayment = Payments.FirstOrDefault(payment => string.Equals(payment.PaymentMethod, addedPayment.PaymentMethod, StringComparison.Ordinal));
+        // listed on a non-terminal row adds to that row instead of creating a second one. For
+        // example, 10 more on an existing 20 row gives a single row of 30.
+        RegisterInvoicePayment existingPayment = Payments.FirstOrDefault(payment => payment.AutoPayments == 0 && string.Equals(payment.PaymentMethod, addedPayment.PaymentMethod, StringComparison.Ordinal));
         if (existingPayment != null)
         {
             // If either amount is null, the sum is null, and that row then counts as zero in
