@@ -204,11 +204,13 @@ public class RegisterDraftDocuments:ComponentBase
                             DocumentCardList?.Refresh();
                         }
 
-                        // If the discarded draft was the one being edited, a fresh document is
-                        // started so the register does not keep a deleted draft open.
-                        if (InvoiceViewModel != null && currentOpenedId == deletingId)
+                        // If the discarded draft was the invoice being edited, a fresh invoice is
+                        // started so the register does not keep a deleted draft open. A discarded
+                        // delivery note that was open is replaced by DiscardDraftDocument itself.
+                        if (success && currentOpenedId == deletingId)
                         {
-                            await InvoiceViewModel.InitializeNewDocument(true, null, true, false);
+                            if (RegisterStateViewModel.IsInvoiceState && InvoiceViewModel != null)
+                                await InvoiceViewModel.InitializeNewDocument(true, null, true, false);
                         }
                     }
                     else
