@@ -191,7 +191,7 @@ public partial class RegisterDraftDocumentsPortrait : ComponentBase
                 case RegisterDeliveryNote deliveryNote when DeliveryNoteViewModel != null && DeliveryNoteDraftService != null:
                     if (RegisterStateViewModel.IsInvoiceState)
                     {
-                        await DeliveryNoteViewModel.GoToState(RegisterInvoiceState.Portrait_Details_Delivery_Note);
+                        await InvoiceViewModel.GoToState(RegisterInvoiceState.Portrait_Details_Delivery_Note);
                     }
 
                     continued = await DeliveryNoteDraftService.InitializeFromDraftDocument(deliveryNote.Id, false, true, false, false);
