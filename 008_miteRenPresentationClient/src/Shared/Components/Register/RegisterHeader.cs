@@ -18,7 +18,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
     /// Header of the register screen: shows the document text, renames drafts and shows a dialog on
     /// the first day of the next year.
     /// </summary>
-    public abstract class RegisterHeader<T, TItem, H> : ComponentBase
+    public abstract class RegisterHeader<T, TItem, H> : ComponentBase, IDisposable
         where T : DocumentHeadDto
         where TItem : DocumentItemDto
         where H : RegisterHeaderViewModel<T>
@@ -45,6 +45,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         public string HeaderText { get; set; } = string.Empty;
 
+        private IDisposable? _newYearSubscription;
+
         protected override void OnInitialized()
         {
             base.OnInitialized();
@@ -54,9 +56,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         public void NewYearHandler()
         {
-            // First fires at the next midnight, then every 24 hours; the subscription is not kept,
-            // so it lives as long as the observable.
-            Observable
+            // First fires at the next midnight, then every 24 hours; the subscription is kept
+            // and disposed together with the component.
+            _newYearSubscription?.Dispose();
+            _newYearSubscription = Observable
                 .Timer(CalculateTimeUntilMidnight(), TimeSpan.FromHours(24))
                 .Select(_ => Unit.Value)
                 .Subscribe(async void (_) =>
@@ -68,6 +71,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                         await SwitchYear();
                     }
                 });
+        }
+
+        public virtual void Dispose()
+        {
+            _newYearSubscription?.Dispose();
+            _newYearSubscription = null;
         }
 
         private static TimeSpan CalculateTimeUntilMidnight()

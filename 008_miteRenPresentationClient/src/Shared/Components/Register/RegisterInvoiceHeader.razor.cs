@@ -448,10 +448,11 @@ public partial class RegisterInvoiceHeader : RegisterHeader<RegisterInvoice, Reg
         }
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         GC.SuppressFinalize(this);
         // Disposes the subscription if one was set. No finalizer is declared in this class.
         Subscription?.Dispose();
+        base.Dispose();
     }
 }
