@@ -810,9 +810,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
                 // ShouldRerender is set before Refresh so the editing view and its header redraw
                 // with the new culture before the whole page is refreshed.
-                RegisterNavigationReadyToEditState.ShouldRerender = true;
-                await RegisterNavigationReadyToEditState.Refresh();
-                await (RegisterNavigationReadyToEditState.RegisterInvoiceHeaderRef?.Refresh() ?? Task.CompletedTask);
+                if (RegisterNavigationReadyToEditState != null)
+                {
+                    RegisterNavigationReadyToEditState.ShouldRerender = true;
+                    await RegisterNavigationReadyToEditState.Refresh();
+                    await (RegisterNavigationReadyToEditState.RegisterInvoiceHeaderRef?.Refresh() ?? Task.CompletedTask);
+                }
 
                 await AppContext.RefreshPage();
             }
