@@ -411,9 +411,9 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
     protected override async Task OnInitializedAsync()
     { 
         await base.OnInitializedAsync();
-        // Both printer requests start before the payment checks, so they run while the zero-amount
-        // finish or the loyalty dialog is awaited, and their results are collected only
-        // afterwards.
+        // Both printer requests start before the payment checks, so they run while the loyalty
+        // dialog is awaited, and their results are collected only afterwards; the zero-amount
+        // finish waits for the default settings first.
         var printersTask = PrintService.GetPrinters();
         var printSettingsTask = PrintService.GetDefaultSettings();
         try
@@ -423,7 +423,10 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
             // An invoice that totals zero and is already marked paid is finished straight away,
             // with no cashier action, using the payment rows built so far.
             if (amount == 0m && isPaid)
+            {
+                SelectedPrinter = (await printSettingsTask).SelectedPrinter;
                 await OnPaymentsFinished(InvoiceModel.PaymentSummaryModel.CreatePaymentsDictionary());
+            }
             else if (InvoiceModel.ParameterLoader.CommonParameters?.LoyalityCardsEnabled == true &&
                      !string.IsNullOrEmpty(InvoiceModel.Document.CustomerId))
             {
@@ -803,21 +806,23 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
     }
 
     /// <summary>
-    /// This flag disables the back button from the first finish attempt on, and it is never cleared
-    /// here, even when finishing fails.
+    /// This flag disables the back button from the first finish attempt on; only a technical
+    /// correction clears it again once that correction has ended.
     /// </summary>
-    private Task OnPaymentsFinished(Dictionary<PaymentMethodDto, InvoicePaymentDto> payments)
+    private async Task OnPaymentsFinished(Dictionary<PaymentMethodDto, InvoicePaymentDto> payments)
     {
         PaymentsFinished = true;
         // A technical correction takes the correct-and-fiscalize path; every other sale takes the
         // normal finish-and-print path.
         if (RegisterStateViewModel.IsTechnicalCorrection)
         {
-            return OnCorrectInvoiceAndPrintClicked(payments);
+            await OnCorrectInvoiceAndPrintClicked(payments);
+            if (!InvoiceModel.SyncRunning)
+                PaymentsFinished = false;
         }
         else
         {
-            return OnFinishInvoiceAndPrintClicked(payments);
+            await OnFinishInvoiceAndPrintClicked(payments);
         }
     }
 
