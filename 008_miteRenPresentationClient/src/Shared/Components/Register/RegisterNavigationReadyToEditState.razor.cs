@@ -679,13 +679,22 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                     InvoiceModel.RefreshUnsynchronizedInvoicesAsync();
                     await InvoiceModel.RefreshUnfiscalizedInvoicesAsync();
 
-                    // Refiscalization runs once per InvoiceModel. Here the flag is set only after
-                    // the run completes. OnAfterRenderAsync checks the same flag and sets it right
-                    // after starting its own run.
-                    if (!InvoiceModel.IsInitialized)
+                    // Refiscalization runs once per InvoiceModel. Here the flag is checked and set
+                    // on the renderer's context before the run starts. OnAfterRenderAsync checks the
+                    // same flag and sets it right after starting its own run.
+                    bool startRefiskalization = false;
+                    await InvokeAsync(() =>
+                    {
+                        if (!InvoiceModel.IsInitialized)
+                        {
+                            InvoiceModel.IsInitialized = true;
+                            startRefiskalization = true;
+                        }
+                    });
+
+                    if (startRefiskalization)
                     {
                         await RunRefiskalization();
-                        InvoiceModel.IsInitialized = true;
                     }
                 }
                 finally
@@ -836,7 +845,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         {
             if (InvoiceModel != null)
             {
-                InvoiceModel.UpdateInvoiceLegalPerson(selectedPartner, legalPersonSelectionType, true);
+                await InvoiceModel.UpdateInvoiceLegalPerson(selectedPartner, legalPersonSelectionType, true);
             }
 
             if (InvoiceModel.ItemsContainer != null)
