@@ -348,7 +348,7 @@ public class RegisterPaymentMethods : ComponentBase
                 existingPayment.Amount = existingPayment.Amount + (value != decimal.Zero ? value : remainingValue);
                 await OnPaymentEntered.InvokeAsync(existingPayment);
 
-                if (ViewModel != null && Math.Max(ViewModel.Price - ViewModel.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero) == decimal.Zero)
+                if (ViewModel != null && (ViewModel.Price < decimal.Zero ? Math.Min(ViewModel.Price - ViewModel.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero) : Math.Max(ViewModel.Price - ViewModel.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero)) == decimal.Zero)
                 {
                     // With automatic finish disabled, a positive sale that was overpaid in cash
                     // (value above the remainder, so change is due) is not completed here. The
@@ -547,20 +547,22 @@ public class RegisterPaymentMethods : ComponentBase
                     BlockInput = false;
                     await InvokeAsync(async () => { await onTransactionFinished.InvokeAsync(); });
                 }
-            }, async () => { await InvokeAsync(async () => { await onTransactionFinished.InvokeAsync(); }); });
+            }, async () => { await InvokeAsync(async () => { BlockInput = false; await onTransactionFinished.InvokeAsync(); }); });
             // Return without clearing BlockInput. It stays set until one of the terminal callbacks
             // runs.
             return;
         }
 
         // Reached with a zero value on a non-zero Price, or when ViewModel is null. If nothing
-        // remains, finishing is raised with a default (null) payments dictionary, and BlockInput
-        // is left set.
-        var remainingValueTotal = Math.Max(ViewModel?.Price - ViewModel?.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero);
+        // remains, finishing is raised with the current payments dictionary, and BlockInput is
+        // then cleared.
+        var remainingValueTotal = ViewModel?.Price < decimal.Zero ? Math.Min(ViewModel.Price - ViewModel.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero) : Math.Max(ViewModel?.Price - ViewModel?.Rows.Sum(s => s.Amount) ?? decimal.Zero, decimal.Zero);
         if (remainingValueTotal == decimal.Zero)
         {
-            await OnFinishPayments.InvokeAsync();
+            await OnFinishPayments.InvokeAsync(ViewModel?.CreatePaymentsDictionary());
         }
+
+        BlockInput = false;
     }
 
     /// <summary>
