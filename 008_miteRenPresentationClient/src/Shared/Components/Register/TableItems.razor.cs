@@ -108,8 +108,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // The model is built only once, here. A later change to PriceSegmentId or LegalPerson
             // does not reach it through this method.
             GridItemsModel = new DataGridItemsViewModel<T, TItem, H>(AppContext.Context, Mediator, InventoryService, PricelistService, Loc, CommonLoc, this.Logger);
-            // Price parameters are applied only during initialization. UpdatePriceParameters later
-            // stores new values without passing them to GridItemsModel.
+            // Price parameters are applied here during initialization. UpdatePriceParameters later
+            // passes new values to GridItemsModel.
             GridItemsModel.SetPriceParameters(PriceSegmentId, this.LegalPerson);
             InitializeHTiles();
 
@@ -167,6 +167,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
         {
             PriceSegmentId = priceSegmentId;
             this.LegalPerson = legalPerson;
+            GridItemsModel?.SetPriceParameters(priceSegmentId, legalPerson);
         }
 
         public HTilesViewModel HTilesModel { get; set; } = new HTilesViewModel();
