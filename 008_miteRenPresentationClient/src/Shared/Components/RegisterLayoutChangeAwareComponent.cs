@@ -91,6 +91,7 @@ namespace miteRen.Presentation.Client.Shared.Components
         {
             RegisterLayoutService.OnLayoutParamsChanged -= RegisterLayoutService_OnLayoutParamsChanged;
             _resizeSubscription?.Dispose();
+            _dotNetRef?.Dispose();
         }
 
         public void Dispose()
@@ -100,20 +101,20 @@ namespace miteRen.Presentation.Client.Shared.Components
         }
 
         /// <summary>
-        /// Only stops the JS observer; the event and subscription are released in Dispose.
+        /// Stops the JS observer, then releases the event, the subscription and the reference.
         /// </summary>
-        public ValueTask DisposeAsync()
+        public async ValueTask DisposeAsync()
         {
             try
             {
                 GC.SuppressFinalize(this);
-                return JS.InvokeVoidAsync("resizeObserverInterop.unobserve", ContainerId);
+                await JS.InvokeVoidAsync("resizeObserverInterop.unobserve", ContainerId);
             }
             catch
             {
             }
 
-            return ValueTask.CompletedTask;
+            OnDispose();
         }
     }
 }
