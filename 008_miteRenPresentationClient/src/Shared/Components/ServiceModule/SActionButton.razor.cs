@@ -29,9 +29,15 @@ public partial class SActionButton : ComponentBase
                 var dialogOptions = DialogService.ShowLoader();
                 dialog = dialogOptions;
             }
-            // If the action throws, the loader is not closed because the close call is skipped.
-            await Action.InvokeAsync();
-            dialog?.Close();
+            // The loader is closed whether or not the action throws.
+            try
+            {
+                await Action.InvokeAsync();
+            }
+            finally
+            {
+                dialog?.Close();
+            }
         }
     }
 }
