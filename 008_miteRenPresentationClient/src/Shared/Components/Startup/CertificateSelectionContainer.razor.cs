@@ -252,6 +252,8 @@ public partial class CertificateSelectionContainer : CertificateSelectionBase
             {
                 CertificateCaption = Loc.GetCertificateNotSelected();
                 selectedID = string.Empty;
+                CertificateDetailsServerCertOverride = null;
+                CertificateDetailsAliasOverride = string.Empty;
                 await InvokeAsync(StateHasChanged);
             }
             else
