@@ -304,7 +304,15 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.DeviceRegistrati
                                 // endpoint that actually answered.
                                 Model.Url = endpoint;
 
-                                await SaveRegistration(registeredData);
+                                try
+                                {
+                                    await SaveRegistration(registeredData);
+                                }
+                                catch (Exception saveEx)
+                                {
+                                    await HandleRegistrationFailure(saveEx.Message);
+                                    return;
+                                }
                                 await OnRegistrationCompleted.InvokeAsync(registeredData);
                                 return;
                             }
