@@ -160,9 +160,9 @@ public class FixRegistration : ComponentBase
     }
 
     /// <summary>
-    /// async void because it is bound as a form callback; an exception thrown by any query below
-    /// escapes to the synchronization context instead of reaching the parent, and no failure
-    /// callback is raised for it.
+    /// async void because it is bound as a form callback; an exception thrown by the existence or
+    /// client ID query is reported as a registration failure, while one thrown by a later step
+    /// escapes to the synchronization context instead of reaching the parent.
     /// </summary>
     private async void HandleValidSubmit()
     {
@@ -171,11 +171,30 @@ public class FixRegistration : ComponentBase
         // trip starts.
         await OnRegistrationInProgress.InvokeAsync();
         
+        bool configExists;
+        string clientId = null;
+        try
+        {
+            configExists = await GetDeviceConfigExistQuery(model.ServerId);
+            if (configExists)
+            {
+                clientId = await GetClientId();
+            }
+        }
+        catch (Exception)
+        {
+            if (DialogService != null)
+            {
+                await DialogService.ShowMessageBox(Loc.GetDeviceRegistrationError(), Loc.GetDeviceRegistrationRegistrationError(), "OK");
+            }
+            await OnRegistrationFailed.InvokeAsync();
+            return;
+        }
+
         // Only a till whose configuration is already stored locally can be repaired; a missing
         // record ends in the same registration error as a rejected repair.
-        if(await GetDeviceConfigExistQuery(model.ServerId))
+        if(configExists)
         {
-            string clientId = await GetClientId();
             // Both null and empty count as no client ID, because GetClientId turns null into an
             // empty string.
             if (string.IsNullOrEmpty(clientId))
