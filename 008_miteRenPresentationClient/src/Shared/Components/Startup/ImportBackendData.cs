@@ -381,11 +381,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup
                             await stdin.WriteAsync(sql);
                         }
                         await restoreProcess.StandardOutput.ReadToEndAsync();
-                        await restoreProcess.StandardError.ReadToEndAsync();
+                        string restoreStderr = await restoreProcess.StandardError.ReadToEndAsync();
                         await restoreProcess.WaitForExitAsync();
-                        // Success means both processes ran to completion; their exit codes and
-                        // stderr are not checked.
-                        succeeded = true;
+                        // Succeeds only when the restore exits cleanly without error output.
+                        succeeded = restoreProcess.ExitCode == 0 && string.IsNullOrWhiteSpace(restoreStderr);
                     }
                 }
             }

@@ -100,8 +100,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.ImportBackendDat
                 },
                 opt =>
                 {
-                    // After five skips (Skip of 5 or more) only the confirm button is offered, so
-                    // the user can no longer choose the update from this dialog.
+                    // After five skips (Skip of 5 or more) only the confirm button is offered, and
+                    // confirming then starts the update.
                     if (this.Skip >= 5)
                         opt.AddConfirmButton();
                     else
@@ -111,9 +111,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.ImportBackendDat
 
             if (result != null && result.BtnId != null)
             {
-                // Cancel here starts the client update and resets the skip counter to 0; confirm
-                // counts one more skip, e.g. 2 becomes 3.
-                if (result.BtnId.ButtonId == SDialogButtonId.Cancel)
+                // Cancel, or any choice once the skip limit is reached, starts the client update
+                // and resets the skip counter to 0; otherwise confirm counts one more skip, e.g. 2 becomes 3.
+                if (result.BtnId.ButtonId == SDialogButtonId.Cancel || this.Skip >= 5)
                 {
                     await PosParameterService.SaveCommonParameter(nameof(PosParameterName.UpdateSkip), "0");
                     UpdateClient();
@@ -323,12 +323,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup.ImportBackendDat
                         // Both redirected streams are drained before waiting so a full pipe buffer
                         // cannot stall the child process.
                         await restoreProcess.StandardOutput.ReadToEndAsync();
-                        await restoreProcess.StandardError.ReadToEndAsync();
+                        string restoreStderr = await restoreProcess.StandardError.ReadToEndAsync();
                         await restoreProcess.WaitForExitAsync();
 
-                        // Set once both processes exit; their exit codes and stderr are not
-                        // checked.
-                        succeeded = true;
+                        // Succeeds only when the restore exits cleanly without error output.
+                        succeeded = restoreProcess.ExitCode == 0 && string.IsNullOrWhiteSpace(restoreStderr);
                     }
                 }
             }
