@@ -61,19 +61,24 @@ namespace miteRen.Presentation.Client.Shared.Components
                             });
                 });
 
-                var request = new GetInstallerQuery();
-                var result = await Mediator.Send(request, cancellationToken);
-
-                if (result.Succeeded)
+                try
                 {
-                    UpdaterService.OpenInstaller("miteRen.exe");
+                    var request = new GetInstallerQuery();
+                    var result = await Mediator.Send(request, cancellationToken);
+
+                    if (result.Succeeded)
+                    {
+                        UpdaterService.OpenInstaller("miteRen.exe");
+                    }
                 }
-
-                // The dialog is closed whether or not the installer was obtained. Dialog is null
-                // only if showing it failed.
-                if (dialog != null)
+                finally
                 {
-                    await InvokeAsync(dialog.Close);
+                    // The dialog is closed whether or not the installer was obtained. Dialog is null
+                    // only if showing it failed.
+                    if (dialog != null)
+                    {
+                        await InvokeAsync(dialog.Close);
+                    }
                 }
             });
         }

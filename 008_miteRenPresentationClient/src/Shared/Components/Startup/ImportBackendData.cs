@@ -278,26 +278,32 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup
                         });
                 });
 
-                Result<bool> publicInstaller = await Mediator.Send(new GetPublicInstallerQuery(), cancellationToken);
-                // Falls back to the regular installer whenever the public one fails, reports
-                // errors or returns false; the installer is opened only if one of the two
-                // succeeded.
-                if (publicInstaller == null || !publicInstaller.Succeeded || publicInstaller.Errors.Count != 0 || !publicInstaller.Data)
+                try
                 {
-                    Result<bool> installer = await Mediator.Send(new GetInstallerQuery(), cancellationToken);
-                    if (installer.Succeeded)
+                    Result<bool> publicInstaller = await Mediator.Send(new GetPublicInstallerQuery(), cancellationToken);
+                    // Falls back to the regular installer whenever the public one fails, reports
+                    // errors or returns false; the installer is opened only if one of the two
+                    // succeeded.
+                    if (publicInstaller == null || !publicInstaller.Succeeded || publicInstaller.Errors.Count != 0 || !publicInstaller.Data)
+                    {
+                        Result<bool> installer = await Mediator.Send(new GetInstallerQuery(), cancellationToken);
+                        if (installer.Succeeded)
+                        {
+                            await UpdaterService.OpenInstaller("miteRen.exe");
+                        }
+                    }
+                    else
                     {
                         await UpdaterService.OpenInstaller("miteRen.exe");
                     }
                 }
-                else
+                finally
                 {
-                    await UpdaterService.OpenInstaller("miteRen.exe");
-                }
-
-                if (dialog != null)
-                {
-                    await InvokeAsync(dialog.Close);
+                    // The loader is closed whether or not the installer was obtained.
+                    if (dialog != null)
+                    {
+                        await InvokeAsync(dialog.Close);
+                    }
                 }
             }, null, 0, false);
 
