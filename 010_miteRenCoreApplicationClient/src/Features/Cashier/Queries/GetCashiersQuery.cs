@@ -28,9 +28,10 @@ namespace miteRen.Core.Application.Client.Features.Cashier.Queries
         public async Task<Result<List<CashierDto>>> Handle(GetCashiersQuery request, CancellationToken cancellationToken)
         {
             List<CashierDto> items = new List<CashierDto>();
-            // The scope created here is never disposed, so scoped services resolved from it stay
-            // alive beyond this call.
-            ICashierService CashierService = ServiceFactory.CreateScope().ServiceProvider.GetRequiredService<ICashierService>();
+            // The scope created here is disposed when this call ends, releasing scoped services
+            // resolved from it.
+            using IServiceScope scope = ServiceFactory.CreateScope();
+            ICashierService CashierService = scope.ServiceProvider.GetRequiredService<ICashierService>();
             // Each item is awaited as it arrives. Cancellation is handed to the service
             // enumerator.
             await foreach (CashierDto item in CashierService.GetItems(request, cancellationToken))
