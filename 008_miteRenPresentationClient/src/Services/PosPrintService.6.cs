@@ -22,6 +22,7 @@ namespace miteRen.Presentation.Client.Services
     {
         private async Task BasePrintESCReport(Func<Task<byte[]>> reportGenerator, Func<Task> onPrintFinished, Func<Task> onPrintingFailed, string? documentId = null, bool addCopy = false, string? printReason = null, bool waitForPrint = false, DocumentType documentType = default)
         {
+            bool semaphoreHeld = false;
             try
             {
                 if (Emitter == null || Printer == null) return;
@@ -33,6 +34,7 @@ namespace miteRen.Presentation.Client.Services
                 // generation start before the wait, so they overlap with a previous job still
                 // printing.
                 await _printSemaphore.WaitAsync();
+                semaphoreHeld = true;
                 byte[] reportBytes = await reportTask;
 
                 bool connected = await connectTask;
@@ -44,6 +46,7 @@ namespace miteRen.Presentation.Client.Services
                 // The job runs in the background so the caller can return before the printer
                 // finishes. Exceptions inside it never reach the outer catch; they surface only
                 // through onPrintingFailed.
+                semaphoreHeld = false;
                 Task printTask = Task.Run(async () =>
                 {
                     try
@@ -78,6 +81,7 @@ namespace miteRen.Presentation.Client.Services
             {
                 // Only failures before the background task starts reach this catch, such as report
                 // generation or Connect throwing.
+                if (semaphoreHeld) _printSemaphore.Release();
                 throw new UserFriendlyException(ex.Message, "Printing error");
             }
 
@@ -221,10 +225,9 @@ namespace miteRen.Presentation.Client.Services
                         if (!string.IsNullOrEmpty(response.CardNumber))
                         {
                             // This masks everything except the last four digits, e.g.
-                            // "1234567890123456" becomes "xxxxxxxxxxxx3456". Replace swaps every
-                            // occurrence of the prefix text. A number shorter than four characters
-                            // throws.
-                            string cardnumber = response.CardNumber.Replace(response.CardNumber.Substring(0, response.CardNumber.Length - 4), "x".PadLeft(response.CardNumber.Length - 4, 'x'));
+                            // "1234567890123456" becomes "xxxxxxxxxxxx3456". A number shorter than
+                            // four characters throws.
+                            string cardnumber = new string('x', response.CardNumber.Length - 4) + response.CardNumber.Substring(response.CardNumber.Length - 4);
                             amount1str = response.CompanyName + ": " + cardnumber;
 
                             bytes.AddRange(Emitter.Print(amount1str, null, Settings.DiacriticSupport));
@@ -305,6 +308,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
@@ -354,6 +358,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
@@ -386,6 +391,7 @@ namespace miteRen.Presentation.Client.Services
                             if ((word.Length + lettercount + 1) < customerLinesNameTextLength)
                             {
                                 customerNameLine += " " + word;
+                                lettercount += word.Length + 1;
                             }
                             else
                             {
@@ -421,7 +427,7 @@ namespace miteRen.Presentation.Client.Services
 
                             if (!string.IsNullOrEmpty(slip.CardNumber))
                             {
-                                string cardnumber = slip.CardNumber.Replace(slip.CardNumber.Substring(0, slip.CardNumber.Length - 4), "x".PadLeft(slip.CardNumber.Length - 4, 'x'));
+                                string cardnumber = new string('x', slip.CardNumber.Length - 4) + slip.CardNumber.Substring(slip.CardNumber.Length - 4);
                                 bytes.AddRange(Emitter.PrintLine(slip.CompanyName + ": " + cardnumber, false, 1, 1, null, Settings.DiacriticSupport));
                             }
 

@@ -115,6 +115,9 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         public bool ReadOnly { get; set; }
 
         [Parameter]
+        public bool Enabled { get; set; } = true;
+
+        [Parameter]
         public bool Filterable { get; set; }
 
         private TelerikAutoComplete<T>? TelerikAutoComplete { get; set; }
@@ -139,7 +142,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // The search button appears only when a handler is bound and the control is editable.
-            var showSearch = OnSearchClicked.HasDelegate && !ReadOnly;
+            var showSearch = OnSearchClicked.HasDelegate && !ReadOnly && Enabled;
 
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "s-autocomplete-container " + (showSearch ? "s-autocomplete-with-search" : string.Empty));
@@ -149,6 +152,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             builder.AddComponentParameter(4, "Value", DisplayValue);
             builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValueChanged));
             builder.AddComponentParameter(6, "ReadOnly", ReadOnly);
+            builder.AddComponentParameter(24, "Enabled", Enabled);
             builder.AddComponentParameter(7, "Id", Id);
             builder.AddComponentParameter(8, "Width", Width);
             builder.AddComponentParameter(9, "OnRead", EventCallback.Factory.Create<AutoCompleteReadEventArgs>(this, OnReadInternal));
@@ -161,6 +165,8 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             {
                 if (DisplayText != null)
                     itemBuilder.AddContent(16, DisplayText(context));
+                else
+                    itemBuilder.AddContent(16, typeof(T).GetProperty(ValueField)?.GetValue(context)?.ToString() ?? string.Empty);
             }));
             builder.AddComponentReferenceCapture(17, component => TelerikAutoComplete = (TelerikAutoComplete<T>)component);
             builder.CloseComponent();
@@ -312,13 +318,14 @@ namespace miteRen.Common.UI.Shared.Components.Controls
 
         public Task Clear()
         {
+            var oldValue = SelectedValue;
             SelectedValue = default;
             // Value is reset locally only; ValueChanged is not raised, so a bound parent keeps its
             // own value.
             Value = string.Empty;
             DisplayValue = string.Empty;
 
-            return InvokeAsync(StateHasChanged);
+            return TriggerSelectedValueChanged(oldValue);
         }
     }
 }

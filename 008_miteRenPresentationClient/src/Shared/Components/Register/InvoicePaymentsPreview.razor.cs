@@ -49,9 +49,9 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
         builder.AddComponentParameter(1, "Class", "invoicePayments");
         builder.AddComponentParameter(2, "RowHeight", 50m);
         builder.AddComponentParameter(3, "Data", Payments);
-        // Selection mode is None, so SelectedItemsChanged may never fire from user clicks even
-        // when the checkbox column is shown.
-        builder.AddComponentParameter(4, "SelectionMode", GridSelectionMode.None);
+        // Single selection is enabled only when payments selection is allowed, so the checkbox
+        // column can raise SelectedItemsChanged.
+        builder.AddComponentParameter(4, "SelectionMode", AllowPaymentsSelection ? GridSelectionMode.Single : GridSelectionMode.None);
         // Always passes one item, which is null until a row is selected.
         builder.AddComponentParameter(5, "SelectedItems", new List<RegisterInvoicePayment> { SelectedPayment });
         builder.AddComponentParameter(6, "SelectedItemsChanged",
@@ -503,16 +503,18 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
                         {
                             RegisterInvoicePayment payment = (RegisterInvoicePayment)result.Data;
 
-                            // check if line of same payment method already exists. If it exists, just increase amount
+                            // check if a non-terminal line of same payment method already exists. If it exists, just increase amount
                             RegisterInvoicePayment existingPayment =
-                                Payments.Where(f => f.PaymentMethod.Equals(payment.PaymentMethod)).FirstOrDefault();
+                                Payments.Where(f => f.AutoPayments == 0 && f.PaymentMethod.Equals(payment.PaymentMethod)).FirstOrDefault();
 
                             if (existingPayment is not null)
                             {
                                 // Merging into an existing line only changes its Amount:
                                 // OnPaymentAdded is not raised and Payments is not changed, so the
-                                // parent learns of it only through the shared object.
+                                // parent is told through OnPaymentsChanged.
                                 existingPayment.Amount = existingPayment.Amount + payment.Amount;
+
+                                await OnPaymentsChanged.InvokeAsync();
                             }
                             else 
                             {

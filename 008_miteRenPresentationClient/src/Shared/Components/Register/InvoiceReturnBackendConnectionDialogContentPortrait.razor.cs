@@ -205,17 +205,17 @@ public partial class InvoiceReturnBackendConnectionDialogContentPortrait : Compo
     private int? GetYearFromNumber()
     {
         var parts = Number.Split('-');
-        // A non-numeric or absent fourth segment yields null, meaning no year filter.
-        return parts.Length >= 4 && int.TryParse(parts[3], out var year) ? year : null;
+        // A non-numeric, absent or out-of-range fourth segment yields null, meaning no year filter.
+        return parts.Length >= 4 && int.TryParse(parts[3], out var year) && year >= DateTime.MinValue.Year && year <= DateTime.MaxValue.Year ? year : null;
     }
 
     /// <summary>
-    /// Italy shows the same three parts in reverse order; other countries get no format hint.
+    /// Slovenia and Italy show the order the number is read in, which is the order GetFURSNumber
+    /// builds for them; other countries get no format hint.
     /// </summary>
     private string GetFormat() => Country switch
     {
-        Country.Slovenia => $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}",
-        Country.Italy => $"{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidBusinessPremise()}",
+        Country.Slovenia or Country.Italy => $"{Loc.GetInvoicesInvoiceVoidBusinessPremise()}-{Loc.GetInvoicesInvoiceVoidElectronicDevice()}-{Loc.GetInvoicesInvoiceVoidInvoiceNumber()}",
         _ => string.Empty
     };
 

@@ -278,26 +278,32 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup
                         });
                 });
 
-                Result<bool> publicInstaller = await Mediator.Send(new GetPublicInstallerQuery(), cancellationToken);
-                // Falls back to the regular installer whenever the public one fails, reports
-                // errors or returns false; the installer is opened only if one of the two
-                // succeeded.
-                if (publicInstaller == null || !publicInstaller.Succeeded || publicInstaller.Errors.Count != 0 || !publicInstaller.Data)
+                try
                 {
-                    Result<bool> installer = await Mediator.Send(new GetInstallerQuery(), cancellationToken);
-                    if (installer.Succeeded)
+                    Result<bool> publicInstaller = await Mediator.Send(new GetPublicInstallerQuery(), cancellationToken);
+                    // Falls back to the regular installer whenever the public one fails, reports
+                    // errors or returns false; the installer is opened only if one of the two
+                    // succeeded.
+                    if (publicInstaller == null || !publicInstaller.Succeeded || publicInstaller.Errors.Count != 0 || !publicInstaller.Data)
+                    {
+                        Result<bool> installer = await Mediator.Send(new GetInstallerQuery(), cancellationToken);
+                        if (installer.Succeeded)
+                        {
+                            await UpdaterService.OpenInstaller("miteRen.exe");
+                        }
+                    }
+                    else
                     {
                         await UpdaterService.OpenInstaller("miteRen.exe");
                     }
                 }
-                else
+                finally
                 {
-                    await UpdaterService.OpenInstaller("miteRen.exe");
-                }
-
-                if (dialog != null)
-                {
-                    await InvokeAsync(dialog.Close);
+                    // The loader is closed whether or not the installer was obtained.
+                    if (dialog != null)
+                    {
+                        await InvokeAsync(dialog.Close);
+                    }
                 }
             }, null, 0, false);
 
@@ -381,11 +387,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Startup
                             await stdin.WriteAsync(sql);
                         }
                         await restoreProcess.StandardOutput.ReadToEndAsync();
-                        await restoreProcess.StandardError.ReadToEndAsync();
+                        string restoreStderr = await restoreProcess.StandardError.ReadToEndAsync();
                         await restoreProcess.WaitForExitAsync();
-                        // Success means both processes ran to completion; their exit codes and
-                        // stderr are not checked.
-                        succeeded = true;
+                        // Succeeds only when the restore exits cleanly without error output.
+                        succeeded = restoreProcess.ExitCode == 0 && string.IsNullOrWhiteSpace(restoreStderr);
                     }
                 }
             }
