@@ -47,14 +47,7 @@ public class PosPrintServiceReceiptTests
             }
         });
 
-        var mapper = new MapperConfiguration(c => c.AddMaps(typeof(PosPrintService).Assembly)).CreateMapper();
-        var service = new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, factory,
-            null!, Empty.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
-            Empty.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
-            Empty.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
-            Empty.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
-            new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))),
-            null!, null!, null!, null!, null!);
+        var service = NewService(factory);
 
         var data = service.GetDefaultData();
         var codeTableOptions = new DbContextOptionsBuilder<miteRen.CodeTableMigrations.CodeTableDbContext>()
@@ -96,18 +89,23 @@ public class PosPrintServiceReceiptTests
         paths.EnsureAppDataStoragePath();
         // No database is in place yet, so the receipt's cashier can't be read and each receipt fails while it is built.
         var options = new DbContextOptionsBuilder<PosDbContext>().UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false").Options;
+        var service = NewService(new PosDbContextFactory(options, paths));
+        Assert.True(service.SetPrinter(new PosHardwareDto { DeviceInterface = miteRen.Device.Common.Enums.PosDeviceInterface.Network, IP = "127.0.0.1", Port = 9, Settings = "{}" }));
+
+        for (var i = 0; i < 2; i++)
+            await Assert.ThrowsAsync<miteRen.Common.UserFriendlyException>(() => service.PrintESCReport(new PosReportModel { ReportLineCharCount = 48 },
+                service.GetDefaultData(), () => Task.CompletedTask, () => Task.CompletedTask, addCopy: false, waitForPrint: true).WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+
+    private static PosPrintService NewService(PosDbContextFactory factory)
+    {
         var mapper = new MapperConfiguration(c => c.AddMaps(typeof(PosPrintService).Assembly)).CreateMapper();
-        var service = new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, new PosDbContextFactory(options, paths),
+        return new PosPrintService(new CommandEmitterProvider(), new EscPosPrinterProviderWindows(), mapper, factory,
             null!, Empty.Of<miteRen.Core.Application.Client.Services.IPosAppContext>(), null!,
             Empty.Of<miteRen.Core.Application.Client.Services.IPosPrintCopyProxy>(),
             Empty.Of<miteRen.Core.Application.Client.Services.IParameterService>(),
             Empty.Of<miteRen.Common.Interfaces.ICommonParametersLoader>(),
             new JsonStringLocalizerFactory(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()))),
             null!, null!, null!, null!, null!);
-        Assert.True(service.SetPrinter(new PosHardwareDto { DeviceInterface = miteRen.Device.Common.Enums.PosDeviceInterface.Network, IP = "127.0.0.1", Port = 9, Settings = "{}" }));
-
-        for (var i = 0; i < 2; i++)
-            await Assert.ThrowsAsync<miteRen.Common.UserFriendlyException>(() => service.PrintESCReport(new PosReportModel { ReportLineCharCount = 48 },
-                service.GetDefaultData(), () => Task.CompletedTask, () => Task.CompletedTask, addCopy: false, waitForPrint: true).WaitAsync(TimeSpan.FromSeconds(10)));
     }
 }

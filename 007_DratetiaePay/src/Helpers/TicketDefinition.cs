@@ -172,7 +172,7 @@ public class TicketDefinition
 
             // Text is JSON-escaped so quotes, backslashes and control characters stay inside the string.
             if (Text != null)
-                sb.AppendFormat("\"txt\":\"{0}\",", EscapeJson(Text));
+                sb.AppendFormat("\"txt\":\"{0}\",", Messages.TextField.EscapeJson(Text));
 
             if (Font.HasValue)
                 sb.AppendFormat("\"font\":{0},", (int)Font.Value);
@@ -201,29 +201,6 @@ public class TicketDefinition
 
             return sb.ToString();
 
-        }
-
-        private static string EscapeJson(string s)
-        {
-            var sb = new StringBuilder(s.Length);
-            foreach (var c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < 0x20)
-                            sb.AppendFormat("\\u{0:x4}", (int)c);
-                        else
-                            sb.Append(c);
-                        break;
-                }
-            }
-            return sb.ToString();
         }
     }
 
