@@ -4,6 +4,7 @@ using miteRen.Common.DTOs;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.CodeTable.Services;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
 {
@@ -22,13 +23,21 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
     public class GetComponentItemsQueryHandler(IServiceScopeFactory serviceScopeFactory) : IRequestHandler<GetComponentItemsQuery, Result<IAsyncEnumerable<ComponentItemDto>>>
     {
         public IServiceScopeFactory ServiceScopeFactory { get; } = serviceScopeFactory;
-        public async  Task<Result<IAsyncEnumerable<ComponentItemDto>>> Handle(GetComponentItemsQuery request, CancellationToken cancellationToken)
+
+        private async IAsyncEnumerable<ComponentItemDto> StreamComponentItems(GetComponentItemsQuery request, [EnumeratorCancellation] CancellationToken cancellationToken)
         {
             using var scope = ServiceScopeFactory.CreateScope();
             var service = scope.ServiceProvider.GetRequiredService<IItemService>();
-            // The call is not awaited and the stream is not enumerated here. The caller enumerates
-            // it after Handle has returned and its scope is disposed.
-            var result = service.GetComponentItems(request, cancellationToken);
+            await foreach (var item in service.GetComponentItems(request, cancellationToken))
+            {
+                yield return item;
+            }
+        }
+        public async  Task<Result<IAsyncEnumerable<ComponentItemDto>>> Handle(GetComponentItemsQuery request, CancellationToken cancellationToken)
+        {
+            // The stream is not enumerated here. The caller enumerates it after Handle has returned;
+            // the scope lives for as long as the enumeration.
+            var result = StreamComponentItems(request, cancellationToken);
             // Always reports success. Errors show up only when the stream is enumerated.
             return await Result<IAsyncEnumerable<ComponentItemDto>>.SuccessAsync(result);
            
