@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
@@ -18,14 +19,22 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Queries
         public IServiceScopeFactory ServiceScopeFactory { get; } = serviceScopeFactory;
         public async Task<Result<IAsyncEnumerable<ItemDto>>> Handle(GetCompoundItemsQuery request, CancellationToken cancellationToken)
         {
-            using var scope = ServiceScopeFactory.CreateScope();
-            var service = scope.ServiceProvider.GetRequiredService<IItemService>();
-            // The stream is not enumerated inside this method. Enumeration happens after the scope
-            // below is disposed.
-            var result = service.GetCompoundItems(request, cancellationToken);
+            // The stream is not enumerated inside this method. Enumeration happens later, inside a
+            // scope that stays alive for the whole enumeration.
+            var result = StreamCompoundItems(request, cancellationToken);
             await Task.CompletedTask;
             // The Result is always a success here. Any error appears later, during enumeration.
             return await Result<IAsyncEnumerable<ItemDto>>.SuccessAsync(result);
+        }
+
+        private async IAsyncEnumerable<ItemDto> StreamCompoundItems(GetCompoundItemsQuery request, [EnumeratorCancellation] CancellationToken cancellationToken)
+        {
+            using var scope = ServiceScopeFactory.CreateScope();
+            var service = scope.ServiceProvider.GetRequiredService<IItemService>();
+            await foreach (var item in service.GetCompoundItems(request, cancellationToken))
+            {
+                yield return item;
+            }
         }
     }
 }
