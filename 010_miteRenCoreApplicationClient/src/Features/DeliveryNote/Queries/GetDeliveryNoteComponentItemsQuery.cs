@@ -27,17 +27,25 @@ namespace miteRen.Core.Application.Client.Features.DeliveryNote.Queries
         {
             try
             {
-                using var scope = ServiceScopeFactory.CreateScope();
-
-                var service = scope.ServiceProvider.GetRequiredService<IDeliveryNoteService>();
-
                 // Errors raised while the sequence is later enumerated happen outside this try
                 // block and are not converted into a failure result.
-                return await Result<IAsyncEnumerable<DeliveryNoteItemDto>>.SuccessAsync(service.GetComponentItems(request, cancellationToken));
+                return await Result<IAsyncEnumerable<DeliveryNoteItemDto>>.SuccessAsync(GetComponentItems(request, cancellationToken));
             }
             catch (Exception ex)
             {
                 return await Result<IAsyncEnumerable<DeliveryNoteItemDto>>.FailureAsync(ex.Message);
+            }
+        }
+
+        private async IAsyncEnumerable<DeliveryNoteItemDto> GetComponentItems(GetDeliveryNoteComponentItemsQuery request, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken)
+        {
+            using var scope = ServiceScopeFactory.CreateScope();
+
+            var service = scope.ServiceProvider.GetRequiredService<IDeliveryNoteService>();
+
+            await foreach (var item in service.GetComponentItems(request, cancellationToken))
+            {
+                yield return item;
             }
         }
     }
