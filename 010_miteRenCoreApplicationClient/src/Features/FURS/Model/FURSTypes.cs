@@ -25,12 +25,12 @@ namespace miteRen.Core.Application.Client.Features.FURS.Model
     public class SoftwareSupplier
     {
         /// <summary>
-        /// WhenWritingNull leaves out only null values. The default empty string is still written
-        /// and still goes through the length converter.
+        /// WhenWritingNull leaves it out while it is null, which is the default; a set value goes
+        /// through the length converter.
         /// </summary>
         [JsonPropertyName("NameForeign"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
         [JsonConverter(typeof(NameForeignMinMaxLengthCheckConverter))]
-        public string NameForeign { get; set; } = string.Empty;
+        public string NameForeign { get; set; }
 
         [JsonPropertyName("TaxNumber"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
         public string TaxNumber { get; set; } = string.Empty;

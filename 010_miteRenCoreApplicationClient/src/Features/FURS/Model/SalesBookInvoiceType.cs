@@ -21,13 +21,13 @@ public class SalesBookInvoiceType
     public string BusinessPremiseId { get; set; } = string.Empty;
 
     /// <summary>
-    /// WhenWritingNull only drops the field when set to null; the empty default is written and then
-    /// rejected by the 1–20 length check.
+    /// WhenWritingNull drops the field while it is null, which is the default; a set value
+    /// passes through the 1–20 length check.
     /// </summary>
     [JsonPropertyName("CustomerVATNumber")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     [JsonConverter(typeof(CustomerVatNumberMinMaxLengthCheckConverter))]
-    public string CustomerVatNumber { get; set; } = string.Empty;
+    public string CustomerVatNumber { get; set; }
 
     [JsonPropertyName("InvoiceAmount")]
     public decimal InvoiceAmount { get; set; }
