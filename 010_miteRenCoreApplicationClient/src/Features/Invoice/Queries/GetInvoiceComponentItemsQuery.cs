@@ -3,6 +3,7 @@ using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.Invoice.Services;
 using Microsoft.Extensions.DependencyInjection;
+using System.Runtime.CompilerServices;
 
 namespace miteRen.Core.Application.Client.Features.Invoice.Queries;
 
@@ -27,18 +28,27 @@ public class GetInvoiceComponentItemsQueryHandler : IRequestHandler<GetInvoiceCo
     {
         try
         {
-            // The scope is disposed when Handle returns, but the sequence below is only enumerated
+            // The scope is created and disposed inside the sequence below, which is only enumerated
             // later by the caller.
-            using var scope = ServiceScopeFactory.CreateScope();
-            var service = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
 
             // GetComponentItems is not awaited. It returns a lazy sequence, and this try block
             // only catches exceptions thrown while obtaining it, not while iterating it.
-            return await Result<IAsyncEnumerable<InvoiceItemDto>>.SuccessAsync(service.GetComponentItems(request, cancellationToken));
+            return await Result<IAsyncEnumerable<InvoiceItemDto>>.SuccessAsync(GetComponentItems(request, cancellationToken));
         }
         catch (Exception e)
         {
             return await Result<IAsyncEnumerable<InvoiceItemDto>>.FailureAsync(e.Message);
+        }
+    }
+
+    private async IAsyncEnumerable<InvoiceItemDto> GetComponentItems(GetInvoiceComponentItemsQuery request, [EnumeratorCancellation] CancellationToken cancellationToken)
+    {
+        using var scope = ServiceScopeFactory.CreateScope();
+        var service = scope.ServiceProvider.GetRequiredService<IInvoiceService>();
+
+        await foreach (var item in service.GetComponentItems(request, cancellationToken))
+        {
+            yield return item;
         }
     }
 }
