@@ -31,10 +31,10 @@ namespace miteRen.Core.Application.Client.Features.PosHardware.Queries
             {
                 using IServiceScope scope = ServiceScopeFactory.CreateScope();
                 var service = scope.ServiceProvider.GetRequiredService<IRegisterService>();
-                var data = service.GetCashierReportPDF(request, cancellationToken);
-                // data.Result blocks until the report is built; a faulted task arrives here as
-                // AggregateException.
-                return await Result<DevExpress.XtraReports.UI.XtraReport>.SuccessAsync(data.Result);
+                var data = await service.GetCashierReportPDF(request, cancellationToken);
+                // The report is awaited until built; a faulted task arrives here as its
+                // original exception.
+                return await Result<DevExpress.XtraReports.UI.XtraReport>.SuccessAsync(data);
             }
             catch (Exception ex)
             {

@@ -29,9 +29,9 @@ namespace miteRen.Core.Application.Client.Features.PosHardware.Queries
             {
                 using IServiceScope scope = ServiceScopeFactory.CreateScope();
                 var service = scope.ServiceProvider.GetRequiredService<IRegisterService>();
-                var data = service.GetRegisterBalance(request, cancellationToken);
-                // Blocks on data.Result; a fault surfaces as AggregateException and its message.
-                return await Result<RegisterBalanceDto>.SuccessAsync(data.Result);
+                var data = await service.GetRegisterBalance(request, cancellationToken);
+                // Awaits the balance; a fault surfaces as its original exception and message.
+                return await Result<RegisterBalanceDto>.SuccessAsync(data);
             }
             catch (Exception ex)
             {

@@ -32,9 +32,9 @@ namespace miteRen.Core.Application.Client.Features.PosHardware.Queries
             {
                 using IServiceScope scope = ServiceScopeFactory.CreateScope();
                 var service = scope.ServiceProvider.GetRequiredService<IRegisterService>();
-                var data = service.GetRegisterEntries(request, cancellationToken);
-                // Blocks on data.Result, so a fault arrives as AggregateException.
-                return await Result<List<RegisterEntryDto>>.SuccessAsync(data.Result);
+                var data = await service.GetRegisterEntries(request, cancellationToken);
+                // Awaits the entries, so a fault arrives as its original exception.
+                return await Result<List<RegisterEntryDto>>.SuccessAsync(data);
             }
             catch (Exception ex)
             {
