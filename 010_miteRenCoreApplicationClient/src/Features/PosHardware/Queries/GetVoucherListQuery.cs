@@ -35,7 +35,7 @@ public class GetVoucherListQueryHandler(IServiceScopeFactory serviceScopeFactory
 
                 // Reads the finished list from the service task before wrapping it. A fault in the
                 // task is caught below.
-                return await Result<IList<ItemDto>>.SuccessAsync(data.Result);
+                return await Result<IList<ItemDto>>.SuccessAsync(await data);
             }
         }
         catch (Exception ex)
