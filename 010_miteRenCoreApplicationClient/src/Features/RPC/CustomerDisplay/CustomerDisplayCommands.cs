@@ -19,6 +19,7 @@ public sealed class DownloadCustomerDisplayPackageCommandHandler(
 
     public async Task<Result> Handle(DownloadCustomerDisplayPackageCommand request, CancellationToken cancellationToken)
     {
+        var fileCreated = false;
         try
         {
             // A bare file name has no directory part and is rejected here rather than written to
@@ -37,6 +38,7 @@ public sealed class DownloadCustomerDisplayPackageCommandHandler(
                 FileShare.None,
                 256 * 1024,
                 FileOptions.Asynchronous | FileOptions.SequentialScan);
+            fileCreated = true;
 
             // The remote service streams the package straight into the open file; ChunkSize and
             // Revision travel with the request.
@@ -49,7 +51,8 @@ public sealed class DownloadCustomerDisplayPackageCommandHandler(
             // IOException is swallowed here.
             try
             {
-                File.Delete(request.DestinationPath);
+                if (fileCreated)
+                    File.Delete(request.DestinationPath);
             }
             catch (IOException)
             {
