@@ -28,11 +28,11 @@ public class GetRegisterReportDataQueryHandler(IServiceScopeFactory serviceScope
             using (var scope = ServiceScopeFactory.CreateScope())
             {
                 var service = scope.ServiceProvider.GetRequiredService<IRegisterService>();
-                var data = service.GetRegisterReportData(request, cancellationToken);
+                var data = await service.GetRegisterReportData(request, cancellationToken);
 
-                // Blocking on data.Result inside an async method; an exception from it is caught
-                // below with only the outer message kept.
-                return await Result<RegisterReportDataListDto>.SuccessAsync(data.Result);
+                // The report data is awaited; an exception from it is caught
+                // below with its own message kept.
+                return await Result<RegisterReportDataListDto>.SuccessAsync(data);
             }
         }
         catch (Exception ex)
