@@ -21,4 +21,6 @@ public interface IReceiptRemoteSegmentProcessor : IReceiptRemoteSegmentOrSubsegm
     }
 
     public void AddValidationError(string validationMessage) => Data.AddValidationError(validationMessage);
+
+    void IReceiptRemoteSegmentOrSubsegmentProcessor.AddValidationError(string validationMessage) => Data.AddValidationError(validationMessage);
 }
