@@ -24,4 +24,6 @@ public interface IReceiptRemoteSubsegmentProcessor : IReceiptRemoteSegmentOrSubs
 
 
     public void AddValidationError(string validationMessage) => Data.ParentReceiptSegment.AddValidationError(validationMessage);
+
+    void IReceiptRemoteSegmentOrSubsegmentProcessor.AddValidationError(string validationMessage) => Data.ParentReceiptSegment.AddValidationError(validationMessage);
 }
