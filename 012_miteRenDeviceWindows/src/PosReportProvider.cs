@@ -27,7 +27,8 @@ public class PosReportProvider : IPosReportProvider
             if (stream != null)
             {
                 using StreamReader reader = new StreamReader(stream);
-                image = Image.FromStream(stream);
+                using Image loaded = Image.FromStream(stream);
+                image = new Bitmap(loaded);
             }
         }
 
