@@ -9,6 +9,7 @@ using miteRen.Infrastructure.Client.Services;
 namespace miteRen.Infrastructure.Client.Extensions;
 public static class ServiceExtension
 {
+    private static readonly ILoggerFactory DebugLoggerFactory = LoggerFactory.Create(builder => builder.AddDebug());
     /// <summary>
     /// Registers the storage-path provider, then a scoped context factory and migrator for both the
     /// main and code-table SQLite databases.
@@ -32,7 +33,7 @@ public static class ServiceExtension
                 // being kept open in a pool.
                 var connection = $"Data Source={pathProvider.GetMainDBFilePath()};Pooling=false";
 
-                b.UseLoggerFactory(LoggerFactory.Create(builder => builder.AddDebug())); //this logs db queries in the debug output
+                b.UseLoggerFactory(DebugLoggerFactory); //this logs db queries in the debug output
                 // Migrations are looked up in the assembly that defines PosDbContext.
                 b.UseSqlite(connection, m => m.MigrationsAssembly(typeof(PosDbContext).Assembly.FullName));
             }
@@ -53,7 +54,7 @@ public static class ServiceExtension
 
             var connection = $"Data Source={pathProvider.GetCodeTableDbFilePath()};Pooling=false";
 
-            b.UseLoggerFactory(LoggerFactory.Create(builder => builder.AddDebug())); //this logs db queries in the debug output
+            b.UseLoggerFactory(DebugLoggerFactory); //this logs db queries in the debug output
             b.UseSqlite(connection, m => m.MigrationsAssembly(typeof(CodeTableDbContext).Assembly.FullName));
         }
             , ServiceLifetime.Scoped);
