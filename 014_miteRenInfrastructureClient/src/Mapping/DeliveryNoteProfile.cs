@@ -28,6 +28,7 @@ public class DeliveryNoteProfile : Profile
             .ForMember(m => m.RecipientPost, opt => opt.MapFrom(p => p.Shop != null ? p.RecipientPost : string.Empty))
             .ForMember(m => m.DeliveryNoteItems, opt => opt.MapFrom(p => p.Items))
             .ForMember(m => m.DeliveryNotePrintCopies, opt => opt.MapFrom(p => p.PrintCopies))
+            .ForMember(m => m.DeliveryNoteAdvances, opt => opt.MapFrom(p => p.Advances))
             .ForMember(m => m.AccountingBookGroup, opt => opt.MapFrom(p => p.AccountingBookGroupId ?? string.Empty))
             .ForMember(m => m.Analytic, opt => opt.MapFrom(p => p.AnalyticId ?? string.Empty))
             .ForMember(m => m.Clerk, opt => opt.MapFrom(p => p.ClerkId ?? string.Empty))
