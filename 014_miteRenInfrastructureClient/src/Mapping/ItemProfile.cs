@@ -8,8 +8,9 @@ namespace miteRen.Infrastructure.Client.Mapping
     {
         public ItemProfile()
         {
-            // No reverse rename here, so only same-named members map.
-            CreateMap<ItemDto, Item>();
+            // The renamed discount field is mapped back explicitly; other members map by name.
+            CreateMap<ItemDto, Item>()
+                .ForMember(m => m.DiscountPercent, opt => opt.MapFrom(p => p.DefaultDiscountPercent));
 
             // The names differ, so this field needs an explicit rule; matching by name would leave
             // DefaultDiscountPercent unset.
