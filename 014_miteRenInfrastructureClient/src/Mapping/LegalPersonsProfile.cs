@@ -80,13 +80,13 @@ namespace miteRen.Infrastructure.Client.Mapping
             // "Address StreetNumber", e.g. "Main St" and "12" give "Main St 12". With an empty
             // StreetNumber the address ends in a space.
             CreateMap<LegalPersonSearchDto, BusinessDirectoryDto>()
-            .ForMember(m => m.ID, opt => opt.MapFrom(p => p.Id))
+            .ForMember(m => m.ID, opt => opt.MapFrom(p => p.IdentificationNumber))
             .ForMember(m => m.ShortName, opt => opt.MapFrom(p => p.Name))
             .ForMember(m => m.FullName, opt => opt.MapFrom(p => p.Name))
             .ForMember(m => m.Address, opt => opt.MapFrom(p => string.Format("{0} {1}", p.Address, p.StreetNumber)))
             .ForMember(m => m.TaxNumber, opt => opt.MapFrom(p => p.VatNumber))
             .ForMember(m => m.CompanyRegistrationNumber, opt => opt.MapFrom(p => p.RegistrationNumber))
-            .ForMember(m => m.Taxpayer, opt => opt.MapFrom(p => p.VATLiability.ToString()))
+            .ForMember(m => m.Taxpayer, opt => opt.MapFrom(p => ((int)p.VATLiability).ToString()))
             .ForMember(m => m.PostalCode, opt => opt.MapFrom(p => p.PostCode))
             .ForMember(m => m.CountryCode, opt => opt.MapFrom(p => p.CountryCode));
 
