@@ -7,8 +7,6 @@ using miteRen.Infrastructure.Client.Persistence.App;
 namespace miteRen.Infrastructure.Client.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(PosDbContext))]
-    [Migration("20260321135140_V62")]
     public partial class V62 : Migration
     {
     }

@@ -9,8 +9,6 @@ using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace miteRen.Infrastructure.Client.Migrations
 {
-    [DbContext(typeof(PosDbContext))]
-    [Migration("20260330161328_V66")]
     public partial class V66 : Migration
     {
     }

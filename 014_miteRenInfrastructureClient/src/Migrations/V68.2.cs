@@ -6,8 +6,6 @@ using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace miteRen.Infrastructure.Client.Migrations
 {
-    [DbContext(typeof(PosDbContext))]
-    [Migration("20260607084010_V68")]
     public partial class V68 : Migration
     {
     }

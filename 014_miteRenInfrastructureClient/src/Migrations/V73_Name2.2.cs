@@ -6,8 +6,6 @@ using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace miteRen.Infrastructure.Client.Migrations
 {
-    [DbContext(typeof(PosDbContext))]
-    [Migration("20261005092026_V73_Name2")]
     public partial class V73_Name2 : Migration
     {
     }
