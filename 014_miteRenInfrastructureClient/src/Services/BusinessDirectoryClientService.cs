@@ -31,7 +31,7 @@ public class BusinessDirectoryClientService(IMapper mapper, GrpcChannelProvider 
         // unenumerated result never opens a call.
         var client = PrepareClient(query);
         var request = Mapper.Map<TaxRequest>(query);
-        var call = client.GetPartnerByTaxNumber(request, null, null, cancellationToken);
+        using var call = client.GetPartnerByTaxNumber(request, null, null, cancellationToken);
 
         // MoveNext is called without a token, but the call itself was started with
         // cancellationToken, so cancelling still ends the stream, typically by throwing an
@@ -47,7 +47,7 @@ public class BusinessDirectoryClientService(IMapper mapper, GrpcChannelProvider 
     {
         var client = PrepareClient(query);
         var request = Mapper.Map<AccRequest>(query);
-        var call = client.GetPartnerByTransactionAccount(request, null, null, cancellationToken);
+        using var call = client.GetPartnerByTransactionAccount(request, null, null, cancellationToken);
 
         while (await call.ResponseStream.MoveNext())
         {
@@ -59,7 +59,7 @@ public class BusinessDirectoryClientService(IMapper mapper, GrpcChannelProvider 
     {
         var client = PrepareClient(query);
         var request = Mapper.Map<NameRequest>(query);
-        var call = client.GetPartnerByName(request, null, null, cancellationToken);
+        using var call = client.GetPartnerByName(request, null, null, cancellationToken);
 
         while (await call.ResponseStream.MoveNext())
         {
@@ -71,7 +71,7 @@ public class BusinessDirectoryClientService(IMapper mapper, GrpcChannelProvider 
     {
         var client = PrepareClient(query);
         var request = Mapper.Map<RegistrationNumberRequest>(query);
-        var call = client.GetPartnerByRegistrationNumber(request, null, null, cancellationToken);
+        using var call = client.GetPartnerByRegistrationNumber(request, null, null, cancellationToken);
 
         while (await call.ResponseStream.MoveNext())
         {

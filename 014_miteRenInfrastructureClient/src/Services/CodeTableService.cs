@@ -28,9 +28,8 @@ public class CodeTableService(IMapper mapper,
     {
         CodeTable.CodeTableClient client = PrepareClient(query);
 
-        // The call is not disposed here, so the stream lives only as long as this enumeration is
-        // consumed.
-        AsyncServerStreamingCall<GetFileResponse> streamReader = client.GetFile(Mapper.Map<GetFileRequest>(query), cancellationToken: cancellationToken);
+        // The call is disposed when the enumeration ends, also when the caller stops early.
+        using AsyncServerStreamingCall<GetFileResponse> streamReader = client.GetFile(Mapper.Map<GetFileRequest>(query), cancellationToken: cancellationToken);
         // Passing the token both to the call and to ReadAllAsync stops the read and cancels the
         // server stream together; cancelling surfaces as an exception rather than a silent end.
         await foreach (GetFileResponse file in streamReader.ResponseStream.ReadAllAsync(cancellationToken))

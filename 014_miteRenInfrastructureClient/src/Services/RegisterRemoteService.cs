@@ -48,7 +48,7 @@ public class RegisterRemoteService(IMapper mapper, GrpcChannelProvider channelPr
 		var request = Mapper.Map<GetRegisterEntriesRequest>(query);
 
 		var options = new JsonSerializerOptions();
-		var streamingCall = client.GetRegisterEntries(request, cancellationToken: cancellationToken);
+		using var streamingCall = client.GetRegisterEntries(request, cancellationToken: cancellationToken);
 
 		while (await streamingCall.ResponseStream.MoveNext(cancellationToken))
 		{
@@ -88,7 +88,7 @@ public class RegisterRemoteService(IMapper mapper, GrpcChannelProvider channelPr
 
 		var request = Mapper.Map<GetRegisterEntryInvociesRequest>(query);
 
-		var streamingCall = client.GetRegisterEntryInvoices(request, cancellationToken: cancellationToken);
+		using var streamingCall = client.GetRegisterEntryInvoices(request, cancellationToken: cancellationToken);
 
 		while (await streamingCall.ResponseStream.MoveNext(cancellationToken))
 		{

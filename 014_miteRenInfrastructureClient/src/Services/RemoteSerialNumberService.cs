@@ -47,7 +47,7 @@ public class RemoteSerialNumberService : BaseRpcClient<SerialNumbersRpcClient>, 
 
         // Nothing is sent until the caller starts enumerating; the token passed here cancels the
         // server stream when enumeration is cancelled.
-        var stream = client.GetSerialNumbers(request, cancellationToken: cancellationToken);
+        using var stream = client.GetSerialNumbers(request, cancellationToken: cancellationToken);
         while (await stream.ResponseStream.MoveNext())
         {
             var item = stream.ResponseStream.Current;

@@ -83,7 +83,7 @@ public class VoucherService : BaseRpcClient<VoucherRpcClient>, IVoucherService
 
         // This is a server-streaming call. Items are yielded as they arrive, so cancelling stops
         // reading the stream partway through.
-        var response = client.GetVouchers(request, cancellationToken: cancellationToken);
+        using var response = client.GetVouchers(request, cancellationToken: cancellationToken);
 
         while (await response.ResponseStream.MoveNext(cancellationToken))
         {

@@ -34,7 +34,7 @@ public class LegalPersonRemoteService(IPosDbContextFactory dbFactory, IMapper ma
     
     /// <summary>
     /// The lazy enumerator opens the stream on first MoveNext, not when the method is called, and a
-    /// caller that stops early leaves the call to the token.
+    /// caller that stops early disposes the call.
     /// </summary>
     private async IAsyncEnumerable<LegalPersonSearchDto> GetBackendLegalPersonByVAT(
         GetLegalPersonByVATBackendQuery query,
@@ -43,7 +43,7 @@ public class LegalPersonRemoteService(IPosDbContextFactory dbFactory, IMapper ma
         var client = PrepareClient(query);
         var rq = Mapper.Map<LegalPersonsVATRequest>(query);
 
-        var response = client.SearchLegalPersonsByVAT(rq, cancellationToken: cancellationToken);
+        using var response = client.SearchLegalPersonsByVAT(rq, cancellationToken: cancellationToken);
 
         // MoveNext is called without the token; cancellation reaches the stream only through the
         // token passed to the call itself.
@@ -61,7 +61,7 @@ public class LegalPersonRemoteService(IPosDbContextFactory dbFactory, IMapper ma
         var client = PrepareClient(query);
         var rq = Mapper.Map<LegalPersonsNameRequest>(query);
 
-        var response = client.SearchLegalPersonsByName(rq, cancellationToken: cancellationToken);
+        using var response = client.SearchLegalPersonsByName(rq, cancellationToken: cancellationToken);
 
         while (await response.ResponseStream.MoveNext())
         {
@@ -89,7 +89,7 @@ public class LegalPersonRemoteService(IPosDbContextFactory dbFactory, IMapper ma
     {
         var client = PrepareClient(query);
         var rq = Mapper.Map<LegalPersonAdvanceRequest>(query);
-        var response = client.GetAdvances(rq, cancellationToken: cancellationToken);
+        using var response = client.GetAdvances(rq, cancellationToken: cancellationToken);
 
         while (await response.ResponseStream.MoveNext())
         {
