@@ -109,7 +109,7 @@ public class CertificateValidator : ICertificateValidator
 
                 if (string.IsNullOrEmpty(certificateIssuerCommonName) || (!certificateIssuerCommonName.Contains("Fina", StringComparison.CurrentCultureIgnoreCase) && !certificateIssuerCommonName.Contains("CA", StringComparison.CurrentCultureIgnoreCase)))
                 {
-                    if (string.IsNullOrEmpty(certificateIssuerOrganization) || (certificateIssuerOrganization.Contains("Financijska agencija", StringComparison.CurrentCultureIgnoreCase)))
+                    if (string.IsNullOrEmpty(certificateIssuerOrganization) || (!certificateIssuerOrganization.Contains("Financijska agencija", StringComparison.CurrentCultureIgnoreCase)))
                     {
                         errorMessage = Loc.GetCertificateIssuerNotValid();
                         return new CertificateValidityDto()
