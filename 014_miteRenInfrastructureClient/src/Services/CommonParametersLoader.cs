@@ -184,10 +184,10 @@ namespace miteRen.Infrastructure.Client.Services
                         var additionalParameters = basicParameterQuery.Where(f =>
                             additionalParameterNames.Any(prop => prop.Equals(f.Name)));
 
-                        // Both queries are started here. The additional parameters are awaited
-                        // only after the report defaults are built.
-                        var opt = parameterQuery.ToListAsync();
-                        var additionalParameterTask = additionalParameters.ToListAsync();
+                        // Both queries are run here, one after the other, before the report
+                        // defaults are built.
+                        var opt = Task.FromResult(await parameterQuery.ToListAsync());
+                        var additionalParameterTask = Task.FromResult(await additionalParameters.ToListAsync());
                         foreach (var parameter in await opt)
                         {
                             var property = properties
