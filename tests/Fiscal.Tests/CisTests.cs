@@ -22,10 +22,25 @@ public class CisTests
 {
     static async Task<(InvoiceDto Invoice, FiscalizationResultAndLog Outcome)> Fiscalise(System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
     {
+        var logs = new List<FURSLogDto>();
+        var cis = Cis(cert, logs);
+
+        var invoice = new InvoiceDto
+        {
+            IssueDateTime = DateTime.Now, InvoiceNumber = 5, CashierId = "k1", VATConfirmationStatus = FiscalizationState.FullFiscalization,
+            BusinessPremiseId = "P1", ElectronicDeviceId = "1",
+            Items = [new InvoiceItemDto { Quantity = 1, BaseValue = 12.5m, VATBase = 10m, VATRate = 25m, VATAmount = 2.5m, VATRateId = "25" }],
+            Payments = [new InvoicePaymentDto { PaymentMethod = "cash" }],
+        };
+        var result = await cis.FiscalizeInvoice(invoice);
+        return (invoice, new(result, logs.Single()));
+    }
+
+    static CroatianFiscalizationService Cis(System.Security.Cryptography.X509Certificates.X509Certificate2 cert, List<FURSLogDto> logs)
+    {
         var device = new PosDeviceConfigurationItemDto { CompanyID = "c1", BusinessPremiseID = "P1", ElectronicDeviceID = "1", VATNumber = "12345678901", UsesServerCertificate = true };
         var company = JsonSerializer.Serialize(new CompanyInfoDto { VATNumber = "12345678901", VATLiability = true });
-        var logs = new List<FURSLogDto>();
-        var cis = new CroatianFiscalizationService(
+        return new CroatianFiscalizationService(
             Fake<ICertificateProvider>.With(new() { ["Get"] = _ => Task.FromResult(cert) }),
             Fake<IPosAppContext>.With(new() { ["get_HasContext"] = _ => true, ["get_CurrentPosDevice"] = _ => device }),
             Fake<ICodeTableCacheService>.With(new()
@@ -38,15 +53,6 @@ public class CisTests
             Fake<IFURSLogService>.With(new() { ["AddFURSLog"] = a => { logs.Add(((AddFURSLogCommand)a[0]!).FURSLog); return Task.FromResult(true); } }),
             Fake<ILogger>.With(new() { ["AddToLog"] = _ => null }),
             null!);
-
-        var invoice = new InvoiceDto
-        {
-            IssueDateTime = DateTime.Now, InvoiceNumber = 5, CashierId = "k1", VATConfirmationStatus = FiscalizationState.FullFiscalization,
-            Items = [new InvoiceItemDto { Quantity = 1, BaseValue = 12.5m, VATBase = 10m, VATRate = 25m, VATAmount = 2.5m, VATRateId = "25" }],
-            Payments = [new InvoicePaymentDto { PaymentMethod = "cash" }],
-        };
-        var result = await cis.FiscalizeInvoice(invoice);
-        return (invoice, new(result, logs.Single()));
     }
 
     record FiscalizationResultAndLog(miteRen.Core.Application.Client.Features.FURS.Model.FiscalizationResult Result, FURSLogDto Log);
@@ -60,6 +66,18 @@ public class CisTests
         Assert.True(Guid.TryParse(outcome.Result.EOR, out _));
         Assert.Matches("^[0-9a-f]{32}$", outcome.Result.ZOI);
         Assert.Equal(outcome.Result.EOR, outcome.Log.InvoiceEOR);
+    }
+
+    [Fact]
+    public async Task ZkiOfAnUnsentInvoiceIsTheOneItsRequestCarries()
+    {
+        var cert = TestCompany.Certificate("CN=Test d.o.o., C=HR");
+        var (invoice, outcome) = await Fiscalise(cert);
+
+        var unsent = await Cis(cert, []).FiscalizeInvoice(invoice, forceFail: true);
+
+        Assert.False(unsent.IsOk);
+        Assert.Equal(outcome.Result.ZOI, unsent.ZOI);
     }
 
     [Fact]

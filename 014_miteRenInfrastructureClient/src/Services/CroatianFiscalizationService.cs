@@ -107,12 +107,12 @@ namespace miteRen.Infrastructure.Client.Services
                     Message = "Force fail",
                 };
 
-                // The issue date is formatted with a literal T here. An invoice number that is
+                // The issue date is formatted with a space here. An invoice number that is
                 // null counts as 1, as in BuildRequest.
                 result1.ZOI = CalculateZastKod(
                     cert,
                     companyTaxNumber,
-                    invoice.IssueDateTime.GetValueOrDefault().ToString("dd.MM.yyyyTHH:mm:ss"),
+                    invoice.IssueDateTime.GetValueOrDefault().ToString("dd.MM.yyyy HH:mm:ss"),
                     invoice.InvoiceNumber.GetValueOrDefault(1).ToString(),
                     invoice.BusinessPremiseId,
                     invoice.ElectronicDeviceId,
