@@ -14,20 +14,20 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
     public partial class DeliveryNoteService : IDeliveryNoteService
     {
         /// <summary>
-        /// Returns the smallest DeliveryNoteNumber among Created notes of the current year. A null
-        /// number counts as 0. With no such notes, DefaultIfEmpty supplies one null row, so the
-        /// result is 1.
+        /// Returns one more than the largest DeliveryNoteNumber among Created notes of the current
+        /// year. A null number counts as 0. With no such notes, DefaultIfEmpty supplies one null
+        /// row, so the result is 1.
         /// </summary>
         public async Task<int> GetNextDeliveryNoteNumberOnlyAsync(CancellationToken cancellationToken)
         {
             using var db = DbFactory.CreateDbContext();
 
-            // DefaultIfEmpty is needed because MinAsync throws on an empty sequence.
+            // DefaultIfEmpty is needed because MaxAsync throws on an empty sequence.
             var maxNumber = await db.DeliveryNotes
                     .Where(f => f.DocumentStatus == DocumentStatus.Draft
                          && f.Year == DateTime.Now.Year)
                 .DefaultIfEmpty()
-                .MinAsync(m => m != null ? m.DeliveryNoteNumber.GetValueOrDefault() : 1, cancellationToken);
+                .MaxAsync(m => m != null ? m.DeliveryNoteNumber.GetValueOrDefault() + 1 : 1, cancellationToken);
 
             return maxNumber;
         }
@@ -140,7 +140,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
         {
             // Each filter that is null or unset is skipped. StringFilter matches as a substring of
             // the number, year, date text or customer name.
-            var deliveryNoteEntities = await DbContext.DeliveryNotes.Where(x =>
+            var filteredDeliveryNotes = DbContext.DeliveryNotes.Where(x =>
                 (query.StringFilter == null || (
                 (x.DeliveryNoteNumber != null && EF.Functions.Like(x.DeliveryNoteNumber.ToString()!, $"%{query.StringFilter}%"))
                 || (x.Year != null && EF.Functions.Like(x.Year.ToString()!, $"%{query.StringFilter}%"))
@@ -158,7 +158,9 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                 (!query.DateFrom.HasValue || query.DateFrom == null || (x.CreatedOn >= query.DateFrom)) &&
                 (!query.DateTo.HasValue || query.DateTo == null || (x.CreatedOn <= query.DateTo))
 
-            ).OrderByDescending(o => o.CreatedOn)
+            );
+
+            var deliveryNoteEntities = await filteredDeliveryNotes.OrderByDescending(o => o.CreatedOn)
             .Skip(query.PageNumber * query.PageSize)
             .Take(query.PageSize)
             .ToListAsync(cancellationToken);
@@ -175,7 +177,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             var result = new DeliveryNoteListModel
             {
                 Items = deliveryNoteDtos,
-                TotalItems = await DbContext.DeliveryNotes.CountAsync(cancellationToken),
+                TotalItems = await filteredDeliveryNotes.CountAsync(cancellationToken),
                 PageIndex = query.PageNumber,
                 PageSize = query.PageSize
             };
