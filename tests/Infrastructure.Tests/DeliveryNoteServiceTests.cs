@@ -90,4 +90,23 @@ public class DeliveryNoteServiceTests
         Assert.Null(await service.FinishDeliveryNote(new FinishDeliveryNoteCommand { Id = first.Id }));
         Assert.Empty(await service.GetDraftDeliveryNotes(new GetDraftDeliveryNotesQuery { BusinessPremiseID = "P1", ElectronicDeviceID = "D1" }));
     }
+
+    [Fact]
+    public async Task TheDevicesEmptyDraftIsSavedAgainWhenTheRegisterReopensIt()
+    {
+        using var db = new TestDatabase();
+        var service = await NewService(db);
+        var note = new DeliveryNoteDto { Year = DateTime.Now.Year, DeliveryNoteDate = DateTime.Today, Items = [], Advances = [], DocumentStatus = DocumentStatus.Draft };
+        foreach (var text in typeof(DeliveryNoteDto).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite && p.GetValue(note) == null))
+        {
+            text.SetValue(note, "");
+        }
+        var draft = await service.NewDeliveryNote(new NewDeliveryNoteCommand { DeliveryNote = note });
+        Assert.True(draft.Succeeded, draft.ErrorLines);
+
+        // A new document takes over the device's empty draft and saves it under its own id.
+        var again = await service.NewDeliveryNote(new NewDeliveryNoteCommand { DeliveryNote = draft.Data! });
+
+        Assert.True(again.Succeeded, again.ErrorLines);
+    }
 }

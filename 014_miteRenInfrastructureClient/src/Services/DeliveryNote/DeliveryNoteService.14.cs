@@ -41,15 +41,21 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                     // customer, no items and no advances. At most one may exist per device, so a
                     // second request for a blank note fails instead of adding another. Without a
                     // current POS device the check is skipped.
+                    var incomingNote = Mapper.Map<Core.Domain.Client.Entities.DeliveryNote.DeliveryNote>(command.DeliveryNote);
+                    var incomingIsBlank = string.IsNullOrEmpty(incomingNote.CustomerId) &&
+                        !(incomingNote.DeliveryNoteItems?.Any() ?? false) &&
+                        !(incomingNote.DeliveryNoteAdvances?.Any() ?? false);
+                    var incomingId = command.DeliveryNote.Id;
                     var totalDraftsCount = await db.DeliveryNotes
                     .Include(f => f.DeliveryNoteItems)
                     .Include(f => f.DeliveryNoteAdvances)
                     .CountAsync(f =>
+                        f.Id != incomingId &&
                         f.BusinessPremiseId.Equals(AppContext.CurrentPosDevice.BusinessPremiseID) &&
                         f.ElectronicDeviceId.Equals(AppContext.CurrentPosDevice.ElectronicDeviceID) &&
                         f.DocumentStatus == DocumentStatus.Draft && string.IsNullOrEmpty(f.CustomerId) &&
                         !f.DeliveryNoteItems.Any() && !f.DeliveryNoteAdvances.Any(), cancellationToken);
-                    if (totalDraftsCount > 0)
+                    if (incomingIsBlank && totalDraftsCount > 0)
                     {
                         return Result<Common.DTOs.Document.DeliveryNote.DeliveryNoteDto>.Failure("Draft already exists");
                     }
