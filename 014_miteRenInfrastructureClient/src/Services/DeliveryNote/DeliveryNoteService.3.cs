@@ -78,7 +78,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
                             client.LegalPersons.Update(legalPerson);
                         }
                     }
-                    else
+                    else if (deliveryNote.SaveToCodeTable)
                     {
                         var legalPerson = await client.LegalPersons.Where(f => f.Id.Equals(deliveryNote.CustomerId)).FirstOrDefaultAsync(cancellationToken);
                         if (legalPerson != null)
