@@ -118,7 +118,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             {
                 var item = mapped.Items.FirstOrDefault(f => f.Id.Equals(deliveryNoteItem.Id));
 
-                await foreach (var subItem in deliveryNoteItem.ComponentItems)
+                foreach (var subItem in deliveryNoteItem.ComponentItems)
                 {
                     //find price from main item
                     var foundItem = await context.Items.FirstOrDefaultAsync(f => f.ItemCode == subItem.ItemCode, cancellationToken);
