@@ -177,7 +177,7 @@ public class FURSService : IFURSService
         }
 
         _req = new RestRequest("/echo", Method.Post);
-        _req.AddParameter("EchoRequest", "furs", ParameterType.RequestBody);
+        _req.AddJsonBody(new { EchoRequest = "furs" });
         ErrorCode = "";
         Message = "";
 
