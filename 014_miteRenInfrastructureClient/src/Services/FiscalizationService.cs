@@ -50,11 +50,11 @@ public class FiscalizationService : IFiscalizationService
            Country == Country.Croatia ? CroatianFiscalizationService.FiscalizeInvoice(invoice, forceFail, fiscalizeAll) : Task.FromResult(new FiscalizationResult() { IsOk = false, Message= "Unsupported country" });
 
             // The flag is cleared whether the inner task succeeds or fails; for a faulted task,
-            // reading Result rethrows wrapped in an AggregateException.
+            // the original exception is rethrown without an AggregateException wrapper.
             return fiscalizeInvoiceTask.ContinueWith(t =>
             {
                 IsFiscalizationRunning = false;
-                return t.Result;
+                return t.GetAwaiter().GetResult();
             });
     }
 
@@ -70,7 +70,7 @@ public class FiscalizationService : IFiscalizationService
         return SloveneFiscalizationService.FiscalizeTechnicalCorrection(invoice, forceFail, fiscalizeAll).ContinueWith(t =>
         {
             IsFiscalizationRunning = false;
-            return t.Result;
+            return t.GetAwaiter().GetResult();
         });
     }
 }
