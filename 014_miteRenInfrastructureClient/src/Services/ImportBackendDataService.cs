@@ -239,7 +239,6 @@ public class ImportBackendDataService : IImportBackendDataService
                         }
                     }
 
-                    _syncing = false;
                 }
 
 
@@ -422,6 +421,7 @@ public class ImportBackendDataService : IImportBackendDataService
 
         if (CheckAndLogErrorsFromResult(result))
         {
+            _syncing = true;
             SyncError?.Invoke(this, new EventArgs());
 
             return false;
