@@ -37,14 +37,14 @@ namespace miteRen.Infrastructure.Client.Services
 
         /// <summary>
         /// Results are yielded as they arrive from the server stream; disposing the enumerator
-        /// early stops reading but the call itself is not disposed here.
+        /// early stops reading and disposes the call.
         /// </summary>
         public async IAsyncEnumerable<InventoryDto> GetItemInventoryByWarehouse(GetItemInventoryByWarehouseQuery query, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken = default)
         {
             var _itemInventoryClient = PrepareClient(query);
             var request = Mapper.Map<ItemInventoryByWarehouseRequest>(query);
 
-            var streamingCall = _itemInventoryClient.GetItemInventoryByWarehouse(request, cancellationToken: cancellationToken);
+            using var streamingCall = _itemInventoryClient.GetItemInventoryByWarehouse(request, cancellationToken: cancellationToken);
             // MoveNext is called without the token; cancellation reaches the stream through the
             // token passed when the call was opened.
             while (await streamingCall.ResponseStream.MoveNext())
@@ -72,7 +72,7 @@ namespace miteRen.Infrastructure.Client.Services
             var _itemInventoryClient = PrepareClient(query);
             var request = Mapper.Map<ItemInventoryWeightsRequest>(query);
 
-            var streamingCall = _itemInventoryClient.GetInventoryWeights(request, cancellationToken: cancellationToken);
+            using var streamingCall = _itemInventoryClient.GetInventoryWeights(request, cancellationToken: cancellationToken);
             while (await streamingCall.ResponseStream.MoveNext())
             {
                 var protoResponse = streamingCall.ResponseStream.Current;

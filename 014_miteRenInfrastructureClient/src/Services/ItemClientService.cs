@@ -66,7 +66,7 @@ public class ItemClientService : BaseRpcClient<ItemInventory.ItemInventoryClient
     {
         var client = PrepareClient(query);
         var request = Mapper.Map<ItemInventoryByWarehouseRequest>(query);
-        var response = client.GetItemInventoryByWarehouse(request, cancellationToken: cancellationToken);
+        using var response = client.GetItemInventoryByWarehouse(request, cancellationToken: cancellationToken);
 
         while (await response.ResponseStream.MoveNext(cancellationToken))
         {
@@ -88,7 +88,7 @@ public class ItemClientService : BaseRpcClient<ItemInventory.ItemInventoryClient
     {
         var client = PrepareClient(query);
         var request = Mapper.Map<ItemInventoryWeightsRequest>(query);
-        var response = client.GetInventoryWeights(request, cancellationToken: cancellationToken);
+        using var response = client.GetInventoryWeights(request, cancellationToken: cancellationToken);
 
         while (await response.ResponseStream.MoveNext(cancellationToken))
         {
