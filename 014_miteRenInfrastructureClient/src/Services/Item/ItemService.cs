@@ -260,6 +260,7 @@ public class ItemService(
             CodeTableCacheService.Items.Add(item);
             // TryAdd keeps any entry already stored under the same id.
             CodeTableCacheService.ItemsMap.TryAdd(item.Id, item);
+            return Result.Success();
         }
 
         return Result.Failure("No item to save!");
