@@ -38,6 +38,9 @@ public class PricelistTests
                 new PriceListItem { Id = "2", PriceListId = "S", ItemCode = "A", SellingPrice = 8m },
                 new PriceListItem { Id = "3", PriceListId = "R", ItemCode = "B", SellingPrice = 20m },
                 new PriceListItem { Id = "4", PriceListId = "S", ItemCode = "B", SellingPrice = 15m, EndDate = DateTime.Today.AddDays(-1) });
+            // A special offer on item A for customers 00005 to 00009 only.
+            codeTable.DiscountGroup!.Add(new DiscountGroup { Id = "G", Name = "Customer offer", SpecialOffer = true, PriceSegmentId = "S" });
+            codeTable.Discount!.Add(new Discount { Id = "D", GroupId = "G", ItemFrom = "A", ItemTo = "A", LegalPersonFrom = "00005", LegalPersonTo = "00009", DiscountPercent = 30m });
             await codeTable.SaveChangesAsync();
         }
         await new MainDbMigrator(db.Factory).Migrate();
@@ -87,5 +90,18 @@ public class PricelistTests
         Assert.Equal(10m, a.SellingPrice);
         Assert.Equal(10m, a.PricelistSellingPrice);
         Assert.Equal(5m, a.Discount);
+    }
+
+    [Fact]
+    public async Task SpecialOfferForARangeOfCustomersIsGivenOnlyToThem()
+    {
+        using var db = new TestDatabase();
+        var service = await SeededService(db);
+
+        var inside = service.GetSpecialOfferDiscount(new GetSpecialOfferDiscountQuery { Items = [new ItemInfo { ItemCode = "A" }], LegalPersonId = "7" });
+        var outside = service.GetSpecialOfferDiscount(new GetSpecialOfferDiscountQuery { Items = [new ItemInfo { ItemCode = "A" }], LegalPersonId = "12" });
+
+        Assert.Equal(30m, Assert.Single(inside).Discount);
+        Assert.Empty(outside);
     }
 }

@@ -68,13 +68,21 @@ public partial class PricelistService(IPosDbContextFactory dbFactory, IMapper ma
             await using PosDbContext dbContext = await DbFactory.CreateDbContextAsync();
             Task<CompanyInfoDto?> companyInfoTask = CompanyInfoProvider.GetCompanyInfo();
             Task<List<PriceList>> priceListsTask = dbContext.PriceList.AsNoTracking().ToListAsync();
+            await priceListsTask;
             Task<List<PriceListItem>> priceListItemsTask = dbContext.PriceListItem.AsNoTracking().ToListAsync();
+            await priceListItemsTask;
             Task<List<PriceListLegalPerson>> legalPersonsTask = dbContext.PriceListLegalPerson.AsNoTracking().ToListAsync();
+            await legalPersonsTask;
             Task<List<miteRen.Core.Domain.Client.Entities.Item>> itemsTask = dbContext.Items.AsNoTracking().ToListAsync();
+            await itemsTask;
             Task<List<Discount>> discountsTask = dbContext.Discount.AsNoTracking().ToListAsync();
+            await discountsTask;
             Task<List<DiscountGroup>> discountGroupsTask = dbContext.DiscountGroup.AsNoTracking().ToListAsync();
+            await discountGroupsTask;
             Task<List<ItemDiscount>> itemDiscountsTask = dbContext.ItemDiscount.AsNoTracking().ToListAsync();
+            await itemDiscountsTask;
             Task<List<Discount2>> discount2Task = dbContext.Discount2.AsNoTracking().ToListAsync();
+            await discount2Task;
             await Task.WhenAll(companyInfoTask, priceListsTask, priceListItemsTask, legalPersonsTask, itemsTask, discountsTask, discountGroupsTask, itemDiscountsTask, discount2Task);
 
             CompanyInfo = companyInfoTask.Result;
@@ -182,21 +190,18 @@ public partial class PricelistService(IPosDbContextFactory dbFactory, IMapper ma
             PriceInfoForItemDto resultItem = new PriceInfoForItemDto { ItemCode = queryItem.ItemCode };
             bool hasDiscount = false, hasSellingPrice = false, hasPricelistSellingPrice = false;
 
-            // First check if any specific forced pricelist is defined
+            // First check if any specific forced pricelist is defined. A forced item outside its
+            // own StartDate..EndDate window, compared against today's date, counts as absent, so
+            // the ordered lists below price the item.
             if (!string.IsNullOrEmpty(queryItem.ForcedPriceList) &&
                 ForcedPricelists.TryGetValue(queryItem.ForcedPriceList, out var forcedPricelist) &&
-                forcedPricelist.ItemsMap.TryGetValue(queryItem.ItemCode, out var forcedPriceListItem))
+                forcedPricelist.ItemsMap.TryGetValue(queryItem.ItemCode, out var forcedPriceListItem) &&
+                !(forcedPriceListItem.StartDate > DateTime.Today) &&
+                !(forcedPriceListItem.EndDate < DateTime.Today))
             {
-                // Each of these continue statements skips the whole item. It never reaches the
-                // ordered loop below, so the result holds no entry for this pair.
+                // This continue skips the whole item. It never reaches the ordered loop below, so
+                // the result holds no entry for this pair.
                 if (queryItem.ForcedPriceList != forcedPricelist.Id)
-                    continue;
-
-                // A forced item outside its own StartDate..EndDate window, compared against
-                // today's date, counts as absent for this query.
-                if (forcedPriceListItem.StartDate is DateTime start && start > DateTime.Today)
-                    continue;
-                if (forcedPriceListItem.EndDate is DateTime end && end < DateTime.Today)
                     continue;
 
                 var priceListItem = forcedPriceListItem;
@@ -697,6 +702,8 @@ public partial class PricelistService(IPosDbContextFactory dbFactory, IMapper ma
                             (w.DateFrom == null || w.DateFrom <= DateTime.Today) &&
                             (w.DateTo == null || w.DateTo >= DateTime.Today))
             .Join(DbQueryDiscount, cenikGrp => cenikGrp.Id, cenik => cenik.GroupId, (cenikGrp, cenik) => new { cenikGrp, cenik })
+            .Where(a => (string.IsNullOrEmpty(a.cenik.LegalPersonFrom) || string.Compare(a.cenik.LegalPersonFrom, query.LegalPersonId) <= 0) &&
+                           (string.IsNullOrEmpty(a.cenik.LegalPersonTo) || !(string.Compare(a.cenik.LegalPersonTo, query.LegalPersonId) < 0)))
             .ToList();
 
         // The join on ItemFrom yields an item once for every Discount row whose ItemFrom equals
