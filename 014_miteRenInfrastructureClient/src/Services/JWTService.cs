@@ -164,15 +164,12 @@ namespace miteRen.Infrastructure.Client.Services
             => ParseToken(tokenString, false);
 
         /// <summary>
-        /// Returns false on the first differing byte, so the time taken varies with where the
-        /// mismatch is.
+        /// Compares every byte, so the time taken does not depend on where a mismatch is.
         /// </summary>
         private static bool AreEqual(byte[]? a, byte[] b)
         {
             if (a.Length != b.Length) return false;
-            for (int i = 0; i < a.Length; i++)
-                if (a[i] != b[i]) return false;
-            return true;
+            return CryptographicOperations.FixedTimeEquals(a, b);
         }
     }
 }
