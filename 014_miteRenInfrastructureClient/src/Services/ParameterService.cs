@@ -220,7 +220,8 @@ namespace miteRen.Infrastructure.Client.Services
 
                     await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
 
-                    // Always inserts a new row with a fresh id and never updates an existing one.
+                    // Updates the existing row for this company, premises and device when there is
+                    // one, otherwise inserts a new row with a fresh id.
                     // UserId and ViewMode are left at their defaults.
                     var parameter = new Parameter
                     {
@@ -232,7 +233,16 @@ namespace miteRen.Infrastructure.Client.Services
                         ElectronicDeviceId = PosContext.CurrentPosDevice?.ElectronicDeviceID ?? string.Empty
                     };
 
-                    await dbContext.Parameter.AddAsync(parameter, cancellationToken);
+                    var existing = await dbContext.Parameter
+                        .FirstOrDefaultAsync(w => w.Name == parameter.Name
+                            && w.CompanyId == parameter.CompanyId
+                            && w.BuisnessPremiseId == parameter.BuisnessPremiseId
+                            && w.ElectronicDeviceId == parameter.ElectronicDeviceId, cancellationToken);
+
+                    if (existing != null)
+                        existing.Value = parameter.Value;
+                    else
+                        await dbContext.Parameter.AddAsync(parameter, cancellationToken);
                     await dbContext.SaveChangesAsync(cancellationToken);
 
                     return true;
