@@ -10,7 +10,7 @@ namespace miteRen.Infrastructure.Client.Services
 {
     /// <summary>
     /// Device parameters are keyed by name plus premise, company and device id, while common
-    /// parameters are matched by name alone.
+    /// parameters are keyed by name on rows with no premise, company or device id.
     /// </summary>
     public class PosParameterService : IPosParameterService
     {
@@ -79,10 +79,13 @@ namespace miteRen.Infrastructure.Client.Services
                 var db = await DbContextFactory.CreateDbContextAsync();
                 try
                 {
-                    // The lookup filters on name only, so a device-specific row with the same name
-                    // can be returned here.
+                    // Only shared rows with null ids are considered, so device-specific rows with
+                    // the same name are skipped.
                     var paramValue = await db.PosParameter.Where(p =>
-                            p.Name == paramName).Select(p => p.Value)
+                            p.Name == paramName &&
+                            p.BuisnessPremiseId == null &&
+                            p.CompanyId == null &&
+                            p.ElectronicDeviceId == null).Select(p => p.Value)
                         .AsNoTracking()
                         .FirstOrDefaultAsync();
 
@@ -168,10 +171,13 @@ namespace miteRen.Infrastructure.Client.Services
             {
                 try
                 {
-                    // A device-specific row with the same name can match here and be overwritten
-                    // instead of a shared row.
+                    // Only the shared row with null ids can match, so device-specific rows with
+                    // the same name are left untouched.
                     var param = await db.PosParameter.FirstOrDefaultAsync(p =>
-                        p.Name == paramName);
+                        p.Name == paramName &&
+                        p.BuisnessPremiseId == null &&
+                        p.CompanyId == null &&
+                        p.ElectronicDeviceId == null);
 
                     if (param is null)
                     {
