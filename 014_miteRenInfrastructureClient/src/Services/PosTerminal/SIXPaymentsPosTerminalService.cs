@@ -216,8 +216,10 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
         View.OnNext(false);
 
         TransactionCancelledAction?.Invoke();
+        VoidCancelledAction?.Invoke();
         // The cancel callback fires at most once per transaction.
         TransactionCancelledAction = null;
+        VoidCancelledAction = null;
 
         return Task.CompletedTask;
     }
@@ -519,6 +521,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
         // The cancel callback is cleared first, so a later CancelTransaction cannot fire it for a
         // transaction that has already finished.
         TransactionCancelledAction = null;
+        VoidCancelledAction = null;
 
         try
         {
