@@ -155,12 +155,11 @@ public partial class RegisterService : IRegisterService
     {
         await using var posDbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
         await using var codeTableDbContext = await CodeTableContextFactory.CreateDbContextAsync(cancellationToken);
-        // The first filter drops RegisterOpen entries, yet the per-group loop searches for them.
-        // As written, indexWhereRestart stays -1 for every group and no rows are added.
+        // Cash entries, including RegisterOpen entries, are grouped by their creation day.
         var transactions = await posDbContext.RegisterEntry
-            .Where(x => x.Type == EntryType.Cash && x.BookingType != EntryBookingType.RegisterOpen)
+            .Where(x => x.Type == EntryType.Cash)
             .Where(x => x.Creation != null && x.Creation.Value.Date >= query.FromDate.Date && x.Creation.Value.Date <= query.ToDate.Date)
-            .GroupBy(x => x.Creation)
+            .GroupBy(x => x.Creation.Value.Date)
             .Select(x => new KeyValueItem<DateTime?, List<RegisterEntry>>(x.Key, x.ToList()))
             .ToListAsync(cancellationToken);
         try
@@ -188,7 +187,7 @@ public partial class RegisterService : IRegisterService
             {
                 foreach (var transaction in transactions)
                 {
-                    // Each group holds the entries sharing one Creation timestamp. Only groups
+                    // Each group holds the entries sharing one Creation day. Only groups
                     // containing a RegisterOpen entry produce a report row, and the first such
                     // entry anchors the session.
                     var indexWhereRestart = transaction.Value.FindIndex(entry => entry.BookingType == EntryBookingType.RegisterOpen);
@@ -199,7 +198,7 @@ public partial class RegisterService : IRegisterService
 
                         var signatureToCheck = openEntry.Signature;
                         // Session membership is by equal Signature within the group, so entries
-                        // with a matching signature in other timestamp groups are not included.
+                        // with a matching signature in other day groups are not included.
                         var sameGroupEntries = transaction.Value.Where(f => f.Signature == openEntry.Signature).ToList();
 
                         var z1 = new CashierReportData();
@@ -224,10 +223,9 @@ public partial class RegisterService : IRegisterService
                         DateTime? closeDate = null;
                         if (sameGroupEntries != null)
                         {
-                            // The closing date is the Creation of the last same-signature entry in
-                            // list order. Because the group is keyed by Creation, it equals the
-                            // opening date.
-                            closeDate = sameGroupEntries.Last().Creation;
+                            // The closing date is the latest Creation of the same-signature
+                            // entries within the day group.
+                            closeDate = sameGroupEntries.Max(e => e.Creation);
                         }
 
                         z1.OpeningDate = openDate;
