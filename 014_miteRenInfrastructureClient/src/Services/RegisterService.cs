@@ -66,7 +66,7 @@ public partial class RegisterService(
         // tick of its day. A To of 14:30 therefore still includes invoices issued at 23:59 that
         // day.
         fromDate = fromDate.Date;
-        toDate = toDate.Date.AddDays(1).AddTicks(-1);
+        toDate = toDate.Date == DateTime.MaxValue.Date ? DateTime.MaxValue : toDate.Date.AddDays(1).AddTicks(-1);
 
         // These are the ids of invoices issued inside the widened date range. Later filters test
         // membership against this in-memory list.
@@ -170,9 +170,9 @@ public partial class RegisterService(
             {
                 // This yields the code-table entries whose code equals a payment method's export
                 // code. Distinct keeps one entry per code even when several methods share it.
-                var query2 = from a in posDb.PaymentMethodTypes
-                             from c in codeTableDb.CrmCodes
-                                 .Where(c => c.CodeTypeId == "6331" && c.Code == a.ExportCode)
+                var exportCodes = posDb.PaymentMethodTypes.Select(a => a.ExportCode).ToList();
+                var query2 = from c in codeTableDb.CrmCodes
+                                 .Where(c => c.CodeTypeId == "6331" && exportCodes.Contains(c.Code))
                              select c;
                 registerData.PaymentMethodTypes = query2.Distinct().Select(PosMapper.MapToCrmCodeDto).ToList();
             }
