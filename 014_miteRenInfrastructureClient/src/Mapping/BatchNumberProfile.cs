@@ -12,6 +12,7 @@ namespace miteRen.Infrastructure.Client.Mapping
         public BatchNumberProfile()
         {
             CreateMap<Batch, BatchDto>();
+            CreateMap<SerialNumber, SerialNumberDto>();
 
             // Member names must match, since the query is copied property by property.
             CreateMap<GetBatchNumbersQuery, GetRemoteBatchNumbersQuery>();

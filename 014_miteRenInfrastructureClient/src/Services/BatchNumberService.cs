@@ -10,6 +10,8 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using MediatR;
+using Grpc.Core;
+using miteRen.Core.Domain.Client.Exceptions;
 
 namespace miteRen.Infrastructure.Client.Services
 {
@@ -27,8 +29,9 @@ namespace miteRen.Infrastructure.Client.Services
         }
 
         /// <summary>
-        /// Tries the server first and reads the local database only on HttpRequestException; other
-        /// exceptions, including cancellation, propagate. The result is never null.
+        /// Tries the server first and reads the local database only when the server can't be
+        /// reached (HttpRequestException, a failed login before the call or an unavailable gRPC
+        /// server); other exceptions, including cancellation, propagate. The result is never null.
         /// </summary>
         public async Task<List<BatchDto>> GetBatchNumbers(GetBatchNumbersQuery request, CancellationToken cancellationToken = default)
         {
@@ -43,7 +46,7 @@ namespace miteRen.Infrastructure.Client.Services
                 var remoteRequest = _mapper.Map<GetRemoteBatchNumbersQuery>(request);
                 batches = await _mediator.Send(remoteRequest, cancellationToken);
             }
-            catch (HttpRequestException)
+            catch (Exception ex) when (ex is HttpRequestException || ex is NoInternetAccessException || ex is RpcException { StatusCode: StatusCode.Unavailable })
             {
                 batches = await GetLocalBatchNumbersAsync(db, request, cancellationToken);
             }

@@ -8,6 +8,8 @@ using miteRen.Core.Application.Client.Features.SerialNumber.Services;
 using miteRen.Infrastructure.Client.Persistence.App;
 using Microsoft.EntityFrameworkCore;
 using miteRen.Core.Domain.Client.Entities.Invoice;
+using Grpc.Core;
+using miteRen.Core.Domain.Client.Exceptions;
 
 namespace miteRen.Infrastructure.Client.Services;
 
@@ -46,10 +48,11 @@ public class SerialNumberService : ISerialNumberService
             await Task.WhenAll(remoteTask, usedTask);
             return remoteTask.Result;
         }
-        catch (HttpRequestException)
+        catch (Exception ex) when (ex is HttpRequestException || ex is NoInternetAccessException || ex is RpcException { StatusCode: StatusCode.Unavailable })
         {
-            // Only HttpRequestException falls back to the local store; cancellation and other
-            // errors propagate.
+            // Only an unreachable server (HttpRequestException, a failed login before the call or an
+            // unavailable gRPC server) falls back to the local store; cancellation and other errors
+            // propagate.
             return await GetLocalSerialNumbersAsync(db, request, await usedTask, cancellationToken);
         }
     }
