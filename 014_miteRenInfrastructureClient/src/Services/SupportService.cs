@@ -17,8 +17,8 @@ public class SupportService : ISupportService
     {
         if (AppContext.CurrentPosDevice != null)
         {
-            File.Open("./Data/companies/" + AppContext.CurrentPosDevice.CompanyID + "/miteRen.db", FileMode.Open);
-            File.Open("./Data/companies/" + AppContext.CurrentPosDevice.CompanyID + "/miteRen_codetable.db", FileMode.Open);
+            File.Open("./Data/companies/" + AppContext.CurrentPosDevice.CompanyID + "/miteRen.db", FileMode.Open).Dispose();
+            File.Open("./Data/companies/" + AppContext.CurrentPosDevice.CompanyID + "/miteRen_codetable.db", FileMode.Open).Dispose();
         }
         return Task.CompletedTask;
     }
