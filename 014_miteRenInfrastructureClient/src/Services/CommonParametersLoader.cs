@@ -184,11 +184,9 @@ namespace miteRen.Infrastructure.Client.Services
                         var additionalParameters = basicParameterQuery.Where(f =>
                             additionalParameterNames.Any(prop => prop.Equals(f.Name)));
 
-                        // Both queries are run here, one after the other, before the report
-                        // defaults are built.
-                        var opt = Task.FromResult(await parameterQuery.ToListAsync());
-                        var additionalParameterTask = Task.FromResult(await additionalParameters.ToListAsync());
-                        foreach (var parameter in await opt)
+                        // The context runs one query at a time, so each list is read when it is
+                        // used; the additional parameters are read after the report defaults are built.
+                        foreach (var parameter in await parameterQuery.ToListAsync())
                         {
                             var property = properties
                                 .Where(f => f.Name.Equals(parameter.Name)).FirstOrDefault();
@@ -257,7 +255,7 @@ namespace miteRen.Infrastructure.Client.Services
 
                         DefaultReports = await CreateDefaultReportObject(basicParameterQuery);
                         //Additional task done
-                        var additionalParameters1 = await additionalParameterTask;
+                        var additionalParameters1 = await additionalParameters.ToListAsync();
 
                         // Convert.ToBoolean and Convert.ToInt32 turn a missing row (a null string)
                         // into false and 0. Other defaults are set explicitly below.
