@@ -99,7 +99,7 @@ public partial class RegisterService : IRegisterService
         // booked and an empty number is returned.
         var register = await RefreshRegister(cancellationToken);
 
-        // D9-302 - If User is not on received udpate
+        // If User is not on received update
         if (register == null)
         {
             return (false, string.Empty);
@@ -171,7 +171,7 @@ public partial class RegisterService : IRegisterService
             var data = new List<CashierReportData>();
             var register = await RefreshRegister(cancellationToken);
 
-            // D9-302 - If User is not on received udpate
+            // If User is not on received update
             if (register == null)
             {
                 // With no current register an empty report is returned, the same shape as the
