@@ -101,7 +101,7 @@ namespace miteRen.Infrastructure.Client.Services
             X509Certificate2 cert = GetCert() ?? throw new Exception("Certificate not found.");
             if (forceFail)
             {
-                var result1 = new FiscalizationResult()
+                var failedResult = new FiscalizationResult()
                 {
                     IsOk = false,
                     Message = "Force fail",
@@ -109,7 +109,7 @@ namespace miteRen.Infrastructure.Client.Services
 
                 // The issue date is formatted with a space here. An invoice number that is
                 // null counts as 1, as in BuildRequest.
-                result1.ZOI = CalculateZastKod(
+                failedResult.ZOI = CalculateZastKod(
                     cert,
                     companyTaxNumber,
                     invoice.IssueDateTime.GetValueOrDefault().ToString("dd.MM.yyyy HH:mm:ss"),
@@ -117,7 +117,7 @@ namespace miteRen.Infrastructure.Client.Services
                     invoice.BusinessPremiseId,
                     invoice.ElectronicDeviceId,
                     invoice.TotalAmount.GetValueOrDefault().ToString("F2", CultureInfo.InvariantCulture) ?? "");
-                return result1;
+                return failedResult;
             }
 
             var result = await SendRequest(invoice, cert, Test, fiscalizeAll);

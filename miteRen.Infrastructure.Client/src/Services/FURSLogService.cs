@@ -32,9 +32,9 @@ public class FURSLogService : IFURSLogService
 
         await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
 
-        var g = Mapper.Map<FURSLog>(itemToAdd);
+        var fursLog = Mapper.Map<FURSLog>(itemToAdd);
         
-        dbContext.FURSLog.Add(g);
+        dbContext.FURSLog.Add(fursLog);
 
         // The invoice is looked up through the same context so that the log insert and the
         // sequence bump are saved together in one SaveChanges.

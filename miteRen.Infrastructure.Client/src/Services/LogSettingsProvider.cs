@@ -61,8 +61,8 @@ public class LogSettingsProvider : ILogSettingsProvider
     {
         GetLoggingLevelQuery query = new();
         // Blocks the calling thread until the mediator query completes.
-        var svalue = Mediator.Send(query).GetAwaiter().GetResult();
-        if (svalue!.Data == null)
+        var storedLevel = Mediator.Send(query).GetAwaiter().GetResult();
+        if (storedLevel!.Data == null)
         {
             // When nothing is stored, the level defaults to Warning and that default is written
             // back, so later reads find a stored value.
@@ -75,7 +75,7 @@ public class LogSettingsProvider : ILogSettingsProvider
         }
         else
         {
-            LoggingLevel = svalue.Data;
+            LoggingLevel = storedLevel.Data;
             return LoggingLevel;
         }
     }

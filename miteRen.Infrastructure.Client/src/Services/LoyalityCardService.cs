@@ -28,12 +28,12 @@ public class LoyalityCardService(GrpcChannelProvider channelProvider, IVersionSe
             // PrepareClient runs inside the try, so a failure to build the client also ends in
             // null.
             var client = PrepareClient(query);
-            GetLoyalityCardRequest gllCardReq = new()
+            GetLoyalityCardRequest cardRequest = new()
             {
                 CardId = query.CardId,
                 CustomerId = query.CustomerId,
             };
-            var res = await client.GetLoyalityCardAsync(gllCardReq, cancellationToken: cancellationToken);
+            var res = await client.GetLoyalityCardAsync(cardRequest, cancellationToken: cancellationToken);
             return Mapper.Map<LoyalityCardDto>(res);
         }
         catch (Exception)

@@ -105,8 +105,8 @@ public partial class RegisterService : IRegisterService
             return (false, string.Empty);
         }
 
-        var z = await posDbContext.Register.Where(f => f.Id.Equals(register.RegisterId)).FirstOrDefaultAsync(cancellationToken);
-        var splitByLegalPerson = z?.SplitByLegalPerson;
+        var storedRegister = await posDbContext.Register.Where(f => f.Id.Equals(register.RegisterId)).FirstOrDefaultAsync(cancellationToken);
+        var splitByLegalPerson = storedRegister?.SplitByLegalPerson;
         var parameters = new GetParameterQuery() { Name = "RegisterSettings" };
         RegisterSettingsModel? parameterDto = null;
         var parameterSetting = await Mediator.Send(parameters, cancellationToken);
@@ -179,8 +179,8 @@ public partial class RegisterService : IRegisterService
                 return new CashierAll(query.FromDate, query.ToDate, new List<CashierReportData>());
             }
 
-            var z = await posDbContext.Register.Where(f => f.Id == register.RegisterId).FirstOrDefaultAsync(cancellationToken);
-            var splitByLegalPerson = z?.SplitByLegalPerson;
+            var storedRegister = await posDbContext.Register.Where(f => f.Id == register.RegisterId).FirstOrDefaultAsync(cancellationToken);
+            var splitByLegalPerson = storedRegister?.SplitByLegalPerson;
 
             // Individual reports produce no rows here, so only the summarised mode fills data.
             if (query.Indivdual == false)
@@ -201,7 +201,7 @@ public partial class RegisterService : IRegisterService
                         // with a matching signature in other day groups are not included.
                         var sameGroupEntries = transaction.Value.Where(f => f.Signature == openEntry.Signature).ToList();
 
-                        var z1 = new CashierReportData();
+                        var cashierReport = new CashierReportData();
                         decimal resultVouchersSale = 0;
                         decimal resultCashInTransit = 0;
                         decimal resultCashInTransitDirect = 0;
@@ -228,8 +228,8 @@ public partial class RegisterService : IRegisterService
                             closeDate = sameGroupEntries.Max(e => e.Creation);
                         }
 
-                        z1.OpeningDate = openDate;
-                        z1.ClosingDate = closeDate;
+                        cashierReport.OpeningDate = openDate;
+                        cashierReport.ClosingDate = closeDate;
 
                         var valuesToAdd = sameGroupEntries.ToList();
                         List<decimal> resultToAdd = new List<decimal>();
@@ -321,23 +321,23 @@ public partial class RegisterService : IRegisterService
                         {
                             // Amounts are rounded to two decimals with the default midpoint rule
                             // and the suffix is fixed. For example 12.345 is shown as "12.34 EUR".
-                            z1.Cash = LocalizationService.Localize("Cash") + " " + Math.Round(resultCash ?? 0.0M, 2) + " EUR";
-                            z1.VouchersSale = LocalizationService.Localize("Summary_Vouchers_Purchase") + " " + Math.Round(resultVouchersSale, 2) + " EUR";
-                            z1.CashInTransit = LocalizationService.Localize("Summary_Cash_In_Transit") + " " + Math.Round(resultCashInTransit, 2) + " EUR";
-                            z1.CashInTransitDirect = LocalizationService.Localize("TransitCashDirect") + " " + Math.Round(resultCashInTransitDirect, 2) + " EUR";
-                            z1.CashInTransaction = LocalizationService.Localize("Cash_In_Transaction") + " " + Math.Round(resultCashInTransaction, 2) + " EUR";
-                            z1.CashOutTransaction = LocalizationService.Localize("Cash_Out_Transaction") + " " + Math.Round(resultCashOutTransaction, 2) + " EUR";
-                            z1.CashIn = LocalizationService.Localize("Cash_In") + " " + Math.Round(resultCashIn, 2) + " EUR";
-                            z1.CashOut = LocalizationService.Localize("Cash_Out") + " " + Math.Round(resultCashOut, 2) + " EUR";
-                            z1.CashToDrawer = LocalizationService.Localize("TransitToDrawers") + " " + Math.Round(resultCashToDrawer, 2) + " EUR";
-                            z1.ExpensesObject = LocalizationService.Localize("Expenses_Object") + " " + Math.Round(resultSalesExpensesObject, 2) + " EUR";
-                            z1.ExpensesAdministration = LocalizationService.Localize("Expenses_Administration") + " " + Math.Round(resultSalesExpensesAdministraiton, 2) + " EUR";
-                            z1.Country = LocalizationService.Localize("Country");
-                            z1.Postcode = LocalizationService.Localize("Postcode");
-                            z1.Street = LocalizationService.Localize("Street");
-                            z1.Housenumber = LocalizationService.Localize("Housenumber");
-                            z1.Signature = signatureToCheck;
-                            data.Add(z1);
+                            cashierReport.Cash = LocalizationService.Localize("Cash") + " " + Math.Round(resultCash ?? 0.0M, 2) + " EUR";
+                            cashierReport.VouchersSale = LocalizationService.Localize("Summary_Vouchers_Purchase") + " " + Math.Round(resultVouchersSale, 2) + " EUR";
+                            cashierReport.CashInTransit = LocalizationService.Localize("Summary_Cash_In_Transit") + " " + Math.Round(resultCashInTransit, 2) + " EUR";
+                            cashierReport.CashInTransitDirect = LocalizationService.Localize("TransitCashDirect") + " " + Math.Round(resultCashInTransitDirect, 2) + " EUR";
+                            cashierReport.CashInTransaction = LocalizationService.Localize("Cash_In_Transaction") + " " + Math.Round(resultCashInTransaction, 2) + " EUR";
+                            cashierReport.CashOutTransaction = LocalizationService.Localize("Cash_Out_Transaction") + " " + Math.Round(resultCashOutTransaction, 2) + " EUR";
+                            cashierReport.CashIn = LocalizationService.Localize("Cash_In") + " " + Math.Round(resultCashIn, 2) + " EUR";
+                            cashierReport.CashOut = LocalizationService.Localize("Cash_Out") + " " + Math.Round(resultCashOut, 2) + " EUR";
+                            cashierReport.CashToDrawer = LocalizationService.Localize("TransitToDrawers") + " " + Math.Round(resultCashToDrawer, 2) + " EUR";
+                            cashierReport.ExpensesObject = LocalizationService.Localize("Expenses_Object") + " " + Math.Round(resultSalesExpensesObject, 2) + " EUR";
+                            cashierReport.ExpensesAdministration = LocalizationService.Localize("Expenses_Administration") + " " + Math.Round(resultSalesExpensesAdministraiton, 2) + " EUR";
+                            cashierReport.Country = LocalizationService.Localize("Country");
+                            cashierReport.Postcode = LocalizationService.Localize("Postcode");
+                            cashierReport.Street = LocalizationService.Localize("Street");
+                            cashierReport.Housenumber = LocalizationService.Localize("Housenumber");
+                            cashierReport.Signature = signatureToCheck;
+                            data.Add(cashierReport);
                         }
                     }
                 }

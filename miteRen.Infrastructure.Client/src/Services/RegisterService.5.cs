@@ -14,7 +14,7 @@ public partial class RegisterService : IRegisterService
     public async Task<DevExpress.XtraReports.UI.XtraReport?> GetCashierReportPDF(GetCashierReportPDFQuery query, CancellationToken cancellationToken)
     {
         await using var db = await ContextFactory.CreateDbContextAsync(cancellationToken);
-        await using var cds = await CodeTableDbContextFactory.CreateDbContextAsync(cancellationToken);
+        await using var codeTableDb = await CodeTableDbContextFactory.CreateDbContextAsync(cancellationToken);
 
         // With no register configured, an empty one is used and the lookup below finds no
         // register, leaving the opening balance null.
@@ -29,7 +29,7 @@ public partial class RegisterService : IRegisterService
         // so the whole table is read regardless of the range.
         exportData = exportData.Where(w => w.Date >= query.FromDate && w.Date <= query.ToDate).ToList();
 
-        var type = await cds.RegisterExpenseType.ToListAsync(cancellationToken);
+        var expenseTypes = await codeTableDb.RegisterExpenseType.ToListAsync(cancellationToken);
 
         // No entries in the range means no report, and the caller receives null.
         if (exportData.Count == 0)
@@ -39,7 +39,7 @@ public partial class RegisterService : IRegisterService
 
         int number = 1;
 
-        var reg = await cds.Register.Where(w => w.Id == register.RegisterId).FirstOrDefaultAsync(cancellationToken);
+        var reg = await codeTableDb.Register.Where(w => w.Id == register.RegisterId).FirstOrDefaultAsync(cancellationToken);
 
         // A null balance stays null through every day, since adding to null yields null.
         var balanceBefore = reg?.StartingBalance.GetValueOrDefault();
@@ -63,9 +63,9 @@ public partial class RegisterService : IRegisterService
 
                 // Expense type "0" and unknown type ids leave the note unchanged; known ones
                 // prefix it with the type name in parentheses.
-                if(regEntry.ExpenseType != "0" && type.Where(w => w.Id == regEntry.ExpenseType).Any())
+                if(regEntry.ExpenseType != "0" && expenseTypes.Where(w => w.Id == regEntry.ExpenseType).Any())
                 {
-                    regEntry.Note = $"({type.Where(w => w.Id == regEntry.ExpenseType).Select(s => s.Name).FirstOrDefault()}) {regEntry.Note}";
+                    regEntry.Note = $"({expenseTypes.Where(w => w.Id == regEntry.ExpenseType).Select(s => s.Name).FirstOrDefault()}) {regEntry.Note}";
                 }
 
                 // Consecutive numbering restarts at 1 for each day.
@@ -97,7 +97,7 @@ public partial class RegisterService : IRegisterService
     public async Task<DevExpress.XtraReports.UI.XtraReport?> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken)
     {
         await using var db = await ContextFactory.CreateDbContextAsync(cancellationToken);
-        await using var cds = await CodeTableDbContextFactory.CreateDbContextAsync(cancellationToken);
+        await using var codeTableDb = await CodeTableDbContextFactory.CreateDbContextAsync(cancellationToken);
 
         var exportData = await db.RegisterEntry
             .GroupBy(g => g.Date)
@@ -106,7 +106,7 @@ public partial class RegisterService : IRegisterService
 
         exportData = exportData.Where(w => w.Date >= query.FromDate && w.Date <= query.ToDate).ToList();
 
-        var type = await cds.RegisterExpenseType.ToListAsync(cancellationToken);
+        var expenseTypes = await codeTableDb.RegisterExpenseType.ToListAsync(cancellationToken);
 
         if (exportData.Count == 0)
             return null;
@@ -120,9 +120,9 @@ public partial class RegisterService : IRegisterService
             {
                 var regEntry = Mapper.Map<RegisterEntryReportDto>(entry);
 
-                if (regEntry.ExpenseType != "0" && type.Where(w => w.Id == regEntry.ExpenseType).Any())
+                if (regEntry.ExpenseType != "0" && expenseTypes.Where(w => w.Id == regEntry.ExpenseType).Any())
                 {
-                    regEntry.Note = $"({type.Where(w => w.Id == regEntry.ExpenseType).Select(s => s.Name).FirstOrDefault()}) {regEntry.Note}";
+                    regEntry.Note = $"({expenseTypes.Where(w => w.Id == regEntry.ExpenseType).Select(s => s.Name).FirstOrDefault()}) {regEntry.Note}";
                 }
 
                 // Unlike the cashier report, numbering runs across all days without restarting.

@@ -171,10 +171,10 @@ public partial class RegisterService(
                 // This yields the code-table entries whose code equals a payment method's export
                 // code. Distinct keeps one entry per code even when several methods share it.
                 var exportCodes = posDb.PaymentMethodTypes.Select(a => a.ExportCode).ToList();
-                var query2 = from c in codeTableDb.CrmCodes
-                                 .Where(c => c.CodeTypeId == "6331" && exportCodes.Contains(c.Code))
-                             select c;
-                registerData.PaymentMethodTypes = query2.Distinct().Select(PosMapper.MapToCrmCodeDto).ToList();
+                var paymentCodes = from c in codeTableDb.CrmCodes
+                                       .Where(c => c.CodeTypeId == "6331" && exportCodes.Contains(c.Code))
+                                   select c;
+                registerData.PaymentMethodTypes = paymentCodes.Distinct().Select(PosMapper.MapToCrmCodeDto).ToList();
             }
         
         foreach (var invoice in invoices)
@@ -505,7 +505,7 @@ public partial class RegisterService(
         AppContext.ClearTrack();
         // Every returned row carries the same fiscal printer id taken from the filter, which may
         // be null.
-        var fiscalPger = query.Filter?.FiscalPrinterId;
+        var fiscalPrinterId = query.Filter?.FiscalPrinterId;
         var registerInvoiceData = new List<RegisterInvoiceDto>();
         foreach (var invoice in invoices)
         {
@@ -525,7 +525,7 @@ public partial class RegisterService(
                     IssueDateTime = invoice.IssueDateTime,
                     PaidAmount = invoice.PaidAmount,
                     ReturnAmount = invoice.ReturnAmount,
-                    FiscalPrinterId = fiscalPger,
+                    FiscalPrinterId = fiscalPrinterId,
                     ShiftId = invoice.ShiftCashierId,
                     IsFiscalized = true,
                     VATSummary = [],

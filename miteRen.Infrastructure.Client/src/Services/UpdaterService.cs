@@ -73,9 +73,9 @@ public class UpdaterService : BaseRpcClient<VersionRpc.VersionRpcClient>, IUpdat
         try
         {
             miteRen.gRPC.Protos.VersionRpc.VersionRpcClient client = PrepareClient(request);
-            var request1 = new InstallerRequest();
+            var installerRequest = new InstallerRequest();
 
-            var call = client.GetInstaller(request1, cancellationToken: cancellationToken);
+            var call = client.GetInstaller(installerRequest, cancellationToken: cancellationToken);
             var fs = new FileStream(Path.GetTempPath() + "miteRen.exe", FileMode.Create, 
                 FileAccess.Write, FileShare.None);
             try
@@ -121,10 +121,10 @@ public class UpdaterService : BaseRpcClient<VersionRpc.VersionRpcClient>, IUpdat
         request.Version ??= VersionService.GetCurrentVersion();
         var client = PrepareClient(request);
 
-        var response1 = Mapper.Map<VersionCompatibilityRequest>(request);
+        var compatibilityRequest = Mapper.Map<VersionCompatibilityRequest>(request);
 
         var response = await client.IsVersionCompatibleAsync(
-                request: response1,
+                request: compatibilityRequest,
                 cancellationToken: cancellationToken);
 
         return new()

@@ -130,19 +130,19 @@ public class ItemService(
         // Any and the later ToList are two separate queries against the same filter.
         if (data.Any())
         {
-            var data2 = data.ToList();
+            var eanCodes = data.ToList();
             // Rows are de-duplicated by product code and quantity, keeping the first. For example,
             // two barcodes that both map code 100 with quantity 1 produce a single result carrying
             // the first barcode.
-            var data3 = data2.DistinctBy(f => new { f.Code, f.Quantity });
-            var data4 = data3.Select(s => new ItemEANDto
+            var distinctEanCodes = eanCodes.DistinctBy(f => new { f.Code, f.Quantity });
+            var eanItems = distinctEanCodes.Select(s => new ItemEANDto
             {
                 EAN = s.CodeEAN,
                 ItemCode = s.Code,
                 Quantity = s.Quantity
             });
 
-            foreach (var item in data4)
+            foreach (var item in eanItems)
             {
                 if (cancellationToken.IsCancellationRequested)
                     break;
@@ -155,8 +155,8 @@ public class ItemService(
 
         // When no barcode matches, the value is tried as a product id. A match carries only
         // ItemCode, with no EAN and with the default quantity.
-        var data5 = dbContext.Items.AsNoTracking().Where(f => f.Id == query.EAN);
-        foreach (var item in data5.Select(s => new ItemEANDto
+        var itemsById = dbContext.Items.AsNoTracking().Where(f => f.Id == query.EAN);
+        foreach (var item in itemsById.Select(s => new ItemEANDto
                  {
                      ItemCode = s.Id
                  }))

@@ -126,8 +126,8 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
                 yield break;
             }
 
-            var respo = Mapper.Map<List<BusinessDirectoryDto>, List<LegalPersonSearchDto>>(businessDirectory.Data ?? new List<BusinessDirectoryDto>());
-            foreach (var item in respo)
+            var directoryResults = Mapper.Map<List<BusinessDirectoryDto>, List<LegalPersonSearchDto>>(businessDirectory.Data ?? new List<BusinessDirectoryDto>());
+            foreach (var item in directoryResults)
             {
                 // A directory entry with no identification number and undefined VAT liability is
                 // treated as tax-enclosed.
@@ -313,21 +313,21 @@ namespace miteRen.Infrastructure.Client.Services.LegalPerson
         public async Task<List<LegalPersonTypeDto>> GetLegalPersonTypes(GetLegalPersonTypesQuery query, CancellationToken cancellationToken = default)
         {
             await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-            var lps = await dbContext.LegalPersonTypes.AsNoTracking().ToListAsync(cancellationToken);
-            return Mapper.Map<List<LegalPersonTypeDto>>(lps);
+            var legalPersonTypes = await dbContext.LegalPersonTypes.AsNoTracking().ToListAsync(cancellationToken);
+            return Mapper.Map<List<LegalPersonTypeDto>>(legalPersonTypes);
         }
         public async Task<List<LegalPersonDiscountGroupDto>> GetLegalPersonDiscountGroups(GetLegalPersonDiscountGroupsQuery query, CancellationToken cancellationToken = default)
         {
             await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-            var lps = await dbContext.LegalPersonDiscountGroups.AsNoTracking().ToListAsync(cancellationToken);
-            return Mapper.Map<List<LegalPersonDiscountGroupDto>>(lps);
+            var discountGroups = await dbContext.LegalPersonDiscountGroups.AsNoTracking().ToListAsync(cancellationToken);
+            return Mapper.Map<List<LegalPersonDiscountGroupDto>>(discountGroups);
 
         }
         public async Task<LegalPersonTypeDto> GetLegalPersonTypeById(GetLegalPersonTypeByIdQuery query, CancellationToken cancellationToken = default)
         {
             await using var dbContext = await DbFactory.CreateDbContextAsync(cancellationToken);
-            var lp = await dbContext.LegalPersonTypes.AsNoTracking().Where(f => f.Id.Equals(query.Id)).FirstOrDefaultAsync(cancellationToken);
-            return lp is not null ? Mapper.Map<LegalPersonTypeDto>(lp) : null;
+            var legalPersonType = await dbContext.LegalPersonTypes.AsNoTracking().Where(f => f.Id.Equals(query.Id)).FirstOrDefaultAsync(cancellationToken);
+            return legalPersonType is not null ? Mapper.Map<LegalPersonTypeDto>(legalPersonType) : null;
         }
     }
 }

@@ -285,7 +285,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                 try
                 {
-                    var test2 = "B";
+                    var testResponseVariant = "B";
                     var result = "20000000VSTAVI/POTEGNI KART.";
 
 
@@ -299,32 +299,32 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                     }
                     else
                     {
-                        if (test2 == "A")
+                        if (testResponseVariant == "A")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedResponsePayment;
                         }
 
-                        if (test2 == "B")
+                        if (testResponseVariant == "B")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedPinResponsePayment;
                         }
 
-                        if (test2 == "C")
+                        if (testResponseVariant == "C")
                         {
                             result = BankartTestResponse.PosTerminalTestPartialApprovedResponsePayment;
                         }
 
-                        if (test2 == "D")
+                        if (testResponseVariant == "D")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedResponseMaestroPayment;
                         }
 
-                        if (test2 == "E")
+                        if (testResponseVariant == "E")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedPinResponseMaestroPayment;
                         }
 
-                        if (test2 == "F")
+                        if (testResponseVariant == "F")
                         {
                             result = BankartTestResponse.PosTerminalTestPartialApprovedResponseMaestroPayment;
                         }
