@@ -79,10 +79,10 @@ public class FURSNumberStatusProvider : IFURSNumberStatusProvider
                 w.BusinessPremiseId == device.BusinessPremiseID &&
                 w.ElectronicDeviceId == device.ElectronicDeviceID &&
                 w.DocumentStatus == DocumentStatus.Completed)
-            .MaxAsync(o => (int?)o.InvoiceNumber);
+            .MaxAsync(o => o.InvoiceNumber);
 
-        // The nullable cast makes an empty set give null instead of throwing, so a device with no
-        // invoices this year returns 0.
+        // InvoiceNumber is nullable, so an empty set gives null instead of throwing, and a device
+        // with no invoices this year returns 0.
         return maxInvoiceNumber ?? 0;
     }
 }

@@ -47,9 +47,9 @@ public partial class DeliveryNoteService : IDeliveryNoteService
             deliveryNotes = deliveryNotes.Where(f => f.DocumentStatus == DocumentStatus.Completed);
         }
 
-        // Cast to int? so an empty set gives null rather than throwing; null then maps to current
-        // 0 and next 1. Example: notes 1..7 give current 7, next 8.
-        var maxDeliveryNoteNumber = await deliveryNotes.MaxAsync(m => (int?)m.DeliveryNoteNumber, cancellationToken);
+        // DeliveryNoteNumber is nullable, so an empty set gives null rather than throwing; null
+        // then maps to current 0 and next 1. Example: notes 1..7 give current 7, next 8.
+        var maxDeliveryNoteNumber = await deliveryNotes.MaxAsync(m => m.DeliveryNoteNumber, cancellationToken);
 
         return new DeliveryNoteNumberDto
         {

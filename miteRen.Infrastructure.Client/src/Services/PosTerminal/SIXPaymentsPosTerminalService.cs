@@ -325,7 +325,7 @@ public class SIXPaymentsPosTerminalService : ISIXPaymentsPosTerminalService
             transactionFinishedAction.Invoke(new POSTerminalResponseDto
             {
                 POSTerminal = POSTerminal.SIXPayments,
-                Request = isLastTransaction ? transSeq : (object)paymentAmount,
+                Request = isLastTransaction ? transSeq : paymentAmount,
                 Response = ex,
                 Success = false
             });

@@ -37,9 +37,7 @@ namespace miteRen.Core.Application.Client.Features.Invoice.Queries
 
                 var data = await service.GetUnfiscalizedInvoices(request, cancellationToken);
 
-                // The cast only changes the static type to match the generic argument of Result.
-                // It does not copy or convert the elements.
-                return await Result<IEnumerable<InvoiceDto>>.SuccessAsync((IEnumerable<InvoiceDto>)data);
+                return await Result<IEnumerable<InvoiceDto>>.SuccessAsync(data);
             }
             catch (Exception ex)
             {
