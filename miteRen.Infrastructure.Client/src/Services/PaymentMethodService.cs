@@ -38,8 +38,7 @@ namespace miteRen.Infrastructure.Client.Services
             // Returns null when no row has this identifier. Mapper.Map inside Select runs after
             // the rows are read, not in SQL, so only the filter and the first row are done by the
             // database.
-            var item = await context.PaymentCards.AsNoTracking().Where(x => x.PaymentCardID == PaymentMethodId).Select(x => Mapper.Map<PaymentMethodDto>(x)).FirstOrDefaultAsync(cancellationToken);
-            return item;
+            return await context.PaymentCards.AsNoTracking().Where(x => x.PaymentCardID == PaymentMethodId).Select(x => Mapper.Map<PaymentMethodDto>(x)).FirstOrDefaultAsync(cancellationToken);
         }
 
         public async IAsyncEnumerable<PaymentMethodTypeDto> GetPaymentMethodTypes(GetPaymentMethodTypesQuery query, [EnumeratorCancellation] CancellationToken cancellationToken = default)

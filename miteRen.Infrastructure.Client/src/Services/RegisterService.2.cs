@@ -467,9 +467,7 @@ public partial class RegisterService : IRegisterService
 
     public async Task<bool> TriggerSynchronization(SynchronizationRegisterTriggerCommand command, CancellationToken cancellationToken = default)
     {
-        var result = await CallRegisters(cancellationToken);
-
-        return result;
+        return await CallRegisters(cancellationToken);
     }
 
     /// <summary>

@@ -94,9 +94,7 @@ namespace miteRen.Infrastructure.Client.Services
 				if (string.IsNullOrEmpty(jsonCompanyInfo))
 					return null;
 
-				var res = System.Text.Json.JsonSerializer.Deserialize<CompanyInfoDto>(jsonCompanyInfo);
-
-				return res;
+				return System.Text.Json.JsonSerializer.Deserialize<CompanyInfoDto>(jsonCompanyInfo);
 			}
 
 			return null;

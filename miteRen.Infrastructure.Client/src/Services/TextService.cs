@@ -20,7 +20,6 @@ public class TextService(IPosDbContextFactory dbFactory, IMapper mapper) : IText
         var items = dbContext.Texts
             .AsNoTracking()
             .ProjectTo<TextDto>(Mapper.ConfigurationProvider);
-        var result = items.ToList();
-        return result;
+        return items.ToList();
     }
 }

@@ -21,7 +21,6 @@ public class VatItemService(IPosDbContextFactory dbFactory, IMapper mapper) : IV
             .AsNoTracking()
             .Include(v => v.VatRates)
             .ProjectTo<VatItemDto>(Mapper.ConfigurationProvider);
-        var result = items.ToList();
-        return result;
+        return items.ToList();
     }
 }

@@ -148,9 +148,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 
         await dbContext.SaveChangesAsync(cancellationToken);
 
-        var insertedData = Mapper.Map<DocumentPrintCopyDto>(copyEntity);
-
-        return insertedData;
+        return Mapper.Map<DocumentPrintCopyDto>(copyEntity);
     }
 
 #if REPEAT_BUILT_FROM_DeliveryNoteService_6 // repeat: the build takes this member from DeliveryNoteService.6.cs

@@ -24,9 +24,7 @@ namespace miteRen.Core.Application.Client.Features.CodeTable.Commands
             {
                 await using var scope = ServiceScopeFactory.CreateAsyncScope();
 
-                var result = await scope.ServiceProvider.GetRequiredService<IItemService>().InsertItem(command, cancellationToken);
-
-                return result;
+                return await scope.ServiceProvider.GetRequiredService<IItemService>().InsertItem(command, cancellationToken);
             }
             catch (Exception ex)
             {

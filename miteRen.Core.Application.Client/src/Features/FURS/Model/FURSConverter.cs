@@ -50,9 +50,7 @@ internal class DateTimeFormatConverter : JsonConverter<DateTime>
         // deserialiser parses the date itself.
         var str = reader.GetString();
 
-        var c = JsonSerializer.Deserialize<DateTime>(ref reader);
-
-        return c;
+        return JsonSerializer.Deserialize<DateTime>(ref reader);
     }
 }
 

@@ -24,9 +24,7 @@ public class RevertPaymentChangeCommandHandler : IRequestHandler<RevertPaymentCh
         {
             await using var scope = ServiceScopeFactory.CreateAsyncScope();
 
-            var result = await scope.ServiceProvider.GetRequiredService<IInvoiceService>().RevertPaymentChange(command, cancellationToken);
-
-            return result;
+            return await scope.ServiceProvider.GetRequiredService<IInvoiceService>().RevertPaymentChange(command, cancellationToken);
         }
         catch (Exception ex)
         {

@@ -25,9 +25,7 @@ public class SetInvoiceForSynchronizationCommandHandler : IRequestHandler<SetInv
         {
             await using var scope = ServiceScopeFactory.CreateAsyncScope();
 
-            var result = await scope.ServiceProvider.GetRequiredService<IInvoiceService>().MarkInvoiceForSynchronization(command, cancellationToken);
-
-            return result;
+            return await scope.ServiceProvider.GetRequiredService<IInvoiceService>().MarkInvoiceForSynchronization(command, cancellationToken);
         }
         catch (Exception ex)
         {

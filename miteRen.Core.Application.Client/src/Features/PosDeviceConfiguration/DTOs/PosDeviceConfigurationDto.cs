@@ -106,8 +106,7 @@ public class PosDeviceConfigurationItemDto
                 // becomes the DateTime with that many ticks.
                 if (long.TryParse(decryptedDate, out var ticks))
                 {
-                    var ret = new DateTime(ticks);
-                    return ret;
+                    return new DateTime(ticks);
                 }
                 // Returns null when the decrypted text does not parse as a long.
                 return null;
