@@ -1,4 +1,5 @@
 using miteRen.Common.DTOs.Document.DeliveryNote;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.Document.Services;
@@ -24,7 +25,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             // With CompoundMode 1, an item that has sub-items only pushes its three discount
             // percents and discount source down and recalculates each sub-item; the item's own
             // amounts are left as they were.
-            if (documentItem.SubItems.Count != 0 && CompoundMode == 1)
+            if (documentItem.SubItems.Count != 0 && CompoundMode == CompoundItemMode.ChildItemOnly)
             {
                 foreach (var subItem in documentItem.SubItems)
                 {

@@ -1,5 +1,6 @@
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Interfaces;
 using miteRen.Core.Application.Client.Features.Document.Services;
@@ -30,7 +31,7 @@ namespace miteRen.Infrastructure.Client.Services.Invoice
         /// </summary>
         public void CalculateDocumentItem(InvoiceItemDto documentItem, bool calculateFromVAT, int CompoundMode = 0)
         {
-            if (documentItem.SubItems.Count > 0 && CompoundMode == 1)
+            if (documentItem.SubItems.Count > 0 && CompoundMode == CompoundItemMode.ChildItemOnly)
             {
                 foreach (var subItem in documentItem.SubItems)
                 {

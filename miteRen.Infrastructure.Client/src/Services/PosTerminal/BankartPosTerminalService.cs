@@ -279,7 +279,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
             var delayDem = 1;
             var now = DateTime.Now;
-            while (posTerminalParseResponse.Type == PosResponseType.Hold && DateTime.Now < (now).AddMinutes(2))
+            while (posTerminalParseResponse.Type == PosResponseType.Hold && DateTime.Now < (now).AddMinutes(TransactionTimeoutMinutes))
             {
                 await Task.Delay(3000, cancellationToken);
 
@@ -409,7 +409,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 delayDem++;
             }
 
-            if (DateTime.Now > (now).AddMinutes(2))
+            if (DateTime.Now > (now).AddMinutes(TransactionTimeoutMinutes))
             {
                 Status = miteRen.Device.Common.Enums.TerminalStatus.Timeout;
                 posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TimeoutError;
