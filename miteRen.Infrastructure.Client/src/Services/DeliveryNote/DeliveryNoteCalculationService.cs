@@ -67,16 +67,16 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                     // Each discount applies to the price net of the return fee, so the fee itself
                     // is never discounted. Example: price 12.00, fee 2.00, 10% gives 1.00 off, so
                     // price becomes 11.00.
-                    var priceTemp = (documentItem.Price!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
+                    var priceDiscount = (documentItem.Price!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
 
-                    documentItem.Price = (documentItem.Price - priceTemp).RoundTo(PriceNumberOfDecimals);
+                    documentItem.Price = (documentItem.Price - priceDiscount).RoundTo(PriceNumberOfDecimals);
                     documentItem.PriceWithoutVAT = (documentItem.Price / VATD).RoundTo(PriceNumberOfDecimals);
 
                     documentItem.DiscountInAmount = 0;
                     // For the value the fee is scaled by quantity. Example: value 36.00, quantity
                     // 3, fee 2.00, 10% gives (36 - 6) * 0.10 = 3.00 off, so value becomes 33.00.
-                    var valueTemp = (documentItem.Value.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
-                    documentItem.Value = (documentItem.Value - valueTemp).RoundTo2();
+                    var valueDiscount = (documentItem.Value.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
+                    documentItem.Value = (documentItem.Value - valueDiscount).RoundTo2();
                     documentItem.ValueWithoutVAT = (documentItem.Value / VATD).RoundTo2();
                     // The discount amount is the rounded value before this step minus the rounded
                     // value after it, so the stored amounts add up exactly to the total reduction.
@@ -151,40 +151,40 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
                     documentItem.ValueWithoutVAT = (documentItem.BaseValueWithoutVAT).RoundTo2();
 
                     var valueBeforeDiscount = documentItem.ValueWithoutVAT.GetValueOrDefault();
-                    var priceTemp = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
+                    var priceDiscount = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
 
                     // Only the discount amount is rounded to price decimals here, not the
                     // resulting price, and Price is left unrounded.
-                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceTemp.RoundTo(PriceNumberOfDecimals);
+                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceDiscount.RoundTo(PriceNumberOfDecimals);
                     documentItem.Price = documentItem.PriceWithoutVAT * VATD;
 
-                    var valueTemp = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
-                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueTemp).RoundTo2();
+                    var valueDiscount = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent.GetValueOrDefault() / 100m);
+                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueDiscount).RoundTo2();
                     documentItem.Value = (documentItem.ValueWithoutVAT * VATD).RoundTo2();
                     // On this path the discount amounts are measured without VAT, whereas the
                     // gross path measures them with VAT.
                     documentItem.DiscountInAmount = valueBeforeDiscount - documentItem.ValueWithoutVAT;
 
                     valueBeforeDiscount = documentItem.ValueWithoutVAT.GetValueOrDefault();
-                    priceTemp = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent2.GetValueOrDefault() / 100m);
+                    priceDiscount = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent2.GetValueOrDefault() / 100m);
 
-                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceTemp.RoundTo(PriceNumberOfDecimals);
+                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceDiscount.RoundTo(PriceNumberOfDecimals);
                     documentItem.Price = documentItem.PriceWithoutVAT * VATD;
 
-                    valueTemp = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent2.GetValueOrDefault() / 100m);
-                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueTemp).RoundTo2();
+                    valueDiscount = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent2.GetValueOrDefault() / 100m);
+                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueDiscount).RoundTo2();
                     documentItem.Value = (documentItem.ValueWithoutVAT * VATD).RoundTo2();
                     documentItem.DiscountInAmount2 = valueBeforeDiscount - documentItem.ValueWithoutVAT;
 
 
                     valueBeforeDiscount = documentItem.ValueWithoutVAT.GetValueOrDefault();
-                    priceTemp = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent3.GetValueOrDefault() / 100m);
+                    priceDiscount = (documentItem.PriceWithoutVAT!.GetValueOrDefault() - documentItem.ReturnFee!.GetValueOrDefault()) * (documentItem.DiscountPercent3.GetValueOrDefault() / 100m);
 
-                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceTemp.RoundTo(PriceNumberOfDecimals);
+                    documentItem.PriceWithoutVAT = documentItem.PriceWithoutVAT - priceDiscount.RoundTo(PriceNumberOfDecimals);
                     documentItem.Price = documentItem.PriceWithoutVAT * VATD;
 
-                    valueTemp = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent3.GetValueOrDefault() / 100m);
-                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueTemp).RoundTo2();
+                    valueDiscount = (documentItem.ValueWithoutVAT.GetValueOrDefault() - documentItem.ReturnFee.GetValueOrDefault() * documentItem.Quantity.GetValueOrDefault()) * (documentItem.DiscountPercent3.GetValueOrDefault() / 100m);
+                    documentItem.ValueWithoutVAT = (documentItem.ValueWithoutVAT - valueDiscount).RoundTo2();
                     documentItem.Value = (documentItem.ValueWithoutVAT * VATD).RoundTo2();
                     documentItem.DiscountInAmount3 = valueBeforeDiscount - documentItem.ValueWithoutVAT;
 
