@@ -217,13 +217,12 @@ public class FURSService : IFURSService
     public async Task<InvResp> SendInvoice(InvoiceRequestWrapper invoiceRequestWrapper, bool forceFail = false)
     {
         InvResp vResp = new();
-        var w = invoiceRequestWrapper;
-        if (String.IsNullOrEmpty(w.InvoiceRequest.CertAlias) || String.IsNullOrEmpty(CertAlias.GetFURSCertificateAlias()))
+        if (String.IsNullOrEmpty(invoiceRequestWrapper.InvoiceRequest.CertAlias) || String.IsNullOrEmpty(CertAlias.GetFURSCertificateAlias()))
             throw new InvalidOperationException("FURS certifikat ni določen");
-        if (w.InvoiceRequest.CertAlias != CertAlias.GetFURSCertificateAlias())
+        if (invoiceRequestWrapper.InvoiceRequest.CertAlias != CertAlias.GetFURSCertificateAlias())
             throw new InvalidOperationException("FURS certifikat v zahtevi je različen od trenutno določenega");
-        if(w.InvoiceRequest.Invoice != null)
-            vResp.ProtectedId = w.InvoiceRequest.Invoice.ProtectedId ?? string.Empty;
+        if(invoiceRequestWrapper.InvoiceRequest.Invoice != null)
+            vResp.ProtectedId = invoiceRequestWrapper.InvoiceRequest.Invoice.ProtectedId ?? string.Empty;
 
         var cert = GetCert();
         if (cert == null)
@@ -233,7 +232,7 @@ public class FURSService : IFURSService
             return vResp;
         }
 
-        var token = JWT.Token(GetTokenHeader(cert), w, cert, FURSConverter.Settings);
+        var token = JWT.Token(GetTokenHeader(cert), invoiceRequestWrapper, cert, FURSConverter.Settings);
 
         _req = new RestRequest("/invoices", Method.Post);
         _req.AddHeader("Content-Type", "application/json; charset=UTF-8");
