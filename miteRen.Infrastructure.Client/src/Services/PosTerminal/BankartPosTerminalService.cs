@@ -279,13 +279,13 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
             var delayDem = 1;
             var now = DateTime.Now;
-            while (posTerminalParseResponse.Type == PosResponseType.Hold && DateTime.Now < (now).AddMinutes(2))
+            while (posTerminalParseResponse.Type == PosResponseType.Hold && DateTime.Now < (now).AddMinutes(TransactionTimeoutMinutes))
             {
                 await Task.Delay(3000, cancellationToken);
 
                 try
                 {
-                    var test2 = "B";
+                    var testResponseVariant = "B";
                     var result = "20000000VSTAVI/POTEGNI KART.";
 
 
@@ -299,32 +299,32 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                     }
                     else
                     {
-                        if (test2 == "A")
+                        if (testResponseVariant == "A")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedResponsePayment;
                         }
 
-                        if (test2 == "B")
+                        if (testResponseVariant == "B")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedPinResponsePayment;
                         }
 
-                        if (test2 == "C")
+                        if (testResponseVariant == "C")
                         {
                             result = BankartTestResponse.PosTerminalTestPartialApprovedResponsePayment;
                         }
 
-                        if (test2 == "D")
+                        if (testResponseVariant == "D")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedResponseMaestroPayment;
                         }
 
-                        if (test2 == "E")
+                        if (testResponseVariant == "E")
                         {
                             result = BankartTestResponse.PosTerminalTestApprovedPinResponseMaestroPayment;
                         }
 
-                        if (test2 == "F")
+                        if (testResponseVariant == "F")
                         {
                             result = BankartTestResponse.PosTerminalTestPartialApprovedResponseMaestroPayment;
                         }
@@ -409,7 +409,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                 delayDem++;
             }
 
-            if (DateTime.Now > (now).AddMinutes(2))
+            if (DateTime.Now > (now).AddMinutes(TransactionTimeoutMinutes))
             {
                 Status = miteRen.Device.Common.Enums.TerminalStatus.Timeout;
                 posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.TimeoutError;
