@@ -5,7 +5,7 @@ using miteRen.Common.Services.Actions;
 
 namespace Common.Tests;
 
-/// <summary>Keyboard shortcuts and scanner input reach the right action (jobs 4, 12).</summary>
+/// <summary>Keyboard shortcuts and scanner input reach the right action.</summary>
 public class HotKeyContextTests
 {
     private sealed class Recording : PosAction

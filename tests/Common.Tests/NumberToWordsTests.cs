@@ -2,7 +2,7 @@ using miteRen.Common.Helpers;
 
 namespace Common.Tests;
 
-/// <summary>The amount in words printed on cash book entries (job 10).</summary>
+/// <summary>The amount in words printed on cash book entries.</summary>
 public class NumberToWordsTests
 {
     [Theory]

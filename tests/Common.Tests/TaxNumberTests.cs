@@ -3,7 +3,7 @@ using miteRen.Common.Helpers;
 
 namespace Common.Tests;
 
-/// <summary>Tax number checks used when a customer is searched or added (job 9).</summary>
+/// <summary>Tax number checks used when a customer is searched or added.</summary>
 public class TaxNumberTests
 {
     [Theory]

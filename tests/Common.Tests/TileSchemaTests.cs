@@ -3,7 +3,7 @@ using miteRen.Common.Models.TileSchemas;
 
 namespace Common.Tests;
 
-/// <summary>Tile schemas: the rules a saved layout must keep and how it turns into item tiles (jobs 4, 17).</summary>
+/// <summary>Tile schemas: the rules a saved layout must keep and how it turns into item tiles.</summary>
 public class TileSchemaTests
 {
     private static TileGroupDefinition Manual(string id, params TileDefinition[] tiles)

@@ -160,7 +160,7 @@ public class RegisterServiceTests
         Assert.Equal(150m, (await service.GetRegisterBalance(new GetRegisterBalanceQuery())).BookedBalance);
     }
 
-    /// <summary>Issue 32: the booked invoice takes its entry's number once the back end has numbered the entry, and
+    /// <summary>The booked invoice takes its entry's number once the back end has numbered the entry, and
     /// is sent to the back end with it.</summary>
     [Fact]
     public async Task ABookedInvoiceTakesItsEntrysNumberAndGoesToTheBackEnd()

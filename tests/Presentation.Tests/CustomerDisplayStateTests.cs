@@ -15,7 +15,7 @@ using miteRen.Presentation.Client.Services.CustomerDisplay;
 
 namespace Presentation.Tests;
 
-/// <summary>Job 15 (customer display): activating a package resolves where each item is loaded from.</summary>
+/// <summary>The customer display: activating a package resolves where each item is loaded from.</summary>
 public class CustomerDisplayStateTests
 {
     [Fact]

@@ -14,7 +14,7 @@ using MauiApplication = Microsoft.Maui.Controls.Application;
 
 namespace Presentation.Tests;
 
-/// <summary>Issue 16: the customer display window, served by the host, shows the current invoice's lines.</summary>
+/// <summary>The customer display window, served by the host, shows the current invoice's lines.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class CustomerDisplayWindowTests
 {

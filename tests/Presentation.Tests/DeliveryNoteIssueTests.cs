@@ -10,7 +10,7 @@ using miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
 
 namespace Presentation.Tests;
 
-/// <summary>Issue 25: a delivery note from the register, with a line of an item taken from a batch.</summary>
+/// <summary>A delivery note from the register, with a line of an item taken from a batch.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class DeliveryNoteIssueTests
 {
@@ -33,7 +33,7 @@ public class DeliveryNoteIssueTests
         Assert.Equal("L2026-12", Assert.Single(await check.DeliveryNoteItems.Where(i => i.DeliveryNoteId == draftId).ToListAsync()).BatchNumber);
     }
 
-    /// <summary>Issue 68: a cost unit picked through the analytics tab's search dialog is stored on the draft.</summary>
+    /// <summary>A cost unit picked through the analytics tab's search dialog is stored on the draft.</summary>
     [Fact]
     public async Task ACostUnitPickedThroughTheSearchDialogIsStored()
     {

@@ -5,7 +5,7 @@ using miteRen.Device.Common.Services;
 
 namespace Presentation.Tests;
 
-/// <summary>Job 5 (fiscalise): the protective mark (ZOI) the desktop signature service gives an invoice.</summary>
+/// <summary>The protective mark (ZOI) the desktop signature service gives an invoice.</summary>
 public class FiscalSignatureTests
 {
     private static X509Certificate2 NewCertificate(RSA key)

@@ -18,7 +18,7 @@ using miteRen.Presentation.Client.Services;
 
 namespace Presentation.Tests;
 
-/// <summary>Job 13 (printing): an invoice receipt goes through PrintESCReport to an ESC/POS network printer.</summary>
+/// <summary>An invoice receipt goes through PrintESCReport to an ESC/POS network printer.</summary>
 public class PosPrintServiceReceiptTests
 {
     [Fact]

@@ -10,7 +10,7 @@ using TerminalStandIns;
 
 namespace Presentation.Tests;
 
-/// <summary>Issue 21: a card payment through the Monri terminal stand-in, the provider enabled by the test's own parameters.</summary>
+/// <summary>A card payment through the Monri terminal stand-in, the provider enabled by the test's own parameters.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class RegisterCardSaleTests
 {

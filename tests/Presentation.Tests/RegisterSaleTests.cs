@@ -57,7 +57,7 @@ public sealed class FursFixture : IAsyncLifetime
     public async Task<Func<Task>> Stop() { var port = furs.Port; await furs.Stop(); return () => furs.StartAsync(port); }
 }
 
-/// <summary>Issues 14 and 15: a Slovenian cash sale through the register's finish path, fiscalised by the FURS stand-in.</summary>
+/// <summary>A Slovenian cash sale through the register's finish path, fiscalised by the FURS stand-in.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
 {
@@ -81,7 +81,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(Convert.ToHexStringLower(MD5.HashData(signed)), stored.ZOI);
     }
 
-    /// <summary>Issue 56: a send after a refused one (the stand-in stopped) succeeds and leaves no error on the
+    /// <summary>A send after a refused one (the stand-in stopped) succeeds and leaves no error on the
     /// register's FURS service, which the FURS log copies into each row.</summary>
     [Fact]
     public async Task ASuccessfulSendAfterARefusedOneLeavesNoError()
@@ -99,7 +99,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(("", ""), (fursService.ErrorCode, fursService.Message));
     }
 
-    /// <summary>Issue 24: the issued-invoices screen's preview of a sale is in the state its tabs show in, and lists its lines.</summary>
+    /// <summary>The issued-invoices screen's preview of a sale is in the state its tabs show in, and lists its lines.</summary>
     [Fact]
     public async Task AnIssuedInvoiceOpensInThePreviewWithItsLines()
     {
@@ -115,7 +115,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(["Espresso", "Croissant"], preview.GetDocumentItems().Select(i => i.Name).Order().Reverse());
     }
 
-    /// <summary>Issue 37: Cash takes the invoice to the payment screen, whose item grid lists its lines with their values.</summary>
+    /// <summary>Cash takes the invoice to the payment screen, whose item grid lists its lines with their values.</summary>
     [Fact]
     public async Task ThePaymentScreenListsTheInvoicesLines()
     {
@@ -131,7 +131,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal([("Espresso", 3m), ("Croissant", 2m)], invoice.GetDocumentItems().Select(i => (i.Name, i.Value ?? 0)));
     }
 
-    /// <summary>Issue 24: a full void through the register stores the storno with the returned payment and the
+    /// <summary>A full void through the register stores the storno with the returned payment and the
     /// cashier's reason (only its own change, not the original's earlier payment change), and the original reads voided.</summary>
     [Fact]
     public async Task AVoidStoresTheStornoWithItsPaymentAndReason_AndTheOriginalReadsVoided()
@@ -156,7 +156,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(InvoiceVoidStatus.Voided, (await check.Invoices.SingleAsync(i => i.Id == id)).VoidStatus);
     }
 
-    /// <summary>Issue 48: "here" on the finished panel (the ready-to-edit state's OnVoidInvoiceClicked: a new document, the
+    /// <summary>"here" on the finished panel (the ready-to-edit state's OnVoidInvoiceClicked: a new document, the
     /// finished invoice queried, the panel cleared, New) opens the issued invoices, the screen that lists the queried invoice
     /// and ticks its lines for the void, not an empty invoice.</summary>
     [Fact]
@@ -176,7 +176,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(id, Assert.Single((await invoice.GetInvoicesPaged("", 20, 0, invoice.InvoiceToQuery)).InvoicesEnumerable!).Id);
     }
 
-    /// <summary>Issue 34: a partial void (Prepare on one selected line) is stored with its line negated under a new id,
+    /// <summary>A partial void (Prepare on one selected line) is stored with its line negated under a new id,
     /// and issued with the reference to the original.</summary>
     [Fact]
     public async Task APartialVoidIsIssuedWithItsLineNegatedAndTheReference()
@@ -199,7 +199,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal($"invoice: EOR {storno.EOR}", furs.Answers.Last());
     }
 
-    /// <summary>Issue 26: a voucher on the invoice is sold at the back end once the finish has issued the invoice.</summary>
+    /// <summary>A voucher on the invoice is sold at the back end once the finish has issued the invoice.</summary>
     [Fact]
     public async Task AVoucherOnAFinishedInvoiceIsSoldAtTheBackEnd()
     {
@@ -220,7 +220,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.NotNull(voucher?.SaleDateTime);
     }
 
-    /// <summary>Issue 35: in the default compound mode (CompoundItemMode unset) a compound item's line, the finish panel,
+    /// <summary>In the default compound mode (CompoundItemMode unset) a compound item's line, the finish panel,
     /// the stored and fiscalised invoice and the preview give one amount, the compound's own price.</summary>
     [Fact]
     public async Task ACompoundLineGivesOneAmountFromTheSaleToThePreview()
@@ -270,7 +270,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal((20m, 20m), (preview.Document.TotalPayment, preview.GetDocumentItems().Single(i => i.Name == "Meni").Value));
     }
 
-    /// <summary>Issue 32: the invoice sync reaches the back end the device registered at, with the device's key (the
+    /// <summary>The invoice sync reaches the back end the device registered at, with the device's key (the
     /// stand-in refuses invoice calls without one), and the back end then holds the invoice.</summary>
     [Fact]
     public async Task AnIssuedInvoiceIsSyncedToTheRegisteredBackEndWithTheDevicesKey()
@@ -293,7 +293,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(id, remote.Data?.Id);
     }
 
-    /// <summary>Issue 33: an issued invoice's copy on an A4 printer is laid out with the A4 invoice report of the code
+    /// <summary>An issued invoice's copy on an A4 printer is laid out with the A4 invoice report of the code
     /// tables the back end brings (the seed's) and spooled as an A4 PDF with its lines and EOR.</summary>
     [Fact]
     public async Task AnInvoiceCopyOnAnA4PrinterIsSpooledAsAnA4Pdf()
@@ -312,7 +312,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Contains((await check.Invoices.SingleAsync(i => i.Id == id)).EOR!, page.Text);
     }
 
-    /// <summary>Issue 40: an invoice sold by a cashier of the back end's code tables (the seed's, PIN 1111), on A4 in
+    /// <summary>An invoice sold by a cashier of the back end's code tables (the seed's, PIN 1111), on A4 in
     /// its report's language (Slovenian), holds its title with the invoice's number and the cashier.</summary>
     [Fact]
     public async Task AnInvoicesA4PdfHoldsItsTitleWithTheNumberAndTheCashier()
@@ -373,7 +373,7 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal(["SN-0001", "SN-0002"], serials.Select(s => s.Value));
     }
 
-    /// <summary>Issue 68: the payment rows of one method merge into one payment, a row without an amount counting as 0
+    /// <summary>The payment rows of one method merge into one payment, a row without an amount counting as 0
     /// (the sum was lost).</summary>
     [Fact]
     public void PaymentRowsOfOneMethodMergeWithARowWithoutAmountAsZero()

@@ -8,7 +8,7 @@ using miteRen.Infrastructure.Client.Persistence.App;
 
 namespace Presentation.Tests;
 
-/// <summary>Issue 23: a second company's database, migrated while the program runs.</summary>
+/// <summary>A second company's database, migrated while the program runs.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class SecondCompanyTests
 {
