@@ -119,17 +119,17 @@ public sealed class BankartTerminal : TcpTerminal
         var number = Interlocked.Increment(ref _lastTransaction).ToString("D6");
         if (type == "01") _amounts[number] = amount;
         var now = DateTime.Now;
-        var f = new string[57];
-        Array.Fill(f, "");
-        f[0] = $"10{terminal}{head.Substring(6, 4)}{type}02{number}0001{now:ddMMyyHHmmss}";
-        f[1] = amount;
-        f[3] = fields.Length > 3 ? fields[3] : "+0";
-        f[4] = fields.Length > 4 ? fields[4] : "978";
-        f[5] = "C"; f[6] = "************" + Random.Shared.Next(1000, 10000); f[7] = now.AddYears(3).ToString("yyMM");
-        f[10] = Random.Shared.Next(100000, 1000000).ToString(); f[11] = "STANDIN1"; f[12] = "STANDINMID";
-        f[13] = "MASTERCARD"; f[20] = "ODOBRENO"; f[24] = "0"; f[26] = "0"; f[28] = "000"; f[29] = "00";
-        f[34] = Random.Shared.NextInt64(100000000000, 1000000000000).ToString(); f[35] = "1";
-        frame = Frame(string.Join(FS, f));
+        var reply = new string[57];
+        Array.Fill(reply, "");
+        reply[0] = $"10{terminal}{head.Substring(6, 4)}{type}02{number}0001{now:ddMMyyHHmmss}";
+        reply[1] = amount;
+        reply[3] = fields.Length > 3 ? fields[3] : "+0";
+        reply[4] = fields.Length > 4 ? fields[4] : "978";
+        reply[5] = "C"; reply[6] = "************" + Random.Shared.Next(1000, 10000); reply[7] = now.AddYears(3).ToString("yyMM");
+        reply[10] = Random.Shared.Next(100000, 1000000).ToString(); reply[11] = "STANDIN1"; reply[12] = "STANDINMID";
+        reply[13] = "MASTERCARD"; reply[20] = "ODOBRENO"; reply[24] = "0"; reply[26] = "0"; reply[28] = "000"; reply[29] = "00";
+        reply[34] = Random.Shared.NextInt64(100000000000, 1000000000000).ToString(); reply[35] = "1";
+        frame = Frame(string.Join(FS, reply));
         sent(frame);
         await Send(stream, write, frame);
     }

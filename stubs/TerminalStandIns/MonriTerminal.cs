@@ -44,35 +44,35 @@ public sealed class MonriTerminal : TcpTerminal
                     pending?.Cancel();
                     continue;
                 }
-                var p = text.Split('|');
-                if (p.Length > 1 && p[1] is "010" or "020" or "011" or "014")
+                var request = text.Split('|');
+                if (request.Length > 1 && request[1] is "010" or "020" or "011" or "014")
                 {
                     pending = CancellationTokenSource.CreateLinkedTokenSource(token);
-                    _ = Transact(stream, write, p, pending.Token);
+                    _ = Transact(stream, write, request, pending.Token);
                 }
                 else
-                    await Send(stream, write, Answer(p));
+                    await Send(stream, write, Answer(request));
             }
         }
     }
 
-    private string Answer(string[] p)
+    private string Answer(string[] request)
     {
-        var terminal = p[0];
-        switch (p.Length > 1 ? p[1] : "")
+        var terminal = request[0];
+        switch (request.Length > 1 ? request[1] : "")
         {
             case "040":
                 return $"040|{terminal}|1";
-            case "030" when p.Length > 3 && int.TryParse(p[2], out var invoice):
+            case "030" when request.Length > 3 && int.TryParse(request[2], out var invoice):
                 return $"030|{terminal}|{(_transactions.ContainsKey(invoice) ? 1 : 0)}";
             default:
                 return Error(terminal, InvalidRequestType, "Invalid request type");
         }
     }
 
-    private async Task Transact(NetworkStream stream, SemaphoreSlim write, string[] p, CancellationToken cancel)
+    private async Task Transact(NetworkStream stream, SemaphoreSlim write, string[] request, CancellationToken cancel)
     {
-        var terminal = p[0];
+        var terminal = request[0];
         try
         {
             await Send(stream, write, $"001|{terminal}|3|Insert card");
@@ -84,11 +84,11 @@ public sealed class MonriTerminal : TcpTerminal
             return;
         }
 
-        var type = p[1] switch { "011" => "2", "014" => "6", "020" => "15", _ => "1" };
-        var amount = int.Parse(p[3]);
+        var type = request[1] switch { "011" => "2", "014" => "6", "020" => "15", _ => "1" };
+        var amount = int.Parse(request[3]);
         if (type == "6")
         {
-            if (!_transactions.TryGetValue(int.Parse(p[2]), out var original))
+            if (!_transactions.TryGetValue(int.Parse(request[2]), out var original))
             {
                 await Send(stream, write, Error(terminal, VoidNoTransactionFound, "Void: no transaction found"));
                 return;
@@ -105,17 +105,17 @@ public sealed class MonriTerminal : TcpTerminal
         var invoice = Interlocked.Increment(ref _lastInvoice);
         _transactions[invoice] = new Transaction(invoice, amount, type);
         var now = DateTime.Now;
-        var f = new string[72];
-        Array.Fill(f, "");
-        f[0] = "010"; f[1] = terminal; f[2] = amount.ToString(); f[3] = amount.ToString();
-        f[5] = "EUR"; f[6] = "************" + Random.Shared.Next(1000, 10000); f[7] = invoice.ToString();
-        f[8] = now.AddYears(3).ToString("yyMM"); f[9] = Random.Shared.Next(100000, 1000000).ToString();
-        f[10] = "0"; f[11] = "APPROVED"; f[12] = "1"; f[13] = type;
-        f[15] = now.ToString("yy/MM/dd", CultureInfo.InvariantCulture); f[16] = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
-        f[18] = "MASTERCARD"; f[19] = "1"; f[22] = "1"; f[24] = invoice.ToString("D6"); f[25] = "STANDIN-MID";
-        f[26] = "Stand-in merchant"; f[29] = "0"; f[35] = "2"; f[45] = "1"; f[53] = "0"; f[56] = "0"; f[57] = "0";
-        f[67] = "Stand-in acquirer"; f[68] = "1"; f[71] = Guid.NewGuid().ToString("N")[..12];
-        await Send(stream, write, string.Join('|', f));
+        var reply = new string[72];
+        Array.Fill(reply, "");
+        reply[0] = "010"; reply[1] = terminal; reply[2] = amount.ToString(); reply[3] = amount.ToString();
+        reply[5] = "EUR"; reply[6] = "************" + Random.Shared.Next(1000, 10000); reply[7] = invoice.ToString();
+        reply[8] = now.AddYears(3).ToString("yyMM"); reply[9] = Random.Shared.Next(100000, 1000000).ToString();
+        reply[10] = "0"; reply[11] = "APPROVED"; reply[12] = "1"; reply[13] = type;
+        reply[15] = now.ToString("yy/MM/dd", CultureInfo.InvariantCulture); reply[16] = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
+        reply[18] = "MASTERCARD"; reply[19] = "1"; reply[22] = "1"; reply[24] = invoice.ToString("D6"); reply[25] = "STANDIN-MID";
+        reply[26] = "Stand-in merchant"; reply[29] = "0"; reply[35] = "2"; reply[45] = "1"; reply[53] = "0"; reply[56] = "0"; reply[57] = "0";
+        reply[67] = "Stand-in acquirer"; reply[68] = "1"; reply[71] = Guid.NewGuid().ToString("N")[..12];
+        await Send(stream, write, string.Join('|', reply));
     }
 
     private static string Error(string terminal, int code, string message) => $"002|{terminal}|{code}|{message}";

@@ -36,11 +36,11 @@ public class EPayTests
     [Fact]
     public async Task Sale_IsFramedAndItsReplyParsed()
     {
-        var f = new string[46];
-        Array.Fill(f, "");
-        (f[0], f[1], f[2], f[3], f[5], f[6], f[7]) = ("010", "T1", "1500", "0", "EUR", "4111********1111", "42");
-        (f[9], f[11], f[12], f[13], f[15], f[16], f[29], f[35], f[45]) = ("AB12", "APPROVED", "1", "1", "26/12/13", "10:15:00", "0", "3", "1");
-        var (epay, request) = Terminal(string.Join("|", f));
+        var reply = new string[46];
+        Array.Fill(reply, "");
+        (reply[0], reply[1], reply[2], reply[3], reply[5], reply[6], reply[7]) = ("010", "T1", "1500", "0", "EUR", "4111********1111", "42");
+        (reply[9], reply[11], reply[12], reply[13], reply[15], reply[16], reply[29], reply[35], reply[45]) = ("AB12", "APPROVED", "1", "1", "26/12/13", "10:15:00", "0", "3", "1");
+        var (epay, request) = Terminal(string.Join("|", reply));
 
         var rsp = epay.PerformSale("T1", 1500);
 
