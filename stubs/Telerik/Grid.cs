@@ -379,7 +379,7 @@ namespace Telerik.Blazor.Components
             }
             b.OpenElement(4, "div");
             b.AddAttribute(5, "style", "display:none");
-            b.AddContent(6, (RenderFragment)(c => { c.AddContent(0, GridColumns); c.AddContent(1, ChildContent); }));
+            b.AddContent(6, c => { c.AddContent(0, GridColumns); c.AddContent(1, ChildContent); });
             b.CloseElement();
 
             var columns = _columns.Where(c => c.Visible).ToList();

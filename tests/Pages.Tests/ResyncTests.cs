@@ -24,7 +24,7 @@ public sealed class ResyncTests : IDisposable
         IPosDbContextFactory factory = new PosDbContextFactory(new DbContextOptionsBuilder<PosDbContext>()
             .UseSqlite($"Data Source={paths.GetMainDBFilePath()};Pooling=false", m => m.MigrationsAssembly(typeof(PosDbContext).Assembly.FullName))
             .Options, paths);
-        await new MainDbMigrator((PosDbContextFactory)factory).Migrate();
+        await new MainDbMigrator(factory).Migrate();
         var mapper = new MapperConfiguration(cfg => cfg.AddMaps(typeof(InvoiceService).Assembly)).CreateMapper();
         var service = new InvoiceService(factory, mapper, null!, null!);
         var statuses = new (DocumentStatus Document, SynchronizationStatus Sync)[]
