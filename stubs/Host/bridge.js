@@ -10,7 +10,7 @@
         if (receive) receive(e.data);
     };
     window.external = {
-        sendMessage: function (m) { if (socket.readyState === 1) socket.send(m); else pending.push(m); },
+        sendMessage: function (m) { if (socket.readyState === WebSocket.OPEN) socket.send(m); else pending.push(m); },
         receiveMessage: function (callback) { receive = callback; }
     };
     // The tab's focus, which the host raises as the window's Activated and Deactivated, as a native window's.
