@@ -41,7 +41,7 @@ public sealed class RemoteServicesTests : IAsyncLifetime
         var port = new Uri(app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First()).Port;
         url = $"https://localhost:{port}";
 
-        // As 008 ServiceExtensions.AddAutoMapperConfigurations registers AutoMapper (that file is not in the build yet).
+        // As 008 ServiceExtensions.AddAutoMapperConfigurations registers AutoMapper.
         services = new ServiceCollection().AddAutoMapper(cfg =>
         {
             cfg.AddMaps("miteRen.Presentation.Client");
