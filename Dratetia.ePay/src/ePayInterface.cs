@@ -1879,7 +1879,7 @@ namespace Dratetia.ePay
                     }
                     else
                     {
-                        waitingConfirmResult.Result = (ResolvedWaitingConfirmDetailsEventArgs.ActionResult)(
+                        waitingConfirmResult.Result = (
                             askForPrintArgs.ResolveWith == WaitingConfirmEventArgs.ResolvingAction.ConfirmTransactionAndRetry
                             ? ResolvedWaitingConfirmDetailsEventArgs.ActionResult.Confirmed
                             : ResolvedWaitingConfirmDetailsEventArgs.ActionResult.Rejected
@@ -2146,7 +2146,7 @@ namespace Dratetia.ePay
                     }
                     else
                     {
-                        waitingConfirmResult.Result = (ResolvedWaitingConfirmDetailsEventArgs.ActionResult)(
+                        waitingConfirmResult.Result = (
                             waitingCompletionEventArgs.ResolveWith == ResolvedWaitingCompletionDetailsEventArgs.ResolvingAction.Confirm
                             ? ResolvedWaitingConfirmDetailsEventArgs.ActionResult.Confirmed
                             : ResolvedWaitingConfirmDetailsEventArgs.ActionResult.Rejected

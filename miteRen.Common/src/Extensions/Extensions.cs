@@ -373,13 +373,13 @@ namespace miteRen.Common.Extensions
                     else if (propertyInfo1.CanWrite && selfType2 == typeof(decimal) && parentType2 == typeof(double))
                     {
                         //convert double to decimal
-                        propertyInfo1.SetValue(newValues, valueParent != null ? valueParent.ZenmerexChangeType(selfType) ?? 0m : (object)0m);
+                        propertyInfo1.SetValue(newValues, valueParent != null ? valueParent.ZenmerexChangeType(selfType) ?? 0m : 0m);
                     }
                     else if (propertyInfo1.CanWrite && selfType2 == typeof(double) && parentType2 == typeof(decimal))
                     {
                         // Unlike CopyPropertiesFrom, a null source here always becomes 0, even
                         // when the target is nullable.
-                        propertyInfo1.SetValue(newValues, valueParent != null ? valueParent.ZenmerexChangeType(selfType) ?? 0d : (object)0d);
+                        propertyInfo1.SetValue(newValues, valueParent != null ? valueParent.ZenmerexChangeType(selfType) ?? 0d : 0d);
                     }
                 }
             }

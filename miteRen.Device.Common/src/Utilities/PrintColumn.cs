@@ -77,29 +77,29 @@ public class PrintColumn
         if (Settings.Alignment == Emitters.Align.Left)
         {
             if (txt.Length > lenCol)
-                txt = txt.Substring(0, Math.Max(lenCol - 3, 1)).PadRight((int) lenCol, '.');
-            else if (txt.Length < lenCol) txt = txt.PadRight((int) lenCol, ' ');
+                txt = txt.Substring(0, Math.Max(lenCol - 3, 1)).PadRight(lenCol, '.');
+            else if (txt.Length < lenCol) txt = txt.PadRight(lenCol, ' ');
         }
 
         if (Settings.Alignment == Emitters.Align.Center)
         {
             if (txt.Length > lenCol)
             {
-                if (txt.Length > 1) txt = txt.Substring(2, Math.Max(lenCol - 4, 0)).PadLeft(Math.Max(lenCol - 2, 0), '.').PadRight((int) lenCol, '.');
+                if (txt.Length > 1) txt = txt.Substring(2, Math.Max(lenCol - 4, 0)).PadLeft(Math.Max(lenCol - 2, 0), '.').PadRight(lenCol, '.');
             }
             else if (txt.Length < lenCol)
             {
                 var space = lenCol - txt.Length;
                 // The odd spare space goes on the right: "ab" at width 5 becomes " ab  ".
-                txt = txt.PadLeft(txt.Length + space / 2, ' ').PadRight((int) lenCol, ' ');
+                txt = txt.PadLeft(txt.Length + space / 2, ' ').PadRight(lenCol, ' ');
             }
         }
 
         if (Settings.Alignment == Emitters.Align.Right)
         {
             if (txt.Length > lenCol)
-                txt = txt.Substring(Math.Min(3, txt.Length), Math.Max(lenCol - 3, 0)).PadLeft((int) lenCol, '.');
-            else if (txt.Length < lenCol) txt = txt.PadLeft((int) lenCol, ' ');
+                txt = txt.Substring(Math.Min(3, txt.Length), Math.Max(lenCol - 3, 0)).PadLeft(lenCol, '.');
+            else if (txt.Length < lenCol) txt = txt.PadLeft(lenCol, ' ');
         }
 
         return txt;

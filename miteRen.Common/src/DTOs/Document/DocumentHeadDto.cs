@@ -80,8 +80,8 @@ public class DocumentHeadDto
             VatNumber = CustomerVAT,
             RegistrationNumber = CustomerRegistrationNumber,
             VATLiability = CustomerVATLiability,
-            ResponseType = (LegalPersonResponse)((CustomerTempId == 0) ? LegalPersonResponse.LocalDB : LegalPersonResponse.NotFound),
-            SelectionType = (LegalPersonSelectionType)((CustomerTempId == 0) ? LegalPersonSelectionType.Normal :
+            ResponseType = ((CustomerTempId == 0) ? LegalPersonResponse.LocalDB : LegalPersonResponse.NotFound),
+            SelectionType = ((CustomerTempId == 0) ? LegalPersonSelectionType.Normal :
                                                        (CustomerTempId == 1) ? LegalPersonSelectionType.New :
                                                                                LegalPersonSelectionType.NewManual),
             EMail = CustomerEMail,

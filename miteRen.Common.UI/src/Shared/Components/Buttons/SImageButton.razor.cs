@@ -13,7 +13,7 @@ public class SImageButton : ComponentBase, IDisposable
         // Selection styling only shows when Selectable is set; Selected alone has no visual
         // effect.
         __builder.AddAttribute(1, "class", IsSelected ? "button-container-button-selected" : "button-container-button");
-        __builder.AddAttribute(2, "onclick", (System.MulticastDelegate)new System.Func<System.Threading.Tasks.Task>(async () => {
+        __builder.AddAttribute(2, "onclick", new System.Func<System.Threading.Tasks.Task>(async () => {
                         await this.ButtonClicked();
                         return;
                     }
@@ -52,8 +52,8 @@ public class SImageButton : ComponentBase, IDisposable
         // ButtonClicked.
         if (Selectable && RadioButton) {
             __builder.OpenComponent<miteRen.Common.UI.Shared.Components.Buttons.SCheck>(18);
-            __builder.AddComponentParameter(19, "Selected", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(Selected));
-            __builder.AddComponentParameter(20, "Absolute", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
+            __builder.AddComponentParameter(19, "Selected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(Selected));
+            __builder.AddComponentParameter(20, "Absolute", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.CloseComponent();
         }
 

@@ -114,7 +114,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
         {
             builder.OpenElement(0, "p");
             builder.AddAttribute(1, "class", "label-input " + Class);
-            builder.AddAttribute(39, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => FieldClick.InvokeAsync((args, (ComponentBase)this))));
+            builder.AddAttribute(39, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => FieldClick.InvokeAsync((args, this))));
 
             builder.OpenElement(2, "div");
             builder.AddAttribute(3, "class", "input-label-container");
@@ -149,7 +149,7 @@ namespace miteRen.Common.UI.Shared.Components.Controls
             builder.AddMarkupContent(18, "\r\n\r\n    ");
 
             builder.OpenComponent<SDropDownList<TItem, TValue>>(19);
-            builder.AddComponentParameter(20, "Data", (IEnumerable<TItem>)Data);
+            builder.AddComponentParameter(20, "Data", Data);
             builder.AddComponentParameter(21, "Value", Value);
             // Changes pass through OnValueChanged so the local Value stays current before the host
             // is notified.

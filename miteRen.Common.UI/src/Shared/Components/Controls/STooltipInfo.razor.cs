@@ -25,7 +25,7 @@ public class STooltipInfo : ComponentBase
             builder.OpenComponent<TelerikIcon>(2);
             // The cast to object keeps the parameter value as the FontIcon itself, which the Icon
             // parameter accepts as object.
-            builder.AddComponentParameter(3, "Icon", (object)FontIcon.InfoCircle);
+            builder.AddComponentParameter(3, "Icon", FontIcon.InfoCircle);
             builder.CloseComponent();
             builder.AddMarkupContent(4, "\r\n        ");
             builder.OpenElement(5, "span");

@@ -62,28 +62,28 @@ public class CultureSelectorComponent:ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<TelerikDialog>(0);
-        __builder.AddComponentParameter(1, "Title", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Loc.GetCultureSelectorChangeLanguage(Array.Empty<object>())));
-        __builder.AddComponentParameter(2, "Visible", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.LanguageDialogVisible));
+        __builder.AddComponentParameter(1, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Loc.GetCultureSelectorChangeLanguage(Array.Empty<object>())));
+        __builder.AddComponentParameter(2, "Visible", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.LanguageDialogVisible));
         // Keeps LanguageDialogVisible in step when the dialog closes itself, such as from its
         // close button; otherwise the next ShowDialog would not re-render.
-        __builder.AddComponentParameter(3, "VisibleChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<bool>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>((object) this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<bool>((object) this, __value => this.LanguageDialogVisible = __value, this.LanguageDialogVisible))));
+        __builder.AddComponentParameter(3, "VisibleChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<bool>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<bool>(this, __value => this.LanguageDialogVisible = __value, this.LanguageDialogVisible))));
         __builder.AddAttribute(4, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder2) => {
             __builder2.OpenComponent<TelerikRadioGroup<CultureDto, string>>(5);
             // The culture list is fetched again on every render of the dialog content.
-            __builder2.AddComponentParameter(6, "Data", (object)this.culture.GetCultureList());
-            __builder2.AddComponentParameter(7, "TextField", (object)"DisplayName");
+            __builder2.AddComponentParameter(6, "Data", this.culture.GetCultureList());
+            __builder2.AddComponentParameter(7, "TextField", "DisplayName");
             // Radio values are culture names such as "de-DE", matching the format of
             // SelectedLanguage.
-            __builder2.AddComponentParameter(8, "ValueField", (object)"Name");
-            __builder2.AddComponentParameter(9, "Value", (object)this.SelectedLanguage);
-            __builder2.AddComponentParameter(10, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>((object) this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>((object) this, __value => this.SelectedLanguage = __value, this.SelectedLanguage)));
-            __builder2.AddComponentParameter(11, "ValueExpression", (object)(Expression<Func<string>>) (() => this.SelectedLanguage));
+            __builder2.AddComponentParameter(8, "ValueField", "Name");
+            __builder2.AddComponentParameter(9, "Value", this.SelectedLanguage);
+            __builder2.AddComponentParameter(10, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => this.SelectedLanguage = __value, this.SelectedLanguage)));
+            __builder2.AddComponentParameter(11, "ValueExpression", (Expression<Func<string>>) (() => this.SelectedLanguage));
             __builder2.CloseComponent();
         }));
         __builder.AddAttribute(12, "DialogButtons", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder2) => {
             __builder2.OpenComponent<TelerikButton>(13);
-            __builder2.AddComponentParameter(14, "ThemeColor", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("primary"));
-            __builder2.AddComponentParameter(15, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new Func<Task>(async () => { await this.SelectLanguage(); }))));
+            __builder2.AddComponentParameter(14, "ThemeColor", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("primary"));
+            __builder2.AddComponentParameter(15, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Func<Task>(async () => { await this.SelectLanguage(); }))));
             // The button reuses the dialog title text as its caption.
             __builder2.AddAttribute(16, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder3) => __builder3.AddContent(17, this.Loc.GetCultureSelectorChangeLanguage(Array.Empty<object>()))));
             __builder2.CloseComponent();

@@ -51,13 +51,13 @@ public class CultureSelectorContent:ComponentBase,IComponentDataProvider
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<TelerikRadioGroup<CultureDto, string>>(0);
-        __builder.AddComponentParameter(1, "Data", (object)this.culture.GetCultureList());
-        __builder.AddComponentParameter(2, "TextField", (object)"DisplayName");
-        __builder.AddComponentParameter(3, "ValueField", (object)"Name");
-        __builder.AddComponentParameter(4, "OnChange", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>((object) this, OnChangeHandler));
-        __builder.AddComponentParameter(5, "Value", (object)this.SelectedLanguage);
-        __builder.AddComponentParameter(6, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>((object) this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>((object) this, __value => this.SelectedLanguage = __value, this.SelectedLanguage)));
-        __builder.AddComponentParameter(7, "ValueExpression", (object)(System.Linq.Expressions.Expression<System.Func<string>>) (() => this.SelectedLanguage));
+        __builder.AddComponentParameter(1, "Data", this.culture.GetCultureList());
+        __builder.AddComponentParameter(2, "TextField", "DisplayName");
+        __builder.AddComponentParameter(3, "ValueField", "Name");
+        __builder.AddComponentParameter(4, "OnChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, OnChangeHandler));
+        __builder.AddComponentParameter(5, "Value", this.SelectedLanguage);
+        __builder.AddComponentParameter(6, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => this.SelectedLanguage = __value, this.SelectedLanguage)));
+        __builder.AddComponentParameter(7, "ValueExpression", (System.Linq.Expressions.Expression<System.Func<string>>) (() => this.SelectedLanguage));
         __builder.CloseComponent();
     }
 }

@@ -23,13 +23,13 @@ public class SEditCommandButton:ComponentBase
         __builder.OpenComponent<global::Telerik.Blazor.Components.GridCommandButton>(0);
         // The grid reacts to this command name itself, so the row can go into edit mode in
         // addition to running OnClick.
-        __builder.AddComponentParameter(1, "Command", (object)"EditCommand");
-        __builder.AddComponentParameter(2, "Class", (object)"k-grid-edit k-i-edit");
-        __builder.AddComponentParameter(3, "ShowInEdit", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
+        __builder.AddComponentParameter(1, "Command", "EditCommand");
+        __builder.AddComponentParameter(2, "Class", "k-grid-edit k-i-edit");
+        __builder.AddComponentParameter(3, "ShowInEdit", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
         // The callback is re-created with this component as receiver, so the handler's completion
         // triggers a re-render of this wrapper.
-        __builder.AddComponentParameter(4, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>((object) this, this.OnClick)));
-        __builder.AddComponentParameter(5, "Title", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
+        __builder.AddComponentParameter(4, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>(this, this.OnClick)));
+        __builder.AddComponentParameter(5, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
         __builder.AddAttribute(6, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
             // An empty fragment is passed when ChildContent is null, so the button shows only its

@@ -39,7 +39,7 @@ namespace miteRen.Common.UI.Shared.Components.Grid
 
             builder.OpenComponent<SButtonBase>(4);
             builder.AddComponentParameter(5, "Class", "PagerButton");
-            builder.AddComponentParameter(6, "Icon", (object)(FontIcon)67);
+            builder.AddComponentParameter(6, "Icon", (FontIcon)67);
             // First and previous are disabled only on page 1; they remain enabled if CurrentPage
             // is 0.
             builder.AddComponentParameter(7, "Enabled", CurrentPage != 1);
@@ -49,7 +49,7 @@ namespace miteRen.Common.UI.Shared.Components.Grid
 
             builder.OpenComponent<SButtonBase>(10);
             builder.AddComponentParameter(11, "Class", "PagerButton");
-            builder.AddComponentParameter(12, "Icon", (object)(FontIcon)22);
+            builder.AddComponentParameter(12, "Icon", (FontIcon)22);
             builder.AddComponentParameter(13, "Enabled", CurrentPage != 1);
             builder.AddComponentParameter(14, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnPreviousPage));
             builder.CloseComponent();
@@ -111,7 +111,7 @@ namespace miteRen.Common.UI.Shared.Components.Grid
 
             builder.OpenComponent<SButtonBase>(38);
             builder.AddComponentParameter(39, "Class", "PagerButton");
-            builder.AddComponentParameter(40, "Icon", (object)(FontIcon)20);
+            builder.AddComponentParameter(40, "Icon", (FontIcon)20);
             // Next and last are enabled while the current page ends before the total, e.g. page 2
             // of size 10 ends at item 20, so Total 25 enables them.
             builder.AddComponentParameter(41, "Enabled", CurrentLastItem < Total);
@@ -121,7 +121,7 @@ namespace miteRen.Common.UI.Shared.Components.Grid
 
             builder.OpenComponent<SButtonBase>(44);
             builder.AddComponentParameter(45, "Class", "PagerButton");
-            builder.AddComponentParameter(46, "Icon", (object)(FontIcon)68);
+            builder.AddComponentParameter(46, "Icon", (FontIcon)68);
             builder.AddComponentParameter(47, "Enabled", CurrentLastItem < Total);
             builder.AddComponentParameter(48, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnLastPage));
             builder.CloseComponent();

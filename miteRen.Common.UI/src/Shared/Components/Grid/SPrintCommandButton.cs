@@ -21,15 +21,15 @@ public class SPrintCommandButton:ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<GridCommandButton>(0);
-        __builder.AddComponentParameter(1, "Command", (object)"DeleteCommand");
-        __builder.AddComponentParameter(2, "Class", (object)"k-grid-print k-i-print");
-        __builder.AddComponentParameter(3, "ShowInEdit", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
+        __builder.AddComponentParameter(1, "Command", "DeleteCommand");
+        __builder.AddComponentParameter(2, "Class", "k-grid-print k-i-print");
+        __builder.AddComponentParameter(3, "ShowInEdit", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
         // OnClick receives the grid command arguments, which carry the row the button was pressed
         // on.
-        __builder.AddComponentParameter(4, "OnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>((object) this, this.OnClick)));
-        __builder.AddComponentParameter(5, "Title", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
+        __builder.AddComponentParameter(4, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>(this, this.OnClick)));
+        __builder.AddComponentParameter(5, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
         // The icon is set here, so the button is recognisable even when ChildContent is null.
-        __builder.AddComponentParameter(6, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>((object) FontIcon.Print));
+        __builder.AddComponentParameter(6, "Icon", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(FontIcon.Print));
         __builder.AddAttribute(7, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder2) =>
         {
             // Nothing is added when ChildContent is null, leaving the icon and title alone.

@@ -20,14 +20,14 @@ public class SUnCheckedCommandButton:ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<GridCommandButton>(0);
-        __builder.AddComponentParameter(1, "Command", (object)"DeleteCommand");
+        __builder.AddComponentParameter(1, "Command", "DeleteCommand");
         // No Icon parameter is passed, so the look relies on these CSS classes and on
         // ChildContent.
-        __builder.AddComponentParameter(2, "Class", (object)"k-grid-unchecked k-i-unchecked");
-        __builder.AddComponentParameter(3, "ShowInEdit", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
+        __builder.AddComponentParameter(2, "Class", "k-grid-unchecked k-i-unchecked");
+        __builder.AddComponentParameter(3, "ShowInEdit", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(this.ShowInEdit));
         // The grid command arguments passed to OnClick identify the row the button belongs to.
-        __builder.AddComponentParameter(4, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>((object) this, this.OnClick)));
-        __builder.AddComponentParameter(5, "Title", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
+        __builder.AddComponentParameter(4, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Telerik.Blazor.Components.GridCommandEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Telerik.Blazor.Components.GridCommandEventArgs>(this, this.OnClick)));
+        __builder.AddComponentParameter(5, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.Title));
         __builder.AddAttribute(6, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
             // With no ChildContent the button body stays empty.

@@ -266,6 +266,6 @@ namespace miteRen.Common.DTOs.Document.DeliveryNote
         /// True only when there is at least one item and every item's quantity is negative; an
         /// empty note is not a return.
         /// </summary>
-        public bool IsReturn => !Items.Any(f => f.Quantity >= (decimal)0) && Items.Count > 0;
+        public bool IsReturn => !Items.Any(f => f.Quantity >= 0) && Items.Count > 0;
     }
 }
