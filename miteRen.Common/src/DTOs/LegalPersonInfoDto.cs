@@ -63,9 +63,9 @@ namespace miteRen.Common.DTOs
                     : CountryCode;
             // Contact type numbers: 4 is email, 6 is mobile, 1 is phone; only the first entry of
             // each type is used.
-            EMail = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == 4)?.Contact ?? EMail;
-            GSM = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == 6)?.Contact ?? GSM;
-            PhoneNumber = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == 1)?.Contact ?? PhoneNumber;
+            EMail = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == (int)VPIContactType.Email)?.Contact ?? EMail;
+            GSM = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == (int)VPIContactType.GSM)?.Contact ?? GSM;
+            PhoneNumber = VPILegalPerson.ContactList?.FirstOrDefault(f => f.Type == (int)VPIContactType.Phone)?.Contact ?? PhoneNumber;
             // Set last and always, so the object is marked as VPI-sourced even when no field
             // changed.
             ResponseType = LegalPersonResponse.VPI;

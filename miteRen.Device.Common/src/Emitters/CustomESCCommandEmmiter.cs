@@ -268,7 +268,7 @@ namespace miteRen.Device.Common.Emitters
             byteList.AddRange(CenterAlign());
             // These are fixed raw GS bytes that ignore the dictionary overrides used elsewhere.
             // Height is 100 dots, bar width is 2, and the HRI position value is 2.
-            byteList.AddRange([Cmd.GS, Barcodes.Chars.h, 100, Cmd.GS, Barcodes.Chars.w, 2, Cmd.GS, Barcodes.Chars.H, 2]); // height 100, bar width 2, HRI position 2
+            byteList.AddRange([Cmd.GS, Barcodes.Chars.h, 100, Cmd.GS, Barcodes.Chars.w, (byte)BarWidth.Thinnest, Cmd.GS, Barcodes.Chars.H, (byte)BarLabelPrintPosition.Below]); // height 100, bar width 2, HRI position 2
             // Only CODE128 produces a GS k payload. For any other type, only the setup, line feed
             // and alignment bytes are returned.
             if (type == BarcodeType.CODE128)
@@ -305,7 +305,7 @@ namespace miteRen.Device.Common.Emitters
                 byteList.Add(Barcodes.Chars.k);
                 // 73 is the fixed barcode-system byte for this length-prefixed CODE128 form. It is
                 // not looked up in the dictionary.
-                byteList.Add((byte)73);
+                byteList.Add((byte)BarcodeType.CODE128);
                 // This is a single length byte, so it holds the whole payload count, including the
                 // '{' and code-set bytes.
                 byteList.Add((byte)barcode_data.Count);          // length prefix
@@ -349,7 +349,7 @@ namespace miteRen.Device.Common.Emitters
                 }
                 // Center alignment is emitted between storing the data and printing it, so the
                 // symbol prints centered. Nothing here restores left alignment afterwards.
-                byteList.AddRange([Cmd.ESC, Barcodes.Chars.a, 1]);
+                byteList.AddRange([Cmd.ESC, Barcodes.Chars.a, (byte)Align.Center]);
 
                 if (_commandDictionary.TryGetValue("PrintQRCode", out cmd_data)) byteList.AddRange(cmd_data.GetValue());
                 return [.. byteList];
@@ -531,7 +531,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(LeftAlign), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)0);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.Left);
 
             return byteList.ToArray();
         }
@@ -541,7 +541,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(CenterAlign), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)1);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.Center);
 
             return byteList.ToArray();
         }
@@ -551,7 +551,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(RightAlign), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)2);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.Right);
 
             return byteList.ToArray();
         }
@@ -561,7 +561,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(LeftAlignAlt), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)48);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.LeftAlt);
 
             return byteList.ToArray();
         }
@@ -571,7 +571,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(CenterAlignAlt), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)49);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.CenterAlt);
 
             return byteList.ToArray();
         }
@@ -581,7 +581,7 @@ namespace miteRen.Device.Common.Emitters
 
             _commandDictionary.TryGetValue(nameof(RightAlignAlt), out var cmd_data);
             if (cmd_data is not null) byteList.AddRange(cmd_data.GetValue());
-            else byteList.AddRange(GetESC(), GetAlignment(), (byte)50);
+            else byteList.AddRange(GetESC(), GetAlignment(), (byte)Align.RightAlt);
 
             return byteList.ToArray();
         }
