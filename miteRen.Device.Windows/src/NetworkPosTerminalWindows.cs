@@ -3,6 +3,7 @@ using System.Text;
 using GeneratedLocalization.miteRen.Common.Localization;
 using miteRen.Common.Enumerations;
 using miteRen.Device.Common.Interfaces;
+using miteRen.Device.Common.Utilities;
 
 namespace miteRen.Device.Windows;
 
@@ -146,9 +147,9 @@ public class NetworkPosTerminalWindows : IPosTerminal
     /// <summary>
     /// 0x06 and 0x15 are the ASCII ACK and NAK control bytes.
     /// </summary>
-    public Task SendACK(CancellationToken cancellationToken = default) => SendControlChar(0x06, cancellationToken);
+    public Task SendACK(CancellationToken cancellationToken = default) => SendControlChar((byte)ControlCharacters.ACK, cancellationToken);
 
-    public Task SendNAK(CancellationToken cancellationToken = default) => SendControlChar(0x15, cancellationToken);
+    public Task SendNAK(CancellationToken cancellationToken = default) => SendControlChar((byte)ControlCharacters.NAK, cancellationToken);
 
     public async Task<string> Read(CancellationToken cancellationToken = default)
     {
