@@ -32,8 +32,7 @@ public class PosReportProvider : IPosReportProvider
             }
         }
 
-        var ji = new ImageSource(image);
-        return ji;
+        return new ImageSource(image);
     }
 
     /// <summary>

@@ -30,9 +30,7 @@ namespace miteRen.Common.Localization.Shared.Services
         {
             get
             {
-                var data = name != null ? _localizer[name] : throw new ArgumentNullException(nameof(name));
-
-                return data;
+                return name != null ? _localizer[name] : throw new ArgumentNullException(nameof(name));
             }
         }
 

@@ -186,9 +186,7 @@ namespace miteRen.Common.Localization.Shared.Services
             var orderedList = new List<LocalizedString>();
             orderedList.AddRange(list.OrderBy(o => o.Name));
 
-            var r = orderedList;
-
-            return r;
+            return orderedList;
         }
 
         /// <summary>

@@ -26,15 +26,13 @@ public static class HasherHelper
 
     public static byte[] ComputeSha256Hash(string rawData)
     {
-        var bytes = SHA256.HashData(Encoding.UTF8.GetBytes(rawData));
-        return bytes;
+        return SHA256.HashData(Encoding.UTF8.GetBytes(rawData));
     }
 
     public static async Task<byte[]> ComputeSha256HashAsync(string rawData)
     {
         await using var stream = new MemoryStream(Encoding.UTF8.GetBytes(rawData));
-        var bytes = await SHA256.HashDataAsync(stream);
-        return bytes;
+        return await SHA256.HashDataAsync(stream);
     }
 
     private static string ByteToString(byte[] bytes)

@@ -38,7 +38,7 @@ public partial class GroupTiles : ComponentBase
         // The returned task is not awaited, so the OnSelectionChanged callback runs without this
         // setter waiting for it. value indexes ViewModel.Items, so the tab order must match the
         // list order.
-        var tsk = this.SelectItem(ViewModel.Items[value]);
+        _ = this.SelectItem(ViewModel.Items[value]);
     }
 
     [CascadingParameter]

@@ -104,8 +104,7 @@ namespace miteRen.Common.UI.Shared.Model
                 int pos = 0;
                 var gg = new List<GridTileItem>();
                 gg.AddRange(this._items.Where(w => w.GroupID == this.SelectedGroup));
-                List<GridTileItem> s = gg;
-                if (s.Count > 0)
+                if (gg.Count > 0)
                 {
                     maxId = this._items.Where(w => w.GroupID == this.SelectedGroup).Select(s => s.Id).Max();
                     pos = this._items.Where(w => w.GroupID == this.SelectedGroup).Select(s => s.Position).Max();
