@@ -48,23 +48,23 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
         // The 10 ms yield makes the method asynchronous before the connect and write, which are
         // blocking calls.
         await Task.Delay(10);
-        TcpClient _client = new TcpClient();
+        TcpClient client = new TcpClient();
 
         try
         {
             lastErrorMessage = "";
             var (host, port) = Endpoint();
-            _client.Connect(host, port);
+            client.Connect(host, port);
 
-            if (!_client.Connected)
+            if (!client.Connected)
             {
                 lastErrorMessage = "Ne najdem tiskalnika na naslovu " + PrinterName;
                 return false;
             }
 
             byte[] data = commandBuffer.ToArray();
-            _client.GetStream().Write(data, 0, data.Count());
-            _client.GetStream().Close();
+            client.GetStream().Write(data, 0, data.Count());
+            client.GetStream().Close();
             // The pause after closing the stream gives the printer time to take the data before
             // the socket is torn down.
             await Task.Delay(100);
@@ -76,8 +76,8 @@ public class NetworkEscPosPrinterWindows : EscPosPrinterBase, IEscPosPrinter
         }
         finally
         {
-            _client.Close();
-            _client.Dispose();
+            client.Close();
+            client.Dispose();
         }
 
         return true;

@@ -43,7 +43,7 @@ namespace miteRen.Device.Common.Utilities
         {
             if (CharsInLine != 0)
             {
-                decimal _ratio = (decimal)newLineWidth / (decimal)CharsInLine;
+                decimal ratio = (decimal)newLineWidth / (decimal)CharsInLine;
                 int posAdjustment = 0;
                 // Columns must be visited left to right by BeginIndex. Otherwise posAdjustment
                 // would shift a column by growth that belongs to columns lying to its right.
@@ -53,7 +53,7 @@ namespace miteRen.Device.Common.Utilities
                     // Math.Round on a decimal rounds half to even, so 5 * 1.5 = 7.5 becomes 8 but
                     // 3 * 1.5 = 4.5 becomes 4. A column never shrinks below 1 character, even from
                     // length 0.
-                    int newVisibleLength = (int)Math.Max(1, Math.Round(oldLength * _ratio));
+                    int newVisibleLength = (int)Math.Max(1, Math.Round(oldLength * ratio));
                     col.Settings.BeginIndex = col.Settings.BeginIndex + posAdjustment;
                     col.Settings.Length = newVisibleLength;
                     // This carries the width difference of this column into the BeginIndex of

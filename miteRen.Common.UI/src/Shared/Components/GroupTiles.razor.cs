@@ -31,10 +31,10 @@ public partial class GroupTiles : ComponentBase
 
     [Parameter]
     public GroupTilesViewModel ViewModel { get; set; } = null;
-    public int AActiveTabIndex { get; set; } = 0;
+    public int ActiveTabIndex { get; set; } = 0;
     public void SetActiveTabIndex(int value)
     {
-        this.AActiveTabIndex = value;
+        this.ActiveTabIndex = value;
         // The returned task is not awaited, so the OnSelectionChanged callback runs without this
         // setter waiting for it. value indexes ViewModel.Items, so the tab order must match the
         // list order.

@@ -102,9 +102,9 @@ namespace miteRen.Common.UI.Shared.Model
             {
                 int maxId = 0;
                 int pos = 0;
-                var gg = new List<GridTileItem>();
-                gg.AddRange(this._items.Where(w => w.GroupID == this.SelectedGroup));
-                if (gg.Count > 0)
+                var groupItems = new List<GridTileItem>();
+                groupItems.AddRange(this._items.Where(w => w.GroupID == this.SelectedGroup));
+                if (groupItems.Count > 0)
                 {
                     maxId = this._items.Where(w => w.GroupID == this.SelectedGroup).Select(s => s.Id).Max();
                     pos = this._items.Where(w => w.GroupID == this.SelectedGroup).Select(s => s.Position).Max();

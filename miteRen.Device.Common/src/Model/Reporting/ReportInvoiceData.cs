@@ -202,10 +202,10 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
         int cp7 = 9;
         int cp8 = 10;
         int cp9 = 11;
-        var dd = new List<ReportInvoiceData>();
+        var sampleInvoices = new List<ReportInvoiceData>();
         // Each call makes new ids and uses the current date, so the sample data differs from call
         // to call.
-        var d = new ReportInvoiceData
+        var sampleInvoice = new ReportInvoiceData
         {
             BusinessPremiseId = "001",
             ElectronicDeviceId = "001",
@@ -368,7 +368,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
         };
         // Returned as a list because the report data source takes a collection even for one
         // document.
-        dd.Add(d);
-        return dd;
+        sampleInvoices.Add(sampleInvoice);
+        return sampleInvoices;
     }
 }
