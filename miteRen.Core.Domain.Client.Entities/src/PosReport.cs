@@ -28,7 +28,7 @@ public class PosReport : IEntityWithId<string>
     /// <summary>
     /// PaperType 1 is the narrow 58 mm paper, matching the 48-character default width.
     /// </summary>
-    public PaperType PaperType { get; set; } = (PaperType)1;  //narrow size (58mm)
+    public PaperType PaperType { get; set; } = PaperType.ROLLPAPER;  //narrow size (58mm)
     public string Json { get; set; } = string.Empty;
 
     public ReportType ReportType { get; set; }
