@@ -202,10 +202,10 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
         int cp7 = 9;
         int cp8 = 10;
         int cp9 = 11;
-        var dd = new List<ReportInvoiceData>();
+        var sampleInvoices = new List<ReportInvoiceData>();
         // Each call makes new ids and uses the current date, so the sample data differs from call
         // to call.
-        var d = new ReportInvoiceData
+        var sampleInvoice = new ReportInvoiceData
         {
             BusinessPremiseId = "001",
             ElectronicDeviceId = "001",
@@ -264,7 +264,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
                     SalePrice9 = cp9,
                     VATAmount = (decimal)8.16,
                     VATBase = (decimal)37.32,
-                    VATRate = (decimal)22,
+                    VATRate = 22,
                     VATRateId = "S",
                     MeasurementUnit = "KOS",
                     ValueWithoutVAT = (decimal)37.32,
@@ -281,13 +281,13 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
                     BasePrice = (decimal)3.05,
                     Price = (decimal)2.61,
                     PriceWithoutVAT = (decimal)2.14,
-                    BasePriceWithoutVAT = (decimal)2.5m,
+                    BasePriceWithoutVAT = 2.5m,
                     Quantity = (decimal)100.00,
                     BaseValue = (decimal)305.0,
                     Value = (decimal)261.0,
                     VATAmount = (decimal)47.00,
                     VATBase = (decimal)214.00,
-                    VATRate = (decimal)22,
+                    VATRate = 22,
                     VATRateId = "S",
                     MeasurementUnit = "KOS",
                     ValueWithoutVAT = (decimal)214.0,
@@ -308,7 +308,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
                     Value = (decimal)45.48,
                     VATAmount = (decimal)8.16,
                     VATBase = (decimal)37.32,
-                    VATRate = (decimal)22,
+                    VATRate = 22,
                     VATRateId = "S",
                     MeasurementUnit = "KOS",
                     ValueWithoutVAT = (decimal)37.32,
@@ -368,7 +368,7 @@ public class ReportInvoiceData : ReportBaseData<ReportInvoiceItem>
         };
         // Returned as a list because the report data source takes a collection even for one
         // document.
-        dd.Add(d);
-        return dd;
+        sampleInvoices.Add(sampleInvoice);
+        return sampleInvoices;
     }
 }
