@@ -63,7 +63,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		ParameterLoader = parameterLoader;
 	}
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_8 // repeat: the build takes this member from DeliveryNoteService.8.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_NumberQuery // repeat: the build takes this member from DeliveryNoteService.NumberQuery.cs
     /// <summary>
     /// Only previews the next number; nothing is reserved, so the number shown may differ from the
     /// one NewDeliveryNote assigns.
@@ -76,7 +76,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
     }
 #endif
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_14 // repeat: the build takes this member from DeliveryNoteService.14.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_NewDeliveryNote // repeat: the build takes this member from DeliveryNoteService.NewDeliveryNote.cs
     /// <summary>
     /// Creates and saves a note, taking client, period, user, service and location from the app
     /// context, so any such values in the command are overwritten.
@@ -344,7 +344,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         }
     }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_5 // repeat: the build takes this member from DeliveryNoteService.5.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_DiscardDraft // repeat: the build takes this member from DeliveryNoteService.DiscardDraft.cs
     /// <summary>
     /// Deletes a note and its advances, then returns its number to numbering.
     /// </summary>
@@ -534,7 +534,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 		return result;
 	}
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_11 // repeat: the build takes this member from DeliveryNoteService.11.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_EmptyDrafts // repeat: the build takes this member from DeliveryNoteService.EmptyDrafts.cs
 	/// <summary>
 	/// Empty drafts are those with no customer, no temporary customer and no name, shown either for
 	/// this location or for notes with no location.
@@ -562,7 +562,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
 	}
 #endif
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_10 // repeat: the build takes this member from DeliveryNoteService.10.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_DraftList // repeat: the build takes this member from DeliveryNoteService.DraftList.cs
 	public async Task<List<DeliveryNoteDto>?> GetDraftDeliveryNotes(GetDraftDeliveryNotesQuery query, CancellationToken cancellationToken = default)
 	{
 		using (var dbContext = await DbFactory.CreateDbContextAsync())

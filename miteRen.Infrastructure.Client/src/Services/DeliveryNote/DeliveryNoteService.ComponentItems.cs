@@ -12,7 +12,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote;
 
 public partial class DeliveryNoteService : IDeliveryNoteService
 {
-#if REPEAT_BUILT_FROM_DeliveryNoteService_8 // repeat: the build takes this member from DeliveryNoteService.8.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_NumberQuery // repeat: the build takes this member from DeliveryNoteService.NumberQuery.cs
     /// <summary>
     /// Returns the highest local delivery note PosNumber; the query argument is not read.
     /// </summary>

@@ -55,7 +55,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             return false;
         }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_6 // repeat: the build takes this member from DeliveryNoteService.6.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_Finish // repeat: the build takes this member from DeliveryNoteService.Finish.cs
         /// <summary>
         /// Copies the header and matching line values from the request onto a stored draft, assigns
         /// the next transaction number and saves the result. Returns the request DTO on success, or

@@ -100,7 +100,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             catch (Exception ex) { throw new UserFriendlyException(ex.Message, Loc.GetDeliveryNotesErrorFinish()); }
         }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_7 // repeat: the build takes this member from DeliveryNoteService.7.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_ComponentItems // repeat: the build takes this member from DeliveryNoteService.ComponentItems.cs
         public async IAsyncEnumerable<DeliveryNoteItemDto> GetDeliveryNoteComponentItemsAsync(GetDeliveryNoteComponentItemsQuery query, [EnumeratorCancellation] CancellationToken cancellationToken)
         {
             await using var context = await DbFactory.CreateDbContextAsync(cancellationToken);

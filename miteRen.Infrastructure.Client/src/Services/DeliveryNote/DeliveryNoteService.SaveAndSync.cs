@@ -41,7 +41,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         return false;
     }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_7 // repeat: the build takes this member from DeliveryNoteService.7.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_ComponentItems // repeat: the build takes this member from DeliveryNoteService.ComponentItems.cs
     public async IAsyncEnumerable<DeliveryNoteItemDto> GetComponentItems(GetDeliveryNoteComponentItemsQuery query,
         [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
@@ -153,7 +153,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         return insertedData;
     }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_6 // repeat: the build takes this member from DeliveryNoteService.6.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_Finish // repeat: the build takes this member from DeliveryNoteService.Finish.cs
     public async Task<DeliveryNoteDto?> FinishDeliveryNote(FinishDeliveryNoteCommand command,
         CancellationToken cancellationToken = default)
     {
@@ -312,7 +312,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         }
     }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_9 // repeat: the build takes this member from DeliveryNoteService.9.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_UnsynchronizedNotes // repeat: the build takes this member from DeliveryNoteService.UnsynchronizedNotes.cs
     public async Task<IEnumerable<DeliveryNoteDto>> GetDeliveryNotesWithTempId(GetTempDeliveryNotesQuery request,
         CancellationToken cancellationToken = default)
     {

@@ -135,7 +135,7 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
             }
         }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_13 // repeat: the build takes the paged list from DeliveryNoteService.13.cs (GetPagedDeliveryNotes)
+#if REPEAT_BUILT_FROM_DeliveryNoteService_PagedList // repeat: the build takes the paged list from DeliveryNoteService.PagedList.cs (GetPagedDeliveryNotes)
         public async Task<DeliveryNoteListModel> GetPagedDeliveryNotesAsync(GetPagedDeliveryNotesQuery query, CancellationToken cancellationToken)
         {
             // Each filter that is null or unset is skipped. StringFilter matches as a substring of

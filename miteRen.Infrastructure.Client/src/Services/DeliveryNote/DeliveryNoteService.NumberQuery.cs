@@ -61,7 +61,7 @@ public partial class DeliveryNoteService : IDeliveryNoteService
         };
     }
 
-#if REPEAT_BUILT_FROM_DeliveryNoteService_9 // repeat: the build takes this member from DeliveryNoteService.9.cs
+#if REPEAT_BUILT_FROM_DeliveryNoteService_UnsynchronizedNotes // repeat: the build takes this member from DeliveryNoteService.UnsynchronizedNotes.cs
     /// <inheritdoc />
     public async Task<IEnumerable<DeliveryNoteDto>> GetTempDeliveryNotesAsync(GetTempDeliveryNotesQuery request, CancellationToken cancellationToken = default)
     {
