@@ -487,7 +487,7 @@ public partial class RegisterService(
 
         return paymentSummaryList.ToList();
     }
-#if REPEAT_BUILT_FROM_RegisterService_8 // repeat: the build takes this member from RegisterService.8.cs
+#if REPEAT_BUILT_FROM_RegisterService_CashFlowData // repeat: the build takes this member from RegisterService.CashFlowData.cs
     /// <summary>
     /// Invoices are loaded by the given ids. Only those with a ZKI are returned, each marked as
     /// fiscalized, with empty VAT and payment summaries.

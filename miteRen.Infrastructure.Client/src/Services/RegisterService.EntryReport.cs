@@ -77,7 +77,7 @@ public partial class RegisterService : IRegisterService
         return null;
     }
 
-#if REPEAT_BUILT_FROM_RegisterService_7 // repeat: the build takes this member from RegisterService.7.cs
+#if REPEAT_BUILT_FROM_RegisterService_EntryInvoices // repeat: the build takes this member from RegisterService.EntryInvoices.cs
     public async Task<List<RegisterInvoiceDto>> GetRegisterEntryInvoicesAsync(GetRegisterEntryInvoicesQuery query, CancellationToken cancellationToken)
     {
         await using PosDbContext context = await ContextFactory.CreateDbContextAsync(cancellationToken);

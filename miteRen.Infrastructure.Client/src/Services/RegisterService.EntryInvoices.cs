@@ -12,7 +12,7 @@ namespace miteRen.Infrastructure.Client.Services;
 
 public partial class RegisterService : IRegisterService
 {
-#if REPEAT_BUILT_FROM_RegisterService_2 // repeat: the build takes this member from RegisterService.2.cs (GetRegisterExpenseTypes)
+#if REPEAT_BUILT_FROM_RegisterService_Entries // repeat: the build takes this member from RegisterService.Entries.cs (GetRegisterExpenseTypes)
     /// <summary>
     /// Reads every expense type variant from the code table database with no filter; the list is
     /// empty, not null, when the table has no rows.

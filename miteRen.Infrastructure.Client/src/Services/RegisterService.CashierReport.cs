@@ -93,7 +93,7 @@ public partial class RegisterService : IRegisterService
         return report;
     }
 
-#if REPEAT_BUILT_FROM_RegisterService_6 // repeat: the build takes this member from RegisterService.6.cs
+#if REPEAT_BUILT_FROM_RegisterService_EntryReport // repeat: the build takes this member from RegisterService.EntryReport.cs
     public async Task<DevExpress.XtraReports.UI.XtraReport?> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken)
     {
         await using var db = await ContextFactory.CreateDbContextAsync(cancellationToken);

@@ -280,7 +280,7 @@ public partial class RegisterService : IRegisterService
         return true;
     }
 
-#if REPEAT_BUILT_FROM_RegisterService_3 // other version, written against another model (RegisterEntry.Description, Register.Inflow): the build books through SynchronizationRegister in RegisterService.3.cs
+#if REPEAT_BUILT_FROM_RegisterService_InvoiceBooking // other version, written against another model (RegisterEntry.Description, Register.Inflow): the build books through SynchronizationRegister in RegisterService.InvoiceBooking.cs
     public async Task<(bool, List<string>)> BookRegisterEntry(List<RegisterInvoiceDto> Invoices, CancellationToken cancellationToken = default)
     {
         await using var dbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
@@ -407,7 +407,7 @@ public partial class RegisterService : IRegisterService
     }
 #endif
 
-#if REPEAT_BUILT_FROM_RegisterService_4 // repeat: the build takes this member from RegisterService.4.cs
+#if REPEAT_BUILT_FROM_RegisterService_GiftCardBooking // repeat: the build takes this member from RegisterService.GiftCardBooking.cs
     public async Task<(bool, string)> BookRegisterEntry(List<GiftCardSaleDto> GiftCards, CancellationToken cancellationToken = default)
     {
         // First, refresh data for the Register from the server
@@ -516,7 +516,7 @@ public partial class RegisterService : IRegisterService
     // REPORT PRINTS
     // =====================================================================================
 
-#if REPEAT_BUILT_FROM_RegisterService_5 // repeat: the build takes this member from RegisterService.5.cs
+#if REPEAT_BUILT_FROM_RegisterService_CashierReport // repeat: the build takes this member from RegisterService.CashierReport.cs
     public async Task<XtraReport> GetCashierReportPDF(GetCashierReportPDFQuery query, CancellationToken cancellationToken = default)
     {
         // Get Printouts Established
@@ -547,7 +547,7 @@ public partial class RegisterService : IRegisterService
     }
 #endif
 
-#if REPEAT_BUILT_FROM_RegisterService_6 // repeat: the build takes this member from RegisterService.6.cs
+#if REPEAT_BUILT_FROM_RegisterService_EntryReport // repeat: the build takes this member from RegisterService.EntryReport.cs
     public async Task<XtraReport> GetEntryReportPDF(GetEntryReportPDFQuery query, CancellationToken cancellationToken = default)
     {
 

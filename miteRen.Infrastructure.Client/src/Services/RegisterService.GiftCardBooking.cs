@@ -27,7 +27,7 @@ namespace miteRen.Infrastructure.Client.Services;
 /// </summary>
 public partial class RegisterService : IRegisterService
 {
-#if REPEAT_BUILT_FROM_RegisterService_2 // other version of the register sync (TriggerSynchronization in RegisterService.2.cs), written against another model
+#if REPEAT_BUILT_FROM_RegisterService_Entries // other version of the register sync (TriggerSynchronization in RegisterService.Entries.cs), written against another model
     /// <summary>
     /// Initializes the post sync close receipt
     /// </summary>
@@ -147,7 +147,7 @@ public partial class RegisterService : IRegisterService
         return (true, number ?? string.Empty);
     }
 
-#if REPEAT_BUILT_FROM_RegisterService_5 // repeat: the build takes this member from RegisterService.5.cs (GetCashierReportPDF)
+#if REPEAT_BUILT_FROM_RegisterService_CashierReport // repeat: the build takes this member from RegisterService.CashierReport.cs (GetCashierReportPDF)
     /// <summary>
     /// Get cashier report
     /// </summary>
