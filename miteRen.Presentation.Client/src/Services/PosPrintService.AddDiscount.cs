@@ -2,8 +2,8 @@ using miteRen.Device.Common.Model.Reporting;
 
 namespace miteRen.Presentation.Client.Services;
 
-// Added for the build: CalculateDiscounts (PosPrintService.7.cs) calls AddDiscount with the
-// dictionary it collects discount lines in; CalculateDiscountVAT (PosPrintService.9.cs) does the
+// Added for the build: CalculateDiscounts (PosPrintService.Calculations.cs) calls AddDiscount with the
+// dictionary it collects discount lines in; CalculateDiscountVAT (PosPrintService.DefaultReport.cs) does the
 // accumulation on a LocalData that holds that dictionary.
 public partial class PosPrintService
 {

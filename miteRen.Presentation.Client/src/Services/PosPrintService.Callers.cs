@@ -5,7 +5,7 @@ namespace miteRen.Presentation.Client.Services;
 
 // Added for the build: the callers and IPosPrintService name these members with the document
 // first and the callbacks next; the first commit holds them with the printer and report first
-// (PosPrintService.13.cs, .14.cs, .15.cs, .16.cs; PosPrintService.7.cs
+// (PosPrintService.DeliveryNote.cs, .Invoice.cs, .IssueNoteAndSlip.cs, .SlipAndTestPrint.cs; PosPrintService.Calculations.cs
 // holds the caller-shaped ones in an older report API, left out of the build). These forward to those.
 public partial class PosPrintService
 {

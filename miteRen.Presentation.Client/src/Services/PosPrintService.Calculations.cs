@@ -110,7 +110,7 @@ public partial class PosPrintService : IPosPrintService
 
     }
 
-#if REPEAT_BUILT_FROM_PosPrintService_14 // repeat in an older report API: the build takes PrintInvoice from PosPrintService.14.cs and PrintIssueNote from PosPrintService.15.cs, through PosPrintService.Callers.cs
+#if REPEAT_BUILT_FROM_PosPrintService_Invoice // repeat in an older report API: the build takes PrintInvoice from PosPrintService.Invoice.cs and PrintIssueNote from PosPrintService.IssueNoteAndSlip.cs, through PosPrintService.Callers.cs
     public async Task PrintInvoice(
     InvoiceDto data,
     Func<Task> onPrintFinished,
@@ -369,7 +369,7 @@ public partial class PosPrintService : IPosPrintService
         }
     }
 
-#if REPEAT_BUILT_FROM_PosPrintService_14 // repeat in an older report API: the build takes PrintInvoiceToPdf from PosPrintService.14.cs (PrintInvoiceAsPdf) and PrintDeliveryNoteToPdf from PosPrintService.13.cs (PrintInvoiceAsPdfAsync), through PosPrintService.Callers.cs
+#if REPEAT_BUILT_FROM_PosPrintService_Invoice // repeat in an older report API: the build takes PrintInvoiceToPdf from PosPrintService.Invoice.cs (PrintInvoiceAsPdf) and PrintDeliveryNoteToPdf from PosPrintService.DeliveryNote.cs (PrintInvoiceAsPdfAsync), through PosPrintService.Callers.cs
     /// <summary>
     /// Returns the PDF bytes. It returns null when an error occurs or when no printer or settings
     /// are available.
