@@ -439,7 +439,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
     }
 
 
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_14 // other version, written against another model (GetDeliveryNoteItemEditDialog, PosSecurityService, ItemPriceType, ApplyCustomPrice: none exist): the build takes ShowItemEditDialog from RegisterDeliveryNoteViewModel.14.cs
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_ItemEditDialog // other version, written against another model (GetDeliveryNoteItemEditDialog, PosSecurityService, ItemPriceType, ApplyCustomPrice: none exist): the build takes ShowItemEditDialog from RegisterDeliveryNoteViewModel.ItemEditDialog.cs
     public override async Task ShowItemEditDialog(RegisterDeliveryNoteItem? item = null)
     {
         if (item == null) item = (RegisterDeliveryNoteItem)Document.Items.LastOrDefault();

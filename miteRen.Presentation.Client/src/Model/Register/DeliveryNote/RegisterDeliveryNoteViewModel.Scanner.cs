@@ -145,7 +145,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
     #endregion
     #region IDraftDocumentService implementation
 
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_13 // other version, written against another IDraftDocumentService (no PrepareNewDraftDocument, no PrepareDocument): the build takes SwitchDraft from RegisterDeliveryNoteViewModel.13.cs
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_DraftSwitch // other version, written against another IDraftDocumentService (no PrepareNewDraftDocument, no PrepareDocument): the build takes SwitchDraft from RegisterDeliveryNoteViewModel.DraftSwitch.cs
     /// <summary>
     /// The loaded document is discarded here. Callers only learn whether preparation succeeded.
     /// </summary>

@@ -96,7 +96,7 @@ public partial class RegisterDeliveryNoteViewModel :
         return true;
     }
 
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_3 // other version, written against another model (item Cardinal: exists nowhere); no caller uses it: the build takes RemoveItem from RegisterDeliveryNoteViewModel.3.cs
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel_QuantityAndDiscount // other version, written against another model (item Cardinal: exists nowhere); no caller uses it: the build takes RemoveItem from RegisterDeliveryNoteViewModel.QuantityAndDiscount.cs
     /// <summary>
     /// Removes an item from the draft. Unless in technical correction, the server must confirm
     /// first; a failed or false result throws and leaves the draft unchanged.

@@ -27,7 +27,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote;
 
 public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>, IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version, written against another model (Strings, DialogService.FromContext/FromComponent, SalesDocumentItemAdd, SalesItemEdit, ItemsSearchEAN, FinaliseDocumentWithDraft, Fields: none exist); no caller uses these members: the build takes item adding from AddSelectedItemRequest (RegisterDeliveryNoteViewModel.cs) and issuing from FinishDeliveryNote (RegisterDeliveryNoteViewModel.7.cs)
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version, written against another model (Strings, DialogService.FromContext/FromComponent, SalesDocumentItemAdd, SalesItemEdit, ItemsSearchEAN, FinaliseDocumentWithDraft, Fields: none exist); no caller uses these members: the build takes item adding from AddSelectedItemRequest (RegisterDeliveryNoteViewModel.cs) and issuing from FinishDeliveryNote (RegisterDeliveryNoteViewModel.IssueAndEdit.cs)
 	#region Methods
 
 	public override Task FinaliseEmptyDocument()

@@ -13,7 +13,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote;
 
 public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<RegisterDeliveryNote, RegisterDeliveryNoteItem, RegisterHeaderDeliveryNoteViewModel>, IDraftDocumentService<RegisterDeliveryNote, RegisterDeliveryNoteItem>
 {
-#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version, written against another model (RegisterDocumentItemPrimary, Document.TransactionTypes/SetTransactionType, CalculationService, SyncWithCentralSystem, navigation header/footer/financial states: none exist); no caller uses OpenItemDialog or ChangeTransactionType; the build takes SyncDeliveryNotes from RegisterDeliveryNoteViewModel.7.cs
+#if REPEAT_BUILT_FROM_RegisterDeliveryNoteViewModel // other version, written against another model (RegisterDocumentItemPrimary, Document.TransactionTypes/SetTransactionType, CalculationService, SyncWithCentralSystem, navigation header/footer/financial states: none exist); no caller uses OpenItemDialog or ChangeTransactionType; the build takes SyncDeliveryNotes from RegisterDeliveryNoteViewModel.IssueAndEdit.cs
     protected void OpenItemDialog(RegisterDeliveryNoteItem item, bool priceEditable, Func<RegisterDeliveryNoteItem, RegisterDeliveryNoteItem> onPriceSegmentChanged)
     {
         // The variable is declared before Show so the Submit callback below can capture it; the
