@@ -18,7 +18,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     where TItem : DocumentItemDto
     where TCalculation : DocumentItemDto
 {
-#if REPEAT_BUILT_FROM_DocumentItemDialogContent_2 // repeat: the build takes these members from DocumentItemDialogContent.2.cs
+#if REPEAT_BUILT_FROM_DocumentItemDialogContent_Handlers // repeat: the build takes these members from DocumentItemDialogContent.Handlers.cs
     #region Fields + Props
 
     List<TransactionTypeModel> TransactionTypeList;
