@@ -301,7 +301,7 @@ public partial class PosPrintService : IPosPrintService
         return false;
     }
 
-#if REPEAT_BUILT_FROM_PosPrintService_SlipAndTestPrint // repeat: the build takes TestPrint from PosPrintService.SlipAndTestPrint.cs (named PrintTestReport there)
+#if REPEAT_BUILT_FROM_PosPrintService_SlipAndTestPrint // repeat: the build takes TestPrint from PosPrintService.SlipAndTestPrint.cs
     public async Task TestPrint(PosHardwareDto printer)
     {
         // A failed fiscal lookup does nothing, and so does a successful one.
@@ -462,7 +462,7 @@ public partial class PosPrintService : IPosPrintService
         // ReportInvoiceItem.
         return GetPosSlip<ReportInvoiceData, ReportInvoiceItem>(model, serializedSlip);
     }
-#if REPEAT_BUILT_FROM_PosPrintService_IssueNoteReport // repeat: the build takes GetIssueNote from PosPrintService.IssueNoteReport.cs (named CreateInvoiceReportAsync there)
+#if REPEAT_BUILT_FROM_PosPrintService_IssueNoteReport // repeat: the build takes GetIssueNote from PosPrintService.IssueNoteReport.cs
     public async Task<XtraReport?> GetIssueNote(PosReportModel model, InvoiceDto data, bool addCopyWatermark = false)
     {
         try

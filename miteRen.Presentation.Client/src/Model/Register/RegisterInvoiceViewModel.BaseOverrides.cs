@@ -245,7 +245,7 @@ namespace miteRen.Presentation.Client.Model.Register
         }
 
 
-#if INVOICE_VM_OTHER_MODEL // written against another model (ScannerResult.ScannerVariables, GeneratedWebDatabase, ItemWithStockDto, GetDynamicQuery): none stands in this program; the build scans through ExecuteScannerQuery in .33
+#if INVOICE_VM_OTHER_MODEL // written against another model (ScannerResult.ScannerVariables, GeneratedWebDatabase, ItemWithStockDto, GetDynamicQuery): none stands in this program; the build scans through ExecuteScannerQuery in .Scanner
         public override async Task ExecuteScannerQuery(ScannerResult scannerResult, string ShortcutKeyValue)
         {
             StringBuilder sql = new();

@@ -30,7 +30,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem,
     RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
-#if INVOICE_VM_OTHER_MODEL // written against another view model (HandleErrorMsgPrintInvoice, selectedPrinter, payments, SetReadOnlyFlag, DownloadPdfInvoice, POSTerminal.Wallester/UPT/Globepay): none stands in this program; the callers use SyncInvoices() (.7)
+#if INVOICE_VM_OTHER_MODEL // written against another view model (HandleErrorMsgPrintInvoice, selectedPrinter, payments, SetReadOnlyFlag, DownloadPdfInvoice, POSTerminal.Wallester/UPT/Globepay): none stands in this program; the callers use SyncInvoices() (.IssuedInvoices)
     /// <summary>
     /// Runs checkout for the current document: checks that payments cover the total, validates
     /// vouchers, records a return reason, confirms, fiscalizes and outputs the invoice, then starts

@@ -8,7 +8,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 public partial class RegisterInvoiceViewModel
     : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
-#if INVOICE_VM_OTHER_MODEL // written against another view model (an OnVoidFinished callback member that nothing sets): stands nowhere in this program; no callers (the build voids through FullVoidInvoice, .3)
+#if INVOICE_VM_OTHER_MODEL // written against another view model (an OnVoidFinished callback member that nothing sets): stands nowhere in this program; no callers (the build voids through FullVoidInvoice, .FullVoid)
 
     /// <summary>
     /// Voids the invoice being edited: save, confirm, fiscalize, queue for sync, then start a new

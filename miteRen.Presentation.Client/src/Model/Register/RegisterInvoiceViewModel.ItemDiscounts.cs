@@ -349,7 +349,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         await Task.CompletedTask;
     }
 
-#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel_37 // repeat: the build takes UpdateItem from RegisterInvoiceViewModel.37.cs (base.UpdateItem is abstract)
+#if REPEAT_BUILT_FROM_RegisterInvoiceViewModel_ItemEdit // repeat: the build takes UpdateItem from RegisterInvoiceViewModel.ItemEdit.cs (base.UpdateItem is abstract)
     public override async Task UpdateItem(RegisterInvoiceItem source, RegisterInvoiceItem dest, bool raiseOnInvoiceItemsChanged = true, CancellationToken cancellationToken = default)
     {
         // The recalculation is queued before the base update runs, so it goes through

@@ -14,7 +14,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 {
     #region Methods
 
-#if INVOICE_VM_OTHER_MODEL // written against another model (RegisterNavigationContainer.PosDialogService.Confirm, CultureResources, VoidItem, customer-display live entry, BaseDocumentId): none stands in this program; callers use RemoveItem(item) / RemoveItem(item, onRemovalConfirmed) (.17)
+#if INVOICE_VM_OTHER_MODEL // written against another model (RegisterNavigationContainer.PosDialogService.Confirm, CultureResources, VoidItem, customer-display live entry, BaseDocumentId): none stands in this program; callers use RemoveItem(item) / RemoveItem(item, onRemovalConfirmed) (.BaseOverrides)
     /// <summary>
     /// Removes an item from the invoice with optional confirmation and additional processing
     /// </summary>

@@ -12,7 +12,7 @@ namespace miteRen.Presentation.Client.Model.Register;
 
 public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>, IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
-#if INVOICE_VM_OTHER_MODEL // written against another model (_mediator, ItemCopyGetDocumentHeaderItemsQuery, document.SalesLegalPerson/DocumentJournal): the build copies items through CopyDocumentItems (.19); no callers
+#if INVOICE_VM_OTHER_MODEL // written against another model (_mediator, ItemCopyGetDocumentHeaderItemsQuery, document.SalesLegalPerson/DocumentJournal): the build copies items through CopyDocumentItems (.DocumentItemCopy); no callers
 	/// <summary>
 	/// Copies the lines of an existing sales document into this draft, replacing what the draft
 	/// held. A failed lookup leaves the draft untouched.

@@ -52,7 +52,7 @@ namespace miteRen.Presentation.Client.Model.Register
         : RegisterBaseItemViewModel<RegisterInvoice, RegisterInvoiceItem, RegisterInvoiceHeaderViewModel>,
         IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
     {
-#if INVOICE_VM_OTHER_MODEL // written against another model (SixLoggDto, RegisterInvoice.SixLoggs, IInvoiceService.SaveSixLoggAsync, TimException.AsJson); the payment flow (.14) takes ProcessFinishedPosPaymentResultAsync(TimException…) (.36)
+#if INVOICE_VM_OTHER_MODEL // written against another model (SixLoggDto, RegisterInvoice.SixLoggs, IInvoiceService.SaveSixLoggAsync, TimException.AsJson); the payment flow (.TerminalPayment) takes ProcessFinishedPosPaymentResultAsync(TimException…) (.PosPaymentResult)
         private async Task SaveSIXPaymentsErrorLog(string request, TimException response, Action onPaymentsCancelledCallback)
         {
             // A SIX log is only saved and attached to the document when there is a response.
@@ -83,7 +83,7 @@ namespace miteRen.Presentation.Client.Model.Register
         }
 #endif
 
-#if INVOICE_VM_OTHER_MODEL // written against a flat Lannezo response (AcquirerTransactionData, AcquirerInfo, ResponseCode…) and LannezoPosTerminalLogDto, neither stands in this program; the payment flow (.14) takes ProcessFinishedPosPaymentResultAsync (.36)
+#if INVOICE_VM_OTHER_MODEL // written against a flat Lannezo response (AcquirerTransactionData, AcquirerInfo, ResponseCode…) and LannezoPosTerminalLogDto, neither stands in this program; the payment flow (.TerminalPayment) takes ProcessFinishedPosPaymentResultAsync (.PosPaymentResult)
         private async Task SaveLannezoTerminalLog(string request, LannezoResponse response, Action<RegisterInvoicePayment> onPaymentsFinishedCallback, Action onPaymentsCancelledCallback)
         {
             if (response != null)
@@ -398,7 +398,7 @@ namespace miteRen.Presentation.Client.Model.Register
             return result;
         }
 
-#if INVOICE_VM_OTHER_MODEL // written against another model (SIKFiscalisation, MarketCode, GTracing/SpanParam, AddItem by group text, GroupConstants, InvoiceItemDto.UnitValue): none stands in this program; the callers' loyalty redemption is AddLoyaltyCardAsCashier (.30)
+#if INVOICE_VM_OTHER_MODEL // written against another model (SIKFiscalisation, MarketCode, GTracing/SpanParam, AddItem by group text, GroupConstants, InvoiceItemDto.UnitValue): none stands in this program; the callers' loyalty redemption is AddLoyaltyCardAsCashier (.LoyaltyAndAdvances)
         public async Task AddLoyalityPointItems(decimal usingValue)
         {
             // Loyalty items are only handled when SIKFiscalisation accepts the market code;
