@@ -29,10 +29,10 @@ public static class GoogleHelper
             clientSecretsJson = EncryptionHelper.DecryptText(zenmerex_win_client, EncryptionHelper.CommonKeyPhrase(), null);
 
         GoogleAuthorizationCodeFlow.Initializer initializer;
-        using (var streamm = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(clientSecretsJson)))
+        using (var stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(clientSecretsJson)))
         {
-            streamm.Position = 0;
-            var secrets = GoogleClientSecrets.FromStream(streamm);
+            stream.Position = 0;
+            var secrets = GoogleClientSecrets.FromStream(stream);
             initializer = new GoogleAuthorizationCodeFlow.Initializer
             {
                 ClientSecrets = secrets.Secrets

@@ -152,7 +152,7 @@ public abstract class BaseFURSService : IFURSService
         }
     }
 
-    public async Task<InvResp> SendInvoice(InvoiceRequestWrapper w, bool forceFail = false)
+    public async Task<InvResp> SendInvoice(InvoiceRequestWrapper invoiceRequestWrapper, bool forceFail = false)
     {
         var vResp = new InvResp();
 
@@ -163,21 +163,21 @@ public abstract class BaseFURSService : IFURSService
         // Both the request and the device must name an alias, and they must match, otherwise the
         // invoice would be signed with a certificate other than the one it declares; these cases
         // throw instead of filling ErrorCode.
-        if (string.IsNullOrEmpty(w.InvoiceRequest.CertAlias) || string.IsNullOrEmpty(CertAlias.GetFURSCertificateAlias()))
+        if (string.IsNullOrEmpty(invoiceRequestWrapper.InvoiceRequest.CertAlias) || string.IsNullOrEmpty(CertAlias.GetFURSCertificateAlias()))
         {
             throw new InvalidOperationException("FURS certifikat ni določen");
         }
 
-        if (w.InvoiceRequest.CertAlias != CertAlias.GetFURSCertificateAlias())
+        if (invoiceRequestWrapper.InvoiceRequest.CertAlias != CertAlias.GetFURSCertificateAlias())
         {
             throw new InvalidOperationException("FURS certifikat v zahtevi je različen od trenutno določenega");
         }
 
-        if (w.InvoiceRequest.Invoice is not null)
+        if (invoiceRequestWrapper.InvoiceRequest.Invoice is not null)
         {
             // Copied before any failure exit so even a failed response carries the ProtectedId for
             // later retry or display.
-            vResp.ProtectedId = w.InvoiceRequest.Invoice.ProtectedId ?? string.Empty;
+            vResp.ProtectedId = invoiceRequestWrapper.InvoiceRequest.Invoice.ProtectedId ?? string.Empty;
         }
 
         var cert = await CertProvider.Get(true);
@@ -194,7 +194,7 @@ public abstract class BaseFURSService : IFURSService
         try
         {
             // The JWT header identifies the signing certificate by subject, issuer and serial.
-            var jwt = await JWT.TokenAsync(GetTokenHeader(cert), w, FURSConverter.Settings);
+            var jwt = await JWT.TokenAsync(GetTokenHeader(cert), invoiceRequestWrapper, FURSConverter.Settings);
 
             if (jwt is null)
             {

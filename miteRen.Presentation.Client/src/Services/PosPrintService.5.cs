@@ -188,29 +188,29 @@ namespace miteRen.Presentation.Client.Services
                         // These totals come from fiscal.VATSummary and fiscal.PaymentSummary as
                         // supplied, not from adding up the day sections. The two can differ if the
                         // data differs.
-                        int charNumberNum = model.ReportLineCharCount / 8;
+                        int vatColumnUnit = model.ReportLineCharCount / 8;
 
                         byteResult.AddRange(Emitter.PrintLine($"{localizer.GetReportRegisterFinishVATSummaryByVATRates()}", false, useDiacritics: Settings.DiacriticSupport));
 
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishDayVATSummaryVATRate().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishDayVATSummaryVATRate().PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithoutVAT().PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonVAT().PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonWithVAT().PadRight(model.ReportLineCharCount - vatColumnUnit * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(printHelper.CharLine('-'));
 
                         foreach (RegisterReportDataVATSummary fiscalTotal in fiscal.VATSummary)
                         {
-                            byteResult.AddRange(Emitter.Print((fiscalTotal.RateString ?? "").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((fiscalTotal.VAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((fiscalTotal.RateString ?? "").PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((fiscalTotal.VAT ?? 0).ToString("0.00").PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((fiscalTotal.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - vatColumnUnit * 6), useDiacritics: Settings.DiacriticSupport));
                         }
                         byteResult.AddRange(printHelper.CharLine('-'));
-                        byteResult.AddRange(Emitter.Print("".PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(charNumberNum * 2), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - charNumberNum * 6), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print("".PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithoutVAT ?? 0).ToString("0.00").PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.VAT ?? 0).ToString("0.00").PadRight(vatColumnUnit * 2), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(fiscal.VATSummary.Sum(s => s.ValueWithVAT ?? 0).ToString("0.00").PadRight(model.ReportLineCharCount - vatColumnUnit * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
                         byteResult.AddRange(Emitter.PrintLine("", false));
@@ -219,19 +219,19 @@ namespace miteRen.Presentation.Client.Services
                         byteResult.AddRange(Emitter.PrintLine($"{localizer.GetReportRegisterFinishPaymentSummaryCashSpecification()}", false, useDiacritics: Settings.DiacriticSupport));
                         byteResult.AddRange(printHelper.CharLine('-'));
 
-                        int calcFlag = model.ReportLineCharCount / 8;
+                        int paymentColumnUnit = model.ReportLineCharCount / 8;
                         foreach (RegisterReportDataPaymentSummary day in fiscal.PaymentSummary)
                         {
 
-                            byteResult.AddRange(Emitter.Print(day.PaymentName.PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print((day.Amount ?? 0).ToString("0.00").PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                            byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(model.ReportLineCharCount - calcFlag * 6), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(day.PaymentName.PadRight(paymentColumnUnit * 3), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print((day.Amount ?? 0).ToString("0.00").PadRight(paymentColumnUnit * 3), useDiacritics: Settings.DiacriticSupport));
+                            byteResult.AddRange(Emitter.Print(((day.PercentOfTotal ?? 0).ToString("0.00") + "%").PadRight(model.ReportLineCharCount - paymentColumnUnit * 6), useDiacritics: Settings.DiacriticSupport));
                         }
 
                         byteResult.AddRange(printHelper.CharLine('-'));
-                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonTotal().PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(fiscal.PaymentSummary.Sum(s => s.Amount ?? 0).ToString("0.00").PadRight(calcFlag * 3), useDiacritics: Settings.DiacriticSupport));
-                        byteResult.AddRange(Emitter.Print(("").PadRight(model.ReportLineCharCount - calcFlag * 6), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(localizer.GetReportRegisterFinishCommonTotal().PadRight(paymentColumnUnit * 3), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(fiscal.PaymentSummary.Sum(s => s.Amount ?? 0).ToString("0.00").PadRight(paymentColumnUnit * 3), useDiacritics: Settings.DiacriticSupport));
+                        byteResult.AddRange(Emitter.Print(("").PadRight(model.ReportLineCharCount - paymentColumnUnit * 6), useDiacritics: Settings.DiacriticSupport));
 
                         byteResult.AddRange(Emitter.PrintLine("", false));
                         byteResult.AddRange(Emitter.PrintLine("", false));

@@ -18,9 +18,9 @@ public sealed class SupportDatabaseAccess
     /// </summary>
     public bool Consume()
     {
-        var g = _grant;
+        var granted = _grant;
         _grant = false;
-        return g;
+        return granted;
     }
 
     public void Revoke() =>

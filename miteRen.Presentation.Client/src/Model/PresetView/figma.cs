@@ -510,19 +510,19 @@ namespace miteRen.Presentation.Client.Model.PresetView
         public IssuedDeliveryNotesGridColumnsModel()
         {
             // Every column here shares a maximum resizable width of 250.
-            int btn = 250;
+            int maxResizableWidth = 250;
             // The nameof references on the DTO keep each Field in step with the property names, so
             // renaming a DTO property updates the Field at compile time.
-            InternalNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 0, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteBackendNumber), "DeliveryNotes.Issued.Number", maxResizableWidth: (decimal)btn);
-            Year = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.Year), "DeliveryNotes.Issued.Year", maxResizableWidth: (decimal)btn);
-            Date = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 2, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteDate), "DeliveryNotes.Issued.Date", displayFormat: "dd.MM.yyyy", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Date);
-            Amount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 3, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmount), "DeliveryNotes.Issued.Amount", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Decimal);
-            AmountWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmountWithoutVAT), "DeliveryNotes.Issued.AmountWithoutVAT", maxResizableWidth: (decimal)btn, columnType: Common.Enumerations.ColumnType.Decimal);
-            LegalPerson = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 5, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.CustomerName), "DeliveryNotes.Issued.Customer", maxResizableWidth: (decimal)btn);
+            InternalNumber = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 0, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteBackendNumber), "DeliveryNotes.Issued.Number", maxResizableWidth: (decimal)maxResizableWidth);
+            Year = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 1, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.Year), "DeliveryNotes.Issued.Year", maxResizableWidth: (decimal)maxResizableWidth);
+            Date = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 2, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.DeliveryNoteDate), "DeliveryNotes.Issued.Date", displayFormat: "dd.MM.yyyy", maxResizableWidth: (decimal)maxResizableWidth, columnType: Common.Enumerations.ColumnType.Date);
+            Amount = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 3, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmount), "DeliveryNotes.Issued.Amount", maxResizableWidth: (decimal)maxResizableWidth, columnType: Common.Enumerations.ColumnType.Decimal);
+            AmountWithoutVAT = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 4, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalAmountWithoutVAT), "DeliveryNotes.Issued.AmountWithoutVAT", maxResizableWidth: (decimal)maxResizableWidth, columnType: Common.Enumerations.ColumnType.Decimal);
+            LegalPerson = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 5, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.CustomerName), "DeliveryNotes.Issued.Customer", maxResizableWidth: (decimal)maxResizableWidth);
             // Passing "N2" as the fourth positional argument sets the display format for this
             // column.
-            Shop = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 6, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.ShopName), "DeliveryNotes.Issued.Shop", "N2", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment));
-            PaymentDueDate = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.PaymentDate), "DeliveryNotes.Issued.PaymentDueDate", "dd.MM.yyyy", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)btn, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment), columnType: Common.Enumerations.ColumnType.Date);
+            Shop = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 6, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.ShopName), "DeliveryNotes.Issued.Shop", "N2", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)maxResizableWidth, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment));
+            PaymentDueDate = new GridColumnSettingsModel(Common.Enumerations.PresetViewMode.Simple, 7, nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.PaymentDate), "DeliveryNotes.Issued.PaymentDueDate", "dd.MM.yyyy", textAlign: Telerik.Blazor.ColumnTextAlign.Right, maxResizableWidth: (decimal)maxResizableWidth, itemClassName: nameof(Common.DTOs.Document.DeliveryNote.DeliveryNoteDto.TotalPayment), columnType: Common.Enumerations.ColumnType.Date);
         }
         #endregion
     }

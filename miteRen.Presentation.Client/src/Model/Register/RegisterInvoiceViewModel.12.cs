@@ -263,7 +263,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             // invoice, negative-quantity lines are refunded instead.
             foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) > 0).ToList())
             {
-                SetVoucherSoldCommand spproc = new()
+                SetVoucherSoldCommand command = new()
                 {
                     ItemCode = curVoucher.ItemCode,
                     Serial = curVoucher.SerialNumber ?? string.Empty,
@@ -272,20 +272,20 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                     Value = curVoucher.Value
                 };
 
-                _ = Mediator.Send(spproc);
+                _ = Mediator.Send(command);
             }
         }
         else
         {
             foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) > 0 && (w.Quantity ?? 0) < 0).ToList())
             {
-                VoucherRefundCommand spproc = new()
+                VoucherRefundCommand command = new()
                 {
                     ItemCode = curVoucher.ItemCode,
                     Serial = curVoucher.SerialNumber ?? string.Empty
                 };
 
-                _ = Mediator.Send(spproc);
+                _ = Mediator.Send(command);
             }
         }
 
@@ -304,7 +304,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         // Uzmi samo vaucere čiji je status pripreme i oni čija je važnost poništena nekim drugim narudžbama
         foreach (var curVoucher in Document.Items.Where(w => w.VoucherType != VoucherType.None && (w.Price ?? 0) < 0).ToList())
         {
-            SetVoucherUsedCommand spproc = new()
+            SetVoucherUsedCommand command = new()
             {
                 ItemCode = curVoucher.ItemCode,
                 Serial = curVoucher.SerialNumber ?? string.Empty,
@@ -314,7 +314,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             };
 
 
-            _ = Mediator.Send(spproc);
+            _ = Mediator.Send(command);
         }
 
         await Task.CompletedTask;

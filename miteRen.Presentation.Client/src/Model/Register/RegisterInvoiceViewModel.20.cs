@@ -15,14 +15,14 @@ public partial class RegisterInvoiceViewModel
 		IDraftDocumentService<RegisterInvoice, RegisterInvoiceItem>
 {
 	/// <summary>
-	/// Handler for an incoming sync result; val is the sync error text and is stored as given.
+	/// Handler for an incoming sync result; syncError is the sync error text and is stored as given.
 	/// Being async void, any exception escaping here is not observed by a caller.
 	/// </summary>
-	private async void SyncInvoices(string val)
+	private async void SyncInvoices(string syncError)
 	{
 		try
 		{
-			UnsyncError = val;
+			UnsyncError = syncError;
 			await RefreshUnsynchronizedInvoicesAsync();
 
 			RegisterNavigationContainer?.RegisterNavigationReadyToEditState.ShouldRerender = true;

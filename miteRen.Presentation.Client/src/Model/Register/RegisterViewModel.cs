@@ -281,22 +281,22 @@ public class RegisterViewModel
 				}
 				else if ((state.State == RegisterInvoiceState.ShowPaymentCompleted || state.State == RegisterInvoiceState.Advance) && state.Params != null)
 				{
-					object value2;
+					object paymentMethodValue;
 					// Both "paymentMethod" and "PaymentMethod" are accepted. If the key is missing
 					// or the value is not a PaymentMethod, the selection falls back to Card.
-					if (!state.Params.TryGetValue("paymentMethod", out value2))
+					if (!state.Params.TryGetValue("paymentMethod", out paymentMethodValue))
 					{
-						state.Params.TryGetValue("PaymentMethod", out value2);
+						state.Params.TryGetValue("PaymentMethod", out paymentMethodValue);
 					}
 					if (InvoiceViewModel != null)
 					{
-						InvoiceViewModel.SelectedPaymentMethod = (value2 is PaymentMethod paymentMethod) ? paymentMethod : PaymentMethod.Card;
+						InvoiceViewModel.SelectedPaymentMethod = (paymentMethodValue is PaymentMethod paymentMethod) ? paymentMethod : PaymentMethod.Card;
 					}
-					if (state.Params.TryGetValue("payments", out var value3))
+					if (state.Params.TryGetValue("payments", out var paymentsValue))
 					{
 						// A "payments" value that is not a payment list gives empty rows, which
 						// clears both the summary and the method rows.
-						List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto> list = (value3 as List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto>) ?? new List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto>();
+						List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto> list = (paymentsValue as List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto>) ?? new List<miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto>();
 						List<RegisterInvoicePayment> rows = new List<RegisterInvoicePayment>();
 						foreach (miteRen.Common.DTOs.Document.Invoice.InvoicePaymentDto item in list)
 						{
@@ -318,8 +318,8 @@ public class RegisterViewModel
 				}
 				else if (state.State == RegisterInvoiceState.RestoredInvoice && state.Params != null)
 				{
-					state.Params.TryGetValue("InvoiceToCorrect", out var value4);
-					if (value4 is miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoiceToCorrect)
+					state.Params.TryGetValue("InvoiceToCorrect", out var invoiceToCorrectValue);
+					if (invoiceToCorrectValue is miteRen.Common.DTOs.Document.Invoice.InvoiceDto invoiceToCorrect)
 					{
 						if (InvoiceViewModel != null)
 						{
@@ -337,10 +337,10 @@ public class RegisterViewModel
 						SetActionContainerContext(DeliveryNoteViewModel);
 					}
 					bool loadEmptyDraft = false;
-					if (state.Params != null && state.Params.TryGetValue("LoadEmptyDraft", out var value5))
+					if (state.Params != null && state.Params.TryGetValue("LoadEmptyDraft", out var loadEmptyDraftValue))
 					{
 						// The cast throws if "LoadEmptyDraft" holds anything other than a bool.
-						loadEmptyDraft = (bool)value5;
+						loadEmptyDraft = (bool)loadEmptyDraftValue;
 					}
 					if (DeliveryNoteViewModel != null)
 					{
@@ -419,10 +419,10 @@ public class RegisterViewModel
 					else
 					{
 						bool result = false;
-						if (state.Params != null && state.Params.TryGetValue("LoadEmptyDraft", out var value2))
+						if (state.Params != null && state.Params.TryGetValue("LoadEmptyDraft", out var loadEmptyDraftValue))
 						{
 							// The cast throws if the value is not a bool.
-							result = (bool)value2;
+							result = (bool)loadEmptyDraftValue;
 							if (InvoiceViewModel != null)
 							{
 								await InvoiceViewModel.OnInitializeDocument(result);
@@ -509,10 +509,10 @@ public class RegisterViewModel
 	{
 		// All four loads start at once. WhenAll faults if any of them fails, but the others still
 		// run to completion. Without an invoice view model the result completes at once.
-		Task task = ((InvoiceViewModel != null) ? InvoiceViewModel.RefreshUnsynchronizedInvoicesAsync() : Task.CompletedTask);
-		Task task2 = ((InvoiceViewModel != null) ? InvoiceViewModel.RefreshUnfiscalizedInvoicesAsync() : Task.CompletedTask);
-		Task task3 = ((InvoiceViewModel != null) ? InvoiceViewModel.OnInitializeDocument() : Task.CompletedTask);
-		Task task4 = ((InvoiceViewModel != null) ? InvoiceViewModel.HeaderViewModel.RefreshDocumentNumber() : Task.CompletedTask);
-		return Task.WhenAll(task3, task, task2, task4);
+		Task unsynchronizedInvoicesTask = ((InvoiceViewModel != null) ? InvoiceViewModel.RefreshUnsynchronizedInvoicesAsync() : Task.CompletedTask);
+		Task unfiscalizedInvoicesTask = ((InvoiceViewModel != null) ? InvoiceViewModel.RefreshUnfiscalizedInvoicesAsync() : Task.CompletedTask);
+		Task initializeDocumentTask = ((InvoiceViewModel != null) ? InvoiceViewModel.OnInitializeDocument() : Task.CompletedTask);
+		Task documentNumberTask = ((InvoiceViewModel != null) ? InvoiceViewModel.HeaderViewModel.RefreshDocumentNumber() : Task.CompletedTask);
+		return Task.WhenAll(initializeDocumentTask, unsynchronizedInvoicesTask, unfiscalizedInvoicesTask, documentNumberTask);
 	}
 }

@@ -59,13 +59,13 @@ namespace miteRen.Presentation.Client.Platforms.Windows.Services
         {
             var config = await GetWindowConfig();
 
-            Microsoft.UI.Windowing.OverlappedPresenterState preesenterState = EnumHelper<Microsoft.UI.Windowing.OverlappedPresenterState>.Parse(config.State);
+            Microsoft.UI.Windowing.OverlappedPresenterState presenterState = EnumHelper<Microsoft.UI.Windowing.OverlappedPresenterState>.Parse(config.State);
 
             if(config.KioskEnabled)
             {
                 AppWindow?.SetPresenter(Microsoft.UI.Windowing.AppWindowPresenterKind.FullScreen);
             }
-            else if(preesenterState == Microsoft.UI.Windowing.OverlappedPresenterState.Maximized)
+            else if(presenterState == Microsoft.UI.Windowing.OverlappedPresenterState.Maximized)
             {
                 (AppWindow?.Presenter as Microsoft.UI.Windowing.OverlappedPresenter)?.Maximize();
             }

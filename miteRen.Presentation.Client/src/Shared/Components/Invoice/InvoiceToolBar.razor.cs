@@ -239,7 +239,7 @@ public class InvoiceToolBar : ComponentBase
     {
         // Awaiting Result waits until the dialog closes, so OnRemoteInvoiceOpened runs after the
         // user's choice and never while the dialog is still open.
-        SDialogResult dgl = await DialogService.Show<RemoteInvoicesDialogContent>(loc.GetInvoicesRemoteDialogTitle(), (p) =>
+        SDialogResult dialogResult = await DialogService.Show<RemoteInvoicesDialogContent>(loc.GetInvoicesRemoteDialogTitle(), (p) =>
         {
             p.Add("Country", Country);
         }, (opt) =>
@@ -257,9 +257,9 @@ public class InvoiceToolBar : ComponentBase
 
         // Only the primary footer button counts as opening an invoice. Cancelling, closing the
         // dialog, or completing it without an InvoiceDto in Data leaves the callback untouched.
-        if (dgl.BtnId is not null &&
-            dgl.BtnId.ButtonId == SDialogButtonId.COMPLETE &&
-            dgl.Data is not null && dgl.Data is InvoiceDto inv)
+        if (dialogResult.BtnId is not null &&
+            dialogResult.BtnId.ButtonId == SDialogButtonId.COMPLETE &&
+            dialogResult.Data is not null && dialogResult.Data is InvoiceDto inv)
         {
             await OnRemoteInvoiceOpened.InvokeAsync(inv);
         }

@@ -116,13 +116,13 @@ public class IssuedDeliveryNoteActionButtons : ComponentBase
                 Name = "DefaultDeliveryNotePrintCopyAmount"
             };
 
-            var pdtAmountInvoicePrintfCopyAmount = await Mediator.Send(defaultPrintCopiesAmountParameterQuery);
+            var defaultPrintCopiesAmountResult = await Mediator.Send(defaultPrintCopiesAmountParameterQuery);
 
             // The loaded parameter is kept even if its value does not parse, so a later change
             // overwrites that same record.
-            if (pdtAmountInvoicePrintfCopyAmount?.Succeeded == true && pdtAmountInvoicePrintfCopyAmount.Data != null)
+            if (defaultPrintCopiesAmountResult?.Succeeded == true && defaultPrintCopiesAmountResult.Data != null)
             {
-                PrintCountParameter = pdtAmountInvoicePrintfCopyAmount.Data;
+                PrintCountParameter = defaultPrintCopiesAmountResult.Data;
 
                 // A stored value that is not a whole number is ignored and the count stays at
                 // DefaultPrintCount; a parsed value is taken as is, including zero or negative

@@ -335,17 +335,17 @@ public class RegisterFinishDialogContent : ComponentBase
             {
                 ReportData = res.Data;
 
-                var usertKeys = new List<RegisterReportAdvanceSummaryData>();
+                var advances = new List<RegisterReportAdvanceSummaryData>();
                 // Both used and received advances go into one list, so each customer is queried
                 // once even if they appear in both lists.
-                usertKeys.AddRange(ReportData.AdvanceSummary.UsedAdvances);
+                advances.AddRange(ReportData.AdvanceSummary.UsedAdvances);
 
                 var addedKeys = new List<RegisterReportAdvanceSummaryData>();
-                usertKeys.AddRange(ReportData.AdvanceSummary.RecievedAdvances);
+                advances.AddRange(ReportData.AdvanceSummary.RecievedAdvances);
 
                 // Each distinct customer costs one back-office query. A null CustomerId is passed
                 // on as it is, because of the null-forgiving operator.
-                var customers = usertKeys.Select(s => s.CustomerId).Distinct().ToList();
+                var customers = advances.Select(s => s.CustomerId).Distinct().ToList();
                 foreach (var customer in customers)
                 {
                     var queryAdvance = new GetLegalPersonAdvancesBackendQuery
@@ -1216,15 +1216,15 @@ public class RegisterFinishDialogContent : ComponentBase
             {
                 // The first printer whose settings say A4 is used. Printers with empty or null
                 // settings count as the default settings type.
-                var print4 = Printers.Where(w =>
+                var a4Printers = Printers.Where(w =>
                 {
                     PosHardwarePrinterSettings printerSettings = JsonSerializer.Deserialize<PosHardwarePrinterSettings>(w.Settings) ?? new PosHardwarePrinterSettings();
                     return printerSettings.PrintType == PaperType.A4;
                 }).ToList();
 
-                if (print4.Count != 0)
+                if (a4Printers.Count != 0)
                 {
-                    var printer = print4.First();
+                    var printer = a4Printers.First();
 
                     await report.PrintAsync(printer.PrinterName);
                 }
