@@ -7,7 +7,7 @@ using miteRen.Core.Domain.Client.Entities;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using mojloc = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
+using ClientLocalizer = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
 using miteRen.Presentation.Client.Model.Toast;
 using miteRen.Presentation.Client.Services;
 using miteRen.Common.Enumerations.Report;
@@ -34,7 +34,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
         
         [Inject] private IToastService ToastService { get; set; }
         [Inject] private IMediator Mediator { get; set; }
-        [Inject] private mojloc Loc { get; set; }
+        [Inject] private ClientLocalizer Loc { get; set; }
         [Inject] private IPosPrintService printService { get; set; }
         private List<PosHardwareDto> Printers { get; set; } = new List<PosHardwareDto>();
         private List<PosReport> Reports { get; set; } = new List<PosReport>();

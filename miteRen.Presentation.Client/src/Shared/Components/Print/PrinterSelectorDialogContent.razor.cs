@@ -6,7 +6,7 @@ using miteRen.Core.Application.Client.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Telerik.Blazor.Components;
-using mojloc = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
+using ClientLocalizer = GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer;
 
 namespace miteRen.Presentation.Client.Shared.Components.Print;
 
@@ -18,7 +18,7 @@ public class PrinterSelectorDialogContent : ComponentBase, IComponentDataProvide
     [Parameter]
     public List<PosHardwareDto> Printers { get; set; } = new List<PosHardwareDto>();
     private string Id { get; set; } = string.Empty;
-    [Inject] private mojloc Loc { get; set; }
+    [Inject] private ClientLocalizer Loc { get; set; }
     [Inject] private IPosPrintService PrintService { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

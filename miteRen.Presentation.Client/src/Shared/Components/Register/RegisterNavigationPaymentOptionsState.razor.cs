@@ -10,7 +10,7 @@ using miteRen.Presentation.Client.Shared.Components.Print;
 using miteRen.Device.Common.Model;
 using Microsoft.AspNetCore.Components.Web;
 using G = GeneratedLocalization.miteRen.Common.Localization;
-using C = GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer;
+using CommonLocalizer = GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer;
 using miteRen.Common.Utils;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
@@ -50,7 +50,7 @@ public class RegisterNavigationPaymentOptionsState : ComponentBase
     [Inject] private miteRen.Common.UI.Services.Dialog.ISDialogService DialogService { get; set; } = null!;
     [Inject] private RegisterLayoutService layoutService { get; set; } = null!;
     [Inject] private IMediator Mediator { get; set; } = null!;
-    [Inject] private C CommonLoc { get; set; } = null!;
+    [Inject] private CommonLocalizer CommonLoc { get; set; } = null!;
     [Inject] private ClientLocalizer Loc { get; set; } = null!;
 
     PrintContainer PrintCont => InvoiceModel.PrintContainer;
