@@ -281,7 +281,7 @@ namespace miteRen.Presentation.Client.Services
         {
             // Uses the sample data of the report type, so a template can be rendered without a
             // real document.
-            ReportInvoiceData rData = ((IEnumerable<ReportInvoiceData>)new ReportInvoiceData().GetDefaultData()).First();
+            ReportInvoiceData rData = new ReportInvoiceData().GetDefaultData().First();
             rData.ZOIQR = ReportHelper.GetQRCodeData(rData.ZOI, rData.Company.VATNumber, rData.IssueDateTime.GetValueOrDefault());
 
             XtraReport rep = new InvoiceReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0); ;

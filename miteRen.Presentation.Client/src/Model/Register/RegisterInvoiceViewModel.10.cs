@@ -113,7 +113,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 continue;
             }
 
-            if (item.SubItems.Any() && CommonParameters.CompoundItemMode != (int)CompoundItemMode.Standard)
+            if (item.SubItems.Any() && CommonParameters.CompoundItemMode != CompoundItemMode.Standard)
             {
                 foreach (var subItem in item.SubItems)
                 {

@@ -517,7 +517,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         else if (item != null)
                         {
                             var originalItem = item;
-                            items.Add(Mapper.Map<RegisterInvoiceItem>((object)originalItem));
+                            items.Add(Mapper.Map<RegisterInvoiceItem>(originalItem));
                         }
                     }
                 }
@@ -552,7 +552,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         else if (item != null)
                         {
                             var originalItem = item;
-                            items.Add(Mapper.Map<RegisterInvoiceItem>((object)originalItem));
+                            items.Add(Mapper.Map<RegisterInvoiceItem>(originalItem));
                         }
                     }
                 }

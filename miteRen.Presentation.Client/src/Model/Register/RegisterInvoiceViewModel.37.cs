@@ -132,7 +132,7 @@ namespace miteRen.Presentation.Client.Model.Register
                                 parameters.Add("IsPriceEditable", itemPriceEditable);
                                 // The price segment can be edited on fiscal invoices, or on any
                                 // invoice when non-fiscal transactions are allowed.
-                                parameters.Add("AllowItemPriceSelection", ((Document as RegisterInvoice)?.IsFiscalInvoice).GetValueOrDefault() || CommonParameters.AreNonFiscalTransactions);
+                                parameters.Add("AllowItemPriceSelection", (Document?.IsFiscalInvoice).GetValueOrDefault() || CommonParameters.AreNonFiscalTransactions);
                             },
                             d =>
                             {

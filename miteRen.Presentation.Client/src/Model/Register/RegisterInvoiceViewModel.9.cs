@@ -82,8 +82,7 @@ public partial class RegisterInvoiceViewModel :
 
     public void RecalculateAllInvoiceItems()
     {
-        // Runs when the service executes the request; Document must then be an InvoiceDto or the
-        // cast throws.
-        InvoiceRecalculationService.RequestRecalculation((cancellationToken) => RecalculateAllInvoiceItems((InvoiceDto)Document, cancellationToken));
+        // Runs when the service executes the request.
+        InvoiceRecalculationService.RequestRecalculation((cancellationToken) => RecalculateAllInvoiceItems(Document, cancellationToken));
     }
 }

@@ -227,7 +227,7 @@ public class RegisterViewModel
 		// Invoice is the default state, so only other start states need a transition.
 		if (InvoiceViewModel != null && startState != RegisterInvoiceState.Invoice)
 		{
-			await ((RegisterStateViewModel)InvoiceViewModel).GoToState(startState, null);
+			await InvoiceViewModel.GoToState(startState, null);
 		}
 		ZoomParameter = await ParameterService.GetParameterAsync(new GetParameterQuery
 		{

@@ -995,7 +995,7 @@ public class ComponentsTest : ComponentBase
                 );
             });
 
-            return await Task.FromResult((bool)(success == true));
+            return await Task.FromResult(success == true);
         };
         // Addresses are separated by ';'. An empty To field yields one empty address, and a
         // trailing ';' adds an empty entry at the end.

@@ -112,7 +112,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
             if (!isLoyalityBenefit
                 && itemPrice == 0M
                 && (item.CompoundAmount == 0M
-                    || CommonParameters.CompoundItemMode == (int)CompoundItemMode.Standard))
+                    || CommonParameters.CompoundItemMode == CompoundItemMode.Standard))
             {
                 var (resultString, resultDecimal) = await PosDialogService.GetItemPriceDialog(item.Id, item.Name, null, null, null, ParameterLoader.PriceNumberOfDecimals);
                 // Both results null means the cashier cancelled, so nothing is added. A zero or
@@ -254,7 +254,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
             // In Standard compound mode, a line added under a parent is zeroed, so the amounts are
             // counted only once, on the parent.
-            if (ParameterLoader.CompoundItemMode == (int)CompoundItemMode.Standard && CompoundItem != null)
+            if (ParameterLoader.CompoundItemMode == CompoundItemMode.Standard && CompoundItem != null)
             {
                 invoiceItem.BasePrice = 0M;
                 invoiceItem.BasePriceWithoutVAT = 0M;

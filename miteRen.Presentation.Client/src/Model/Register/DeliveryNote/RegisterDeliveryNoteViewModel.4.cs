@@ -29,7 +29,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         {
             UpdateDeliveryNoteItemCommand updateDeliveryNoteItemCommand = new UpdateDeliveryNoteItemCommand
             {
-                DeliveryNoteItem = (DeliveryNoteItemDto)source
+                DeliveryNoteItem = source
             };
             Result<DeliveryNoteItemDto> updateDeliveryNoteItemResult = await Mediator.Send(updateDeliveryNoteItemCommand, cancellationToken);
             // Any failure, including a null result, is shown to the user with the server's error

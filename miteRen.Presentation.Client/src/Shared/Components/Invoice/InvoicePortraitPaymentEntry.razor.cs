@@ -688,7 +688,7 @@ public class InvoicePortraitPaymentEntry : ComponentBase
     private void AddPayment(RegisterInvoicePayment payment)
     {
         if (string.IsNullOrEmpty(payment.InvoiceId))
-            payment.InvoiceId = ((DocumentHeadDto)ViewModel.Document).Id;
+            payment.InvoiceId = ViewModel.Document.Id;
 
         ViewModel.PaymentMethodsModel.Rows.Add(payment);
         ViewModel.PaymentSummaryModel.AddRow(payment);
@@ -703,7 +703,7 @@ public class InvoicePortraitPaymentEntry : ComponentBase
         new RegisterInvoicePayment
         {
             Id = GuidHelper.GetUUID(),
-            InvoiceId = ((DocumentHeadDto)ViewModel.Document).Id,
+            InvoiceId = ViewModel.Document.Id,
             Amount = value,
             PaymentMethod = paymentMethod.Id,
             PaymentMethodObj = paymentMethod

@@ -431,7 +431,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                     }
                     else if (a4Printers.Count == 1)
                     {
-                        await printService.PrintXtraReport((DevExpress.XtraReports.UI.XtraReport)inventoryReport, a4Printers.FirstOrDefault()?.Id ?? string.Empty);
+                        await printService.PrintXtraReport(inventoryReport, a4Printers.FirstOrDefault()?.Id ?? string.Empty);
                     }
                     else
                     {
@@ -445,7 +445,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                         if (res.HasConfirmed)
                         {
                             // The selector's result data is used as the printer id.
-                            await printService.PrintXtraReport((DevExpress.XtraReports.UI.XtraReport)inventoryReport, res.Data?.ToString() ?? string.Empty);
+                            await printService.PrintXtraReport(inventoryReport, res.Data?.ToString() ?? string.Empty);
                         }
                     }
 

@@ -210,7 +210,7 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
 
         // The property is found by reflection on the runtime type. A name that doesn't exist is
         // ignored, and no recalculation error follows.
-        var property = ((object)ItemToEdit).GetType().GetProperty(fieldName);
+        var property = ItemToEdit.GetType().GetProperty(fieldName);
         if (property != null)
         {
             property.SetValue(ItemToEdit, value);

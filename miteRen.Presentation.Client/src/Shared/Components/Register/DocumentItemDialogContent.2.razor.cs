@@ -236,14 +236,14 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
         __builder3.AddContent(1, ": ");
         // The description is built from ItemToEdit, so it reflects unsaved edits made in the
         // dialog, not the original Item.
-        __builder3.AddContent(2, ItemDiscountCalculationDescriptionCalc((DocumentItemDto)ItemToEdit));
+        __builder3.AddContent(2, ItemDiscountCalculationDescriptionCalc(ItemToEdit));
     }
 
     void RenderPriceCalculation(RenderTreeBuilder __builder3)
     {
         __builder3.AddContent(0, Loc.GetItemsPriceCalculation());
         __builder3.AddContent(1, ": ");
-        __builder3.AddContent(2, ItemPriceCalculationDescriptionCalc((DocumentItemDto)ItemToEdit));
+        __builder3.AddContent(2, ItemPriceCalculationDescriptionCalc(ItemToEdit));
     }
 
     void RenderResetButton(RenderTreeBuilder __builder3)

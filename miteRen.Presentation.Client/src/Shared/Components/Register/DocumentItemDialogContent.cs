@@ -696,9 +696,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 {
                     content.AddContent(405, Loc.GetItemsDiscountCalculation());
                     content.AddContent(406, ": ");
-                    // The description helpers take the base DocumentItemDto, hence the cast from
-                    // ItemToEdit.
-                    content.AddContent(407, ItemDiscountCalculationDescriptionCalc((DocumentItemDto)ItemToEdit));
+                    // The description helpers take the base DocumentItemDto.
+                    content.AddContent(407, ItemDiscountCalculationDescriptionCalc(ItemToEdit));
                 }));
                 items.CloseComponent();
 
@@ -710,7 +709,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 {
                     content.AddContent(413, Loc.GetItemsPriceCalculation());
                     content.AddContent(414, ": ");
-                    content.AddContent(415, ItemPriceCalculationDescriptionCalc((DocumentItemDto)ItemToEdit));
+                    content.AddContent(415, ItemPriceCalculationDescriptionCalc(ItemToEdit));
                 }));
                 items.CloseComponent();
 

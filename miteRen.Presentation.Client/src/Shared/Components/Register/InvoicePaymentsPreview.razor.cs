@@ -332,7 +332,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
             // on fiscalized invoices -> edit allowed only on day of issue of the invoice
             if (InvoiceModel.Country == Country.Croatia)
             {
-                DateTime? documentDateTime = ((DocumentHeadDto)InvoiceModel.Document).IssueDateTime;
+                DateTime? documentDateTime = InvoiceModel.Document.IssueDateTime;
                 // A missing IssueDateTime becomes DateTime.MinValue, which is never today, so
                 // invoices without an issue date are always blocked. Compared with the local date.
                 if ((documentDateTime ?? DateTime.MinValue).Date != DateTime.Today)
@@ -425,7 +425,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
         {
             // Same day-of-issue rule as editing and adding; here it runs even when DialogService
             // is null.
-            DateTime? documentDateTime = ((DocumentHeadDto)InvoiceModel.Document).IssueDateTime;
+            DateTime? documentDateTime = InvoiceModel.Document.IssueDateTime;
             if ((documentDateTime ?? DateTime.MinValue).Date != DateTime.Today)
             {
                 await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetDeliveryNotesIssuedPaymentChangeError(), "OK");
@@ -448,7 +448,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
         {
             if (InvoiceModel.Country == Country.Croatia)
             {
-                DateTime? documentDateTime = ((DocumentHeadDto)InvoiceModel.Document).IssueDateTime;
+                DateTime? documentDateTime = InvoiceModel.Document.IssueDateTime;
                 if ((documentDateTime ?? DateTime.MinValue).Date != DateTime.Today)
                 {
                     await DialogService.ShowMessageBox(CommonLoc.GetCommonTextError(), Loc.GetDeliveryNotesIssuedPaymentChangeError(), "OK");
@@ -518,7 +518,7 @@ public class InvoicePaymentsPreview : ComponentBase, IDisposable
                             }
                             else 
                             {
-                                payment.InvoiceId = ((DocumentHeadDto)InvoiceModel.Document).Id;
+                                payment.InvoiceId = InvoiceModel.Document.Id;
                                 // new payment -> add to payments on second last place (in case there are some payments already)
                                 Payments.Insert(Payments.Count - 1, payment);
 

@@ -155,7 +155,7 @@ public class InvoicePortraitFinish : ComponentBase, IDisposable
                 return;
             }
 
-            await ((RegisterStateViewModel)ViewModel).GoToState(miteRen.Core.Application.Client.Common.RegisterPortraitState.CreateInvoice, true, null);
+            await ViewModel.GoToState(miteRen.Core.Application.Client.Common.RegisterPortraitState.CreateInvoice, true, null);
         });
     }
 

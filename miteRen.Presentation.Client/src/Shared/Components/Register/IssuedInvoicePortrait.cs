@@ -299,7 +299,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
             // If this screen is reached without an invoice, it goes straight back to the issued
             // invoice list with null parameters.
             if (Invoice == null)
-                await ViewModel.GoToState(RegisterPortraitState.IssuedInvoices, true, (Dictionary<string, object>?)null);
+                await ViewModel.GoToState(RegisterPortraitState.IssuedInvoices, true, null);
         }
 
         private async Task OnPrintClicked()

@@ -279,7 +279,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
 
         private Task OpenRegisterEntries()
         {
-            return ((RegisterStateViewModel)InvoiceModel).GoToState(RegisterPortraitState.RegisterFinishEntryView);
+            return InvoiceModel.GoToState(RegisterPortraitState.RegisterFinishEntryView);
         }
 
         /// <summary>

@@ -647,11 +647,11 @@ public partial class RegisterNavigationReadyToEditDeliveryNoteState : ComponentB
     }
 
     /// <summary>
-    /// Persists the current document. The cast assumes that Document is a DeliveryNoteDto.
+    /// Persists the current document.
     /// </summary>
     private async Task UpdateDeliveryNote()
     {
-        var command = new UpdateDeliveryNoteCommand { DeliveryNote = (DeliveryNoteDto)DeliveryNoteViewModel.Document };
+        var command = new UpdateDeliveryNoteCommand { DeliveryNote = DeliveryNoteViewModel.Document };
         await Mediator.Send(command);
     }
 
