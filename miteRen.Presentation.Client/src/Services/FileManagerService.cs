@@ -26,8 +26,7 @@ namespace miteRen.Presentation.Client.Services
             var folder = await folderPicker.PickSingleFolderAsync();
 
             // Null when the user cancels the picker.
-            var path = folder?.Path;
-            return path;
+            return folder?.Path;
         }
 
         public async Task SaveFileAsync(string filePath, string fileName, byte[] data)

@@ -198,12 +198,10 @@ namespace miteRen.Presentation.Client.Services
                 // Each payment method is resolved with its own database query, one per payment.
                 foreach (var payment in rData.Payments.ToList())
                 {
-                    var current = payment;
                     PaymentCards? card = await Context.PaymentCards.Where(w => w.Id == payment.PaymentMethod).FirstOrDefaultAsync();
-                    current.PaymentMethod = card?.Name ?? payment.PaymentMethod;
+                    payment.PaymentMethod = card?.Name ?? payment.PaymentMethod;
                 };
-                XtraReport rep = new GiftCardReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0);
-                return rep;
+                return new GiftCardReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0);
             }
             catch (Exception e)
             {
@@ -284,9 +282,7 @@ namespace miteRen.Presentation.Client.Services
             ReportInvoiceData rData = new ReportInvoiceData().GetDefaultData().First();
             rData.ZOIQR = ReportHelper.GetQRCodeData(rData.ZOI, rData.Company.VATNumber, rData.IssueDateTime.GetValueOrDefault());
 
-            XtraReport rep = new InvoiceReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0); ;
-
-            return rep;
+            return new InvoiceReport(PosReportProvider, LocalizerFactory, model, rData, ParametersLoader.CommonParameters?.Country ?? 0);
         }
         /// <summary>
         /// Items are sorted by ConsecutiveNr before rendering so the lines print in entry order.

@@ -230,8 +230,7 @@ namespace miteRen.Presentation.Client.Model.Register
             get
             {
                 // Throws a user-facing error when no POS device is set in the context.
-                var posDevice = PosContext?.CurrentPosDevice ?? throw new UserFriendlyException("PosContext.CurrentPosDevice does not exist!", Loc.GetExceptionNoContext());
-                return posDevice;
+                return PosContext?.CurrentPosDevice ?? throw new UserFriendlyException("PosContext.CurrentPosDevice does not exist!", Loc.GetExceptionNoContext());
             }
         }
 

@@ -35,9 +35,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // number.
                 if (v.Id == item.ItemCode)
                 {
-                    var updatedItem = item;
-                    updatedItem.SerialNumber = v.SerialNumber;
-                    await UpdateItem(updatedItem, item);
+                    item.SerialNumber = v.SerialNumber;
+                    await UpdateItem(item, item);
                 }
             }
         }), false);

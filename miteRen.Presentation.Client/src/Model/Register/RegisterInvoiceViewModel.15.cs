@@ -394,8 +394,7 @@ namespace miteRen.Presentation.Client.Model.Register
         public async ValueTask<bool> IsTextboxPasswordFocused()
         {
             // This asks the page script whether the password textbox currently has focus.
-            var result = await JSInvoker.InvokeAsync<bool>("isTextboxPasswordFocused");
-            return result;
+            return await JSInvoker.InvokeAsync<bool>("isTextboxPasswordFocused");
         }
 
 #if INVOICE_VM_OTHER_MODEL // written against another model (SIKFiscalisation, MarketCode, GTracing/SpanParam, AddItem by group text, GroupConstants, InvoiceItemDto.UnitValue): none stands in this program; the callers' loyalty redemption is AddLoyaltyCardAsCashier (.30)
@@ -516,8 +515,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         }
                         else if (item != null)
                         {
-                            var originalItem = item;
-                            items.Add(Mapper.Map<RegisterInvoiceItem>(originalItem));
+                            items.Add(Mapper.Map<RegisterInvoiceItem>(item));
                         }
                     }
                 }
@@ -551,8 +549,7 @@ namespace miteRen.Presentation.Client.Model.Register
                         }
                         else if (item != null)
                         {
-                            var originalItem = item;
-                            items.Add(Mapper.Map<RegisterInvoiceItem>(originalItem));
+                            items.Add(Mapper.Map<RegisterInvoiceItem>(item));
                         }
                     }
                 }

@@ -87,9 +87,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                 .AddDays(1);
 
             // Example: at 22:30 this is 1 h 30 min.
-            TimeSpan oneDay = nextMidnight - now;
-
-            return oneDay;
+            return nextMidnight - now;
         }
 
         private Task SwitchYear()
