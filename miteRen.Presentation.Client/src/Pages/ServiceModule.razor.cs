@@ -495,7 +495,7 @@ namespace miteRen.Presentation.Client.Pages
 
                     // In compound mode the parent item shows the sums of its sub-items. Example:
                     // sub-item values 3 and 2 give a parent value of 5.
-                    if (newItem.SubItems.Any() && ParameterLoader.CompoundItemMode != 0)
+                    if (newItem.SubItems.Any() && ParameterLoader.CompoundItemMode != CompoundItemMode.Standard)
                     {
                         newItem.ItemPrice = newItem.SubItems.Sum(s => s.ItemPrice);
                         newItem.Price = newItem.SubItems.Sum(s => s.Price);

@@ -699,7 +699,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 // If either setting equals 2, the user only gets a blocking message and
                 // InventoryOk is false. Otherwise a yes/no prompt is shown, and answering yes sets
                 // InventoryOk to false while no or a dismissal sets it to true.
-                if (CommonParameters.InventoryCheck == 2 || CommonParameters.InventoryCheckOnItemAdded == 2)
+                if (CommonParameters.InventoryCheck == 2 || CommonParameters.InventoryCheckOnItemAdded == (int)ItemInventoryCheck.Prevent)
                 {
                     InventoryOk = false;
                     // The text is cut at the last '<' to drop the trailing "<br />"; this runs

@@ -186,7 +186,7 @@ namespace miteRen.Presentation.Client.Model.Register
                             // prices. Every price, value and VAT field is zeroed after
                             // calculation, so the composite's own line carries the whole amount.
                             // Any other mode keeps the calculated component amounts.
-                            if (ParameterLoader.CompoundItemMode == 0)
+                            if (ParameterLoader.CompoundItemMode == CompoundItemMode.Standard)
                             {
                                 subItem.BasePrice = 0;
                                 subItem.BasePriceWithoutVAT = 0;

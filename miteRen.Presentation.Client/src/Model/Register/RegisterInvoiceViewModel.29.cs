@@ -103,7 +103,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         {
             decimal? itemDiscountOverAmount = item.DiscountPercent;
             decimal itemPrice = item.Price ?? 0;
-            int itemPriceSource = 0;
+            int itemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
             int itemDiscountSource = (int)item.ItemDiscountSource;
 
             if (SmallAdjustmentMode == InvoiceSmallAdjustmentMode.Automatic && SmallAdjustmentApplied)
@@ -119,7 +119,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
             // The price prompt is skipped for loyalty benefits, for callers that opt out, and for
             // compound items while compound mode is on, since their price comes from sub-items.
-            if (!skipPricePrompt && !isLoyalityBenefit && itemPrice == 0 && (item.CompoundAmount == 0 || CommonParameters.CompoundItemMode == 0))
+            if (!skipPricePrompt && !isLoyalityBenefit && itemPrice == 0 && (item.CompoundAmount == 0 || CommonParameters.CompoundItemMode == CompoundItemMode.Standard))
             {
                 var prompted = await PosDialogService.GetItemPriceDialog(item.Id, item.Name, null, null, null, ParameterLoader.PriceNumberOfDecimals);
                 // Both values null means the user cancelled the dialog, so nothing is added.
@@ -133,7 +133,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 if (prompted.Item2 is > 0)
                 {
                     itemPrice = prompted.Item2.Value;
-                    itemPriceSource = 1;
+                    itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
                 else if (ParameterLoader.CommonParameters?.AllowItemsWithValue0 != true)
                 {
@@ -168,17 +168,17 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
                 // discount source as 1, unless the line comes from selection entry.
                 if (itemDiscountOverAmount != 0 && !fromSelectionEntry)
                 {
-                    itemDiscountSource = 1;
+                    itemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
                 newItem.Quantity = quantity;
             }
 
             if (value.HasValue)
             {
-                itemPriceSource = 1;
+                itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 if (itemDiscountOverAmount != 0 && !fromSelectionEntry)
                 {
-                    itemDiscountSource = 1;
+                    itemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                 }
                 newItem.ItemPrice = value;
             }
@@ -249,7 +249,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
             // Change notification fires only for compound edits and manually priced lines; the
             // scroll notification below always fires.
-            if (RegisterStateViewModel.IsCompoundEdit || itemPriceSource == 1)
+            if (RegisterStateViewModel.IsCompoundEdit || itemPriceSource == (int)ItemPriceSourceEnum.ManuallyEntered)
             {
                 OnDocumentItemChanged?.Invoke(newItem, this);
             }

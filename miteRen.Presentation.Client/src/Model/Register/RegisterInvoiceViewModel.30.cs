@@ -6,6 +6,7 @@ using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Cashier;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.DTOs.Register;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Models;
 using miteRen.Common.Utils;
 using miteRen.Core.Application.Client.Common;
@@ -102,14 +103,14 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
 
 
             decimal qty = 1;
-            int itemPriceSource = 0;
+            int itemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
             if (item != null)
             {
                 var price = (await PosDialogService.GetItemPriceDialog(advance.ItemCode, Loc.GetItemsTypesAdvance(),
                     Math.Min(advance.Available.GetValueOrDefault(), GetInvoiceSummary()), 0, advance.Available)).Item2;
                 if (price > 0)
                 {
-                    itemPriceSource = 1;
+                    itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                     item.Price = price;
                     // The amount is stored negated so the advance line is a deduction that lowers
                     // the invoice total. Because the price is then non-zero, the manual price
@@ -137,14 +138,14 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<
             {
                 decimal? discountPercent = item.DiscountPercent;
                 decimal itemPrice = item.Price ?? 0;
-                if (itemPrice == 0 && (item.CompoundAmount == 0 || CommonParameters.CompoundItemMode == 0))
+                if (itemPrice == 0 && (item.CompoundAmount == 0 || CommonParameters.CompoundItemMode == CompoundItemMode.Standard))
                 {
                     var customPrice = (await PosDialogService.GetItemPriceDialog(item.Id, item.Name)).Item2;
 
                     if (customPrice > 0)
                     {
                         itemPrice = customPrice.Value;
-                        itemPriceSource = 1;
+                        itemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
                     }
                 }
 

@@ -9,6 +9,7 @@ using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
+using miteRen.Common.Models;
 using miteRen.Common.UI;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
@@ -181,7 +182,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 Document.LegalPerson.Discount != decimal.Zero &&
                 !this.HasPreferredDiscountFromCodeTable(discount))
             {
-                if (CommonParameters.LegalPersonDiscountPriorityMode == 0)
+                if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LegalPersonFirst)
                 {
                     if (discount?.DiscountFound != true && price?.HasDiscount != true)
                     {
@@ -189,18 +190,18 @@ namespace miteRen.Presentation.Client.Model.Register
                         itemToAdd.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                     }
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 1)
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LegalPersonAlwaysFirst)
                 {
                     itemToAdd.DiscountPercent = Document.LegalPerson.Discount;
                     itemToAdd.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 2 &&
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.HigherFirst &&
                         (Document.LegalPerson.Discount > itemToAdd.DiscountPercent || discount?.DiscountFound != true))
                 {
                     itemToAdd.DiscountPercent = Document.LegalPerson.Discount;
                     itemToAdd.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 3 &&
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LowerFirst &&
                         (Document.LegalPerson.Discount < itemToAdd.DiscountPercent || discount?.DiscountFound != true))
                 {
                     itemToAdd.DiscountPercent = Document.LegalPerson.Discount;
@@ -257,7 +258,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 bool captureBasePriceForCompound =
                     selectionEntry is null &&
                     (itemToAdd.Price is null || itemToAdd.Price == 0) &&
-                    (itemToAdd.CompoundAmount == 0 || CommonParameters.CompoundItemMode == 0);
+                    (itemToAdd.CompoundAmount == 0 || CommonParameters.CompoundItemMode == CompoundItemMode.Standard);
 
                 if (showSerialNumberInput || showBatchInput || captureBasePriceForCompound)
                 {

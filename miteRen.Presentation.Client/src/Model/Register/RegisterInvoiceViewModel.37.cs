@@ -96,7 +96,7 @@ namespace miteRen.Presentation.Client.Model.Register
                 "A" => CommonParameters.AllowItemPriceManipulation,
                 "S" => CommonParameters.AllowServicePriceManipulation,
                 _ => true
-            } && (item.Type != "V" && (!item.SubItems.Any() || CommonParameters.CompoundItemMode == 0));
+            } && (item.Type != "V" && (!item.SubItems.Any() || CommonParameters.CompoundItemMode == CompoundItemMode.Standard));
 
             // Portrait layout uses its own dialog and skips the snapshot and inventory check
             // below.

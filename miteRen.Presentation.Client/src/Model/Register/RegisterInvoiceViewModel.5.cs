@@ -54,7 +54,7 @@ public partial class RegisterInvoiceViewModel
         if (priceEditable || currentPrice == decimal.Zero)
             priceEditable =
                 item.CompoundAmount == decimal.Zero
-                || CommonParameters.CompoundItemMode == 0;
+                || CommonParameters.CompoundItemMode == CompoundItemMode.Standard;
 
         var entry = new ItemSelectionEntryModel
         {
@@ -72,7 +72,7 @@ public partial class RegisterInvoiceViewModel
                 parameters.Add("PriceEditable", priceEditable);
                 parameters.Add(
                     "PriceRequired",
-                    !CommonParameters.AllowItemsWithValue0 && (item.CompoundAmount == decimal.Zero || CommonParameters.CompoundItemMode == 0)
+                    !CommonParameters.AllowItemsWithValue0 && (item.CompoundAmount == decimal.Zero || CommonParameters.CompoundItemMode == CompoundItemMode.Standard)
                 );
                 parameters.Add("PriceNumberOfDecimals", ParameterLoader.PriceNumberOfDecimals);
                 parameters.Add("QuantityNumberOfDecimals", CommonParameters.QuantityNumberOfDecimals);
@@ -277,28 +277,28 @@ public partial class RegisterInvoiceViewModel
             // The priority mode decides the winner. Mode 0 uses it only when no other discount was
             // found. Mode 1 always uses it. Mode 2 uses it when it is larger, and mode 3 when it
             // is smaller, or in either case when no code-table discount was found.
-            if (CommonParameters.LegalPersonDiscountMode == 1 && Document.LegalPerson != null
+            if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.ItemDiscount && Document.LegalPerson != null
                 && Document.LegalPerson.Discount != decimal.Zero && !HasPreferredDiscountFromCodeTable(codeTableDiscount))
             {
-                if (CommonParameters.LegalPersonDiscountPriorityMode == 0
+                if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LegalPersonFirst
                     && codeTableDiscount?.DiscountFound != true
                     && codeTablePriceInfo?.HasDiscount != true)
                 {
                     copiedItem.DiscountPercent = Document.LegalPerson.Discount;
                     copiedItem.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 1)
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LegalPersonAlwaysFirst)
                 {
                     copiedItem.DiscountPercent = Document.LegalPerson.Discount;
                     copiedItem.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 2
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.HigherFirst
                          && (Document.LegalPerson.Discount > copiedItem.DiscountPercent || codeTableDiscount?.DiscountFound != true))
                 {
                     copiedItem.DiscountPercent = Document.LegalPerson.Discount;
                     copiedItem.ItemDiscountSource = ItemPriceSourceEnum.LegalPerson;
                 }
-                else if (CommonParameters.LegalPersonDiscountPriorityMode == 3
+                else if (CommonParameters.LegalPersonDiscountPriorityMode == LegalPersonDiscountPriorityModeEnum.LowerFirst
                          && (Document.LegalPerson.Discount < copiedItem.DiscountPercent || codeTableDiscount?.DiscountFound != true))
                 {
                     copiedItem.DiscountPercent = Document.LegalPerson.Discount;
@@ -326,7 +326,7 @@ public partial class RegisterInvoiceViewModel
             // A zero or missing price needs entry unless the compound-amount rules price the item.
             var requiresPortraitPrice =
                 (copiedItem.Price ?? decimal.Zero) == decimal.Zero
-                && (copiedItem.CompoundAmount == decimal.Zero || CommonParameters.CompoundItemMode == 0);
+                && (copiedItem.CompoundAmount == decimal.Zero || CommonParameters.CompoundItemMode == CompoundItemMode.Standard);
 
             if (requiresPortraitSerialNumber || requiresPortraitBatchNumber || requiresPortraitPrice)
             {
@@ -406,7 +406,7 @@ public partial class RegisterInvoiceViewModel
         // A code-table discount preference suppresses the offer to apply the customer's discount.
         if (LegalPerson != null && LegalPerson.Discount != decimal.Zero && !PreferDiscountsFromCodeTable)
         {
-            if (CommonParameters.LegalPersonDiscountMode == 1)
+            if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.ItemDiscount)
             {
                 if (Document.Items.Count != 0)
                 {
@@ -419,7 +419,7 @@ public partial class RegisterInvoiceViewModel
                         UpdateDiscountOnItems(LegalPerson.Discount, false, false);
                 }
             }
-            else if (CommonParameters.LegalPersonDiscountMode == 2)
+            else if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.OfferDiscount)
             {
                 var updateHeadDialogResult = await DialogService.ShowYesNoMessageBox(
                     Loc.GetDialogsInvoiceDiscountTitle(),
@@ -435,7 +435,7 @@ public partial class RegisterInvoiceViewModel
             // When the customer is cleared, item discounts are only offered for removal if at
             // least one line has a non-zero discount. Declining keeps the values but detaches them
             // from the customer as their source.
-            if (CommonParameters.LegalPersonDiscountMode == 1
+            if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.ItemDiscount
                 && Document.Items.Any(f => f.DiscountPercent != decimal.Zero) && Document.Items.Count != 0)
             {
                 var updateItemsDialogResult = await DialogService.ShowYesNoMessageBox(
@@ -448,7 +448,7 @@ public partial class RegisterInvoiceViewModel
                 else
                     UpdateDiscountSourceFromLegalPerson(ItemPriceSourceEnum.ManuallyEntered);
             }
-            else if (CommonParameters.LegalPersonDiscountMode == 2)
+            else if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.OfferDiscount)
             {
                 // A null or zero head discount has nothing to remove, so no dialog is shown.
                 if (Document.DiscountPercent != decimal.Zero && Document.DiscountPercent.HasValue)

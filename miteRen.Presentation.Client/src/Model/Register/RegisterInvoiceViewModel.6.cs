@@ -73,8 +73,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             var request = new UpdateInvoiceReferenceConnectionCommand
             {
                 Id = Document.Id,
-                RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook,
-                RefInvoiceBookNumber = data.SaveLocation == 1 ? data.InvoiceNumber : null,
+                RefInvoiceStorage = data.SaveLocation == (int)RefInvoiceStorage.Device ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook,
+                RefInvoiceBookNumber = data.SaveLocation == (int)RefInvoiceStorage.InvoiceBook ? data.InvoiceNumber : null,
                 RefInvoiceBusinessPremiseId = data.BusinessPremiseId,
                 RefInvoiceElectroniceDeviceId = data.ElectronicDeviceId,
                 RefInvoiceIssueDateTime = data.IssueTime
@@ -82,7 +82,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
             // A number that does not parse as an int is dropped, and refNumber stays empty.
             // Parsing also normalises the number, so "007" is stored as "7".
-            if (data.SaveLocation == 0 && int.TryParse(data.InvoiceNumber, out var refInvNum))
+            if (data.SaveLocation == (int)RefInvoiceStorage.Device && int.TryParse(data.InvoiceNumber, out var refInvNum))
             {
                 refNumber = refInvNum.ToString();
                 request.RefInvoiceNumber = refNumber;
@@ -104,16 +104,16 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         }
         else
         {
-            if (data.SaveLocation == 0 && int.TryParse(data.InvoiceNumber, out var refInvNum))
+            if (data.SaveLocation == (int)RefInvoiceStorage.Device && int.TryParse(data.InvoiceNumber, out var refInvNum))
                 refNumber = refInvNum.ToString();
             if (data.IssueDate.HasValue)
                 refYear = data.IssueDate.Value.Year;
         }
 
-        Document.RefInvoiceStorage = data.SaveLocation == 0 ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook;
+        Document.RefInvoiceStorage = data.SaveLocation == (int)RefInvoiceStorage.Device ? RefInvoiceStorage.Device : RefInvoiceStorage.InvoiceBook;
         Document.RefInvoiceYear = refYear;
         Document.RefInvoiceNumber = refNumber;
-        Document.RefInvoiceBookNumber = data.SaveLocation == 1 ? data.InvoiceNumber : null;
+        Document.RefInvoiceBookNumber = data.SaveLocation == (int)RefInvoiceStorage.InvoiceBook ? data.InvoiceNumber : null;
         Document.RefInvoiceBusinessPremiseId = data.BusinessPremiseId;
         Document.RefInvoiceElectroniceDeviceId = data.ElectronicDeviceId;
         Document.RefInvoiceIssueDateTime = data.IssueTime;

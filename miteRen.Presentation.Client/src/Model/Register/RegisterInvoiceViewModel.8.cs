@@ -3,6 +3,7 @@ using miteRen.Common;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Extensions;
 using miteRen.Common.Helpers;
 using miteRen.Common.Localization.Shared;
@@ -138,7 +139,7 @@ namespace miteRen.Presentation.Client.Model.Register
 
                         // Once reverted, the line no longer counts as customer-derived, so a
                         // second clear leaves it alone.
-                        item.ItemDiscountSource = 0;
+                        item.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
                     }
                
                     InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
@@ -177,13 +178,13 @@ namespace miteRen.Presentation.Client.Model.Register
                     if (discountMap.TryGetValue(item.ItemCode, out DiscountInfoForItemDto discountInfo))
                     {
                         item.DiscountPercent = discountInfo.Discount;
-                        item.ItemDiscountSource = 0;
+                        item.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
                         item.ItemDiscountCalculationDescription = discountInfo.Description;
                         InvoiceCalculationService.CalculateDocumentItem(item, true, ParameterLoader.CompoundItemMode);
                         continue;
                     }
 
-                    if (CommonParameters.LegalPersonDiscountMode == 1 && Document.LegalPerson != null && Document.LegalPerson.Discount != decimal.Zero)
+                    if (CommonParameters.LegalPersonDiscountMode == (int)LegalPersonDiscountMode.ItemDiscount && Document.LegalPerson != null && Document.LegalPerson.Discount != decimal.Zero)
                     {
                         // The priority mode decides whether the customer discount replaces the
                         // line's current one. LegalPersonFirst replaces it only when the line has

@@ -98,7 +98,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
 
         if (existingItem == null)
         {
-            var itemPriceSource = 0;
+            var itemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
             var itemDiscountSource = (int)item.ItemDiscountSource;
             var price = item.Price ?? 0;
             var priceWithoutVAT = item.PriceWithoutVAT ?? 0;

@@ -127,7 +127,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 
                                 // A discount source of 0 takes the price-list discount; any other
                                 // source keeps the entered discount and marks it as manual.
-                                if (childItem.ItemDiscountSource == 0)
+                                if (childItem.ItemDiscountSource == (int)ItemPriceSourceEnum.FromPricelist)
                                 {
                                     childItem.DiscountPercent = priceInfo.Discount;
                                     childItem.ItemDiscountCalculationDescription = priceInfo.DiscountDescription;
@@ -139,7 +139,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
 
                                 // A price source of 0 takes the price-list price; other sources
                                 // keep the entered price and only update its description.
-                                if (childItem.ItemPriceSource == 0)
+                                if (childItem.ItemPriceSource == (int)ItemPriceSourceEnum.FromPricelist)
                                 {
                                     childItem.ItemPrice = priceInfo.SellingPrice;
                                     childItem.ItemPriceCalculationDescription = priceInfo.PriceDescription;
@@ -199,7 +199,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                         item.PricelistItemDiscount = pip.Discount;
                         item.DiscountPercentHead = deliveryNote.DiscountPercent;
 
-                        if (item.ItemDiscountSource == 0)
+                        if (item.ItemDiscountSource == (int)ItemPriceSourceEnum.FromPricelist)
                         {
                             // A zero discount overwrites the current one only when the price entry
                             // sets DiscountToZero; otherwise a zero leaves the existing discount
@@ -213,7 +213,7 @@ namespace miteRen.Presentation.Client.Model.Register.DeliveryNote
                             item.ItemDiscountCalculationDescription = Loc.GetItemsPriceManualEntry();
                         }
 
-                        if (item.ItemPriceSource == 0)
+                        if (item.ItemPriceSource == (int)ItemPriceSourceEnum.FromPricelist)
                         {
                             // Only the price for the active calculation basis is set, with or
                             // without VAT; CalculateDocumentItem then derives the rest.

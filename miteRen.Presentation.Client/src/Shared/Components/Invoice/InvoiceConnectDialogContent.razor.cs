@@ -1,6 +1,7 @@
 using GeneratedLocalization.miteRen.Infrastructure.Client;
 using Microsoft.AspNetCore.Components;
 using miteRen.Common.DTOs.Document.Invoice;
+using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Controls;
@@ -169,8 +170,8 @@ public class InvoiceConnectDialogContent : ComponentBase, IComponentDataProvider
         base.OnInitialized();
         // The two options are added on every initialisation; a component instance is initialised
         // once, so the list does not grow.
-        Options.Add(new InvoiceConnectModel { Value = 0, Location = Loc.GetDialogsInvoiceConnectElectronicDevice() });
-        Options.Add(new InvoiceConnectModel { Value = 1, Location = Loc.GetDialogsInvoiceConnectAccountBook() });
+        Options.Add(new InvoiceConnectModel { Value = (int)RefInvoiceStorage.Device, Location = Loc.GetDialogsInvoiceConnectElectronicDevice() });
+        Options.Add(new InvoiceConnectModel { Value = (int)RefInvoiceStorage.InvoiceBook, Location = Loc.GetDialogsInvoiceConnectAccountBook() });
     }
     /// <summary>
     /// Returns the live ViewModel instance so the dialog caller receives the user's edits.

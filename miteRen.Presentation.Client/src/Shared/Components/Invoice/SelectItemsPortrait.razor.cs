@@ -416,7 +416,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
                     EnableLoyaltyCardPriceList = legalPerson?.LoyalityCardValid ?? false,
                     DiscountMode = ViewModel.DiscountMode,
                     PreferDiscountsFromCodeTable = commonParameters?.DiscountFromCodeTable == true &&
-                        commonParameters.LegalPersonDiscountMode != 2
+                        commonParameters.LegalPersonDiscountMode != (int)LegalPersonDiscountMode.OfferDiscount
                 }).FirstOrDefault();
 
                 // A returned price or discount overrides the code-table value only where the price
@@ -490,7 +490,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Invoice
             var promptForPrice = !priceAlreadyEntered &&
                 stagedItem.ItemPrice.GetValueOrDefault() == 0 &&
                 (item.CompoundAmount == 0 ||
-                    ViewModel.ParameterLoader.CompoundItemMode == 0);
+                    ViewModel.ParameterLoader.CompoundItemMode == CompoundItemMode.Standard);
             var promptForBatchNumber = (commonParameters?.EnableBatch ?? false) &&
                 (item.BatchNumberMode == BatchNumberMode.EnterAndSearch ||
                     item.BatchNumberMode == BatchNumberMode.SearchLowestDateExpiration);

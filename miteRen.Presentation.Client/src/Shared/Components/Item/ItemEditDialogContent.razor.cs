@@ -68,7 +68,7 @@ public partial class ItemEditDialogContent : DocumentItemBaseDialogContent<Regis
         // marks the price as entered by hand.
         ItemToEdit.BasePrice = value;
         ItemToEdit.ItemPrice = value;
-        ItemToEdit.ItemPriceSource = 1;
+        ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         RecalculateItem();
     }
 
@@ -76,7 +76,7 @@ public partial class ItemEditDialogContent : DocumentItemBaseDialogContent<Regis
     {
         ItemToEdit.DiscountPercent = value;
         // Source 1 marks the discount as entered by hand.
-        ItemToEdit.ItemDiscountSource = 1;
+        ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         RecalculateItem();
     }
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Document;
 using miteRen.Common.DTOs.Document.DeliveryNote;
+using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Localization.Services;
 using miteRen.Common.UI.Services.Dialog;
@@ -117,14 +118,14 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     private void OnPriceChanged(decimal? value)
     {
         // Typing a base price always marks the price as entered by hand (source 1).
-        ItemToEdit.ItemPriceSource = 1;
+        ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         ItemToEdit.BasePrice = value;
         ResetMarginAlert();
     }
 
     private void OnPriceWithoutVATChanged(decimal? value)
     {
-        ItemToEdit.ItemPriceSource = 1;
+        ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         ItemToEdit.BasePriceWithoutVAT = value;
         ResetMarginAlert();
     }
@@ -157,21 +158,21 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
         if (decimal.Round(ItemToEdit.ItemPrice ?? 0, ParameterLoader?.CommonParameters?.QuantityNumberOfDecimals ?? 2) !=
             decimal.Round(ItemToEdit.PricelistItemPrice ?? 0, ParameterLoader?.CommonParameters?.QuantityNumberOfDecimals ?? 2))
         {
-            ItemToEdit.ItemPriceSource = 1;
+            ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         }
         else
         {
-            ItemToEdit.ItemPriceSource = 0;
+            ItemToEdit.ItemPriceSource = (int)ItemPriceSourceEnum.FromPricelist;
         }
 
         // The same rule applies to the discount source, always rounded to 2 decimals.
         if (decimal.Round(ItemToEdit.DiscountPercent ?? 0, 2) != decimal.Round(ItemToEdit.PricelistItemDiscount ?? 0, 2))
         {
-            ItemToEdit.ItemDiscountSource = 1;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         }
         else
         {
-            ItemToEdit.ItemDiscountSource = 0;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
         }
 
         ItemToEdit.ItemPriceWithoutVAT = value;
@@ -192,20 +193,20 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
         if (decimal.Round(ItemToEdit.ItemPrice ?? 0, ParameterLoader?.CommonParameters?.NumberOfDiscountDecimals ?? 2) !=
             decimal.Round(ItemToEdit.PricelistItemPrice ?? 0, ParameterLoader?.CommonParameters?.NumberOfDiscountDecimals ?? 2))
         {
-            ItemToEdit.ItemDiscountSource = 1;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         }
         else
         {
-            ItemToEdit.ItemDiscountSource = 0;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
         }
 
         if (decimal.Round(ItemToEdit.DiscountPercent ?? 0, 2) != decimal.Round(ItemToEdit.PricelistItemDiscount ?? 0, 2))
         {
-            ItemToEdit.ItemDiscountSource = 1;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         }
         else
         {
-            ItemToEdit.ItemDiscountSource = 0;
+            ItemToEdit.ItemDiscountSource = (int)ItemPriceSourceEnum.FromPricelist;
         }
 
         // The property is found by reflection on the runtime type. A name that doesn't exist is

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using miteRen.Common.DTOs.Document;
+using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Helpers;
 using miteRen.Presentation.Client.Model.Register;
 using Telerik.Blazor.Components.Common;
@@ -194,7 +195,7 @@ public abstract class DocumentItems<T, TItem, H>: BaseComponent, IDocumentItems
         // A confirmed empty price sets the price to 0.
         item.ItemPrice = result.Value ?? 0;
         // Marks the price as manually entered before recalculating all items.
-        item.ItemPriceSource = 1;
+        item.ItemPriceSource = (int)ItemPriceSourceEnum.ManuallyEntered;
         await ViewModel.RecalculateAllItems();
     }
     public override void Dispose()
