@@ -41,7 +41,7 @@ public class SErrorBoundary : ErrorBoundary
                 {
                     p.Add("Message", exc.UserMessage ?? string.Empty);
                     // The cast is needed so the stack trace comes from the Exception base class.
-                    p.Add("StackTrace", (exc).StackTrace ?? string.Empty);
+                    p.Add("StackTrace", exc.StackTrace ?? string.Empty);
                 }
                 ,
                 dialogOptions =>
