@@ -105,4 +105,12 @@ public class ReceiptTests
         Assert.Equal(new byte[] { 0x9F, 0xE7 }, emitter.Print("čš"));
         Assert.Equal("cs", Text(emitter.Print("čš", null, false)));
     }
+
+    [Fact]
+    public void Designer_lists_each_customer_field_under_its_own_label()
+    {
+        var labels = ReportFieldsReflectionHelper.GetFieldList(typeof(ReportCustomer)).Select(f => f.Metadata.LabelLocalizerField).ToList();
+
+        Assert.Equal(labels.Count, labels.Distinct().Count());
+    }
 }

@@ -37,7 +37,7 @@ public class ReportCustomer
     /// <summary>
     /// Gives an empty string when no Country is set.
     /// </summary>
-    [ReportItemFieldMetadata(CategoryId = "200", CodeId = "209", LabelLocalizerField = "ReportItemLabels.Customers.PostCode", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.PostCode")]
+    [ReportItemFieldMetadata(CategoryId = "200", CodeId = "209", LabelLocalizerField = "ReportItemLabels.Customers.Country", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.Country")]
     public string CountryName => Country?.Name ?? string.Empty;
 
     [ReportItemFieldMetadata(CategoryId = "200", CodeId = "201", LabelLocalizerField = "ReportItemLabels.Customers.Id", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.Id")]
@@ -55,6 +55,6 @@ public class ReportCustomer
     [ReportItemFieldMetadata(CategoryId = "200", CodeId = "205", LabelLocalizerField = "ReportItemLabels.Customers.PostCode", DescriptionLocalizerField =  "ReportItemDesctriptions.Customers.PostCode")]
     public string Post { get; set; } = string.Empty;
 
-    [ReportItemFieldMetadata(CategoryId = "200", CodeId = "208", LabelLocalizerField = "ReportItemLabels.Customers.PostCode", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.PostCode")]
+    [ReportItemFieldMetadata(CategoryId = "200", CodeId = "208", LabelLocalizerField = "ReportItemLabels.Customers.City", DescriptionLocalizerField = "ReportItemDesctriptions.Customers.City")]
     public string City { get; set; } = string.Empty;
 }
