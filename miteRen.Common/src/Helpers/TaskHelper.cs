@@ -17,6 +17,8 @@ public static class TaskHelper
         var key = GetKey(Action);
 
         var cts = new CancellationTokenSource();
+        // Read once here: a later start of the same action disposes cts while this run may still be going.
+        var token = cts.Token;
 
         // Cancel prev task if present
         lock (CancellationTokens)
@@ -36,13 +38,13 @@ public static class TaskHelper
             {
                 try
                 {
-                    if (cts.Token.IsCancellationRequested) break;
-                    if (StartDelay > 0) await Task.Delay(StartDelay, cts.Token);
-                    cts.Token.ThrowIfCancellationRequested();
+                    if (token.IsCancellationRequested) break;
+                    if (StartDelay > 0) await Task.Delay(StartDelay, token);
+                    token.ThrowIfCancellationRequested();
 
-                    var result = await Action(cts.Token);
+                    var result = await Action(token);
 
-                    if (!cts.Token.IsCancellationRequested)
+                    if (!token.IsCancellationRequested)
                     {
                         if(TaskResultWrapper != null)
                         {
@@ -80,6 +82,8 @@ public static class TaskHelper
         var key = GetKey(Action);
 
         var cts = new CancellationTokenSource();
+        // Read once here: a later start of the same action disposes cts while this run may still be going.
+        var token = cts.Token;
 
         // Cancel prev task if present
         lock (CancellationTokens)
@@ -99,11 +103,11 @@ public static class TaskHelper
             {
                 try
                 {
-                    if (cts.Token.IsCancellationRequested) break;
-                    if (StartDelay > 0) await Task.Delay(StartDelay, cts.Token);
-                    cts.Token.ThrowIfCancellationRequested();
+                    if (token.IsCancellationRequested) break;
+                    if (StartDelay > 0) await Task.Delay(StartDelay, token);
+                    token.ThrowIfCancellationRequested();
 
-                    await Action(cts.Token);
+                    await Action(token);
 
                     if (TaskResultWrapper != null)
                     {

@@ -1,0 +1,34 @@
+using miteRen.Common.Helpers;
+
+namespace Common.Tests;
+
+/// <summary>TaskHelper runs one task per action, cancelling the earlier run when the action starts again.</summary>
+public class TaskHelperTests
+{
+    [Fact]
+    public async Task A_run_started_again_keeps_the_earlier_run_out_of_the_wrapper()
+    {
+        var gates = new[] { new TaskCompletionSource<string>(), new TaskCompletionSource<string>() };
+        var started = new SemaphoreSlim(0);
+        var calls = 0;
+        Func<CancellationToken, Task<string>> sync = async _ =>
+        {
+            var gate = gates[Interlocked.Increment(ref calls) - 1];
+            started.Release();
+            return await gate.Task;
+        };
+        var wrapper = new TaskResultWrapper<string>(true);
+
+        TaskHelper.ExecuteTask(sync, wrapper);
+        await started.WaitAsync();
+        TaskHelper.ExecuteTask(sync, wrapper);
+        await started.WaitAsync();
+        gates[0].SetResult("first");
+        await Task.Delay(200);
+        gates[1].SetResult("second");
+
+        await wrapper.Completion.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Null(wrapper.Exception);
+        Assert.Equal("second", wrapper.Result);
+    }
+}
