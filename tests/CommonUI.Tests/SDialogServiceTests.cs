@@ -6,6 +6,7 @@ using miteRen.Common.Interfaces.Actions;
 using miteRen.Common.Models.Actions;
 using miteRen.Common.Services.Actions;
 using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Common.UI.Shared.Components.Dialog;
 
 namespace CommonUI.Tests;
@@ -60,6 +61,24 @@ public class SDialogServiceTests
 
         Assert.False(await answer.WaitAsync(TimeSpan.FromSeconds(5)));
         provider.WaitForAssertion(() => Assert.DoesNotContain("Delete the draft?", provider.Markup));
+    }
+
+    [Fact]
+    public async Task Cancel_beside_no_returns_the_cancel_button()
+    {
+        var (ctx, service, provider) = Host(Empty.Of<IActionContainerProvider>());
+        using var _ = ctx;
+
+        var answer = service.ShowMessageBox(o =>
+        {
+            o.Message = "Save the changes?";
+            o.SetupNoButton(b => b.Text = "No");
+            o.SetupCancelButton(b => b.Text = "Cancel");
+        });
+        provider.WaitForAssertion(() => Assert.Contains("Save the changes?", provider.Markup));
+        provider.FindAll("button").First(b => b.TextContent.Trim() == "Cancel").Click();
+
+        Assert.Equal(SDialogButtonId.btnCancel, (await answer.WaitAsync(TimeSpan.FromSeconds(5))).BtnId?.ButtonId);
     }
 
     [Fact]

@@ -90,8 +90,7 @@ namespace miteRen.Common.UI.Services.Dialog.Model
             if (CancelButton is null)
                 CancelButton = new SDialogButton();
 
-            // Cancel reports the btnNo id, so the caller cannot tell it from No by ButtonId.
-            CancelButton.ButtonId = SDialogButtonId.btnNo;
+            CancelButton.ButtonId = SDialogButtonId.btnCancel;
             CancelButton.FillMode = SDialogButtonFillMode.Flat;
             CancelButton.Shadow = false;
             CancelButton.BoldFont = true;
