@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using GeneratedLocalization.miteRen.Common.Localization;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.Enumerations;
@@ -79,6 +80,16 @@ public class SDialogServiceTests
         provider.FindAll("button").First(b => b.TextContent.Trim() == "Cancel").Click();
 
         Assert.Equal(SDialogButtonId.btnCancel, (await answer.WaitAsync(TimeSpan.FromSeconds(5))).BtnId?.ButtonId);
+    }
+
+    [Fact]
+    public void Dialog_without_options_or_provider_opens_with_the_defaults()
+    {
+        using var ctx = Host(Empty.Of<IActionContainerProvider>()).Item1;
+
+        var dialog = ctx.Render<SDialogInstance>(p => p.Add(d => d.Content, (RenderFragment)(b => b.AddContent(0, "Plain content"))));
+
+        Assert.Contains("Plain content", dialog.Markup);
     }
 
     [Fact]

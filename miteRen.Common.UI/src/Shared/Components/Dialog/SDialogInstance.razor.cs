@@ -108,6 +108,8 @@ public class SDialogInstance : ComponentBase, IDisposable
     protected override void OnInitialized()
     {
         base.OnInitialized();
+        GlobalDialogOptions ??= new SDialogOptions(Localizer);
+        Options ??= new SDialogOptions(Localizer);
         ConfigureInstance();
         //setup hotkeycontainer
         if (ActionContainers != null)
@@ -119,9 +121,6 @@ public class SDialogInstance : ComponentBase, IDisposable
                 HotKeyContext.Push(container);
             }
         }
-
-        GlobalDialogOptions ??= new SDialogOptions(Localizer);
-        Options ??= new SDialogOptions(Localizer);
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
