@@ -1,4 +1,6 @@
 using System.Text.Json;
+using System.Xml.Linq;
+using System.Xml.Serialization;
 using miteRen.Common.DTOs;
 using miteRen.Common.DTOs.Cashier;
 using miteRen.Common.DTOs.Document.Invoice;
@@ -7,6 +9,7 @@ using miteRen.Core.Application.Client.Features.FURS.Commands;
 using miteRen.Core.Application.Client.Features.FURS.Services;
 using miteRen.Core.Application.Client.Features.Parameter.DTOs;
 using miteRen.Core.Application.Client.Features.PosDeviceConfiguration.DTOs;
+using miteRen.Core.Application.Client.Features.PUHR.Model;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Infrastructure.Client.Services;
 using miteRen.Logger.Interfaces;
@@ -89,5 +92,24 @@ public class CisTests
         Assert.True(string.IsNullOrEmpty(outcome.Result.EOR));
         Assert.False(string.IsNullOrEmpty(outcome.Log.ErrorCode));
         Assert.True(string.IsNullOrEmpty(invoice.EOR));
+    }
+
+    [Fact]
+    public void DataChangeRacunKeepsTheSchemaSequence()
+    {
+        var request = new PromijeniPodatkeRacunaZahtjev
+        {
+            Racun = new Racun
+            {
+                Oib = "12345678901", IznosUkupno = "12.50", NacinPlac = "G", OibOper = "98765432109", ZastKod = "0123456789abcdef0123456789abcdef",
+                ParagonBrRac = "1/1/1", OibPrimateljaRacuna = "11111111111", PromijenjeniNacinPlac = "K", PromijenjeniOibPrimateljaRacuna = "11111111111",
+            },
+        };
+        var xml = new StringWriter();
+        new XmlSerializer(typeof(PromijeniPodatkeRacunaZahtjev)).Serialize(xml, request);
+
+        var racun = XDocument.Parse(xml.ToString()).Root!.Element(XName.Get("Racun", "http://www.apis-it.hr/fin/2012/types/f73"))!;
+        Assert.Equal(["Oib", "USustPdv", "DatVrijeme", "OznSlijed", "BrRac", "Pdv", "IznosUkupno", "NacinPlac", "OibOper", "ZastKod", "NakDost",
+            "ParagonBrRac", "OibPrimateljaRacuna", "PromijenjeniNacinPlac", "PromijenjeniOibPrimateljaRacuna"], racun.Elements().Select(e => e.Name.LocalName));
     }
 }

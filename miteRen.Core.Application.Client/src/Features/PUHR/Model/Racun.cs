@@ -3,16 +3,10 @@ using System.Xml.Serialization;
 namespace miteRen.Core.Application.Client.Features.PUHR.Model;
 /// <summary>
 /// Null strings and the null Naknade are left out by XmlSerializer, so those elements appear only
-/// when set.
+/// when set. Elements are written in declaration order, which follows the schema's sequence.
 /// </summary>
 public class Racun
 {
-    [XmlElement("OibOper")]
-    public string OibOper { get; set; }
-    [XmlElement("ZastKod")]
-    public string ZastKod { get; set; }
-    [XmlElement("PromijenjeniNacinPlac")]
-    public string PromijenjeniNacinPlac { get; set; }
     [XmlElement("Oib")]
     public string Oib { get; set; } = string.Empty;
     [XmlElement("USustPdv")]
@@ -34,12 +28,18 @@ public class Racun
     public string IznosUkupno { get; set; } = string.Empty;
     [XmlElement("NacinPlac")]
     public string NacinPlac { get; set; } = string.Empty;
+    [XmlElement("OibOper")]
+    public string OibOper { get; set; }
+    [XmlElement("ZastKod")]
+    public string ZastKod { get; set; }
     [XmlElement("NakDost")]
     public bool NakDost { get; set; } = false;
     [XmlElement("ParagonBrRac")]
     public string ParagonBrRac { get; set; }
     [XmlElement("OibPrimateljaRacuna")]
     public string OibPrimateljaRacuna { get; set; }
+    [XmlElement("PromijenjeniNacinPlac")]
+    public string PromijenjeniNacinPlac { get; set; }
     [XmlElement("PromijenjeniOibPrimateljaRacuna")]
     public string PromijenjeniOibPrimateljaRacuna { get; set; }
 }
