@@ -157,10 +157,9 @@ namespace miteRen.Infrastructure.Client.Services
             // The server field takes the number as a string, so zero is sent as "0".
             request.LastInvoceNumber = result.CurrentInvoiceNumber.ToString();
 
-            await client.SetClientVersionAsync(request, cancellationToken: cancellationToken);
-            // Always true once the call completes; a failed RPC surfaces as an exception, not
-            // false.
-            return true;
+            var response = await client.SetClientVersionAsync(request, cancellationToken: cancellationToken);
+            // A failed RPC surfaces as an exception; false means the back end did not set the version.
+            return response.Success;
         }
 
         /// <summary>

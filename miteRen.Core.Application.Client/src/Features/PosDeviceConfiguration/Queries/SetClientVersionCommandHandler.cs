@@ -10,8 +10,8 @@ using System.Threading.Tasks;
 namespace miteRen.Core.Application.Client.Features.PosDeviceConfiguration.Queries;
 
 /// <summary>
-/// Sets the client version through the device configuration service. The service's return value is
-/// ignored, and success is always reported as true.
+/// Sets the client version through the device configuration service and reports its answer as the
+/// result's data.
 /// </summary>
 public class SetClientVersionCommandHandler : IRequestHandler<SetClientVersionCommand, Result<bool>>
 {
@@ -31,7 +31,7 @@ public class SetClientVersionCommandHandler : IRequestHandler<SetClientVersionCo
             {
                 var service = scope.ServiceProvider.GetRequiredService<IPosDeviceConfigurationService>();
                 var data = await service.SetClientVersion( request, cancellationToken);
-                return await Result<bool>.SuccessAsync(true);
+                return await Result<bool>.SuccessAsync(data);
             }
         }
         catch (Exception ex)
