@@ -27,8 +27,11 @@ namespace Fiscal.Tests;
 [Collection(nameof(StandIns))]
 public class SloveneFiscalizationTests
 {
-    [Fact]
-    public async Task FinishedInvoiceGetsEorAndZoiAndIsStoredWithThem()
+    // An exempt-rate (P) item reports its base as the exempt amount.
+    [Theory]
+    [InlineData("S", 22, "\"TaxesPerSeller\":[{\"VAT\":[{\"TaxableAmount\":10.00,\"TaxAmount\":2.20,\"TaxRate\":22.00}]}]")]
+    [InlineData("P", 0, "\"TaxesPerSeller\":[{\"ExemptVATTaxableAmount\":10.00}]")]
+    public async Task FinishedInvoiceGetsEorAndZoiAndIsStoredWithThem(string vatRateId, int vatRate, string taxes)
     {
         var root = Path.Combine(Path.GetTempPath(), "fiscal-" + Guid.NewGuid().ToString("N"));
         var paths = new TempPaths(root);
@@ -64,7 +67,7 @@ public class SloveneFiscalizationTests
                 Id = Guid.NewGuid().ToString(),
                 IssueDateTime = DateTime.Now, Year = DateTime.Now.Year, InvoiceNumber = 7, InternalInvoiceNumber = "7",
                 BusinessPremiseId = "PP1", ElectronicDeviceId = "B1", CashierId = "k1",
-                Items = [new InvoiceItemDto { Quantity = 1, Value = 12.2m, VATBase = 10m, VATRate = 22m, VATAmount = 2.2m, VATRateId = "S" }],
+                Items = [new InvoiceItemDto { Quantity = 1, Value = 10m + vatRate / 10m, VATBase = 10m, VATRate = vatRate, VATAmount = vatRate / 10m, VATRateId = vatRateId }],
             };
             await using (var posDb = db.CreateDbContext())
             {
@@ -89,6 +92,7 @@ public class SloveneFiscalizationTests
             var log = Assert.Single(logs);
             Assert.Equal(invoice.EOR, log.InvoiceEOR);
             Assert.Equal(result.ZOI, log.InvoiceZOI);
+            Assert.Contains(taxes, log.RequestJson);
             await using (var posDb = db.CreateDbContext())
                 Assert.Equal(1, (await posDb.Invoices.SingleAsync()).FiscalizationSequence);
         }

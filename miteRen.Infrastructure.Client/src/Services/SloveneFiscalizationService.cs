@@ -527,6 +527,12 @@ namespace miteRen.Infrastructure.Client.Services
 					noTax = true;
 				}
 
+				if (rateP != null && rateP.Base != 0.00M)
+				{
+					invoice.AddTax(TaxType.Exempt, rateP.Base.GetValueOrDefault(), decimal.Zero, decimal.Zero);
+					noTax = true;
+				}
+
 				// The request always gets at least one tax line. When none was added, a zero-base
 				// line is added at rate "S" for the issue date. If that rate is missing, the first
 				// known rate is used. If no rate exists at all, nothing is added.
