@@ -25,7 +25,7 @@ namespace miteRen.Presentation.Client.Model.Actions
                 // A context that is not a NavigationManager throws on the cast and is swallowed,
                 // so nothing happens.
                 var navigationManager = (NavigationManager)context;
-                navigationManager?.NavigateTo("/home", false, false);
+                navigationManager?.NavigateTo("/settings", false, false);
             }
             catch
             {
