@@ -15,8 +15,8 @@ public class RegisterStateViewModel
 
     /// <summary>
     /// Static, but each new instance assigns it, so the logger used by the static RegisterState
-    /// setter belongs to the most recently constructed instance. Setting RegisterState before any
-    /// instance exists throws NullReferenceException.
+    /// setter belongs to the most recently constructed instance. A RegisterState set before any
+    /// instance exists is not logged.
     /// </summary>
     private static ILogger Logger = null;
 
@@ -57,7 +57,7 @@ public class RegisterStateViewModel
         private set
         {
             registerState = value;
-            Logger.AddToLog("Register state", $"{registerState}", LogType.Info);
+            Logger?.AddToLog("Register state", $"{registerState}", LogType.Info);
         }
     }
     #endregion
