@@ -28,7 +28,7 @@ public class PosHardwareAddTests
 {
     /// <summary>
     /// A network printer added through Add (the setup wizard's way) is stored with printer settings
-    /// the print paths can read.
+    /// the print paths can read; choosing the type leaves each type listed once.
     /// </summary>
     [Fact]
     public async Task A_printer_added_through_Add_is_stored_with_printer_settings()
@@ -68,6 +68,7 @@ public class PosHardwareAddTests
         provider.Find(".k-window input[type=text]").Input("Receipts");
         Choose(provider, 0, "Enums.PosDeviceType.Printer");
         provider.WaitForAssertion(() => Assert.Contains(">Network<", provider.Markup));
+        Assert.Single(provider.FindAll(".k-window select")[0].QuerySelectorAll("option"), o => o.TextContent == "Enums.PosDeviceType.Printer");
         Choose(provider, 1, "Network");
         provider.WaitForAssertion(() => Assert.Equal(2, provider.FindAll(".k-window input[type=text]").Count));
         provider.FindAll(".k-window input[type=text]")[1].Input("127.0.0.1");

@@ -127,8 +127,7 @@ namespace miteRen.Presentation.Client.Pages
         /// </summary>
         private async void InterfaceChanged()
         {
-            // Each call appends to DeviceTypes again without clearing it, so the list can gain
-            // duplicate entries on every change.
+            // Each call rebuilds DeviceTypes from scratch, so the list stays free of duplicates.
             await RefreshDropDownData();
             // Changing the type or provider invalidates the chosen printer driver, so the driver
             // is reset.
@@ -187,6 +186,7 @@ namespace miteRen.Presentation.Client.Pages
         public async Task RefreshDropDownData()
         {
             var types = EnumLoc.GetLocalizedEnum<PosDeviceType>() ?? [];
+            DeviceTypes.Clear();
             // POSDevice is never offered as a choice. A terminal is offered only when terminals
             // are enabled and none already exists in ExistingHardware, which limits each setup to
             // one terminal.
