@@ -128,7 +128,7 @@ namespace miteRen.Presentation.Client.Pages
                     __builder2.AddComponentParameter(71, "Column", (global::System.Nullable<System.Int32>)(1));
                     __builder2.AddComponentParameter(72, "ColumnSpan", (global::System.Nullable<System.Int32>)(2));
                     __builder2.AddAttribute(73, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.AddContent(74, Loc.GetPosHardwareSupportsQR());
+                        __builder3.AddContent(74, Loc.GetPosHardwareCashDrawerSupport());
                         __builder3.AddMarkupContent(75, "\r\n                ");
                         __Blazor.miteRen.Presentation.Client.Pages.PosHardwareSettingsDialogContent.TypeInference.CreateTelerikCheckBox_4(__builder3, 76, 77, Model.PrinterSettings.CashDrawerSupport, 78, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Model.PrinterSettings.CashDrawerSupport = __value, Model.PrinterSettings.CashDrawerSupport)), 79, () => Model.PrinterSettings.CashDrawerSupport);
                     }
@@ -162,7 +162,7 @@ namespace miteRen.Presentation.Client.Pages
                         __builder2.AddComponentParameter(99, "Column", (global::System.Nullable<System.Int32>)(1));
                         __builder2.AddComponentParameter(100, "ColumnSpan", (global::System.Nullable<System.Int32>)(2));
                         __builder2.AddAttribute(101, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                            __builder3.AddContent(102, Loc.GetPosHardwareLineBeforeCut());
+                            __builder3.AddContent(102, Loc.GetPosHardwarePrintAreaWidthInMM());
                             __builder3.AddMarkupContent(103, "\r\n                    ");
                             // Decimal editor for the print area width. It is bound the same way as
                             // the other printer fields.
