@@ -698,8 +698,8 @@ namespace miteRen.Presentation.Client.Shared.Components.LegalPerson
 
         public async Task<bool> IsValid()
         {
-            IsNameOk = !string.IsNullOrEmpty(Partner.Name.Trim());
-            IsAddressOk = Partner.Name.Length <= CommonParameters.LegalPersonNameLength;
+            IsNameOk = !string.IsNullOrEmpty(Partner.Name.Trim()) && Partner.Name.Length <= CommonParameters.LegalPersonNameLength;
+            IsAddressOk = Partner.Address.Length <= CommonParameters.LegalPersonAddressLength;
             IsPostCodeOk = IsPostCodeLengthOk();
             IsCityOk = IsCityLengthOk();
             IsPhoneNumberOk = Partner.PhoneNumber.Length <= CommonParameters.LegalPersonPhoneNumberLength;
