@@ -5,12 +5,13 @@ using miteRen.Common.Enumerations;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Enums;
+using miteRen.Infrastructure.Client.Persistence.App;
 using miteRen.Presentation.Client.Model.Register;
 using TerminalStandIns;
 
 namespace Presentation.Tests;
 
-/// <summary>A card payment through the Monri terminal stand-in, the provider enabled by the test's own parameters.</summary>
+/// <summary>A card payment through the Monri and Bankart terminal stand-ins, the provider enabled by the test's own parameters.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class RegisterCardSaleTests
 {
@@ -19,30 +20,7 @@ public class RegisterCardSaleTests
     {
         var terminal = new MonriTerminal(0) { CardDelayMs = 200 };
         await terminal.StartAsync();
-        // The code tables also hold the card method and the parameter that enables Monri.
-        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false, codeTableRows: seed =>
-        {
-            seed.PaymentCards!.Add(new PaymentCards { Id = "K", Name = "Kartica", Type = miteRen.Common.Enumerations.PaymentMethodType.Card, PosConnectionKeywords = "VISA;MASTERCARD;MAESTRO" });
-            seed.Parameter!.Add(new Parameter { Id = "p2", Name = "MonriEnabled", Value = "true" });
-        });
-        await using (var hardware = await db.CreateDbContextAsync())
-        {
-            hardware.PosHardware.Add(new PosHardware
-            {
-                Id = "T1", DeviceName = "Monri", DeviceType = (int)PosDeviceType.POSTerminal, DeviceInterface = (int)PosDeviceInterface.Network,
-                TypeId = nameof(POSTerminal.Monri), IP = "127.0.0.1", Port = terminal.Port, Settings = """{"POSTerminalType":"Monri","TerminalId":"T1"}""",
-            });
-            await hardware.SaveChangesAsync();
-        }
-        // As the register's start does, then the payment screen's terminal payment and finish.
-        await scope.ServiceProvider.GetRequiredService<IPosTerminalService>().SetPOSTerminal();
-        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
-        await invoice.InitializeNewDocument(false);
-        var draftId = invoice.Document.Id;
-        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
-        var paid = new TaskCompletionSource<RegisterInvoicePayment>();
-        await invoice.InitializePosTerminalPayment(3m, p => paid.TrySetResult(p), () => paid.TrySetCanceled(), () => Task.CompletedTask);
-        var payment = await paid.Task.WaitAsync(TimeSpan.FromSeconds(20));
+        var (db, invoice, draftId, payment) = await PayThroughTerminal(POSTerminal.Monri, terminal.Port);
         invoice.PaymentSummaryModel.AddRow(payment);
 
         Assert.True(await invoice.FinishInvoiceAndPrint(new() { [payment.PaymentMethodObj] = payment }));
@@ -54,5 +32,56 @@ public class RegisterCardSaleTests
         Assert.Equal(("K", 3m), (card.PaymentMethod, card.Amount));
         Assert.NotEmpty(card.TransactionId);
         Assert.Equal((300, "Approved"), (Assert.Single(stored.InvoiceMonriPosTerminalLogs).AuthorizedAmount, stored.InvoiceMonriPosTerminalLogs[0].Status));
+    }
+
+    [Fact]
+    public async Task ABankartCardPaymentIsStoredWithTheRegistersTerminalLog()
+    {
+        // The card comes after the half second in which the service reads the reply to its request.
+        var terminal = new BankartTerminal(0) { CardDelayMs = 2000 };
+        await terminal.StartAsync();
+        var (db, invoice, draftId, payment) = await PayThroughTerminal(POSTerminal.Bankart, terminal.Port);
+        // The register's log of the answer goes on the document, beside the log the terminal service keeps.
+        var log = Assert.Single(invoice.Document.PosTerminalLogs);
+        Assert.Equal((payment.TransactionId, 3m, "PLACILO"), (log.TransactionId, log.Amount, log.PaymentVoid));
+        invoice.PaymentSummaryModel.AddRow(payment);
+
+        Assert.True(await invoice.FinishInvoiceAndPrint(new() { [payment.PaymentMethodObj] = payment }));
+        terminal.Stop();
+
+        await using var check = await db.CreateDbContextAsync();
+        var stored = await check.Invoices.Include(i => i.InvoicePayments).Include(i => i.InvoiceBankartPosTerminalLogs).SingleAsync(i => i.Id == draftId);
+        Assert.Equal(("K", 3m), (Assert.Single(stored.InvoicePayments).PaymentMethod, stored.InvoicePayments[0].Amount));
+        Assert.Contains(stored.InvoiceBankartPosTerminalLogs, l => l.Id == log.Id);
+    }
+
+    /// <summary>
+    /// A register whose code tables hold the card method and the parameter that enables the provider, with the
+    /// provider's terminal at the port; as the register's start does, then the payment screen's terminal payment of 3.
+    /// </summary>
+    private static async Task<(IPosDbContextFactory, RegisterInvoiceViewModel, string, RegisterInvoicePayment)> PayThroughTerminal(POSTerminal provider, int port)
+    {
+        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false, codeTableRows: seed =>
+        {
+            seed.PaymentCards!.Add(new PaymentCards { Id = "K", Name = "Kartica", Type = miteRen.Common.Enumerations.PaymentMethodType.Card, PosConnectionKeywords = "VISA;MASTERCARD;MAESTRO" });
+            seed.Parameter!.Add(new Parameter { Id = "p2", Name = $"{provider}Enabled", Value = "true" });
+        });
+        await using (var hardware = await db.CreateDbContextAsync())
+        {
+            hardware.PosHardware.Add(new PosHardware
+            {
+                Id = "T1", DeviceName = provider.ToString(), DeviceType = (int)PosDeviceType.POSTerminal, DeviceInterface = (int)PosDeviceInterface.Network,
+                TypeId = provider.ToString(), IP = "127.0.0.1", Port = port, Settings = $$"""{"POSTerminalType":"{{provider}}","TerminalId":"T1"}""",
+            });
+            await hardware.SaveChangesAsync();
+        }
+        await scope.ServiceProvider.GetRequiredService<IPosTerminalService>().SetPOSTerminal();
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        var draftId = invoice.Document.Id;
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
+        var paid = new TaskCompletionSource<RegisterInvoicePayment>();
+        await invoice.InitializePosTerminalPayment(3m, p => paid.TrySetResult(p), () => paid.TrySetCanceled(), () => Task.CompletedTask);
+        return (db, invoice, draftId, await paid.Task.WaitAsync(TimeSpan.FromSeconds(20)));
     }
 }

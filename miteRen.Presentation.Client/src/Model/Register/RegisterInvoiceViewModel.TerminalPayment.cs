@@ -294,6 +294,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 						Document.TerminalSlip = JsonSerializer.Serialize(new List<POSTerminalResponse>() { response });
 					}
 
+					Document.PosTerminalLogs.Add(invoicePosTerminalLogDto);
+					await InvoiceService.AddInvoiceTerminalLog(Document, invoicePosTerminalLogDto);
 					callbackInvoked = true;
 					onPaymentsFinishedCallback.Invoke(payment);
 					// The payment is locked after a terminal payment succeeds, so the payment
@@ -304,6 +306,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 				else
 				{
 					invoicePosTerminalLogDto.ErrorId = response.LocalErrorId?.ToString() ?? string.Empty;
+					Document.PosTerminalLogs.Add(invoicePosTerminalLogDto);
+					await InvoiceService.AddInvoiceTerminalLog(Document, invoicePosTerminalLogDto);
 
 					// A declined slip is printed locally only when there is response text and
 					// local printing is enabled. Error id 8 is excluded.
@@ -352,6 +356,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 			};
 
 			invoicePosTerminalLogDto.Responses.Add("No response!");
+			Document.PosTerminalLogs.Add(invoicePosTerminalLogDto);
+			await InvoiceService.AddInvoiceTerminalLog(Document, invoicePosTerminalLogDto);
 			onPaymentsCancelledCallback.Invoke();
 		}
 	}
