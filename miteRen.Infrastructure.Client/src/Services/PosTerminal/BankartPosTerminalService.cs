@@ -642,7 +642,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                                 var parseResponse = POSTerminalHelper.ParseResponse(validResponse.Item2!);
                                 if (parseResponse != null && (parseResponse.Type == PosResponseType.Hold ||
-                                                               posTerminalParseResponse.Type == PosResponseType.ExtendedHold))
+                                                               parseResponse.Type == PosResponseType.ExtendedHold))
                                 {
                                     Status = miteRen.Device.Common.Enums.TerminalStatus.Working;
                                     posTerminalParseResponse = parseResponse;
@@ -706,7 +706,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                                     return;
                                 }
                                 else if (parseResponse != null && (parseResponse.Type == PosResponseType.Error ||
-                                                                   posTerminalParseResponse.Type == PosResponseType.ExtendedError || parseResponse.Type == PosResponseType.Cancel))
+                                                                   parseResponse.Type == PosResponseType.ExtendedError || parseResponse.Type == PosResponseType.Cancel))
                                 {
                                     Status = parseResponse.Type == PosResponseType.Error ? miteRen.Device.Common.Enums.TerminalStatus.Error : miteRen.Device.Common.Enums.TerminalStatus.Cancel;
                                     IsCancelable = false;
