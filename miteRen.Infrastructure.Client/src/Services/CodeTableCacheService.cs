@@ -711,12 +711,10 @@ public class CodeTableCacheService : ICodeTableCacheService
     }
     private async Task<bool> LoadPriceSegments()
     {
-        // The existing list is emptied in place, so callers holding the PriceSegments reference
-        // see the new content. The list stays empty until the stream yields rows.
-        priceSegments?.Clear();
-
-        if (priceSegments == null)
-            priceSegments = [];
+        // The rows are gathered into a new list that replaces the cached one only once the stream
+        // has ended, so a failed query keeps the previous list and callers enumerating it are not
+        // disturbed.
+        List<PriceSegmentDto> loaded = [];
 
         var query = new GetPriceSegmentsQuery();
         var result = await Mediator.Send(query);
@@ -724,9 +722,10 @@ public class CodeTableCacheService : ICodeTableCacheService
         // Unlike the other loaders, this one has no success check; every streamed row is added.
         await foreach (var function in result)
         {
-            priceSegments.Add(function);
+            loaded.Add(function);
         }
 
+        priceSegments = loaded;
         return true;
     }
     private async Task<bool> LoadAllVatItems()
