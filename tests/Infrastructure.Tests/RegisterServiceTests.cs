@@ -73,6 +73,20 @@ public class RegisterServiceTests
         };
     }
 
+    /// <summary>As Numbering, but the first time booked invoices are sent the back end confirms none of them.</summary>
+    public class UnconfirmedOnce : Numbering
+    {
+        private bool missed;
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            if (args![0] is not SetRegisterInvoicesCommand || missed)
+                return base.Invoke(targetMethod, args);
+            missed = true;
+            return Result<IAsyncEnumerable<InvoiceUpdateRegisterDto>>.SuccessAsync(Array.Empty<InvoiceUpdateRegisterDto>().ToAsyncEnumerable());
+        }
+    }
+
     /// <summary>The parameters loader of a device that has not got its register yet; it keeps the one it is given.</summary>
     public class NoRegisterYet : Empty
     {
@@ -161,17 +175,21 @@ public class RegisterServiceTests
     }
 
     /// <summary>The booked invoice takes its entry's number once the back end has numbered the entry, and
-    /// is sent to the back end with it.</summary>
-    [Fact]
-    public async Task ABookedInvoiceTakesItsEntrysNumberAndGoesToTheBackEnd()
+    /// is sent to the back end with it; if the back end did not confirm it, it goes again with the next sync.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task ABookedInvoiceTakesItsEntrysNumberAndGoesToTheBackEnd(bool firstSendUnconfirmed)
     {
         using var db = new TestDatabase();
-        var backEnd = DispatchProxy.Create<IMediator, Numbering>();
+        var backEnd = firstSendUnconfirmed ? DispatchProxy.Create<IMediator, UnconfirmedOnce>() : DispatchProxy.Create<IMediator, Numbering>();
         var service = await NewService(db, backEnd, DispatchProxy.Create<ICommonParametersLoader, NoRegisterYet>());
 
         await service.TriggerSynchronization(new SynchronizationRegisterTriggerCommand());
         var invoices = await service.GetRegisterInvoiceData(new GetRegisterCashFlowDataQuery { RegisterId = "R1", RegisterCode = "K1" });
         Assert.True((await service.BookRegisterEntry(invoices)).Item1);
+        if (firstSendUnconfirmed)
+            Assert.True(await service.TriggerSynchronization(new SynchronizationRegisterTriggerCommand()));
 
         await using var check = db.Factory.CreateDbContext();
         var invoice = await check.Invoices.SingleAsync();

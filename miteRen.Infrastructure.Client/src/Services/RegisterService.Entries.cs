@@ -296,12 +296,11 @@ public partial class RegisterService : IRegisterService
         // Second, sync bookable invoices with the server
         List<InvoiceDto> unsynchronizedInvoices = [];
 
-        // RegisterSyncRequired is cleared in the database first, then the row is read back, so the
-        // DTO sent to the server carries the cleared flag and not the in-memory state of the
-        // caller's list.
-        foreach (var invoice in Invoices) // Clean RegisterSyncRequired flag from Invoices before calling the next method
+        // Each row is read back from the database, so the DTO sent to the server carries the
+        // stored state and not the in-memory state of the caller's list. RegisterSyncRequired stays
+        // set; RegisterInvoiceSync clears it only for the invoices the server confirms.
+        foreach (var invoice in Invoices)
         {
-            await dbContext.Invoices.Where(s => s.Id.Equals(invoice.Id)).ExecuteUpdateAsync(u => u.SetProperty(p => p.RegisterSyncRequired, false), cancellationToken);
             var unsyncInvoice = await dbContext.Invoices.Where(s => s.Id.Equals(invoice.Id)).Select(s => Mapper.Map<InvoiceDto>(s)).FirstOrDefaultAsync(cancellationToken); //once refreshed ,read for mapping
             if (unsyncInvoice != null)
             {
@@ -473,7 +472,8 @@ public partial class RegisterService : IRegisterService
     /// <summary>
     /// Refreshes the device's register from the server, then sends the register entries not yet
     /// synced and marks those it sends back as synced, taking the number the server gave them; the
-    /// invoices booked on those entries take the entry's number and are sent to the server.
+    /// invoices booked on those entries take the entry's number and are sent to the server, with
+    /// those booked on an entry synced before whose send the server has not yet confirmed.
     /// </summary>
     private async Task<bool> CallRegisters(CancellationToken cancellationToken = default)
     {
@@ -482,7 +482,8 @@ public partial class RegisterService : IRegisterService
         await using var dbContext = await ContextFactory.CreateDbContextAsync(cancellationToken);
 
         var unsynced = await dbContext.RegisterEntry.Where(w => !w.IsSynced).ToListAsync(cancellationToken);
-        if (unsynced.Count == 0)
+        var unconfirmed = dbContext.Invoices.Where(w => w.RegisterSyncRequired && dbContext.RegisterEntry.Any(e => e.IsSynced && e.Id == w.RegisterTempNumber));
+        if (unsynced.Count == 0 && !await unconfirmed.AnyAsync(cancellationToken))
             return true;
 
         // CLIENT --> SERVER | (gRPC Request)
@@ -501,8 +502,8 @@ public partial class RegisterService : IRegisterService
         }
 
         var entryNumbers = unsynced.Where(w => w.IsSynced).ToDictionary(d => d.Id, d => d.Number);
-        var booked = await dbContext.Invoices.Where(w => w.RegisterSyncRequired && entryNumbers.Keys.Contains(w.RegisterTempNumber)).ToListAsync(cancellationToken);
-        booked.ForEach(f => f.RegisterNumber = entryNumbers[f.RegisterTempNumber]);
+        var booked = await dbContext.Invoices.Where(w => w.RegisterSyncRequired && entryNumbers.Keys.Contains(w.RegisterTempNumber)).Concat(unconfirmed).ToListAsync(cancellationToken);
+        booked.ForEach(f => f.RegisterNumber = entryNumbers.GetValueOrDefault(f.RegisterTempNumber, f.RegisterNumber));
 
         await dbContext.SaveChangesAsync(cancellationToken);
         if (booked.Count > 0)
