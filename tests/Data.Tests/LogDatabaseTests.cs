@@ -22,9 +22,14 @@ public class LogDatabaseTests : IDisposable
         public void ResetLoggingLevel() { }
     }
 
-    private sealed class Emitter : ILogEmitter
+    /// <summary>The back end's log upload: out of reach, or, given a list, taking each upload into it.</summary>
+    private sealed class Emitter(System.Collections.Concurrent.ConcurrentQueue<AdminServiceLogDto>? sent = null) : ILogEmitter
     {
-        public Task<bool> EmitLogs(AdminServiceLogDto Log) => Task.FromResult(false);
+        public Task<bool> EmitLogs(AdminServiceLogDto Log)
+        {
+            sent?.Enqueue(Log);
+            return Task.FromResult(sent != null);
+        }
     }
 
     [Fact]
@@ -65,6 +70,31 @@ public class LogDatabaseTests : IDisposable
 
         var log = Assert.Single(logs);
         Assert.Equal(("Title", "Value", LogType.Error), (log.LogTitle, log.Value, log.LogType));
+    }
+
+    [Fact]
+    public async Task StoredEntriesAreUploadedOnceLoggingPausesAndThenLeaveTheTable()
+    {
+        var factory = CreateFactory();
+        using (var db = factory.CreateDbContext())
+            db.Database.Migrate();
+
+        var sent = new System.Collections.Concurrent.ConcurrentQueue<AdminServiceLogDto>();
+        var logger = new LoggerService(factory, new Settings(), new Emitter(sent));
+        await Task.Delay(500);
+        logger.AddToLog("Title", "Value", LogType.Error);
+
+        // Written within 2 seconds, uploaded 15 seconds after the last write.
+        var stored = -1;
+        for (var i = 0; i < 100 && (sent.IsEmpty || stored != 0); i++)
+        {
+            await Task.Delay(250);
+            using var db = factory.CreateDbContext();
+            stored = db.Logs.Count();
+        }
+
+        var log = Assert.Single(Assert.Single(sent).Logs);
+        Assert.Equal(("Title", "Value", 0), (log.LogTitle, log.Value, stored));
     }
 
     public void Dispose()

@@ -40,7 +40,8 @@ public class LoggerService : ILogger
         LogEmitter = logEmitter;
         LoggingLevel = loggingSettings.LoggingLevel ?? LogType.Error;
 
-        // Log emission scheduler
+        // Log emission scheduler: each batch written to the database is announced here, and the
+        // upload starts once no batch has been written for 15 seconds.
         LogSenderSubject
             .Throttle(TimeSpan.FromSeconds(15))
             .SubscribeOn(NewThreadScheduler.Default)
@@ -69,6 +70,7 @@ public class LoggerService : ILogger
                     try
                     {
                         ProcessLogs();
+                        LogSenderSubject.OnNext(log.Last());
                     }
                     catch (Exception e)
                     {
