@@ -157,10 +157,11 @@ public class LoggerService : ILogger
             {
                 try
                 {
-                    // The copy and the Clear are two separate steps under a shared lock, so an
-                    // entry enqueued between them is cleared without being written.
-                    logs = Queue.ToList();
-                    Queue.Clear();
+                    // Entries are taken out one at a time under a shared lock, so one enqueued
+                    // meanwhile is either taken too or left for the next window.
+                    logs = [];
+                    while (Queue.TryDequeue(out var queued))
+                        logs.Add(queued);
                 }
                 catch (Exception ex)
                 {
