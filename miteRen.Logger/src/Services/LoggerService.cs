@@ -40,7 +40,8 @@ public class LoggerService : ILogger
         LogEmitter = logEmitter;
         LoggingLevel = loggingSettings.LoggingLevel ?? LogType.Error;
 
-        // Log emission scheduler
+        // Log emission scheduler: each batch written to the database is announced here, and the
+        // upload starts once no batch has been written for 15 seconds.
         LogSenderSubject
             .Throttle(TimeSpan.FromSeconds(15))
             .SubscribeOn(NewThreadScheduler.Default)
@@ -69,6 +70,7 @@ public class LoggerService : ILogger
                     try
                     {
                         ProcessLogs();
+                        LogSenderSubject.OnNext(log.Last());
                     }
                     catch (Exception e)
                     {
@@ -155,10 +157,11 @@ public class LoggerService : ILogger
             {
                 try
                 {
-                    // The copy and the Clear are two separate steps under a shared lock, so an
-                    // entry enqueued between them is cleared without being written.
-                    logs = Queue.ToList();
-                    Queue.Clear();
+                    // Entries are taken out one at a time under a shared lock, so one enqueued
+                    // meanwhile is either taken too or left for the next window.
+                    logs = [];
+                    while (Queue.TryDequeue(out var queued))
+                        logs.Add(queued);
                 }
                 catch (Exception ex)
                 {
