@@ -51,4 +51,23 @@ public class DeliveryNoteIssueTests
         await using var check = await db.CreateDbContextAsync();
         Assert.Equal("CU1", (await check.DeliveryNotes.SingleAsync(d => d.Id == note.Document.Id)).CostUnit);
     }
+    /// <summary>"New delivery note" from the sale screen while the only draft holds a line: an empty note is
+    /// started and the filled draft stays as it was.</summary>
+    [Fact]
+    public async Task ANewDeliveryNoteBesideAFilledDraftStartsEmptyAndKeepsTheDraft()
+    {
+        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false);
+        var note = ActivatorUtilities.CreateInstance<RegisterDeliveryNoteViewModel>(scope.ServiceProvider);
+        await note.InitializeNewDocument(false);
+        var filledId = note.Document.Id;
+        await note.AddDeliveryNoteItem(new ItemDto { Id = "1001", Name = "Kava", Price = 1.8m, PriceWithoutVAT = 1.48m, VATRateId = "S", Type = "B" });
+
+        await note.OnInitializeDocument(emptyDraft: true);
+
+        Assert.NotEqual(filledId, note.Document.Id);
+        Assert.Empty(note.Document.Items);
+        await using var check = await db.CreateDbContextAsync();
+        Assert.Equal(DocumentStatus.Draft, (await check.DeliveryNotes.SingleAsync(d => d.Id == filledId)).DocumentStatus);
+        Assert.Single(await check.DeliveryNoteItems.Where(i => i.DeliveryNoteId == filledId).ToListAsync());
+    }
 }

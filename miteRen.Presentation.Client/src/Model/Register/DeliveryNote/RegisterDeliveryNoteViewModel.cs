@@ -406,10 +406,9 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
         {
             if (emptyDraft)
             {
-                // Prefers a draft that has no items and no customer. If there is none, it reuses
-                // the first draft instead of starting a new one. This means the new-document
-                // branch below only runs when the list comes back with a null entry.
-                RegisterDeliveryNote? emptyDraftDocument = draftDocuments.FirstOrDefault(f => f.Items.Count == 0 && string.IsNullOrEmpty(f.CustomerId)) ?? draftDocuments.FirstOrDefault();
+                // Prefers a draft that has no items and no customer. If there is none, a new
+                // document is started and the filled drafts are kept.
+                RegisterDeliveryNote? emptyDraftDocument = draftDocuments.FirstOrDefault(f => f.Items.Count == 0 && string.IsNullOrEmpty(f.CustomerId));
 
                 if (emptyDraftDocument != null)
                 {
@@ -417,7 +416,7 @@ public partial class RegisterDeliveryNoteViewModel : RegisterBaseItemViewModel<R
                 }
                 else
                 {
-                    await InitializeNewDocument();
+                    await InitializeNewDocument(false);
                 }
             }
             else
