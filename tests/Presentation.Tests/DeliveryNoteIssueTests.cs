@@ -4,6 +4,8 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
+using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote;
@@ -69,5 +71,27 @@ public class DeliveryNoteIssueTests
         await using var check = await db.CreateDbContextAsync();
         Assert.Equal(DocumentStatus.Draft, (await check.DeliveryNotes.SingleAsync(d => d.Id == filledId)).DocumentStatus);
         Assert.Single(await check.DeliveryNoteItems.Where(i => i.DeliveryNoteId == filledId).ToListAsync());
+    }
+
+    /// <summary>With a domestic (Slovenian, EU) payer, the head's transaction type takes the type chosen, without
+    /// the intra-community switch that an EU payer from abroad is offered (every prompt answered yes).</summary>
+    [Fact]
+    public async Task ADomesticEuPayerKeepsTheChosenTransactionType()
+    {
+        var (scope, _, _) = await RegisterSaleTests.StartRegister(certificate: false);
+        var note = ActivatorUtilities.CreateInstance<RegisterDeliveryNoteViewModel>(scope.ServiceProvider);
+        await note.InitializeNewDocument(false);
+        note.Document.LegalPerson = new LegalPersonDto { Id = "K1", Name = "Novak d.o.o.", CountryCode = "SI", VATLiability = VATLiability.Yes,
+            Country = new CountryDto { Code = "SI", Abbreviation = "SI", EU = true } };
+        var dialogs = scope.ServiceProvider.GetRequiredService<ISDialogService>();
+        dialogs.OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(true, new SDialogButton { ButtonId = SDialogButtonId.btnYes }));
+        var head = new DeliveryNoteHead { DeliveryNoteViewModel = note };
+        foreach (var (name, type) in new[] { ("DialogService", typeof(ISDialogService)), ("Mediator", typeof(IMediator)),
+            ("Loc", typeof(GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer)), ("CommonLoc", typeof(GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer)) })
+            typeof(DeliveryNoteHead).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(head, scope.ServiceProvider.GetRequiredService(type));
+
+        await (Task)typeof(DeliveryNoteHead).GetMethod("OnTransactionTypeChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [TransactionType.Untaxed])!;
+
+        Assert.Equal(TransactionType.Untaxed, note.Document.TransactionType);
     }
 }

@@ -609,7 +609,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                         transactionType = TransactionType.Taxed;
                     }
                 }
-                else if (!DeliveryNoteViewModel.Document.LegalPerson.CountryCode.Equals(DeliveryNoteViewModel.Country) && DeliveryNoteViewModel.Document.LegalPerson.Country != null && DeliveryNoteViewModel.Document.LegalPerson.Country.EU)
+                else if (!DeliveryNoteViewModel.Country.GetCode().Equals(DeliveryNoteViewModel.Document.LegalPerson.CountryCode) && DeliveryNoteViewModel.Document.LegalPerson.Country != null && DeliveryNoteViewModel.Document.LegalPerson.Country.EU)
                 {
                     var result = await DeliveryNoteViewModel.DialogService.ShowYesNoMessageBox(Loc.GetDeliveryNotesDeliveryNoteTransactionType(),
                         Loc.GetDeliveryNotesDeliveryNoteChangeTransactionType(DeliveryNoteViewModel.TransactionTypeList .FirstOrDefault(transactionTypePredicate)?.Name,
