@@ -18,6 +18,7 @@ using miteRen.Core.Application.Client.Features.PosHardware.Queries;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Device.Common.Model;
+using miteRen.Presentation.Client.Pages;
 using miteRen.Presentation.Client.Services;
 using miteRen.Presentation.Client.Services.Dialog;
 using miteRen.Presentation.Client.Shared.Components.Print;
@@ -77,6 +78,35 @@ public class PosHardwareAddTests
 
         Assert.Equal("127.0.0.1", printer.IP);
         Assert.Equal(JsonSerializer.Serialize(new PosHardwarePrinterSettings()), printer.Settings);
+    }
+
+    /// <summary>
+    /// Choosing a device type with a single interface shows that interface's value field once the
+    /// printer model list, loaded in the change handler, has arrived.
+    /// </summary>
+    [Fact]
+    public void Choosing_a_device_type_renders_after_the_refresh_completes()
+    {
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        var later = new TaskCompletionSource<Result<IEnumerable<PosHardwarePrinterTypeDto>>>();
+        var queries = 0;
+        ctx.Services.AddSingleton<ClientLocalizer>(new KeyClientLocalizer());
+        ctx.Services.AddSingleton(Empty.Of<IMediator>((m, a) => a?[0] is GetHardwarePrinterTypeListQuery
+            ? queries++ == 0 ? Task.FromResult(Result<IEnumerable<PosHardwarePrinterTypeDto>>.Success([])) : later.Task
+            : null));
+        ctx.Services.AddSingleton(Empty.Of<ICommonParametersLoader>());
+        ctx.Services.AddSingleton(Empty.Of<ISDialogService>());
+        ctx.Services.AddSingleton(Empty.Of<IPlatformInfo>());
+        ctx.Services.AddSingleton(new EnumLocalizer(Empty.Of<IZenmerexStringLocalizer<CommonLocalizationLoader>>(
+            (m, a) => m.Name == "get_Item" ? new LocalizedString((string)a![0]!, (string)a[0]!, false) : null)));
+        var cut = ctx.Render<PosHardwareDialogContent>(p => p.Add(c => c.Model, new PosHardwareDto()));
+
+        var select = cut.FindAll("select")[0];
+        select.Change(select.QuerySelectorAll("option").First(o => o.TextContent == "Enums.PosDeviceType.BarcodeReader").GetAttribute("value"));
+        cut.InvokeAsync(() => later.SetResult(Result<IEnumerable<PosHardwarePrinterTypeDto>>.Success([])));
+
+        cut.WaitForAssertion(() => Assert.Contains("deviceInterfaceValue", cut.Markup), TimeSpan.FromSeconds(2));
     }
 
     private static void Choose(IRenderedComponent<SDialogProvider> provider, int select, string text)

@@ -121,11 +121,10 @@ namespace miteRen.Presentation.Client.Pages
         }
 
         /// <summary>
-        /// This handler is async void because it is wired to OnChange for both the device type and
-        /// the terminal type. The caller does not await it, and any exception it throws is not
-        /// returned to that caller.
+        /// This handler is wired to OnChange for both the device type and the terminal type. It
+        /// returns a Task, so the event callback awaits the refresh and re-renders after it.
         /// </summary>
-        private async void InterfaceChanged()
+        private async Task InterfaceChanged()
         {
             // Each call rebuilds DeviceTypes from scratch, so the list stays free of duplicates.
             await RefreshDropDownData();
