@@ -48,10 +48,10 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
         {
             await base.OnInitializedAsync();
 
-            // Phone defaults: Mopria driver, built-in interface and a 32-character line width.
-            // They are set before RefreshDropDownData, which lists interfaces and printers for
-            // this interface.
-            if (MobileHelper.IsMobile)
+            // Phone defaults for a new printer: Mopria driver, built-in interface and a
+            // 32-character line width; an edited printer keeps its stored values. They are set
+            // before RefreshDropDownData, which lists interfaces and printers for this interface.
+            if (MobileHelper.IsMobile && isInserting)
             {
                 Model.PrinterDriverId = PrinterDriver.WINDOWS;
                 Model.DeviceInterface = PosDeviceInterface.internal_device;
@@ -72,9 +72,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Print
                 isDefault = true;
             }
 
-            // On phones the first printer model is preselected, or an empty id when the list is
-            // empty. This runs after RefreshDropDownData has loaded the list.
-            if (MobileHelper.IsMobile)
+            // On phones a new printer gets the first printer model preselected, or an empty id when
+            // the list is empty. This runs after RefreshDropDownData has loaded the list.
+            if (MobileHelper.IsMobile && isInserting)
             {
                 Model.TypeId = PrinterTypes?.FirstOrDefault()?.Id ?? string.Empty;
             }

@@ -856,7 +856,7 @@ public class PosHardwareComponent : ComponentBase
 		// dialog is assigned after Show returns, and the More button's callback reads it later, so
 		// it must be declared before Show.
 		dialog = DialogService.Show<PosPrinterDialogContent>(Loc.GetPosHardwareAddDevice()
-		, p => { p.Add("Model", itemToAdd); }
+		, p => { p.Add("Model", itemToAdd); p.Add("isInserting", true); }
 		, d =>
 		{
 			d.AddConfirmButton();
