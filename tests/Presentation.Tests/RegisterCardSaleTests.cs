@@ -2,6 +2,8 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
+using miteRen.Common.UI.Services.Dialog;
+using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Core.Application.Client.Services.PosTerminal;
 using miteRen.Core.Domain.Client.Entities;
 using miteRen.Device.Common.Enums;
@@ -11,7 +13,7 @@ using TerminalStandIns;
 
 namespace Presentation.Tests;
 
-/// <summary>A card payment through the Monri and Bankart terminal stand-ins, the provider enabled by the test's own parameters.</summary>
+/// <summary>A card payment through the Monri, Bankart and SIX terminal stand-ins, the provider enabled by the test's own parameters.</summary>
 [Collection(nameof(ProgramStartTests))]
 public class RegisterCardSaleTests
 {
@@ -55,11 +57,28 @@ public class RegisterCardSaleTests
         Assert.Contains(stored.InvoiceBankartPosTerminalLogs, l => l.Id == log.Id);
     }
 
+    /// <summary>A SIX payment the terminal approved reaches the payment screen, locked, when the register's log of it
+    /// cannot be stored (its table is gone); the failure is shown in a message box.</summary>
+    [Fact]
+    public async Task AnApprovedSixPaymentIsHandedOverWhenItsLogIsNotStored()
+    {
+        var (_, invoice, _, payment) = await PayThroughTerminal(POSTerminal.SIXPayments, 0, async scope =>
+        {
+            scope.ServiceProvider.GetRequiredService<ISDialogService>().OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(true, new SDialogButton { ButtonId = SDialogButtonId.btnYes }));
+            await using var db = await scope.ServiceProvider.GetRequiredService<IPosDbContextFactory>().CreateDbContextAsync();
+            await db.Database.ExecuteSqlRawAsync("DROP TABLE InvoiceSIXpaymentsPosTerminalLogs");
+        });
+
+        Assert.Equal((3m, true), (payment.Amount, invoice.InvoicePaymentLocked));
+    }
+
     /// <summary>
     /// A register whose code tables hold the card method and the parameter that enables the provider, with the
-    /// provider's terminal at the port; as the register's start does, then the payment screen's terminal payment of 3.
+    /// provider's terminal at the port; as the register's start does, then the payment screen's terminal payment of 3
+    /// (after the test's own beforePayment).
     /// </summary>
-    private static async Task<(IPosDbContextFactory, RegisterInvoiceViewModel, string, RegisterInvoicePayment)> PayThroughTerminal(POSTerminal provider, int port)
+    private static async Task<(IPosDbContextFactory, RegisterInvoiceViewModel, string, RegisterInvoicePayment)> PayThroughTerminal(POSTerminal provider, int port,
+        Func<IServiceScope, Task>? beforePayment = null)
     {
         var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false, codeTableRows: seed =>
         {
@@ -80,6 +99,7 @@ public class RegisterCardSaleTests
         await invoice.InitializeNewDocument(false);
         var draftId = invoice.Document.Id;
         await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" }, quantity: 2);
+        await (beforePayment?.Invoke(scope) ?? Task.CompletedTask);
         var paid = new TaskCompletionSource<RegisterInvoicePayment>();
         await invoice.InitializePosTerminalPayment(3m, p => paid.TrySetResult(p), () => paid.TrySetCanceled(), () => Task.CompletedTask);
         return (db, invoice, draftId, await paid.Task.WaitAsync(TimeSpan.FromSeconds(20)));

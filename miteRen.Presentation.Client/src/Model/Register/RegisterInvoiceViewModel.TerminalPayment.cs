@@ -364,6 +364,10 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
 	private async Task SaveSIXPaymentsTerminalLog(string? request, TransactionResponse? response, Action<RegisterInvoicePayment> onPaymentsFinishedCallback, Action onPaymentsCancelledCallback)
 	{
+		// After an exception, unless a callback already ran, the built payment is handed over, or
+		// else the cancel callback is invoked.
+		RegisterInvoicePayment? pendingPayment = null;
+		bool callbackInvoked = false;
 		try
 		{
 			PosHardwarePosTerminalSettings? settings = await TerminalService.GetSettings();
@@ -406,7 +410,7 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 				paymentMethod = CodeTableCacheService.PaymentMethods.FirstOrDefault((f) => f.Id == (defaultCard ?? string.Empty));
 			}
 
-			RegisterInvoicePayment payment = new()
+			RegisterInvoicePayment payment = pendingPayment = new()
 			{
 				Id = GuidHelper.GetUUID(),
 				Amount = response?.Amount.DecValue ?? 0M,
@@ -439,15 +443,26 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
 
 			// The lock and the server log are done before the finished callback, so the payment
 			// reaches the caller only after the log call returns. If the log call throws, the
-			// payment is reported as cancelled.
+			// payment is still handed over.
 			InvoicePaymentLocked = true;
 			await InvoiceService.AddInvoiceTerminalLog(Document, invoicePosTerminalLogDto);
+			callbackInvoked = true;
 			onPaymentsFinishedCallback.Invoke(payment);
 		}
 		catch (Exception ex)
 		{
 			await DialogService.ShowMessageBox(string.Empty, Loc.GetExceptionError(ex.Message));
-			onPaymentsCancelledCallback.Invoke();
+			if (!callbackInvoked)
+			{
+				if (pendingPayment != null)
+				{
+					onPaymentsFinishedCallback.Invoke(pendingPayment);
+				}
+				else
+				{
+					onPaymentsCancelledCallback.Invoke();
+				}
+			}
 		}
 	}
 }
