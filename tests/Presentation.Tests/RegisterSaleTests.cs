@@ -131,6 +131,24 @@ public class RegisterSaleTests(FursFixture furs) : IClassFixture<FursFixture>
         Assert.Equal([("Espresso", 3m), ("Croissant", 2m)], invoice.GetDocumentItems().Select(i => (i.Name, i.Value ?? 0)));
     }
 
+    /// <summary>Discarding a draft from the drafts list other than the invoice shown leaves the shown invoice as it is.</summary>
+    [Fact]
+    public async Task DiscardingAnotherDraftKeepsTheShownInvoice()
+    {
+        var (scope, _, _) = await StartRegister(certificate: false);
+        var invoice = ActivatorUtilities.CreateInstance<RegisterInvoiceViewModel>(scope.ServiceProvider);
+        await invoice.InitializeNewDocument(false);
+        var other = invoice.Document.Id;
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I1", Name = "Espresso", Price = 1.5m, VATRateId = "S", Type = "B" });
+        await invoice.InitializeNewDocument(false);
+        await invoice.AddInvoiceItem(new ItemDto { Id = "I2", Name = "Croissant", Price = 2m, VATRateId = "S", Type = "B" });
+        var shown = invoice.Document.Id;
+
+        Assert.True(await invoice.DiscardDraftDocument(other));
+
+        Assert.Equal((shown, "Croissant"), (invoice.Document.Id, Assert.Single(invoice.Document.Items).Name));
+    }
+
     /// <summary>A full void through the register stores the storno with the returned payment and the
     /// cashier's reason (only its own change, not the original's earlier payment change), and the original reads voided.</summary>
     [Fact]

@@ -580,7 +580,9 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
         if (result is not { Succeeded: true } or { Data: false })
             return false;
 
-        if (clearComponents)
+        // Only the draft currently shown is cleared, removed from the drafts list and replaced;
+        // discarding another draft leaves the current document as it is.
+        if (clearComponents && Document.Id.Equals(documentId))
         {
             // The legal-person controls are cleared only when the discarded draft is the one
             // currently shown.
@@ -596,8 +598,8 @@ public partial class RegisterInvoiceViewModel : RegisterBaseItemViewModel<Regist
             if (RegisterDraftDocuments != null)
                 RegisterDraftDocuments.DeleteDraft(Document);
 
-            // The current document is always replaced with a new one, even when a different draft
-            // was discarded, and the view is then reinitialised from an empty draft id.
+            // The current document is replaced with a new one, and the view is then reinitialised
+            // from an empty draft id.
             Document = new();
 
             await InitializeFromDraftDocument("", false, changeState, false, true);
