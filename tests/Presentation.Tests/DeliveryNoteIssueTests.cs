@@ -83,15 +83,42 @@ public class DeliveryNoteIssueTests
         await note.InitializeNewDocument(false);
         note.Document.LegalPerson = new LegalPersonDto { Id = "K1", Name = "Novak d.o.o.", CountryCode = "SI", VATLiability = VATLiability.Yes,
             Country = new CountryDto { Code = "SI", Abbreviation = "SI", EU = true } };
+        var changeType = YesToAllHead(scope, note);
+
+        await changeType(TransactionType.Untaxed);
+
+        Assert.Equal(TransactionType.Untaxed, note.Document.TransactionType);
+    }
+
+    /// <summary>A line moved from Untaxed to Article 76a and back to Taxed (all its lines each time) gets its
+    /// own VAT rate back, not the zero it carried while untaxed.</summary>
+    [Fact]
+    public async Task ALineMovedBetweenUntaxedTypesGetsItsVatBackOnTaxed()
+    {
+        var (scope, _, _) = await RegisterSaleTests.StartRegister(certificate: false);
+        var note = ActivatorUtilities.CreateInstance<RegisterDeliveryNoteViewModel>(scope.ServiceProvider);
+        await note.InitializeNewDocument(false);
+        await note.AddDeliveryNoteItem(new ItemDto { Id = "1001", Name = "Kava", Price = 1.8m, PriceWithoutVAT = 1.48m, VATRateId = "S", Type = "B" });
+        var (rateId, rate) = (note.Document.Items[0].VATRateId, note.Document.Items[0].VATRate);
+        var changeType = YesToAllHead(scope, note);
+
+        foreach (var type in new[] { TransactionType.Untaxed, TransactionType.Article76a, TransactionType.Taxed })
+            await changeType(type);
+
+        Assert.NotEqual(0, rate);
+        Assert.Equal((rateId, rate), (note.Document.Items[0].VATRateId, note.Document.Items[0].VATRate));
+    }
+
+    /// <summary>The note's head as the renderer gives it its services, every prompt answered yes; returns its
+    /// transaction type change.</summary>
+    private static Func<TransactionType, Task> YesToAllHead(IServiceScope scope, RegisterDeliveryNoteViewModel note)
+    {
         var dialogs = scope.ServiceProvider.GetRequiredService<ISDialogService>();
         dialogs.OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(true, new SDialogButton { ButtonId = SDialogButtonId.btnYes }));
         var head = new DeliveryNoteHead { DeliveryNoteViewModel = note };
         foreach (var (name, type) in new[] { ("DialogService", typeof(ISDialogService)), ("Mediator", typeof(IMediator)),
             ("Loc", typeof(GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer)), ("CommonLoc", typeof(GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer)) })
             typeof(DeliveryNoteHead).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(head, scope.ServiceProvider.GetRequiredService(type));
-
-        await (Task)typeof(DeliveryNoteHead).GetMethod("OnTransactionTypeChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [TransactionType.Untaxed])!;
-
-        Assert.Equal(TransactionType.Untaxed, note.Document.TransactionType);
+        return type => (Task)typeof(DeliveryNoteHead).GetMethod("OnTransactionTypeChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [type])!;
     }
 }

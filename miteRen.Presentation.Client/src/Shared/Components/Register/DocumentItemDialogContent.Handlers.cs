@@ -300,12 +300,14 @@ public partial class DocumentItemDialogContent<TItem, TCalculation> : DocumentIt
     {
         if (ItemToEdit is DeliveryNoteItemDto deliveryNoteItem)
         {
+            var wasTaxed = deliveryNoteItem.TransactionType == TransactionType.Taxed;
             TransactionType = transactionType;
             deliveryNoteItem.TransactionType = transactionType;
 
-            // On write-off the current VAT id, rate and amount are saved first. The following
-            // branch overwrites them with "N" and 0, so this must run before it.
-            if (transactionType == TransactionType.Article76a)
+            // On write-off from Sale the current VAT id, rate and amount are saved first; an item
+            // on another untaxed type already carries "N" and 0 and keeps its saved values. The
+            // following branch overwrites them with "N" and 0, so this must run before it.
+            if (transactionType == TransactionType.Article76a && wasTaxed)
             {
                 deliveryNoteItem.OriginalVATRateId = deliveryNoteItem.VATRateId;
                 deliveryNoteItem.OriginalVATRate = deliveryNoteItem.VATRate;

@@ -695,16 +695,20 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                     //Document Items
                     foreach (var item in DeliveryNoteViewModel.Document.Items)
                     {
+                        var wasTaxed = item.TransactionType == TransactionType.Taxed;
                         item.TransactionType = DeliveryNoteViewModel.Document.TransactionType;
                         // Saving before zeroing lets a later switch back to VATPayer restore the
-                        // rate. If an item is already on a non-VATPayer type and is switched to
-                        // another one, the Original* values are overwritten with the zeroed ones,
-                        // and a later restore brings back 0.
+                        // rate. Only an item leaving VATPayer is saved: one already on another
+                        // non-VATPayer type carries the zeroed values and keeps the Original*
+                        // values saved when it left VATPayer.
                         if (item.TransactionType != TransactionType.Taxed)
                         {
-                            item.OriginalVATRateId = item.VATRateId;
-                            item.OriginalVATRate = item.VATRate;
-                            item.OriginalVATAmount = item.VATAmount;
+                            if (wasTaxed)
+                            {
+                                item.OriginalVATRateId = item.VATRateId;
+                                item.OriginalVATRate = item.VATRate;
+                                item.OriginalVATAmount = item.VATAmount;
+                            }
 
                             item.VATRateId = "N";
                             item.VATRate = 0;
