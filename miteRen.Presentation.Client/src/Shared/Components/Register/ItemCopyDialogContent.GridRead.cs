@@ -78,14 +78,13 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     else
                                     {
                                         // Values that are neither DateTime nor decimal are
-                                        // compared through ToString(). Only the filter text is
-                                        // upper-cased, so the match is case-sensitive against the
-                                        // stored text. A null property value throws
-                                        // NullReferenceException at the first !.
+                                        // compared through ToString(). Both sides are
+                                        // upper-cased, so the match ignores case. A null property
+                                        // value throws NullReferenceException at the first !.
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.Equals(descriptor.Value.ToString()!.ToUpper()));
+                                            eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.ToUpper().Equals(descriptor.Value.ToString()!.ToUpper()));
                                         else
-                                            eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.Equals(descriptor.Value.ToString()!.ToUpper()));
+                                            eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.ToUpper().Equals(descriptor.Value.ToString()!.ToUpper()));
                                     }
                                     break;
                                 // Less-than on a DateTime or decimal is false when either side is
@@ -109,13 +108,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     }
                                     else
                                     {
-                                        // The ordinal comparison orders strings by character code.
-                                        // That means "10" sorts before "9", and upper-case letters
-                                        // sort before lower-case ones.
+                                        // The ordinal comparison orders the upper-cased strings by
+                                        // character code. That means "10" sorts before "9".
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => string.Compare(property.GetValue(f)!.ToString(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) < 0);
+                                            eWhere = eWhere.And(f => string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) < 0);
                                         else
-                                            eWhere = eWhere.Or(f => string.Compare(property.GetValue(f)!.ToString(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) < 0);
+                                            eWhere = eWhere.Or(f => string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) < 0);
                                     }
                                     break;
                                 // Less-than-or-equal has the same null rule as less-than: a null
@@ -142,9 +140,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                         // This is the same ordinal rule as less-than, and equal
                                         // strings also pass.
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => string.Compare(property.GetValue(f)!.ToString(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) <= 0);
+                                            eWhere = eWhere.And(f => string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) <= 0);
                                         else
-                                            eWhere = eWhere.Or(f => string.Compare(property.GetValue(f)!.ToString(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) <= 0);
+                                            eWhere = eWhere.Or(f => string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) <= 0);
                                     }
                                     break;
                                 // Inequality with a null filter value keeps every document whose
@@ -169,12 +167,11 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     else
                                     {
                                         // This is the negation of the string equality above, so it
-                                        // is also case-sensitive against the stored text and needs
-                                        // a non-null property value.
+                                        // also ignores case and needs a non-null property value.
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => !property.GetValue(f)!.ToString()!.Equals(descriptor.Value.ToString()!.ToUpper()));
+                                            eWhere = eWhere.And(f => !property.GetValue(f)!.ToString()!.ToUpper().Equals(descriptor.Value.ToString()!.ToUpper()));
                                         else
-                                            eWhere = eWhere.Or(f => !property.GetValue(f)!.ToString()!.Equals(descriptor.Value.ToString()!.ToUpper()));
+                                            eWhere = eWhere.Or(f => !property.GetValue(f)!.ToString()!.ToUpper().Equals(descriptor.Value.ToString()!.ToUpper()));
                                     }
                                     break;
                                 // Greater-than on a DateTime or decimal is false when either side
@@ -198,12 +195,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     }
                                     else
                                     {
-                                        // Greater-than uses the same ordinal, upper-cased filter
-                                        // text as the less-than cases.
+                                        // Greater-than uses the same ordinal comparison of
+                                        // upper-cased text as the less-than cases.
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => (string.Compare(property.GetValue(f)!.ToString()!, descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) > 0));
+                                            eWhere = eWhere.And(f => (string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) > 0));
                                         else
-                                            eWhere = eWhere.Or(f => (string.Compare(property.GetValue(f)!.ToString()!, descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) > 0));
+                                            eWhere = eWhere.Or(f => (string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) > 0));
                                     }
                                     break;
                                 // Greater-than-or-equal has the same null rule as greater-than: a
@@ -228,41 +225,41 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     else
                                     {
                                         if (filterLogic == FilterCompositionLogicalOperator.And)
-                                            eWhere = eWhere.And(f => (string.Compare(property.GetValue(f)!.ToString()!, descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) >= 0));
+                                            eWhere = eWhere.And(f => (string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) >= 0));
                                         else
-                                            eWhere = eWhere.Or(f => (string.Compare(property.GetValue(f)!.ToString()!, descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) >= 0));
+                                            eWhere = eWhere.Or(f => (string.Compare(property.GetValue(f)!.ToString()!.ToUpper(), descriptor.Value.ToString()!.ToUpper(), StringComparison.Ordinal) >= 0));
                                     }
                                     break;
                                 // StartsWith(string) without a comparison argument uses the
                                 // current culture, unlike the ordinal comparisons above.
                                 case FilterOperator.StartsWith:
                                     if (filterLogic == FilterCompositionLogicalOperator.And)
-                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.StartsWith(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.ToUpper().StartsWith(descriptor.Value.ToString()!.ToUpper()));
                                     else
-                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.StartsWith(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.ToUpper().StartsWith(descriptor.Value.ToString()!.ToUpper()));
                                     break;
-                                // Contains(string) is ordinal and case-sensitive, and the filter
-                                // text is upper-cased.
+                                // Contains(string) is ordinal, so both the stored and the filter
+                                // text are upper-cased.
                                 case FilterOperator.Contains:
                                     if (filterLogic == FilterCompositionLogicalOperator.And)
-                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     else
-                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     break;
                                 // Under Or, this term lets through every document whose text lacks
                                 // the filter value, even if other terms in the group fail.
                                 case FilterOperator.DoesNotContain:
                                     if (filterLogic == FilterCompositionLogicalOperator.And)
-                                        eWhere = eWhere.And(f => !property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.And(f => !property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     else
-                                        eWhere = eWhere.Or(f => !property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.Or(f => !property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     break;
                                 // EndsWith(string) uses the current culture, like StartsWith.
                                 case FilterOperator.EndsWith:
                                     if (filterLogic == FilterCompositionLogicalOperator.And)
-                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.EndsWith(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.ToUpper().EndsWith(descriptor.Value.ToString()!.ToUpper()));
                                     else
-                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.EndsWith(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.ToUpper().EndsWith(descriptor.Value.ToString()!.ToUpper()));
                                     break;
                                 // IsEmpty treats a value made only of whitespace as empty.
                                 // Upper-casing does not change that result.
@@ -315,13 +312,13 @@ namespace miteRen.Presentation.Client.Shared.Components.Register
                                     else
                                         eWhere = eWhere.Or(f => !string.IsNullOrEmpty(property.GetValue(f)!.ToString()!.ToUpper()));
                                     break;
-                                // IsContainedIn is handled exactly like Contains: the property
-                                // text must contain the upper-cased filter value.
+                                // IsContainedIn is handled exactly like Contains: the property's
+                                // upper-cased text must contain the upper-cased filter value.
                                 case FilterOperator.IsContainedIn:
                                     if (filterLogic == FilterCompositionLogicalOperator.And)
-                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.And(f => property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     else
-                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.Contains(descriptor.Value.ToString()!.ToUpper()));
+                                        eWhere = eWhere.Or(f => property.GetValue(f)!.ToString()!.ToUpper().Contains(descriptor.Value.ToString()!.ToUpper()));
                                     break;
                                 default:
                                     // An unknown operator ORs in an always-true term, so every
