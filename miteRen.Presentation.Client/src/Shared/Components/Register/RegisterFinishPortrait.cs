@@ -107,10 +107,10 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.CloseElement();
                     __builder4.AddMarkupContent(51, "\r\n                    ");
                     __builder4.OpenComponent<SSwitch<bool>>(52);
-                    // Grouping by cashier only applies once a cashier is chosen, so the switch
-                    // stays disabled while Data.CashierId is null or empty; a value set earlier is
-                    // kept in Data and not reset here.
-                    __builder4.AddComponentParameter(53, "Enabled", (object?)!string.IsNullOrEmpty(Data.CashierId));
+                    // Grouping by cashier only applies while no single cashier is chosen, so the
+                    // switch stays disabled while Data.CashierId holds a cashier's id; a value set
+                    // earlier is kept in Data and not reset here.
+                    __builder4.AddComponentParameter(53, "Enabled", (object?)string.IsNullOrEmpty(Data.CashierId));
                     __builder4.AddComponentParameter(54, "ReversedLabel", (object)false);
                     __builder4.AddComponentParameter(55, "Value", (object?)Data.GroupCashiers);
                     __builder4.AddComponentParameter(56, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Data.GroupCashiers = __value, Data.GroupCashiers));
@@ -125,8 +125,8 @@ public class RegisterFinishPortrait : RegisterFinishDialogContent
                     __builder4.CloseElement();
                     __builder4.AddMarkupContent(63, "\r\n                    ");
                     __builder4.OpenComponent<SSwitch<bool>>(64);
-                    // Same rule as the grouping switch: with no cashier selected the switch cannot
-                    // be toggled, but Data.ShowAllInvoices keeps whatever it held.
+                    // With no cashier selected this switch cannot be toggled, but
+                    // Data.ShowAllInvoices keeps whatever it held.
                     __builder4.AddComponentParameter(65, "Enabled", (object?)!string.IsNullOrEmpty(Data.CashierId));
                     __builder4.AddComponentParameter(66, "ReversedLabel", (object)false);
                     __builder4.AddComponentParameter(67, "Value", (object?)Data.ShowAllInvoices);

@@ -282,9 +282,9 @@ public class RegisterFinishDialogContent : ComponentBase
 
     protected void CashierChanged()
     {
-        // Grouping by cashier makes sense only when no single cashier is picked; an empty id turns
-        // the option off, and the render also disables its switch.
-        if (string.IsNullOrEmpty(Data.CashierId))
+        // Grouping by cashier makes sense only when no single cashier is picked; a cashier's id
+        // turns the option off, and the render also disables its switch.
+        if (!string.IsNullOrEmpty(Data.CashierId))
         {
             Data.GroupCashiers = false;
         }
@@ -1304,7 +1304,7 @@ public class RegisterFinishDialogContent : ComponentBase
         builder.AddAttribute(42, "class", "register-finish-switch-row");
         builder.AddContent(43, Loc.GetRegisterFinishGroupCashier());
         builder.OpenComponent<SSmallSwitch<bool>>(45);
-        builder.AddComponentParameter(46, "Enabled", !string.IsNullOrEmpty(Data.CashierId));
+        builder.AddComponentParameter(46, "Enabled", string.IsNullOrEmpty(Data.CashierId));
         builder.AddComponentParameter(47, "HasLabels", false);
         builder.AddComponentParameter(48, "Value", Data.GroupCashiers);
         builder.AddComponentParameter(49, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Data.GroupCashiers = value));
