@@ -1,5 +1,6 @@
 using MediatR;
 using miteRen.Common.DTOs;
+using miteRen.Common.Models;
 using miteRen.Core.Application.Client.Features.CodeTable.Queries;
 using miteRen.Core.Application.Client.Features.PosParameter.Service;
 using miteRen.Infrastructure.Client.Services;
@@ -33,5 +34,17 @@ public class CodeTableCacheTests
         fail = true;
         await Assert.ThrowsAsync<InvalidOperationException>(cache.RefreshAllAsync);
         Assert.Equal(["1", "2"], cache.PriceSegments.Select(s => s.Id));
+    }
+
+    /// <summary>A warm-up whose table fails to load ends without that error; the table loads on its first use.</summary>
+    [Fact]
+    public async Task AWarmUpEndsWithoutTheErrorOfATableThatFailsToLoad()
+    {
+        var cache = new CodeTableCacheService(
+            Empty.Of<IMediator>((m, a) => a![0] is GetCountriesQuery
+                ? Task.FromException<Result<List<CountryDto>>>(new InvalidOperationException("database is locked")) : null),
+            Empty.Of<IPosParameterService>());
+
+        Assert.Null(await Record.ExceptionAsync(cache.WarmUpAsync));
     }
 }

@@ -444,10 +444,11 @@ public class CodeTableCacheService : ICodeTableCacheService
         private set => orderBooks = value;
     }
     /// <summary>
-    /// Starts only a subset of loaders, all running at once, and returns their combined task.
-    /// Tables left out here load lazily on first access or through RefreshAllAsync.
+    /// Starts only a subset of loaders, all running at once, and waits for all of them; a loader's
+    /// failure is swallowed. Tables left out here load lazily on first access or through
+    /// RefreshAllAsync.
     /// </summary>
-    public Task WarmUpAsync()
+    public async Task WarmUpAsync()
     {
         var tasks = new List<Task>
         {
@@ -467,11 +468,9 @@ public class CodeTableCacheService : ICodeTableCacheService
 
         try
         {
-            return Task.WhenAll(tasks);
+            await Task.WhenAll(tasks);
         }
         catch { }
-
-        return Task.CompletedTask;
     }
     #endregion
     #region Public Methods
