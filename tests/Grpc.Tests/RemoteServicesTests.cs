@@ -3,13 +3,19 @@ using AutoMapper;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Document.DeliveryNote;
 using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Auth.Queries;
+using miteRen.Core.Application.Client.Features.RPC.DeliveryNotes.Commands;
+using miteRen.Core.Application.Client.Features.RPC.DeliveryNotes.Queries;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Commands;
 using miteRen.Core.Application.Client.Features.RPC.Invoices.Queries;
+using miteRen.Core.Application.Client.Services;
 using miteRen.gRPC.Client;
 using miteRen.Infrastructure.Client.Services;
+using miteRen.Infrastructure.Client.Services.DeliveryNote;
 using miteRen.Infrastructure.Client.Services.Invoice;
 using miteRen.Presentation.Client.Services;
 using BackendServer = backend::Backend.BackendServer;
@@ -105,5 +111,27 @@ public sealed class RemoteServicesTests : IAsyncLifetime
         Assert.NotNull(found);
         Assert.Equal("1", found.InternalInvoiceNumber);
         Assert.Equal(1, found.InvoiceNumber);
+    }
+
+    [Fact]
+    public async Task Delivery_note_from_GetDeliveryNote_takes_the_original_VAT_rate_valid_at_its_date()
+    {
+        var notes = new DeliveryNoteRemoteService(services.GetRequiredService<IMapper>(), new GrpcChannelProvider(), new VersionService(), new RatesFrom2025());
+        var note = new DeliveryNoteDto { Year = 2024, DeliveryNoteDate = new DateTime(2024, 5, 10), Items = [new() { OriginalVATRateId = "S", BaseValueWithoutVAT = 100 }] };
+        var saved = await notes.SetDeliveryNotes(new SetDeliveryNoteCommand { Url = url, DeliveryNotes = [note], RequestDeliveryNoteNumber = true }).SingleAsync();
+
+        var found = await notes.GetDeliveryNote(new GetDeliveryNoteQuery { Url = url, DocumentNumber = saved.DeliveryNoteBackendNumber!, DocumentYear = 2024 });
+
+        Assert.Equal(22m, found!.Items.Single().OriginalVATRate);
+        Assert.Equal(22m, found.Items.Single().OriginalVATAmount);
+    }
+
+    /// <summary>VAT S: 22 % until 2025, 23 % from then on.</summary>
+    private sealed class RatesFrom2025 : IVATRateProvider
+    {
+        public Task<VatItemRateDto?> GetVATRate(string Id, DateTime Date)
+            => Task.FromResult<VatItemRateDto?>(new() { VatItemId = Id, Rate = Date < new DateTime(2025, 1, 1) ? 22m : 23m });
+
+        public Task<List<VatItemRateDto>> GetVATRates() => throw new NotSupportedException();
     }
 }

@@ -163,10 +163,10 @@ namespace miteRen.Infrastructure.Client.Services.DeliveryNote
 
                     foreach (var item in dto.Items)
                     {
-                        // The rate is looked up for the current date, not the note's date. If the
+                        // The rate is looked up as valid at the note's date. If the
                         // provider returns nothing, OriginalVATRate becomes null, and so do the
                         // multiplier and both amounts below.
-                        item.OriginalVATRate = (await VATRateProvider.GetVATRate(item.OriginalVATRateId, DateTime.Now))?.Rate;
+                        item.OriginalVATRate = (await VATRateProvider.GetVATRate(item.OriginalVATRateId, dto.DeliveryNoteDate))?.Rate;
                         // For example, a rate of 20 gives a multiplier of 1 + 20/100 = 1.20.
                         decimal? vatMultiplier = 1 + item.OriginalVATRate / 100;
 
