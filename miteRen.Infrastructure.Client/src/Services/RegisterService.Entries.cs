@@ -337,15 +337,17 @@ public partial class RegisterService : IRegisterService
                     LegalPersonName = invoice.LegalPersonName ?? string.Empty,
                     invoice.Cash,
                     Date = invoice.Date ?? DateTime.MinValue,
+                    Number = invoice.FURSNumberInt.ToString(),
                 };
 
                 // Raw SQL bypasses the change tracker, so nothing added to this context earlier is
                 // flushed with it, and the new entry's Id is not read back. The values are passed
-                // as parameters by the interpolated-string overload. Date, Number and Expense are
-                // not set here, so they take the column defaults.
+                // as parameters by the interpolated-string overload. The Number is the invoice's
+                // number, which the invoice gets as its RegisterNumber below. Expense is not set
+                // here, so it takes the column default.
                 await dbContext.Database.ExecuteSqlAsync(
-                    $@"insert into RegisterEntry (RegisterId, LegalPersonId, LegalPersonName, Year, Description, Inflow, BookingType)
-                    values ({registerEntry.RegisterId}, {registerEntry.LegalPersonId}, {registerEntry.LegalPersonName}, {DateTime.Today.Year}, '', {registerEntry.Cash}, {(int)RegisterEntryBookingType.Invoice})", cancellationToken);
+                    $@"insert into RegisterEntry (RegisterId, LegalPersonId, LegalPersonName, Year, Date, Number, Description, Inflow, BookingType)
+                    values ({registerEntry.RegisterId}, {registerEntry.LegalPersonId}, {registerEntry.LegalPersonName}, {DateTime.Today.Year}, {registerEntry.Date}, {registerEntry.Number}, '', {registerEntry.Cash}, {(int)RegisterEntryBookingType.Invoice})", cancellationToken);
 
                 // Keeps the running Inflow on the Register row in step with the entry just
                 // inserted; coalesce treats a null total as 0, so the first booking of 150 yields
