@@ -4,10 +4,13 @@ using Dratetia.ePay.Messages;
 using MediatR;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
+using miteRen.Common.Interfaces;
+using miteRen.Common.Models;
 using miteRen.Common.Models.Lannezo.Response;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Domain.Client.Entities;
+using miteRen.Device.Common.Enums;
 using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Infrastructure.Client.Services.PosTerminal;
@@ -83,6 +86,33 @@ public sealed class CardSaleTests
         var answer = Assert.IsType<SIX.TimApi.TransactionResponse>(result.Response);
         Assert.Equal(12.50m, answer.Amount!.Value);
         Assert.NotEmpty(answer.TransactionInformation!.TransSeq);
+    }
+
+    [Fact]
+    public async Task APaymentOnASixTerminalThatFailedToStartIsReportedCancelled()
+    {
+        var service = SixTerminalWithoutSettings();
+        await service.SetPOSTerminal();
+
+        var outcome = new TaskCompletionSource<string>();
+        await service.BeginTransaction("INV-1", 12.50m, _ => outcome.TrySetResult("finished"), transactionCancelledAction: () => outcome.TrySetResult("cancelled"));
+
+        Assert.Equal("cancelled", await outcome.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+    }
+
+    /// <summary>
+    /// The terminal service over a SIX terminal on USB whose settings hold no terminal id yet, so
+    /// starting it throws.
+    /// </summary>
+    private static PosTerminalService SixTerminalWithoutSettings()
+    {
+        var hardware = new PosHardwareDto(PosDeviceType.POSTerminal) { TypeId = POSTerminal.SIXPayments.ToString() };
+        var print = Proxy<IPosPrintService>.Create(a => a.Length == 1 && a[0] is string
+            ? Task.FromResult(new PrintSettingsDto())
+            : Task.FromResult<List<PosReport>?>([]));
+        var six = new SIXPaymentsPosTerminalService(new KeyClientLocalizer(), Proxy<IMediator>.Create(_ => null), print, Logger);
+        return new PosTerminalService(null!, six, Proxy<ICommonParametersLoader>.Create(_ => null),
+            Proxy<IMediator>.Create(_ => Task.FromResult(Result<IEnumerable<PosHardwareDto>>.Success([hardware]))), null!, null!, null!, []);
     }
 
     private static async Task<POSTerminalResponseDto> Sale(Func<Action<POSTerminalResponseDto>, Task> begin)

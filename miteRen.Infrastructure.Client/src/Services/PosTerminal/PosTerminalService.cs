@@ -660,9 +660,9 @@ public class PosTerminalService : IPosTerminalService
     }
 
     /// <summary>
-    /// The outcome reaches the caller only through the callbacks. Exceptions are swallowed, so a
-    /// failure before a callback runs leaves the caller with no signal. The cancelled callback is
-    /// passed only to SIX.
+    /// The outcome reaches the caller only through the callbacks; an exception from the vendor call
+    /// (the vendors throw only before a callback has run) is reported through the cancelled
+    /// callback. The cancelled callback is passed on only to SIX.
     /// </summary>
     public async Task BeginTransaction(string invoiceId, decimal paymentAmount, Action<POSTerminalResponseDto> transactionFinishedAction, bool test = false, CancellationToken cancellationToken = default, Action? transactionCancelledAction = null)
     {
@@ -699,7 +699,7 @@ public class PosTerminalService : IPosTerminalService
         }
         catch (Exception ex)
         {
-            await Task.CompletedTask;
+            transactionCancelledAction?.Invoke();
         }
     }
 
