@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using Dratetia.ePay.Messages;
 using MediatR;
 using miteRen.Common.DTOs;
+using miteRen.Common.DTOs.Document.Invoice;
 using miteRen.Common.Enumerations;
 using miteRen.Common.Interfaces;
 using miteRen.Common.Models;
@@ -96,6 +97,18 @@ public sealed class CardSaleTests
 
         var outcome = new TaskCompletionSource<string>();
         await service.BeginTransaction("INV-1", 12.50m, _ => outcome.TrySetResult("finished"), transactionCancelledAction: () => outcome.TrySetResult("cancelled"));
+
+        Assert.Equal("cancelled", await outcome.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+    }
+
+    [Fact]
+    public async Task AVoidOnASixTerminalThatFailedToStartIsReportedCancelled()
+    {
+        var service = SixTerminalWithoutSettings();
+        await service.SetPOSTerminal();
+
+        var outcome = new TaskCompletionSource<string>();
+        await service.VoidTransaction("INV-2", new InvoicePaymentDto { Amount = 12.50m, TransactionId = "1001" }, true, _ => outcome.TrySetResult("finished"), () => outcome.TrySetResult("cancelled"));
 
         Assert.Equal("cancelled", await outcome.Task.WaitAsync(TimeSpan.FromSeconds(5)));
     }

@@ -704,8 +704,9 @@ public class PosTerminalService : IPosTerminalService
     }
 
     /// <summary>
-    /// A null payment amount is sent as 0. Monri voids by transaction id alone. Exceptions are
-    /// swallowed as in BeginTransaction.
+    /// A null payment amount is sent as 0. Monri voids by transaction id alone. An exception is
+    /// reported through OnVoidCancelled, as BeginTransaction reports it through its cancelled
+    /// callback.
     /// </summary>
     public async Task VoidTransaction(string invoiceId, InvoicePaymentDto payment, bool isLastTransaction, Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default)
     {
@@ -742,7 +743,7 @@ public class PosTerminalService : IPosTerminalService
         }
         catch (Exception ex)
         {
-            await Task.CompletedTask;
+            OnVoidCancelled();
         }
     }
 
