@@ -9,6 +9,7 @@ using miteRen.Core.Application.Client.Features.Invoice.Commands;
 using miteRen.Core.Application.Client.Features.PosHardware.DTOs;
 using miteRen.Core.Application.Client.Services;
 using miteRen.Core.Application.Client.Services.PosTerminal;
+using miteRen.Device.Common.Interfaces;
 using miteRen.Device.Common.Model;
 using miteRen.Device.Common.Services;
 using miteRen.Infrastructure.Client.Services.PosTerminal;
@@ -52,5 +53,26 @@ public sealed class BankartServiceTests : IDisposable
         var answer = Assert.IsType<POSTerminalResponse>(result.Response);
         Assert.Equal("000000001250", answer.TransactionAmount1);
         lock (logs) Assert.Contains(logs, l => l.InvoiceId == "INV-1" && l.TransactionId == answer.TransactionNumber);
+    }
+
+    [Fact]
+    public async Task ATerminalThatAnswersEveryRequestWithNakFailsThePayment()
+    {
+        var terminal = Proxy<IPosTerminal>.Create((m, _) => m.Name switch
+        {
+            nameof(IPosTerminal.InitTerminal) or nameof(IPosTerminal.Read) => Task.FromResult(string.Empty),
+            nameof(IPosTerminal.Send) => Task.FromResult((POSTerminalResponseType.Success, "\x15")),
+            _ => Task.CompletedTask,
+        });
+        var service = new BankartPosTerminalService(terminal, new KeyClientLocalizer(), Proxy<ILogger>.Create(_ => null),
+            Proxy<IMediator>.Create(a => Task.FromResult(Result<InvoicePosTerminalLogDto>.Success(((SetPOSTerminalLogCommand)a[0]!).Log))), 100,
+            Proxy<IPosHardwareCacheService>.Create(_ => Task.FromResult(new List<PosHardwareDto> { new() { TypeId = POSTerminal.Bankart.ToString(), Settings = "{}" } })));
+
+        var finished = new TaskCompletionSource<POSTerminalResponseDto>();
+        _ = service.ExecutePaymentRequest("INV-2", 12.50m, r => finished.TrySetResult(r));
+        var result = await finished.Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.False(result.Success);
+        Assert.Equal((int)POSTerminalResponseType.ConfirmationError, Assert.IsType<POSTerminalResponse>(result.Response).LocalErrorId);
     }
 }

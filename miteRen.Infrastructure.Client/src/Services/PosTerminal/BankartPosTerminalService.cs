@@ -556,7 +556,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalSendError();
                         }
 
-                        if (i + 1 > MaxRequestRetries)
+                        if (i + 1 >= MaxRequestRetries)
                         {
                             LoggerService.AddToLog("Bankart", "Transaction initialization failed", LogType.Error);
 
@@ -570,6 +570,16 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                             posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ConfirmationError;
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalNAKError();
+                            await CloseTerminal();
+                            transactionFinishedAction.Invoke(new POSTerminalResponseDto()
+                            {
+                                POSTerminal = POSTerminal.Bankart,
+                                Request = request,
+                                Response = posTerminalResponse,
+                                Success = false
+                            });
+
+                            View.OnNext(false);
                             return;
                         }
                     }
