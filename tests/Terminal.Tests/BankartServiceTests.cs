@@ -56,6 +56,27 @@ public sealed class BankartServiceTests : IDisposable
     }
 
     [Fact]
+    public async Task TheTerminalLogIsSavedAgainAfterASaveThatThrew()
+    {
+        var threw = new TaskCompletionSource();
+        var savedAgain = new TaskCompletionSource();
+        var terminal = Proxy<IPosTerminal>.Create((m, _) => m.Name == nameof(IPosTerminal.InitTerminal) ? Task.FromResult("Connection refused") : null);
+        var service = new BankartPosTerminalService(terminal, new KeyClientLocalizer(), Proxy<ILogger>.Create(_ => null), Proxy<IMediator>.Create(a =>
+            {
+                if (threw.TrySetResult()) throw new IOException("The database is locked.");
+                savedAgain.TrySetResult();
+                return Task.FromResult(Result<InvoicePosTerminalLogDto>.Success(((SetPOSTerminalLogCommand)a[0]!).Log));
+            }), 100, Proxy<IPosHardwareCacheService>.Create(_ => Task.FromResult(new List<PosHardwareDto> { new() { TypeId = POSTerminal.Bankart.ToString(), Settings = "{}" } })));
+
+        // The payment fails at once; its messages reach the log in a batch whose save throws.
+        await service.ExecutePaymentRequest("INV-3", 12.50m, _ => { });
+        await threw.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        service.LastMessage = "Processing";
+
+        await savedAgain.Task.WaitAsync(TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task ATerminalThatAnswersEveryRequestWithNakFailsThePayment()
     {
         var terminal = Proxy<IPosTerminal>.Create((m, _) => m.Name switch

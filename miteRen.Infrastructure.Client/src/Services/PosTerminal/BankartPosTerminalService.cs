@@ -44,6 +44,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
             .Buffer(TimeSpan.FromSeconds(BatchFlushSeconds), BatchSize)
             .Where(batch => batch.Count > 0)
             .ObserveOn(TaskPoolScheduler.Default)
+            // A save that throws ends only its own batch; the log keeps the batch for the next save.
             .Select(batch => Observable.FromAsync(async () =>
             {
                 if (Log != null)
@@ -53,7 +54,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                     var saved = await SaveLog(Log);
                     Log = saved;
                 }
-            }))
+            }).Catch(Observable.Empty<System.Reactive.Unit>()))
             .Concat()
             .Subscribe();
     }
