@@ -35,6 +35,28 @@ public class RegisterCardSaleTests
     }
 
     [Fact]
+    public async Task TheBankartTerminalsLogKeepsItsAnswerOnceLaterMessagesAreSaved()
+    {
+        var terminal = new BankartTerminal(0) { CardDelayMs = 2000 };
+        await terminal.StartAsync();
+        var (db, invoice, draftId, payment) = await PayThroughTerminal(POSTerminal.Bankart, terminal.Port);
+        var registersLog = Assert.Single(invoice.Document.PosTerminalLogs).Id;
+
+        // The register's "Processing" after the answer reaches the terminal service's log with a later batch.
+        var responses = string.Empty;
+        for (var i = 0; i < 100 && !responses.Contains("Processing"); i++)
+        {
+            await Task.Delay(100);
+            await using var check = await db.CreateDbContextAsync();
+            responses = (await check.InvoicePosTerminalLogs.SingleOrDefaultAsync(l => l.InvoiceId == draftId && l.Id != registersLog))?.PosResponse ?? string.Empty;
+        }
+        terminal.Stop();
+
+        Assert.Contains("Processing", responses);
+        Assert.Contains(payment.TransactionId, responses);
+    }
+
+    [Fact]
     public async Task ABankartCardPaymentIsStoredWithTheRegistersTerminalLog()
     {
         // The card comes after the half second in which the service reads the reply to its request.

@@ -77,6 +77,29 @@ public sealed class BankartServiceTests : IDisposable
     }
 
     [Fact]
+    public async Task ASaveOfTheLastPaymentsLogLeavesTheNextPaymentsLogInPlace()
+    {
+        var firstSave = new TaskCompletionSource();
+        var release = new TaskCompletionSource();
+        var savedNext = new TaskCompletionSource();
+        var terminal = Proxy<IPosTerminal>.Create((m, _) => m.Name == nameof(IPosTerminal.InitTerminal) ? Task.FromResult("Connection refused") : null);
+        var service = new BankartPosTerminalService(terminal, new KeyClientLocalizer(), Proxy<ILogger>.Create(_ => null), Proxy<IMediator>.Create(a =>
+            {
+                var log = ((SetPOSTerminalLogCommand)a[0]!).Log;
+                if (log.InvoiceId == "INV-5") savedNext.TrySetResult();
+                return firstSave.TrySetResult() ? release.Task.ContinueWith(_ => Result<InvoicePosTerminalLogDto>.Success(log)) : Task.FromResult(Result<InvoicePosTerminalLogDto>.Success(log));
+            }), 100, Proxy<IPosHardwareCacheService>.Create(_ => Task.FromResult(new List<PosHardwareDto> { new() { TypeId = POSTerminal.Bankart.ToString(), Settings = "{}" } })));
+
+        // The next payment starts while the log of the last one is being saved.
+        await service.ExecutePaymentRequest("INV-4", 12.50m, _ => { });
+        await firstSave.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        await service.ExecutePaymentRequest("INV-5", 7m, _ => { });
+        release.SetResult();
+
+        await savedNext.Task.WaitAsync(TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task ATerminalThatAnswersEveryRequestWithNakFailsThePayment()
     {
         var terminal = Proxy<IPosTerminal>.Create((m, _) => m.Name switch

@@ -45,14 +45,16 @@ public class BankartPosTerminalService : IBankartPosTerminalService
             .Where(batch => batch.Count > 0)
             .ObserveOn(TaskPoolScheduler.Default)
             // A save that throws ends only its own batch; the log keeps the batch for the next save.
+            // The log read here is saved but not replaced by the saved copy: that copy comes back
+            // without its Responses, and a new transaction may have put its own log in place meanwhile.
             .Select(batch => Observable.FromAsync(async () =>
             {
-                if (Log != null)
+                var log = Log;
+                if (log != null)
                 {
-                    foreach (var item in batch) Log.Responses.Add($"Terminal {DateTime.Now:HH:mm:ss.fff}: {item}");
+                    foreach (var item in batch) log.Responses.Add($"Terminal {DateTime.Now:HH:mm:ss.fff}: {item}");
 
-                    var saved = await SaveLog(Log);
-                    Log = saved;
+                    await SaveLog(log);
                 }
             }).Catch(Observable.Empty<System.Reactive.Unit>()))
             .Concat()
@@ -700,8 +702,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                                     if (Log != null)
                                     {
-                                        var log = await SaveLog(Log, cancellationToken);
-                                        Log = log;
+                                        await SaveLog(Log, cancellationToken);
                                     }
 
                                     transactionFinishedAction.Invoke(new POSTerminalResponseDto()
