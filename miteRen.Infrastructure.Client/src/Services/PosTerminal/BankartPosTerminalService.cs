@@ -44,16 +44,19 @@ public class BankartPosTerminalService : IBankartPosTerminalService
             .Buffer(TimeSpan.FromSeconds(BatchFlushSeconds), BatchSize)
             .Where(batch => batch.Count > 0)
             .ObserveOn(TaskPoolScheduler.Default)
+            // A save that throws ends only its own batch; the log keeps the batch for the next save.
+            // The log read here is saved but not replaced by the saved copy: that copy comes back
+            // without its Responses, and a new transaction may have put its own log in place meanwhile.
             .Select(batch => Observable.FromAsync(async () =>
             {
-                if (Log != null)
+                var log = Log;
+                if (log != null)
                 {
-                    foreach (var item in batch) Log.Responses.Add($"Terminal {DateTime.Now:HH:mm:ss.fff}: {item}");
+                    foreach (var item in batch) log.Responses.Add($"Terminal {DateTime.Now:HH:mm:ss.fff}: {item}");
 
-                    var saved = await SaveLog(Log);
-                    Log = saved;
+                    await SaveLog(log);
                 }
-            }))
+            }).Catch(Observable.Empty<System.Reactive.Unit>()))
             .Concat()
             .Subscribe();
     }
@@ -556,7 +559,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalSendError();
                         }
 
-                        if (i + 1 > MaxRequestRetries)
+                        if (i + 1 >= MaxRequestRetries)
                         {
                             LoggerService.AddToLog("Bankart", "Transaction initialization failed", LogType.Error);
 
@@ -570,6 +573,16 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                             posTerminalResponse.LocalErrorId = (int)POSTerminalResponseType.ConfirmationError;
                             LastErrorMessage = Loc.GetPosHardwarePosTerminalNAKError();
+                            await CloseTerminal();
+                            transactionFinishedAction.Invoke(new POSTerminalResponseDto()
+                            {
+                                POSTerminal = POSTerminal.Bankart,
+                                Request = request,
+                                Response = posTerminalResponse,
+                                Success = false
+                            });
+
+                            View.OnNext(false);
                             return;
                         }
                     }
@@ -689,8 +702,7 @@ public class BankartPosTerminalService : IBankartPosTerminalService
 
                                     if (Log != null)
                                     {
-                                        var log = await SaveLog(Log, cancellationToken);
-                                        Log = log;
+                                        await SaveLog(Log, cancellationToken);
                                     }
 
                                     transactionFinishedAction.Invoke(new POSTerminalResponseDto()

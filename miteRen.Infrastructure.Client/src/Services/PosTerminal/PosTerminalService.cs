@@ -660,9 +660,9 @@ public class PosTerminalService : IPosTerminalService
     }
 
     /// <summary>
-    /// The outcome reaches the caller only through the callbacks. Exceptions are swallowed, so a
-    /// failure before a callback runs leaves the caller with no signal. The cancelled callback is
-    /// passed only to SIX.
+    /// The outcome reaches the caller only through the callbacks; an exception from the vendor call
+    /// (the vendors throw only before a callback has run) is reported through the cancelled
+    /// callback. The cancelled callback is passed on only to SIX.
     /// </summary>
     public async Task BeginTransaction(string invoiceId, decimal paymentAmount, Action<POSTerminalResponseDto> transactionFinishedAction, bool test = false, CancellationToken cancellationToken = default, Action? transactionCancelledAction = null)
     {
@@ -699,13 +699,14 @@ public class PosTerminalService : IPosTerminalService
         }
         catch (Exception ex)
         {
-            await Task.CompletedTask;
+            transactionCancelledAction?.Invoke();
         }
     }
 
     /// <summary>
-    /// A null payment amount is sent as 0. Monri voids by transaction id alone. Exceptions are
-    /// swallowed as in BeginTransaction.
+    /// A null payment amount is sent as 0. Monri voids by transaction id alone. An exception is
+    /// reported through OnVoidCancelled, as BeginTransaction reports it through its cancelled
+    /// callback.
     /// </summary>
     public async Task VoidTransaction(string invoiceId, InvoicePaymentDto payment, bool isLastTransaction, Action<POSTerminalResponseDto> transactionFinishedAction, Action OnVoidCancelled, CancellationToken cancellationToken = default)
     {
@@ -742,7 +743,7 @@ public class PosTerminalService : IPosTerminalService
         }
         catch (Exception ex)
         {
-            await Task.CompletedTask;
+            OnVoidCancelled();
         }
     }
 
