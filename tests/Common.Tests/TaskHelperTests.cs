@@ -31,4 +31,27 @@ public class TaskHelperTests
         Assert.Null(wrapper.Exception);
         Assert.Equal("second", wrapper.Result);
     }
+
+    [Fact]
+    public async Task A_failing_run_calls_back_with_its_exception_and_no_earlier_result()
+    {
+        var fail = false;
+        Func<CancellationToken, Task<string>> load = async _ =>
+        {
+            await Task.Yield();
+            return fail ? throw new InvalidOperationException("offline") : "first";
+        };
+        var wrapper = new TaskResultWrapper<string>(true);
+        TaskHelper.ExecuteTask(load, wrapper);
+        await wrapper.Completion.WaitAsync(TimeSpan.FromSeconds(5));
+
+        fail = true;
+        var outcome = new TaskCompletionSource<(string, Exception)>();
+        wrapper.OnFinished = (result, ex) => outcome.TrySetResult((result, ex));
+        TaskHelper.ExecuteTask(load, wrapper);
+
+        var (result, ex) = await outcome.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Null(result);
+        Assert.Equal("offline", ex.Message);
+    }
 }

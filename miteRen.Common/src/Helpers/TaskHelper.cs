@@ -63,6 +63,7 @@ public static class TaskHelper
                 {
                     if (TaskResultWrapper != null)
                     {
+                        TaskResultWrapper.Result = default;
                         TaskResultWrapper.Exception = ex;
                         TaskResultWrapper.Finished = true;
                         TaskResultWrapper.CompletionSource.TrySetException(ex);

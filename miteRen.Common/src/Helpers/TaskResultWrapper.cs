@@ -85,9 +85,9 @@ namespace miteRen.Common.Helpers
 
         protected override void OnFinishInternal()
         {
-            // When Result is null, OnFinished is dropped without being called, even if Exception
-            // is set.
-            if (Result != null)
+            // When Result is null and no Exception is set, OnFinished is dropped without being
+            // called.
+            if (Result != null || Exception != null)
             {
                 OnFinished?.Invoke(Result, Exception);
             }
