@@ -54,4 +54,21 @@ public class TaskHelperTests
         Assert.Null(result);
         Assert.Equal("offline", ex.Message);
     }
+
+    private sealed class Till(Task<string> gate) { public Task<string> Load(CancellationToken _) => gate; }
+    private sealed class Shelf(Task<string> gate) { public Task<string> Load(CancellationToken _) => gate; }
+
+    [Fact]
+    public async Task Same_named_methods_of_two_classes_in_one_namespace_run_side_by_side()
+    {
+        var gate = new TaskCompletionSource<string>();
+        var (till, shelf) = (new TaskResultWrapper<string>(true), new TaskResultWrapper<string>(true));
+
+        TaskHelper.ExecuteTask<string>(new Till(gate.Task).Load, till);
+        TaskHelper.ExecuteTask<string>(new Shelf(gate.Task).Load, shelf);
+        gate.SetResult("done");
+
+        await Task.WhenAll(till.Completion, shelf.Completion).WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(("done", "done"), (till.Result, shelf.Result));
+    }
 }

@@ -138,6 +138,6 @@ public static class TaskHelper
 
     private static string GetKey(Delegate Action)
     {
-        return Action.Method.DeclaringType?.Namespace + "." + Action.Method.Name;
+        return Action.Method.DeclaringType?.FullName + "." + Action.Method.Name;
     }
 }
