@@ -1,9 +1,11 @@
 using System.Globalization;
+using System.Text.Json.Nodes;
 using GeneratedLocalization.miteRen.Common.Localization;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Options;
 using miteRen.Common.Localization.Services;
+using miteRen.Common.Localization.Shared.Interfaces;
 using miteRen.Common.Localization.Shared.Services;
 
 namespace Program.Tests;
@@ -71,5 +73,22 @@ public class LocalizationTests
 
         // A fixed culture, as reports ask for one, whatever the thread's.
         Assert.True(new JsonStringLocalizer<CommonTempLocalizationLoader>(Factory, "de-DE")["Buttons.btnCancel"].ResourceNotFound);
+    }
+
+    private sealed class Phrases(string json) : ILocalizationLoader
+    {
+        public string BaseKey => "";
+        public string CultureId => "en-US";
+        public JsonNode? ReadJson() => JsonNode.Parse(json);
+        public JsonNode? ReadJson(string cultureId) => ReadJson();
+    }
+
+    [Fact]
+    public void GetAllStrings_ListsEachPhraseAsItsText()
+    {
+        var loc = new JsonStringLocalizer(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())),
+            new Phrases("""{ "Sale": { "Title": "Say \"hi\"" } }"""));
+
+        Assert.Equal(["Sale.Title=Say \"hi\""], loc.GetAllStrings(false).Select(s => $"{s.Name}={s.Value}"));
     }
 }

@@ -176,7 +176,7 @@ namespace miteRen.Common.Localization.Shared.Services
                         else
                         {
                             var localizedString = new LocalizedString(string.IsNullOrEmpty(Key) ? item.Key : Key + "." + item.Key,
-                                item.Value.AsValue().ToJsonString());
+                                item.Value.AsValue().ToString());
                             list.Add(localizedString);
                         }
                     }
