@@ -87,7 +87,7 @@ public class LocalizationTests
     public void GetAllStrings_ListsEachPhraseAsItsText()
     {
         var loc = new JsonStringLocalizer(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())),
-            new Phrases("""{ "Sale": { "Title": "Say \"hi\"" } }"""));
+            new Phrases("""{ "Sale": { "Title": "Say \"hi\"", "Days": ["Mon", "Tue"] } }"""));
 
         Assert.Equal(["Sale.Title=Say \"hi\""], loc.GetAllStrings(false).Select(s => $"{s.Name}={s.Value}"));
     }

@@ -162,7 +162,7 @@ namespace miteRen.Common.Localization.Shared.Services
                 {
                     if (item.Value != null)
                     {
-                        // Only exact JsonObject nodes recurse; arrays fall to the value branch.
+                        // Only exact JsonObject nodes recurse; arrays give no phrase, as in ParseJson.
                         if (item.Value.GetType() == typeof(JsonObject))
                         {
                             var json = item.Value.AsObject();
@@ -173,7 +173,7 @@ namespace miteRen.Common.Localization.Shared.Services
                                 GetAllStringsFromJsonObject(json, list, Key + "." + item.Key);
 
                         }
-                        else
+                        else if (item.Value is JsonValue)
                         {
                             var localizedString = new LocalizedString(string.IsNullOrEmpty(Key) ? item.Key : Key + "." + item.Key,
                                 item.Value.AsValue().ToString());
