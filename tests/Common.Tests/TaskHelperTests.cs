@@ -31,4 +31,44 @@ public class TaskHelperTests
         Assert.Null(wrapper.Exception);
         Assert.Equal("second", wrapper.Result);
     }
+
+    [Fact]
+    public async Task A_failing_run_calls_back_with_its_exception_and_no_earlier_result()
+    {
+        var fail = false;
+        Func<CancellationToken, Task<string>> load = async _ =>
+        {
+            await Task.Yield();
+            return fail ? throw new InvalidOperationException("offline") : "first";
+        };
+        var wrapper = new TaskResultWrapper<string>(true);
+        TaskHelper.ExecuteTask(load, wrapper);
+        await wrapper.Completion.WaitAsync(TimeSpan.FromSeconds(5));
+
+        fail = true;
+        var outcome = new TaskCompletionSource<(string, Exception)>();
+        wrapper.OnFinished = (result, ex) => outcome.TrySetResult((result, ex));
+        TaskHelper.ExecuteTask(load, wrapper);
+
+        var (result, ex) = await outcome.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Null(result);
+        Assert.Equal("offline", ex.Message);
+    }
+
+    private sealed class Till(Task<string> gate) { public Task<string> Load(CancellationToken _) => gate; }
+    private sealed class Shelf(Task<string> gate) { public Task<string> Load(CancellationToken _) => gate; }
+
+    [Fact]
+    public async Task Same_named_methods_of_two_classes_in_one_namespace_run_side_by_side()
+    {
+        var gate = new TaskCompletionSource<string>();
+        var (till, shelf) = (new TaskResultWrapper<string>(true), new TaskResultWrapper<string>(true));
+
+        TaskHelper.ExecuteTask<string>(new Till(gate.Task).Load, till);
+        TaskHelper.ExecuteTask<string>(new Shelf(gate.Task).Load, shelf);
+        gate.SetResult("done");
+
+        await Task.WhenAll(till.Completion, shelf.Completion).WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(("done", "done"), (till.Result, shelf.Result));
+    }
 }

@@ -63,6 +63,7 @@ public static class TaskHelper
                 {
                     if (TaskResultWrapper != null)
                     {
+                        TaskResultWrapper.Result = default;
                         TaskResultWrapper.Exception = ex;
                         TaskResultWrapper.Finished = true;
                         TaskResultWrapper.CompletionSource.TrySetException(ex);
@@ -137,6 +138,6 @@ public static class TaskHelper
 
     private static string GetKey(Delegate Action)
     {
-        return Action.Method.DeclaringType?.Namespace + "." + Action.Method.Name;
+        return Action.Method.DeclaringType?.FullName + "." + Action.Method.Name;
     }
 }
