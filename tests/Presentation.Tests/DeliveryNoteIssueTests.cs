@@ -1,9 +1,13 @@
 using System.Reflection;
 using MediatR;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.RenderTree;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
+using miteRen.Common.UI.Shared.Components;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
@@ -109,16 +113,58 @@ public class DeliveryNoteIssueTests
         Assert.Equal((rateId, rate), (note.Document.Items[0].VATRateId, note.Document.Items[0].VATRate));
     }
 
+    /// <summary>In the extended head (DeliveryNoteHeadMode 1), as staff change it: the consignation switch sets and
+    /// saves the flag.</summary>
+    [Fact]
+    public async Task TheExtendedHeadSavesItsChanges()
+    {
+        var (scope, db, _) = await RegisterSaleTests.StartRegister(certificate: false, codeTableRows: rows =>
+            rows.Parameter!.Add(new miteRen.Core.Domain.Client.Entities.Parameter { Id = "dn1", Name = "DeliveryNoteHeadMode", Value = "1" }));
+        var note = ActivatorUtilities.CreateInstance<RegisterDeliveryNoteViewModel>(scope.ServiceProvider);
+        await note.InitializeNewDocument(false);
+        Assert.Equal(1, note.ParameterLoader.CommonParameters.DeliveryNoteHeadMode);
+        var head = Head(scope, note);
+
+        await ValueChanged<SSmallSwitch<bool>, bool>(head)(true);
+
+        await using (var check = await db.CreateDbContextAsync())
+        {
+            var stored = await check.DeliveryNotes.SingleAsync(d => d.Id == note.Document.Id);
+            Assert.True(stored.Consignation);
+        }
+    }
+
     /// <summary>The note's head as the renderer gives it its services, every prompt answered yes; returns its
     /// transaction type change.</summary>
     private static Func<TransactionType, Task> YesToAllHead(IServiceScope scope, RegisterDeliveryNoteViewModel note)
     {
         var dialogs = scope.ServiceProvider.GetRequiredService<ISDialogService>();
         dialogs.OnDialogInstanceAdded += dialog => dialog.Dismiss(SDialogResult.Ok(true, new SDialogButton { ButtonId = SDialogButtonId.btnYes }));
+        var head = Head(scope, note);
+        return type => (Task)typeof(DeliveryNoteHead).GetMethod("OnTransactionTypeChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [type])!;
+    }
+
+    /// <summary>The note's head as the renderer gives it its services.</summary>
+    private static DeliveryNoteHead Head(IServiceScope scope, RegisterDeliveryNoteViewModel note)
+    {
         var head = new DeliveryNoteHead { DeliveryNoteViewModel = note };
         foreach (var (name, type) in new[] { ("DialogService", typeof(ISDialogService)), ("Mediator", typeof(IMediator)),
             ("Loc", typeof(GeneratedLocalization.miteRen.Infrastructure.Client.ClientLocalizer)), ("CommonLoc", typeof(GeneratedLocalization.miteRen.Common.Localization.CommonLocalizer)) })
             typeof(DeliveryNoteHead).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(head, scope.ServiceProvider.GetRequiredService(type));
-        return type => (Task)typeof(DeliveryNoteHead).GetMethod("OnTransactionTypeChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [type])!;
+        return head;
+    }
+
+    /// <summary>The ValueChanged that the head's render tree gives its one TComponent, called as the renderer calls
+    /// it on the user's change, less the head's re-render (the head is not attached to a renderer); none does nothing.</summary>
+    private static Func<T, Task> ValueChanged<TComponent, T>(DeliveryNoteHead head)
+    {
+        var tree = new RenderTreeBuilder();
+        typeof(DeliveryNoteHead).GetMethod("BuildRenderTree", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(head, [tree]);
+        var frames = tree.GetFrames().Array;
+        var at = Array.FindIndex(frames, f => f.FrameType == RenderTreeFrameType.Component && f.ComponentType == typeof(TComponent));
+        var callback = frames.Skip(at + 1).Take(frames[at].ComponentSubtreeLength - 1)
+            .Where(f => f.FrameType == RenderTreeFrameType.Attribute && f.AttributeName == "ValueChanged").Select(f => (EventCallback<T>)f.AttributeValue).SingleOrDefault();
+        var handler = (MulticastDelegate?)typeof(EventCallback<T>).GetField("Delegate", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(callback);
+        return value => new EventCallback<T>(null, handler).InvokeAsync(value);
     }
 }

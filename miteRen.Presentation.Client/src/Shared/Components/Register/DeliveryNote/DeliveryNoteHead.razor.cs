@@ -304,10 +304,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddContent(175, Loc.GetDeliveryNotesDeliveryNoteConsignation());
                 builder.CloseElement();
                 builder.AddMarkupContent(176, "\r\n                ");
-                // The consignation switch is bound one way, with no ValueChanged, so toggling it
-                // does not write back to the document.
                 builder.OpenComponent<SSmallSwitch<bool>>(177);
                 builder.AddComponentParameter(178, "Value", DeliveryNoteViewModel.Document.Consignation);
+                builder.AddComponentParameter(236, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnConsignationChanged));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.AddMarkupContent(179, "            \r\n            ");
@@ -532,6 +531,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         private Task OnDocumentValueChanged(string document)
         {
             DeliveryNoteViewModel.Document.Document = document;
+            return OnDocumentChanged();
+        }
+
+        private Task OnConsignationChanged(bool consignation)
+        {
+            DeliveryNoteViewModel.Document.Consignation = consignation;
             return OnDocumentChanged();
         }
 
