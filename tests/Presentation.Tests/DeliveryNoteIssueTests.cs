@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using miteRen.Common.DTOs;
 using miteRen.Common.Enumerations;
 using miteRen.Common.UI.Shared.Components;
+using miteRen.Common.UI.Shared.Components.Controls;
 using miteRen.Common.UI.Services.Dialog;
 using miteRen.Common.UI.Services.Dialog.Model;
 using miteRen.Presentation.Client.Model.Register.DeliveryNote;
@@ -114,7 +115,7 @@ public class DeliveryNoteIssueTests
     }
 
     /// <summary>In the extended head (DeliveryNoteHeadMode 1), as staff change it: the consignation switch sets and
-    /// saves the flag.</summary>
+    /// saves the flag, and a new date is saved and moves the due date to it plus the payment days.</summary>
     [Fact]
     public async Task TheExtendedHeadSavesItsChanges()
     {
@@ -124,13 +125,16 @@ public class DeliveryNoteIssueTests
         await note.InitializeNewDocument(false);
         Assert.Equal(1, note.ParameterLoader.CommonParameters.DeliveryNoteHeadMode);
         var head = Head(scope, note);
+        var date = note.Document.DeliveryNoteDate.Date.AddDays(3);
 
         await ValueChanged<SSmallSwitch<bool>, bool>(head)(true);
+        await ValueChanged<SLabelDatePicker<DateTime>, DateTime>(head)(date);
 
+        Assert.Equal(date.AddDays(note.Document.PaymentInDays), note.Document.PaymentDate);
         await using (var check = await db.CreateDbContextAsync())
         {
             var stored = await check.DeliveryNotes.SingleAsync(d => d.Id == note.Document.Id);
-            Assert.True(stored.Consignation);
+            Assert.Equal((true, date), (stored.Consignation, stored.DeliveryNoteDate));
         }
     }
 

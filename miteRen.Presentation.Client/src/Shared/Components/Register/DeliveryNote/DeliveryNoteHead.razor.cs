@@ -210,9 +210,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddComponentParameter(113, "Label", Loc.GetDeliveryNotesDeliveryNoteDate());
                 builder.AddComponentParameter(114, "ReadOnly", ReadOnly);
                 builder.AddComponentParameter(115, "Value", DeliveryNoteViewModel.Document.DeliveryNoteDate);
-                // In this layout a date change only sets the field; unlike
-                // OnDeliveryNoteDateChanged it does not recompute the payment date or save.
-                builder.AddComponentParameter(116, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, (DateTime value) => DeliveryNoteViewModel.Document.DeliveryNoteDate = value));
+                builder.AddComponentParameter(116, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, OnDeliveryNoteDateChanged));
                 builder.CloseComponent();
                 builder.AddMarkupContent(117, "\r\n            ");
 
