@@ -115,7 +115,8 @@ public class DeliveryNoteIssueTests
     }
 
     /// <summary>In the extended head (DeliveryNoteHeadMode 1), as staff change it: the consignation switch sets and
-    /// saves the flag, and a new date is saved and moves the due date to it plus the payment days.</summary>
+    /// saves the flag, a new date is saved and moves the due date to it plus the payment days, and new payment days
+    /// move the due date to the date plus them.</summary>
     [Fact]
     public async Task TheExtendedHeadSavesItsChanges()
     {
@@ -136,6 +137,8 @@ public class DeliveryNoteIssueTests
             var stored = await check.DeliveryNotes.SingleAsync(d => d.Id == note.Document.Id);
             Assert.Equal((true, date), (stored.Consignation, stored.DeliveryNoteDate));
         }
+        await ValueChanged<SLabelNumericTextBox<int>, int>(head)(14);
+        Assert.Equal(date.AddDays(14), note.Document.PaymentDate);
     }
 
     /// <summary>The note's head as the renderer gives it its services, every prompt answered yes; returns its

@@ -556,8 +556,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         }
 
         /// <summary>
-        /// Changing the payment days alone does not move PaymentDate; that only happens when the
-        /// delivery date changes.
+        /// The document's PaymentInDays setter also moves PaymentDate to the delivery date plus these
+        /// days, so the due date follows here in both layouts.
         /// </summary>
         private Task OnPaymentInDaysChanged(int days)
         {
