@@ -210,9 +210,7 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddComponentParameter(113, "Label", Loc.GetDeliveryNotesDeliveryNoteDate());
                 builder.AddComponentParameter(114, "ReadOnly", ReadOnly);
                 builder.AddComponentParameter(115, "Value", DeliveryNoteViewModel.Document.DeliveryNoteDate);
-                // In this layout a date change only sets the field; unlike
-                // OnDeliveryNoteDateChanged it does not recompute the payment date or save.
-                builder.AddComponentParameter(116, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, (DateTime value) => DeliveryNoteViewModel.Document.DeliveryNoteDate = value));
+                builder.AddComponentParameter(116, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, OnDeliveryNoteDateChanged));
                 builder.CloseComponent();
                 builder.AddMarkupContent(117, "\r\n            ");
 
@@ -304,10 +302,9 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
                 builder.AddContent(175, Loc.GetDeliveryNotesDeliveryNoteConsignation());
                 builder.CloseElement();
                 builder.AddMarkupContent(176, "\r\n                ");
-                // The consignation switch is bound one way, with no ValueChanged, so toggling it
-                // does not write back to the document.
                 builder.OpenComponent<SSmallSwitch<bool>>(177);
                 builder.AddComponentParameter(178, "Value", DeliveryNoteViewModel.Document.Consignation);
+                builder.AddComponentParameter(236, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnConsignationChanged));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.AddMarkupContent(179, "            \r\n            ");
@@ -535,6 +532,12 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
             return OnDocumentChanged();
         }
 
+        private Task OnConsignationChanged(bool consignation)
+        {
+            DeliveryNoteViewModel.Document.Consignation = consignation;
+            return OnDocumentChanged();
+        }
+
         private Task SelectedConsignmentWarehouseChanged(WarehouseDto warehouse)
         {
             DeliveryNoteViewModel.Document.ConsignmentWarehouse = warehouse;
@@ -553,8 +556,8 @@ namespace miteRen.Presentation.Client.Shared.Components.Register.DeliveryNote
         }
 
         /// <summary>
-        /// Changing the payment days alone does not move PaymentDate; that only happens when the
-        /// delivery date changes.
+        /// The document's PaymentInDays setter also moves PaymentDate to the delivery date plus these
+        /// days, so the due date follows here in both layouts.
         /// </summary>
         private Task OnPaymentInDaysChanged(int days)
         {
